@@ -1,0 +1,10 @@
+namespace garvaNor.dalteLio.MasterServices
+{
+    public class Amc : dalteLio
+    {
+        public Amc() : base(Services.MasterServices)
+        {
+            Url = Url + "Amc?" + UrlParameters;
+        }
+    }
+}

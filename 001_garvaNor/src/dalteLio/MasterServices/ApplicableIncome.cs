@@ -1,0 +1,10 @@
+namespace garvaNor.dalteLio.MasterServices
+{
+    public class ApplicableIncome : dalteLio
+    {
+        public ApplicableIncome() : base(Services.MasterServices)
+        {
+            Url = Url + "ApplicableIncome?" + UrlParameters;
+        }
+    }
+}

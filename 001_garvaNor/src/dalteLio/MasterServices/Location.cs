@@ -1,0 +1,10 @@
+namespace garvaNor.dalteLio.MasterServices
+{
+    public class Location : dalteLio
+    {
+        public Location() : base(Services.MasterServices)
+        {
+            Url = Url + "Location?" + UrlParameters;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace garvaNor.dalteLio.MasterServices
+{
+    public class PANExemptCategory : dalteLio
+    {
+        public PANExemptCategory() : base(Services.MasterServices)
+        {
+            Url = Url + "PANExemptCategory?" + UrlParameters;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace garvaNor.dalteLio.TransactionServices
+{
+    public class VALIDATEOTP : dalteLio
+    {
+        public VALIDATEOTP() : base(Services.TransactionServices)
+        {
+        }
+    }
+}

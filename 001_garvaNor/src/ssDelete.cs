@@ -1,0 +1,39 @@
+/*
+ * Preset delete button: a crimson "&Delete" caption and a 16-pixel recycle bin icon, with the
+ * caption kept in a private field rather than in the base Text.
+ */
+using System.Drawing;
+
+namespace garvaNor
+{
+   [System.ComponentModel.
+      DesignerAttribute(typeof(garvaNor.Designer.ssDeleteDesigner))]
+   public class ssDelete:ssSimpleButton
+   {
+		private string _text="&Delete";
+      //======================================================
+   	public ssDelete()
+		{
+			ForeColor=Color.Crimson;
+         // The Icon constructor picks the resource image closest to 16×16, and ToBitmap turns it
+         // into the Image the button draws.
+         Image = new System.Drawing.Icon(Properties.Resources.RecycleBin, 16, 16).ToBitmap();
+		}
+      //======================================================
+      [System.ComponentModel.DesignerSerializationVisibility(
+         System.ComponentModel.DesignerSerializationVisibility.Hidden)]
+      [System.ComponentModel.DefaultValue("&Delete")]
+      public override string Text
+      {
+         get
+         {
+            return _text;
+         }
+         set
+         {
+            _text = value;
+            Invalidate();
+         }
+      }
+   }
+}

@@ -1,0 +1,9 @@
+namespace Connect_DotNet.Mobile
+{
+    public partial class livetrades
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl hTradeRecordsStatus;
+    }
+}

@@ -1,0 +1,42 @@
+namespace Connect_DotNet.ReKYC
+{
+    public partial class DigiLockerKYC
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::System.Web.UI.HtmlControls.HtmlInputHidden hdnMsgModalOpen;
+        protected global::System.Web.UI.HtmlControls.HtmlInputHidden hdnDetailsModalOpen;
+        protected global::System.Web.UI.UpdatePanel UpdatePanel2;
+        protected global::System.Web.UI.WebControls.Button btnContinueClick;
+        protected global::System.Web.UI.HtmlControls.HtmlInputHidden hdnBtnContinueClicked;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanAadhaar;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanPAN;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanName;
+        protected global::System.Web.UI.HtmlControls.HtmlButton btnContinue;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanBrokerName;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divAlertMsg;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divPreviousSteps;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkChooseParameters;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkContact;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkCapturePhoto;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkIncomeProfile;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkTradingPreference;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkBankDetails;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkNomination;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkDematAccount;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkAuthorizedRepresentative;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkUploadDocuments;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divAadhaarDetails;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl aadhaarName;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl aadhaarNumber;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl aadhaarDOB;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl aadhaarGender;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl aadhaarAddress;
+        protected global::System.Web.UI.HtmlControls.HtmlImage aadhaarPhoto;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divPANDetails;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl panName;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl panNumber;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl panStatus;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl panDOB;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl panGender;
+    }
+}

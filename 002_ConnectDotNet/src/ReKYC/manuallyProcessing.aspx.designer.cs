@@ -1,0 +1,47 @@
+namespace Connect_DotNet.ReKYC
+{
+    public partial class manuallyProcessing
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl hFullName;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanUCC;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanDOB;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanPAN;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanAadhaar;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanMobile;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanEmail;
+        protected global::System.Web.UI.UpdatePanel UpdatePanel2;
+        protected global::System.Web.UI.WebControls.Button btnContinueClick;
+        protected global::System.Web.UI.HtmlControls.HtmlInputHidden hdnBtnContinueClicked;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divAddress;
+        protected global::System.Web.UI.HtmlControls.HtmlTextArea txtOldAddress;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divChangeNewAddress;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtAdd1;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtAdd2;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtAdd3;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtCity;
+        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtPincode;
+        protected global::System.Web.UI.WebControls.DropDownList cmbState;
+        protected global::System.Web.UI.WebControls.DropDownList cmbCountry;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divDOB;
+        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl dtDateofBirthOld;
+        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl dtDateofBirth;
+        protected global::System.Web.UI.HtmlControls.HtmlButton btnSaveContinue;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divAlertMsg;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanAadhaarUploadNotes;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl strongPAN;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl strongAadhaar;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divPreviousSteps;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkChooseParameters;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkContact;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkDigiLocker;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkCapturePhoto;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkIncomeProfile;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkTradingPreference;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkBankDetails;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkNomination;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkDematAccount;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkAuthorizedRepresentative;
+        protected global::System.Web.UI.HtmlControls.HtmlAnchor hlinkUploadDocuments;
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Web.Http;
+using System.Data;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using TalmeDex;
+using System.Data.OleDb;
+using ssConnect;
+using ssGridUtils;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.ServiceModel;
+using DevExpress.Web;
+using System.Drawing.Imaging;
+using QRCoder;
+using static QRCoder.PayloadGenerator;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using QRCoder.Extensions;
+using PKCS7PDF_Signature;
+using System.Xml.XPath;
+using System.Xml.Serialization;
+using Razorpay.Api;
+using System.Xml.Schema;
+using System.Web;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using garvaNor;
+namespace Connect_DotNet
+{
+    public partial class TorriRelAPIController : ApiController
+    {
+        #region Get
+        private HttpResponseMessage getClientNomineeCM(dynamic jContent)
+        {
+            try
+            {
+                String sUCC = jContent["UCC"].ToString().Trim(), SUBCD = jContent["SUBCD"].ToString().Trim(), sNomineeNo = jContent["NomineeNo"].ToString().Trim(), sNomineeName = jContent["NomineeName"].ToString().Trim();
+
+                if (string.IsNullOrEmpty(SUBCD))
+                {
+                    if (string.IsNullOrEmpty(sUCC)) return Request.CreateResponse(HttpStatusCode.BadRequest,  new ab<int, string>(0, "Does not provide UCC or SUBCD! Please pass any one!"));
+
+                    SUBCD = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("DLMAST"), "subcd", "nse_alias = @UCC ", new Dictionary<string, Object> { { "@UCC", sUCC } });
+                    if (string.IsNullOrEmpty(SUBCD)) return Request.CreateResponse(HttpStatusCode.BadRequest, new ab<int, string>(0, "UCC does not exist!"));
+                }
+
+                DataTable oDt= getClientNomineeDT(SUBCD, sNomineeNo, sNomineeName);
+                return Request.CreateResponse(HttpStatusCode.OK, oDt);
+            }
+            catch (Exception ex)
+            {
+                return Request.CreateResponse(HttpStatusCode.ExpectationFailed, ex.Message);
+            }
+        }
+        #endregion
+    }
+}

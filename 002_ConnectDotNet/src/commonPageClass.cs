@@ -1,0 +1,25 @@
+/*
+ * Base page that, on a page's first load but not on postbacks, sets up new session variables from
+ * the connectSessionid session value.
+ */
+using DevExpress.Web;
+using Newtonsoft.Json;
+using Razorpay.Api;
+using garvaNor;
+using System;
+using System.Web.UI.WebControls;
+
+namespace Connect_DotNet
+{
+    public class commonPageClass : System.Web.UI.Page
+    {
+        
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!Page.IsPostBack)
+            {
+                CommonFunctions.NewSessionVars(Convert.ToString(Session["connectSessionid"]));
+            }
+        }
+    }
+}

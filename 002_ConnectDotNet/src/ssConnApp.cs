@@ -1,0 +1,5 @@
+namespace Connect_DotNet {
+	public static class ssConnApp {
+		public static ssConnectApplication oApp;
+	}
+}

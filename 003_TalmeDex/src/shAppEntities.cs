@@ -1,0 +1,10 @@
+namespace TalmeDex
+{
+	public class shAppEntities : garvaNor.ssAppEntities
+	{
+		public shAppEntities(): base()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace TalmeDex
+{
+	class shAppEntity : garvaNor.ssAppEntity
+	{
+		public shAppEntity() : base()
+		{
+		}
+	}
+}

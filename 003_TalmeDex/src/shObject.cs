@@ -1,0 +1,9 @@
+namespace TalmeDex
+{
+	public class shObject : garvaNor.ssObject
+	{
+		public shObject() : base()
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace TalmeDex
+{
+	public class shPageClass : garvaNor.ssPageClass
+	{
+		public shPageClass() : base()
+		{
+
+		}
+	}
+}
