@@ -19,9 +19,6 @@ using System.Windows.Forms;
 
 using HtmlAgilityPack;
 
-using DevExpress.XtraEditors;
-using DevExpress.XtraTab;
-using DevExpress.Data;
 
 namespace garvaNor
 {

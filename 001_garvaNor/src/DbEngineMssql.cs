@@ -302,6 +302,17 @@ namespace garvaNor
         }
 
         /// <summary>
+        /// create (or replace) a stored procedure from its code
+        /// </summary>
+        public override bool CreateSp(string cSpName, string cSpCode)
+        {
+            if (ObjectExists(cSpName, "STORED PROC"))
+                SqlHelper.ExecuteNonQuery(_oConnection, CommandType.Text, "DROP PROCEDURE " + cSpName);
+            SqlHelper.ExecuteNonQuery(_oConnection, CommandType.Text, cSpCode);
+            return ObjectExists(cSpName, "STORED PROC");
+        }
+
+        /// <summary>
         /// a Server object Exists
         /// </summary>
         public override bool ObjectExists(string cObjectName, string cObjectType, string cDatabaseName = "")

@@ -15,8 +15,6 @@ using System.Text.RegularExpressions;
 using HtmlAgilityPack;
 using System.Windows.Forms;
 
-using DevExpress.XtraEditors;
-using DevExpress.Data;
 
 namespace garvaNor
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using ChilkatPop3 = Chilkat.Pop3;
-using ChilkatClass = Chilkat.Email;
 using garvaNor;
 
 namespace garvaNor

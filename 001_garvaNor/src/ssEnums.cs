@@ -52,7 +52,8 @@ namespace garvaNor
         public enum AuthenticationType
         {
             WindowsAuthentication = 0,
-            ServerAuthentication = 1
+            ServerAuthentication = 1,
+            WindowAuthentication = WindowsAuthentication
         }
 
         public enum WebResponseType
@@ -60,7 +61,9 @@ namespace garvaNor
             [XmlEnum("Status Description returned from URL.")]
             StatusDescription = 0,
             [XmlEnum("Response Stream that can also be an web-page.")]
-            ResponseStream = 1
+            ResponseStream = 1,
+            ResponseStatus = StatusDescription,
+            STRING = ResponseStream
         }
     }
 }

@@ -23,7 +23,6 @@ using System.Linq;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using System.Drawing;
-using DevExpress.XtraEditors;
 
 namespace garvaNor
 {
@@ -205,7 +204,7 @@ namespace garvaNor
 		}
 
 		//Check whether search expr exists in comma separated list,char list or sql in ( ,, )
-		public static bool InCommaList(string cSearchExpression, string cExpressionSearched, char cDelimiter = ',')
+		public static bool InCommaList(this string cSearchExpression, string cExpressionSearched, char cDelimiter = ',')
 		{
 			// Only the searched list is upper-cased. The search value is just trimmed, so it
 			// matches only when written in upper case. For example, InCommaList("AB", "x, ab") is

@@ -1,12 +1,9 @@
 using System;
-using DevExpress.Data;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraGrid.Repository;
 
 
 namespace garvaNor.Controls

@@ -3,6 +3,7 @@
  * the constructor with the editor itself passed in and exposed through a get-only property that
  * the page designer shows under its own category.
  */
+using DevExpress.Web;
 using DevExpress.Web.ASPxHtmlEditor;
 using System.Web.UI;
 using System.ComponentModel;

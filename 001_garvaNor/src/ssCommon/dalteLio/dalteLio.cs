@@ -13,7 +13,7 @@ using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 #endregion
 
-namespace ssCommon.dalteLio
+namespace garvaNor.dalteLio
 {
     #region
 

@@ -6,7 +6,7 @@
  * setter stamps the configured credentials into the first header row, serializes the DataSet into
  * the inherited XML document and hands the text to PostContent, to be posted to Url.
  */
-namespace ssCommon.dalteLio.ExceptionTrxnServices
+namespace garvaNor.dalteLio.ExceptionTrxnServices
 {
     #region
 

@@ -7,7 +7,7 @@
 using System;
 using System.Data;
 
-namespace ssCommon.dalteLio.TransactionServices
+namespace garvaNor.dalteLio.TransactionServices
 {
     public class SysCeaseReport : dalteLio
     {

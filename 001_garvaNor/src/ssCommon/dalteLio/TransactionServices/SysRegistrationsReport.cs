@@ -8,7 +8,7 @@
 using System;
 using System.Data;
 
-namespace ssCommon.dalteLio.TransactionServices
+namespace garvaNor.dalteLio.TransactionServices
 {
     public class SysRegistrationsReport : dalteLio
     {

@@ -174,5 +174,82 @@ namespace Microsoft.Office.Interop.Outlook
         MAPIFolder Add([System.Runtime.InteropServices.In(), System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string Name, [System.Runtime.InteropServices.In(), System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct), System.Runtime.InteropServices.Optional()] object Type);
     }
     #endregion
+
+    // ---------------------------------------------------------------------------------------
+    // Stand-in for the rest of the Outlook interop assembly (Microsoft.Office.Interop.Outlook,
+    // the Office primary interop assembly for Outlook's COM object model). There is no COM and
+    // no Outlook under Mono, so these are plain interfaces that only let the callers compile:
+    // ssMail.SendMailViaOutlook, ssDigitMail and ssFunctions.GetOutlook. They carry only the
+    // members those callers use. At run time the COM activation of Outlook in those callers
+    // fails (no class is registered for the CLSID), and ssMail reports that as a send error.
+    // ---------------------------------------------------------------------------------------
+
+    #region OlAttachmentType
+    /// <summary>How an attachment is added to an item (olByValue embeds a copy of the file).</summary>
+    public enum OlAttachmentType
+    {
+        olByValue = 1,
+        olByReference = 4,
+        olEmbeddeditem = 5,
+        olOLE = 6,
+    }
+    #endregion
+
+    #region Application
+    /// <summary>The Outlook application object (a running Outlook, reached through COM).</summary>
+    public interface Application : _Application
+    {
+    }
+    #endregion
+
+    #region NameSpace
+    /// <summary>A message store root ("MAPI").</summary>
+    public interface _NameSpace
+    {
+        MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType);
+    }
+
+    public interface NameSpace : _NameSpace
+    {
+    }
+    #endregion
+
+    #region MAPIFolder
+    /// <summary>A folder of a message store.</summary>
+    public interface MAPIFolder
+    {
+    }
+    #endregion
+
+    #region MailItem
+    /// <summary>An e-mail message.</summary>
+    public interface _MailItem
+    {
+        string To { get; set; }
+        string CC { get; set; }
+        string Subject { get; set; }
+        string HTMLBody { get; set; }
+        Attachments Attachments { get; }
+        void Close(OlInspectorClose SaveMode);
+        void Send();
+    }
+
+    public interface MailItem : _MailItem
+    {
+    }
+    #endregion
+
+    #region Attachments
+    /// <summary>One file attached to an item.</summary>
+    public interface Attachment
+    {
+    }
+
+    /// <summary>The attachments of an item.</summary>
+    public interface Attachments : System.Collections.IEnumerable
+    {
+        Attachment Add(object Source, object Type = null, object Position = null, object DisplayName = null);
+    }
+    #endregion
 }
 #pragma warning restore 1591
