@@ -1,6 +1,9 @@
 #!/usr/bin/env bash
 # Back end: build and test, or start the web app on this machine.
-#   bash run.sh test    builds every project of BackEnd.sln and runs the tests
+#   bash run.sh test    builds every project of BackEnd.sln, starts the SQL Server stand-in and runs the tests
+#   bash run.sh start   builds the web app and serves it on http://127.0.0.1:8080/ (Ctrl-C stops it):
+#                       the SQL Server stand-in (stubs/SqlServer/start-db.sh), fastcgi-mono-server4
+#                       on the web root 002_ConnectDotNet/src, and nginx (002_ConnectDotNet/nginx.conf)
 set -e
 cd "$(dirname "$0")"
 export LANG=en_US.ISO-8859-1 LC_ALL=en_US.ISO-8859-1 MONO_IOMAP=all
@@ -8,8 +11,44 @@ export LANG=en_US.ISO-8859-1 LC_ALL=en_US.ISO-8859-1 MONO_IOMAP=all
 case "${1:-test}" in
   test)
     dotnet build BackEnd.sln
+    # the database tests run against the SQL Server stand-in (left running afterwards)
+    bash stubs/SqlServer/start-db.sh start
     dotnet test tests/BackEnd.Tests/BackEnd.Tests.csproj --no-build
     ;;
+  start)
+    dotnet build 002_ConnectDotNet/ConnectDotNet.csproj
+    webroot="$PWD/002_ConnectDotNet/src"
+    prefix="$(mktemp -d "${TMPDIR:-/tmp}/backend-nginx.XXXXXX")"
+    ln -s "$webroot" "$prefix/webroot"
+    pids=""
+    db=""
+    stop() {
+      trap - EXIT INT TERM
+      for pid in $pids; do kill "$pid" 2>/dev/null || true; done
+      wait 2>/dev/null || true
+      rm -rf "$prefix"
+      [ -z "$db" ] || bash stubs/SqlServer/start-db.sh stop || true
+    }
+    trap stop EXIT
+    trap 'exit 130' INT TERM
+    # The server, database names and root URL come from 002_ConnectDotNet/shrdbms_web.ini.
+    # TRYDATA=1 also loads the rows for trying the pages (002_ConnectDotNet/db/trydata.sql).
+    # A database side that was already running is left running on exit.
+    if [ -f stubs/SqlServer/start-db.sh ]; then
+      bash stubs/SqlServer/start-db.sh status | grep -q "stand-in: running" || db=1
+      bash stubs/SqlServer/start-db.sh start
+    fi
+    # nginx.conf passes requests to this port.
+    fastcgi-mono-server4 /applications=/:"$webroot" /socket=tcp:127.0.0.1:9000 &
+    pids="$pids $!"
+    # Run as root, nginx would hand its workers to "nobody", who can't write the temp prefix.
+    nginx_user=""
+    [ "$(id -u)" = 0 ] && nginx_user="user root;"
+    nginx -c "$PWD/002_ConnectDotNet/nginx.conf" -p "$prefix/" -e "$prefix/error.log" ${nginx_user:+-g "$nginx_user"} &
+    pids="$pids $!"
+    echo "Back end: http://127.0.0.1:8080/  (Ctrl-C stops it)"
+    wait
+    ;;
   *)
-    echo "usage: bash run.sh test" >&2; exit 2 ;;
+    echo "usage: bash run.sh test|start" >&2; exit 2 ;;
 esac

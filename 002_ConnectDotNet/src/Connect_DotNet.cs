@@ -5,14 +5,10 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Threading.Tasks;
 using garvaNor;
-using ssCore;
-using ssControl;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DevExpress.Web;
 using System.IO;
-using ssProc;
 using Microsoft.AspNet.SignalR;
 using Owin;
 using Microsoft.AspNet.SignalR.Hubs;
@@ -508,7 +504,8 @@ namespace Connect_DotNet
                 String strQry = @"INSERT INTO MCADMIN.dbo.Chats (FromId, FromName, ToId, ToName, DtTm, Msg)
 								  VALUES (@FromId, @FromName, @ToId, @ToName, @DtTm, @Msg)";
 
-                SqlCommand cmd = new SqlCommand(strQry, ssApp.oApp.SessionVars.oDbEngine.oConnection);
+                // A hub has no ASP.NET session, so it writes through the app-wide context.
+                SqlCommand cmd = new SqlCommand(strQry, ssConnApp.oApp.oDbEngine.oConnection);
                 cmd.Parameters.AddWithValue("@FromId", fromId ?? "");
                 cmd.Parameters.AddWithValue("@FromName", matchingUser.First().UserName ?? "");
                 cmd.Parameters.AddWithValue("@ToId", toId ?? "");

@@ -2,9 +2,7 @@
  * Base page that, on a page's first load but not on postbacks, sets up new session variables from
  * the connectSessionid session value.
  */
-using DevExpress.Web;
 using Newtonsoft.Json;
-using Razorpay.Api;
 using garvaNor;
 using System;
 using System.Web.UI.WebControls;

@@ -76,7 +76,7 @@ namespace Connect_DotNet
                 {
                     if (!string.IsNullOrEmpty(title))
                     {
-                        XFont font3 = new XFont("Verdana", 10, PdfSharp.Drawing.XFontStyle.Bold);
+                        XFont font3 = new XFont("Verdana", 10, PdfSharp.Drawing.XFontStyleEx.Bold);
                         insertTextToPDFPage(insertedPage, title, font3, XBrushes.DarkSlateGray);
                     }
                 }
@@ -146,11 +146,11 @@ namespace Connect_DotNet
 
         public static void insertTextToExistingPDF(PdfPage page)
         {
-            XFont font1 = new XFont("Verdana", 12, PdfSharp.Drawing.XFontStyle.Bold);
-            XFont font2 = new XFont("Times New Roman", 12, PdfSharp.Drawing.XFontStyle.Regular);
-            XFont font3 = new XFont("Times New Roman", 12, PdfSharp.Drawing.XFontStyle.Bold);
-            XFont font4 = new XFont("Times New Roman", 12, PdfSharp.Drawing.XFontStyle.Italic);
-            XFont font5 = new XFont("Times New Roman", 22, PdfSharp.Drawing.XFontStyle.BoldItalic);
+            XFont font1 = new XFont("Verdana", 12, PdfSharp.Drawing.XFontStyleEx.Bold);
+            XFont font2 = new XFont("Times New Roman", 12, PdfSharp.Drawing.XFontStyleEx.Regular);
+            XFont font3 = new XFont("Times New Roman", 12, PdfSharp.Drawing.XFontStyleEx.Bold);
+            XFont font4 = new XFont("Times New Roman", 12, PdfSharp.Drawing.XFontStyleEx.Italic);
+            XFont font5 = new XFont("Times New Roman", 22, PdfSharp.Drawing.XFontStyleEx.BoldItalic);
 
             XGraphics gfx = XGraphics.FromPdfPage(page);
             gfx.DrawString("Alex Sample", font1, XBrushes.DarkSlateGray, 0, 30);
@@ -257,7 +257,7 @@ namespace Connect_DotNet
 
             if (!string.IsNullOrEmpty(title))
             {
-                XFont font1 = new XFont("Verdana", 10, PdfSharp.Drawing.XFontStyle.Bold);
+                XFont font1 = new XFont("Verdana", 10, PdfSharp.Drawing.XFontStyleEx.Bold);
                 gfx.DrawString(title, font1, XBrushes.DarkSlateGray, 10, 10);
             }
         }

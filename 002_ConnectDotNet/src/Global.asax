@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="Connect_DotNet.Global" %>
