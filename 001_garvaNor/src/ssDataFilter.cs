@@ -299,9 +299,10 @@ namespace garvaNor
             return _columns;
         }
 
-        public void AddWhere(String cWhereClause)
+        public ssDataFilter AddWhere(String cWhereClause)
         {
             _whereClause.Add(cWhereClause);
+            return this;
         }
 
         public void ClearWhere()

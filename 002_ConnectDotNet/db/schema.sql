@@ -243,4 +243,57 @@ BEGIN
 END $$;
 
 -- keep this call last: it describes everything created above
+-- area: TorriRel
+-- TorriRelAPIController (api/torrirel/{prog}). The program's API objects <db>.api.X stand here as
+-- <db>.api_x (the stand-in maps db.api.X to db.api_x). Columns are added one by one so that the
+-- tables other areas create first get what these queries read.
+CREATE TABLE IF NOT EXISTS sh2526.dlmast (subcd varchar(20) NOT NULL DEFAULT '');
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pan_no varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS regpending tbit NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS web_pwd varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.states (
+    statecd     varchar(5)  PRIMARY KEY,
+    descr       varchar(60) NOT NULL DEFAULT '',
+    gststatecd  varchar(5)  NOT NULL DEFAULT '',
+    gststateno  varchar(5)  NOT NULL DEFAULT ''
+);
+-- the KRA code lists (type IDPROOF, ADDRPROOF, STATE, CITY, COUNTRY) per depository system
+CREATE TABLE IF NOT EXISTS sh2526.kramaster (
+    system  varchar(10)  NOT NULL,
+    type    varchar(20)  NOT NULL,
+    code    varchar(20)  NOT NULL,
+    descr   varchar(100) NOT NULL DEFAULT '',
+    PRIMARY KEY (system, type, code)
+);
+CREATE TABLE IF NOT EXISTS sh2526.branches (
+    branchid    varchar(10)  PRIMARY KEY,
+    branchname  varchar(100) NOT NULL DEFAULT '',
+    status      varchar(10)  NOT NULL DEFAULT '',
+    address1    varchar(100) NOT NULL DEFAULT '',
+    address2    varchar(100) NOT NULL DEFAULT '',
+    address3    varchar(100) NOT NULL DEFAULT '',
+    city        varchar(50)  NOT NULL DEFAULT '',
+    pin         varchar(10)  NOT NULL DEFAULT ''
+);
+-- api.ClientPANCheck / ClientUCCCheck / ClientCredentialCheck: 1 when the client is on the books
+CREATE OR REPLACE FUNCTION sh2526.api_clientpancheck(cpanno text) RETURNS integer LANGUAGE sql STABLE AS $$
+    SELECT CASE WHEN EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.pan_no)) = upper(trim(cpanno))) THEN 1 ELSE 0 END
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_clientucccheck(cucc text) RETURNS integer LANGUAGE sql STABLE AS $$
+    SELECT CASE WHEN EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))) THEN 1 ELSE 0 END
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_clientcredentialcheck(cucc text, cpassword text) RETURNS integer LANGUAGE sql STABLE AS $$
+    SELECT CASE WHEN EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))
+                             AND d.web_pwd <> '' AND d.web_pwd = cpassword) THEN 1 ELSE 0 END
+$$;
+-- api.ClientUpdatePwd: the new password when the old one matches
+CREATE OR REPLACE FUNCTION sh2526.api_clientupdatepwd(cucc text, coldpwd text, cnewpwd text, INOUT lsuccess boolean DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE sh2526.dlmast d SET web_pwd = cnewpwd
+    WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) AND d.web_pwd <> '' AND d.web_pwd = coldpwd AND coalesce(cnewpwd, '') <> '';
+    lsuccess := FOUND;
+END $$;
+
 SELECT admin.ss_refresh_datadict();

@@ -17,3 +17,20 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 -- an option read through GetSysProp
 INSERT INTO sh2526.sysprop (idtype, optionkey, cvalue) VALUES ('SYSTEM', 'SYS_ACNOWEB', 'Simple')
 ON CONFLICT DO NOTHING;
+
+-- area: TorriRel. The API key the TorriRel API checks (body "key"), a client, and the code lists.
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('API_TORRIRELRESTAPI_APIKEY', 'TRYAPIKEY0001', 'TorriRel REST API key (try data)')
+ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlmast (subcd, nse_alias, descr, pan_no, web_pwd)
+SELECT 'TRY0001', 'TRYUCC01', 'Try Client', 'ABCDE1234F', 'trypwd1'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast WHERE subcd = 'TRY0001');
+INSERT INTO sh2526.states (statecd, descr, gststatecd, gststateno) VALUES
+    ('MH', 'Maharashtra', 'MH', '27'), ('GJ', 'Gujarat', 'GJ', '24'), ('HR', 'Haryana', 'HR', '06')
+ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.kramaster (system, type, code, descr) VALUES
+    ('CDSL', 'IDPROOF', '01', 'PAN card'), ('CDSL', 'IDPROOF', '02', 'Passport'), ('CDSL', 'ADDRPROOF', '01', 'Passport'),
+    ('CDSL', 'STATE', '27', 'Maharashtra'), ('CDSL', 'COUNTRY', '101', 'India')
+ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.branches (branchid, branchname, status, address1, city, pin) VALUES
+    ('HO', 'Head Office', 'A', '1 Main Road', 'Mumbai', '400001')
+ON CONFLICT DO NOTHING;

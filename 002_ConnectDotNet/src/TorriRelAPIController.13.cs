@@ -2,20 +2,18 @@ using System;
 using System.Net.Http;
 using System.Web.Http;
 using garvaNor;
-using PKCS7Signature_CYPAP58;
 using System.Web;
 using System.Net;
 using System.Data.SqlClient;
-using CMALL_API.Models.General;
 using System.Data;
 
 namespace Connect_DotNet {
 	public partial class TorriRelAPIController : ApiController {
 		HttpResponseMessage getKRAPhotoIdProofList(dynamic jContent) {
 			try {
-				string cSearch = JsonToString(jContent, "cSearch");
-				string cCode = JsonToString(jContent, "cCode");
-				string cSystem = JsonToString(jContent, "cSystem");
+				string cSearch = JsonToString(jContent["cSearch"]);
+				string cCode = JsonToString(jContent["cCode"]);
+				string cSystem = JsonToString(jContent["cSystem"]);
 
 				if (string.IsNullOrEmpty(cSystem)) {
 					cSystem = "CDSL";
@@ -50,9 +48,9 @@ namespace Connect_DotNet {
 
 		HttpResponseMessage getKRAAddressProofList(dynamic jContent) {
 			try {
-				string cSearch = JsonToString(jContent, "cSearch");
-				string cCode = JsonToString(jContent, "cCode");
-				string cSystem = JsonToString(jContent, "cSystem");
+				string cSearch = JsonToString(jContent["cSearch"]);
+				string cCode = JsonToString(jContent["cCode"]);
+				string cSystem = JsonToString(jContent["cSystem"]);
 
 				if (string.IsNullOrEmpty(cSystem)) {
 					cSystem = "CDSL";

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ssTrans;
 using System;
 using System.Data;
 using System.Data.SqlClient;

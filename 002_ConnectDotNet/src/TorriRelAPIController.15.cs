@@ -1,7 +1,4 @@
 // API Folder
-using Connect_DotNet.BLL.APIRequest;
-using Connect_DotNet.BLL.Registration;
-using Connect_DotNet.BLL.Registration.EmployeeReg;
 using garvaNor;
 using System;
 using System.Web.Http;
@@ -9,7 +6,6 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Data;
-using Connect_DotNet.BLL.Transactions.Inventory.GoodsReceipt;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 
@@ -21,9 +17,9 @@ namespace Connect_DotNet
         {
             try
             {
-                string cSearch = JsonToString(jContent, "cSearch");
-                string cCode = JsonToString(jContent, "cCode");
-                string cSystem = JsonToString(jContent, "cSystem");
+                string cSearch = JsonToString(jContent["cSearch"]);
+                string cCode = JsonToString(jContent["cCode"]);
+                string cSystem = JsonToString(jContent["cSystem"]);
                 if (string.IsNullOrEmpty(cSystem)) { cSystem = "CDSL"; }
                 
                 string cQry = $@" SELECT CODE,DESCR
@@ -61,10 +57,10 @@ namespace Connect_DotNet
         {
             try
             {
-                string cSearch = JsonToString(jContent, "cSearch");
-                string cBranchId = JsonToString(jContent, "cBranchId");
-                string cPin = JsonToString(jContent, "cPin");
-                string cCity = JsonToString(jContent, "cCity");
+                string cSearch = JsonToString(jContent["cSearch"]);
+                string cBranchId = JsonToString(jContent["cBranchId"]);
+                string cPin = JsonToString(jContent["cPin"]);
+                string cCity = JsonToString(jContent["cCity"]);
 				ssDataFilter oFilter = new ssDataFilter();
                 oFilter.TableName = "BRANCHES";
                 oFilter.Columns = "BranchId,BranchName,Status,Address1,Address2,Address3,CITY,Pin";

@@ -15,9 +15,7 @@ using System.Data.SqlClient;
 using System.Net.Http.Formatting;
 using TalmeDex;
 using Microsoft.CSharp;
-using PKCS7PDF_Signature;
 using System.Xml.Serialization;
-using ssConn_22_23;
 
 namespace Connect_DotNet
 {

@@ -8,28 +8,19 @@ using System.Web.Http;
 using System.Web;
 using System.Data.SqlClient;
 
-using DevExpress.Printing.Core;
 
 using garvaNor;
-using ssTools;
 using Newtonsoft.Json;
-using ssGridLib;
 using System.Net.NetworkInformation;
 
 using Newtonsoft.Json.Converters;
 using static Newtonsoft.Json.JsonConvert;
-using ss.Payment.RazorPay;
-using ssReportLib;
-using MultiEsignDLL;
 using System.Web.Configuration;
-using DevExpress.XtraPrinting;
 using DevExpress.Web;
 using System.Drawing.Printing;
 using System.Net.Http.Formatting;
 using System.Net.Http.Headers;
 using System.Web.UI.WebControls;
-using QRCoder;
-using DevExpress.XtraPrinting.Export.Pdf;
 using Newtonsoft.Json.Linq;
 
 namespace Connect_DotNet

@@ -9,12 +9,6 @@ using System.Security.Cryptography;
 using System.Net.Http.Headers;
 using System.Net.Http.Formatting;
 using garvaNor;
-using Connect_DotNet.Models.TorriRelAPI;
-using Connect_DotNet.Models.TorriRelAPI.BackOffice.ClientMaster;
-using Connect_DotNet.Models.TorriRelAPI.BackOffice.ClientMaster.OfflineIA;
-using Connect_DotNet.Models.TorriRelAPI.BackOffice.ClientMaster.OfflineIA.Bank;
-using Connect_DotNet.Models.TorriRelAPI.BackOffice.ClientMaster.OfflineIA.DP;
-using ssDBHelper;
 using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 namespace Connect_DotNet

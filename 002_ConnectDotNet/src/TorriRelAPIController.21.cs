@@ -1,8 +1,4 @@
-using Connect_DotNet.TorrirelApp;
-using Connect_DotNet.TorrirelDB;
 using garvaNor;
-using ssldap;
-using ssNotification;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -13,7 +9,6 @@ using System.Net;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
-using static Connect_DotNet.TorrirelApp.TorriRelAPIModel;
 
 
 namespace Connect_DotNet

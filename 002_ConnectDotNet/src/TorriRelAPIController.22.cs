@@ -1,8 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using QRCoder;
-using Razorpay.Api;
-using Sy_SharePro;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

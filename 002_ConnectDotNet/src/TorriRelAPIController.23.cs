@@ -1,13 +1,8 @@
-using DevExpress.XtraCharts;
 using Microsoft.AspNet.SignalR.Hosting;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using QRCoder;
-using sscon.ssHelpers;
 using garvaNor;
-using ssReport;
-using ssTrans;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
@@ -22,7 +17,6 @@ using System.Web.Http.Controllers;
 using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using static Connect_DotNet.PayoutModel;
 
 namespace Connect_DotNet
 {

@@ -10,8 +10,6 @@ using garvaNor;
 using DevExpress.Web;
 using Newtonsoft.Json;
 using System.Net.Http;
-using Razorpay.Api;
-using PKCS7PDF_Signature;
 using PdfSharp.Pdf;
 using PdfSharp.Drawing;
 using System.Net.Http.Headers;

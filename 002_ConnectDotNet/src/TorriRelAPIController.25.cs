@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Data.OleDb;
-using MultiEsignDLL;
 namespace Connect_DotNet 
 {
     public partial class TorriRelAPIController : ApiController

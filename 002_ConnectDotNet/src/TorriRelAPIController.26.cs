@@ -1,10 +1,6 @@
-using PKCS7PDF;
-using Razorpay.Api;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.OpenSsl;
-using DocumentFormat.OpenXml.Spreadsheet;
-using SmartA.EnumUM;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -13,22 +9,10 @@ using System.Net.Http;
 using System.Web;
 using System.Web.Http;
 using System.Linq;
-using ssSQL;
-using CDSLWrapper;
-using DocumentFormat.OpenXml.Bibliography;
-using BSE.StarMFAPI;
 using System.Xml.Serialization;
-using SmartX.XSDLibrary.SMM6_5;
-using TBSL.SmartX.Services.XSD.SMM6_5;
-using SmartA.SoapHelper;
-using ssPGConfig;
 using System.Data;
 using System.Transactions;
 using System.IO.Compression;
-using System.ServiceModel;
-using CkycEntityService;
-using CkycRetrivalEntityService;
-using CkycUpdationEntityService;
 
 
 namespace Connect_DotNet
@@ -45,7 +29,7 @@ namespace Connect_DotNet
                 if (string.IsNullOrEmpty(SUBCD))
                 {
                     if (string.IsNullOrEmpty(UCC)) return Request.CreateResponse(HttpStatusCode.BadRequest, new { StatusCode = 0, status = "Does not provide UCC or SUBCD! Please pass any one!" });
-                    SUBCD = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName(garvaNor.ssDbTable.DLMAST), "subcd", "nse_alias = @UCC ", new Dictionary<string, object> { { "@UCC", UCC } });
+                    SUBCD = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("DLMAST"), "subcd", "nse_alias = @UCC ", new Dictionary<string, object> { { "@UCC", UCC } });
                     if (string.IsNullOrEmpty(SUBCD)) return Request.CreateResponse(HttpStatusCode.BadRequest, new { StatusCode = 0, status = "UCC does not exist!" });
                 }
 

@@ -18,7 +18,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 using System.IO.Compression;
-using QRCoder;
 
 namespace Connect_DotNet
 {

@@ -1,17 +1,9 @@
-using cdslCommon;
-using cdslWeb;
-using DevExpress.XtraCharts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
-using PKCS7PDF_Signature;
-using QRCoder;
-using Razorpay.Api;
 using TalmeDex;
 using garvaNor;
-using ssCommon.WHATSAPP;
-using ssConnection;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -26,7 +18,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Results;
-using System.Web.Services.Description;
 
 namespace Connect_DotNet
 {

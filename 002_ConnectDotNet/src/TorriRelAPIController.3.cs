@@ -1,12 +1,8 @@
-using AjaxControlToolkit;
-using DevExpress.XtraPrinting;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using PaymentGateway;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
-using Razorpay.Api;
 using TalmeDex;
 using System;
 using System.Data;

@@ -1,7 +1,5 @@
 using DevExpress.Web;
-using MultiEsignDLL;
 using Newtonsoft.Json;
-using Razorpay.Api;
 using TalmeDex;
 using garvaNor;
 using System;
@@ -12,7 +10,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography;
-using System.ServiceModel;
 using System.Web;
 using System.Web.Http;
 

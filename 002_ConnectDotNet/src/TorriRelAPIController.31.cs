@@ -1,5 +1,3 @@
-using Connect_DotNet.Filters;
-using CybeTia.APIServiceDAL;
 using garvaNor;
 using System;
 using System.Collections.Generic;
@@ -12,10 +10,7 @@ using System.Net.Http.Headers;
 using System.Web.Configuration;
 using System.Web;
 using System.Web.Http;
-using eAuthDIP;
-using Connect_DotNet.ViewModel;
 using Newtonsoft.Json;
-using Razorpay.Api;
 using System.Web.Security;
 
 namespace Connect_DotNet

@@ -9,13 +9,9 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using QRCoder;
 using System.Drawing.Imaging;
-using DocumentFormat.OpenXml.Spreadsheet;
 using System.Data.SqlClient;
 using System.Net.Mail;
-using DocumentFormat.OpenXml;
-using MultiEsignDLL;
 
 using System.Web.Script.Serialization;
 

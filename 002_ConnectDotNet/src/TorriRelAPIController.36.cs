@@ -1,7 +1,4 @@
-using DevExpress.XtraPrinting;
-using Microsoft.Ajax.Utilities;
 using Newtonsoft.Json.Linq;
-using ssTrans;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -12,9 +9,6 @@ using System.Net.NetworkInformation;
 using System.Net.Security;
 using System.Web.Hosting;
 using System.Web.Http;
-using static ssTrans.CBLCGlobal;
-using static ssTrans.CBLCGlobal.rtCollClientAccountSummaryWsInstaServUpdate;
-using static ssTrans.CBLCGlobal.rtCollClientSummaryWsInstaServUpdate;
 namespace Connect_DotNet
 {
     public partial class TorriRelAPIController : ApiController

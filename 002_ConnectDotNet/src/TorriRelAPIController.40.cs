@@ -12,7 +12,6 @@ using System.Data.SqlClient;
 using garvaNor;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using Connect_DotNet.Attribute;
 using static garvaNor.ssFunctions;
 using System.Drawing.Imaging;
 

@@ -1,5 +1,4 @@
 using Org.BouncyCastle.Asn1.X509;
-using Razorpay.Api;
 using System.Data.SqlClient;
 using System.Web.Http;
 

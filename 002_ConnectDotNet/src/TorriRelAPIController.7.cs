@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Razorpay.Api;
 using System.IO;
 using System.Linq;
 using System.Net;

@@ -1,4 +1,3 @@
-using Connect_DotNet.BAL;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;

@@ -1,5 +1,4 @@
 using garvaNor;
-using ssEngine;
 using Microsoft.AspNet.SignalR;
 using Newtonsoft.Json;
 using System;
@@ -13,7 +12,6 @@ using System.Web.Configuration;
 using System.Web.Http;
 using System.Web.Script.Serialization;
 using System.Xml;
-using SharePro.SecLib;
 using System.Dynamic;
 using System.Globalization;
 using Newtonsoft.Json.Linq;

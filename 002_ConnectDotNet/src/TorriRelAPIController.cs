@@ -1,4 +1,3 @@
-using Razorpay.Api;
 using garvaNor;
 using System;
 using System.Collections.Generic;
@@ -10,12 +9,10 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Formatting;
 using Newtonsoft.Json.Linq;
-using DocumentFormat.OpenXml;
 using System.Runtime.CompilerServices;
 using System.Data.SqlTypes;
 using Newtonsoft.Json;
 using System.Text.RegularExpressions;
-using DocumentFormat.OpenXml.Wordprocessing;
 using System.IO.Compression;
 using System.Web;
 using System.Security.Cryptography;

@@ -279,7 +279,7 @@ namespace SqlServerStandIn
             return t;
         }
 
-        /// <summary>db..T, db.dbo.T, [db].[dbo].[T] → db.t; dbo.T → t; PostgreSQL-only reserved words quoted.</summary>
+        /// <summary>db..T, db.dbo.T, [db].[dbo].[T] → db.t; dbo.T → t; db.api.T → db.api_t; PostgreSQL-only reserved words quoted.</summary>
         static void Names(List<Tok> t)
         {
             for (int i = 0; i < t.Count; i++)
@@ -293,6 +293,12 @@ namespace SqlServerStandIn
                     && i + 2 < t.Count && t[i + 2].K == K.Ident)
                 {
                     t.RemoveRange(i, 2); i--; continue;
+                }
+                // db.api.T (the program's API objects) → db.api_t
+                if (x.Is("api") && i >= 2 && t[i - 1].K == K.Dot && t[i - 2].K == K.Ident && i + 2 < t.Count && t[i + 1].K == K.Dot
+                    && t[i + 2].K == K.Ident)
+                {
+                    t[i + 2].V = "api_" + t[i + 2].V; t[i + 2].T = t[i + 2].V.ToLowerInvariant(); t.RemoveRange(i, 2); i--; continue;
                 }
                 if (x.K == K.Ident && !x.Quoted && PgOnlyReserved.Contains(x.V)) x.T = "\"" + x.V.ToLowerInvariant() + "\"";
             }

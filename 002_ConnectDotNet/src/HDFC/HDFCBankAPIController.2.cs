@@ -4,16 +4,12 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
-using ASPNET.StateServer;
 using Newtonsoft.Json;
 using System.Web;
-using System.Web.Services;
 using System.Data.SqlClient;
 using System.Globalization;
-using static Connect_DotNet.GarvaBex.Controllers.CommonFunctions;
 using garvaNor;
 using System.Net.Http.Headers;
-using ssTrans;
 using System.Xml.Serialization;
 
 namespace Connect_DotNet.HDFC
@@ -32,7 +28,7 @@ namespace Connect_DotNet.HDFC
                 {
                     string ValidationFailureReason = "";
                     AlertSequenceNo = CommonFunctions.JsonToString(Alert["Alert Sequence No"]); reference = AlertSequenceNo;
-                    jsonResponseData = CommonFunctions.SaveApiCallsRequestLog(typeof(CommonFunctions), reference, serviceName, "IN", "", Request.RequestUri.AbsoluteUri, userHostAddress, Convert.ToString(AlertArray));
+                    jsonResponseData = CommonFunctions.SaveApiCallsRequestLog(reference, serviceName, "IN", "", Request.RequestUri.AbsoluteUri, userHostAddress, Convert.ToString(AlertArray));
 
                     if (string.IsNullOrEmpty(AlertSequenceNo))
                     {
@@ -224,7 +220,7 @@ namespace Connect_DotNet.HDFC
                     }
                 }
 
-                jsonResponseData = CommonFunctions.SaveApiCallsRequestLog(typeof(CommonFunctions), reference, serviceName, "IN", "", Request.RequestUri.AbsoluteUri, userHostAddress, Convert.ToString(AlertArray));
+                jsonResponseData = CommonFunctions.SaveApiCallsRequestLog(reference, serviceName, "IN", "", Request.RequestUri.AbsoluteUri, userHostAddress, Convert.ToString(AlertArray));
                 return createECMSAlertResponse("1", "Technical Reject", AlertSequenceNo, jsonResponseData, System.Net.HttpStatusCode.OK);
             }
             catch (Exception exe)

@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
-using ssTrading;
 using System.Data.SqlClient;
 using garvaNor;
 using System.Web.UI;

@@ -1,9 +1,4 @@
-using Connect_DotNet.BookAppointment;
-using Connect_DotNet.CS;
 using Connect_DotNet.HDFC;
-using Connect_DotNet.License;
-using Connect_DotNet.Security.Cryptography;
-using Connect_DotNet.WCIM;
 using System;
 using System.Net;
 using System.Net.Http;

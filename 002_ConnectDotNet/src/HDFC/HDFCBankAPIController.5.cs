@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Web.Http;
-using PKCS7PDF;
 
 namespace Connect_DotNet.HDFC {
     public partial class HDFCBankAPIController : ApiController {

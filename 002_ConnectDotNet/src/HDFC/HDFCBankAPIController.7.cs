@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using garvaNor;
-using ssConnApp;
+using static Connect_DotNet.ssConnApp;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

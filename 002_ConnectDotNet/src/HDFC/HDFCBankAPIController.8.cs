@@ -11,9 +11,6 @@ namespace Connect_DotNet.HDFC
     public partial class HDFCBankAPIController : ApiController
     {
         private string reference = "";
-        
-        public const string UserHDFCCoreAlert = "HDFCeCMS",
-            eCollAxis = "eCollAxis";
 
         private HttpResponseMessage createECMSAlertResponse(string cErrorCode, string cErrorMessage, string cUniqueSequenceId, string serverDateTime = "", HttpStatusCode httpStatusCode = HttpStatusCode.OK)
         {
