@@ -242,5 +242,132 @@ BEGIN
     ON CONFLICT (cdataid, co, user_id) DO UPDATE SET cdata = EXCLUDED.cdata, mod_dttime = localtimestamp;
 END $$;
 
+-- area: TorriRelApiFolder
+-- API call log (CommonFunctions.SaveApiCallsRequestLog / SaveApiCallsResponseLog / SaveApiCallsLog): one row
+-- per call, its response found again by the log id (same layout as area Root's).
+CREATE TABLE IF NOT EXISTS admin.apicallslog (
+    logid             varchar(40)  NOT NULL PRIMARY KEY,
+    reference         varchar(200) NOT NULL DEFAULT '',
+    apiname           varchar(60)  NOT NULL DEFAULT '',
+    direction         varchar(10)  NOT NULL DEFAULT '',
+    sourceurl         text         NOT NULL DEFAULT '',
+    apiurl            text         NOT NULL DEFAULT '',
+    hostaddress       varchar(60)  NOT NULL DEFAULT '',
+    requestheader     text         NOT NULL DEFAULT '',
+    requestdata       text         NOT NULL DEFAULT '',
+    reqtype           varchar(60)  NOT NULL DEFAULT '',
+    reqid             varchar(60)  NOT NULL DEFAULT '',
+    requesttime       timestamp    NOT NULL DEFAULT localtimestamp,
+    responsedata      text,
+    encryptedresponse text,
+    responsetime      timestamp
+);
+-- WhatsApp messages received by the chatbot (MetaAPIController): the client (UCC) they are for,
+-- the menu step (action) and the previous one (reference), Graph's reply and its status events.
+CREATE TABLE IF NOT EXISTS sh2526.whatsappresmessages (
+    id             serial       PRIMARY KEY,
+    msgdate        timestamp    NOT NULL DEFAULT localtimestamp,
+    unixtimestamp  varchar(20)  NOT NULL DEFAULT '',
+    wa_id          varchar(20)  NOT NULL DEFAULT '',
+    fromname       varchar(100) NOT NULL DEFAULT '',
+    fromno         varchar(20)  NOT NULL DEFAULT '',
+    wa_msgid       varchar(100) NOT NULL UNIQUE,
+    msgtype        varchar(20)  NOT NULL DEFAULT '',
+    itemid         varchar(100) NOT NULL DEFAULT '',
+    text           text         NOT NULL DEFAULT '',
+    action         varchar(50)  NOT NULL DEFAULT '',
+    reference      varchar(50)  NOT NULL DEFAULT '',
+    sscode         varchar(20)  NOT NULL DEFAULT '',
+    ssidtype       varchar(10)  NOT NULL DEFAULT '',
+    ssid           varchar(20)  NOT NULL DEFAULT '',
+    name           varchar(100) NOT NULL DEFAULT '',
+    response       text         NOT NULL DEFAULT '',
+    res_msgid      varchar(100) NOT NULL DEFAULT '',
+    status         varchar(20)  NOT NULL DEFAULT '',
+    statusdate     timestamp,
+    errorcode      varchar(20)  NOT NULL DEFAULT '',
+    errormsg       text         NOT NULL DEFAULT ''
+);
+-- companies / exchange segments (co, its exchange segment in system)
+CREATE TABLE IF NOT EXISTS admin.colist (
+    co      varchar(10)  PRIMARY KEY,
+    descr   varchar(100) NOT NULL DEFAULT '',
+    system  varchar(10)  NOT NULL DEFAULT ''
+);
+-- clients (subcd, UCC in nse_alias), their contact rows (id 'C'+subcd), banks and registrations
+CREATE TABLE IF NOT EXISTS sh2526.dlmast (
+    subcd       varchar(20)  PRIMARY KEY,
+    nse_alias   varchar(20)  NOT NULL DEFAULT '',
+    descr       varchar(100) NOT NULL DEFAULT '',
+    regpending  tbit         NOT NULL DEFAULT 0,
+    birth_date  date,
+    web_pwd     varchar(100) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.mailmast (
+    id         varchar(21) PRIMARY KEY,
+    mobileno   varchar(20) NOT NULL DEFAULT '',
+    mobileno1  varchar(20) NOT NULL DEFAULT '',
+    mobileno2  varchar(20) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.dlmast_reg2 (
+    subcd       varchar(20) NOT NULL,
+    status      varchar(20) NOT NULL DEFAULT '',
+    effectdate  date
+);
+CREATE TABLE IF NOT EXISTS sh2526.bankmast (
+    bankcd  varchar(10)  PRIMARY KEY,
+    descr   varchar(100) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.bkmast (
+    subcd       varchar(20) NOT NULL,
+    bankcd      varchar(10) NOT NULL DEFAULT '',
+    acno        varchar(30) NOT NULL,
+    type        varchar(10) NOT NULL DEFAULT '',
+    closed      tbit        NOT NULL DEFAULT 0,
+    regpending  tbit        NOT NULL DEFAULT 0,
+    PRIMARY KEY (subcd, acno)
+);
+-- pay-ins received through gateways and ODIN (PaymentGatewayAPIController odinFT)
+CREATE TABLE IF NOT EXISTS sh2526.livedrcr (
+    id           serial        PRIMARY KEY,
+    co           varchar(10)   NOT NULL DEFAULT '',
+    segment      varchar(10)   NOT NULL DEFAULT '',
+    date         timestamp,
+    subcd        varchar(20)   NOT NULL DEFAULT '',
+    clientcode   varchar(20)   NOT NULL DEFAULT '',
+    bankcd       varchar(10)   NOT NULL DEFAULT '',
+    acno         varchar(30)   NOT NULL DEFAULT '',
+    paymode      varchar(30)   NOT NULL DEFAULT '',
+    gateway      varchar(20)   NOT NULL DEFAULT '',
+    gw_txnid     varchar(50)   NOT NULL DEFAULT '',
+    mer_txnid    varchar(50)   NOT NULL DEFAULT '',
+    bank_txnid   varchar(50)   NOT NULL DEFAULT '',
+    amount       numeric(15,2) NOT NULL DEFAULT 0,
+    bank_name    varchar(100)  NOT NULL DEFAULT '',
+    bankid       varchar(20)   NOT NULL DEFAULT '',
+    lsuccess     tbit          NOT NULL DEFAULT 0,
+    successdttm  timestamp,
+    apirequest   text          NOT NULL DEFAULT '',
+    rsigmatch    tbit          NOT NULL DEFAULT 0
+);
+-- payout (withdrawal) requests (IntegratedAPIController odinFW)
+CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
+    id                serial        PRIMARY KEY,
+    subcd             varchar(20)   NOT NULL DEFAULT '',
+    segment           varchar(10)   NOT NULL DEFAULT '',
+    date              date,
+    loginuser         varchar(30)   NOT NULL DEFAULT '',
+    logintype         varchar(10)   NOT NULL DEFAULT '',
+    entrydt           timestamp,
+    loginentrydt      timestamp,
+    amount            numeric(15,2) NOT NULL DEFAULT 0,
+    bankcd            varchar(10)   NOT NULL DEFAULT '',
+    acno              varchar(30)   NOT NULL DEFAULT '',
+    transactionrefno  varchar(50)   NOT NULL DEFAULT '',
+    gateway           varchar(20)   NOT NULL DEFAULT '',
+    lpayment          tbit          NOT NULL DEFAULT 0,
+    action            varchar(20)   NOT NULL DEFAULT ''
+);
+
 -- keep this call last: it describes everything created above
 SELECT admin.ss_refresh_datadict();

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Razorpay.Api;
 using System;
 using System.Data.SqlClient;
 using System.Web;

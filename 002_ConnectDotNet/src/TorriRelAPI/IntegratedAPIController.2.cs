@@ -34,7 +34,7 @@ namespace Connect_DotNet.TorriRelAPI
                 hitTime = CommonFunctions.SaveApiCallsRequestLog(reference, "ODINFW", "IN", "", Request.RequestUri.AbsoluteUri, userHostAddress, Convert.ToString(jContent)); ;
 
                 string[] dividendTypeToCheck = { "SEC", "COM" };
-                var segment = CommonFunctions.JsonToString(jContent["segment"]);
+                string segment = CommonFunctions.JsonToString(jContent["segment"]);
                 segment = "SEC"; // As Always be SEC - sent 12/02/2020 
 
                 if (string.IsNullOrEmpty(dateTime))
@@ -122,7 +122,7 @@ namespace Connect_DotNet.TorriRelAPI
                 dictionary.Add("@transactionRefNo", transactionRefNo);
 
 
-                garvaNor.ssDataTable dtPending = Fltr.getDataTable(dictionary, retValue: true);
+                garvaNor.ssDataTable dtPending = Fltr.getDataTable(dictionary, updatable: true);
 
                 if (requestType == "FWCancel")
                 {

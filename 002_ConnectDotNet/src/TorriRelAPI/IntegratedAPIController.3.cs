@@ -1,9 +1,4 @@
-using Connect_DotNet.Connect;
-using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Spreadsheet;
-using Razorpay.Api;
 using garvaNor;
-using SSOAuth.SSOAuthCommon;
 using System;
 using System.Collections.Generic;
 using System.Data;

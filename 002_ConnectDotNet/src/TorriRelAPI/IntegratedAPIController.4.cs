@@ -8,7 +8,6 @@ using System.Web.Http;
 using System.Web.Http.ModelBinding;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Connect_DotNet.TorriRelAPI.AUARequestResponse;
 using System.Data.SqlClient;
 
 namespace Connect_DotNet.TorriRelAPI

@@ -5,11 +5,8 @@ using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Web.Http;
 
-using Connect_DotNet.SharedLibrary;
-using Connect_DotNet.DataQueries;
 
 using System.IO.Compression;
-using WebAPI;
 using System.Web;
 using Newtonsoft.Json;
 using System.Security.Cryptography;

@@ -5,8 +5,6 @@ using System.Web.Http;
 
 using Connect_DotNet.TorriRelAPI;
 using Newtonsoft.Json;
-using BseStarMF_WebClient;
-using RupeeseedMF_WebClient;
 using Connect_DotNet;
 using System.Web.UI;
 

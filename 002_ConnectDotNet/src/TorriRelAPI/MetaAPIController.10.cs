@@ -4,9 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Web.Http;
 using garvaNor;
-using Connect_DotNet.Areas.Rekyc.Controllers;
-using Connect_DotNet.TorriRelAPI.Models.Wep_TradingAdmin.Controllers;
-using Connect_DotNet.TorriRelAPI.MetaAPIModels;
 
 namespace Connect_DotNet.TorriRelAPI
 {

@@ -1,6 +1,4 @@
 using Connect_DotNet;
-using DORLEDEX_Connect;
-using DORLEDEX_SIGN_CLASS;
 using QRCoder;
 using System;
 using System.Collections.Generic;
@@ -88,7 +86,7 @@ namespace Connect_DotNet.TorriRelAPI
             string responseResult = "";
             if (listSegment.Count > 0)
             {
-                Common.Whatsapp.WhatsappMessage msg = new Common.Whatsapp.WhatsappMessage();
+                WhatsappMessage msg = new WhatsappMessage();
                 msg.to = from;
                 msg.type = "list";
                 msg.listButtonText = "Choose a segment";
@@ -112,7 +110,7 @@ namespace Connect_DotNet.TorriRelAPI
             }
             return responseResult;
         }
-        private object getDPAccountsWithusList(string ucc)
+        private dynamic getDPAccountsWithusList(string ucc)
         {
             ShareProReportAPI shareProReportAPI = new ShareProReportAPI();
 
@@ -129,7 +127,7 @@ namespace Connect_DotNet.TorriRelAPI
         {
             string[] shareProMenu = getShareProMenu();
 
-            Common.Whatsapp.WhatsappMessage msg = new Common.Whatsapp.WhatsappMessage();
+            WhatsappMessage msg = new WhatsappMessage();
             msg.to = from;
             msg.type = "list";
 
@@ -152,7 +150,7 @@ namespace Connect_DotNet.TorriRelAPI
             {
                 if (DateTime.Now.ToString("dd-MM") == Convert.ToDateTime(dr["BIRTH_DATE"]).ToString("dd-MM"))
                 {
-                    Common.Whatsapp.WhatsappMessage msgBD = new Common.Whatsapp.WhatsappMessage();
+                    WhatsappMessage msgBD = new WhatsappMessage();
                     msgBD.type = "image";
                     msgBD.to = from;
                     msgBD.media.link = "https://cdn.pumpitupparty.com/uploads/2020/08/happy-birthday-candles-picture-id1202880334.jpg";
@@ -166,7 +164,7 @@ namespace Connect_DotNet.TorriRelAPI
         {
             string responseResult = "";
 
-            Common.Whatsapp.WhatsappMessage msg = new Common.Whatsapp.WhatsappMessage();
+            WhatsappMessage msg = new WhatsappMessage();
             msg.to = from;
             msg.type = "button";
             msg.header = "Multiple accounts found";
@@ -199,7 +197,7 @@ namespace Connect_DotNet.TorriRelAPI
 
             if (listUcc2.Count() > 0)
             {
-                msg = new Common.Whatsapp.WhatsappMessage();
+                msg = new WhatsappMessage();
                 msg.to = from;
                 msg.type = "button";
                 msg.text.body = "More accounts..";
@@ -211,7 +209,7 @@ namespace Connect_DotNet.TorriRelAPI
             }
             if (listUcc3.Count() > 0)
             {
-                msg = new Common.Whatsapp.WhatsappMessage();
+                msg = new WhatsappMessage();
                 msg.to = from;
                 msg.type = "button";
                 msg.text.body = "More accounts..";
@@ -223,7 +221,7 @@ namespace Connect_DotNet.TorriRelAPI
             }
             if (listUcc4.Count() > 0)
             {
-                msg = new Common.Whatsapp.WhatsappMessage();
+                msg = new WhatsappMessage();
                 msg.to = from;
                 msg.type = "button";
                 msg.text.body = "More accounts..";
@@ -245,7 +243,7 @@ namespace Connect_DotNet.TorriRelAPI
             if (garvaNor.ssFunctions.IsLicenseAvailable("EKYC")) url = baseUrl + "/ekyc/ipv.aspx";
             if (!String.IsNullOrEmpty(url))
             {
-                Common.Whatsapp.WhatsappMessage msg = new Common.Whatsapp.WhatsappMessage();
+                WhatsappMessage msg = new WhatsappMessage();
                 msg.to = from;
                 msg.type = "cta_url";
                 msg.addHeaderImage(baseUrl + "/ekyc/images/ekyc-Aadhaar.png", "", "", "");
@@ -275,7 +273,7 @@ namespace Connect_DotNet.TorriRelAPI
         }
         private string sendTextMsg(string from, string text)
         {
-            Common.Whatsapp.WhatsappMessage msg = new Common.Whatsapp.WhatsappMessage();
+            WhatsappMessage msg = new WhatsappMessage();
             msg.type = "text";
             msg.to = from;
             msg.text.body = text ;

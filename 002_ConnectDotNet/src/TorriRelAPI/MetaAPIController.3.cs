@@ -4,8 +4,6 @@ using System.Data;
 using System.Web.Http;
 using System.Net.Http;
 using garvaNor;
-using DocumentFormat.OpenXml.Packaging;
-using DocumentFormat.OpenXml.Spreadsheet;
 using Newtonsoft.Json;
 using System.Text.RegularExpressions;
 using System.Linq;

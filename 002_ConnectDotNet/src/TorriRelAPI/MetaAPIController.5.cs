@@ -1,4 +1,3 @@
-using Connect_DotNet.Shareholder.V1;
 using System;
 using System.Linq;
 using System.Net.Http;

@@ -1,12 +1,9 @@
-using Connect_MV;
-using Connect_MV.Models;
 using System;
 using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web.UI;
-using System.Web.Services.Description;
 using System.Web;
 using System.Web.Http;
 using System.Web.UI.WebControls;

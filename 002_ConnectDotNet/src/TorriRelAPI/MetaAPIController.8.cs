@@ -1,10 +1,5 @@
-using Connect_DotNet.db;
-using Connect_DotNet.Razorpay;
-using DocumentFormat.OpenXml.Office2010.Excel;
-using DocumentFormat.OpenXml.Wordprocessing;
 using Newtonsoft.Json;
 using Org.BouncyCastle.Crypto.Signers;
-using Razorpay.Api;
 using System;
 using System.Data.SqlClient;
 using System.Linq;

@@ -10,13 +10,8 @@ using System.Web;
 using System.Web.Http;
 using System.Web.Script.Serialization;
 using System.Web.UI;
-using Connect_DotNet.ViewModel;
-using Connect_DotNet.WhatsAppAPI;
-using DocumentFormat.OpenXml.Bibliography;
-using DocumentFormat.OpenXml.Drawing.Charts;
 using Microsoft.Owin.BuilderProperties;
 using QRCoder;
-using static DocumentFormat.OpenXml.Office2021.DocumentTasks.Task;
 
 namespace Connect_DotNet.TorriRelAPI
 {

@@ -5,14 +5,10 @@ using System.Linq.Expressions;
 using System.Security.Cryptography;
 using System.Net.Http;
 using System.Data.SqlClient;
-using DocumentFormat.OpenXml.Packaging;
-using DocumentFormat.OpenXml.Spreadsheet;
-using DocumentFormat.OpenXml;
 using System.Net.Mail;
 using Newtonsoft.Json;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json.Linq;
-using PKCS7PDF;
 using System.Net.Http.Headers;
 using System.Net.Http.Formatting;
 using Org.BouncyCastle.Crypto;
@@ -20,10 +16,7 @@ using Org.BouncyCastle.Math;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
-using Org.BouncyCastle.IO;
 using Org.BouncyCastle.Crypto.Digests;
-using MultiEsignDLL;
-using static Connect_DotNet.TorriRelControllers.ConnectAPIController;
 
 
 namespace Connect_DotNet.TorriRelAPI
@@ -38,7 +31,7 @@ namespace Connect_DotNet.TorriRelAPI
             if (msgType == "text")
             {
                 mainList.Add("text");
-                string subMessageType = message.body.text;
+                string subMessageType = message.text.body;
                 mainList.Add(subMessageType);
             }
             else if (msgType == "interactive") // Button click/List(select) click achieve through here.

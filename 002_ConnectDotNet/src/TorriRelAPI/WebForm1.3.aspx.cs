@@ -3,14 +3,12 @@ using System.Data.SqlClient;
 using System.IO.Compression;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using System.Web.Services;
 using System.Web;
 using System.Net.Http.Headers;
 using System.Net.Http;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Razorpay.Api;
 using System.Runtime.Remoting.Messaging;
 
 namespace Connect_DotNet.TorriRelAPI

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Net;
-using DocumentFormat.OpenXml;
 using Newtonsoft.Json;
 using System.Web.UI;
 using System.Net.Mail;

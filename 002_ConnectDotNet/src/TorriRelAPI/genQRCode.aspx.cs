@@ -1,4 +1,3 @@
-using DocumentFormat.OpenXml.Bibliography;
 using System;
 using System.Linq;
 using System.Text;
