@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="genQRCode.aspx.cs" Inherits="Connect_DotNet.TorriRelAPI.genQRCode" %>
