@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Web.Http;
+using Connect_DotNet;
+using Connect_DotNet.TorriRelAPI;
+using garvaNor;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    /// <summary>
+    /// The API controllers of TorriRelAPI/ (MetaAPI: WhatsApp webhook and chatbot, IntegratedAPI,
+    /// PaymentGatewayAPI) as Web API calls them, against the SQL Server stand-in; none of these
+    /// paths reaches an outside service.
+    /// </summary>
+    [Collection("database")]
+    public class TorriRelApiFolderTests
+    {
+        static T Controller<T>(T controller, string url, string body = "") where T : ApiController
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
+            request.SetConfiguration(new HttpConfiguration());
+            controller.Request = request;
+            return controller;
+        }
+
+        static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
+
+        [Fact]
+        public void WhatsappWebhookIsRefusedWithoutLicence()
+        {
+            var meta = Controller(new MetaAPIController(), "http://127.0.0.1/api/MetaAPI/whatsappWebhook?hub.mode=subscribe&hub.verify_token=t&hub.challenge=42");
+
+            HttpResponseMessage response = meta.Get("whatsappWebhook");
+
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            Assert.StartsWith("You do not have licence", Text(response));
+        }
+
+        [Fact]
+        public void WebhookSubscriptionEchoesTheChallengeOnlyForTheVerifyToken()
+        {
+            Assert.True(ssFunctions.SetKeyData("WHATSAPP_CALLBACK_VERIFICATION_TOKEN", "test-verify-token"));
+            string url = "http://127.0.0.1/api/MetaAPI/whatsappWebhook?hub.mode=subscribe&hub.challenge=1158201444&hub.verify_token=";
+
+            var good = Controller(new MetaAPIController(), url + "test-verify-token");
+            HttpResponseMessage echoed = good.whatsappWebhooksConnect("", "127.0.0.1", new { });
+            var bad = Controller(new MetaAPIController(), url + "other-token");
+            HttpResponseMessage refused = bad.whatsappWebhooksConnect("", "127.0.0.1", new { });
+
+            Assert.Equal("1158201444", Text(echoed));
+            Assert.Equal("text/plain", echoed.Content.Headers.ContentType.MediaType);
+            Assert.Equal("Verify token mismatch!", Text(refused));
+        }
+
+        static dynamic InboundText(string waMsgId, DateTime sent) => JsonConvert.DeserializeObject(
+            "{\"entry\":[{\"changes\":[{\"value\":{\"contacts\":[{\"profile\":{\"name\":\"Test\"},\"wa_id\":\"915550100100\"}]," +
+            "\"messages\":[{\"from\":\"915550100100\",\"id\":\"" + waMsgId + "\",\"timestamp\":\"" + new DateTimeOffset(sent).ToUnixTimeSeconds() +
+            "\",\"type\":\"text\",\"text\":{\"body\":\"Hi\"}}]}}]}]}");
+
+        [Fact]
+        public void ChatbotIgnoresStaleAndRepeatedMessages()
+        {
+            string waMsgId = "wamid.TEST" + Guid.NewGuid().ToString("N");
+            var meta = Controller(new MetaAPIController(), "http://127.0.0.1/shrdbms/dotnet/api/MetaAPI/whatsappWebhook");
+            new System.Data.SqlClient.SqlCommand("insert into " + ssFunctions.GetDbTableName("WhatsappResMessages") + " (fromno, wa_msgId) values ('915550100100', '" + waMsgId + "')",
+                garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
+
+            string stale = Text(meta.whatsappApiWebhooksCall(InboundText("wamid.OLD", DateTime.Now.AddDays(-2))));
+            string repeated = Text(meta.whatsappApiWebhooksCall(InboundText(waMsgId, DateTime.Now)));
+
+            Assert.Contains("expired after 30 minutes", stale);
+            Assert.Contains("Statuses already updated", repeated);
+        }
+
+        [Fact]
+        public void ChatbotStatusOfAnUnknownMessageIsOnlySaved()
+        {
+            var meta = Controller(new MetaAPIController(), "http://127.0.0.1/shrdbms/dotnet/api/MetaAPI/whatsappWebhook");
+            dynamic status = JsonConvert.DeserializeObject("{\"entry\":[{\"changes\":[{\"value\":{\"statuses\":[{\"id\":\"wamid.NOSUCH\",\"status\":\"read\",\"timestamp\":\"1\",\"recipient_id\":\"915550100100\"}]}}]}]}");
+
+            HttpResponseMessage response = meta.whatsappApiWebhooksCall(status);
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("Statuses saved successfully", Text(response));
+        }
+
+        [Fact]
+        public void RupeeseedBrokerageNeedsTheUcc()
+        {
+            var api = Controller(new IntegratedAPIController(), "http://127.0.0.1/api/IntegratedAPI/rupeeseedBrokerage", "{\"Exchange\":\"NSE\",\"Instrument\":\"EQUITY\"}");
+
+            HttpResponseMessage response = api.Get("rupeeseedBrokerage");
+
+            dynamic json = JsonConvert.DeserializeObject(Text(response));
+            Assert.Equal("Error", (string)json.status);
+            Assert.Equal("UCC_Code is a mandatory parameter. Please make sure to pass it", (string)json.responseData);
+        }
+
+        [Fact]
+        public void OdinWithdrawalFromAnUnregisteredIpIsRefused()
+        {
+            var api = Controller(new IntegratedAPIController(), "http://127.0.0.1/api/IntegratedAPI/odinFW", "{\"Amount\":\"10\"}");
+
+            HttpResponseMessage response = api.Get("odinFW");
+
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            Assert.Contains("This ip not registered with us!", Text(response));
+        }
+
+        [Fact]
+        public void OdinPayInWithoutDataIsRefused()
+        {
+            var api = Controller(new PaymentGatewayAPIController(), "http://127.0.0.1/api/PaymentGatewayAPI/odinFT/RAZOR");
+
+            HttpResponseMessage response = api.Get("odinFT", "RAZOR");
+
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            Assert.Contains("Data is not provided!", Text(response));
+        }
+    }
+}
