@@ -17,3 +17,10 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 -- an option read through GetSysProp
 INSERT INTO sh2526.sysprop (idtype, optionkey, cvalue) VALUES ('SYSTEM', 'SYS_ACNOWEB', 'Simple')
 ON CONFLICT DO NOTHING;
+
+-- area: TorriRelApiFolder
+-- IntegratedAPI odinFW / PaymentGatewayAPI odinFT accept calls from this machine (they then stop at
+-- the licence check); the verify token that Meta's webhook subscription must send (hub.verify_token)
+INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('ODINFT_IPRESTRICTION', '127.0.0.1'),
+                                                  ('WHATSAPP_CALLBACK_VERIFICATION_TOKEN', 'try-verify-token')
+ON CONFLICT DO NOTHING;
