@@ -33,4 +33,9 @@ INSERT INTO sh2526.kramaster (system, type, code, descr) VALUES
 ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.branches (branchid, branchname, status, address1, city, pin) VALUES
     ('HO', 'Head Office', 'A', '1 Main Road', 'Mumbai', '400001')
+-- area: TorriRelApiFolder
+-- IntegratedAPI odinFW / PaymentGatewayAPI odinFT accept calls from this machine (they then stop at
+-- the licence check); the verify token that Meta's webhook subscription must send (hub.verify_token)
+INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('ODINFT_IPRESTRICTION', '127.0.0.1'),
+                                                  ('WHATSAPP_CALLBACK_VERIFICATION_TOKEN', 'try-verify-token')
 ON CONFLICT DO NOTHING;
