@@ -242,5 +242,25 @@ BEGIN
     ON CONFLICT (cdataid, co, user_id) DO UPDATE SET cdata = EXCLUDED.cdata, mod_dttime = localtimestamp;
 END $$;
 
+-- area: Root
+-- ApiCallsLog: outgoing/incoming API calls (CommonFunctions.SaveApiCallsRequestLog / SaveApiCallsResponseLog / getApiCallsLog)
+CREATE TABLE IF NOT EXISTS admin.apicallslog (
+    logid             varchar(40)  NOT NULL PRIMARY KEY,
+    reference         varchar(200) NOT NULL DEFAULT '',
+    apiname           varchar(60)  NOT NULL DEFAULT '',
+    direction         varchar(10)  NOT NULL DEFAULT '',
+    sourceurl         text         NOT NULL DEFAULT '',
+    apiurl            text         NOT NULL DEFAULT '',
+    hostaddress       varchar(60)  NOT NULL DEFAULT '',
+    requestheader     text         NOT NULL DEFAULT '',
+    requestdata       text         NOT NULL DEFAULT '',
+    reqtype           varchar(60)  NOT NULL DEFAULT '',
+    reqid             varchar(60)  NOT NULL DEFAULT '',
+    requesttime       timestamp    NOT NULL DEFAULT localtimestamp,
+    responsedata      text,
+    encryptedresponse text,
+    responsetime      timestamp
+);
+
 -- keep this call last: it describes everything created above
 SELECT admin.ss_refresh_datadict();

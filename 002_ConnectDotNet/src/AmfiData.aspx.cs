@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using garvaNor;
-using ssNise.CommonFunctions;
 using System.Net.Mail;
 using System.Data.SqlClient;
 using DevExpress.Web;

@@ -29,7 +29,7 @@ namespace Connect_DotNet
         bool isCDSL = false;
         string cPan = "";
         string cOutErrorMsg = "";
-        string cFolderPath = @"C:\CazaayanEKyc_Log";
+        string cFolderPath = Path.Combine(Path.GetTempPath(), "CazaayanEKyc_Log");
 
         [HttpGet]
         public HttpResponseMessage Get()
@@ -1455,7 +1455,7 @@ namespace Connect_DotNet
         [HttpPost]
         public HttpResponseMessage Post([FromBody] PostData oData)
         {
-            if (String.IsNullOrEmpty(oData.RegId))
+            if (oData == null || String.IsNullOrEmpty(oData.RegId))
             {
                 return Request.CreateResponse(HttpStatusCode.BadRequest, "You must provide RegId as post data.");
             }

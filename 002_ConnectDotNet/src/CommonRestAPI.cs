@@ -13,8 +13,6 @@ using System.Security.Cryptography;
 using System.Web.Http;
 using System.Net.Http.Formatting;
 using garvaNor;
-using ConnectSaas;
-using CDSL_NSDL_EPI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO.Compression;

@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using TalmeDex;
 using garvaNor;
-using ssApp;
 
 namespace Connect_DotNet
 {

@@ -21,7 +21,7 @@ namespace Connect_DotNet
             Response.ContentEncoding = System.Text.Encoding.UTF8;
             shNSE oNseData = new shNSE();
             oNseData.cDownloadFolder = HostingEnvironment.MapPath("~/Downloads/NseData/");
-            string strbuf = oNseData.GetNseData(TalmeDex.shNSE.DataFormat.TextCsv).ToString();
+            string strbuf = oNseData.GetNseData(TalmeDex.shNSE.DataFormat.CSV).ToString();
             Response.Output.Write(strbuf);
             Response.Flush();
             Response.End();

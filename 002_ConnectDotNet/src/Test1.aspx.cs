@@ -1,5 +1,3 @@
-using Razorpay.Api;
-using tmModel;
 using System;
 using System.Security.Cryptography;
 using System.Text;

@@ -16,7 +16,7 @@ namespace DevExpress.Web
     public class ASPxTextBox : TextBox, IPropertiesOwner { }
 
     /// <summary>Date editor, kept as a text box holding the date text.</summary>
-    public class ASPxDateEdit : TextBox, IPropertiesOwner { }
+    public partial class ASPxDateEdit : TextBox, IPropertiesOwner { }
 
     /// <summary>Drop-down editor, kept as a text box holding the edited text.</summary>
     public class ASPxDropDownEdit : TextBox, IPropertiesOwner { }

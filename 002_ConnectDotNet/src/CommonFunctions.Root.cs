@@ -1,0 +1,111 @@
+/*
+ * CommonFunctions members called by the classes and pages of the top folder (area Root): error
+ * text, JSON values as text, the log of outgoing/incoming API calls (table ApiCallsLog), Base64
+ * test and the CVL KRA AES helpers.
+ */
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Security.Cryptography;
+using System.Text;
+using garvaNor;
+using Newtonsoft.Json.Linq;
+
+namespace Connect_DotNet
+{
+    public partial class CommonFunctions
+    {
+        /// <summary>The message of the exception followed by those of its inner exceptions.</summary>
+        public static string getErrorWithInnerException(Exception ex)
+        {
+            string cRet = ex.Message;
+            for (Exception inner = ex.InnerException; inner != null; inner = inner.InnerException)
+                cRet += " ---> " + inner.Message;
+            return cRet;
+        }
+
+        /// <summary>A JSON value as text; a missing/empty number or boolean gives "0".</summary>
+        public static string JsonToString(JToken jValue, string cType = "String")
+        {
+            string cRet = Convert.ToString(jValue);
+            if (string.IsNullOrEmpty(cRet))
+                cRet = (cType == "Int" | cType == "Double" | cType == "Boolean") ? "0" : "";
+            return cRet;
+        }
+
+        public static bool IsBase64String(string cText)
+        {
+            if (string.IsNullOrEmpty(cText) || cText.Length % 4 != 0) return false;
+            try { Convert.FromBase64String(cText); return true; }
+            catch (FormatException) { return false; }
+        }
+
+        /// <summary>Logs a request before it is sent or after it came in; returns the log id that its reply is logged under.</summary>
+        public static string SaveApiCallsRequestLog(string reference, string apiName, string direction, string sourceUrl, string apiUrl,
+            string hostAddress, string requestHeader, string requestData, string reqType, string reqId)
+        {
+            string logId = Guid.NewGuid().ToString("N");
+            ExecuteApiLog("INSERT INTO " + ssFunctions.GetDbTableName("ApiCallsLog") +
+                " (LogId, Reference, ApiName, Direction, SourceUrl, ApiUrl, HostAddress, RequestHeader, RequestData, ReqType, ReqId, RequestTime)" +
+                " VALUES (@logId, @reference, @apiName, @direction, @sourceUrl, @apiUrl, @hostAddress, @requestHeader, @requestData, @reqType, @reqId, GETDATE())",
+                new Dictionary<string, object> { { "@logId", logId }, { "@reference", reference ?? "" }, { "@apiName", apiName ?? "" },
+                    { "@direction", direction ?? "" }, { "@sourceUrl", sourceUrl ?? "" }, { "@apiUrl", apiUrl ?? "" }, { "@hostAddress", hostAddress ?? "" },
+                    { "@requestHeader", requestHeader ?? "" }, { "@requestData", requestData ?? "" }, { "@reqType", reqType ?? "" }, { "@reqId", reqId ?? "" } });
+            return logId;
+        }
+
+        public static void SaveApiCallsResponseLog(string reference, string apiName, string direction, string responseData, string logId, string encryptedResponse = "")
+        {
+            ExecuteApiLog("UPDATE " + ssFunctions.GetDbTableName("ApiCallsLog") +
+                " SET ResponseData = @responseData, EncryptedResponse = @encryptedResponse, ResponseTime = GETDATE()" +
+                " WHERE LogId = @logId AND Reference = @reference AND ApiName = @apiName AND Direction = @direction",
+                new Dictionary<string, object> { { "@responseData", responseData ?? "" }, { "@encryptedResponse", encryptedResponse ?? "" },
+                    { "@logId", logId ?? "" }, { "@reference", reference ?? "" }, { "@apiName", apiName ?? "" }, { "@direction", direction ?? "" } });
+        }
+
+        /// <summary>Answered calls of the API under the reference, newest first; an empty argument does not filter.</summary>
+        public static ssDataTable getApiCallsLog(string direction, string apiName, string logId, string reference, string apiUrl, string reqType, string reqId)
+        {
+            return new ssDataTable("ApiCallsLog", "SELECT * FROM " + ssFunctions.GetDbTableName("ApiCallsLog") +
+                " WHERE Direction = @direction AND ApiName = @apiName AND Reference = @reference AND ResponseTime IS NOT NULL" +
+                " AND (@logId = '' OR LogId = @logId) AND (@apiUrl = '' OR ApiUrl = @apiUrl)" +
+                " AND (@reqType = '' OR ReqType = @reqType) AND (@reqId = '' OR ReqId = @reqId) ORDER BY ResponseTime DESC", false,
+                new Dictionary<string, object> { { "@direction", direction ?? "" }, { "@apiName", apiName ?? "" }, { "@logId", logId ?? "" },
+                    { "@reference", reference ?? "" }, { "@apiUrl", apiUrl ?? "" }, { "@reqType", reqType ?? "" }, { "@reqId", reqId ?? "" } });
+        }
+
+        /// <summary>CVL KRA (key CVL_KRA_AESKEY): AES-CBC with a fresh IV, given as "base64(IV):base64(data)"; the key is Base64.</summary>
+        public static string aesEncryptCVLKRA(string plainText, string base64Key)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = Convert.FromBase64String(base64Key.Trim());
+                aes.GenerateIV();
+                byte[] data = Encoding.UTF8.GetBytes(plainText);
+                byte[] enc = aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length);
+                return Convert.ToBase64String(aes.IV) + ":" + Convert.ToBase64String(enc);
+            }
+        }
+
+        public static string aesDecryptCVLKRA(string encryptedText, string base64Key)
+        {
+            string[] parts = encryptedText.Split(':');
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = Convert.FromBase64String(base64Key.Trim());
+                aes.IV = Convert.FromBase64String(parts[0]);
+                byte[] data = Convert.FromBase64String(parts[1]);
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 0, data.Length));
+            }
+        }
+
+        private static void ExecuteApiLog(string cSql, Dictionary<string, object> parameters)
+        {
+            using (SqlCommand oCmd = new SqlCommand(cSql, garvaNor.ssApp.oApp.oDbEngine.oConnection))
+            {
+                foreach (var p in parameters) oCmd.Parameters.AddWithValue(p.Key, p.Value);
+                oCmd.ExecuteNonQuery();
+            }
+        }
+    }
+}
