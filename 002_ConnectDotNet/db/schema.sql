@@ -245,6 +245,8 @@ END $$;
 -- area: TorriRelApiFolder
 -- API call log (CommonFunctions.SaveApiCallsRequestLog / SaveApiCallsResponseLog / SaveApiCallsLog): one row
 -- per call, its response found again by the log id (same layout as area Root's).
+-- area: Root
+-- ApiCallsLog: outgoing/incoming API calls (CommonFunctions.SaveApiCallsRequestLog / SaveApiCallsResponseLog / getApiCallsLog)
 CREATE TABLE IF NOT EXISTS admin.apicallslog (
     logid             varchar(40)  NOT NULL PRIMARY KEY,
     reference         varchar(200) NOT NULL DEFAULT '',
