@@ -17,3 +17,11 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 -- an option read through GetSysProp
 INSERT INTO sh2526.sysprop (idtype, optionkey, cvalue) VALUES ('SYSTEM', 'SYS_ACNOWEB', 'Simple')
 ON CONFLICT DO NOTHING;
+
+-- area: AccountModification — a logged-in client web session (Subcd TRYAM01) for the ReKYC pages
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYAMCLIENT00001', 'TRYAM01',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try Client</userfullname>'
+     || '<username>TRYAM01</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
+     || '<subcd>TRYAM01</subcd><user_id>0</user_id>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;

@@ -764,7 +764,7 @@ namespace Connect_DotNet.ReKYC
             string tempfilenamepdf = tempfilenamehtmlpath + ".pdf";
 
             ssHtmlToPdf oHtmlToPdf = new ssHtmlToPdf();
-            oHtmlToPdf.nHtml2PdfConvMethod = ssHtmlToPdf.Html2PdfConvMethod.htmlpdf;
+            oHtmlToPdf.nHtml2PdfConvMethod = 2;
             bool pdfGenerated = oHtmlToPdf.ConvertHtmlToPdf(tempfilenamehtml, tempfilenamepdf);
 
             if (!pdfGenerated) {

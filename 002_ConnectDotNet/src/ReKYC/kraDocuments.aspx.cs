@@ -15,7 +15,7 @@ using System.Data;
 using System.Linq;
 using System.Xml.XPath;
 using System.Text;
-using PKCS7PDF;
+
 using Newtonsoft.Json;
 using System.Web.UI;
 using System.Security.Cryptography;
