@@ -198,5 +198,98 @@ namespace Connect_DotNet
                 }
             }
         }
+        /// <summary>
+        /// Returns defaultValue for null, empty or whitespace-only input, and otherwise returns the
+        /// input untrimmed. For example, "  " gives "NA", while " Pune " stays " Pune ".
+        /// </summary>
+        public static string setEmptyDefaultValue(string cValue, string defaultValue = "NA")
+        {
+            return string.IsNullOrWhiteSpace(cValue) ? defaultValue : cValue;
+        }
+
+        /// <summary>
+        /// A new log file path for a request type: BASE_FOLDER\<reqType>\log\<reqType>[_name][_id]_<time><ext>.
+        /// </summary>
+        public static string getKYCLogFilepath(string cBaseFolder, string cReqType, string cExtension, string cName = "", string cRequestId = "")
+        {
+            string cFolder = getFolder(cBaseFolder + "\\" + cReqType + "\\log");
+            return cFolder + "\\" + cReqType + (string.IsNullOrEmpty(cName) ? "" : "_" + cName) + (string.IsNullOrEmpty(cRequestId) ? "" : "_" + cRequestId) +
+                "_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + cExtension;
+        }
+
+        /// <summary>
+        /// Writes the HTML to a log file of the request type and converts it to PDF (wkhtmltopdf);
+        /// gives back the PDF's path, or "" when the conversion failed.
+        /// </summary>
+        public static string generateRekycHTMLtoPDF(string cBaseFolder, string cHtml, string cReqType)
+        {
+            string cHtmlFile = getKYCLogFilepath(cBaseFolder, cReqType, ".htm");
+            File.WriteAllText(cHtmlFile, cHtml);
+            string cPdfFile = Path.ChangeExtension(cHtmlFile, ".pdf");
+            ssHtmlToPdf oHtmlToPdf = new ssHtmlToPdf();
+            oHtmlToPdf.nHtml2PdfConvMethod = 2;
+            return oHtmlToPdf.ConvertHtmlToPdf(cHtmlFile, cPdfFile) ? cPdfFile : "";
+        }
+
+        /// <summary>
+        /// The exception's message followed by those of its inner exceptions.
+        /// </summary>
+        public static string getErrorWithInnerException(Exception e)
+        {
+            return e == null ? "" : e.Message + (e.InnerException == null ? "" : " | " + getErrorWithInnerException(e.InnerException));
+        }
+        /// <summary>
+        /// A JSON value as text; a missing or empty number or boolean gives "0".
+        /// </summary>
+        public static string JsonToString(Newtonsoft.Json.Linq.JToken jValue, string cType = "String")
+        {
+            string cRet = Convert.ToString(jValue);
+            if (string.IsNullOrEmpty(cRet) && (cType == "Int" || cType == "Double" || cType == "Boolean")) cRet = "0";
+            return cRet;
+        }
+
+        /// <summary>
+        /// Logs an outside API request in ApiCallsLog; gives back the log id its reply is logged under.
+        /// </summary>
+        public static string SaveApiCallsRequestLog(string reference, string apiName, string direction, string sourceUrl, string apiUrl,
+            string hostAddress, string requestHeader, string requestData, string reqType, string reqId)
+        {
+            string logId = Guid.NewGuid().ToString("N");
+            runApiLogSql("INSERT INTO " + ssFunctions.GetDbTableName("ApiCallsLog") + " (LogId, Reference, ApiName, Direction, SourceUrl, ApiUrl, HostAddress," +
+                " RequestHeader, RequestData, ReqType, ReqId, RequestTime) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, GETDATE())",
+                logId, reference, apiName, direction, sourceUrl, apiUrl, hostAddress, requestHeader, requestData, reqType, reqId);
+            return logId;
+        }
+
+        /// <summary>
+        /// Logs the reply of the request logged under logId.
+        /// </summary>
+        public static void SaveApiCallsResponseLog(string reference, string apiName, string direction, string responseData, string logId, string encryptedResponse = "")
+        {
+            runApiLogSql("UPDATE " + ssFunctions.GetDbTableName("ApiCallsLog") + " SET ResponseData = @p0, EncryptedResponse = @p1, ResponseTime = GETDATE()" +
+                " WHERE LogId = @p2 AND Reference = @p3 AND ApiName = @p4 AND Direction = @p5", responseData, encryptedResponse, logId, reference, apiName, direction);
+        }
+
+        /// <summary>
+        /// The answered calls of an API under a reference, newest first; an empty argument does not filter.
+        /// </summary>
+        public static ssDataTable getApiCallsLog(string direction, string apiName, string logId, string reference, string apiUrl, string reqType, string reqId)
+        {
+            var p = new System.Collections.Generic.Dictionary<string, object> { { "@direction", direction ?? "" }, { "@apiName", apiName ?? "" },
+                { "@logId", logId ?? "" }, { "@reference", reference ?? "" }, { "@apiUrl", apiUrl ?? "" }, { "@reqType", reqType ?? "" }, { "@reqId", reqId ?? "" } };
+            return new ssDataTable("ApiCallsLog", "SELECT * FROM " + ssFunctions.GetDbTableName("ApiCallsLog") +
+                " WHERE Direction = @direction AND ApiName = @apiName AND Reference = @reference AND ResponseTime IS NOT NULL" +
+                " AND (@logId = '' OR LogId = @logId) AND (@apiUrl = '' OR ApiUrl = @apiUrl)" +
+                " AND (@reqType = '' OR ReqType = @reqType) AND (@reqId = '' OR ReqId = @reqId) ORDER BY ResponseTime DESC", false, p);
+        }
+
+        private static void runApiLogSql(string cSql, params string[] values)
+        {
+            using (var oCmd = new System.Data.SqlClient.SqlCommand(cSql, garvaNor.ssApp.oApp.oDbEngine.oConnection))
+            {
+                for (int i = 0; i < values.Length; i++) oCmd.Parameters.AddWithValue("@p" + i, values[i] ?? "");
+                oCmd.ExecuteNonQuery();
+            }
+        }
     }
 }

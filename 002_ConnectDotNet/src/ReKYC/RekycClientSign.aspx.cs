@@ -7,7 +7,6 @@
  * the uploaded proof files into the session as file names and byte arrays. The tick overloads mark
  * a request section as chosen or not, through Word Interop or through OpenXml.
  */
-using Connect_DotNet.MSoffice;
 using Newtonsoft.Json;
 using System;
 using System.IO;
@@ -90,17 +89,6 @@ namespace Connect_DotNet.ReKYC
                 CommonFunctions.ReplaceTextInWordDocumentBody(body, searchVar, "√ ");
             else
                 CommonFunctions.ReplaceTextInWordDocumentBody(body, searchVar, " ");
-        }
-        /// <summary>
-        /// Same tick-or-blank rule, applied to an open Interop document through
-        /// WordAppServices.FindAndReplace.
-        /// </summary>
-        private void replaceRequestSubmittedTick(Microsoft.Office.Interop.Word.Document newDocument, bool IsRequestSubmitted, string searchVar)
-        {
-            if (IsRequestSubmitted)
-                WordAppServices.FindAndReplace(newDocument, searchVar, "√ ");
-            else
-                WordAppServices.FindAndReplace(newDocument, searchVar, " ");
         }
 
         /// <summary>

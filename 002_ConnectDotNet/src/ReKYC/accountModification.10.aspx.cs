@@ -2,15 +2,11 @@
  * Fills the opt-out-of-nomination placeholders in an open Word document by running its replaceText
  * macro once per placeholder. The values come from session variables and the caller's date text.
  */
-using Connect_DotNet.Http;
-using Ionic.Zip;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Web;
-using System.Web.Services;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ThoughtWorks.QRCode.Codec;
 using Point = System.Drawing.Point;
 
 
@@ -18,11 +14,6 @@ namespace Connect_DotNet.ReKYC
 {
     public partial class accountModification : commonPageClass
     {
-        /// <summary>
-        /// Shared text written into the first nominee name field, so the form records an opt-out
-        /// there.
-        /// </summary>
-        public const string typeOptoutNomination = "Opt out of Nomination";
 
         /// <summary>
         /// Requires the Word document that defines the replaceText macro to be open, because each

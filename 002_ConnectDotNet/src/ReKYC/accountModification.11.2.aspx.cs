@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Web;
 using System.Web.UI;
-using Connect_DotNet.UserControls;
 using Microsoft.Office.Interop.Word;
 using DevExpress.Web;
 

@@ -8,7 +8,6 @@
  */
 #region Using Directives
 
-using DevExpress.Web.ASPxEditors;
 using System;
 using System.Data;
 using System.Linq;

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Web;
 using System.Data.SqlClient;
-using CommonLibrary;
-using ssBAL;
 using Microsoft.Office.Interop.Word;
 using System.Net.Mail;
 using System.Net.Mime;

@@ -1,8 +1,5 @@
-using Connect_DotNet.MSoffice;
-using Connect_DotNet.Utilities;
 using Microsoft.Office.Interop.Word;
 using garvaNor;
-using ssReKYC;
 using System;
 using System.Collections.Specialized;
 using System.Data;
@@ -13,13 +10,10 @@ using System.Web;
 using System.Web.Http;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using static Connect_DotNet.ReKYC.addBank;
 using static System.Net.Mime.MediaTypeNames;
-using static Connect_DotNet.Utilities.FileUploadUtility;
 using static Org.BouncyCastle.Crypto.Engines.SM2Engine;
 using DocumentFormat.OpenXml.Vml.Office;
 using System.Drawing.Printing;
-using ssUtils;
 
 namespace Connect_DotNet.ReKYC
 {
@@ -27,49 +21,6 @@ namespace Connect_DotNet.ReKYC
     {
         #region Word Application
 
-        private void replaceMastTableVariables(Microsoft.Office.Interop.Word.Document newDocument)
-        {
-            // Get Client Name (name in terminal == ssApp.oApp.SessionVars.UserFullName)
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##Name##", ssApp.oApp.SessionVars.UserFullName);
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##UCC##", ssApp.oApp.SessionVars.UserName);
-
-            System.Data.DataTable mastData = getMastData();
-            string strUID = Convert.ToString(mastData.Rows[0]["UID"]);
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##UID##", strUID);
-            string strUIDLast4 = strUID.Length <= 4 ? strUID : strUID.Substring(strUID.Length - 4);
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##lastFourUID##", strUIDLast4);
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##DESCR##", Convert.ToString(mastData.Rows[0]["DESCR"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##NSE_ALIAS##", Convert.ToString(mastData.Rows[0]["NSE_ALIAS"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##ADD1##", Convert.ToString(mastData.Rows[0]["ADD1"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##ADD2##", Convert.ToString(mastData.Rows[0]["ADD2"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##ADD3##", Convert.ToString(mastData.Rows[0]["ADD3"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##CITY##", Convert.ToString(mastData.Rows[0]["CITY"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##PIN##", Convert.ToString(mastData.Rows[0]["PIN"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##STATE##", Convert.ToString(mastData.Rows[0]["STATE"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##COUNTRY##", Convert.ToString(mastData.Rows[0]["COUNTRY"]));
-
-            var dob = "NA";
-            if (!string.IsNullOrEmpty(Convert.ToString(mastData.Rows[0]["BIRTH_DATE"])))
-            {
-                dob = Convert.ToDateTime(mastData.Rows[0]["BIRTH_DATE"]).ToString("dd-MM-yyyy");
-            }
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##BIRTH_DATE##", dob);
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##PAN_NO##", Convert.ToString(mastData.Rows[0]["PAN_NO"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##AnnIncome##", Convert.ToString(mastData.Rows[0]["AnnIncome"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##GENDER##", Convert.ToString(mastData.Rows[0]["GENDER"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##email##", Convert.ToString(mastData.Rows[0]["email"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##emailStat##", Convert.ToString(mastData.Rows[0]["emailStat"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##cc1##", Convert.ToString(mastData.Rows[0]["cc1"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##cc1Stat##", Convert.ToString(mastData.Rows[0]["cc1Stat"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##cc2##", Convert.ToString(mastData.Rows[0]["cc2"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##cc2Stat##", Convert.ToString(mastData.Rows[0]["cc2Stat"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##mobileno##", Convert.ToString(mastData.Rows[0]["mobileno"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##mobStat##", Convert.ToString(mastData.Rows[0]["mobStat"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##mobileno1##", Convert.ToString(mastData.Rows[0]["mobileno1"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##mob1Stat##", Convert.ToString(mastData.Rows[0]["mob1Stat"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##mobileno2##", Convert.ToString(mastData.Rows[0]["mobileno2"]));
-            Connect_DotNet.MSoffice.WordAppServices.FindAndReplace(newDocument, "##mob2Stat##", Convert.ToString(mastData.Rows[0]["mob2Stat"]));
-        }
         private byte[] getBytesFromEncodingDefault(string encodingDefaultFileContent)
         {
             return string.IsNullOrEmpty(encodingDefaultFileContent.Trim()) ? null : System.Text.Encoding.Default.GetBytes(encodingDefaultFileContent);
@@ -234,14 +185,14 @@ namespace Connect_DotNet.ReKYC
                 ssDT.ssReplace("documentType", cmbDerivativesIncomeProof.SelectedItem.Value);
 
                 NameValueCollection derivativesIncomeProofFileInfoFile1 = getHttpPostedFileInfo("derivativesIncomeProofFile");
-                ssDT.ssReplace("documentFileContent", setEmptyDefaultValue(derivativesIncomeProofFileInfoFile1["fileContentEncodingDefault"], string.Empty));
-                ssDT.ssReplace("documentFileName", setEmptyDefaultValue(derivativesIncomeProofFileInfoFile1["fileName"], string.Empty));
+                ssDT.ssReplace("documentFileContent", CommonFunctions.setEmptyDefaultValue(derivativesIncomeProofFileInfoFile1["fileContentEncodingDefault"], string.Empty));
+                ssDT.ssReplace("documentFileName", CommonFunctions.setEmptyDefaultValue(derivativesIncomeProofFileInfoFile1["fileName"], string.Empty));
 
                 NameValueCollection derivativesIncomeProofFileInfoFile2 = getHttpPostedFileInfo("derivativesIncomeProofFile2");
                 if (derivativesIncomeProofFileInfoFile2.Count > 0)
                 {
-                    ssDT.ssReplace("documentFile2Content", setEmptyDefaultValue(derivativesIncomeProofFileInfoFile2["fileContentEncodingDefault"], string.Empty));
-                    ssDT.ssReplace("documentFile2Name", setEmptyDefaultValue(derivativesIncomeProofFileInfoFile2["fileName"], string.Empty));
+                    ssDT.ssReplace("documentFile2Content", CommonFunctions.setEmptyDefaultValue(derivativesIncomeProofFileInfoFile2["fileContentEncodingDefault"], string.Empty));
+                    ssDT.ssReplace("documentFile2Name", CommonFunctions.setEmptyDefaultValue(derivativesIncomeProofFileInfoFile2["fileName"], string.Empty));
                 }
             }
             ssDT.ssUpdate();

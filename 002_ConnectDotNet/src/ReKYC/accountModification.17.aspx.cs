@@ -397,23 +397,6 @@ namespace Connect_DotNet.ReKYC
             return replacedHtml;
         }
 
-        /// <summary>
-        /// Returns defaultValue for null, empty or whitespace-only input, and otherwise returns the
-        /// input untrimmed. For example, "  " gives "NA", while " Pune " stays " Pune ". The outer
-        /// null check has to run before Trim, which cannot be called on null.
-        /// </summary>
-        private string setEmptyDefaultValue(string cValue, string defaultValue = "NA")
-        {
-            if (!string.IsNullOrEmpty(cValue))
-            {
-                if (!string.IsNullOrEmpty(cValue.Trim()))
-                    return cValue;
-                else
-                    return defaultValue;
-            }
-            else
-                return defaultValue;
-        }
 
         /// <summary>
         /// Doubles every single quote so the value can sit inside a '...' SQL literal; for example,
@@ -623,14 +606,14 @@ namespace Connect_DotNet.ReKYC
                 // Guardian fields fall back to "NA" when blank, because a nominee who is not a
                 // minor has no guardian data. The nominee's own fields above are inserted as
                 // stored, even when blank.
-                nomineeTemplate = nomineeTemplate.Replace("##GdPrefix##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdPrefix"]), "NA")));
-                nomineeTemplate = nomineeTemplate.Replace("##GdDescr##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdDescr"]), "NA")));
-                nomineeTemplate = nomineeTemplate.Replace("##GdRelation##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdRelation"]), "NA")));
-                nomineeTemplate = nomineeTemplate.Replace("##GdAdd1##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdAdd1"]), "NA")));
-                nomineeTemplate = nomineeTemplate.Replace("##GdAdd2##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdAdd2"]), "NA")));
-                nomineeTemplate = nomineeTemplate.Replace("##GdAdd3##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdAdd3"]), "NA")));
-                nomineeTemplate = nomineeTemplate.Replace("##GdCity##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdCity"]), "NA")));
-                nomineeTemplate = nomineeTemplate.Replace("##GdPincode##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdPincode"]), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdPrefix##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdPrefix"]), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdDescr##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdDescr"]), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdRelation##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdRelation"]), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdAdd1##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdAdd1"]), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdAdd2##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdAdd2"]), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdAdd3##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdAdd3"]), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdCity##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdCity"]), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdPincode##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdPincode"]), "NA")));
 
                 // Guardian state, country and ID type use the same code-to-text dropdown lookup as
                 // the nominee's, with "NA" when the code is blank.
@@ -651,9 +634,9 @@ namespace Connect_DotNet.ReKYC
                 nomineeTemplate = nomineeTemplate.Replace("##GdCountry##", encodeHtml(gdcountry));
 
                 // These calls rely on the optional parameter, whose default value is also "NA".
-                nomineeTemplate = nomineeTemplate.Replace("##GdMobile##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdMobile"]))));
-                nomineeTemplate = nomineeTemplate.Replace("##GdPhone##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdPhone"]))));
-                nomineeTemplate = nomineeTemplate.Replace("##GdEmail##", encodeHtml(setEmptyDefaultValue(Convert.ToString(dr["GdEmail"]))));
+                nomineeTemplate = nomineeTemplate.Replace("##GdMobile##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdMobile"]))));
+                nomineeTemplate = nomineeTemplate.Replace("##GdPhone##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdPhone"]))));
+                nomineeTemplate = nomineeTemplate.Replace("##GdEmail##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(dr["GdEmail"]))));
 
                 string gdidType = "NA";
                 if (!string.IsNullOrEmpty(Convert.ToString(dr["GdIdType"]).Trim()))
@@ -670,7 +653,7 @@ namespace Connect_DotNet.ReKYC
                 {
                     gdIdNumber = Regex.Replace(gdIdNumber, @"^.+(....$)", "xxxxxxxx$1");
                 }
-                nomineeTemplate = nomineeTemplate.Replace("##GdIdNumber##", encodeHtml(setEmptyDefaultValue(Convert.ToString(gdIdNumber), "NA")));
+                nomineeTemplate = nomineeTemplate.Replace("##GdIdNumber##", encodeHtml(CommonFunctions.setEmptyDefaultValue(Convert.ToString(gdIdNumber), "NA")));
 
                 // The guardian ID file is embedded the same way as the nominee's own ID file.
                 string gdIdFileContentBase64 = string.IsNullOrEmpty(Convert.ToString(dr["GdIdFileContent"]).Trim()) ? string.Empty : Convert.ToBase64String(Encoding.Default.GetBytes(Convert.ToString(dr["GdIdFileContent"])));

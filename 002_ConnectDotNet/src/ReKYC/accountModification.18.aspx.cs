@@ -34,7 +34,6 @@ namespace Connect_DotNet.ReKYC
     public partial class accountModification : commonPageClass
     {
         public int nomCount = 0;
-        private string coordinatesPath = "";
 
         /// <summary>
         /// Binds every bank master row for the typed branch code first, so a list is shown even

@@ -4,11 +4,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using DevExpress.Web;
 using System.Data;
-using DevExpress.XtraPrinting;
 using System.Drawing.Imaging;
-using System.Web.Services;
 using System.Net.Mail;
-using SmartKYC.Classes;
 
 namespace Connect_DotNet.ReKYC
 {

@@ -16,18 +16,11 @@ using System.Web.UI.WebControls;
 using DevExpress.Web;
 using System.Data;
 using System.Data.SqlClient;
-using DevExpress.XtraPrinting;
 using garvaNor;
 using System.Net.Http;
 using Newtonsoft.Json;
-using QuickChart.io;
-using Connect_DotNet.CustomAPI.Controllers.MobileBanking;
-using Connect_DotNet.CustomAPI.Controllers;
-using Connect_DotNet.commonClasses;
-using LorrarioApp.Controllers;
 using static Connect_DotNet.eKYC.eKYCfunctions;
 using System.Security;
-using Connect_DotNet.CustomAPI.Controllers.eKYC;
 
 namespace Connect_DotNet.ReKYC
 {
@@ -58,14 +51,8 @@ namespace Connect_DotNet.ReKYC
         /// these takes the earliest branch.
         /// </summary>
         public const string typeOptoutNomination = "Opt out of Nomination";
-        public const string typeRemoveNominee = "Remove Nominee";
-        public const string typeUpdateNominee = "Update Nominee";
-        public const string typeAddNominee = "Add Nominee";
 
-        public const string typeAddBank = "Add Bank";
-        public const string typeSetPrimaryBank = "Set Primary Bank";
         public const string typeSetSecondaryBank = "Set Secondary Bank";
-        public const string typeRemoveBank = "Remove Bank";
 
         public const string typeAddAuthorizedRepresentative = "Add Authorized Representative";
 
@@ -87,13 +74,6 @@ namespace Connect_DotNet.ReKYC
         #endregion
 
         #region Status
-        /// <summary>
-        /// Matched against the modStatus column of the rows in the session tables "dtBanks" and
-        /// "dtDP". statusRemove is checked only for banks.
-        /// </summary>
-        public const string statusAdd = "Add";
-        public const string statusRemove = "Remove";
-        public const string statusSetPrimary = "Set Primary";
         public const string statusSetSecondary = "Set Secondary";
         /// <summary>
         /// CSS display value used by showErrorMsg to reveal the error panel.
@@ -111,16 +91,6 @@ namespace Connect_DotNet.ReKYC
         public const string Deactivate = "Deactivate";
         #endregion
 
-        /// <summary>
-        /// Holds the selected modification type. populateData clears it after every call, so a
-        /// later postback adds nothing unless a new type is set.
-        /// </summary>
-        protected System.Web.UI.HtmlControls.HtmlInputHidden hdnModType;
-        /// <summary>
-        /// For Remove Nominee, this must contain at least one '#'. For Update Nominee, its whole
-        /// value is stored.
-        /// </summary>
-        protected System.Web.UI.HtmlControls.HtmlInputHidden hdnModTypeValue;
 
         protected System.Web.UI.HtmlControls.HtmlGenericControl divMain;
         protected System.Web.UI.HtmlControls.HtmlGenericControl divInstructionContent;
@@ -129,10 +99,9 @@ namespace Connect_DotNet.ReKYC
         protected System.Web.UI.HtmlControls.HtmlInputText txtAddress2;
         protected System.Web.UI.HtmlControls.HtmlInputText txtAddress3;
         protected System.Web.UI.HtmlControls.HtmlInputText txtAddressCity;
-        protected System.Web.UI.HtmlControls.HtmlInputGenericControl txtAddressPincode;
-        protected System.Web.UI.WebControls.DropDownList cmbAddressState;
+        protected System.Web.UI.HtmlControls.HtmlInputText txtAddressPincode;
 
-        protected System.Web.UI.HtmlControls.HtmlInputGenericControl dtDateofBirth;
+        protected System.Web.UI.HtmlControls.HtmlInputText dtDateofBirth;
         protected System.Web.UI.WebControls.DropDownList cmbIncomeRange;
         protected System.Web.UI.HtmlControls.HtmlInputText authorizedRepresentativeName;
         protected System.Web.UI.WebControls.RadioButtonList rblDDPIAdditionRevocation;
@@ -143,13 +112,7 @@ namespace Connect_DotNet.ReKYC
         protected System.Web.UI.HtmlControls.HtmlGenericControl divErrorMsg;
         protected System.Web.UI.HtmlControls.HtmlGenericControl spanError;
 
-        /// <summary>
-        /// Stored as the ModificationValue of an Add Nominee request, while the grid text uses
-        /// txtNomName.
-        /// </summary>
-        protected System.Web.UI.HtmlControls.HtmlInputHidden hdnAddNomineeValue;
 
-        protected System.Web.UI.HtmlControls.HtmlInputText txtNomName;
 
         /// <summary>
         /// Returns trimmed CODE and DESCR pairs from KRAMASTER. The database name is joined into

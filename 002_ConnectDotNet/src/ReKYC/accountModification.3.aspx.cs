@@ -13,14 +13,12 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Connect_DotNet.eKYC;
-using com.sharepro;
 using garvaNor;
 using System.IO;
 using System.Data;
 using PdfSharp.Pdf.IO;
 using System.Collections.Specialized;
 using Newtonsoft.Json;
-using Connect_DotNet.Esign;
 using System.Web.UI.HtmlControls;
 
 namespace Connect_DotNet.ReKYC
@@ -32,38 +30,7 @@ namespace Connect_DotNet.ReKYC
         /// this modification flow.
         /// </summary>
         public const string reqTypeREKYCMOD = "REKYCMOD";
-        /// <summary>
-        /// The modType values below are matched against the change rows in
-        /// saveRequestsAndGeneratePDF. Mobile, email, address, DOB, income, opt-out and authorised
-        /// representative need an exact match. Nominee, DDPI and Segment rows only need the text to
-        /// contain the value, so a longer label such as "Add Nominee 2" still matches.
-        /// </summary>
-        public const string typeUpdateMobile = "Update Mobile";
-        public const string typeUpdateEmail = "Update Email";
-        public const string typeUpdateAddress = "Update Address";
-        public const string typeUpdateDOB = "Update DOB";
-        public const string typeUpdateIncomeRange = "Update Income Range";
-        /// <summary>
-        /// Opt-out is matched exactly and is tested before the Remove, Add and Update nominee
-        /// checks.
-        /// </summary>
-        public const string typeOptoutNomination = "Opt out of Nomination";
-        public const string typeRemoveNominee = "Remove Nominee";
-        public const string typeUpdateNominee = "Update Nominee";
-        public const string typeAddNominee = "Add Nominee";
-        public const string typeAddAuthorizedRepresentative = "Add Authorized Representative";
-        /// <summary>
-        /// Tested after the " DP" check, which needs a space before "DP". "DDPI" does not contain "
-        /// DP", so the earlier check cannot take a DDPI row.
-        /// </summary>
-        public const string typeDDPI = "DDPI";
-        public const string Segment = "Segment";
 
-        /// <summary>
-        /// Compared with a nominee row's modStatus to choose operation "A" with a blank nominee
-        /// number instead of "M" with the existing number.
-        /// </summary>
-        public const string statusAdd = "Add";
 
         /// <summary>
         /// Receives "heading####message" text when merging the uploaded files into the PDF fails.
@@ -77,40 +44,28 @@ namespace Connect_DotNet.ReKYC
         protected System.Web.UI.HtmlControls.HtmlInputHidden hdnDigiLockerOpenTab;
         protected System.Web.UI.WebControls.DropDownList cmbAddressProof;
         protected System.Web.UI.HtmlControls.HtmlInputFile AddressProofFile;
-        protected System.Web.UI.HtmlControls.HtmlInputText txtAddress1;
-        protected System.Web.UI.HtmlControls.HtmlInputText txtAddress2;
-        protected System.Web.UI.HtmlControls.HtmlInputText txtAddress3;
-        protected System.Web.UI.HtmlControls.HtmlInputText txtAddressCity;
-        protected System.Web.UI.HtmlControls.HtmlInputGenericControl txtAddressPincode;
-        protected System.Web.UI.WebControls.DropDownList cmbAddressState;
-        protected System.Web.UI.WebControls.DropDownList cmbAddressCountry;
         protected System.Web.UI.WebControls.DropDownList cmbCorrAddressProof;
         protected System.Web.UI.HtmlControls.HtmlInputFile corrAddressProofFile;
         protected System.Web.UI.HtmlControls.HtmlInputText txtCorrAddress1;
         protected System.Web.UI.HtmlControls.HtmlInputText txtCorrAddress2;
         protected System.Web.UI.HtmlControls.HtmlInputText txtCorrAddress3;
         protected System.Web.UI.HtmlControls.HtmlInputText txtCorrAddressCity;
-        protected System.Web.UI.HtmlControls.HtmlInputGenericControl txtCorrAddressPincode;
-        protected System.Web.UI.WebControls.DropDownList cmbCorrAddressState;
-        protected System.Web.UI.WebControls.DropDownList cmbCorrAddressCountry;
+        protected System.Web.UI.HtmlControls.HtmlInputText txtCorrAddressPincode;
         protected System.Web.UI.HtmlControls.HtmlInputCheckBox chkCorrAddrSameAsPerm;
         protected System.Web.UI.WebControls.DropDownList cmbDateofBirthProof;
-        protected System.Web.UI.HtmlControls.HtmlInputGenericControl dtDateofBirth;
         protected System.Web.UI.WebControls.DropDownList cmbIncomeProof;
-        protected System.Web.UI.WebControls.DropDownList cmbIncomeRange;
-        protected HtmlInputText authorizedRepresentativeName;
         protected HtmlInputText authorizedRepresentativeKYCNo;
         protected HtmlInputText authorizedRepresentativeRelation;
         protected HtmlInputText authorizedRepresentativeFatherSpouseName;
         protected HtmlInputText authorizedRepresentativeMotherName;
-        protected HtmlInputGenericControl authorizedRepresentativeDOB;
+        protected HtmlInputText authorizedRepresentativeDOB;
         protected DropDownList cmbAuthorizedRepresentativeGender;
         protected HtmlInputText authorizedRepresentativeNationality;
         protected HtmlTextArea authorizedRepresentativeAddress;
-        protected HtmlInputGenericControl authorizedRepresentativeMobile;
+        protected HtmlInputText authorizedRepresentativeMobile;
         protected HtmlInputText authorizedRepresentativeEmail;
         protected HtmlInputText authorizedRepresentativePanCard;
-        protected HtmlInputGenericControl authorizedRepresentativeAadhaar;
+        protected HtmlInputText authorizedRepresentativeAadhaar;
         /// <summary>
         /// Latitude, longitude and timestamp are copied unchanged from these hidden inputs onto the
         /// request header row.
@@ -337,8 +292,8 @@ namespace Connect_DotNet.ReKYC
                             NameValueCollection afileInfo = getHttpPostedFileInfo("AddressProofFile");
                             // The name and content come from getHttpPostedFileInfo, with
                             // string.Empty passed as the default for each key.
-                            AddPrfFileContent = setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty);
-                            AddPrfFileName = setEmptyDefaultValue(afileInfo["fileName"], string.Empty);
+                            AddPrfFileContent = CommonFunctions.setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty);
+                            AddPrfFileName = CommonFunctions.setEmptyDefaultValue(afileInfo["fileName"], string.Empty);
                         }
                         dtReKYCModAdd.ssReplace("AddPrfFileContent", AddPrfFileContent);
                         dtReKYCModAdd.ssReplace("AddPrfFileName", AddPrfFileName);
@@ -358,8 +313,8 @@ namespace Connect_DotNet.ReKYC
                         {
                             dtReKYCModAdd.ssReplace("COR_AddPrf", cmbCorrAddressProof.SelectedItem.Value);
                             NameValueCollection cfileInfo = getHttpPostedFileInfo("corrAddressProofFile");
-                            dtReKYCModAdd.ssReplace("COR_AddPrfFileContent", setEmptyDefaultValue(cfileInfo["fileContentEncodingDefault"], string.Empty));
-                            dtReKYCModAdd.ssReplace("COR_AddPrfFileName", setEmptyDefaultValue(cfileInfo["fileName"], string.Empty));
+                            dtReKYCModAdd.ssReplace("COR_AddPrfFileContent", CommonFunctions.setEmptyDefaultValue(cfileInfo["fileContentEncodingDefault"], string.Empty));
+                            dtReKYCModAdd.ssReplace("COR_AddPrfFileName", CommonFunctions.setEmptyDefaultValue(cfileInfo["fileName"], string.Empty));
                             dtReKYCModAdd.ssReplace("COR_ADD1", txtCorrAddress1.Value);
                             dtReKYCModAdd.ssReplace("COR_ADD2", txtCorrAddress2.Value);
                             dtReKYCModAdd.ssReplace("COR_ADD3", txtCorrAddress3.Value);
@@ -408,8 +363,8 @@ namespace Connect_DotNet.ReKYC
                         else
                         {
                             NameValueCollection afileInfo = getHttpPostedFileInfo("DOBProofFile");
-                            DOBPrfFileContent = setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty);
-                            DOBPrfFileName = setEmptyDefaultValue(afileInfo["fileName"], string.Empty);
+                            DOBPrfFileContent = CommonFunctions.setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty);
+                            DOBPrfFileName = CommonFunctions.setEmptyDefaultValue(afileInfo["fileName"], string.Empty);
                         }
                         dtReKYCModDob.ssReplace("DOBPrfFileContent", DOBPrfFileContent);
                         dtReKYCModDob.ssReplace("DOBPrfFileName", DOBPrfFileName);
@@ -434,16 +389,16 @@ namespace Connect_DotNet.ReKYC
                         // The first income proof is always written, using string.Empty as the
                         // default when nothing was posted.
                         NameValueCollection afileInfo = getHttpPostedFileInfo("IncomeProofFile");
-                        dtReKYCModInc.ssReplace("IncomePrfFileContent", setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty));
-                        dtReKYCModInc.ssReplace("IncomePrfFileName", setEmptyDefaultValue(afileInfo["fileName"], string.Empty));
+                        dtReKYCModInc.ssReplace("IncomePrfFileContent", CommonFunctions.setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty));
+                        dtReKYCModInc.ssReplace("IncomePrfFileName", CommonFunctions.setEmptyDefaultValue(afileInfo["fileName"], string.Empty));
 
                         NameValueCollection afileInfo2 = getHttpPostedFileInfo("IncomeProofFile2");
                         // The second income proof is written only when getHttpPostedFileInfo
                         // returns entries. With none, its columns stay as the blank row had them.
                         if (afileInfo2.Count > 0)
                         {
-                            dtReKYCModInc.ssReplace("IncomePrfFile2Content", setEmptyDefaultValue(afileInfo2["fileContentEncodingDefault"], string.Empty));
-                            dtReKYCModInc.ssReplace("IncomePrfFile2Name", setEmptyDefaultValue(afileInfo2["fileName"], string.Empty));
+                            dtReKYCModInc.ssReplace("IncomePrfFile2Content", CommonFunctions.setEmptyDefaultValue(afileInfo2["fileContentEncodingDefault"], string.Empty));
+                            dtReKYCModInc.ssReplace("IncomePrfFile2Name", CommonFunctions.setEmptyDefaultValue(afileInfo2["fileName"], string.Empty));
                         }
 
                         dtReKYCModInc.ssReplace("IncomeRange", cmbIncomeRange.SelectedItem.Value);
@@ -624,20 +579,20 @@ namespace Connect_DotNet.ReKYC
                         dtReKYCModAuthRep.ssReplace("Email", authorizedRepresentativeEmail.Value);
 
                         NameValueCollection photoFileInfo = getHttpPostedFileInfo("authorizedRepresentativePassportSizePhotoFile");
-                        dtReKYCModAuthRep.ssReplace("PhotoFileContent", setEmptyDefaultValue(photoFileInfo["fileContentEncodingDefault"], string.Empty));
-                        dtReKYCModAuthRep.ssReplace("PhotoFileName", setEmptyDefaultValue(photoFileInfo["fileName"], string.Empty));
+                        dtReKYCModAuthRep.ssReplace("PhotoFileContent", CommonFunctions.setEmptyDefaultValue(photoFileInfo["fileContentEncodingDefault"], string.Empty));
+                        dtReKYCModAuthRep.ssReplace("PhotoFileName", CommonFunctions.setEmptyDefaultValue(photoFileInfo["fileName"], string.Empty));
 
                         NameValueCollection signatureFileInfo = getHttpPostedFileInfo("authorizedRepresentativeSignatureImageFile");
-                        dtReKYCModAuthRep.ssReplace("SignatureFileContent", setEmptyDefaultValue(signatureFileInfo["fileContentEncodingDefault"], string.Empty));
-                        dtReKYCModAuthRep.ssReplace("SignatureFileName", setEmptyDefaultValue(signatureFileInfo["fileName"], string.Empty));
+                        dtReKYCModAuthRep.ssReplace("SignatureFileContent", CommonFunctions.setEmptyDefaultValue(signatureFileInfo["fileContentEncodingDefault"], string.Empty));
+                        dtReKYCModAuthRep.ssReplace("SignatureFileName", CommonFunctions.setEmptyDefaultValue(signatureFileInfo["fileName"], string.Empty));
 
                         NameValueCollection panFileInfo = getHttpPostedFileInfo("authorizedRepresentativePANFile");
-                        dtReKYCModAuthRep.ssReplace("PANFileContent", setEmptyDefaultValue(panFileInfo["fileContentEncodingDefault"], string.Empty));
-                        dtReKYCModAuthRep.ssReplace("PANFileName", setEmptyDefaultValue(panFileInfo["fileName"], string.Empty));
+                        dtReKYCModAuthRep.ssReplace("PANFileContent", CommonFunctions.setEmptyDefaultValue(panFileInfo["fileContentEncodingDefault"], string.Empty));
+                        dtReKYCModAuthRep.ssReplace("PANFileName", CommonFunctions.setEmptyDefaultValue(panFileInfo["fileName"], string.Empty));
 
                         NameValueCollection aadhaarFileInfo = getHttpPostedFileInfo("authorizedRepresentativeAadhaarFile");
-                        dtReKYCModAuthRep.ssReplace("AadhaarFileContent", setEmptyDefaultValue(aadhaarFileInfo["fileContentEncodingDefault"], string.Empty));
-                        dtReKYCModAuthRep.ssReplace("AadhaarFileName", setEmptyDefaultValue(aadhaarFileInfo["fileName"], string.Empty));
+                        dtReKYCModAuthRep.ssReplace("AadhaarFileContent", CommonFunctions.setEmptyDefaultValue(aadhaarFileInfo["fileContentEncodingDefault"], string.Empty));
+                        dtReKYCModAuthRep.ssReplace("AadhaarFileName", CommonFunctions.setEmptyDefaultValue(aadhaarFileInfo["fileName"], string.Empty));
 
                         dtReKYCModAuthRep.ssUpdate();
                     }

@@ -13,17 +13,13 @@ using System.Net.Http.Headers;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Connect_DotNet.MSoffice;
 using TalmeDex;
 using Word = Microsoft.Office.Interop.Word;
-using Resources;
-using Connect_DotNet.Common;
 using System.Linq;
 using System.IO.Compression;
 using System.Web.UI.HtmlControls;
 using garvaNor;
 using Newtonsoft.Json;
-using Options;
 using System.Runtime.Remoting.Messaging;
 
 namespace Connect_DotNet.ReKYC
@@ -144,99 +140,6 @@ namespace Connect_DotNet.ReKYC
 
         }
 
-        /// <summary>
-        /// Fills a given Document directly through WordAppServices.FindAndReplace, so no macro has
-        /// to exist in the template; the classification and helper calls mirror the application
-        /// version.
-        /// </summary>
-        private void replaceAccountModificationVariables(Microsoft.Office.Interop.Word.Document newDocument, string requestId, DataTable dtAccountModification)
-        {
-            bool modMobile = false;
-            bool modEmail = false;
-            bool modAddress = false;
-            bool modDOB = false;
-            bool modIncomeRange = false;
-            bool modBank = false;
-            bool modAuthorizedRepresentative = false;
-            bool modOptoutNomination = false;
-            bool modNominee = false;
-            bool modDP = false;
-            bool modSegment = false;
-            bool modDDPI = false;
-            bool isDDPIAddition = false;
-
-            string modValue = string.Empty;
-
-            foreach (DataRow dr in dtAccountModification.Rows)
-            {
-                // Same classification chain as the application version, so any change to the
-                // matching rules has to be made in both versions for their ticks to agree.
-                modValue = Convert.ToString(dr["ModificationValue"]);
-                if (Convert.ToString(dr["modType"]) == typeUpdateMobile)
-                    modMobile = true;
-                else if (Convert.ToString(dr["modType"]) == typeUpdateEmail)
-                    modEmail = true;
-                else if (Convert.ToString(dr["modType"]) == typeUpdateAddress)
-                    modAddress = true;
-                else if (Convert.ToString(dr["modType"]) == typeUpdateDOB)
-                    modDOB = true;
-                else if (Convert.ToString(dr["modType"]) == typeUpdateIncomeRange)
-                    modIncomeRange = true;
-                else if (Convert.ToString(dr["modType"]).Contains("Bank"))
-                    modBank = true;
-                else if (Convert.ToString(dr["modType"]) == typeOptoutNomination)
-                    modOptoutNomination = true;
-                else if (Convert.ToString(dr["modType"]).Contains("Nominee") && Convert.ToString(dr["modType"]) != typeOptoutNomination)
-                    modNominee = true;
-                else if (Convert.ToString(dr["modType"]) == typeAddAuthorizedRepresentative)
-                    modAuthorizedRepresentative = true;
-                else if (Convert.ToString(dr["modType"]).Contains(" DP"))
-                    modDP = true;
-                else if (Convert.ToString(dr["modType"]).Contains(typeDDPI))
-                {
-                    modDDPI = true;
-                    isDDPIAddition = (modValue == Addition);
-                }
-                else if (Convert.ToString(dr["modType"]).Contains(Segment))
-                    modSegment = true;
-            }
-            replaceRequestSubmittedTick(newDocument, modMobile, "##Mchk##");
-            replaceRequestSubmittedTick(newDocument, modEmail, "##Emchk##");
-            replaceRequestSubmittedTick(newDocument, modAddress, "##Adchk##");
-            replaceRequestSubmittedTick(newDocument, modDOB, "##DOBchk##");
-            replaceRequestSubmittedTick(newDocument, modBank, "##Bnkchk##");
-            replaceRequestSubmittedTick(newDocument, modIncomeRange, "##Incchk##");
-            replaceRequestSubmittedTick(newDocument, modNominee || modOptoutNomination, "##Nomchk##");
-            replaceRequestSubmittedTick(newDocument, modSegment, "##Segchk##");
-            replaceRequestSubmittedTick(newDocument, modAuthorizedRepresentative, "##ARchk##");
-            replaceRequestSubmittedTick(newDocument, modDP, "##DPchk##");
-            replaceRequestSubmittedTick(newDocument, modDDPI, "##DDchk##");
-            // Substitutions here act only on the passed document, not on whatever the Word
-            // application has open.
-            MSoffice.WordAppServices.FindAndReplace(newDocument, "##requestId##", requestId);
-            string nowDate = Convert.ToDateTime(ssFunctions.GetServerDateTime(true)).ToString("dd/MM/yyyy");
-
-            MSoffice.WordAppServices.FindAndReplace(newDocument, "##Date##", nowDate);
-            // Here an unchanged mobile or email becomes an empty string rather than NA, and
-            // latitude, longitude and timestamp are not filled.
-            MSoffice.WordAppServices.FindAndReplace(newDocument, "##NewMobile##", ((modMobile) ? Convert.ToString(Session["newMobile"]) : ""));
-            MSoffice.WordAppServices.FindAndReplace(newDocument, "##newEmail##", ((modEmail) ? Convert.ToString(Session["newEmail"]) : ""));
-            replaceUpdateAddressVariables(newDocument, requestId, modAddress);
-            replaceUpdateDOBVariables(newDocument, requestId, modDOB);
-            replaceIncomeRangeVariables(newDocument, requestId, modIncomeRange);
-            replaceBankVariables(newDocument, modBank);
-            // Nominee runs before opt-out here, and without the opt-out flag, which is the reverse
-            // order of the application version.
-            replaceNomineeVariables(newDocument, nowDate, modNominee);
-            replaceOptoutNominationVariables(newDocument, nowDate, modOptoutNomination);
-            replaceAddAuthorizedRepresentativeVariables(newDocument, requestId, modAuthorizedRepresentative);
-            replaceDPVariables(newDocument, modDP);
-            replaceDDPIVariables(newDocument, requestId, modDDPI, isDDPIAddition);
-            replaceSegmentVariables(newDocument, modSegment, dtAccountModification);
-            // Same DDPI split as the application version; for example a mobile row plus a DDPI row
-            // valued Addition gives modMobile true and true, false for the last two arguments.
-            updateCoordinatesFile(requestId, modMobile, modEmail, modAddress, modDOB, modIncomeRange, modBank, modAuthorizedRepresentative, modOptoutNomination, modNominee, modDP, modSegment, (modDDPI && isDDPIAddition), (modDDPI && !isDDPIAddition));
-        }
 
     }
 }

@@ -13,14 +13,9 @@ using System.Data;
 using System.Linq;
 using System.Web.UI.WebControls;
 using System.Security.Cryptography;
-using WebChart;
-using System.Web.Services;
 using System.Net.NetworkInformation;
 
-using ssCrypto;
-using ssTransactionsWeb;
 using Newtonsoft.Json;
-using RaldaDexAPI.Models;
 using System.Web.UI.HtmlControls;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;

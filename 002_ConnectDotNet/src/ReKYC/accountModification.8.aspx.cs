@@ -15,8 +15,6 @@ using garvaNor;
 using System.Data.SqlClient;
 using DocumentFormat.OpenXml.Packaging;
 using System.Net.Mail;
-using ssCaptcha;
-using SharpShooter.Samples;
 using System.Security.Cryptography;
 
 using Microsoft.Office.Interop;

@@ -12,14 +12,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Newtonsoft.Json;
 using System.Data;
-using System.Web.Services;
 using System.Data.OleDb;
 using System.Net.Http;
-using PKCS7PDF;
 using Microsoft.Office.Interop.Word;
 using System.Data.SqlClient;
 using Owin;
-using MultiEsignDLL;
 
 namespace Connect_DotNet.ReKYC
 {

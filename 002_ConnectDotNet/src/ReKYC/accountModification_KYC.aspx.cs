@@ -19,13 +19,11 @@ using garvaNor;
 using DevExpress.Web;
 using System.Web;
 using System.Web.UI.HtmlControls;
-using Connect_DotNet.UploadIVDocument;
 using DocumentFormat.OpenXml.Spreadsheet;
 using DocumentFormat.OpenXml.Wordprocessing;
 using DocumentFormat.OpenXml.Packaging;
 using Newtonsoft.Json;
 using Connect_DotNet.ReKYC;
-using DevExpress.Printing.Core.Native;
 using System.Web.UI;
 using DocumentFormat.OpenXml;
 

@@ -44,7 +44,7 @@ namespace DevExpress.Web
         public object KeyValue { get; set; }
     }
 
-    public class ASPxGridView : WebControl, IPropertiesOwner
+    public partial class ASPxGridView : WebControl, IPropertiesOwner
     {
         readonly GridViewColumnCollection columns = new GridViewColumnCollection();
         readonly ASPxGridViewEditingSettings settingsEditing = new ASPxGridViewEditingSettings();

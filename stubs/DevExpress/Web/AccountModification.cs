@@ -1,0 +1,18 @@
+// Stand-in for DevExpress ASP.NET (DevExpress.Web v14.2): the grid's row event that the ReKYC
+// account modification page handles (ASPxGridView.HtmlRowCreated), and KeyFieldName.
+using System;
+
+namespace DevExpress.Web
+{
+    public class ASPxGridViewTableRowEventArgs : EventArgs
+    {
+    }
+
+    public delegate void ASPxGridViewTableRowEventHandler(object sender, ASPxGridViewTableRowEventArgs e);
+
+    public partial class ASPxGridView
+    {
+        public string KeyFieldName { get; set; }
+        public event ASPxGridViewTableRowEventHandler HtmlRowCreated;
+    }
+}
