@@ -39,3 +39,10 @@ INSERT INTO sh2526.branches (branchid, branchname, status, address1, city, pin) 
 INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('ODINFT_IPRESTRICTION', '127.0.0.1'),
                                                   ('WHATSAPP_CALLBACK_VERIFICATION_TOKEN', 'try-verify-token')
 ON CONFLICT DO NOTHING;
+-- area: AccountModification — a logged-in client web session (Subcd TRYAM01) for the ReKYC pages
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYAMCLIENT00001', 'TRYAM01',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try Client</userfullname>'
+     || '<username>TRYAM01</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
+     || '<subcd>TRYAM01</subcd><user_id>0</user_id>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
