@@ -242,5 +242,65 @@ BEGIN
     ON CONFLICT (cdataid, co, user_id) DO UPDATE SET cdata = EXCLUDED.cdata, mod_dttime = localtimestamp;
 END $$;
 
+-- area: ReKYC
+-- The re-KYC request (one open row per client: status<>2); step names the next page
+-- (ReKYCFunctions.getRedirectPage). Status 0 draft, 1 submitted, 2 closed, 3 rejected (RejectStep).
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_requests (
+    requestid          serial        PRIMARY KEY,
+    date               timestamp     NOT NULL DEFAULT localtimestamp,
+    subcd              varchar(20)   NOT NULL DEFAULT '',
+    ucc                varchar(20)   NOT NULL DEFAULT '',
+    status             integer       NOT NULL DEFAULT 0,
+    reactivationreq    tbit          NOT NULL DEFAULT 0,
+    lasttradeddate     varchar(30)   NOT NULL DEFAULT '',
+    inactiveduration   varchar(30)   NOT NULL DEFAULT '',
+    changes            varchar(300)  NOT NULL DEFAULT '',
+    step               varchar(50)   NOT NULL DEFAULT '',
+    rejectstep         varchar(50)   NOT NULL DEFAULT '',
+    rejectreason       varchar(500)  NOT NULL DEFAULT '',
+    mobile             varchar(20)   NOT NULL DEFAULT '',
+    email              varchar(100)  NOT NULL DEFAULT '',
+    mobilestat         varchar(10)   NOT NULL DEFAULT '',
+    emailstat          varchar(10)   NOT NULL DEFAULT '',
+    fetchdatafrom      varchar(20)   NOT NULL DEFAULT '',
+    dob                timestamp     NULL,
+    aadhaarno          varchar(20)   NOT NULL DEFAULT '',
+    annualincome       numeric(18,2) NOT NULL DEFAULT 0,
+    maritalstatus      varchar(10)   NOT NULL DEFAULT '',
+    tradingexperience  varchar(10)   NOT NULL DEFAULT '',
+    occupation         varchar(50)   NOT NULL DEFAULT '',
+    poltexposed        tbit          NOT NULL DEFAULT 0,
+    ddpi               tbit          NOT NULL DEFAULT 0,
+    ddpidpid           varchar(20)   NOT NULL DEFAULT '',
+    ddpiclientid       varchar(20)   NOT NULL DEFAULT '',
+    latitude           varchar(30)   NOT NULL DEFAULT '',
+    longitude          varchar(30)   NOT NULL DEFAULT '',
+    timestamp          varchar(30)   NOT NULL DEFAULT '',
+    signedpdf          text          NOT NULL DEFAULT '',
+    kra_signedpdf      text          NOT NULL DEFAULT ''
+);
+
+-- Client master, web logins, contacts and companies as the re-KYC login reads them (columns
+-- added where another area made the table first).
+CREATE TABLE IF NOT EXISTS sh2526.dlmast (dlcode varchar(20) NOT NULL PRIMARY KEY);
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS pan_no varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS admin.logininfo (
+    userid   varchar(30)  NOT NULL,
+    type     varchar(10)  NOT NULL DEFAULT 'CLIENT',
+    web_pwd  varchar(100) NOT NULL DEFAULT '',
+    PRIMARY KEY (userid, type)
+);
+CREATE TABLE IF NOT EXISTS sh2526.mailmast (
+    id        varchar(20)  NOT NULL PRIMARY KEY,
+    mobileno  varchar(20)  NOT NULL DEFAULT '',
+    email     varchar(100) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS admin.colist (
+    co     varchar(10)  NOT NULL PRIMARY KEY,
+    descr  varchar(100) NOT NULL DEFAULT ''
+);
+
 -- keep this call last: it describes everything created above
 SELECT admin.ss_refresh_datadict();

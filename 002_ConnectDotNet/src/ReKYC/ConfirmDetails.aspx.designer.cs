@@ -12,9 +12,9 @@ namespace Connect_DotNet.ReKYC
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl hInactiveMsg;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanLastTradeDate;
         protected global::System.Web.UI.HtmlControls.HtmlInputCheckBox optionMobile;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtMobile;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtMobile;
         protected global::System.Web.UI.HtmlControls.HtmlInputCheckBox optionEmail;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtEmail;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtEmail;
         protected global::System.Web.UI.HtmlControls.HtmlInputCheckBox optionDateofBirth;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtDateofBirth;
         protected global::System.Web.UI.HtmlControls.HtmlInputCheckBox optionIncome;

@@ -8,7 +8,6 @@ namespace Connect_DotNet.ReKYC
     using System.Web.UI.WebControls;
     using System.Web.UI.HtmlControls;
     using garvaNor;
-    using DevExpress.Printing.Core;
     using Connect_DotNet.eKYC;
     using System.IO;
     using System.Linq;

@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using garvaNor;
-using ssApp;
+using static Connect_DotNet.ssApp;
 
 namespace Connect_DotNet.ReKYC
 {

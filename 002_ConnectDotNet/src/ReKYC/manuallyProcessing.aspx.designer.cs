@@ -20,12 +20,12 @@ namespace Connect_DotNet.ReKYC
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtAdd2;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtAdd3;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtCity;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtPincode;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtPincode;
         protected global::System.Web.UI.WebControls.DropDownList cmbState;
         protected global::System.Web.UI.WebControls.DropDownList cmbCountry;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divDOB;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl dtDateofBirthOld;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl dtDateofBirth;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText dtDateofBirthOld;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText dtDateofBirth;
         protected global::System.Web.UI.HtmlControls.HtmlButton btnSaveContinue;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divAlertMsg;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanAadhaarUploadNotes;

@@ -4,16 +4,12 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using garvaNor;
-using ssAdmin;
-using ssTradeClient;
-using ssAdminBLL;
 using Connect_DotNet.eKYC;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
-using AjaxControlToolkit;
 
 namespace Connect_DotNet.ReKYC
 {

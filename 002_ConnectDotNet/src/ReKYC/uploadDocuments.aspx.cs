@@ -3,8 +3,6 @@ using System.IO;
 using System.Web;
 using System.Data;
 using garvaNor;
-using ssCrypto;
-using ssTrail;
 using System.Web.UI;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
@@ -14,7 +12,6 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using Connect_DotNet.eKYC;
-using System.ServiceModel.Channels;
 using System.Drawing.Imaging;
 using System.Linq;
 

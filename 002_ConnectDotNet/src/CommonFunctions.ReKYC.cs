@@ -1,0 +1,212 @@
+/*
+ * CommonFunctions members called by the re-KYC flow (ReKYC/, eKYC/ReKYCFunctions.cs,
+ * eKYC/eKYCfunctions.cs). sendInstantEmail, sendInstantSMS, GenerateOTP and getSessionToString
+ * are the private copies of ReKYC/accountModification.18 and .4, made shared.
+ */
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using garvaNor;
+
+namespace Connect_DotNet
+{
+    public partial class CommonFunctions
+    {
+        /// <summary>
+        /// A string of random decimal digits of the given length, from a cryptographic source.
+        /// </summary>
+        public static string GenerateOTP(int nDigits)
+        {
+            string chars = "0123456789";
+            using (RNGCryptoServiceProvider random = new RNGCryptoServiceProvider())
+            {
+                byte[] buffer = new byte[4];
+                return new string(Enumerable.Repeat(chars, nDigits).Select(s =>
+                {
+                    random.GetBytes(buffer);
+                    return s[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)s.Length)];
+                }).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// Sends an HTML mail configured from the SCH_MAIL_ settings and returns SendMail's result.
+        /// </summary>
+        public static bool sendInstantEmail(string cSubject, string cBody, string cTo, string cCc = "")
+        {
+            ssMail scMail = new ssMail();
+
+            scMail.nMailSendingMethod = 0;
+            scMail.cSenderName = ssFunctions.GetKeyData("SCH_MAIL_SenderName").Trim();
+            scMail.cSenderEmail = ssFunctions.GetKeyData("SCH_MAIL_SenderEmail").Trim();
+            scMail.cUserName = ssFunctions.GetKeyData("SCH_MAIL_UserName").Trim();
+            scMail.cPassword = ssFunctions.GetKeyData("SCH_MAIL_Password").Trim();
+            scMail.cMailHost = ssFunctions.GetKeyData("SCH_MAIL_MailHost").Trim();
+            scMail.nMailPort = Convert.ToInt32(ssFunctions.GetKeyData("SCH_MAIL_MailPort").Trim());
+            scMail.EnableSsl = Convert.ToBoolean(ssFunctions.GetKeyData("SCH_MAIL_EnableSsl").Trim());
+            scMail.cSubject = cSubject;
+            scMail.cBodyText = cBody;
+            scMail.IsBodyHtml = true;
+            scMail.cTo = cTo;
+            scMail.cCc = cCc;
+            return scMail.SendMail();
+        }
+
+        /// <summary>
+        /// Sends an SMS through the SCH_SMS_ URL, user and password settings with the DLT content id.
+        /// </summary>
+        public static bool sendInstantSMS(string cMobileNumber, string cContents, string cDltContentId = "")
+        {
+            ssSMS scSMS = new ssSMS();
+
+            scSMS.cSmsUrl = ssFunctions.GetKeyData("SCH_SMS_SmsUrl").Trim();
+            scSMS.cUserID = ssFunctions.GetKeyData("SCH_SMS_UserID").Trim();
+            scSMS.cPassword = ssFunctions.GetKeyData("SCH_SMS_Password").Trim();
+            return scSMS.SendSMS(cContents, cMobileNumber, cDltContentId);
+        }
+
+        /// <summary>
+        /// The session value as a string ("" when it is null).
+        /// </summary>
+        public static string getSessionToString(object oSessionValue, bool destroyIt = false)
+        {
+            return oSessionValue == null ? "" : Convert.ToString(oSessionValue);
+        }
+
+        /// <summary>
+        /// True when the date is blank or the empty date 1900-01-01.
+        /// </summary>
+        public static bool isDateTimeEmpty(string cDateTime)
+        {
+            DateTime dt;
+            return string.IsNullOrWhiteSpace(cDateTime) || !DateTime.TryParse(cDateTime, out dt) || dt.Date <= new DateTime(1900, 1, 1);
+        }
+
+        /// <summary>
+        /// The company codes of COLIST joined by commas, each quoted when lQuoted.
+        /// </summary>
+        public static string getCoListAsCommaSeparated(bool lQuoted)
+        {
+            ssDataTable dt = ssFunctions.getDataTable("COLIST", "", "co");
+            return string.Join(",", dt.Rows.Cast<System.Data.DataRow>().Select(r => lQuoted ? "'" + Convert.ToString(r["co"]).Trim() + "'" : Convert.ToString(r["co"]).Trim()));
+        }
+
+        /// <summary>
+        /// The mobile number with all but its last four digits masked.
+        /// </summary>
+        public static string MaskMobile(string cMobile)
+        {
+            cMobile = (cMobile ?? "").Trim();
+            return cMobile.Length <= 4 ? cMobile : new string('X', cMobile.Length - 4) + cMobile.Substring(cMobile.Length - 4);
+        }
+
+        /// <summary>
+        /// The e-mail address with its name part masked after the first two characters.
+        /// </summary>
+        public static string MaskEmail(string cEmail)
+        {
+            cEmail = (cEmail ?? "").Trim();
+            int at = cEmail.IndexOf('@');
+            if (at <= 2) return cEmail;
+            return cEmail.Substring(0, 2) + new string('*', at - 2) + cEmail.Substring(at);
+        }
+
+        /// <summary>
+        /// Logs the client in to the back office's web login at cBaseUrl (RootUrl of the INI when
+        /// that is set) and gives back the new back-office session id, or "" on failure.
+        /// </summary>
+        public static string getShrdbmsSessionIdByAutoLogin(string cUserId, string cPassword, bool lClient, string cBaseUrl)
+        {
+            try
+            {
+                string cRootUrl = new INIFile("shrdbms_web.ini").Read("Shrdbms", "RootUrl").Trim();
+                if (!string.IsNullOrEmpty(cRootUrl)) cBaseUrl = cRootUrl;
+                using (WebClient client = new WebClient())
+                {
+                    NameValueCollection form = new NameValueCollection();
+                    form["userid"] = cUserId;
+                    form["password"] = cPassword;
+                    form["type"] = lClient ? "CLIENT" : "USER";
+                    return Encoding.UTF8.GetString(client.UploadValues(cBaseUrl.TrimEnd('/') + "/shrdbms/autoLogin", form)).Trim();
+                }
+            }
+            catch (Exception)
+            {
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// The key's value in a section of the web application's INI file.
+        /// </summary>
+        public static string getWebIniValue(string cSection, string cKey)
+        {
+            return new INIFile("shrdbms_web.ini").Read(cSection, cKey);
+        }
+
+        /// <summary>
+        /// The KYC base folder (INI [KYC] BASE_FOLDER).
+        /// </summary>
+        public static string getKYCbaseFolderPath()
+        {
+            return getWebIniValue("KYC", "BASE_FOLDER").Trim();
+        }
+
+        /// <summary>
+        /// Copies a folder with its files and sub-folders, overwriting files that are there.
+        /// </summary>
+        public static void CopyFolder(string cSource, string cDestination)
+        {
+            if (!Directory.Exists(cSource)) return;
+            Directory.CreateDirectory(cDestination);
+            foreach (string file in Directory.GetFiles(cSource))
+                File.Copy(file, Path.Combine(cDestination, Path.GetFileName(file)), true);
+            foreach (string dir in Directory.GetDirectories(cSource))
+                CopyFolder(dir, Path.Combine(cDestination, Path.GetFileName(dir)));
+        }
+
+        /// <summary>
+        /// AES-CBC encryption to Base64. The key is the SHA-256 of cKey when lHashKey, else its own
+        /// bytes (16, 24 or 32); the IV is the key's first 16 bytes.
+        /// </summary>
+        public static string aesEncryptString(string cPlainText, string cKey, bool lHashKey = true)
+        {
+            using (Aes aes = aesFromKey(cKey, lHashKey))
+            using (ICryptoTransform enc = aes.CreateEncryptor())
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(cPlainText);
+                return Convert.ToBase64String(enc.TransformFinalBlock(bytes, 0, bytes.Length));
+            }
+        }
+
+        /// <summary>
+        /// The reverse of aesEncryptString with the same key and flag.
+        /// </summary>
+        public static string aesDecryptString(string cCipherText, string cKey, bool lHashKey = true)
+        {
+            using (Aes aes = aesFromKey(cKey, lHashKey))
+            using (ICryptoTransform dec = aes.CreateDecryptor())
+            {
+                byte[] bytes = Convert.FromBase64String(cCipherText);
+                return Encoding.UTF8.GetString(dec.TransformFinalBlock(bytes, 0, bytes.Length));
+            }
+        }
+
+        private static Aes aesFromKey(string cKey, bool lHashKey)
+        {
+            byte[] key = Encoding.UTF8.GetBytes(cKey);
+            if (lHashKey)
+                using (SHA256 sha = SHA256.Create()) key = sha.ComputeHash(key);
+            Aes aes = Aes.Create();
+            aes.Mode = CipherMode.CBC;
+            aes.Padding = PaddingMode.PKCS7;
+            aes.Key = key;
+            aes.IV = key.Take(16).ToArray();
+            return aes;
+        }
+    }
+}

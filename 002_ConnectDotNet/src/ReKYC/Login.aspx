@@ -1,0 +1,22 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="Login.aspx.cs" Inherits="Connect_DotNet.ReKYC.Login" %>
+<!DOCTYPE html>
+<html><head runat="server"><title>Login</title></head><body>
+<form id="form1" runat="server" enctype="multipart/form-data">
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<asp:Button ID="btnContinueClicked" runat="server" Text="btnContinueClicked" OnClick="btnContinueClicked_Click" />
+<input type="hidden" id="hdnBtnContinueClicked" runat="server" />
+<input type="hidden" id="hdnPassword" runat="server" />
+<div id="divMain" runat="server"></div>
+<input type="text" id="txtUserId" runat="server" />
+<div id="divPassword" runat="server"></div>
+<input type="password" id="txtPassword" runat="server" />
+<span id="spanMobileNumber" runat="server"></span>
+<span id="spanEmailId" runat="server"></span>
+<input type="text" id="txtOTP" runat="server" />
+<span id="spanDebugOTP" runat="server"></span>
+<div id="divErrorMsg" runat="server"></div>
+<span id="spanError" runat="server"></span>
+</form>
+<script>function simulateCredentialValidation(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+</body></html>
