@@ -280,6 +280,70 @@ CREATE TABLE IF NOT EXISTS sh2526.rekyc_requests (
     kra_signedpdf      text          NOT NULL DEFAULT ''
 );
 
+-- The request's documents (files kept as text through Encoding.Default), new address, segments
+-- and IPV video, one row per request.
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_documents (
+    requestid integer NOT NULL PRIMARY KEY,
+    capturephotofilecontent text NOT NULL DEFAULT '',
+    capturephotofilename text NOT NULL DEFAULT '',
+    photofilecontent text NOT NULL DEFAULT '',
+    photofilename text NOT NULL DEFAULT '',
+    signaturefilecontent text NOT NULL DEFAULT '',
+    signaturefilename text NOT NULL DEFAULT '',
+    panfilecontent text NOT NULL DEFAULT '',
+    panfilename text NOT NULL DEFAULT '',
+    epanfilecontent text NOT NULL DEFAULT '',
+    epanfilename text NOT NULL DEFAULT '',
+    aadhaarfilecontent text NOT NULL DEFAULT '',
+    aadhaarfilename text NOT NULL DEFAULT '',
+    eaadhaarfilecontent text NOT NULL DEFAULT '',
+    eaadhaarfilename text NOT NULL DEFAULT '',
+    incomeprffilecontent text NOT NULL DEFAULT '',
+    incomeprffilename text NOT NULL DEFAULT '',
+    incomeprffile2content text NOT NULL DEFAULT '',
+    incomeprffile2name text NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_address (
+    requestid integer NOT NULL PRIMARY KEY,
+    add1 text NOT NULL DEFAULT '',
+    add2 text NOT NULL DEFAULT '',
+    add3 text NOT NULL DEFAULT '',
+    city text NOT NULL DEFAULT '',
+    pin text NOT NULL DEFAULT '',
+    state text NOT NULL DEFAULT '',
+    country text NOT NULL DEFAULT '',
+    addprffilecontent text NOT NULL DEFAULT '',
+    addprffilename text NOT NULL DEFAULT '',
+    cor_add1 text NOT NULL DEFAULT '',
+    cor_add2 text NOT NULL DEFAULT '',
+    cor_add3 text NOT NULL DEFAULT '',
+    cor_city text NOT NULL DEFAULT '',
+    cor_pin text NOT NULL DEFAULT '',
+    cor_state text NOT NULL DEFAULT '',
+    cor_country text NOT NULL DEFAULT '',
+    cor_addprffilecontent text NOT NULL DEFAULT '',
+    cor_addprffilename text NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_segments (
+    requestid integer NOT NULL PRIMARY KEY,
+    equity tbit NOT NULL DEFAULT 0,
+    derivative tbit NOT NULL DEFAULT 0,
+    currency tbit NOT NULL DEFAULT 0,
+    commodity tbit NOT NULL DEFAULT 0,
+    mf tbit NOT NULL DEFAULT 0,
+    slb tbit NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_ipv (
+    requestid integer NOT NULL PRIMARY KEY,
+    code text NOT NULL DEFAULT '',
+    videofilecontent text NOT NULL DEFAULT '',
+    videofilename text NOT NULL DEFAULT '',
+    latitude text NOT NULL DEFAULT '',
+    longitude text NOT NULL DEFAULT '',
+    timestamp text NOT NULL DEFAULT '',
+    generatedon timestamp NOT NULL DEFAULT localtimestamp
+);
+
 -- Client master, web logins, contacts and companies as the re-KYC login reads them (columns
 -- added where another area made the table first).
 CREATE TABLE IF NOT EXISTS sh2526.dlmast (dlcode varchar(20) NOT NULL PRIMARY KEY);

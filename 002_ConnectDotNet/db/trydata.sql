@@ -17,3 +17,14 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 -- an option read through GetSysProp
 INSERT INTO sh2526.sysprop (idtype, optionkey, cvalue) VALUES ('SYSTEM', 'SYS_ACNOWEB', 'Simple')
 ON CONFLICT DO NOTHING;
+
+-- area: ReKYC: a client's web session and an open re-KYC request (step IncomeProfile) for it
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYREKYCSESS0001', 'TRYRK01',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try ReKYC Client</userfullname>'
+     || '<username>TRYRK01</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
+     || '<subcd>TRYRK01</subcd><user_id>0</user_id>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+INSERT INTO sh2526.rekyc_requests (subcd, ucc, status, changes, step)
+SELECT 'TRYRK01', 'TRYRK01', 0, 'Income,Segments', 'IncomeProfile'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.rekyc_requests WHERE subcd = 'TRYRK01' AND status <> 2);

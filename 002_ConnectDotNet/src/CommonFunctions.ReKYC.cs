@@ -208,5 +208,46 @@ namespace Connect_DotNet
             aes.IV = key.Take(16).ToArray();
             return aes;
         }
+
+        /// <summary>
+        /// True when every pixel of the image is transparent or white (nothing drawn).
+        /// </summary>
+        public static bool IsBlankImage(byte[] imageBytes)
+        {
+            using (MemoryStream ms = new MemoryStream(imageBytes))
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms))
+            {
+                for (int y = 0; y < bmp.Height; y++)
+                    for (int x = 0; x < bmp.Width; x++)
+                    {
+                        System.Drawing.Color c = bmp.GetPixel(x, y);
+                        if (c.A != 0 && !(c.R == 255 && c.G == 255 && c.B == 255)) return false;
+                    }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The image as PNG, scaled down step by step until it takes at most nMaxBytes.
+        /// </summary>
+        public static byte[] CompressToMaxSize(byte[] imageBytes, int nMaxBytes)
+        {
+            using (MemoryStream input = new MemoryStream(imageBytes))
+            using (System.Drawing.Image img = System.Drawing.Image.FromStream(input))
+            {
+                byte[] result = imageBytes;
+                for (double scale = 1.0; result.Length > nMaxBytes && scale > 0.05; scale *= 0.8)
+                {
+                    int w = Math.Max(1, (int)(img.Width * scale)), h = Math.Max(1, (int)(img.Height * scale));
+                    using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(img, w, h))
+                    using (MemoryStream output = new MemoryStream())
+                    {
+                        bmp.Save(output, System.Drawing.Imaging.ImageFormat.Png);
+                        result = output.ToArray();
+                    }
+                }
+                return result;
+            }
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace Connect_DotNet.ReKYC
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            DataTable dt = garvaNor.ssFunctions.getDataTable(tableName: "REKYC_REQUESTS", filter: "subcd='" + ssApp.oApp.SessionVars.Subcd + "' AND status<>2");
+            garvaNor.ssDataTable dt = garvaNor.ssFunctions.getDataTable(tableName: "REKYC_REQUESTS", cWhere: "subcd='" + ssApp.oApp.SessionVars.Subcd + "' AND status<>2");
             if (dt.Rows.Count < 1)
             {
                 Response.Redirect("ConfirmDetails.aspx");
@@ -145,7 +145,7 @@ namespace Connect_DotNet.ReKYC
 
         protected void btnContinueClick_Click(object sender, EventArgs e)
         {
-            DataTable dt = garvaNor.ssFunctions.getDataTable(tableName: "REKYC_REQUESTS", filter: "subcd='" + ssApp.oApp.SessionVars.Subcd + "' AND status<>2");
+            garvaNor.ssDataTable dt = garvaNor.ssFunctions.getDataTable(tableName: "REKYC_REQUESTS", cWhere: "subcd='" + ssApp.oApp.SessionVars.Subcd + "' AND status<>2");
             if (dt.Rows.Count < 1)
             {
                 Response.Redirect("ConfirmDetails.aspx");
@@ -156,7 +156,7 @@ namespace Connect_DotNet.ReKYC
             string step = Convert.ToString(dt.Rows[0]["step"]).Trim();
             string changes = Convert.ToString(dt.Rows[0]["changes"]).Trim();
 
-            DataTable dtRKSegments = garvaNor.ssFunctions.getDataTable("REKYC_SEGMENTS", "requestId='" + requestId + "'");
+            garvaNor.ssDataTable dtRKSegments = garvaNor.ssFunctions.getDataTable("REKYC_SEGMENTS", "requestId='" + requestId + "'");
             if (dtRKSegments.Rows.Count < 1)
             {
                 dtRKSegments.ssAppendBlank();
@@ -186,7 +186,7 @@ namespace Connect_DotNet.ReKYC
 
         private void bindSegments()
         {
-            DataTable dt = garvaNor.ssFunctions.getDataTable(tableName: "REKYC_REQUESTS", filter: "subcd='" + ssApp.oApp.SessionVars.Subcd + "' AND status<>2");
+            garvaNor.ssDataTable dt = garvaNor.ssFunctions.getDataTable(tableName: "REKYC_REQUESTS", cWhere: "subcd='" + ssApp.oApp.SessionVars.Subcd + "' AND status<>2");
             if (dt.Rows.Count < 1)
             {
                 Response.Redirect("ConfirmDetails.aspx");
@@ -197,7 +197,7 @@ namespace Connect_DotNet.ReKYC
             string oldStep = Convert.ToString(dt.Rows[0]["step"]).Trim();
             string changes = Convert.ToString(dt.Rows[0]["changes"]);
 
-            DataTable dtRKSegments = garvaNor.ssFunctions.getDataTable("REKYC_SEGMENTS", "requestId='" + requestId + "'");
+            garvaNor.ssDataTable dtRKSegments = garvaNor.ssFunctions.getDataTable("REKYC_SEGMENTS", "requestId='" + requestId + "'");
             ReKYCFunctions.redirectToLastPage(Response, oldStep, Request.RawUrl, (dtRKSegments.Rows.Count > 0));
 
             DataTable dtClient = (Session["dtMast"] as DataTable);

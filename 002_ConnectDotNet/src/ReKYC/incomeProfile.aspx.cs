@@ -23,9 +23,9 @@ namespace Connect_DotNet.ReKYC
         protected Button btnContinueClick;
         protected HtmlInputHidden hdnBtnContinueClicked;
         protected RadioButtonList rdblMaritalStatus;
-        protected HtmlInputGenericControl txtAnnualIncome;
+        protected HtmlInputText txtAnnualIncome;
         protected DropDownList cmbIncomeRange;
-        protected HtmlInputGenericControl txtTradingExperience;
+        protected HtmlInputText txtTradingExperience;
         protected HtmlSelect selectOccupation;
         protected HtmlInputCheckBox checkPoliticallyExposed;
         protected HtmlButton btnContinue;
@@ -55,7 +55,7 @@ namespace Connect_DotNet.ReKYC
 
         private void bindData()
         {
-            ssDataTable dt = ssFunctions.getDataTable(tablename: "REKYC_REQUESTS", filter1: "subcd='" + Convert.ToString(ssApp.oApp.SessionVars.Subcd).Replace("'", "''") + "' AND status<>2", filter2: "");
+            ssDataTable dt = ssFunctions.getDataTable(tableName: "REKYC_REQUESTS", cWhere: "subcd='" + Convert.ToString(ssApp.oApp.SessionVars.Subcd).Replace("'", "''") + "' AND status<>2", cColumns: "");
             if (dt.Rows.Count < 1)
                 Response.Redirect("ConfirmDetails.aspx");
 
@@ -213,7 +213,7 @@ namespace Connect_DotNet.ReKYC
                 this.hFullName.InnerText = FullName;
                 this.spanDOB.InnerHtml = Convert.ToDateTime(dob).ToString("dd-MM-yyyy");
 
-                dt = ssFunctions.getDataTable(tablename: "REKYC_Address", filter1: "requestId='" + requestId.Replace("'", "''") + "'", filter2: "");
+                dt = ssFunctions.getDataTable(tableName: "REKYC_Address", cWhere: "requestId='" + requestId.Replace("'", "''") + "'", cColumns: "");
                 if (dt.Rows.Count > 0)
                 {
                     this.spanAddress.InnerText = Convert.ToString(dt.Rows[0]["Add1"]) + ", " + Convert.ToString(dt.Rows[0]["Add2"]) + ", " + Convert.ToString(dt.Rows[0]["Add3"]) + ", " + Convert.ToString(dt.Rows[0]["City"]) + ", " + Convert.ToString(dt.Rows[0]["Pin"]) + ", " + Convert.ToString(dt.Rows[0]["State"]) + ", " + Convert.ToString(dt.Rows[0]["Country"]);
@@ -227,7 +227,7 @@ namespace Connect_DotNet.ReKYC
 
                 this.ImgAadhaar.Src = "../ekyc/images/photo-not-available.png";
                 this.ImgLivePhotoCaptured.Src = "../ekyc/images/photo-not-available.png";
-                dt = ssFunctions.getDataTable(tablename: "REKYC_documents", filter1: "requestId='" + requestId.Replace("'", "''") + "'", filter2: "");
+                dt = ssFunctions.getDataTable(tableName: "REKYC_documents", cWhere: "requestId='" + requestId.Replace("'", "''") + "'", cColumns: "");
                 if (dt.Rows.Count > 0)
                 {
                     if (!string.IsNullOrEmpty(Convert.ToString(dt.Rows[0]["photoFileContent"]).Trim()))
@@ -241,7 +241,7 @@ namespace Connect_DotNet.ReKYC
 
         protected void btnContinueClick_Click(object sender, EventArgs e)
         {
-            ssDataTable dt = ssFunctions.getDataTable(tablename: "REKYC_REQUESTS", filter1: "subcd='" + Convert.ToString(ssApp.oApp.SessionVars.Subcd).Replace("'", "''") + "' AND status<>2", filter2: "");
+            ssDataTable dt = ssFunctions.getDataTable(tableName: "REKYC_REQUESTS", cWhere: "subcd='" + Convert.ToString(ssApp.oApp.SessionVars.Subcd).Replace("'", "''") + "' AND status<>2", cColumns: "");
             if (dt.Rows.Count < 1)
                 Response.Redirect("ConfirmDetails.aspx");
 

@@ -183,13 +183,13 @@ namespace Connect_DotNet.ReKYC
                     spanEmail.InnerText = newEmail;
 
                     string BIRTH_DATE = Convert.ToString(dtMast.Rows[0]["BIRTH_DATE"]);
-                    dtDateofBirthOld.Value = garvaNor.CommonFunctions.isDateTimeEmpty(BIRTH_DATE) ? "": Convert.ToDateTime(BIRTH_DATE).ToString("yyyy-MM-dd");
-                    BIRTH_DATE = garvaNor.CommonFunctions.isDateTimeEmpty(BIRTH_DATE) ? "NA" : Convert.ToDateTime(BIRTH_DATE).ToString("dd-MM-yyyy");
+                    dtDateofBirthOld.Value = CommonFunctions.isDateTimeEmpty(BIRTH_DATE) ? "": Convert.ToDateTime(BIRTH_DATE).ToString("yyyy-MM-dd");
+                    BIRTH_DATE = CommonFunctions.isDateTimeEmpty(BIRTH_DATE) ? "NA" : Convert.ToDateTime(BIRTH_DATE).ToString("dd-MM-yyyy");
                     
                     string DOB = Convert.ToString(dt.Rows[0]["DOB"]);
                     if(!Page.IsPostBack)
-                        dtDateofBirth.Value = garvaNor.CommonFunctions.isDateTimeEmpty(DOB) ? "" : Convert.ToDateTime(DOB).ToString("yyyy-MM-dd");
-                    spanDOB.InnerHtml = garvaNor.CommonFunctions.isDateTimeEmpty(DOB) ? BIRTH_DATE : Convert.ToDateTime(DOB).ToString("dd-MM-yyyy");
+                        dtDateofBirth.Value = CommonFunctions.isDateTimeEmpty(DOB) ? "" : Convert.ToDateTime(DOB).ToString("yyyy-MM-dd");
+                    spanDOB.InnerHtml = CommonFunctions.isDateTimeEmpty(DOB) ? BIRTH_DATE : Convert.ToDateTime(DOB).ToString("dd-MM-yyyy");
 
                     txtOldAddress.InnerText = Convert.ToString(dtMast.Rows[0]["ADD1"]) + ", "
                         + Convert.ToString(dtMast.Rows[0]["ADD2"]) + ", "

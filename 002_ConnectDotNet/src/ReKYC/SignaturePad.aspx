@@ -1,0 +1,12 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="SignaturePad.aspx.cs" Inherits="Connect_DotNet.ReKYC.SignaturePad" %>
+<!DOCTYPE html>
+<html><head runat="server"><title>SignaturePad</title></head><body>
+<form id="form1" runat="server" enctype="multipart/form-data">
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
+<asp:Button ID="btnSave" runat="server" Text="btnSave" OnClick="btnSave_Click" />
+<asp:HiddenField ID="hfSignatureData" runat="server" />
+<asp:Label ID="lblMessage" runat="server" />
+<asp:Panel ID="pnlSaved" runat="server"></asp:Panel>
+<asp:Image ID="imgSaved" runat="server" />
+</form>
+</body></html>
