@@ -369,6 +369,128 @@ CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
     gateway           varchar(20)   NOT NULL DEFAULT '',
     lpayment          tbit          NOT NULL DEFAULT 0,
     action            varchar(20)   NOT NULL DEFAULT ''
+-- area: ReKYC
+-- The re-KYC request (one open row per client: status<>2); step names the next page
+-- (ReKYCFunctions.getRedirectPage). Status 0 draft, 1 submitted, 2 closed, 3 rejected (RejectStep).
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_requests (
+    requestid          serial        PRIMARY KEY,
+    date               timestamp     NOT NULL DEFAULT localtimestamp,
+    subcd              varchar(20)   NOT NULL DEFAULT '',
+    ucc                varchar(20)   NOT NULL DEFAULT '',
+    status             integer       NOT NULL DEFAULT 0,
+    reactivationreq    tbit          NOT NULL DEFAULT 0,
+    lasttradeddate     varchar(30)   NOT NULL DEFAULT '',
+    inactiveduration   varchar(30)   NOT NULL DEFAULT '',
+    changes            varchar(300)  NOT NULL DEFAULT '',
+    step               varchar(50)   NOT NULL DEFAULT '',
+    rejectstep         varchar(50)   NOT NULL DEFAULT '',
+    rejectreason       varchar(500)  NOT NULL DEFAULT '',
+    mobile             varchar(20)   NOT NULL DEFAULT '',
+    email              varchar(100)  NOT NULL DEFAULT '',
+    mobilestat         varchar(10)   NOT NULL DEFAULT '',
+    emailstat          varchar(10)   NOT NULL DEFAULT '',
+    fetchdatafrom      varchar(20)   NOT NULL DEFAULT '',
+    dob                timestamp     NULL,
+    aadhaarno          varchar(20)   NOT NULL DEFAULT '',
+    annualincome       numeric(18,2) NOT NULL DEFAULT 0,
+    maritalstatus      varchar(10)   NOT NULL DEFAULT '',
+    tradingexperience  varchar(10)   NOT NULL DEFAULT '',
+    occupation         varchar(50)   NOT NULL DEFAULT '',
+    poltexposed        tbit          NOT NULL DEFAULT 0,
+    ddpi               tbit          NOT NULL DEFAULT 0,
+    ddpidpid           varchar(20)   NOT NULL DEFAULT '',
+    ddpiclientid       varchar(20)   NOT NULL DEFAULT '',
+    latitude           varchar(30)   NOT NULL DEFAULT '',
+    longitude          varchar(30)   NOT NULL DEFAULT '',
+    timestamp          varchar(30)   NOT NULL DEFAULT '',
+    signedpdf          text          NOT NULL DEFAULT '',
+    kra_signedpdf      text          NOT NULL DEFAULT ''
+);
+
+-- The request's documents (files kept as text through Encoding.Default), new address, segments
+-- and IPV video, one row per request.
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_documents (
+    requestid integer NOT NULL PRIMARY KEY,
+    capturephotofilecontent text NOT NULL DEFAULT '',
+    capturephotofilename text NOT NULL DEFAULT '',
+    photofilecontent text NOT NULL DEFAULT '',
+    photofilename text NOT NULL DEFAULT '',
+    signaturefilecontent text NOT NULL DEFAULT '',
+    signaturefilename text NOT NULL DEFAULT '',
+    panfilecontent text NOT NULL DEFAULT '',
+    panfilename text NOT NULL DEFAULT '',
+    epanfilecontent text NOT NULL DEFAULT '',
+    epanfilename text NOT NULL DEFAULT '',
+    aadhaarfilecontent text NOT NULL DEFAULT '',
+    aadhaarfilename text NOT NULL DEFAULT '',
+    eaadhaarfilecontent text NOT NULL DEFAULT '',
+    eaadhaarfilename text NOT NULL DEFAULT '',
+    incomeprffilecontent text NOT NULL DEFAULT '',
+    incomeprffilename text NOT NULL DEFAULT '',
+    incomeprffile2content text NOT NULL DEFAULT '',
+    incomeprffile2name text NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_address (
+    requestid integer NOT NULL PRIMARY KEY,
+    add1 text NOT NULL DEFAULT '',
+    add2 text NOT NULL DEFAULT '',
+    add3 text NOT NULL DEFAULT '',
+    city text NOT NULL DEFAULT '',
+    pin text NOT NULL DEFAULT '',
+    state text NOT NULL DEFAULT '',
+    country text NOT NULL DEFAULT '',
+    addprffilecontent text NOT NULL DEFAULT '',
+    addprffilename text NOT NULL DEFAULT '',
+    cor_add1 text NOT NULL DEFAULT '',
+    cor_add2 text NOT NULL DEFAULT '',
+    cor_add3 text NOT NULL DEFAULT '',
+    cor_city text NOT NULL DEFAULT '',
+    cor_pin text NOT NULL DEFAULT '',
+    cor_state text NOT NULL DEFAULT '',
+    cor_country text NOT NULL DEFAULT '',
+    cor_addprffilecontent text NOT NULL DEFAULT '',
+    cor_addprffilename text NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_segments (
+    requestid integer NOT NULL PRIMARY KEY,
+    equity tbit NOT NULL DEFAULT 0,
+    derivative tbit NOT NULL DEFAULT 0,
+    currency tbit NOT NULL DEFAULT 0,
+    commodity tbit NOT NULL DEFAULT 0,
+    mf tbit NOT NULL DEFAULT 0,
+    slb tbit NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_ipv (
+    requestid integer NOT NULL PRIMARY KEY,
+    code text NOT NULL DEFAULT '',
+    videofilecontent text NOT NULL DEFAULT '',
+    videofilename text NOT NULL DEFAULT '',
+    latitude text NOT NULL DEFAULT '',
+    longitude text NOT NULL DEFAULT '',
+    timestamp text NOT NULL DEFAULT '',
+    generatedon timestamp NOT NULL DEFAULT localtimestamp
+);
+
+-- Client master, web logins, contacts and companies as the re-KYC login reads them (columns
+-- added where another area made the table first).
+CREATE TABLE IF NOT EXISTS sh2526.dlmast (dlcode varchar(20) NOT NULL PRIMARY KEY);
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS pan_no varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS admin.logininfo (
+    userid   varchar(30)  NOT NULL,
+    type     varchar(10)  NOT NULL DEFAULT 'CLIENT',
+    web_pwd  varchar(100) NOT NULL DEFAULT '',
+    PRIMARY KEY (userid, type)
+);
+CREATE TABLE IF NOT EXISTS sh2526.mailmast (
+    id        varchar(20)  NOT NULL PRIMARY KEY,
+    mobileno  varchar(20)  NOT NULL DEFAULT '',
+    email     varchar(100) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS admin.colist (
+    co     varchar(10)  NOT NULL PRIMARY KEY,
+    descr  varchar(100) NOT NULL DEFAULT ''
 );
 
 -- keep this call last: it describes everything created above
