@@ -17,3 +17,14 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 -- an option read through GetSysProp
 INSERT INTO sh2526.sysprop (idtype, optionkey, cvalue) VALUES ('SYSTEM', 'SYS_ACNOWEB', 'Simple')
 ON CONFLICT DO NOTHING;
+
+-- area: EKyc — the broker, the OTP template and an account-opening request whose mobile OTP is
+-- validated (reach it through OpenAccount.aspx?qsdata=…, see the README)
+INSERT INTO admin.colist (co, descr) VALUES ('01', 'Try Broking Ltd') ON CONFLICT (co) DO NOTHING;
+INSERT INTO sh2526.msgtemplates (tempid, html, sms)
+VALUES ('EKYC_OTP', 'Dear <%= Name %>, your OTP for <%= BrokerName %> is <%= OTP %>', 'OTP <%= OTP %> - <%= BrokerName %>')
+ON CONFLICT (tempid) DO NOTHING;
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status)
+VALUES (900001, '9876500001', 'Self', 'Validated Mobile OTP', '0')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '', email = '';
+INSERT INTO sh2526.dlmast (dlcode, pan_no) VALUES ('TRY001', 'ABCDE1234F') ON CONFLICT DO NOTHING;

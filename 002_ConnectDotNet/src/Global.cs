@@ -60,6 +60,13 @@ namespace Connect_DotNet
                 new { id = RouteParameter.Optional });
         }
 
+        // A session that starts outside the back office's hand-off (the public eKYC pages) works on
+        // the app-wide context until dotnetConnect gives it its own.
+        protected void Session_Start(object sender, EventArgs e)
+        {
+            ssApp.oApp.SessionVars = ssConnApp.oApp;
+        }
+
         protected void Session_End(object sender, EventArgs e)
         {
             ssApp.oApp.DeleteSessionVars(Session.SessionID);

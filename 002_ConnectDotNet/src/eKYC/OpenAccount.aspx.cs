@@ -1,9 +1,7 @@
 using crypto;
-using Razorpay.Api;
 using System;
 using System.Web;
 using garvaNor;
-using ssDocU;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using System.Collections.Generic;
@@ -11,11 +9,9 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using ObneViaInsta4DotNet;
 using System.Diagnostics;
 using Newtonsoft.Json;
 using System.Runtime.Remoting.Messaging;
-using DocumentFormat.OpenXml.Drawing;
 
 namespace Connect_DotNet.eKYC
 {

@@ -30,7 +30,7 @@ namespace Connect_DotNet.eKYC
         /// </summary>
         protected HtmlInputHidden hdnBtnPANVerificationClicked;
         protected HtmlInputText txtPAN;
-        protected HtmlInputGenericControl dtBirthdate;
+        protected HtmlInputText dtBirthdate;
         protected HtmlButton btnVerification;
         protected HtmlGenericControl divAlertMsg;
         protected HtmlButton btnContinue;

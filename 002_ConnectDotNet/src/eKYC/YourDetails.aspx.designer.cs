@@ -9,10 +9,10 @@ namespace Connect_DotNet.eKYC
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtFirstName;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtMiddleName;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtLastName;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtEmail;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtEmail;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl smMsg;
         protected global::System.Web.UI.WebControls.DropDownList cmbDependancy;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtEmailOTP;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtEmailOTP;
         protected global::System.Web.UI.HtmlControls.HtmlButton btnSendEmailOTP;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divResendValidate;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanDebugOTP;
