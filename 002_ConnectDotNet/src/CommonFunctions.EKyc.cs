@@ -175,5 +175,131 @@ namespace Connect_DotNet
                 cmd.Parameters.AddWithValue(p.Key, p.Value ?? "");
             cmd.ExecuteNonQuery();
         }
+
+        /// <summary>The value, or defaultValue when it is null, empty or blank (as eKYCfunctions.setEmptyDefaultValue).</summary>
+        public static string setEmptyDefaultValue(string cValue, string defaultValue = "")
+        {
+            return eKYC.eKYCfunctions.setEmptyDefaultValue(cValue, defaultValue);
+        }
+
+        /// <summary>
+        /// The posted file's fileName, fileExtension (without the dot), fileContentBase64 and
+        /// fileContentEncodingDefault; empty when no file came.
+        /// </summary>
+        public static System.Collections.Specialized.NameValueCollection getHttpPostedFileInfo(System.Web.HttpPostedFile postedFile)
+        {
+            var nvcFile = new System.Collections.Specialized.NameValueCollection();
+            if (postedFile == null || postedFile.ContentLength < 1) return nvcFile;
+            byte[] byteFile;
+            using (var sr = new BinaryReader(postedFile.InputStream))
+                byteFile = sr.ReadBytes(postedFile.ContentLength);
+            nvcFile.Add("fileName", postedFile.FileName);
+            nvcFile.Add("fileExtension", Path.GetExtension(postedFile.FileName).Replace(".", ""));
+            nvcFile.Add("fileContentBase64", Convert.ToBase64String(byteFile));
+            nvcFile.Add("fileContentEncodingDefault", Encoding.Default.GetString(byteFile));
+            return nvcFile;
+        }
+
+        /// <summary>
+        /// Same person when the names agree word for word after upper-casing, dropping dots and
+        /// extra blanks (the order of the words may differ).
+        /// </summary>
+        public static bool IsSamePersonName(string cName1, string cName2)
+        {
+            Func<string, string> norm = n => string.Join(" ", (n ?? "").ToUpper().Replace(".", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(w => w));
+            return norm(cName1) == norm(cName2);
+        }
+
+        /// <summary>
+        /// Sends the WhatsApp template (WhatsApp Cloud API, WHATSAPP_PHONE_NUMBER_ID / WHATSAPP_ACCESSTOKEN
+        /// as in TorriRelAPI/WhatsappMessage) to the mobile, with the name as body parameter and the
+        /// link as the URL button's parameter.
+        /// </summary>
+        public static bool sendLinkInWhatsApp(string cTemplateName, string cMobile, string cUrl, string cName, string cLanguage = "")
+        {
+            try
+            {
+                var body = new
+                {
+                    messaging_product = "whatsapp", to = "91" + cMobile, type = "template",
+                    template = new
+                    {
+                        name = cTemplateName, language = new { code = string.IsNullOrEmpty(cLanguage) ? "en" : cLanguage },
+                        components = new object[] {
+                            new { type = "body", parameters = new[] { new { type = "text", text = cName } } },
+                            new { type = "button", sub_type = "url", index = "0", parameters = new[] { new { type = "text", text = cUrl } } } }
+                    }
+                };
+                var httpClient = new System.Net.Http.HttpClient();
+                httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + ssFunctions.GetKeyData("WHATSAPP_ACCESSTOKEN").Trim());
+                var response = httpClient.PostAsync("https://graph.facebook.com/v20.0/" + ssFunctions.GetKeyData("WHATSAPP_PHONE_NUMBER_ID").Trim() + "/messages",
+                    new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")).Result;
+                return response.IsSuccessStatusCode;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Masks the Aadhaar number in the file through the TorriRel cloud (KeyData AADHAARMASK_URL,
+        /// key TORRIREL_REPORTSERVER_KEY): [0] the temporary file name, [1] the masked file's name,
+        /// [2] its content in base64 ("" when masking failed).
+        /// </summary>
+        public static List<string> maskingAadhaarNumberWithTorriRelCloud(string cModule, string cRequestId, string cFileName, byte[] fileBytes)
+        {
+            string cTempName = cModule + "_" + cRequestId + "_" + cFileName;
+            try
+            {
+                var httpClient = new System.Net.Http.HttpClient();
+                httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + ssFunctions.GetKeyData("TORRIREL_REPORTSERVER_KEY").Trim());
+                string cRequest = Newtonsoft.Json.JsonConvert.SerializeObject(new { fileName = cTempName, fileBase64 = Convert.ToBase64String(fileBytes) });
+                string cResult = httpClient.PostAsync(ssFunctions.GetKeyData("AADHAARMASK_URL").Trim(), new System.Net.Http.StringContent(cRequest, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
+                dynamic json = Newtonsoft.Json.JsonConvert.DeserializeObject(cResult);
+                return new List<string> { cTempName, Convert.ToString(json["fileName"]), Convert.ToString(json["fileBase64"]) };
+            }
+            catch (Exception)
+            {
+                return new List<string> { cTempName, "", "" };
+            }
+        }
+
+        /// <summary>True when every pixel of the image is transparent or white (nothing drawn).</summary>
+        public static bool IsBlankImage(byte[] imageBytes)
+        {
+            using (MemoryStream ms = new MemoryStream(imageBytes))
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms))
+            {
+                for (int y = 0; y < bmp.Height; y++)
+                    for (int x = 0; x < bmp.Width; x++)
+                    {
+                        System.Drawing.Color c = bmp.GetPixel(x, y);
+                        if (c.A != 0 && !(c.R == 255 && c.G == 255 && c.B == 255)) return false;
+                    }
+            }
+            return true;
+        }
+
+        /// <summary>The image as PNG, scaled down step by step until it takes at most nMaxBytes.</summary>
+        public static byte[] CompressToMaxSize(byte[] imageBytes, int nMaxBytes)
+        {
+            using (MemoryStream input = new MemoryStream(imageBytes))
+            using (System.Drawing.Image img = System.Drawing.Image.FromStream(input))
+            {
+                byte[] result = imageBytes;
+                for (double scale = 1.0; result.Length > nMaxBytes && scale > 0.05; scale *= 0.8)
+                {
+                    int w = Math.Max(1, (int)(img.Width * scale)), h = Math.Max(1, (int)(img.Height * scale));
+                    using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(img, w, h))
+                    using (MemoryStream output = new MemoryStream())
+                    {
+                        bmp.Save(output, System.Drawing.Imaging.ImageFormat.Png);
+                        result = output.ToArray();
+                    }
+                }
+                return result;
+            }
+        }
     }
 }

@@ -8,11 +8,6 @@ using System.IO;
 using System.Collections.Specialized;
 using System.Text.RegularExpressions;
 using garvaNor;
-using StanTrustUtil;
-using StanUtil;
-using Connect_DotNet.UserControls;
-using DevExpress.XtraReports.UI;
-using ArchiveSysLib;
 
 namespace Connect_DotNet.eKYC
 {

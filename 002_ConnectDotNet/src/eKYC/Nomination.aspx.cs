@@ -846,7 +846,7 @@ namespace Connect_DotNet.eKYC
             HtmlInputText txtNomAdd2 = (HtmlInputText)this.FindControl("txtNom" + NomSlNoSpcId + "Add2");
             HtmlInputText txtNomAdd3 = (HtmlInputText)this.FindControl("txtNom" + NomSlNoSpcId + "Add3");
             HtmlInputText txtNomCity = (HtmlInputText)this.FindControl("txtNom" + NomSlNoSpcId + "City");
-            HtmlInputGenericControl txtNomPincode = (HtmlInputGenericControl)this.FindControl("txtNom" + NomSlNoSpcId + "Pincode");
+            HtmlInputText txtNomPincode = (HtmlInputText)this.FindControl("txtNom" + NomSlNoSpcId + "Pincode");
             DropDownList cmbNomState = (DropDownList)this.FindControl("cmbNom" + NomSlNoSpcId + "State");
             DropDownList cmbNomCountry = (DropDownList)this.FindControl("cmbNom" + NomSlNoSpcId + "Country");
 

@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Data;
 using System.Data.SqlClient;
 using garvaNor;
-using ssAdmin;
 
 namespace Connect_DotNet.eKYC
 {

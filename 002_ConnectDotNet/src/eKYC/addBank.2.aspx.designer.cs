@@ -32,7 +32,7 @@ namespace Connect_DotNet.eKYC
 
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtBankMICR;
 
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtBankAccountNumber;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtBankAccountNumber;
 
         protected global::System.Web.UI.HtmlControls.HtmlInputPassword txtConfirmBankAccountNumber;
 

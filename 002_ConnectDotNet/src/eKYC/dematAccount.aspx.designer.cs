@@ -18,7 +18,7 @@ namespace Connect_DotNet.eKYC
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divExistingDematAccount;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtDPName;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtDPID;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtDPClientID;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtDPClientID;
         protected global::AjaxControlToolkit.AsyncFileUpload dpClientMasterAsyncFileUpload;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanDPClientMasterAsyncFileUpload;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divOtherDetails;

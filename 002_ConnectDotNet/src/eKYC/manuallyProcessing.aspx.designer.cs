@@ -22,7 +22,7 @@ namespace Connect_DotNet.eKYC
 
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtNationality;
 
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtAadhaar;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtAadhaar;
 
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtAdd1;
 
@@ -32,7 +32,7 @@ namespace Connect_DotNet.eKYC
 
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtCity;
 
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtPincode;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtPincode;
 
         protected global::System.Web.UI.WebControls.DropDownList cmbState;
 

@@ -1,4 +1,3 @@
-using SharePro.sbRelog.Mobile.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +7,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ssShare;
 using garvaNor;
 
 namespace Connect_DotNet.eKYC

@@ -20,9 +20,9 @@ namespace Connect_DotNet.eKYC
         protected global::System.Web.UI.WebControls.DropDownList cmbIntroducerType;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divIntroducerCode;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtIntroducerCode;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtAnnualIncome;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtAnnualIncome;
         protected global::System.Web.UI.HtmlControls.HtmlSelect selectOccupation;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtTradingExperience;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtTradingExperience;
         protected global::System.Web.UI.HtmlControls.HtmlInputCheckBox checkPoliticallyExposed;
         protected global::System.Web.UI.HtmlControls.HtmlSelect selectFATCAStatus;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divFATCA;
@@ -46,7 +46,7 @@ namespace Connect_DotNet.eKYC
         protected global::System.Web.UI.HtmlControls.HtmlSelect selectRelativeHavingAccount;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divInvestFromBorrowedFunds;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtInvestFromBorrowedFundsSources;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtInvestFromBorrowedFundsAmount;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtInvestFromBorrowedFundsAmount;
         protected global::System.Web.UI.HtmlControls.HtmlSelect selectInvestFundsFrom;
         protected global::System.Web.UI.HtmlControls.HtmlSelect selectSettlementsRunningAccounts;
         protected global::System.Web.UI.HtmlControls.HtmlButton btnContinue;
