@@ -1,3 +1,4 @@
+using crypto;
 using garvaNor;
 using System;
 using System.Collections.Generic;
