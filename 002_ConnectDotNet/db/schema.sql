@@ -242,5 +242,42 @@ BEGIN
     ON CONFLICT (cdataid, co, user_id) DO UPDATE SET cdata = EXCLUDED.cdata, mod_dttime = localtimestamp;
 END $$;
 
+-- area: Other (Admin/RequestLogs, Mobile/LiveTradesService, CommonFunctions.SaveApiCallsLog)
+-- the web request log (Admin/RequestLogs lists it, NSDL_MPI/Success writes to it)
+CREATE TABLE IF NOT EXISTS admin.wwrequestlog (
+    id serial PRIMARY KEY,
+    time timestamp,
+    reqid varchar(100) DEFAULT '',
+    script varchar(500) DEFAULT '',
+    remoteaddr varchar(100) DEFAULT '',
+    browser varchar(500) DEFAULT '',
+    reqdata text DEFAULT '',
+    error varchar(10) DEFAULT '',
+    duration numeric(14,3) DEFAULT 0,
+    memused numeric(14,0) DEFAULT 0
+);
+-- calls of outside APIs (CommonFunctions.SaveApiCallsLog)
+CREATE TABLE IF NOT EXISTS admin.apicallslog (
+    id serial PRIMARY KEY,
+    apiname varchar(100), inout varchar(10), currenturl text, url text, ipaddress varchar(100),
+    requestdata text, requestjson text, responsejson text, responsedata text, remarks text,
+    reference varchar(200), reqtype varchar(100), reqid varchar(100), hittime timestamp
+);
+-- the day's trades (Mobile/LiveTradesService)
+CREATE TABLE IF NOT EXISTS sh2526.itc (
+    itemcd varchar(20) PRIMARY KEY, descr varchar(200) DEFAULT '', nse_itemcd varchar(50) DEFAULT '', nse_series varchar(10) DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.liveitc (
+    itemcd varchar(20) PRIMARY KEY, descr varchar(200) DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.livetrades (
+    id serial PRIMARY KEY, co varchar(10), subcd varchar(20), ordno varchar(50), itemcd varchar(20),
+    trdt timestamp, trdtime varchar(20), qty numeric(14,0), act_rate numeric(14,4)
+);
+CREATE TABLE IF NOT EXISTS sh2526.trfile (
+    id serial PRIMARY KEY, co varchar(10), subcd varchar(20), ordno varchar(50), itemcd varchar(20),
+    trdt timestamp, qty numeric(14,0), rate numeric(14,4)
+);
+
 -- keep this call last: it describes everything created above
 SELECT admin.ss_refresh_datadict();

@@ -17,3 +17,17 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 -- an option read through GetSysProp
 INSERT INTO sh2526.sysprop (idtype, optionkey, cvalue) VALUES ('SYSTEM', 'SYS_ACNOWEB', 'Simple')
 ON CONFLICT DO NOTHING;
+
+-- area: Other — a logged-in client (Subcd TRYCL01) and today's trades of it (Mobile/*, LiveTradesService)
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYCLIENTSESS0001', 'TRYCL01',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try Client</userfullname>'
+     || '<username>TRYCL01</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
+     || '<subcd>TRYCL01</subcd><user_id>0</user_id>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+INSERT INTO sh2526.itc (itemcd, descr, nse_itemcd, nse_series) VALUES ('TRYITEM1', 'TRY INDUSTRIES LTD', 'TRYIND', 'EQ')
+ON CONFLICT (itemcd) DO NOTHING;
+DELETE FROM sh2526.livetrades WHERE subcd = 'TRYCL01';
+INSERT INTO sh2526.livetrades (co, subcd, ordno, itemcd, trdt, trdtime, qty, act_rate) VALUES
+    ('SH', 'TRYCL01', 'ORD1', 'TRYITEM1', localtimestamp, '10:15:00', 10, 101.5),
+    ('SH', 'TRYCL01', 'ORD2', 'TRYITEM1', localtimestamp, '11:20:00', -4, 103.25);

@@ -209,15 +209,16 @@ namespace SqlServerStandIn
             int depth = 0;
             string verb = null, mainVerb = null;
             bool insertBodySeen = false;
+            int block = 0;      // BEGIN … END blocks open in an IF / WHILE: their semicolons stay inside it
             void Flush()
             {
                 if (cur.Count > 0) result.Add(cur);
-                cur = new List<Tok>(); verb = null; mainVerb = null; insertBodySeen = false;
+                cur = new List<Tok>(); verb = null; mainVerb = null; insertBodySeen = false; block = 0;
             }
             for (int i = 0; i < toks.Count; i++)
             {
                 var t = toks[i];
-                if (t.K == K.Semi && depth == 0) { Flush(); continue; }
+                if (t.K == K.Semi && depth == 0 && block == 0) { Flush(); continue; }
                 if (depth == 0 && cur.Count > 0 && t.K == K.Ident && !t.Quoted && StartsStatement(t, cur, verb, mainVerb, insertBodySeen, i + 1 < toks.Count ? toks[i + 1] : null))
                     Flush();
                 if (cur.Count == 0) verb = t.K == K.Ident ? t.Up : "";
@@ -229,6 +230,11 @@ namespace SqlServerStandIn
                 if (t.K == K.LP) depth++;
                 if (t.K == K.RP) depth = Math.Max(0, depth - 1);
                 cur.Add(t);
+                if ((verb == "IF" || verb == "WHILE") && t.K == K.Ident && !t.Quoted)
+                {
+                    if (t.Is("CASE") || t.Is("BEGIN") && !(i + 1 < toks.Count && toks[i + 1].IsAny("TRAN", "TRANSACTION"))) block++;
+                    else if (t.Is("END")) block = Math.Max(0, block - 1);
+                }
             }
             Flush();
             return result;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using garvaNor;
-using ssSQL;
 
 namespace Connect_DotNet.Admin
 {

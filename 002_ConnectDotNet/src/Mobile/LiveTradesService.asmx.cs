@@ -196,7 +196,7 @@ namespace Connect_DotNet.Mobile
                 JoinColumn = "ITEMCD",
                 JoinTableAlias = "NSEITC",
                 FromColumn = "ITEMCD",
-                JoinType = JoinType.INNER
+                JoinType = JoinType.InnerJoin
             };
 
             ssfilter.AddJoin(ssJoinITC);

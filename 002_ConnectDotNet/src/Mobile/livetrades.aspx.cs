@@ -8,8 +8,9 @@ namespace Connect_DotNet.Mobile
     {
         public string token = "";
 
-        protected void Page_Load(object sender, EventArgs e)
+        protected new void Page_Load(object sender, EventArgs e)
         {
+            base.Page_Load(sender, e);
             string cSubcd = ssApp.oApp.SessionVars.Subcd;
             if (string.IsNullOrEmpty(cSubcd))
             {

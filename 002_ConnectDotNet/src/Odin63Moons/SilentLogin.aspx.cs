@@ -96,61 +96,9 @@ namespace Connect_DotNet.Odin63Moons
             }
 
             // Silent Login
-            cMessage = SilentLoginToBackOffice(currentUrl, cLoginId);
+            cMessage = CommonFunctions.SilentLoginToBackOffice(Response, currentUrl, cLoginId);
 
 
-            return cMessage;
-        }
-
-        private string SilentLoginToBackOffice(string currentUrl, string cLoginId)
-        {
-            string cMessage = "";
-
-            // Get backoffice Url
-            string cBackOfficeUrl = Regex.Replace(currentUrl, @"^(.+/shrdbms/).+$", "$1") + "SilentSessionRegister.ssnp";
-
-            // APIKEY to use silent login
-            string cApikey = ssFunctions.GetKeyData("API_SILENTSESSION_APIKEY", "", 0);
-
-            // to form Silent session Url
-            string cSilentSessionUrl = cBackOfficeUrl + "?LoginType=CLIENT&apikey=" + cApikey + "&loginid=" + HttpUtility.UrlEncode(cLoginId);
-
-            string cReturn = "";
-            try
-            {
-                System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
-                var result = client.GetAsync(cSilentSessionUrl).Result;
-                var statusCode = result.StatusCode;
-                var responseContent = result.Content.ReadAsStringAsync();
-
-                string cResponseContent = responseContent.Result;
-
-                if (statusCode == System.Net.HttpStatusCode.OK)
-                {
-                    cReturn = cResponseContent.Trim();
-                }
-
-                if (string.IsNullOrEmpty(cReturn))
-                {
-                    cMessage = "Unable to perform Silent Login to BackOffice : Token Not Available! ";
-                }
-                else
-                {
-                    // Call the SilentSession api to Register the Session and redirects the user into the application.
-                    string cSilentLoginUrl = Regex.Replace(cBackOfficeUrl, @"^(.+/shrdbms/).+$", "$1") + "userlogin.ss?login=silent&token=" + cReturn;
-
-                    // No cResponse from SilentSessionRegister.ssnp..directly redirect to userlogin.ss and silent login
-                    Response.Redirect(cSilentLoginUrl);
-                }
-            }
-            catch (Exception ex)
-            {
-                cMessage = "Something went wrong, unable to perform BackOffice Silent Login!" +
-                    "<br/>Sharepro Backoffice Silent Login authentication failed!" +
-                    "<br/>You do not have licence to Sharepro Backoffice Silent Login! License expired!" +
-                    "<br/>Looks like Backoffice url not working and unable to fetch token!" +
-                    "<br/>Please check that the Silent Login APIkey is properly set in [SharePro/Environment Options]<br/>";
-            }
             return cMessage;
         }
     }
