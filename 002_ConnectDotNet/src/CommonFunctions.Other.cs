@@ -104,5 +104,19 @@ namespace Connect_DotNet
             }
             return cMessage;
         }
+
+        /// <summary>
+        /// Sends the browser to the URL with the values as a POSTed form (an auto-submitting page).
+        /// </summary>
+        public static void RedirectAndPOST(System.Web.UI.Page page, string url, System.Collections.Specialized.NameValueCollection data)
+        {
+            System.Text.StringBuilder html = new System.Text.StringBuilder("<html><body onload=\"document.forms[0].submit()\"><form method=\"post\" action=\"" + HttpUtility.HtmlAttributeEncode(url) + "\">");
+            foreach (string name in data.Keys)
+                html.Append("<input type=\"hidden\" name=\"" + HttpUtility.HtmlAttributeEncode(name) + "\" value=\"" + HttpUtility.HtmlAttributeEncode(data[name]) + "\" />");
+            html.Append("</form></body></html>");
+            page.Response.Clear();
+            page.Response.Write(html.ToString());
+            page.Response.End();
+        }
     }
 }

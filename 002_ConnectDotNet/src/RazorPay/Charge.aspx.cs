@@ -7,12 +7,9 @@ using System.Web.UI.HtmlControls;
 using Razorpay.Api;
 
 using garvaNor;
-using ssTrans;
-using ssControl;
 using DevExpress.Web;
 
 using System.Data.SqlClient;
-using Connect_DotNet.Razorpay;
 
 namespace Connect_DotNet.RazorPay
 {

@@ -1,7 +1,6 @@
 using DevExpress.Web;
 using Razorpay.Api;
 using garvaNor;
-using ssConFx;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -50,8 +49,9 @@ namespace Connect_DotNet.RazorPay
         public const string DemoMobile = "";
         public const string DemoEmail = "";
 
-        protected void Page_Load(object sender, EventArgs e)
+        protected new void Page_Load(object sender, EventArgs e)
         {
+            base.Page_Load(sender, e);
             if (!ssFunctions.IsLicenseAvailable("PAYMENT_RAZORPAY"))
             {
                 this.imgpleasewait.Visible = false;

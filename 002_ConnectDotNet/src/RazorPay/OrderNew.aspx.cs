@@ -30,8 +30,9 @@ namespace Connect_DotNet.RazorPay
         public const string DemoMobile = "";
         public const string DemoEmail = "";
 
-        protected void Page_Load(object sender, EventArgs e)
+        protected new void Page_Load(object sender, EventArgs e)
         {
+            base.Page_Load(sender, e);
             if (!garvaNor.ssFunctions.IsLicenseAvailable("PAYMENT_RAZORPAY"))
             {
                 this.divPaymentDetails.Style.Value = "display:none";

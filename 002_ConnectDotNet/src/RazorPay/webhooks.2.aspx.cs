@@ -75,5 +75,47 @@ namespace Connect_DotNet.RazorPay
             }
           
         }
+
+        /// <summary>
+        /// A bank transfer credited to a client's virtual account (SmartPay): the client is the one whose
+        /// DLAGREE2 holds the virtual account; the credit is saved to LIVEDRCR once, as a successful payment.
+        /// </summary>
+        private void VirtualAccountCredited(dynamic jContent)
+        {
+            string paymentId = JsonToString(jContent.payload.payment.entity.id);
+            string virtualAccountId = JsonToString(jContent.payload.virtual_account.entity.id);
+            string Amount = JsonToString(jContent.payload.payment.entity.amount, TypeDouble);
+
+            string cSubcd = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("dlagree2"),
+                "Subcd", "RPAY_VIRTUALACID = @cVirtualAcId ", new Dictionary<string, object>() { { "@cVirtualAcId", virtualAccountId } });
+
+            if (string.IsNullOrEmpty(paymentId) || string.IsNullOrEmpty(cSubcd))
+            {
+                Response.Write("Error: Invalid Data !!!");
+                return;
+            }
+            if (!string.IsNullOrEmpty(ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("livedrcr"),
+                "gw_txnid", "mer_txnid = @cPaymentId ", new Dictionary<string, object>() { { "@cPaymentId", paymentId } })))
+            {
+                Response.Write("Error: Data was already updated !!!");
+                return;
+            }
+
+            oLivedrcrFilter = new garvaNor.ssDataFilter();
+            oLivedrcrFilter.TableName = "livedrcr";
+            oLivedrcrFilter.AddWhere("1=2");
+            oLivedrcrTable = oLivedrcrFilter.getDataTable(true);
+            oLivedrcrTable.ssAppendBlank();
+            oLivedrcrTable.ssReplace("date", garvaNor.ssFunctions.GetServerDateTime(false));
+            oLivedrcrTable.ssReplace("subcd", cSubcd);
+            oLivedrcrTable.ssReplace("PayMode", method_BankTransfer);
+            oLivedrcrTable.ssReplace("gateway", "RazorPay");
+            oLivedrcrTable.ssReplace("mer_txnid", paymentId);
+            oLivedrcrTable.ssReplace("Amount", Convert.ToDouble(Amount) / 100);
+            oLivedrcrTable.ssUpdate();
+
+            Update_Data(paymentId, paymentId, true);
+            Response.Write("Data updated successfully");
+        }
     }
 }

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="webhooks.ashx.cs" Class="Connect_DotNet.RazorPay.webhooks" %>
