@@ -2,7 +2,8 @@
 # Back end: build and test, or start the web app on this machine.
 #   bash run.sh test    builds every project of BackEnd.sln, starts the SQL Server stand-in and runs the tests
 #   bash run.sh start   builds the web app and serves it on http://127.0.0.1:8080/ (Ctrl-C stops it):
-#                       the SQL Server stand-in (stubs/SqlServer/start-db.sh), fastcgi-mono-server4
+#                       the SQL Server stand-in (stubs/SqlServer/start-db.sh), the outside services'
+#                       stand-ins (stubs/Services/services.sh), fastcgi-mono-server4
 #                       on the web root 002_ConnectDotNet/src, and nginx (002_ConnectDotNet/nginx.conf)
 set -e
 cd "$(dirname "$0")"
@@ -13,6 +14,8 @@ case "${1:-test}" in
     dotnet build BackEnd.sln
     # the database tests run against the SQL Server stand-in (left running afterwards)
     bash stubs/SqlServer/start-db.sh start
+    # the stand-ins of the outside services (mail, SMS, NSDL PAN, AMFI, NSE), left running too
+    bash stubs/Services/services.sh start
     dotnet test tests/BackEnd.Tests/BackEnd.Tests.csproj --no-build
     ;;
   start)
@@ -22,12 +25,14 @@ case "${1:-test}" in
     ln -s "$webroot" "$prefix/webroot"
     pids=""
     db=""
+    services=""
     stop() {
       trap - EXIT INT TERM
       for pid in $pids; do kill "$pid" 2>/dev/null || true; done
       wait 2>/dev/null || true
       rm -rf "$prefix"
       [ -z "$db" ] || bash stubs/SqlServer/start-db.sh stop || true
+      [ -z "$services" ] || bash stubs/Services/services.sh stop || true
     }
     trap stop EXIT
     trap 'exit 130' INT TERM
@@ -38,6 +43,10 @@ case "${1:-test}" in
       bash stubs/SqlServer/start-db.sh status | grep -q "stand-in: running" || db=1
       bash stubs/SqlServer/start-db.sh start
     fi
+    # The outside services' stand-ins on 127.0.0.1 (key data in db/schema.sql points the code at them);
+    # left running on exit if they already ran.
+    bash stubs/Services/services.sh status | grep -q running || services=1
+    bash stubs/Services/services.sh start
     # nginx.conf passes requests to this port.
     fastcgi-mono-server4 /applications=/:"$webroot" /socket=tcp:127.0.0.1:9000 &
     pids="$pids $!"

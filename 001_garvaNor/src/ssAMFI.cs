@@ -90,7 +90,7 @@ namespace garvaNor
             var docHtmlMain = new HtmlDocument();
             // The whole page is HTML-decoded before parsing, so entities in names come out as
             // plain characters.
-            docHtmlMain.LoadHtml(WebUtility.HtmlDecode(new WebClient().DownloadString("http://www.amfiindia.com/amfi-members-details")));
+            docHtmlMain.LoadHtml(WebUtility.HtmlDecode(new WebClient().DownloadString(ssFunctions.GetKeyData("AMFI_URL") + "/amfi-members-details")));
 
             #region Code to extract AMC Names
 
@@ -155,7 +155,7 @@ namespace garvaNor
 
             #region Code to Extract AMC Scheme Data
 
-            string cUrl = "http://portal.amfiindia.com/DownloadSchemeData_Po.aspx?mf=0";
+            string cUrl = ssFunctions.GetKeyData("AMFI_PORTAL_URL") + "/DownloadSchemeData_Po.aspx?mf=0";
             string cAmfFile = _cDownloadFolder + "AmfiSchemeData.csv";
 
             // The && short-circuits, so nothing is downloaded when no folder is set and Schemes

@@ -242,5 +242,27 @@ BEGIN
     ON CONFLICT (cdataid, co, user_id) DO UPDATE SET cdata = EXCLUDED.cdata, mod_dttime = localtimestamp;
 END $$;
 
+-- area: Services
+-- Key data pointing the outside services at their stand-ins on 127.0.0.1 (stubs/Services, started by
+-- run.sh): the SMTP server of ssMail/ssGenerateMail, the SMS gateway URL template of ssSMS, NSDL PAN
+-- verification v4, the AMFI and NSE sites; the accounts are the ones the stand-ins know (stubs/Services/data).
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('SCH_MAIL_MAILHOST', '127.0.0.1', 'SMTP server (stand-in)'),
+    ('SCH_MAIL_MAILPORT', '2525', 'SMTP port'),
+    ('SCH_MAIL_ENABLESSL', 'false', 'SMTP over TLS'),
+    ('SCH_MAIL_USERNAME', 'mailer@example.com', 'SMTP user'),
+    ('SCH_MAIL_PASSWORD', 'mail-pass', 'SMTP password'),
+    ('SCH_MAIL_SENDERNAME', 'Back end', 'mail sender name'),
+    ('SCH_MAIL_SENDEREMAIL', 'mailer@example.com', 'mail sender address'),
+    ('SCH_SMS_SMSURL', 'http://127.0.0.1:8090/api/sendmsg?user=<<cUserID>>&pass=<<cPassword>>&to=<<cPhoneNumber>>&msg=<<cMessage>>&dlt=<<cDltContentId>>', 'SMS gateway URL template'),
+    ('SCH_SMS_USERID', 'smsuser', 'SMS gateway user'),
+    ('SCH_SMS_PASSWORD', 'sms pass&1', 'SMS gateway password'),
+    ('NSDL_PAN_URL', 'http://127.0.0.1:8091/TIN/PanInquiryAPIBackEnd', 'NSDL PAN verification v4'),
+    ('NSDL_PAN_USERID', 'V0123456', 'NSDL PAN verification user'),
+    ('AMFI_URL', 'http://127.0.0.1:8092', 'AMFI site (members page)'),
+    ('AMFI_PORTAL_URL', 'http://127.0.0.1:8092', 'AMFI portal (scheme download)'),
+    ('NSE_URL', 'http://127.0.0.1:8093', 'NSE site (mutual-fund schemes)')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+
 -- keep this call last: it describes everything created above
 SELECT admin.ss_refresh_datadict();

@@ -48,7 +48,8 @@ namespace TalmeDex
 
 		public object GetNseData(DataFormat dataFormat)
 		{
-			string cUrl = "https://www.nseindia.com/products/dynaContent/equities/mutual_funds/mf_schemes.htm";
+			string cNseUrl = ssFunctions.GetKeyData("NSE_URL");
+			string cUrl = cNseUrl + "/products/dynaContent/equities/mutual_funds/mf_schemes.htm";
 			string cMFPage = _cDownloadFolder + "mf_schemes.htm";
 
 			if (_cDownloadFolder == "" || !ssFunctions.URLDownloadToFile(cUrl, cMFPage))
@@ -65,7 +66,7 @@ namespace TalmeDex
 			foreach (HtmlNode link in docNode.Descendants("a"))
 			{
 				string cHref = link.GetAttributeValue("href", "");
-				cHref = "https://www.nseindia.com" + cHref;
+				cHref = cNseUrl + cHref;
 				if (dataFormat == DataFormat.DataSet)
 				{
 					string cNseCode = cHref.Substring(cHref.LastIndexOf("/") + 1).Split('_')[0];

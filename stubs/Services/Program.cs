@@ -1,0 +1,55 @@
+// Stand-in for the outside services that the library jobs of 001_garvaNor / 003_TalmeDex call, all on
+// 127.0.0.1: the SMTP server (ssMail), the SMS gateway (ssSMS), NSDL PAN verification v4
+// (PANVerificationNSDLv4), the AMFI site (ssAMFI) and the NSE site (shNSE). One handler per service;
+// what they keep (mails, SMS) goes under $SERVICES_DIR (default /tmp/backend-services), what they
+// know (users, PANs, downloads) comes from data/ beside the program.
+using System.Net;
+
+namespace ServicesStandIn;
+
+static class Program
+{
+    public static string DataDir = Path.Combine(AppContext.BaseDirectory, "data");
+    public static string KeepDir = Environment.GetEnvironmentVariable("SERVICES_DIR") is { Length: > 0 } d ? d : "/tmp/backend-services";
+
+    static int Port(string name, int def) => int.TryParse(Environment.GetEnvironmentVariable(name), out int p) ? p : def;
+
+    static void Main()
+    {
+        Directory.CreateDirectory(KeepDir);
+        var smtp = new Smtp(Port("SMTP_PORT", 2525), Path.Combine(KeepDir, "mail"));
+        new Thread(smtp.Run) { IsBackground = true }.Start();
+        var http = new Dictionary<int, Func<HttpListenerRequest, (int, string, string)>>
+        {
+            [Port("SMS_PORT", 8090)] = Sms.Handle,
+            [Port("NSDL_PORT", 8091)] = NsdlPan.Handle,
+            [Port("AMFI_PORT", 8092)] = Downloads.Amfi,
+            [Port("NSE_PORT", 8093)] = Downloads.Nse,
+        };
+        var listener = new HttpListener();
+        foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Start();
+        Console.WriteLine($"services stand-in: SMTP 127.0.0.1:{smtp.Port}, HTTP 127.0.0.1:{string.Join(",", http.Keys)}; keeping in {KeepDir}");
+        while (true)
+        {
+            var ctx = listener.GetContext();
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                int status; string type, body;
+                try { (status, type, body) = http[ctx.Request.Url.Port](ctx.Request); }
+                catch (Exception e) { (status, type, body) = (500, "text/plain", e.Message); }
+                Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url} -> {status}");
+                var bytes = System.Text.Encoding.UTF8.GetBytes(body);
+                ctx.Response.StatusCode = status;
+                ctx.Response.ContentType = type + "; charset=utf-8";
+                ctx.Response.ContentLength64 = bytes.Length;
+                ctx.Response.OutputStream.Write(bytes);
+                ctx.Response.Close();
+            });
+        }
+    }
+
+    /// <summary>Lines "a|b|c" of a file in data/, without blank and # lines.</summary>
+    public static IEnumerable<string[]> Records(string file) =>
+        File.ReadAllLines(Path.Combine(DataDir, file)).Where(l => l.Trim() != "" && !l.StartsWith("#")).Select(l => l.Split('|'));
+}

@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using garvaNor;
+using TalmeDex;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    /// <summary>
+    /// The library jobs that call outside services, against the stand-ins of stubs/Services (started
+    /// here through services.sh when not running yet), with the key data of db/schema.sql pointing at them.
+    /// </summary>
+    [Collection("database")]
+    public class ServicesTests
+    {
+        static readonly string Kept = Environment.GetEnvironmentVariable("SERVICES_DIR") ?? "/tmp/backend-services";
+
+        static ServicesTests()
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "BackEnd.sln"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            GarvaNorTests.Run("bash", Path.Combine(dir, "stubs/Services/services.sh") + " start");
+        }
+
+        static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "services-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void MailIsSentThroughTheSmtpServerOfTheKeyData()
+        {
+            string id = Guid.NewGuid().ToString("N");
+            var mail = new ssMail
+            {
+                nMailSendingMethod = 0,
+                cSenderName = ssFunctions.GetKeyData("SCH_MAIL_SenderName"),
+                cSenderEmail = ssFunctions.GetKeyData("SCH_MAIL_SenderEmail"),
+                cUserName = ssFunctions.GetKeyData("SCH_MAIL_UserName"),
+                cPassword = ssFunctions.GetKeyData("SCH_MAIL_Password"),
+                cMailHost = ssFunctions.GetKeyData("SCH_MAIL_MailHost"),
+                nMailPort = Convert.ToInt32(ssFunctions.GetKeyData("SCH_MAIL_MailPort")),
+                EnableSsl = Convert.ToBoolean(ssFunctions.GetKeyData("SCH_MAIL_EnableSsl")),
+                cTo = "client@example.com;other@example.com,client@example.com",
+                cSubject = "Welcome " + id,
+                cBodyText = "<b>Your account is open</b>",
+            };
+
+            Assert.True(mail.SendMail(), mail.cErrorMsg);
+
+            string kept = Directory.GetFiles(Path.Combine(Kept, "mail")).Select(File.ReadAllText).Single(m => m.Contains(id));
+            Assert.Contains("X-Envelope-To: client@example.com, other@example.com\r\n", kept);
+            Assert.Contains("X-Envelope-User: mailer@example.com", kept);
+        }
+
+        [Fact]
+        public void SmsGoesToTheGatewayOfTheUrlTemplate()
+        {
+            var sms = new ssSMS
+            {
+                cSmsUrl = ssFunctions.GetKeyData("SCH_SMS_SmsUrl"),
+                cUserID = ssFunctions.GetKeyData("SCH_SMS_UserID"),
+                cPassword = ssFunctions.GetKeyData("SCH_SMS_Password"),
+            };
+            string otp = new Random().Next(100000, 999999).ToString();
+
+            Assert.True(sms.SendSMS("Your OTP is " + otp + ".\r\nDo not share it.", "09876543210", "1107160000000000001"), sms.cErrorMsg);
+
+            Assert.StartsWith("SUCCESS|", sms.cSuccessMsg);
+            string sent = File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp));
+            Assert.EndsWith("|919876543210|1107160000000000001|Your OTP is " + otp + ".  Do not share it.", sent);
+        }
+
+        [Fact]
+        public void PanIsVerifiedWithASignedRequest()
+        {
+            var nsdl = new PANVerificationNSDLv4
+            {
+                URL = ssFunctions.GetKeyData("NSDL_PAN_URL"),
+                certificatePath = GarvaNorTests.MakePfx(TempDir()),
+                PFXPassword = "pw",
+                userID = ssFunctions.GetKeyData("NSDL_PAN_USERID"),
+            };
+
+            PANVerificationNSDLv4Response res = nsdl.validatePAN("ABCPT1234K", "Ravi Kumar Tiwari", "16/08/1985");
+
+            Assert.False(res.isError, res.cErrorMsg);
+            Assert.Equal("1", res.responseCode);
+            Assert.Equal("E", res.panStatus);
+            Assert.True(res.nameMatched);
+            Assert.False(res.dobMatched);
+            Assert.Equal("Y", res.seedingstatus);
+        }
+
+        [Fact]
+        public void AmfiMembersAndSchemesAreRead()
+        {
+            var amfi = new ssAMFI { cDownloadFolder = TempDir() };
+
+            var data = amfi.GetAmfiData();
+
+            var companies = data.Tables["Companies"];
+            Assert.Equal(4, companies.Rows.Count);
+            Assert.Equal("B1", companies.Rows.Find("53")["AMF_Category"]);
+            Assert.Equal("ZZ", companies.Rows.Find("42")["AMF_Category"]);
+            var schemes = data.Tables["Schemes"];
+            Assert.Equal(3, schemes.Rows.Count);
+            Assert.Equal("53", schemes.Select("Code = '112277'")[0]["AMC"]);
+        }
+
+        [Fact]
+        public void NseSchemesAreReadFromEachFundHouse()
+        {
+            var nse = new shNSE { cDownloadFolder = TempDir() };
+
+            var data = (System.Data.DataSet)nse.GetNseData(shNSE.DataFormat.DataSet);
+
+            Assert.Equal(new[] { "ABSLMF", "AXISMF" }, data.Tables["Companies"].Rows.Cast<System.Data.DataRow>().Select(r => (string)r["NseCode"]));
+            Assert.Equal(3, data.Tables["Schemes"].Rows.Count);
+            Assert.Equal("INF846K01164", data.Tables["Schemes"].Select("Scheme_Code = 'AXIS01'")[0]["ISIN"]);
+        }
+    }
+}
