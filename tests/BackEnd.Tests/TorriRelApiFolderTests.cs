@@ -122,5 +122,18 @@ namespace BackEnd.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
             Assert.Contains("Data is not provided!", Text(response));
         }
+
+        [Fact]
+        public void QrCodePageWritesThePngAsBase64()
+        {
+            var output = new System.IO.StringWriter();
+            var context = new System.Web.HttpContext(new System.Web.HttpRequest("genQRCode.aspx", "http://127.0.0.1/TorriRelAPI/genQRCode.aspx", "data=TorriRel&getBase64=1"),
+                new System.Web.HttpResponse(output));
+
+            new genQRCode().ProcessRequest(context);
+
+            byte[] png = Convert.FromBase64String(output.ToString());
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { png[0], png[1], png[2], png[3] });
+        }
     }
 }
