@@ -211,27 +211,6 @@ namespace Connect_DotNet.ReKYC
         }
 
 
-        /// <summary>
-        /// Builds a six-character string of decimal digits from a cryptographic random source, so
-        /// leading zeros such as "004217" can occur.
-        /// </summary>
-        private string GenerateOTP()
-        {
-            string chars = "0123456789";
-            using (RNGCryptoServiceProvider random = new RNGCryptoServiceProvider())
-            {
-                byte[] buffer = new byte[4];
-                var str = new string(Enumerable.Repeat(chars, 6).Select(s =>
-                {
-                    random.GetBytes(buffer);
-                    // Each digit uses four fresh random bytes read as an unsigned integer, taken
-                    // modulo 10 as an index into the digit string. For example, 123456789 % 10 = 9
-                    // gives '9'.
-                    return s[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)s.Length)];
-                }).ToArray());
-                return str.ToString();
-            }
-        }
 
         /// <summary>
         /// Reads the base folder from the KYC section of the INI file and resolves the ReKYC
@@ -261,7 +240,7 @@ namespace Connect_DotNet.ReKYC
                 txtMobileOTP.Style.Add("display", displayBlock);
 
                 // The mobile and e-mail handlers store their codes under the same session key.
-                string OTP = GenerateOTP();
+                string OTP = CommonFunctions.GenerateOTP(6);
                 Session["Jjddshdshjjjdsndffkkxs"] = OTP;
                 Session["newMobile"] = txtMobile.Value;
 
@@ -410,7 +389,7 @@ namespace Connect_DotNet.ReKYC
 
                 // Overwrites any code issued by the mobile flow, because both flows use one
                 // session key.
-                string OTP = GenerateOTP();
+                string OTP = CommonFunctions.GenerateOTP(6);
                 Session["Jjddshdshjjjdsndffkkxs"] = OTP;
 
                 string BrokerName = ssCon.Db().GetSingleField(ssCon.vars().cAdminDbName + @"..colist", "descr", "co='01'").Trim();
@@ -444,50 +423,6 @@ namespace Connect_DotNet.ReKYC
             }
         }
 
-        /// <summary>
-        /// Configures an HTML mail from the SCH_MAIL_ settings, each value trimmed, and returns
-        /// SendMail's result.
-        /// </summary>
-        private bool sendInstantEmail(string cSubject, string cBody, string cTo, string cCc = "")
-        {
-            ssMail scMail = new ssMail();
-
-            scMail.nMailSendingMethod = 0;
-            scMail.cSenderName = ssFunctions.GetKeyData("SCH_MAIL_SenderName").Trim();
-            scMail.cSenderEmail = ssFunctions.GetKeyData("SCH_MAIL_SenderEmail").Trim();
-            scMail.cUserName = ssFunctions.GetKeyData("SCH_MAIL_UserName").Trim();
-            scMail.cPassword = ssFunctions.GetKeyData("SCH_MAIL_Password").Trim();
-            scMail.cMailHost = ssFunctions.GetKeyData("SCH_MAIL_MailHost").Trim();
-            // Convert.ToInt32 and Convert.ToBoolean throw FormatException when the port or SSL
-            // setting is not a valid number or "true"/"false".
-            scMail.nMailPort = Convert.ToInt32(ssFunctions.GetKeyData("SCH_MAIL_MailPort").Trim());
-            scMail.EnableSsl = Convert.ToBoolean(ssFunctions.GetKeyData("SCH_MAIL_EnableSsl").Trim());
-            scMail.cSubject = cSubject;
-            scMail.cBodyText = cBody;
-            scMail.IsBodyHtml = true;
-            scMail.cTo = cTo;
-            scMail.cCc = cCc;
-
-            string dvDate = "";
-            dvDate = ssFunctions.GetServerDateTime(); // just call for get server date time
-            return scMail.SendMail();
-        }
-        /// <summary>
-        /// Builds an SMS sender from the SCH_SMS_ URL, user and password settings. It passes the
-        /// optional DLT content id along with the text and number.
-        /// </summary>
-        private bool sendInstantSMS(string cMobileNumber, string cContents, string cDltContentId = "")
-        {
-            ssSMS scSMS = new ssSMS();
-
-            scSMS.cSmsUrl = ssFunctions.GetKeyData("SCH_SMS_SmsUrl").Trim();
-            scSMS.cUserID = ssFunctions.GetKeyData("SCH_SMS_UserID").Trim();
-            scSMS.cPassword = ssFunctions.GetKeyData("SCH_SMS_Password").Trim();
-
-            string dvDate = "";
-            dvDate = ssFunctions.GetServerDateTime(); // just call for get server date time
-            return scSMS.SendSMS(cContents, cMobileNumber, cDltContentId);
-        }
 
         /// <summary>
         /// Stores a depository client master document keyed by DP id plus client id. When no file
