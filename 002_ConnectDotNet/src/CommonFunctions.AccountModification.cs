@@ -78,14 +78,6 @@ namespace Connect_DotNet
         }
 
         /// <summary>
-        /// The key's value in a section of the web application's INI file.
-        /// </summary>
-        public static string getWebIniValue(string cSection, string cKey)
-        {
-            return new INIFile("shrdbms_web.ini").Read(cSection, cKey);
-        }
-
-        /// <summary>
         /// The KYC base folder (INI [KYC] BASE_FOLDER).
         /// </summary>
         public static string getKYCbaseFolderPath()
@@ -229,58 +221,6 @@ namespace Connect_DotNet
             ssHtmlToPdf oHtmlToPdf = new ssHtmlToPdf();
             oHtmlToPdf.nHtml2PdfConvMethod = 2;
             return oHtmlToPdf.ConvertHtmlToPdf(cHtmlFile, cPdfFile) ? cPdfFile : "";
-        }
-
-        /// <summary>
-        /// The exception's message followed by those of its inner exceptions.
-        /// </summary>
-        public static string getErrorWithInnerException(Exception e)
-        {
-            return e == null ? "" : e.Message + (e.InnerException == null ? "" : " | " + getErrorWithInnerException(e.InnerException));
-        }
-        /// <summary>
-        /// A JSON value as text; a missing or empty number or boolean gives "0".
-        /// </summary>
-        public static string JsonToString(Newtonsoft.Json.Linq.JToken jValue, string cType = "String")
-        {
-            string cRet = Convert.ToString(jValue);
-            if (string.IsNullOrEmpty(cRet) && (cType == "Int" || cType == "Double" || cType == "Boolean")) cRet = "0";
-            return cRet;
-        }
-
-        /// <summary>
-        /// Logs an outside API request in ApiCallsLog; gives back the log id its reply is logged under.
-        /// </summary>
-        public static string SaveApiCallsRequestLog(string reference, string apiName, string direction, string sourceUrl, string apiUrl,
-            string hostAddress, string requestHeader, string requestData, string reqType, string reqId)
-        {
-            string logId = Guid.NewGuid().ToString("N");
-            runApiLogSql("INSERT INTO " + ssFunctions.GetDbTableName("ApiCallsLog") + " (LogId, Reference, ApiName, Direction, SourceUrl, ApiUrl, HostAddress," +
-                " RequestHeader, RequestData, ReqType, ReqId, RequestTime) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, GETDATE())",
-                logId, reference, apiName, direction, sourceUrl, apiUrl, hostAddress, requestHeader, requestData, reqType, reqId);
-            return logId;
-        }
-
-        /// <summary>
-        /// Logs the reply of the request logged under logId.
-        /// </summary>
-        public static void SaveApiCallsResponseLog(string reference, string apiName, string direction, string responseData, string logId, string encryptedResponse = "")
-        {
-            runApiLogSql("UPDATE " + ssFunctions.GetDbTableName("ApiCallsLog") + " SET ResponseData = @p0, EncryptedResponse = @p1, ResponseTime = GETDATE()" +
-                " WHERE LogId = @p2 AND Reference = @p3 AND ApiName = @p4 AND Direction = @p5", responseData, encryptedResponse, logId, reference, apiName, direction);
-        }
-
-        /// <summary>
-        /// The answered calls of an API under a reference, newest first; an empty argument does not filter.
-        /// </summary>
-        public static ssDataTable getApiCallsLog(string direction, string apiName, string logId, string reference, string apiUrl, string reqType, string reqId)
-        {
-            var p = new System.Collections.Generic.Dictionary<string, object> { { "@direction", direction ?? "" }, { "@apiName", apiName ?? "" },
-                { "@logId", logId ?? "" }, { "@reference", reference ?? "" }, { "@apiUrl", apiUrl ?? "" }, { "@reqType", reqType ?? "" }, { "@reqId", reqId ?? "" } };
-            return new ssDataTable("ApiCallsLog", "SELECT * FROM " + ssFunctions.GetDbTableName("ApiCallsLog") +
-                " WHERE Direction = @direction AND ApiName = @apiName AND Reference = @reference AND ResponseTime IS NOT NULL" +
-                " AND (@logId = '' OR LogId = @logId) AND (@apiUrl = '' OR ApiUrl = @apiUrl)" +
-                " AND (@reqType = '' OR ReqType = @reqType) AND (@reqId = '' OR ReqId = @reqId) ORDER BY ResponseTime DESC", false, p);
         }
 
         private static void runApiLogSql(string cSql, params string[] values)

@@ -24,31 +24,6 @@ namespace Connect_DotNet
             return bEncrypt ? cData.ssEncryptString(bCommonKey) : cData.ssDecryptString(bCommonKey);
         }
 
-        public static string getErrorWithInnerException(Exception ex)
-        {
-            return ssFunctions.getErrorWithInnerException(ex);
-        }
-
-        /// <summary>
-        /// Writes one call of an outside API (its request and response) to APICALLSLOG.
-        /// </summary>
-        public static void SaveApiCallsLog(string apiName, string inOut, string currentUrl, string url, string ipAddress,
-            string requestData, string requestJson, string responseJson, string responseData, string remarks,
-            string reference, string reqType = "", string reqId = "")
-        {
-            System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("INSERT INTO " + ssFunctions.GetDbTableName("APICALLSLOG") +
-                " (apiName,inOut,currentUrl,url,ipAddress,requestData,requestJson,responseJson,responseData,remarks,reference,reqType,reqId,hitTime)" +
-                " VALUES (@apiName,@inOut,@currentUrl,@url,@ipAddress,@requestData,@requestJson,@responseJson,@responseData,@remarks,@reference,@reqType,@reqId,GETDATE())",
-                ssConnApp.oApp.oDbEngine.oConnection);
-            foreach (KeyValuePair<string, object> p in new Dictionary<string, object>() {
-                    { "@apiName", apiName }, { "@inOut", inOut }, { "@currentUrl", currentUrl }, { "@url", url },
-                    { "@ipAddress", ipAddress }, { "@requestData", requestData }, { "@requestJson", requestJson },
-                    { "@responseJson", responseJson }, { "@responseData", responseData }, { "@remarks", remarks },
-                    { "@reference", reference }, { "@reqType", reqType }, { "@reqId", reqId } })
-                cmd.Parameters.AddWithValue(p.Key, p.Value ?? "");
-            cmd.ExecuteNonQuery();
-        }
-
         /// <summary>
         /// Registers a silent session of the login id at the back office (the .../shrdbms/ part of
         /// the current URL) and redirects the user into it; gives the error message otherwise.

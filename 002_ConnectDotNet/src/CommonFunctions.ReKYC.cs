@@ -17,67 +17,6 @@ namespace Connect_DotNet
     public partial class CommonFunctions
     {
         /// <summary>
-        /// A string of random decimal digits of the given length, from a cryptographic source.
-        /// </summary>
-        public static string GenerateOTP(int nDigits)
-        {
-            string chars = "0123456789";
-            using (RNGCryptoServiceProvider random = new RNGCryptoServiceProvider())
-            {
-                byte[] buffer = new byte[4];
-                return new string(Enumerable.Repeat(chars, nDigits).Select(s =>
-                {
-                    random.GetBytes(buffer);
-                    return s[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)s.Length)];
-                }).ToArray());
-            }
-        }
-
-        /// <summary>
-        /// Sends an HTML mail configured from the SCH_MAIL_ settings and returns SendMail's result.
-        /// </summary>
-        public static bool sendInstantEmail(string cSubject, string cBody, string cTo, string cCc = "")
-        {
-            ssMail scMail = new ssMail();
-
-            scMail.nMailSendingMethod = 0;
-            scMail.cSenderName = ssFunctions.GetKeyData("SCH_MAIL_SenderName").Trim();
-            scMail.cSenderEmail = ssFunctions.GetKeyData("SCH_MAIL_SenderEmail").Trim();
-            scMail.cUserName = ssFunctions.GetKeyData("SCH_MAIL_UserName").Trim();
-            scMail.cPassword = ssFunctions.GetKeyData("SCH_MAIL_Password").Trim();
-            scMail.cMailHost = ssFunctions.GetKeyData("SCH_MAIL_MailHost").Trim();
-            scMail.nMailPort = Convert.ToInt32(ssFunctions.GetKeyData("SCH_MAIL_MailPort").Trim());
-            scMail.EnableSsl = Convert.ToBoolean(ssFunctions.GetKeyData("SCH_MAIL_EnableSsl").Trim());
-            scMail.cSubject = cSubject;
-            scMail.cBodyText = cBody;
-            scMail.IsBodyHtml = true;
-            scMail.cTo = cTo;
-            scMail.cCc = cCc;
-            return scMail.SendMail();
-        }
-
-        /// <summary>
-        /// Sends an SMS through the SCH_SMS_ URL, user and password settings with the DLT content id.
-        /// </summary>
-        public static bool sendInstantSMS(string cMobileNumber, string cContents, string cDltContentId = "")
-        {
-            ssSMS scSMS = new ssSMS();
-
-            scSMS.cSmsUrl = ssFunctions.GetKeyData("SCH_SMS_SmsUrl").Trim();
-            scSMS.cUserID = ssFunctions.GetKeyData("SCH_SMS_UserID").Trim();
-            scSMS.cPassword = ssFunctions.GetKeyData("SCH_SMS_Password").Trim();
-            return scSMS.SendSMS(cContents, cMobileNumber, cDltContentId);
-        }
-
-        /// <summary>
-        /// The session value as a string ("" when it is null).
-        /// </summary>
-        public static string getSessionToString(object oSessionValue, bool destroyIt = false)
-        {
-            return oSessionValue == null ? "" : Convert.ToString(oSessionValue);
-        }
-
-        /// <summary>
         /// True when the date is blank or the empty date 1900-01-01.
         /// </summary>
         public static bool isDateTimeEmpty(string cDateTime)
@@ -138,35 +77,6 @@ namespace Connect_DotNet
             {
                 return "";
             }
-        }
-
-        /// <summary>
-        /// The key's value in a section of the web application's INI file.
-        /// </summary>
-        public static string getWebIniValue(string cSection, string cKey)
-        {
-            return new INIFile("shrdbms_web.ini").Read(cSection, cKey);
-        }
-
-        /// <summary>
-        /// The KYC base folder (INI [KYC] BASE_FOLDER).
-        /// </summary>
-        public static string getKYCbaseFolderPath()
-        {
-            return getWebIniValue("KYC", "BASE_FOLDER").Trim();
-        }
-
-        /// <summary>
-        /// Copies a folder with its files and sub-folders, overwriting files that are there.
-        /// </summary>
-        public static void CopyFolder(string cSource, string cDestination)
-        {
-            if (!Directory.Exists(cSource)) return;
-            Directory.CreateDirectory(cDestination);
-            foreach (string file in Directory.GetFiles(cSource))
-                File.Copy(file, Path.Combine(cDestination, Path.GetFileName(file)), true);
-            foreach (string dir in Directory.GetDirectories(cSource))
-                CopyFolder(dir, Path.Combine(cDestination, Path.GetFileName(dir)));
         }
 
         /// <summary>

@@ -40,29 +40,6 @@ namespace Connect_DotNet
             catch (FormatException) { return false; }
         }
 
-        /// <summary>Logs a request before it is sent or after it came in; returns the log id that its reply is logged under.</summary>
-        public static string SaveApiCallsRequestLog(string reference, string apiName, string direction, string sourceUrl, string apiUrl,
-            string hostAddress, string requestHeader, string requestData, string reqType, string reqId)
-        {
-            string logId = Guid.NewGuid().ToString("N");
-            ExecuteApiLog("INSERT INTO " + ssFunctions.GetDbTableName("ApiCallsLog") +
-                " (LogId, Reference, ApiName, Direction, SourceUrl, ApiUrl, HostAddress, RequestHeader, RequestData, ReqType, ReqId, RequestTime)" +
-                " VALUES (@logId, @reference, @apiName, @direction, @sourceUrl, @apiUrl, @hostAddress, @requestHeader, @requestData, @reqType, @reqId, GETDATE())",
-                new Dictionary<string, object> { { "@logId", logId }, { "@reference", reference ?? "" }, { "@apiName", apiName ?? "" },
-                    { "@direction", direction ?? "" }, { "@sourceUrl", sourceUrl ?? "" }, { "@apiUrl", apiUrl ?? "" }, { "@hostAddress", hostAddress ?? "" },
-                    { "@requestHeader", requestHeader ?? "" }, { "@requestData", requestData ?? "" }, { "@reqType", reqType ?? "" }, { "@reqId", reqId ?? "" } });
-            return logId;
-        }
-
-        public static void SaveApiCallsResponseLog(string reference, string apiName, string direction, string responseData, string logId, string encryptedResponse = "")
-        {
-            ExecuteApiLog("UPDATE " + ssFunctions.GetDbTableName("ApiCallsLog") +
-                " SET ResponseData = @responseData, EncryptedResponse = @encryptedResponse, ResponseTime = GETDATE()" +
-                " WHERE LogId = @logId AND Reference = @reference AND ApiName = @apiName AND Direction = @direction",
-                new Dictionary<string, object> { { "@responseData", responseData ?? "" }, { "@encryptedResponse", encryptedResponse ?? "" },
-                    { "@logId", logId ?? "" }, { "@reference", reference ?? "" }, { "@apiName", apiName ?? "" }, { "@direction", direction ?? "" } });
-        }
-
         /// <summary>Answered calls of the API under the reference, newest first; an empty argument does not filter.</summary>
         public static ssDataTable getApiCallsLog(string direction, string apiName, string logId, string reference, string apiUrl, string reqType, string reqId)
         {

@@ -22,25 +22,6 @@ namespace Connect_DotNet
 {
     public partial class CommonFunctions
     {
-        /// <summary>
-        /// A JSON value (JToken, dynamic or plain) as text; a blank number or flag ("Int", "Double",
-        /// "Boolean") gives "0".
-        /// </summary>
-        public static string JsonToString(object value, string cType = "String")
-        {
-            string result = Convert.ToString(value);
-            if (string.IsNullOrEmpty(result))
-            {
-                result = (cType == "Int" || cType == "Double" || cType == "Boolean") ? "0" : "";
-            }
-            return result;
-        }
-
-        public static string getErrorWithInnerException(Exception ex)
-        {
-            return ssFunctions.getErrorWithInnerException(ex);
-        }
-
         public static bool IsValidJson(string value)
         {
             value = (value ?? "").Trim();
@@ -56,95 +37,11 @@ namespace Connect_DotNet
             }
         }
 
-        /// <summary>
-        /// Runs an INSERT/UPDATE with parameters on the app's engine; the rows it touched.
-        /// </summary>
-        public static int executeParameterized(string sql, Dictionary<string, object> parameters)
-        {
-            SqlConnection connection = ssConnApp.oApp.oDbEngine.oConnection;
-            if (connection.State == ConnectionState.Closed) connection.Open();
-            using (var cmd = new SqlCommand(sql, connection))
-            {
-                foreach (KeyValuePair<string, object> item in parameters)
-                    cmd.Parameters.AddWithValue(item.Key, item.Value ?? "");
-                return cmd.ExecuteNonQuery();
-            }
-        }
-
-        /// <summary>
-        /// Logs an outgoing or incoming API call (request and response at once) in APICALLSLOG.
-        /// </summary>
-        public static string SaveApiCallsLog(string api, string inOut, string sourceUrl, string apiUrl, string hostAddress,
-            string requestHeader, string requestData, string responseJson, string responseData, string encryptedResponse,
-            string reference, string reqType = "", string reqId = "")
-        {
-            string logId = SaveApiCallsRequestLog(reference, api, inOut, sourceUrl, apiUrl, hostAddress, requestHeader, requestData, reqType, reqId);
-            SaveApiCallsResponseLog(reference, api, inOut, string.IsNullOrEmpty(responseData) ? responseJson : responseData, logId, encryptedResponse);
-            return logId;
-        }
-
-        /// <summary>
-        /// Logs the request of an API call in APICALLSLOG; gives back the log id that its response is logged under.
-        /// </summary>
-        public static string SaveApiCallsRequestLog(string reference, string apiName, string direction, string sourceUrl, string apiUrl,
-            string hostAddress, string requestHeader, string requestData = "", string reqType = "", string reqId = "")
-        {
-            string logId = Guid.NewGuid().ToString("N");
-            try
-            {
-                executeParameterized("insert into " + ssFunctions.GetDbTableName("APICALLSLOG") +
-                    " (LogId, Reference, ApiName, Direction, SourceUrl, ApiUrl, HostAddress, RequestHeader, RequestData, ReqType, ReqId, RequestTime)" +
-                    " values (@logId, @reference, @apiName, @direction, @sourceUrl, @apiUrl, @hostAddress, @requestHeader, @requestData, @reqType, @reqId, getdate())",
-                    new Dictionary<string, object> { { "@logId", logId }, { "@reference", reference }, { "@apiName", apiName }, { "@direction", direction },
-                        { "@sourceUrl", sourceUrl }, { "@apiUrl", apiUrl }, { "@hostAddress", hostAddress }, { "@requestHeader", requestHeader },
-                        { "@requestData", requestData }, { "@reqType", reqType }, { "@reqId", reqId } });
-            }
-            catch (Exception)
-            {
-            }
-            return logId;
-        }
-
-        public static void SaveApiCallsResponseLog(string reference, string apiName, string direction, string responseData, string logId, string encryptedResponse = "")
-        {
-            try
-            {
-                executeParameterized("update " + ssFunctions.GetDbTableName("APICALLSLOG") +
-                    " set ResponseData = @responseData, EncryptedResponse = @encryptedResponse, ResponseTime = getdate()" +
-                    " where LogId = @logId and Reference = @reference and ApiName = @apiName and Direction = @direction",
-                    new Dictionary<string, object> { { "@responseData", responseData }, { "@encryptedResponse", encryptedResponse }, { "@logId", logId },
-                        { "@reference", reference }, { "@apiName", apiName }, { "@direction", direction } });
-            }
-            catch (Exception)
-            {
-            }
-        }
-
         public static HttpResponseMessage getHttpPlainTextResponseMessage(HttpRequestMessage request, string text, HttpStatusCode httpStatusCode = HttpStatusCode.OK)
         {
             HttpResponseMessage response = request.CreateResponse(httpStatusCode);
             response.Content = new StringContent(text, Encoding.UTF8, "text/plain");
             return response;
-        }
-
-        public static string getHostUserIPAddress(HttpRequestMessage request)
-        {
-            if (request.Properties.ContainsKey("MS_HttpContext"))
-                return ((HttpContextBase)request.Properties["MS_HttpContext"]).Request.UserHostAddress;
-            return HttpContext.Current != null ? HttpContext.Current.Request.UserHostAddress : "";
-        }
-
-        /// <summary>
-        /// The client's open bank account with this number (of the client subcd when given):
-        /// "subcd####bankcd####acno", with blanks when there is none.
-        /// </summary>
-        public static string getActiveClientBankByAcno(string acNo, string subCd)
-        {
-            DataTable dt = ssConnApp.oApp.oDbEngine.getDtParameterizedQuery("select top 1 SUBCD, BANKCD, ACNO from " + ssFunctions.GetDbTableName("BKMAST") +
-                " where ACNO = @acno and Closed = 0 and (@subcd = '' or SUBCD = @subcd)",
-                new Dictionary<string, object> { { "@acno", acNo ?? "" }, { "@subcd", (subCd ?? "").Trim() } });
-            if (dt.Rows.Count == 0) return "########";
-            return Convert.ToString(dt.Rows[0]["SUBCD"]).Trim() + "####" + Convert.ToString(dt.Rows[0]["BANKCD"]).Trim() + "####" + Convert.ToString(dt.Rows[0]["ACNO"]).Trim();
         }
 
         /// <summary>
@@ -169,20 +66,6 @@ namespace Connect_DotNet
             return result;
         }
 
-        /// <summary>
-        /// Makes sure LIVEDRCR has its unique index on (bank_txnid, gateway): creating it again fails and is ignored.
-        /// </summary>
-        public static void createUXliveDrCr()
-        {
-            try
-            {
-                ssConnApp.oApp.oDbEngine.ExecuteSql("create unique index UX_LIVEDRCR on " + ssFunctions.GetDbTableName("LIVEDRCR") + " (bank_txnid, gateway)");
-            }
-            catch (Exception)
-            {
-            }
-        }
-
         public static DateTime UNIXtimestampToIndianStandardTime(long unixTimestamp)
         {
             DateTime utc = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(unixTimestamp);
@@ -190,14 +73,6 @@ namespace Connect_DotNet
             try { ist = TimeZoneInfo.FindSystemTimeZoneById("Asia/Kolkata"); }
             catch (TimeZoneNotFoundException) { ist = TimeZoneInfo.FindSystemTimeZoneById("India Standard Time"); }
             return TimeZoneInfo.ConvertTimeFromUtc(utc, ist);
-        }
-
-        public static string PostForm(string url, NameValueCollection values)
-        {
-            using (WebClient client = new WebClient())
-            {
-                return Encoding.UTF8.GetString(client.UploadValues(url, "POST", values));
-            }
         }
 
         /// <summary>
@@ -212,44 +87,6 @@ namespace Connect_DotNet
             return list;
         }
 
-        /// <summary>
-        /// Logs the client in to the back office (shrdbms) and gives back its session id, or "" when that fails.
-        /// </summary>
-        public static string getShrdbmsSessionIdByAutoLogin(string ucc, string password, bool newSession, string baseUrl)
-        {
-            try
-            {
-                return PostForm(baseUrl + "/shrdbms/autologin.ssnp", new NameValueCollection { { "ucc", ucc }, { "password", password }, { "newsession", newSession ? "1" : "0" } }).Trim();
-            }
-            catch (Exception)
-            {
-                return "";
-            }
-        }
-
-        /// <summary>
-        /// AES-256-CBC with a key and IV derived from the key text; the result is base64.
-        /// </summary>
-        public static string aesEncryptString(string plainText, string keyText)
-        {
-            using (Aes aes = aesFromKey(keyText))
-            using (ICryptoTransform enc = aes.CreateEncryptor())
-            {
-                byte[] data = Encoding.UTF8.GetBytes(plainText);
-                return Convert.ToBase64String(enc.TransformFinalBlock(data, 0, data.Length));
-            }
-        }
-
-        public static string aesDecryptString(string cipherText, string keyText)
-        {
-            using (Aes aes = aesFromKey(keyText))
-            using (ICryptoTransform dec = aes.CreateDecryptor())
-            {
-                byte[] data = Convert.FromBase64String(cipherText);
-                return Encoding.UTF8.GetString(dec.TransformFinalBlock(data, 0, data.Length));
-            }
-        }
-
         private static Aes aesFromKey(string keyText)
         {
             Aes aes = Aes.Create();
@@ -260,24 +97,5 @@ namespace Connect_DotNet
             return aes;
         }
 
-        public static string getWebIniValue(string section, string key)
-        {
-            return new INIFile("shrdbms_web.ini").Read(section, key);
-        }
-
-        public static string getKYCbaseFolderPath()
-        {
-            return getWebIniValue("KYC", "BASE_FOLDER").Trim();
-        }
-
-        public static void CopyFolder(string sourceFolder, string targetFolder)
-        {
-            if (!Directory.Exists(sourceFolder)) return;
-            Directory.CreateDirectory(targetFolder);
-            foreach (string file in Directory.GetFiles(sourceFolder))
-                File.Copy(file, Path.Combine(targetFolder, Path.GetFileName(file)), true);
-            foreach (string folder in Directory.GetDirectories(sourceFolder))
-                CopyFolder(folder, Path.Combine(targetFolder, Path.GetFileName(folder)));
-        }
     }
 }
