@@ -264,5 +264,38 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('NSE_URL', 'http://127.0.0.1:8093', 'NSE site (mutual-fund schemes)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
+-- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
+CREATE TABLE IF NOT EXISTS mail.ssmail2 (
+    slno        serial        PRIMARY KEY,
+    id          varchar(30)   NOT NULL DEFAULT '',
+    idtype      varchar(20)   NOT NULL DEFAULT '',
+    idname      varchar(100)  NOT NULL DEFAULT '',
+    report      tbit          NOT NULL DEFAULT 0,
+    reportcat   varchar(30)   NOT NULL DEFAULT '',
+    date        timestamp     NOT NULL DEFAULT localtimestamp,
+    "to"        text          NOT NULL DEFAULT '',
+    cc          text          NOT NULL DEFAULT '',
+    subject     varchar(500)  NOT NULL DEFAULT '',
+    bodytext    text          NOT NULL DEFAULT '',
+    "user"      varchar(30)   NOT NULL DEFAULT '',
+    userrole    integer       NOT NULL DEFAULT 0,
+    sentdate    timestamp,
+    senttime    timestamp,
+    signed      tbit          NOT NULL DEFAULT 0,
+    metadata    text          NOT NULL DEFAULT '',
+    statuscode  varchar(10)   NOT NULL DEFAULT '',
+    sender      varchar(100)  NOT NULL DEFAULT '',
+    sendermail  varchar(100)  NOT NULL DEFAULT '',
+    priority    integer       NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS mail.ssmail2_attachment (
+    attachid    serial        PRIMARY KEY,
+    slno        integer       NOT NULL,
+    embedded    tbit          NOT NULL DEFAULT 0,
+    signtype    varchar(10)   NOT NULL DEFAULT '',
+    filename    varchar(260)  NOT NULL DEFAULT '',
+    contents    text          NOT NULL DEFAULT ''
+);
+
 -- keep this call last: it describes everything created above
 SELECT admin.ss_refresh_datadict();

@@ -236,6 +236,9 @@ namespace SqlServerStandIn
 
         public void SaveTran(string name) => Exec("SAVEPOINT " + Rewriter.PgIdent(name));
 
+        /// <summary>A transaction name in a transaction manager request: its length byte counts bytes, not characters.</summary>
+        static string TmName(TdsReader r) => r.Ucs2(r.U8() / 2);
+
         /// <summary>A transaction manager request (packet type 0x0E).</summary>
         public void TransactionManager(TdsReader r, TdsWriter w)
         {
@@ -248,26 +251,26 @@ namespace SqlServerStandIn
                     case 5:   // TM_BEGIN_XACT
                         {
                             byte iso = r.U8();
-                            string name = r.Remaining > 0 ? r.BVarChar() : "";
+                            string name = r.Remaining > 0 ? TmName(r) : "";
                             BeginTran(w, IsolationName(iso));
                             break;
                         }
                     case 7:   // TM_COMMIT_XACT
                     case 8:   // TM_ROLLBACK_XACT
                         {
-                            string name = r.Remaining > 0 ? r.BVarChar() : "";
+                            string name = r.Remaining > 0 ? TmName(r) : "";
                             byte flags = r.Remaining > 0 ? r.U8() : (byte)0;
                             EndTran(w, type == 7, type == 8 ? name : null);
                             if ((flags & 1) != 0)
                             {
                                 byte iso = r.Remaining > 0 ? r.U8() : (byte)0;
-                                if (r.Remaining > 0) r.BVarChar();
+                                if (r.Remaining > 0) TmName(r);
                                 BeginTran(w, IsolationName(iso));
                             }
                             break;
                         }
                     case 9:   // TM_SAVE_XACT
-                        SaveTran(r.BVarChar());
+                        SaveTran(TmName(r));
                         break;
                     default:
                         throw new TsqlException(8510, "Distributed transactions are not supported by the stand-in.");
