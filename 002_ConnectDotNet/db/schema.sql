@@ -369,6 +369,7 @@ CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
     gateway           varchar(20)   NOT NULL DEFAULT '',
     lpayment          tbit          NOT NULL DEFAULT 0,
     action            varchar(20)   NOT NULL DEFAULT ''
+);
 -- area: ReKYC
 -- The re-KYC request (one open row per client: status<>2); step names the next page
 -- (ReKYCFunctions.getRedirectPage). Status 0 draft, 1 submitted, 2 closed, 3 rejected (RejectStep).
@@ -473,7 +474,6 @@ CREATE TABLE IF NOT EXISTS sh2526.rekyc_ipv (
 
 -- Client master, web logins, contacts and companies as the re-KYC login reads them (columns
 -- added where another area made the table first).
-CREATE TABLE IF NOT EXISTS sh2526.dlmast (dlcode varchar(20) NOT NULL PRIMARY KEY);
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '';
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '';
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS pan_no varchar(10) NOT NULL DEFAULT '';
@@ -510,10 +510,7 @@ CREATE TABLE IF NOT EXISTS sh2526.externalfiles (
     datetime  timestamp    NOT NULL DEFAULT localtimestamp
 );
 -- DLMAST: the clients already on the books (PAN_NO checked by PANVerification).
-CREATE TABLE IF NOT EXISTS sh2526.dlmast (
-    dlcode  varchar(20) NOT NULL PRIMARY KEY,
-    pan_no  varchar(10) NOT NULL DEFAULT ''
-);
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS pan_no varchar(10) NOT NULL DEFAULT '';
 -- SEBI_DEBARRED: the SEBI list of debarred PANs (CommonFunctions.isPanBanned).
 CREATE TABLE IF NOT EXISTS sh2526.sebi_debarred (
     pan        varchar(10)  NOT NULL PRIMARY KEY,
@@ -575,6 +572,7 @@ CREATE TABLE IF NOT EXISTS sh2526.ekyc_segments (
     commodity   tbit    NOT NULL DEFAULT 0,
     mf          tbit    NOT NULL DEFAULT 0,
     slb         tbit    NOT NULL DEFAULT 0
+);
 -- the day's trades (Mobile/LiveTradesService)
 CREATE TABLE IF NOT EXISTS sh2526.itc (
     itemcd varchar(20) PRIMARY KEY, descr varchar(200) DEFAULT '', nse_itemcd varchar(50) DEFAULT '', nse_series varchar(10) DEFAULT ''

@@ -33,6 +33,7 @@ INSERT INTO sh2526.kramaster (system, type, code, descr) VALUES
 ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.branches (branchid, branchname, status, address1, city, pin) VALUES
     ('HO', 'Head Office', 'A', '1 Main Road', 'Mumbai', '400001')
+ON CONFLICT DO NOTHING;
 -- area: TorriRelApiFolder
 -- IntegratedAPI odinFW / PaymentGatewayAPI odinFT accept calls from this machine (they then stop at
 -- the licence check); the verify token that Meta's webhook subscription must send (hub.verify_token)
@@ -65,7 +66,7 @@ ON CONFLICT (tempid) DO NOTHING;
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status)
 VALUES (900001, '9876500001', 'Self', 'Validated Mobile OTP', '0')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '', email = '';
-INSERT INTO sh2526.dlmast (dlcode, pan_no) VALUES ('TRY001', 'ABCDE1234F') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlmast (subcd, pan_no) VALUES ('TRY001', 'ABCDE1234F') ON CONFLICT DO NOTHING;
 -- area: Other — a logged-in client (Subcd TRYCL01) and today's trades of it (Mobile/*, LiveTradesService)
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYCLIENTSESS0001', 'TRYCL01',
