@@ -279,5 +279,25 @@ CREATE TABLE IF NOT EXISTS sh2526.trfile (
     trdt timestamp, qty numeric(14,0), rate numeric(14,4)
 );
 
+-- margin-pledge (MPI) requests sent to NSDL / CDSL and their answers (NSDL_MPI/*, CDSLMPI/*)
+CREATE TABLE IF NOT EXISTS sh2526.mpiapiorders (
+    id serial PRIMARY KEY,
+    requestreference varchar(50) DEFAULT '', subcd varchar(20) DEFAULT '', transactiontype varchar(20) DEFAULT '',
+    requestor varchar(100) DEFAULT '', requestorid varchar(50) DEFAULT '', channel varchar(20) DEFAULT '',
+    requesttime varchar(50) DEFAULT '', digitalsignature text DEFAULT '', brokerorderno varchar(50) DEFAULT '',
+    exchange varchar(20) DEFAULT '', segment varchar(20) DEFAULT '', numofsecurities varchar(10) DEFAULT '', secdtls text DEFAULT '',
+    pledgordpid varchar(20) DEFAULT '', pledgordpcode varchar(20) DEFAULT '', pledgorclientid varchar(20) DEFAULT '', pledgorucc varchar(20) DEFAULT '',
+    pledgeedpid varchar(20) DEFAULT '', pledgeedpcode varchar(20) DEFAULT '', pledgeeclientid varchar(20) DEFAULT '',
+    tmid varchar(20) DEFAULT '', cmid varchar(20) DEFAULT '', execdt varchar(20) DEFAULT '', sessionid varchar(100) DEFAULT '',
+    signdata text DEFAULT '', status tbit NOT NULL DEFAULT 0, transactionrefno varchar(50) DEFAULT '', jtransresp text DEFAULT ''
+);
+
+-- the segments' DP ids and inactive flag (CDSLMPI/response, pledgeSetup)
+CREATE TABLE IF NOT EXISTS admin.colist (
+    co varchar(10) PRIMARY KEY, descr varchar(100) NOT NULL DEFAULT '', system varchar(10) NOT NULL DEFAULT ''
+);
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS inactive tbit NOT NULL DEFAULT 0;
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS dpid varchar(20) NOT NULL DEFAULT '';
+
 -- keep this call last: it describes everything created above
 SELECT admin.ss_refresh_datadict();

@@ -31,3 +31,12 @@ DELETE FROM sh2526.livetrades WHERE subcd = 'TRYCL01';
 INSERT INTO sh2526.livetrades (co, subcd, ordno, itemcd, trdt, trdtime, qty, act_rate) VALUES
     ('SH', 'TRYCL01', 'ORD1', 'TRYITEM1', localtimestamp, '10:15:00', 10, 101.5),
     ('SH', 'TRYCL01', 'ORD2', 'TRYITEM1', localtimestamp, '11:20:00', -4, 103.25);
+-- a CDSL pledge request of that client awaiting CDSL's answer (CDSLMPI/response.aspx, reqid=TRYCDSL1)
+DELETE FROM sh2526.mpiapiorders WHERE requestreference = 'TRYCDSL1';
+INSERT INTO sh2526.mpiapiorders (requestreference, subcd, sessionid, pledgordpid)
+VALUES ('TRYCDSL1', 'TRYCL01', 'TRYCLIENTSESS0001', '12081600');
+-- two rows of the web request log (Admin/RequestLogs.aspx)
+DELETE FROM admin.wwrequestlog WHERE reqid IN ('TRYREQ1', 'TRYREQ2');
+INSERT INTO admin.wwrequestlog (time, reqid, script, remoteaddr, error) VALUES
+    (localtimestamp, 'TRYREQ1', '/Default.aspx', '127.0.0.9', '1'),
+    (localtimestamp, 'TRYREQ2', '/Other.aspx', '127.0.0.8', '0');

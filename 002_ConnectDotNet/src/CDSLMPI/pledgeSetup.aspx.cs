@@ -25,8 +25,9 @@ namespace Connect_DotNet.CDSLMPI
         public const string keyTypeOrderId = "OrderId";
         public const string keyTypePledgorReff = "PledgorReff";
 
-        protected void Page_Load(object sender, EventArgs e)
+        protected new void Page_Load(object sender, EventArgs e)
         {
+            base.Page_Load(sender, e);
             if (!this.Page.IsPostBack)
             {
                 if (string.IsNullOrEmpty(ssApp.oApp.SessionVars.UserName.Trim()))

@@ -6,8 +6,6 @@ using System.Text;
 
 namespace Connect_DotNet.CDSLMPI
 {
-    using ssConnApp = ssConnect.oAppNew;
-    using ssApp = ssConnect.oAppNew;
     using System.Web.Script.Serialization;
     using System.Web.UI;
     using System.Web.UI.HtmlControls;

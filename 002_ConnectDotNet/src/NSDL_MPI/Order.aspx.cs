@@ -30,8 +30,9 @@ namespace Connect_DotNet.NSDL_MPI
         private int nSeqNo = 0;
 
 
-        protected void Page_Load(object sender, EventArgs e)
+        protected new void Page_Load(object sender, EventArgs e)
         {
+            base.Page_Load(sender, e);
             IsTesting = garvaNor.ssFunctions.GetKeyData("api_nsdlPledgeType", "", 0).Trim() == "UAT" ? true : false;
             if (IsTesting)
             {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web.Http;
-using MultiESignCSharp;
 using Newtonsoft.Json;
 using QRCoder;
 using Newtonsoft.Json.Linq;

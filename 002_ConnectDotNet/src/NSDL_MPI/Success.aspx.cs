@@ -22,6 +22,8 @@ namespace Connect_DotNet.NSDL_MPI
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            // a call from the outside service: this session's context (as commonPageClass makes it)
+            CommonFunctions.NewSessionVars(Convert.ToString(Session["connectSessionid"]));
             INIFile oini = new INIFile(@"shrdbms_web.ini");
             string locLogPath = oini.Read("NSDLMPI", "logPath").Trim();
             if (!string.IsNullOrEmpty(locLogPath))

@@ -1,4 +1,3 @@
-using MultiESignCSharp;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -19,8 +18,9 @@ namespace Connect_DotNet.NSDL_MPI
         public const string keyTypeOrderId = "OrderId";
         public const string keyTypePledgorReff = "PledgorReff";
 
-        protected void Page_Load(object sender, EventArgs e)
+        protected new void Page_Load(object sender, EventArgs e)
         {
+            base.Page_Load(sender, e);
             if (!Page.IsPostBack)
             {
                 if (string.IsNullOrEmpty(ssApp.oApp.SessionVars.UserName.Trim()))

@@ -28,6 +28,8 @@ namespace Connect_DotNet.RazorPay
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            // a call from the outside service: this session's context (as commonPageClass makes it)
+            CommonFunctions.NewSessionVars(Convert.ToString(Session["connectSessionid"]));
             HttpContext oCont = System.Web.HttpContext.Current;
             System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             String cRawContent = String.Empty;
