@@ -99,35 +99,6 @@ namespace Connect_DotNet
         }
 
         /// <summary>
-        /// AES-CBC encryption to Base64 with the key's UTF-8 bytes (16, 24 or 32) as key and its
-        /// first 16 bytes as IV.
-        /// </summary>
-        public static string aesEncryptString(string cPlainText, string cKey)
-        {
-            using (Aes aes = Aes.Create())
-            {
-                aes.Key = Encoding.UTF8.GetBytes(cKey);
-                aes.IV = aes.Key.Take(16).ToArray();
-                byte[] bytes = Encoding.UTF8.GetBytes(cPlainText);
-                return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(bytes, 0, bytes.Length));
-            }
-        }
-
-        /// <summary>
-        /// The reverse of aesEncryptString with the same key.
-        /// </summary>
-        public static string aesDecryptString(string cCipherText, string cKey)
-        {
-            using (Aes aes = Aes.Create())
-            {
-                aes.Key = Encoding.UTF8.GetBytes(cKey);
-                aes.IV = aes.Key.Take(16).ToArray();
-                byte[] bytes = Convert.FromBase64String(cCipherText);
-                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(bytes, 0, bytes.Length));
-            }
-        }
-
-        /// <summary>
         /// Deletes the file when it is there.
         /// </summary>
         public static void deleteFile(string cFilePath)

@@ -94,36 +94,5 @@ namespace Connect_DotNet
             page.Response.End();
         }
 
-        /// <summary>
-        /// AES-256-CBC of the text with a key made from the key text (SHA-256; IV its MD5), in base64
-        /// (URL-encoded when bUrlEncode). aesDecryptString reverses it.
-        /// </summary>
-        public static string aesEncryptString(string plainText, string key, bool bUrlEncode = false)
-        {
-            using (System.Security.Cryptography.Aes aes = aesFromKey(key))
-            {
-                byte[] plain = System.Text.Encoding.UTF8.GetBytes(plainText);
-                string cipher = Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
-                return bUrlEncode ? HttpUtility.UrlEncode(cipher) : cipher;
-            }
-        }
-
-        public static string aesDecryptString(string cipherText, string key, bool bUrlEncode = false)
-        {
-            using (System.Security.Cryptography.Aes aes = aesFromKey(key))
-            {
-                byte[] cipher = Convert.FromBase64String(bUrlEncode ? HttpUtility.UrlDecode(cipherText) : cipherText);
-                return System.Text.Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(cipher, 0, cipher.Length));
-            }
-        }
-
-        private static System.Security.Cryptography.Aes aesFromKey(string key)
-        {
-            System.Security.Cryptography.Aes aes = System.Security.Cryptography.Aes.Create();
-            byte[] keyBytes = System.Text.Encoding.UTF8.GetBytes(key);
-            aes.Key = System.Security.Cryptography.SHA256.Create().ComputeHash(keyBytes);
-            aes.IV = System.Security.Cryptography.MD5.Create().ComputeHash(keyBytes);
-            return aes;
-        }
     }
 }

@@ -87,15 +87,5 @@ namespace Connect_DotNet
             return list;
         }
 
-        private static Aes aesFromKey(string keyText)
-        {
-            Aes aes = Aes.Create();
-            using (SHA256 sha = SHA256.Create())
-                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(keyText));
-            using (MD5 md5 = MD5.Create())
-                aes.IV = md5.ComputeHash(Encoding.UTF8.GetBytes(keyText));
-            return aes;
-        }
-
     }
 }
