@@ -67,7 +67,7 @@ namespace Connect_DotNet.ReKYC
 
             if ((changes.Split(',').Contains("Mobile") || changes.Split(',').Contains("Email")) && (string.IsNullOrEmpty(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["mobile"]).Trim()) || string.IsNullOrEmpty(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["email"]).Trim())))
             {
-                Response.Redirect(getRedirectPage("contact"));
+                Response.Redirect(ReKYCFunctions.getRedirectPage("contact"));
                 return;
             }
 
@@ -78,14 +78,14 @@ namespace Connect_DotNet.ReKYC
                 {
                     if (fetchDataFrom == "Manually")
                     {
-                        Response.Redirect(getRedirectPage("manuallyProcessing"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("manuallyProcessing"));
                         return;
                     }
                     else
                     {
                         dtREKYC_REQUESTS.ssReplace("fetchDataFrom", "DigiLocker");
                         dtREKYC_REQUESTS.ssUpdate();
-                        Response.Redirect(getRedirectPage("DigiLockerKYC"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("DigiLockerKYC"));
                         return;
                     }
 
@@ -95,14 +95,14 @@ namespace Connect_DotNet.ReKYC
             {
                 if (fetchDataFrom == "Manually")
                 {
-                    Response.Redirect(getRedirectPage("manuallyProcessing"));
+                    Response.Redirect(ReKYCFunctions.getRedirectPage("manuallyProcessing"));
                     return;
                 }
                 else
                 {
                     dtREKYC_REQUESTS.ssReplace("fetchDataFrom", "DigiLocker");
                     dtREKYC_REQUESTS.ssUpdate();
-                    Response.Redirect(getRedirectPage("DigiLockerKYC"));
+                    Response.Redirect(ReKYCFunctions.getRedirectPage("DigiLockerKYC"));
                     return;
                 }
             }
@@ -110,7 +110,7 @@ namespace Connect_DotNet.ReKYC
 
             if (changes.Split(',').Contains("Income") && (string.IsNullOrEmpty(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["annualIncome"]).Trim()) || Convert.ToString(dtREKYC_REQUESTS.Rows[0]["annualIncome"]).Trim() == "0.00"))
             {
-                Response.Redirect(getRedirectPage("IncomeProfile"));
+                Response.Redirect(ReKYCFunctions.getRedirectPage("IncomeProfile"));
             }
             else
             {
@@ -119,7 +119,7 @@ namespace Connect_DotNet.ReKYC
                     ssDataTable dtREKYC_SEGMENTS = ssFunctions.getDataTable("REKYC_SEGMENTS", "requestId='" + sqlValue(requestId) + "'");
                     if (dtREKYC_SEGMENTS.Rows.Count < 1)
                     {
-                        Response.Redirect(getRedirectPage("TradingPreference"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("TradingPreference"));
                         return;
                     }
                 }
@@ -129,7 +129,7 @@ namespace Connect_DotNet.ReKYC
                     ssDataTable dtREKYC_Banks = ssFunctions.getDataTable("REKYC_Banks", "requestId='" + sqlValue(requestId) + "'");
                     if (dtREKYC_Banks.Rows.Count < 1)
                     {
-                        Response.Redirect(getRedirectPage("BankDetails"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("BankDetails"));
                         return;
                     }
                 }
@@ -139,7 +139,7 @@ namespace Connect_DotNet.ReKYC
                     ssDataTable dtREKYC_Nominees = ssFunctions.getDataTable("REKYC_Nominees", "requestId='" + sqlValue(requestId) + "'");
                     if (dtREKYC_Nominees.Rows.Count < 1)
                     {
-                        Response.Redirect(getRedirectPage("Nomination"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("Nomination"));
                         return;
                     }
                 }
@@ -149,14 +149,14 @@ namespace Connect_DotNet.ReKYC
                     ssDataTable dtREKYC_DP = ssFunctions.getDataTable("REKYC_DP", "requestId='" + sqlValue(requestId) + "'");
                     if (dtREKYC_DP.Rows.Count < 1)
                     {
-                        Response.Redirect(getRedirectPage("DematAccount"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("DematAccount"));
                         return;
                     }
                 }
 
                 if (changes.Split(',').Contains("DDPI") && !Convert.ToBoolean(dtREKYC_REQUESTS.Rows[0]["DDPI"]))
                 {
-                    Response.Redirect(getRedirectPage("DematAccount"));
+                    Response.Redirect(ReKYCFunctions.getRedirectPage("DematAccount"));
                     return;
                 }
 
@@ -165,7 +165,7 @@ namespace Connect_DotNet.ReKYC
                     ssDataTable dtREKYC_AUTHREP = ssFunctions.getDataTable("REKYC_AUTHREP", "requestId='" + sqlValue(requestId) + "'");
                     if (dtREKYC_AUTHREP.Rows.Count < 1)
                     {
-                        Response.Redirect(getRedirectPage("AuthorizedRepresentative"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("AuthorizedRepresentative"));
                         return;
                     }
                 }
@@ -200,23 +200,23 @@ namespace Connect_DotNet.ReKYC
                 if (isKRAChanges && (string.IsNullOrEmpty(AadhaarFileContent) || string.IsNullOrEmpty(AadhaarFileName) || string.IsNullOrEmpty(panFileContent) || string.IsNullOrEmpty(panFileName)))
                 {
                     if (fetchDataFrom == "Manually")
-                        Response.Redirect(getRedirectPage("uploadDocuments"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("uploadDocuments"));
                     else
                     {
                         dtREKYC_REQUESTS.ssReplace("fetchDataFrom", "DigiLocker");
                         dtREKYC_REQUESTS.ssUpdate();
-                        Response.Redirect(getRedirectPage("DigiLockerKYC"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("DigiLockerKYC"));
                     }
                     return;
                 }
                 else if (string.IsNullOrEmpty(signatureFileContent) || string.IsNullOrEmpty(signatureFileName) || (changes.Split(',').Contains("Income") && (string.IsNullOrEmpty(incomePrfFileName) || string.IsNullOrEmpty(incomePrfFileContent))))
                 {
-                    Response.Redirect(getRedirectPage("uploadDocuments"));
+                    Response.Redirect(ReKYCFunctions.getRedirectPage("uploadDocuments"));
                     return;
                 }
                 else if (isKRAChanges && (string.IsNullOrEmpty(capturePhotoFileName) || string.IsNullOrEmpty(capturePhotoFileContent)))
                 {
-                    Response.Redirect(getRedirectPage("takePhoto"));
+                    Response.Redirect(ReKYCFunctions.getRedirectPage("takePhoto"));
                     return;
                 }
 
@@ -232,7 +232,7 @@ namespace Connect_DotNet.ReKYC
                 }
                 if (isReactivationReq && (string.IsNullOrEmpty(videoFileName) || string.IsNullOrEmpty(videoContent)))
                 {
-                    Response.Redirect(getRedirectPage("IPV"));
+                    Response.Redirect(ReKYCFunctions.getRedirectPage("IPV"));
                     return;
                 }
                 #endregion
@@ -246,7 +246,7 @@ namespace Connect_DotNet.ReKYC
                         changes += ",Nomination";
                         dtREKYC_REQUESTS.ssReplace("changes", changes);
                         dtREKYC_REQUESTS.ssUpdate();
-                        Response.Redirect(getRedirectPage("Nomination"));
+                        Response.Redirect(ReKYCFunctions.getRedirectPage("Nomination"));
                         return;
                     }
                 }
@@ -401,7 +401,7 @@ namespace Connect_DotNet.ReKYC
 
             if (isKRAChanges && string.IsNullOrEmpty(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["aadhaarNo"]).Trim()))
             {
-                Response.Redirect(getRedirectPage("uploadDocuments"));
+                Response.Redirect(ReKYCFunctions.getRedirectPage("uploadDocuments"));
                 return;
             }
 
@@ -579,7 +579,7 @@ namespace Connect_DotNet.ReKYC
             string uploadAadhaarNo = Convert.ToString(dtREKYC_REQUESTS.Rows[0]["aadhaarNo"]).Trim();
             if(isKRAChanges && string.IsNullOrEmpty(uploadAadhaarNo))
             {
-                Response.Redirect(getRedirectPage("uploadDocuments"));
+                Response.Redirect(ReKYCFunctions.getRedirectPage("uploadDocuments"));
                 return;
             }
             string KYCMode = Convert.ToString(dtREKYC_REQUESTS.Rows[0]["fetchDataFrom"]).Trim() == "DigiLocker" ? "DigiLocker" : "Online KYC";

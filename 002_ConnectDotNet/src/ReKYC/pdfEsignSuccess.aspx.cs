@@ -43,7 +43,7 @@ namespace Connect_DotNet.ReKYC
             }
             else
             {
-                string qsdata = eKYC.eKYCfunctions.getQSdata(Request.QueryString["qsdata"]);
+                string qsdata = eKYC.eKYCfunctions.getQSdata(Request.QueryString["qsdata"], false);
                 string[] strArray = qsdata.Split(new string[] { "####" }, StringSplitOptions.None);
                 string serverDestinationFilePath = strArray[0];//pdfPath
                 string reqType = strArray[1];
