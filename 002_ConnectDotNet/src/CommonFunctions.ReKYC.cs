@@ -249,5 +249,95 @@ namespace Connect_DotNet
                 return result;
             }
         }
+
+        /// <summary>
+        /// The value, or the default when it is empty or blank.
+        /// </summary>
+        public static string setEmptyDefaultValue(string cValue, string defaultValue = "")
+        {
+            return string.IsNullOrWhiteSpace(cValue) ? defaultValue : cValue;
+        }
+
+        /// <summary>
+        /// Deletes the file when it is there; a failure is ignored.
+        /// </summary>
+        public static void deleteFile(string cFilePath)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(cFilePath) && File.Exists(cFilePath)) File.Delete(cFilePath);
+            }
+            catch (Exception) { }
+        }
+
+        /// <summary>
+        /// Writes the bytes to "temp_<id>_<timestamp>_<file name>" in the folder and gives its path.
+        /// </summary>
+        public static string saveTempFile(string cFolderPath, string cId, string cFileName, byte[] fileBytes)
+        {
+            string path = getFolder(cFolderPath) + @"\temp_" + cId + "_" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + "_" + Path.GetFileName(cFileName ?? "");
+            File.WriteAllBytes(path, fileBytes);
+            return path;
+        }
+
+        /// <summary>
+        /// The path of a module's generated document: <base>\<module>\Log\<yyyyMMdd>\<name>_<id><ext>.
+        /// </summary>
+        public static string getKYCLogFilepath(string cBaseFolder, string cModule, string cExtension, string cName, string cId)
+        {
+            string folder = getFolder(cBaseFolder + @"\" + cModule + @"\Log\" + DateTime.Now.ToString("yyyyMMdd"));
+            return folder + @"\" + System.Text.RegularExpressions.Regex.Replace(cName ?? "", @"[^A-Za-z0-9]", "") + "_" + cId + cExtension;
+        }
+
+        /// <summary>
+        /// Starts LibreOffice (headless) to convert the document to PDF in the output folder; the
+        /// callers wait for the PDF. Gives "" when started, else the error.
+        /// </summary>
+        public static string ConvertToPdf(string cLibreOfficePath, string cDocFile, string cOutDir)
+        {
+            try
+            {
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(cLibreOfficePath,
+                    "--headless --convert-to pdf --outdir \"" + cOutDir + "\" \"" + cDocFile + "\"") { UseShellExecute = false, CreateNoWindow = true });
+                return "";
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+        }
+
+        /// <summary>
+        /// The message of the exception followed by those of its inner exceptions.
+        /// </summary>
+        public static string getErrorWithInnerException(Exception ex)
+        {
+            return ssFunctions.getErrorWithInnerException(ex);
+        }
+
+        /// <summary>
+        /// Replaces the text in every text element of the Word document's body.
+        /// </summary>
+        public static void ReplaceTextInWordDocumentBody(DocumentFormat.OpenXml.Wordprocessing.Body body, string cFind, string cReplace)
+        {
+            ReplaceText(body, cFind, cReplace);
+        }
+
+        public static void ReplaceTextInWordDocumentPart(DocumentFormat.OpenXml.Packaging.HeaderPart part, string cFind, string cReplace)
+        {
+            ReplaceText(part.Header, cFind, cReplace);
+        }
+
+        public static void ReplaceTextInWordDocumentPart(DocumentFormat.OpenXml.Packaging.FooterPart part, string cFind, string cReplace)
+        {
+            ReplaceText(part.Footer, cFind, cReplace);
+        }
+
+        private static void ReplaceText(DocumentFormat.OpenXml.OpenXmlElement root, string cFind, string cReplace)
+        {
+            if (root == null || string.IsNullOrEmpty(cFind)) return;
+            foreach (var text in root.Descendants<DocumentFormat.OpenXml.Wordprocessing.Text>())
+                if (text.Text.Contains(cFind)) text.Text = text.Text.Replace(cFind, cReplace ?? "");
+        }
     }
 }

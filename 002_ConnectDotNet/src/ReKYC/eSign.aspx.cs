@@ -622,8 +622,8 @@ namespace Connect_DotNet.ReKYC
             CommonFunctions.ReplaceTextInWordDocumentBody(body, "##email##", Convert.ToString(dtMast.Rows[0]["email"]));
             CommonFunctions.ReplaceTextInWordDocumentBody(body, "##mobile##", Convert.ToString(dtMast.Rows[0]["mobileno"]));
 
-            string newMobileText = changes.Split(',').Contains("Mobile") ? global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["mobile"]).Trim(), "NA") : ("NA");
-            string newEmailText = changes.Split(',').Contains("Email") ? global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["email"]).Trim(), "NA") : ("NA");
+            string newMobileText = changes.Split(',').Contains("Mobile") ? CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["mobile"]).Trim(), "NA") : ("NA");
+            string newEmailText = changes.Split(',').Contains("Email") ? CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["email"]).Trim(), "NA") : ("NA");
             CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewMobile##", newMobileText);
             CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewEmail##", newEmailText);
             string newMobileStat = changes.Split(',').Contains("Mobile") ? getDependancyActualValue(Convert.ToString(dtREKYC_REQUESTS.Rows[0]["mobileStat"]).Trim()) : ("NA");
@@ -654,7 +654,7 @@ namespace Connect_DotNet.ReKYC
             CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AnnIncome##", Convert.ToString(dtMast.Rows[0]["AnnIncome"]));
 
             string annualIncomevar = isIncomeChanged ? Convert.ToString(dtREKYC_REQUESTS.Rows[0]["annualIncome"]).Trim() : ("");
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewAnnualIncome##", global::CommonFunctions.setEmptyDefaultValue(annualIncomevar, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewAnnualIncome##", CommonFunctions.setEmptyDefaultValue(annualIncomevar, "NA"));
             string newAnnualIncome = "NA";
             if (!string.IsNullOrEmpty(annualIncomevar) && annualIncomevar != "0.00")
             {
@@ -710,13 +710,13 @@ namespace Connect_DotNet.ReKYC
                 NewCOUNTRY = Convert.ToString(dtREKYC_Address.Rows[0]["Country"]).Trim();
             }
 
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewAdd1##", global::CommonFunctions.setEmptyDefaultValue(NewADD1, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewAdd2##", global::CommonFunctions.setEmptyDefaultValue(NewADD2, ""));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewAdd3##", global::CommonFunctions.setEmptyDefaultValue(NewADD3, ""));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewCity##", global::CommonFunctions.setEmptyDefaultValue(NewCITY, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewPin##", global::CommonFunctions.setEmptyDefaultValue(NewPIN, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewState##", global::CommonFunctions.setEmptyDefaultValue(NewSTATE, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewCountry##", global::CommonFunctions.setEmptyDefaultValue(NewCOUNTRY, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewAdd1##", CommonFunctions.setEmptyDefaultValue(NewADD1, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewAdd2##", CommonFunctions.setEmptyDefaultValue(NewADD2, ""));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewAdd3##", CommonFunctions.setEmptyDefaultValue(NewADD3, ""));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewCity##", CommonFunctions.setEmptyDefaultValue(NewCITY, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewPin##", CommonFunctions.setEmptyDefaultValue(NewPIN, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewState##", CommonFunctions.setEmptyDefaultValue(NewSTATE, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewCountry##", CommonFunctions.setEmptyDefaultValue(NewCOUNTRY, "NA"));
 
 
             #endregion Client Mast
@@ -952,20 +952,20 @@ namespace Connect_DotNet.ReKYC
                 Araadhaar = Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AADHAAR"]).Trim();
                 Araadhaarlast4digits = Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AADHAAR"]).Trim().Length <= 4 ? Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AADHAAR"]).Trim() : Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AADHAAR"]).Trim().Substring(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AADHAAR"]).Trim().Length - 4).Trim();
             }
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepName##", global::CommonFunctions.setEmptyDefaultValue(Arname, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepRelation##", global::CommonFunctions.setEmptyDefaultValue(Arrelation, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepMobile##", global::CommonFunctions.setEmptyDefaultValue(Armobileno, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepEmail##", global::CommonFunctions.setEmptyDefaultValue(Aremail, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepAddress##", global::CommonFunctions.setEmptyDefaultValue(Araddress, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepKYCNO##", global::CommonFunctions.setEmptyDefaultValue(Arkid, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepFatherSpouseName##", global::CommonFunctions.setEmptyDefaultValue(ArfatherSpouse, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepMotherName##", global::CommonFunctions.setEmptyDefaultValue(Armother, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepDOB##", global::CommonFunctions.setEmptyDefaultValue(Ardob, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepGender##", global::CommonFunctions.setEmptyDefaultValue(Argender, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepNationality##", global::CommonFunctions.setEmptyDefaultValue(Arnationality, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepPAN##", global::CommonFunctions.setEmptyDefaultValue(Arpan, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepAADHAAR##", global::CommonFunctions.setEmptyDefaultValue(Araadhaar, "NA"));
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepAADHAARLast4digits##", global::CommonFunctions.setEmptyDefaultValue(Araadhaarlast4digits, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepName##", CommonFunctions.setEmptyDefaultValue(Arname, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepRelation##", CommonFunctions.setEmptyDefaultValue(Arrelation, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepMobile##", CommonFunctions.setEmptyDefaultValue(Armobileno, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepEmail##", CommonFunctions.setEmptyDefaultValue(Aremail, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepAddress##", CommonFunctions.setEmptyDefaultValue(Araddress, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepKYCNO##", CommonFunctions.setEmptyDefaultValue(Arkid, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepFatherSpouseName##", CommonFunctions.setEmptyDefaultValue(ArfatherSpouse, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepMotherName##", CommonFunctions.setEmptyDefaultValue(Armother, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepDOB##", CommonFunctions.setEmptyDefaultValue(Ardob, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepGender##", CommonFunctions.setEmptyDefaultValue(Argender, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepNationality##", CommonFunctions.setEmptyDefaultValue(Arnationality, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepPAN##", CommonFunctions.setEmptyDefaultValue(Arpan, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepAADHAAR##", CommonFunctions.setEmptyDefaultValue(Araadhaar, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##AuthRepAADHAARLast4digits##", CommonFunctions.setEmptyDefaultValue(Araadhaarlast4digits, "NA"));
             #endregion Authorized Representative
 
             #region Demat Details
@@ -1127,7 +1127,7 @@ namespace Connect_DotNet.ReKYC
                 }
             }
             TradingPreference = Regex.Replace(TradingPreference, ", $", "");
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##TradingPreference##", global::CommonFunctions.setEmptyDefaultValue(TradingPreference, "NA"));
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##TradingPreference##", CommonFunctions.setEmptyDefaultValue(TradingPreference, "NA"));
             #endregion Trading Preference
 
             #region Nominees Data
@@ -1436,14 +1436,14 @@ namespace Connect_DotNet.ReKYC
                 return false;
             }
 
-            string capturePhotoFileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["capturePhotoFileContent"]), string.Empty);
-            string capturephotoFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["capturePhotoFileName"]), string.Empty);
-            string signatureFileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["signatureFileContent"]), string.Empty);
-            string signatureFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["signatureFileName"]), string.Empty);
-            string panFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["panFileName"]), string.Empty);
-            string panFileContent= global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["panFileContent"]), string.Empty);
-            string Aadhaar1FileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["AadhaarFileContent"]), string.Empty);
-            string Aadhaar1FileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["AadhaarFileName"]), string.Empty);
+            string capturePhotoFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["capturePhotoFileContent"]), string.Empty);
+            string capturephotoFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["capturePhotoFileName"]), string.Empty);
+            string signatureFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["signatureFileContent"]), string.Empty);
+            string signatureFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["signatureFileName"]), string.Empty);
+            string panFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["panFileName"]), string.Empty);
+            string panFileContent= CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["panFileContent"]), string.Empty);
+            string Aadhaar1FileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["AadhaarFileContent"]), string.Empty);
+            string Aadhaar1FileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_documents.Rows[0]["AadhaarFileName"]), string.Empty);
 
             if (isKRAChanges && string.IsNullOrEmpty(capturePhotoFileContent))
             {
@@ -1599,12 +1599,12 @@ namespace Connect_DotNet.ReKYC
             {
                 foreach (DataRow drow in dtREKYC_Banks.Rows)
                 {
-                    string bank = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["bank"]), string.Empty).Trim();
-                    string RTGS = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["RTGS"]), string.Empty).Trim();
-                    string acNo = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["acNo"]), string.Empty).Trim();
-                    string verification = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["verification"]), string.Empty).Trim();
-                    string verificationFileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["verificationFileContent"]), string.Empty);
-                    string verificationFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["verificationFileName"]), string.Empty).Trim();
+                    string bank = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["bank"]), string.Empty).Trim();
+                    string RTGS = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["RTGS"]), string.Empty).Trim();
+                    string acNo = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["acNo"]), string.Empty).Trim();
+                    string verification = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["verification"]), string.Empty).Trim();
+                    string verificationFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["verificationFileContent"]), string.Empty);
+                    string verificationFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["verificationFileName"]), string.Empty).Trim();
                     if (!string.IsNullOrEmpty(verificationFileContent) && !string.IsNullOrEmpty(verificationFileName))
                     {
                         insertFileintoPDF(baseReActivationTempFolderPath, pdfPath, verificationFileName, Encoding.Default.GetBytes(verificationFileContent), bank + "[" + RTGS + "]" + " ACNO: " + acNo + " - " + "Bank verification: " + verification);
@@ -1617,25 +1617,25 @@ namespace Connect_DotNet.ReKYC
             ssDataTable dtREKYC_AUTHREP = ssFunctions.getDataTable("REKYC_AUTHREP", "requestId='" + sqlValue(requestId) + "'");
             if (changes.Split(',').Contains("Authorized Representative") && dtREKYC_AUTHREP.Rows.Count > 0)
             {
-                string PhotoFileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["PhotoFileContent"]), string.Empty);
-                string PhotoFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["PhotoFileName"]), string.Empty);
+                string PhotoFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["PhotoFileContent"]), string.Empty);
+                string PhotoFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["PhotoFileName"]), string.Empty);
                 if (!string.IsNullOrEmpty(PhotoFileContent))
                     insertFileintoPDF(baseReActivationTempFolderPath, pdfPath, PhotoFileName, Encoding.Default.GetBytes(PhotoFileContent), "Authorized Representative's Photo");
 
 
-                string SignatureFileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["SignatureFileContent"]), string.Empty);
-                string SignatureFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["SignatureFileName"]), string.Empty);
+                string SignatureFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["SignatureFileContent"]), string.Empty);
+                string SignatureFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["SignatureFileName"]), string.Empty);
                 if (!string.IsNullOrEmpty(SignatureFileContent))
                     insertFileintoPDF(baseReActivationTempFolderPath, pdfPath, SignatureFileName, Encoding.Default.GetBytes(SignatureFileContent), "Authorized Representative's Signature");
 
-                string PANFileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["PANFileContent"]), string.Empty);
-                string PANFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["PANFileName"]), string.Empty);
+                string PANFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["PANFileContent"]), string.Empty);
+                string PANFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["PANFileName"]), string.Empty);
                 if (!string.IsNullOrEmpty(PANFileContent))
                     insertFileintoPDF(baseReActivationTempFolderPath, pdfPath, PANFileName, Encoding.Default.GetBytes(PANFileContent), "Authorized Representative's PAN");
 
 
-                string aadhaarCopyFileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AadhaarFileContent"]), string.Empty);
-                string aadhaarCopyFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AadhaarFileName"]), string.Empty);
+                string aadhaarCopyFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AadhaarFileContent"]), string.Empty);
+                string aadhaarCopyFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtREKYC_AUTHREP.Rows[0]["AadhaarFileName"]), string.Empty);
                 if (!string.IsNullOrEmpty(aadhaarCopyFileContent))
                     insertFileintoPDF(baseReActivationTempFolderPath, pdfPath, aadhaarCopyFileName, Encoding.Default.GetBytes(aadhaarCopyFileContent), "Authorized Representative's Aadhaar");
             }
@@ -1654,8 +1654,8 @@ namespace Connect_DotNet.ReKYC
                     string DPName = Convert.ToString(drow["DPName"]);
                     string DPID = Convert.ToString(drow["DPID"]);
                     string clientId = Convert.ToString(drow["clientId"]);
-                    string clientMasterFileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["clientMasterFileContent"]), string.Empty);
-                    string clientMasterFileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["clientMasterFileName"]), string.Empty);
+                    string clientMasterFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["clientMasterFileContent"]), string.Empty);
+                    string clientMasterFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["clientMasterFileName"]), string.Empty);
                     if (!string.IsNullOrEmpty(clientMasterFileContent))
                         insertFileintoPDF(baseReActivationTempFolderPath, pdfPath, clientMasterFileName, Encoding.Default.GetBytes(clientMasterFileContent), "Other Demat Account [" + DPID + clientId + "] client master");
 
@@ -1682,8 +1682,8 @@ namespace Connect_DotNet.ReKYC
                     string IdProof = Convert.ToString(drow["IdProof"]).Trim();
                     IdProof = string.IsNullOrEmpty(IdProof) ? "" : eKYCfunctions.getIdType().FindByValue(IdProof).Text;
 
-                    string nomineeIDfileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["IdFileContent"]), string.Empty);
-                    string nomineeIDfileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["IdFileName"]), string.Empty);
+                    string nomineeIDfileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["IdFileContent"]), string.Empty);
+                    string nomineeIDfileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["IdFileName"]), string.Empty);
                     if (!string.IsNullOrEmpty(nomineeIDfileContent))
                         insertFileintoPDF(baseReActivationTempFolderPath, pdfPath, nomineeIDfileName, Encoding.Default.GetBytes(nomineeIDfileContent), "Nominee" + NomineeNo + " Id Proof" + ": " + IdProof);
 
@@ -1693,8 +1693,8 @@ namespace Connect_DotNet.ReKYC
                     string GDIdProof = Convert.ToString(drow["GDIdProof"]).Trim();
                     GDIdProof = string.IsNullOrEmpty(GDIdProof) ? "" : eKYCfunctions.getIdType().FindByValue(GDIdProof).Text;
 
-                    string gurdianIDfileContent = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["GDIdFileContent"]), string.Empty);
-                    string gurdianIDfileName = global::CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["GDIdFileName"]), string.Empty);
+                    string gurdianIDfileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["GDIdFileContent"]), string.Empty);
+                    string gurdianIDfileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(drow["GDIdFileName"]), string.Empty);
                     if (!string.IsNullOrEmpty(gurdianIDfileContent))
                         insertFileintoPDF(baseReActivationTempFolderPath, pdfPath, gurdianIDfileName, Encoding.Default.GetBytes(gurdianIDfileContent), "Nominee" + NomineeNo + " Guardian's Id Proof" + ": " + GDIdProof);
 

@@ -30,7 +30,6 @@ using System.Net;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Net.Http;
-using Razorpay.Api;
 using MultiEsignDLL;
 using System.Data;
 
