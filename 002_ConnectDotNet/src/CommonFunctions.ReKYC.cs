@@ -184,15 +184,23 @@ namespace Connect_DotNet
         }
 
         /// <summary>
-        /// The reverse of aesEncryptString with the same key and flag.
+        /// The reverse of aesEncryptString with the same key and flag; "" when the text is no such
+        /// cipher text (a spoilt link), which the callers treat as missing data.
         /// </summary>
         public static string aesDecryptString(string cCipherText, string cKey, bool lHashKey = true)
         {
-            using (Aes aes = aesFromKey(cKey, lHashKey))
-            using (ICryptoTransform dec = aes.CreateDecryptor())
+            try
             {
-                byte[] bytes = Convert.FromBase64String(cCipherText);
-                return Encoding.UTF8.GetString(dec.TransformFinalBlock(bytes, 0, bytes.Length));
+                using (Aes aes = aesFromKey(cKey, lHashKey))
+                using (ICryptoTransform dec = aes.CreateDecryptor())
+                {
+                    byte[] bytes = Convert.FromBase64String(cCipherText);
+                    return Encoding.UTF8.GetString(dec.TransformFinalBlock(bytes, 0, bytes.Length));
+                }
+            }
+            catch (Exception)
+            {
+                return "";
             }
         }
 
@@ -338,6 +346,61 @@ namespace Connect_DotNet
             if (root == null || string.IsNullOrEmpty(cFind)) return;
             foreach (var text in root.Descendants<DocumentFormat.OpenXml.Wordprocessing.Text>())
                 if (text.Text.Contains(cFind)) text.Text = text.Text.Replace(cFind, cReplace ?? "");
+        }
+
+        /// <summary>
+        /// The posted file's name and its content as an Encoding.Default string (keys fileName,
+        /// fileExtension, fileContentBase64, fileContentEncodingDefault); empty when nothing came.
+        /// </summary>
+        public static NameValueCollection getHttpPostedFileInfo(System.Web.HttpPostedFile postedFile)
+        {
+            NameValueCollection nvcFile = new NameValueCollection();
+            if (postedFile != null && postedFile.ContentLength > 0)
+            {
+                byte[] byteFile;
+                using (BinaryReader sr = new BinaryReader(postedFile.InputStream)) byteFile = sr.ReadBytes(postedFile.ContentLength);
+                nvcFile.Add("fileName", postedFile.FileName);
+                nvcFile.Add("fileExtension", Path.GetExtension(postedFile.FileName).Replace(".", ""));
+                nvcFile.Add("fileContentBase64", Convert.ToBase64String(byteFile));
+                nvcFile.Add("fileContentEncodingDefault", Encoding.Default.GetString(byteFile));
+            }
+            return nvcFile;
+        }
+
+        /// <summary>
+        /// Sends the WhatsApp template (body parameters: name, link) to the mobile through the
+        /// WhatsApp Cloud API with the WHATSAPP_PHONE_NUMBER_ID / WHATSAPP_ACCESSTOKEN key data, when
+        /// the WHATSAPP licence is there. Gives false when not sent.
+        /// </summary>
+        public static bool sendLinkInWhatsApp(string cTemplate, string cMobile, string cLink, string cName, string cAppType)
+        {
+            try
+            {
+                if (!ssFunctions.IsLicenseAvailable("WHATSAPP")) return false;
+                string json = Newtonsoft.Json.JsonConvert.SerializeObject(new
+                {
+                    messaging_product = "whatsapp",
+                    to = cMobile,
+                    type = "template",
+                    template = new
+                    {
+                        name = cTemplate,
+                        language = new { code = "en" },
+                        components = new[] { new { type = "body", parameters = new[] { new { type = "text", text = cName }, new { type = "text", text = cLink } } } }
+                    }
+                });
+                using (WebClient client = new WebClient())
+                {
+                    client.Headers[HttpRequestHeader.Authorization] = "Bearer " + ssFunctions.GetKeyData("WHATSAPP_ACCESSTOKEN").Trim();
+                    client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                    client.UploadString("https://graph.facebook.com/v20.0/" + ssFunctions.GetKeyData("WHATSAPP_PHONE_NUMBER_ID").Trim() + "/messages", json);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Connect_DotNet.ReKYC
 
         protected void Page_Load(object sender, System.EventArgs e)
         {
-            garvaNor.ssDataTable loReq = ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='" + sqlEscape(ssApp.oApp.SessionVars.Subcd) + "' AND status<>2");
+            garvaNor.ssDataTable loReq = ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='" + sqlEscape(Connect_DotNet.ssApp.oApp.SessionVars.Subcd) + "' AND status<>2");
             requestId = loReq.Rows.Count < 1 ? "" : Convert.ToString(loReq.Rows[0]["requestId"]);
             if (!Page.IsPostBack)
             {
@@ -153,7 +153,7 @@ namespace Connect_DotNet.ReKYC
 
         private void saveIPV(HttpPostedFile videoFile)
         {
-            ssDataTable loReq = ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='" + sqlEscape(ssApp.oApp.SessionVars.Subcd) + "' AND status<>2");
+            ssDataTable loReq = ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='" + sqlEscape(Connect_DotNet.ssApp.oApp.SessionVars.Subcd) + "' AND status<>2");
             if (loReq.Rows.Count < 1)
             {
                 Response.Redirect("ConfirmDetails.aspx");
@@ -241,7 +241,7 @@ namespace Connect_DotNet.ReKYC
 
         protected void btnContinueClick_Click(object sender, EventArgs e)
         {
-            ssDataTable loReq = ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='" + sqlEscape(ssApp.oApp.SessionVars.Subcd) + "' AND status<>2");
+            ssDataTable loReq = ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='" + sqlEscape(Connect_DotNet.ssApp.oApp.SessionVars.Subcd) + "' AND status<>2");
             if (loReq.Rows.Count < 1)
             {
                 Response.Redirect("ConfirmDetails.aspx");
@@ -264,7 +264,7 @@ namespace Connect_DotNet.ReKYC
                 string DOB2 = Convert.ToString(dt.Rows[0]["BIRTH_DATE"]).Trim();
                 DOB = CommonFunctions.isDateTimeEmpty(DOB) ? DOB2 : DOB;
 
-                string qsdata = eKYCfunctions.getQSdata(requestId + "####" + ssApp.oApp.SessionVars.cSessionId + "####" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "####IPV", true);
+                string qsdata = eKYCfunctions.getQSdata(requestId + "####" + Connect_DotNet.ssApp.oApp.SessionVars.cSessionId + "####" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "####IPV", true);
                 string IPVLink = (System.Diagnostics.Debugger.IsAttached ? "https://test.dallalio.com:8080/shrdbms/dotnet/ReKYC/" : System.Text.RegularExpressions.Regex.Match(HttpContext.Current.Request.Url.AbsoluteUri, "^.+shrdbms/dotnet/ReKYC/", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Value) +
                     "ConfirmDetails.aspx?qsdata=" + qsdata;
                 string BrokerName = ssCon.Db().GetSingleField(ssCon.vars().cAdminDbName + "..colist", "descr", "co='" + "01" + "'");
@@ -273,7 +273,7 @@ namespace Connect_DotNet.ReKYC
                 sendEmail_IPVLink(emailNew, BrokerName, Name, IPVLink);
                 sendSMS_IPVLink(mobileNew, BrokerName, Name, IPVLink, qsdata);
                 string apptype = Convert.ToBoolean(loReq.Rows[0]["reactivationReq"]) ? "Account Reactivation" : "Account Modification";
-                eKYC.CommonFunctions.sendLinkInWhatsApp("wap_rekyc_ipv", mobileNew, IPVLink, Name, apptype);
+                CommonFunctions.sendLinkInWhatsApp("wap_rekyc_ipv", mobileNew, IPVLink, Name, apptype);
 
                 ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModalLinkSend('Link send successfully', 'IPV link send successfully to your mobile <b>" + mobileNew + "</b> and email <b>" + emailNew + "</b>, Now you can make IPV from your mobile or other device');", true);
             }
@@ -292,7 +292,7 @@ namespace Connect_DotNet.ReKYC
             messageContent = messageContent.Replace("##Link##", IPVLink);
 
             string subject = "In-Person Verification (IPV) required for ReKYC [#" + requestId + "]";
-            eKYC.CommonFunctions.sendInstantEmail(subject, messageContent, email, "");
+            CommonFunctions.sendInstantEmail(subject, messageContent, email, "");
         }
        
         private void sendSMS_IPVLink(string mobile, string BrokerName, string Name, string IPVLink, string qsdata)

@@ -1,0 +1,29 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="IPV.aspx.cs" Inherits="Connect_DotNet.ReKYC.IPV" %>
+<!DOCTYPE html>
+<html><head runat="server"><title>IPV</title></head><body>
+<form id="form1" runat="server" enctype="multipart/form-data">
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<asp:Button ID="btnContinueClick" runat="server" Text="btnContinueClick" OnClick="btnContinueClick_Click" />
+<input type="hidden" id="hdnBtnContinueClicked" runat="server" />
+<span id="spanNumberCode" runat="server"></span>
+<input type="hidden" id="hdnLatitude" runat="server" />
+<input type="hidden" id="hdnLongitude" runat="server" />
+<input type="hidden" id="hdnTimestamp" runat="server" />
+<a id="btnContinueNext" runat="server">btnContinueNext</a>
+<a id="hlinkChooseParameters" runat="server">hlinkChooseParameters</a>
+<a id="hlinkContact" runat="server">hlinkContact</a>
+<a id="hlinkDigiLocker" runat="server">hlinkDigiLocker</a>
+<a id="hlinkManuallyProcessing" runat="server">hlinkManuallyProcessing</a>
+<span id="spanManuallyProcessing" runat="server"></span>
+<a id="hlinkCapturePhoto" runat="server">hlinkCapturePhoto</a>
+<a id="hlinkIncomeProfile" runat="server">hlinkIncomeProfile</a>
+<a id="hlinkTradingPreference" runat="server">hlinkTradingPreference</a>
+<a id="hlinkBankDetails" runat="server">hlinkBankDetails</a>
+<a id="hlinkNomination" runat="server">hlinkNomination</a>
+<a id="hlinkDematAccount" runat="server">hlinkDematAccount</a>
+<a id="hlinkAuthorizedRepresentative" runat="server">hlinkAuthorizedRepresentative</a>
+<a id="hlinkUploadDocuments" runat="server">hlinkUploadDocuments</a>
+</form>
+<script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}function alertModalLinkSend(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+</body></html>
