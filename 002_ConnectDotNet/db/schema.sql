@@ -334,14 +334,14 @@ CREATE TABLE IF NOT EXISTS sh2526.rekyc_segments (
     slb tbit NOT NULL DEFAULT 0
 );
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_ipv (
-    requestid integer NOT NULL PRIMARY KEY,
-    code text NOT NULL DEFAULT '',
-    videofilecontent text NOT NULL DEFAULT '',
-    videofilename text NOT NULL DEFAULT '',
-    latitude text NOT NULL DEFAULT '',
-    longitude text NOT NULL DEFAULT '',
-    timestamp text NOT NULL DEFAULT '',
-    generatedon timestamp NOT NULL DEFAULT localtimestamp
+    requestid         integer      NOT NULL PRIMARY KEY,
+    date              timestamp    NULL,
+    ipvcode           varchar(10)  NOT NULL DEFAULT '',
+    videofilecontent  text         NOT NULL DEFAULT '',
+    videofilename     varchar(200) NOT NULL DEFAULT '',
+    latitude          varchar(30)  NOT NULL DEFAULT '',
+    longitude         varchar(30)  NOT NULL DEFAULT '',
+    timestamp         varchar(30)  NOT NULL DEFAULT ''
 );
 
 -- Client master, web logins, contacts and companies as the re-KYC login reads them (columns
