@@ -402,5 +402,15 @@ namespace Connect_DotNet
                 return false;
             }
         }
+
+        /// <summary>
+        /// True when both names have the same words, whatever their case, order, spacing and dots.
+        /// </summary>
+        public static bool IsSamePersonName(string cName1, string cName2)
+        {
+            Func<string, string> words = n => string.Join(" ", System.Text.RegularExpressions.Regex.Split((n ?? "").ToUpper().Replace(".", " "), @"\s+")
+                .Where(w => w.Length > 0).OrderBy(w => w));
+            return words(cName1) == words(cName2);
+        }
     }
 }

@@ -305,27 +305,27 @@ namespace Connect_DotNet
                 PdfDocument document = PdfReader.Open(pdfPath, PdfDocumentOpenMode.Modify);
                 XGraphics gfx = XGraphics.FromPdfPage(document.Pages[0]);
 
-                gfx.DrawString(_KycRes_ts, new XFont("Times New Roman", 11, XFontStyle.Regular), XBrushes.Black, 248, 170);
-                gfx.DrawString(_KycRes_ts, new XFont("Times New Roman", 11, XFontStyle.Regular), XBrushes.Black, 530, 170);
+                gfx.DrawString(_KycRes_ts, new XFont("Times New Roman", 11, XFontStyleEx.Regular), XBrushes.Black, 248, 170);
+                gfx.DrawString(_KycRes_ts, new XFont("Times New Roman", 11, XFontStyleEx.Regular), XBrushes.Black, 530, 170);
 
-                gfx.DrawString(_uid, new XFont("Times New Roman", 20, XFontStyle.Bold), XBrushes.Black, 360, 210);
-                gfx.DrawString(_name, new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 245);
-                gfx.DrawString(_dob, new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 270);
-                gfx.DrawString((_gender == "M"?"Male":"Female"), new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 297);
+                gfx.DrawString(_uid, new XFont("Times New Roman", 20, XFontStyleEx.Bold), XBrushes.Black, 360, 210);
+                gfx.DrawString(_name, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 245);
+                gfx.DrawString(_dob, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 270);
+                gfx.DrawString((_gender == "M"?"Male":"Female"), new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 297);
 
-                gfx.DrawString((!string.IsNullOrEmpty(_co)?_co+", ":"")+_house+", ", new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 350);
-                gfx.DrawString((!string.IsNullOrEmpty(_street) ? _street + ", " : "") + (!string.IsNullOrEmpty(_lm) ? _lm + ", " : ""), new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 368);
-                gfx.DrawString((!string.IsNullOrEmpty(_loc) ? _loc + ", " : "") + (!string.IsNullOrEmpty(_po) ? _po + ", " : ""), new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 386);
-                gfx.DrawString(_City+", ", new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 404);
-                gfx.DrawString(_dist + ", ", new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 422);
-                gfx.DrawString(_state + ", " + _pinCode, new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 440);
+                gfx.DrawString((!string.IsNullOrEmpty(_co)?_co+", ":"")+_house+", ", new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 350);
+                gfx.DrawString((!string.IsNullOrEmpty(_street) ? _street + ", " : "") + (!string.IsNullOrEmpty(_lm) ? _lm + ", " : ""), new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 368);
+                gfx.DrawString((!string.IsNullOrEmpty(_loc) ? _loc + ", " : "") + (!string.IsNullOrEmpty(_po) ? _po + ", " : ""), new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 386);
+                gfx.DrawString(_City+", ", new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 404);
+                gfx.DrawString(_dist + ", ", new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 422);
+                gfx.DrawString(_state + ", " + _pinCode, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 440);
 
 
-                gfx.DrawString(_lm, new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 489);
-                gfx.DrawString(_loc, new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 530, 489);
-                gfx.DrawString((string.IsNullOrEmpty(_vtc) ? _dist : _vtc + ", " + _dist), new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 516);
-                gfx.DrawString(_pinCode, new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 248, 548);
-                gfx.DrawString(_state, new XFont("Times New Roman", 14, XFontStyle.Regular), XBrushes.Black, 530, 548);
+                gfx.DrawString(_lm, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 489);
+                gfx.DrawString(_loc, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 530, 489);
+                gfx.DrawString((string.IsNullOrEmpty(_vtc) ? _dist : _vtc + ", " + _dist), new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 516);
+                gfx.DrawString(_pinCode, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 548);
+                gfx.DrawString(_state, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 530, 548);
 
                 document.Save(pdfPath);
                 gfx.Dispose();
