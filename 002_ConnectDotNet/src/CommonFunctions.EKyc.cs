@@ -49,66 +49,6 @@ namespace Connect_DotNet
         }
 
         /// <summary>
-        /// The posted file's fileName, fileExtension (without the dot), fileContentBase64 and
-        /// fileContentEncodingDefault; empty when no file came.
-        /// </summary>
-        public static System.Collections.Specialized.NameValueCollection getHttpPostedFileInfo(System.Web.HttpPostedFile postedFile)
-        {
-            var nvcFile = new System.Collections.Specialized.NameValueCollection();
-            if (postedFile == null || postedFile.ContentLength < 1) return nvcFile;
-            byte[] byteFile;
-            using (var sr = new BinaryReader(postedFile.InputStream))
-                byteFile = sr.ReadBytes(postedFile.ContentLength);
-            nvcFile.Add("fileName", postedFile.FileName);
-            nvcFile.Add("fileExtension", Path.GetExtension(postedFile.FileName).Replace(".", ""));
-            nvcFile.Add("fileContentBase64", Convert.ToBase64String(byteFile));
-            nvcFile.Add("fileContentEncodingDefault", Encoding.Default.GetString(byteFile));
-            return nvcFile;
-        }
-
-        /// <summary>
-        /// Same person when the names agree word for word after upper-casing, dropping dots and
-        /// extra blanks (the order of the words may differ).
-        /// </summary>
-        public static bool IsSamePersonName(string cName1, string cName2)
-        {
-            Func<string, string> norm = n => string.Join(" ", (n ?? "").ToUpper().Replace(".", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(w => w));
-            return norm(cName1) == norm(cName2);
-        }
-
-        /// <summary>
-        /// Sends the WhatsApp template (WhatsApp Cloud API, WHATSAPP_PHONE_NUMBER_ID / WHATSAPP_ACCESSTOKEN
-        /// as in TorriRelAPI/WhatsappMessage) to the mobile, with the name as body parameter and the
-        /// link as the URL button's parameter.
-        /// </summary>
-        public static bool sendLinkInWhatsApp(string cTemplateName, string cMobile, string cUrl, string cName, string cLanguage = "")
-        {
-            try
-            {
-                var body = new
-                {
-                    messaging_product = "whatsapp", to = "91" + cMobile, type = "template",
-                    template = new
-                    {
-                        name = cTemplateName, language = new { code = string.IsNullOrEmpty(cLanguage) ? "en" : cLanguage },
-                        components = new object[] {
-                            new { type = "body", parameters = new[] { new { type = "text", text = cName } } },
-                            new { type = "button", sub_type = "url", index = "0", parameters = new[] { new { type = "text", text = cUrl } } } }
-                    }
-                };
-                var httpClient = new System.Net.Http.HttpClient();
-                httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + ssFunctions.GetKeyData("WHATSAPP_ACCESSTOKEN").Trim());
-                var response = httpClient.PostAsync("https://graph.facebook.com/v20.0/" + ssFunctions.GetKeyData("WHATSAPP_PHONE_NUMBER_ID").Trim() + "/messages",
-                    new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")).Result;
-                return response.IsSuccessStatusCode;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
-
-        /// <summary>
         /// Masks the Aadhaar number in the file through the TorriRel cloud (KeyData AADHAARMASK_URL,
         /// key TORRIREL_REPORTSERVER_KEY): [0] the temporary file name, [1] the masked file's name,
         /// [2] its content in base64 ("" when masking failed).
