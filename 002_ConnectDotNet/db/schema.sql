@@ -296,4 +296,23 @@ BEGIN
     lsuccess := FOUND;
 END $$;
 
+CREATE TABLE IF NOT EXISTS admin.colist (co varchar(10) PRIMARY KEY);
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS system varchar(10) NOT NULL DEFAULT '';
+-- the client's contact row (id 'C' + subcd)
+CREATE TABLE IF NOT EXISTS sh2526.mailmast (id varchar(21) PRIMARY KEY);
+ALTER TABLE sh2526.mailmast ADD COLUMN IF NOT EXISTS mobileno varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS mobileno1 varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mobileno2 varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS emailstat varchar(30) NOT NULL DEFAULT '';
+-- the client's registration status changes (ACTIVE, INACTIVE, CLOSED …) from their effective date
+CREATE TABLE IF NOT EXISTS sh2526.dlmast_reg2 (subcd varchar(20) NOT NULL, status varchar(20) NOT NULL DEFAULT '', effectdate date);
+-- dbo.itvfGetClientRegStatus(subcd, company list, date): the status in force on that date
+CREATE OR REPLACE FUNCTION sh2526.itvfgetclientregstatus(csubcd text, ccompanylist text, ddate timestamp)
+RETURNS TABLE (status varchar) LANGUAGE sql STABLE AS $$
+    SELECT r.status FROM sh2526.dlmast_reg2 r
+    WHERE r.subcd = csubcd AND coalesce(r.effectdate, '1900-01-01') <= ddate::date
+    ORDER BY r.effectdate DESC NULLS LAST LIMIT 1
+$$;
+ALTER TABLE sh2526.kramaster ADD COLUMN IF NOT EXISTS ss_stacity varchar(20) NOT NULL DEFAULT '';
+
 SELECT admin.ss_refresh_datadict();

@@ -28,9 +28,16 @@ INSERT INTO sh2526.states (statecd, descr, gststatecd, gststateno) VALUES
     ('MH', 'Maharashtra', 'MH', '27'), ('GJ', 'Gujarat', 'GJ', '24'), ('HR', 'Haryana', 'HR', '06')
 ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.kramaster (system, type, code, descr) VALUES
-    ('CDSL', 'IDPROOF', '01', 'PAN card'), ('CDSL', 'IDPROOF', '02', 'Passport'), ('CDSL', 'ADDRPROOF', '01', 'Passport'),
+    ('CDSL', 'IDPROOF', '01', 'PAN card'), ('CDSL', 'IDPROOF', '02', 'Passport'), ('CDSL', 'ADDPROOF', '01', 'Passport'),
     ('CDSL', 'STATE', '27', 'Maharashtra'), ('CDSL', 'COUNTRY', '101', 'India')
 ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.branches (branchid, branchname, status, address1, city, pin) VALUES
     ('HO', 'Head Office', 'A', '1 Main Road', 'Mumbai', '400001')
 ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.kramaster (system, type, code, descr, ss_stacity) VALUES ('UCC_MCXSX', 'STATECITY', 'MUM', 'Mumbai', 'MH-MUM')
+ON CONFLICT DO NOTHING;
+INSERT INTO admin.colist (co) SELECT 'SH' WHERE NOT EXISTS (SELECT 1 FROM admin.colist WHERE co = 'SH');
+INSERT INTO sh2526.mailmast (id, mobileno, email, emailstat) SELECT 'CTRY0001', '5550100101', 'try.client@example.com', 'VERIFIED'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.mailmast WHERE id = 'CTRY0001');
+INSERT INTO sh2526.dlmast_reg2 (subcd, status, effectdate) SELECT 'TRY0001', 'ACTIVE', '2025-04-01'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast_reg2 WHERE subcd = 'TRY0001');

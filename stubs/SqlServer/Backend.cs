@@ -555,9 +555,10 @@ namespace SqlServerStandIn
             if (verb == "WITH") verb = s.FirstOrDefault(x => x.IsAny("SELECT", "INSERT", "UPDATE", "DELETE"))?.Up ?? "SELECT";
             bool isDdl = verb == "CREATE" || verb == "ALTER" || verb == "DROP" || verb == "TRUNCATE";
 
-            // SELECT @v = expr, … FROM …: assignment, no result set
+            // SELECT @v = expr, … FROM …: assignment, no result set (@v += expr appends every row's value)
             List<Variable> targets = null;
-            if (verb == "SELECT" && rw.Count > 2 && rw[1].K == K.Var && rw[2].K == K.Op && rw[2].T == "=")
+            var appends = new List<bool>();
+            if (verb == "SELECT" && rw.Count > 2 && rw[1].K == K.Var && rw[2].K == K.Op && (rw[2].T == "=" || rw[2].T == "+="))
             {
                 targets = new List<Variable>();
                 int depth = 0;
@@ -567,9 +568,10 @@ namespace SqlServerStandIn
                     if (depth != 0) continue;
                     if (rw[i].IsAny("FROM", "WHERE", "GROUP", "ORDER", "HAVING", "LIMIT", "UNION")) break;
                     bool itemStart = rw[i - 1].Is("SELECT") || rw[i - 1].K == K.Comma;
-                    if (itemStart && rw[i].K == K.Var && i + 1 < rw.Count && rw[i + 1].K == K.Op && rw[i + 1].T == "=")
+                    if (itemStart && rw[i].K == K.Var && i + 1 < rw.Count && rw[i + 1].K == K.Op && (rw[i + 1].T == "=" || rw[i + 1].T == "+="))
                     {
                         targets.Add(GetVar(vars, rw[i].V));
+                        appends.Add(rw[i + 1].T == "+=");
                         rw.RemoveRange(i, 2);
                     }
                 }
@@ -586,11 +588,14 @@ namespace SqlServerStandIn
 
             if (targets != null)
             {
+                var before = targets.Select(v => v.Value).ToList();
                 if (rs.Rows.Count > 0)
                 {
                     var last = rs.Rows[rs.Rows.Count - 1];
                     for (int i = 0; i < targets.Count && i < last.Length; i++) targets[i].Value = last[i] ?? DBNull.Value;
                 }
+                for (int i = 0; i < targets.Count; i++)
+                    if (appends[i]) targets[i].Value = Convert.ToString(before[i]) + string.Concat(rs.Rows.Select(r => Convert.ToString(r[i])));
                 lastRowCount = rs.Rows.Count;
                 return;
             }
