@@ -315,4 +315,75 @@ RETURNS TABLE (status varchar) LANGUAGE sql STABLE AS $$
 $$;
 ALTER TABLE sh2526.kramaster ADD COLUMN IF NOT EXISTS ss_stacity varchar(20) NOT NULL DEFAULT '';
 
+-- client images (api.sp_InsertClientImage)
+CREATE TABLE IF NOT EXISTS mail.scanimage (
+    id           serial       PRIMARY KEY,
+    ucc          varchar(20)  NOT NULL DEFAULT '',
+    segment      varchar(10)  NOT NULL DEFAULT '',
+    category     varchar(20)  NOT NULL DEFAULT '',
+    filetype     varchar(20)  NOT NULL DEFAULT '',
+    descr        varchar(200) NOT NULL DEFAULT '',
+    notes        text         NOT NULL DEFAULT '',
+    imgfilename  varchar(200) NOT NULL DEFAULT '',
+    img          text         NOT NULL DEFAULT '',
+    mod_dttime   timestamp    NOT NULL DEFAULT localtimestamp
+);
+CREATE OR REPLACE FUNCTION sh2526.api_sp_insertclientimage(cucc text, csegment text, ccategory text, cdescr text, cnotes text,
+    cimgfilename text, cimg text, filetype text DEFAULT '', INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+BEGIN
+    lsuccess := false;
+    IF NOT EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))) THEN
+        cerrormsg := 'UCC ' || coalesce(cucc, '') || ' does not exist!'; RETURN;
+    END IF;
+    IF coalesce(cimg, '') = '' THEN cerrormsg := 'Image is not provided!'; RETURN; END IF;
+    INSERT INTO mail.scanimage (ucc, segment, category, filetype, descr, notes, imgfilename, img)
+    VALUES (cucc, coalesce(csegment, ''), coalesce(ccategory, ''), coalesce(filetype, ''), coalesce(cdescr, ''), coalesce(cnotes, ''), coalesce(cimgfilename, ''), cimg);
+    lsuccess := true; cerrormsg := '';
+END $$;
+-- pay-ins received (api.sp_addOnlineReceipt)
+CREATE TABLE IF NOT EXISTS sh2526.livedrcr (id serial PRIMARY KEY);
+ALTER TABLE sh2526.livedrcr ADD COLUMN IF NOT EXISTS co varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS date timestamp,
+    ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS clientcode varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS acno varchar(30) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS gateway varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS amount numeric(15,2) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS narrcr text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS narrdr text NOT NULL DEFAULT '';
+CREATE OR REPLACE FUNCTION sh2526.api_sp_addonlinereceipt(gateway text, ucc text, system text, bankacno text, amount numeric,
+    narrcr text, narrdr text, INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+DECLARE vsubcd text; vco text;
+BEGIN
+    lsuccess := false;
+    SELECT d.subcd INTO vsubcd FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(ucc)) LIMIT 1;
+    IF vsubcd IS NULL THEN cerrormsg := 'UCC ' || coalesce(ucc, '') || ' does not exist!'; RETURN; END IF;
+    SELECT c.co INTO vco FROM admin.colist c WHERE upper(trim(c.system)) = upper(trim(api_sp_addonlinereceipt.system)) LIMIT 1;
+    IF vco IS NULL THEN cerrormsg := 'System ' || coalesce(api_sp_addonlinereceipt.system, '') || ' does not exist!'; RETURN; END IF;
+    IF coalesce(amount, 0) <= 0 THEN cerrormsg := 'Amount must be more than zero!'; RETURN; END IF;
+    INSERT INTO sh2526.livedrcr (co, date, subcd, clientcode, acno, gateway, amount, narrcr, narrdr)
+    VALUES (vco, localtimestamp, vsubcd, ucc, coalesce(bankacno, ''), coalesce(gateway, ''), amount, coalesce(narrcr, ''), coalesce(narrdr, ''));
+    lsuccess := true; cerrormsg := '';
+END $$;
+-- api.GetClientDetails(@cUCC | default, @dRegDateFrom | default), api.GetClientBankDetails(@cUCC)
+CREATE TABLE IF NOT EXISTS sh2526.bankmast (bankcd varchar(10) PRIMARY KEY);
+ALTER TABLE sh2526.bankmast ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.bkmast (subcd varchar(20) NOT NULL, acno varchar(30) NOT NULL);
+ALTER TABLE sh2526.bkmast ADD COLUMN IF NOT EXISTS bankcd varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS type varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS closed tbit NOT NULL DEFAULT 0;
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS regdate date;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientdetails(cucc text DEFAULT NULL, dregdatefrom timestamp DEFAULT NULL)
+RETURNS TABLE (ucc varchar, subcd varchar, clientname varchar, pan varchar, mobile varchar, email varchar, regdate date, offlineclient tbit)
+LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, trim(d.subcd)::varchar, trim(d.descr)::varchar, trim(d.pan_no)::varchar,
+           trim(coalesce(m.mobileno, ''))::varchar, trim(coalesce(m.email, ''))::varchar, d.regdate, d.regpending
+    FROM sh2526.dlmast d LEFT JOIN sh2526.mailmast m ON m.id = 'C' || d.subcd
+    WHERE (cucc IS NULL OR upper(trim(d.nse_alias)) = upper(trim(cucc))) AND (dregdatefrom IS NULL OR d.regdate >= dregdatefrom::date)
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientbankdetails(cucc text)
+RETURNS TABLE (ucc varchar, subcd varchar, bankcd varchar, bankname varchar, acno varchar, type varchar)
+LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, trim(d.subcd)::varchar, trim(b.bankcd)::varchar, trim(coalesce(m.descr, ''))::varchar, trim(b.acno)::varchar, trim(b.type)::varchar
+    FROM sh2526.dlmast d JOIN sh2526.bkmast b ON b.subcd = d.subcd AND b.closed = 0 LEFT JOIN sh2526.bankmast m ON m.bankcd = b.bankcd
+    WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))
+$$;
+
 SELECT admin.ss_refresh_datadict();

@@ -41,3 +41,7 @@ INSERT INTO sh2526.mailmast (id, mobileno, email, emailstat) SELECT 'CTRY0001', 
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.mailmast WHERE id = 'CTRY0001');
 INSERT INTO sh2526.dlmast_reg2 (subcd, status, effectdate) SELECT 'TRY0001', 'ACTIVE', '2025-04-01'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast_reg2 WHERE subcd = 'TRY0001');
+UPDATE admin.colist SET system = 'NSE' WHERE co = 'SH' AND system = '';
+INSERT INTO sh2526.bankmast (bankcd, descr) SELECT 'UTIB', 'Axis Bank' WHERE NOT EXISTS (SELECT 1 FROM sh2526.bankmast WHERE bankcd = 'UTIB');
+INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type) SELECT 'TRY0001', '123456789', 'UTIB', 'Primary'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRY0001' AND acno = '123456789');

@@ -6,11 +6,14 @@
  */
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Formatting;
 using System.Web.Http;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Connect_DotNet
 {
@@ -50,6 +53,9 @@ namespace Connect_DotNet
                     case "ClientCredentialCheck": return ClientCredentialCheck(jContent);
                     case "ClientUCCCheck": return ClientUCCCheck(jContent);
                     case "ClientUCCCheckList": return ClientUCCCheckList(jContent);
+                    case "NewClientRegistration":
+                    case "NewCDSLClientRegistration":
+                    case "NewNSDLClientRegistration": return NewClientRegistration(prog, jContent);
                     case "InsertClientImage": return InsertClientImage(jContent);
                     case "ClientUpdatePwd": return ClientUpdatePwd(jContent);
                     case "getStateCodeList": return getStateCodeList(jContent);
@@ -111,6 +117,37 @@ namespace Connect_DotNet
         bool CheckAccess(string name, out string msg)
         {
             return garvaNor.ssFunctions.ValidateApiKey(apiKeyId, cApiKey, out msg);
+        }
+
+        /// <summary>
+        /// NewClientRegistration, NewCDSLClientRegistration, NewNSDLClientRegistration: the body's fields (the key
+        /// left out) are the parameters of api.sp_&lt;prog&gt; (their names as CazaayanEKycController passes them),
+        /// called as InsertClientImage calls api.sp_InsertClientImage; the reply is {success, message} as the
+        /// API test page reads it.
+        /// </summary>
+        private HttpResponseMessage NewClientRegistration(string prog, dynamic jContent)
+        {
+            string cMsg;
+            if (!CheckAccess("sp_" + prog, out cMsg)) return Request.CreateResponse(HttpStatusCode.Unauthorized, cMsg);
+            try
+            {
+                SqlCommand cmd = new SqlCommand(ssConnApp.oApp.cDbName + ".api.sp_" + prog, ssConnApp.oApp.oDbEngine.oConnection);
+                cmd.CommandType = CommandType.StoredProcedure;
+                foreach (JProperty field in ((JObject)jContent).Properties())
+                    if (field.Name.ToLower() != "key") cmd.Parameters.AddWithValue("@" + field.Name, JsonToString(field.Value as JValue));
+                SqlParameter lSuccess = new SqlParameter("@lSuccess", SqlDbType.Bit) { Direction = ParameterDirection.Output };
+                SqlParameter cErrorMsg = new SqlParameter("@cErrorMsg", SqlDbType.VarChar, -1) { Direction = ParameterDirection.Output };
+                cmd.Parameters.Add(lSuccess);
+                cmd.Parameters.Add(cErrorMsg);
+                cmd.ExecuteNonQuery();
+                var data = new { success = 1, message = "Client registered Successfully in SharePro" };
+                if (!Convert.ToBoolean(lSuccess.Value)) data = new { success = 0, message = Convert.ToString(cErrorMsg.Value) };
+                return Request.CreateResponse(HttpStatusCode.OK, data, JsonMediaTypeFormatter.DefaultMediaType);
+            }
+            catch (Exception ex)
+            {
+                return Request.CreateResponse(HttpStatusCode.ExpectationFailed, ex.Message);
+            }
         }
 
         /// <summary>The client's nominees (getClientNomineeDT(SUBCD)) narrowed to a nominee number and name when given.</summary>
