@@ -366,7 +366,7 @@ END $$;
 -- api.GetClientDetails(@cUCC | default, @dRegDateFrom | default), api.GetClientBankDetails(@cUCC)
 CREATE TABLE IF NOT EXISTS sh2526.bankmast (bankcd varchar(10) PRIMARY KEY);
 ALTER TABLE sh2526.bankmast ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '';
-CREATE TABLE IF NOT EXISTS sh2526.bkmast (subcd varchar(20) NOT NULL, acno varchar(30) NOT NULL);
+CREATE TABLE IF NOT EXISTS sh2526.bkmast (subcd varchar(20) NOT NULL, acno varchar(30) NOT NULL, PRIMARY KEY (subcd, acno));
 ALTER TABLE sh2526.bkmast ADD COLUMN IF NOT EXISTS bankcd varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS type varchar(10) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS closed tbit NOT NULL DEFAULT 0;
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS regdate date;
@@ -385,5 +385,12 @@ LANGUAGE sql STABLE AS $$
     FROM sh2526.dlmast d JOIN sh2526.bkmast b ON b.subcd = d.subcd AND b.closed = 0 LEFT JOIN sh2526.bankmast m ON m.bankcd = b.bankcd
     WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))
 $$;
+
+-- the columns updateMobile / updateEmail / AddBankAccount write
+ALTER TABLE sh2526.mailmast ADD COLUMN IF NOT EXISTS mobstat varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS mob1stat varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mob2stat varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS mobile varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS email1 varchar(100) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.bankmast ADD COLUMN IF NOT EXISTS rtgs varchar(11) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS micrno varchar(9) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.bkmast ADD COLUMN IF NOT EXISTS clientname varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS actype varchar(20) NOT NULL DEFAULT '';
 
 SELECT admin.ss_refresh_datadict();

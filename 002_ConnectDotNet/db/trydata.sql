@@ -45,3 +45,4 @@ UPDATE admin.colist SET system = 'NSE' WHERE co = 'SH' AND system = '';
 INSERT INTO sh2526.bankmast (bankcd, descr) SELECT 'UTIB', 'Axis Bank' WHERE NOT EXISTS (SELECT 1 FROM sh2526.bankmast WHERE bankcd = 'UTIB');
 INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type) SELECT 'TRY0001', '123456789', 'UTIB', 'Primary'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRY0001' AND acno = '123456789');
+UPDATE sh2526.bankmast SET rtgs = 'UTIB0000034', micrno = '700211009' WHERE bankcd = 'UTIB' AND rtgs = '';

@@ -270,6 +270,7 @@ namespace SqlServerStandIn
             DropHints(t);
             TempTables(t);
             DatePartArgs(t);
+            ConcatArgs(t);
             Convert(t);
             CastTypes(t);
             Top(t);
@@ -339,6 +340,19 @@ namespace SqlServerStandIn
             {
                 if (t[i].K == K.Ident && DatePartFunctions.Contains(t[i].V) && t[i + 1].K == K.LP && t[i + 2].K == K.Ident && DateParts.TryGetValue(t[i + 2].V, out var part))
                     t[i + 2] = new Tok(K.Str, QuoteLiteral(part), part);
+            }
+        }
+
+        /// <summary>CONCAT(…, @p, …): a parameter standing alone as an argument gets ::varchar (PostgreSQL cannot type it for concat's "any").</summary>
+        static void ConcatArgs(List<Tok> t)
+        {
+            for (int i = 0; i + 1 < t.Count; i++)
+            {
+                if (!(t[i].Is("CONCAT") && t[i + 1].K == K.LP)) continue;
+                int close = MatchParen(t, i + 1);
+                for (int j = i + 2; j < close; j++)
+                    if (t[j].K == K.Var && (t[j - 1].K == K.LP || t[j - 1].K == K.Comma) && (t[j + 1].K == K.RP || t[j + 1].K == K.Comma))
+                    { t.Insert(j + 1, Tok.Raw("::varchar")); close++; }
             }
         }
 
