@@ -79,4 +79,24 @@ namespace BackEnd.Tests
             Assert.Equal("2", (string)rows[0]["CODE"]);
         }
     }
+
+    /// <summary>HDFCBankAPIController as POST api/HDFCBankAPI/{prog} reaches it.</summary>
+    [Collection("database")]
+    public class HdfcBankApiTests
+    {
+        [Fact]
+        public void ECmsAlertWithoutLicenceIsRefused()
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/HDFCBankAPI/eCMSAlert")
+            {
+                Content = new StringContent("{\"GenericCorporateAlertRequest\":[]}", Encoding.UTF8, "application/json")
+            };
+            request.SetConfiguration(new HttpConfiguration());
+
+            var response = new Connect_DotNet.HDFC.HDFCBankAPIController { Request = request }.Post("eCMSAlert");
+
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            Assert.Contains("licence", response.Content.ReadAsStringAsync().Result);
+        }
+    }
 }
