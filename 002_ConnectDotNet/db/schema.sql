@@ -393,4 +393,26 @@ ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS mobile varchar(20) NOT NULL D
 ALTER TABLE sh2526.bankmast ADD COLUMN IF NOT EXISTS rtgs varchar(11) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS micrno varchar(9) NOT NULL DEFAULT '';
 ALTER TABLE sh2526.bkmast ADD COLUMN IF NOT EXISTS clientname varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS actype varchar(20) NOT NULL DEFAULT '';
 
+-- the client ledger (api.GetLedgerData(@Co, @SubCd): all companies when @Co is empty)
+CREATE TABLE IF NOT EXISTS sh2526.ledger (
+    id         serial        PRIMARY KEY,
+    co         varchar(10)   NOT NULL DEFAULT '',
+    subcd      varchar(20)   NOT NULL DEFAULT '',
+    date       date          NOT NULL,
+    vtype      varchar(10)   NOT NULL DEFAULT '',
+    vno        varchar(20)   NOT NULL DEFAULT '',
+    narration  varchar(250)  NOT NULL DEFAULT '',
+    debit      numeric(15,2) NOT NULL DEFAULT 0,
+    credit     numeric(15,2) NOT NULL DEFAULT 0
+);
+CREATE OR REPLACE FUNCTION sh2526.api_getledgerdata(cco text, csubcd text)
+RETURNS TABLE (co varchar, subcd varchar, date date, vtype varchar, vno varchar, narration varchar, debit numeric, credit numeric, balance numeric)
+LANGUAGE sql STABLE AS $$
+    SELECT l.co, l.subcd, l.date, l.vtype, l.vno, l.narration, l.debit, l.credit,
+           sum(l.debit - l.credit) OVER (PARTITION BY l.subcd ORDER BY l.date, l.id)
+    FROM sh2526.ledger l
+    WHERE (coalesce(cco, '') = '' OR l.co = cco) AND (coalesce(csubcd, '') = '' OR l.subcd = csubcd)
+    ORDER BY l.subcd, l.date, l.id
+$$;
+
 SELECT admin.ss_refresh_datadict();

@@ -46,3 +46,5 @@ INSERT INTO sh2526.bankmast (bankcd, descr) SELECT 'UTIB', 'Axis Bank' WHERE NOT
 INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type) SELECT 'TRY0001', '123456789', 'UTIB', 'Primary'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRY0001' AND acno = '123456789');
 UPDATE sh2526.bankmast SET rtgs = 'UTIB0000034', micrno = '700211009' WHERE bankcd = 'UTIB' AND rtgs = '';
+INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
+SELECT 'SH', 'TRY0001', '2025-04-10', 'BR', '1', 'Funds received', 0, 5000 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE subcd = 'TRY0001');
