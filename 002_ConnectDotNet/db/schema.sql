@@ -415,4 +415,20 @@ LANGUAGE sql STABLE AS $$
     ORDER BY l.subcd, l.date, l.id
 $$;
 
+-- payout requests of clients (AddPaymentRequest; lPayment = 1 once paid)
+CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
+    id            serial        PRIMARY KEY,
+    subcd         varchar(20)   NOT NULL DEFAULT '',
+    segment       varchar(10)   NOT NULL DEFAULT '',
+    date          timestamp,
+    loginuser     varchar(30)   NOT NULL DEFAULT '',
+    logintype     varchar(10)   NOT NULL DEFAULT '',
+    entrydt       timestamp,
+    loginentrydt  timestamp,
+    amount        numeric(15,2) NOT NULL DEFAULT 0,
+    bankcd        varchar(10)   NOT NULL DEFAULT '',
+    acno          varchar(30)   NOT NULL DEFAULT '',
+    lpayment      tbit          NOT NULL DEFAULT 0
+);
+
 SELECT admin.ss_refresh_datadict();
