@@ -431,4 +431,16 @@ CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
     lpayment      tbit          NOT NULL DEFAULT 0
 );
 
+-- the client's addresses (updateClientAddress) and its agreement row (residential state / country)
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS add1 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS add2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS add3 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS city varchar(50) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pin varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS statecd varchar(5) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS country varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS phones varchar(50) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fax varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_add1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS res_add2 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_add3 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS res_city varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_pin varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS res_phones varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_fax varchar(50) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.dlagree (subcd varchar(20) PRIMARY KEY);
+ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS resstatecd varchar(5) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_count varchar(50) NOT NULL DEFAULT '';
+
 SELECT admin.ss_refresh_datadict();

@@ -48,3 +48,4 @@ WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRY0001' AND acno =
 UPDATE sh2526.bankmast SET rtgs = 'UTIB0000034', micrno = '700211009' WHERE bankcd = 'UTIB' AND rtgs = '';
 INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
 SELECT 'SH', 'TRY0001', '2025-04-10', 'BR', '1', 'Funds received', 0, 5000 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE subcd = 'TRY0001');
+INSERT INTO sh2526.dlagree (subcd) SELECT 'TRY0001' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlagree WHERE subcd = 'TRY0001');
