@@ -443,4 +443,30 @@ ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS add1 varchar(100) NOT NULL DE
 CREATE TABLE IF NOT EXISTS sh2526.dlagree (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS resstatecd varchar(5) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_count varchar(50) NOT NULL DEFAULT '';
 
+-- the client's DP accounts: CDMAST (Primary / Secondary, SetPrimaryDP) and CLLIST (UCC → beneficiary account)
+CREATE TABLE IF NOT EXISTS sh2526.cdmast (subcd varchar(20) NOT NULL, clientid varchar(16) NOT NULL, PRIMARY KEY (subcd, clientid));
+ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpid varchar(8) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS type varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.cllist (benacnum varchar(16) PRIMARY KEY);
+ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS co varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '';
+-- depository transactions (api.GetNsdlDpTxn / api.GetCdslDpTxn(@cCo, @cBenAcNum, @dDateFrom, @dDateTo))
+CREATE TABLE IF NOT EXISTS sh2526.dptxn (
+    id        serial        PRIMARY KEY,
+    co        varchar(10)   NOT NULL DEFAULT '',
+    benacnum  varchar(16)   NOT NULL DEFAULT '',
+    date      date          NOT NULL,
+    isin      varchar(12)   NOT NULL DEFAULT '',
+    descr     varchar(100)  NOT NULL DEFAULT '',
+    txntype   varchar(20)   NOT NULL DEFAULT '',
+    qty       numeric(18,3) NOT NULL DEFAULT 0
+);
+CREATE OR REPLACE FUNCTION sh2526.api_getnsdldptxn(cco text, cbenacnum text, ddatefrom timestamp, ddateto timestamp)
+RETURNS TABLE (benacnum varchar, date date, isin varchar, descr varchar, txntype varchar, qty numeric) LANGUAGE sql STABLE AS $$
+    SELECT t.benacnum, t.date, t.isin, t.descr, t.txntype, t.qty FROM sh2526.dptxn t
+    WHERE t.co = cco AND t.benacnum = cbenacnum AND t.date BETWEEN ddatefrom::date AND ddateto::date ORDER BY t.date, t.id
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getcdsldptxn(cco text, cbenacnum text, ddatefrom timestamp, ddateto timestamp)
+RETURNS TABLE (benacnum varchar, date date, isin varchar, descr varchar, txntype varchar, qty numeric) LANGUAGE sql STABLE AS $$
+    SELECT * FROM sh2526.api_getnsdldptxn(cco, cbenacnum, ddatefrom, ddateto)
+$$;
+
 SELECT admin.ss_refresh_datadict();

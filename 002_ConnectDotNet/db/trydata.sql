@@ -49,3 +49,9 @@ UPDATE sh2526.bankmast SET rtgs = 'UTIB0000034', micrno = '700211009' WHERE bank
 INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
 SELECT 'SH', 'TRY0001', '2025-04-10', 'BR', '1', 'Funds received', 0, 5000 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE subcd = 'TRY0001');
 INSERT INTO sh2526.dlagree (subcd) SELECT 'TRY0001' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlagree WHERE subcd = 'TRY0001');
+INSERT INTO admin.colist (co, system) SELECT 'CD', 'CDSL' WHERE NOT EXISTS (SELECT 1 FROM admin.colist WHERE co = 'CD');
+INSERT INTO sh2526.cdmast (subcd, clientid, dpid, type) VALUES ('TRY0001', '1200000000000001', '12000000', 'Primary'), ('TRY0001', '1200000000000002', '12000000', 'Secondary')
+ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.cllist (benacnum, co, nse_alias) VALUES ('1200000000000001', 'CD', 'TRYUCC01') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dptxn (co, benacnum, date, isin, descr, txntype, qty)
+SELECT 'CD', '1200000000000001', '2025-05-02', 'INE000A01010', 'Try Ltd', 'CREDIT', 10 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dptxn WHERE benacnum = '1200000000000001');
