@@ -469,4 +469,13 @@ RETURNS TABLE (benacnum varchar, date date, isin varchar, descr varchar, txntype
     SELECT * FROM sh2526.api_getnsdldptxn(cco, cbenacnum, ddatefrom, ddateto)
 $$;
 
+-- CDSL beneficiary owners (updateEmailCDSL, updateMobileCDSL; BoCode found by BoCode, UCC + company, PAN or BenAcNum)
+CREATE TABLE IF NOT EXISTS sh2526.bomast (bocode varchar(16) PRIMARY KEY);
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS co varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS benacnum varchar(16) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ucc varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pan varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ph1 varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ph2 varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS semail varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pemail varchar(100) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS ucc varchar(20) NOT NULL DEFAULT '';
+
 SELECT admin.ss_refresh_datadict();

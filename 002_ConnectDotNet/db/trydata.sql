@@ -55,3 +55,5 @@ ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.cllist (benacnum, co, nse_alias) VALUES ('1200000000000001', 'CD', 'TRYUCC01') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.dptxn (co, benacnum, date, isin, descr, txntype, qty)
 SELECT 'CD', '1200000000000001', '2025-05-02', 'INE000A01010', 'Try Ltd', 'CREDIT', 10 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dptxn WHERE benacnum = '1200000000000001');
+INSERT INTO sh2526.bomast (bocode, co, benacnum, ucc, pan, ph1, email) VALUES ('1200000000000001', 'CD', '1200000000000001', 'TRYUCC01', 'ABCDE1234F', '5550100101', 'try.client@example.com')
+ON CONFLICT DO NOTHING;
