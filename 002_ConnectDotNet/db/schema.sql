@@ -478,4 +478,47 @@ ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS co varchar(10) NOT NULL DEFAU
     ADD COLUMN IF NOT EXISTS pemail varchar(100) NOT NULL DEFAULT '';
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS ucc varchar(20) NOT NULL DEFAULT '';
 
+-- the client's nominees 1..3 (getClientNomineeCM, updateClientNomineeCM) and the nomination opt-out date (DLAGREE2)
+CREATE TABLE IF NOT EXISTS sh2526.dlmast_nominee (
+    subcd      varchar(20)  NOT NULL,
+    nomineeno  varchar(2)   NOT NULL,
+    date       timestamp,
+    "percent"  numeric(6,2) NOT NULL DEFAULT 0,
+    isminor    varchar(1)   NOT NULL DEFAULT '',
+    minordob   timestamp,
+    add1       varchar(100) NOT NULL DEFAULT '',
+    add2       varchar(100) NOT NULL DEFAULT '',
+    add3       varchar(100) NOT NULL DEFAULT '',
+    city       varchar(100) NOT NULL DEFAULT '',
+    country    varchar(100) NOT NULL DEFAULT '',
+    descr      varchar(100) NOT NULL DEFAULT '',
+    email      varchar(100) NOT NULL DEFAULT '',
+    gdadd1     varchar(100) NOT NULL DEFAULT '',
+    gdadd2     varchar(100) NOT NULL DEFAULT '',
+    gdadd3     varchar(100) NOT NULL DEFAULT '',
+    gdcity     varchar(100) NOT NULL DEFAULT '',
+    gdcountry  varchar(100) NOT NULL DEFAULT '',
+    gddescr    varchar(100) NOT NULL DEFAULT '',
+    gdemail    varchar(100) NOT NULL DEFAULT '',
+    gdidnumber varchar(100) NOT NULL DEFAULT '',
+    gdidtype   varchar(100) NOT NULL DEFAULT '',
+    gdmobile   varchar(100) NOT NULL DEFAULT '',
+    gdphone    varchar(100) NOT NULL DEFAULT '',
+    gdpincode  varchar(100) NOT NULL DEFAULT '',
+    gdprefix   varchar(100) NOT NULL DEFAULT '',
+    gdrelation varchar(100) NOT NULL DEFAULT '',
+    gdstate    varchar(100) NOT NULL DEFAULT '',
+    idnumber   varchar(100) NOT NULL DEFAULT '',
+    idtype     varchar(100) NOT NULL DEFAULT '',
+    mobile     varchar(100) NOT NULL DEFAULT '',
+    phone      varchar(100) NOT NULL DEFAULT '',
+    pincode    varchar(100) NOT NULL DEFAULT '',
+    prefix     varchar(100) NOT NULL DEFAULT '',
+    relation   varchar(100) NOT NULL DEFAULT '',
+    state      varchar(100) NOT NULL DEFAULT '',
+    PRIMARY KEY (subcd, nomineeno)
+);
+CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
+ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS nomoptoutdt timestamp;
+
 SELECT admin.ss_refresh_datadict();

@@ -57,3 +57,5 @@ INSERT INTO sh2526.dptxn (co, benacnum, date, isin, descr, txntype, qty)
 SELECT 'CD', '1200000000000001', '2025-05-02', 'INE000A01010', 'Try Ltd', 'CREDIT', 10 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dptxn WHERE benacnum = '1200000000000001');
 INSERT INTO sh2526.bomast (bocode, co, benacnum, ucc, pan, ph1, email) VALUES ('1200000000000001', 'CD', '1200000000000001', 'TRYUCC01', 'ABCDE1234F', '5550100101', 'try.client@example.com')
 ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlmast_nominee (subcd, nomineeno, date, "percent", descr, relation, city) VALUES ('TRY0001', '1', '2025-04-01', 100, 'Try Nominee', 'Spouse', 'Mumbai')
+ON CONFLICT DO NOTHING;
