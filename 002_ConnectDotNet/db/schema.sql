@@ -521,4 +521,26 @@ CREATE TABLE IF NOT EXISTS sh2526.dlmast_nominee (
 CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS nomoptoutdt timestamp;
 
+-- api.GetClientDPDetails / GetClientLedgerBalances / GetClientLast10Deposits / GetClientLast10Withdrawals(@cUCC)
+CREATE OR REPLACE FUNCTION sh2526.api_getclientdpdetails(cucc text)
+RETURNS TABLE (ucc varchar, subcd varchar, dpid varchar, clientid varchar, type varchar) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, trim(d.subcd)::varchar, c.dpid, c.clientid, c.type
+    FROM sh2526.dlmast d JOIN sh2526.cdmast c ON c.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientledgerbalances(cucc text)
+RETURNS TABLE (ucc varchar, co varchar, balance numeric) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, l.co, sum(l.debit - l.credit)
+    FROM sh2526.dlmast d JOIN sh2526.ledger l ON l.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) GROUP BY d.nse_alias, l.co
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientlast10deposits(cucc text)
+RETURNS TABLE (ucc varchar, date timestamp, co varchar, gateway varchar, acno varchar, amount numeric) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, l.date, l.co, l.gateway, l.acno, l.amount
+    FROM sh2526.dlmast d JOIN sh2526.livedrcr l ON l.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) ORDER BY l.date DESC LIMIT 10
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientlast10withdrawals(cucc text)
+RETURNS TABLE (ucc varchar, date timestamp, segment varchar, bankcd varchar, acno varchar, amount numeric, paid tbit) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, r.date, r.segment, r.bankcd, r.acno, r.amount, r.lpayment
+    FROM sh2526.dlmast d JOIN sh2526.chqrequest r ON r.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) ORDER BY r.date DESC LIMIT 10
+$$;
+
 SELECT admin.ss_refresh_datadict();
