@@ -543,4 +543,13 @@ RETURNS TABLE (ucc varchar, date timestamp, segment varchar, bankcd varchar, acn
     FROM sh2526.dlmast d JOIN sh2526.chqrequest r ON r.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) ORDER BY r.date DESC LIMIT 10
 $$;
 
+-- trades of the year and of the last year (GetFirstLastTradedDateSegmentWise)
+CREATE TABLE IF NOT EXISTS sh2526.settsummary (id serial PRIMARY KEY);
+ALTER TABLE sh2526.settsummary ADD COLUMN IF NOT EXISTS segment varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS trdt timestamp;
+CREATE TABLE IF NOT EXISTS sh2526.ly_trades (id serial PRIMARY KEY);
+ALTER TABLE sh2526.ly_trades ADD COLUMN IF NOT EXISTS segment varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS trdt timestamp;
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '';
+
 SELECT admin.ss_refresh_datadict();

@@ -59,3 +59,5 @@ INSERT INTO sh2526.bomast (bocode, co, benacnum, ucc, pan, ph1, email) VALUES ('
 ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.dlmast_nominee (subcd, nomineeno, date, "percent", descr, relation, city) VALUES ('TRY0001', '1', '2025-04-01', 100, 'Try Nominee', 'Spouse', 'Mumbai')
 ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.settsummary (segment, subcd, trdt) SELECT 'NSE', 'TRY0001', '2025-06-02' WHERE NOT EXISTS (SELECT 1 FROM sh2526.settsummary WHERE subcd = 'TRY0001');
+INSERT INTO sh2526.ly_trades (segment, subcd, trdt) SELECT 'NSE', 'TRY0001', '2024-11-05' WHERE NOT EXISTS (SELECT 1 FROM sh2526.ly_trades WHERE subcd = 'TRY0001');
