@@ -552,4 +552,41 @@ ALTER TABLE sh2526.ly_trades ADD COLUMN IF NOT EXISTS segment varchar(10) NOT NU
     ADD COLUMN IF NOT EXISTS trdt timestamp;
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '';
 
+-- CDSL BO names and the other holders / nominees / guardians (BoOthAc, PpCode 6/62/63 nominees, 8/82/83 guardians)
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS boname varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bomidname varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cusrchnm varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.boothac (
+    id          serial       PRIMARY KEY,
+    co          varchar(10)  NOT NULL DEFAULT '',
+    bocode      varchar(16)  NOT NULL DEFAULT '',
+    ppcode      integer      NOT NULL DEFAULT 0,
+    slno        integer      NOT NULL DEFAULT 0,
+    nomslno     varchar(100) NOT NULL DEFAULT '',
+    name        varchar(100) NOT NULL DEFAULT '',
+    midname     varchar(100) NOT NULL DEFAULT '',
+    srchname    varchar(100) NOT NULL DEFAULT '',
+    title       varchar(100) NOT NULL DEFAULT '',
+    suffix      varchar(100) NOT NULL DEFAULT '',
+    fathernm    varchar(100) NOT NULL DEFAULT '',
+    addrs1      varchar(100) NOT NULL DEFAULT '',
+    addrs2      varchar(100) NOT NULL DEFAULT '',
+    addrs3      varchar(100) NOT NULL DEFAULT '',
+    citys       varchar(100) NOT NULL DEFAULT '',
+    states      varchar(100) NOT NULL DEFAULT '',
+    cntrys      varchar(100) NOT NULL DEFAULT '',
+    pcntrycd    varchar(100) NOT NULL DEFAULT '',
+    pstatecd    varchar(100) NOT NULL DEFAULT '',
+    zipcodes    varchar(100) NOT NULL DEFAULT '',
+    ph1s        varchar(100) NOT NULL DEFAULT '',
+    faxs        varchar(100) NOT NULL DEFAULT '',
+    pans        varchar(100) NOT NULL DEFAULT '',
+    itcirs      varchar(100) NOT NULL DEFAULT '',
+    emails      varchar(100) NOT NULL DEFAULT '',
+    minor_flag  varchar(100) NOT NULL DEFAULT '',
+    minor_dob   varchar(100) NOT NULL DEFAULT '',
+    relship     varchar(100) NOT NULL DEFAULT '',
+    sharepr     varchar(100) NOT NULL DEFAULT '',
+    secresiflag varchar(100) NOT NULL DEFAULT ''
+);
+
 SELECT admin.ss_refresh_datadict();

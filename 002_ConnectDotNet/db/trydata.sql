@@ -61,3 +61,6 @@ INSERT INTO sh2526.dlmast_nominee (subcd, nomineeno, date, "percent", descr, rel
 ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.settsummary (segment, subcd, trdt) SELECT 'NSE', 'TRY0001', '2025-06-02' WHERE NOT EXISTS (SELECT 1 FROM sh2526.settsummary WHERE subcd = 'TRY0001');
 INSERT INTO sh2526.ly_trades (segment, subcd, trdt) SELECT 'NSE', 'TRY0001', '2024-11-05' WHERE NOT EXISTS (SELECT 1 FROM sh2526.ly_trades WHERE subcd = 'TRY0001');
+UPDATE sh2526.bomast SET branchid = 'HO', boname = 'Try', cusrchnm = 'Client' WHERE bocode = '1200000000000001' AND boname = '';
+INSERT INTO sh2526.boothac (co, bocode, ppcode, slno, nomslno, name, relship, sharepr)
+SELECT 'CD', '1200000000000001', 6, 0, '1', 'Try Nominee', 'Spouse', '100' WHERE NOT EXISTS (SELECT 1 FROM sh2526.boothac WHERE bocode = '1200000000000001');
