@@ -717,4 +717,297 @@ BEGIN
     lsuccess := FOUND;
 END $$;
 
+CREATE TABLE IF NOT EXISTS admin.colist (co varchar(10) PRIMARY KEY);
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS system varchar(10) NOT NULL DEFAULT '';
+-- the client's contact row (id 'C' + subcd)
+CREATE TABLE IF NOT EXISTS sh2526.mailmast (id varchar(21) PRIMARY KEY);
+ALTER TABLE sh2526.mailmast ADD COLUMN IF NOT EXISTS mobileno varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS mobileno1 varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mobileno2 varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS emailstat varchar(30) NOT NULL DEFAULT '';
+-- the client's registration status changes (ACTIVE, INACTIVE, CLOSED …) from their effective date
+CREATE TABLE IF NOT EXISTS sh2526.dlmast_reg2 (subcd varchar(20) NOT NULL, status varchar(20) NOT NULL DEFAULT '', effectdate date);
+-- dbo.itvfGetClientRegStatus(subcd, company list, date): the status in force on that date
+CREATE OR REPLACE FUNCTION sh2526.itvfgetclientregstatus(csubcd text, ccompanylist text, ddate timestamp)
+RETURNS TABLE (status varchar) LANGUAGE sql STABLE AS $$
+    SELECT r.status FROM sh2526.dlmast_reg2 r
+    WHERE r.subcd = csubcd AND coalesce(r.effectdate, '1900-01-01') <= ddate::date
+    ORDER BY r.effectdate DESC NULLS LAST LIMIT 1
+$$;
+ALTER TABLE sh2526.kramaster ADD COLUMN IF NOT EXISTS ss_stacity varchar(20) NOT NULL DEFAULT '';
+
+-- client images (api.sp_InsertClientImage)
+CREATE TABLE IF NOT EXISTS mail.scanimage (
+    id           serial       PRIMARY KEY,
+    ucc          varchar(20)  NOT NULL DEFAULT '',
+    segment      varchar(10)  NOT NULL DEFAULT '',
+    category     varchar(20)  NOT NULL DEFAULT '',
+    filetype     varchar(20)  NOT NULL DEFAULT '',
+    descr        varchar(200) NOT NULL DEFAULT '',
+    notes        text         NOT NULL DEFAULT '',
+    imgfilename  varchar(200) NOT NULL DEFAULT '',
+    img          text         NOT NULL DEFAULT '',
+    mod_dttime   timestamp    NOT NULL DEFAULT localtimestamp
+);
+CREATE OR REPLACE FUNCTION sh2526.api_sp_insertclientimage(cucc text, csegment text, ccategory text, cdescr text, cnotes text,
+    cimgfilename text, cimg text, filetype text DEFAULT '', INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+BEGIN
+    lsuccess := false;
+    IF NOT EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))) THEN
+        cerrormsg := 'UCC ' || coalesce(cucc, '') || ' does not exist!'; RETURN;
+    END IF;
+    IF coalesce(cimg, '') = '' THEN cerrormsg := 'Image is not provided!'; RETURN; END IF;
+    INSERT INTO mail.scanimage (ucc, segment, category, filetype, descr, notes, imgfilename, img)
+    VALUES (cucc, coalesce(csegment, ''), coalesce(ccategory, ''), coalesce(filetype, ''), coalesce(cdescr, ''), coalesce(cnotes, ''), coalesce(cimgfilename, ''), cimg);
+    lsuccess := true; cerrormsg := '';
+END $$;
+-- pay-ins received (api.sp_addOnlineReceipt)
+CREATE TABLE IF NOT EXISTS sh2526.livedrcr (id serial PRIMARY KEY);
+ALTER TABLE sh2526.livedrcr ADD COLUMN IF NOT EXISTS co varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS date timestamp,
+    ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS clientcode varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS acno varchar(30) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS gateway varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS amount numeric(15,2) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS narrcr text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS narrdr text NOT NULL DEFAULT '';
+CREATE OR REPLACE FUNCTION sh2526.api_sp_addonlinereceipt(gateway text, ucc text, system text, bankacno text, amount numeric,
+    narrcr text, narrdr text, INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+DECLARE vsubcd text; vco text;
+BEGIN
+    lsuccess := false;
+    SELECT d.subcd INTO vsubcd FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(ucc)) LIMIT 1;
+    IF vsubcd IS NULL THEN cerrormsg := 'UCC ' || coalesce(ucc, '') || ' does not exist!'; RETURN; END IF;
+    SELECT c.co INTO vco FROM admin.colist c WHERE upper(trim(c.system)) = upper(trim(api_sp_addonlinereceipt.system)) LIMIT 1;
+    IF vco IS NULL THEN cerrormsg := 'System ' || coalesce(api_sp_addonlinereceipt.system, '') || ' does not exist!'; RETURN; END IF;
+    IF coalesce(amount, 0) <= 0 THEN cerrormsg := 'Amount must be more than zero!'; RETURN; END IF;
+    INSERT INTO sh2526.livedrcr (co, date, subcd, clientcode, acno, gateway, amount, narrcr, narrdr)
+    VALUES (vco, localtimestamp, vsubcd, ucc, coalesce(bankacno, ''), coalesce(gateway, ''), amount, coalesce(narrcr, ''), coalesce(narrdr, ''));
+    lsuccess := true; cerrormsg := '';
+END $$;
+-- api.GetClientDetails(@cUCC | default, @dRegDateFrom | default), api.GetClientBankDetails(@cUCC)
+CREATE TABLE IF NOT EXISTS sh2526.bankmast (bankcd varchar(10) PRIMARY KEY);
+ALTER TABLE sh2526.bankmast ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.bkmast (subcd varchar(20) NOT NULL, acno varchar(30) NOT NULL, PRIMARY KEY (subcd, acno));
+ALTER TABLE sh2526.bkmast ADD COLUMN IF NOT EXISTS bankcd varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS type varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS closed tbit NOT NULL DEFAULT 0;
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS regdate date;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientdetails(cucc text DEFAULT NULL, dregdatefrom timestamp DEFAULT NULL)
+RETURNS TABLE (ucc varchar, subcd varchar, clientname varchar, pan varchar, mobile varchar, email varchar, regdate date, offlineclient tbit)
+LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, trim(d.subcd)::varchar, trim(d.descr)::varchar, trim(d.pan_no)::varchar,
+           trim(coalesce(m.mobileno, ''))::varchar, trim(coalesce(m.email, ''))::varchar, d.regdate, d.regpending
+    FROM sh2526.dlmast d LEFT JOIN sh2526.mailmast m ON m.id = 'C' || d.subcd
+    WHERE (cucc IS NULL OR upper(trim(d.nse_alias)) = upper(trim(cucc))) AND (dregdatefrom IS NULL OR d.regdate >= dregdatefrom::date)
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientbankdetails(cucc text)
+RETURNS TABLE (ucc varchar, subcd varchar, bankcd varchar, bankname varchar, acno varchar, type varchar)
+LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, trim(d.subcd)::varchar, trim(b.bankcd)::varchar, trim(coalesce(m.descr, ''))::varchar, trim(b.acno)::varchar, trim(b.type)::varchar
+    FROM sh2526.dlmast d JOIN sh2526.bkmast b ON b.subcd = d.subcd AND b.closed = 0 LEFT JOIN sh2526.bankmast m ON m.bankcd = b.bankcd
+    WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))
+$$;
+
+-- the columns updateMobile / updateEmail / AddBankAccount write
+ALTER TABLE sh2526.mailmast ADD COLUMN IF NOT EXISTS mobstat varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS mob1stat varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mob2stat varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS mobile varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS email1 varchar(100) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.bankmast ADD COLUMN IF NOT EXISTS rtgs varchar(11) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS micrno varchar(9) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.bkmast ADD COLUMN IF NOT EXISTS clientname varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS actype varchar(20) NOT NULL DEFAULT '';
+
+-- the client ledger (api.GetLedgerData(@Co, @SubCd): all companies when @Co is empty)
+CREATE TABLE IF NOT EXISTS sh2526.ledger (
+    id         serial        PRIMARY KEY,
+    co         varchar(10)   NOT NULL DEFAULT '',
+    subcd      varchar(20)   NOT NULL DEFAULT '',
+    date       date          NOT NULL,
+    vtype      varchar(10)   NOT NULL DEFAULT '',
+    vno        varchar(20)   NOT NULL DEFAULT '',
+    narration  varchar(250)  NOT NULL DEFAULT '',
+    debit      numeric(15,2) NOT NULL DEFAULT 0,
+    credit     numeric(15,2) NOT NULL DEFAULT 0
+);
+CREATE OR REPLACE FUNCTION sh2526.api_getledgerdata(cco text, csubcd text)
+RETURNS TABLE (co varchar, subcd varchar, date date, vtype varchar, vno varchar, narration varchar, debit numeric, credit numeric, balance numeric)
+LANGUAGE sql STABLE AS $$
+    SELECT l.co, l.subcd, l.date, l.vtype, l.vno, l.narration, l.debit, l.credit,
+           sum(l.debit - l.credit) OVER (PARTITION BY l.subcd ORDER BY l.date, l.id)
+    FROM sh2526.ledger l
+    WHERE (coalesce(cco, '') = '' OR l.co = cco) AND (coalesce(csubcd, '') = '' OR l.subcd = csubcd)
+    ORDER BY l.subcd, l.date, l.id
+$$;
+
+-- payout requests of clients (AddPaymentRequest; lPayment = 1 once paid)
+CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
+    id            serial        PRIMARY KEY,
+    subcd         varchar(20)   NOT NULL DEFAULT '',
+    segment       varchar(10)   NOT NULL DEFAULT '',
+    date          timestamp,
+    loginuser     varchar(30)   NOT NULL DEFAULT '',
+    logintype     varchar(10)   NOT NULL DEFAULT '',
+    entrydt       timestamp,
+    loginentrydt  timestamp,
+    amount        numeric(15,2) NOT NULL DEFAULT 0,
+    bankcd        varchar(10)   NOT NULL DEFAULT '',
+    acno          varchar(30)   NOT NULL DEFAULT '',
+    lpayment      tbit          NOT NULL DEFAULT 0
+);
+
+-- the client's addresses (updateClientAddress) and its agreement row (residential state / country)
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS add1 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS add2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS add3 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS city varchar(50) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pin varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS statecd varchar(5) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS country varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS phones varchar(50) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fax varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_add1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS res_add2 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_add3 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS res_city varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_pin varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS res_phones varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_fax varchar(50) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.dlagree (subcd varchar(20) PRIMARY KEY);
+ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS resstatecd varchar(5) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_count varchar(50) NOT NULL DEFAULT '';
+
+-- the client's DP accounts: CDMAST (Primary / Secondary, SetPrimaryDP) and CLLIST (UCC → beneficiary account)
+CREATE TABLE IF NOT EXISTS sh2526.cdmast (subcd varchar(20) NOT NULL, clientid varchar(16) NOT NULL, PRIMARY KEY (subcd, clientid));
+ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpid varchar(8) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS type varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.cllist (benacnum varchar(16) PRIMARY KEY);
+ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS co varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '';
+-- depository transactions (api.GetNsdlDpTxn / api.GetCdslDpTxn(@cCo, @cBenAcNum, @dDateFrom, @dDateTo))
+CREATE TABLE IF NOT EXISTS sh2526.dptxn (
+    id        serial        PRIMARY KEY,
+    co        varchar(10)   NOT NULL DEFAULT '',
+    benacnum  varchar(16)   NOT NULL DEFAULT '',
+    date      date          NOT NULL,
+    isin      varchar(12)   NOT NULL DEFAULT '',
+    descr     varchar(100)  NOT NULL DEFAULT '',
+    txntype   varchar(20)   NOT NULL DEFAULT '',
+    qty       numeric(18,3) NOT NULL DEFAULT 0
+);
+CREATE OR REPLACE FUNCTION sh2526.api_getnsdldptxn(cco text, cbenacnum text, ddatefrom timestamp, ddateto timestamp)
+RETURNS TABLE (benacnum varchar, date date, isin varchar, descr varchar, txntype varchar, qty numeric) LANGUAGE sql STABLE AS $$
+    SELECT t.benacnum, t.date, t.isin, t.descr, t.txntype, t.qty FROM sh2526.dptxn t
+    WHERE t.co = cco AND t.benacnum = cbenacnum AND t.date BETWEEN ddatefrom::date AND ddateto::date ORDER BY t.date, t.id
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getcdsldptxn(cco text, cbenacnum text, ddatefrom timestamp, ddateto timestamp)
+RETURNS TABLE (benacnum varchar, date date, isin varchar, descr varchar, txntype varchar, qty numeric) LANGUAGE sql STABLE AS $$
+    SELECT * FROM sh2526.api_getnsdldptxn(cco, cbenacnum, ddatefrom, ddateto)
+$$;
+
+-- CDSL beneficiary owners (updateEmailCDSL, updateMobileCDSL; BoCode found by BoCode, UCC + company, PAN or BenAcNum)
+CREATE TABLE IF NOT EXISTS sh2526.bomast (bocode varchar(16) PRIMARY KEY);
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS co varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS benacnum varchar(16) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ucc varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pan varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ph1 varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ph2 varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS semail varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pemail varchar(100) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS ucc varchar(20) NOT NULL DEFAULT '';
+
+-- the client's nominees 1..3 (getClientNomineeCM, updateClientNomineeCM) and the nomination opt-out date (DLAGREE2)
+CREATE TABLE IF NOT EXISTS sh2526.dlmast_nominee (
+    subcd      varchar(20)  NOT NULL,
+    nomineeno  varchar(2)   NOT NULL,
+    date       timestamp,
+    "percent"  numeric(6,2) NOT NULL DEFAULT 0,
+    isminor    varchar(1)   NOT NULL DEFAULT '',
+    minordob   timestamp,
+    add1       varchar(100) NOT NULL DEFAULT '',
+    add2       varchar(100) NOT NULL DEFAULT '',
+    add3       varchar(100) NOT NULL DEFAULT '',
+    city       varchar(100) NOT NULL DEFAULT '',
+    country    varchar(100) NOT NULL DEFAULT '',
+    descr      varchar(100) NOT NULL DEFAULT '',
+    email      varchar(100) NOT NULL DEFAULT '',
+    gdadd1     varchar(100) NOT NULL DEFAULT '',
+    gdadd2     varchar(100) NOT NULL DEFAULT '',
+    gdadd3     varchar(100) NOT NULL DEFAULT '',
+    gdcity     varchar(100) NOT NULL DEFAULT '',
+    gdcountry  varchar(100) NOT NULL DEFAULT '',
+    gddescr    varchar(100) NOT NULL DEFAULT '',
+    gdemail    varchar(100) NOT NULL DEFAULT '',
+    gdidnumber varchar(100) NOT NULL DEFAULT '',
+    gdidtype   varchar(100) NOT NULL DEFAULT '',
+    gdmobile   varchar(100) NOT NULL DEFAULT '',
+    gdphone    varchar(100) NOT NULL DEFAULT '',
+    gdpincode  varchar(100) NOT NULL DEFAULT '',
+    gdprefix   varchar(100) NOT NULL DEFAULT '',
+    gdrelation varchar(100) NOT NULL DEFAULT '',
+    gdstate    varchar(100) NOT NULL DEFAULT '',
+    idnumber   varchar(100) NOT NULL DEFAULT '',
+    idtype     varchar(100) NOT NULL DEFAULT '',
+    mobile     varchar(100) NOT NULL DEFAULT '',
+    phone      varchar(100) NOT NULL DEFAULT '',
+    pincode    varchar(100) NOT NULL DEFAULT '',
+    prefix     varchar(100) NOT NULL DEFAULT '',
+    relation   varchar(100) NOT NULL DEFAULT '',
+    state      varchar(100) NOT NULL DEFAULT '',
+    PRIMARY KEY (subcd, nomineeno)
+);
+CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
+ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS nomoptoutdt timestamp;
+
+-- api.GetClientDPDetails / GetClientLedgerBalances / GetClientLast10Deposits / GetClientLast10Withdrawals(@cUCC)
+CREATE OR REPLACE FUNCTION sh2526.api_getclientdpdetails(cucc text)
+RETURNS TABLE (ucc varchar, subcd varchar, dpid varchar, clientid varchar, type varchar) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, trim(d.subcd)::varchar, c.dpid, c.clientid, c.type
+    FROM sh2526.dlmast d JOIN sh2526.cdmast c ON c.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientledgerbalances(cucc text)
+RETURNS TABLE (ucc varchar, co varchar, balance numeric) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, l.co, sum(l.debit - l.credit)
+    FROM sh2526.dlmast d JOIN sh2526.ledger l ON l.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) GROUP BY d.nse_alias, l.co
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientlast10deposits(cucc text)
+RETURNS TABLE (ucc varchar, date timestamp, co varchar, gateway varchar, acno varchar, amount numeric) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, l.date, l.co, l.gateway, l.acno, l.amount
+    FROM sh2526.dlmast d JOIN sh2526.livedrcr l ON l.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) ORDER BY l.date DESC LIMIT 10
+$$;
+CREATE OR REPLACE FUNCTION sh2526.api_getclientlast10withdrawals(cucc text)
+RETURNS TABLE (ucc varchar, date timestamp, segment varchar, bankcd varchar, acno varchar, amount numeric, paid tbit) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, r.date, r.segment, r.bankcd, r.acno, r.amount, r.lpayment
+    FROM sh2526.dlmast d JOIN sh2526.chqrequest r ON r.subcd = d.subcd WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) ORDER BY r.date DESC LIMIT 10
+$$;
+
+-- trades of the year and of the last year (GetFirstLastTradedDateSegmentWise)
+CREATE TABLE IF NOT EXISTS sh2526.settsummary (id serial PRIMARY KEY);
+ALTER TABLE sh2526.settsummary ADD COLUMN IF NOT EXISTS segment varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS trdt timestamp;
+CREATE TABLE IF NOT EXISTS sh2526.ly_trades (id serial PRIMARY KEY);
+ALTER TABLE sh2526.ly_trades ADD COLUMN IF NOT EXISTS segment varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS trdt timestamp;
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '';
+
+-- CDSL BO names and the other holders / nominees / guardians (BoOthAc, PpCode 6/62/63 nominees, 8/82/83 guardians)
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS boname varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bomidname varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cusrchnm varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.boothac (
+    id          serial       PRIMARY KEY,
+    co          varchar(10)  NOT NULL DEFAULT '',
+    bocode      varchar(16)  NOT NULL DEFAULT '',
+    ppcode      integer      NOT NULL DEFAULT 0,
+    slno        integer      NOT NULL DEFAULT 0,
+    nomslno     varchar(100) NOT NULL DEFAULT '',
+    name        varchar(100) NOT NULL DEFAULT '',
+    midname     varchar(100) NOT NULL DEFAULT '',
+    srchname    varchar(100) NOT NULL DEFAULT '',
+    title       varchar(100) NOT NULL DEFAULT '',
+    suffix      varchar(100) NOT NULL DEFAULT '',
+    fathernm    varchar(100) NOT NULL DEFAULT '',
+    addrs1      varchar(100) NOT NULL DEFAULT '',
+    addrs2      varchar(100) NOT NULL DEFAULT '',
+    addrs3      varchar(100) NOT NULL DEFAULT '',
+    citys       varchar(100) NOT NULL DEFAULT '',
+    states      varchar(100) NOT NULL DEFAULT '',
+    cntrys      varchar(100) NOT NULL DEFAULT '',
+    pcntrycd    varchar(100) NOT NULL DEFAULT '',
+    pstatecd    varchar(100) NOT NULL DEFAULT '',
+    zipcodes    varchar(100) NOT NULL DEFAULT '',
+    ph1s        varchar(100) NOT NULL DEFAULT '',
+    faxs        varchar(100) NOT NULL DEFAULT '',
+    pans        varchar(100) NOT NULL DEFAULT '',
+    itcirs      varchar(100) NOT NULL DEFAULT '',
+    emails      varchar(100) NOT NULL DEFAULT '',
+    minor_flag  varchar(100) NOT NULL DEFAULT '',
+    minor_dob   varchar(100) NOT NULL DEFAULT '',
+    relship     varchar(100) NOT NULL DEFAULT '',
+    sharepr     varchar(100) NOT NULL DEFAULT '',
+    secresiflag varchar(100) NOT NULL DEFAULT ''
+);
+
 SELECT admin.ss_refresh_datadict();

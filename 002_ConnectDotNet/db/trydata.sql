@@ -28,7 +28,7 @@ INSERT INTO sh2526.states (statecd, descr, gststatecd, gststateno) VALUES
     ('MH', 'Maharashtra', 'MH', '27'), ('GJ', 'Gujarat', 'GJ', '24'), ('HR', 'Haryana', 'HR', '06')
 ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.kramaster (system, type, code, descr) VALUES
-    ('CDSL', 'IDPROOF', '01', 'PAN card'), ('CDSL', 'IDPROOF', '02', 'Passport'), ('CDSL', 'ADDRPROOF', '01', 'Passport'),
+    ('CDSL', 'IDPROOF', '01', 'PAN card'), ('CDSL', 'IDPROOF', '02', 'Passport'), ('CDSL', 'ADDPROOF', '01', 'Passport'),
     ('CDSL', 'STATE', '27', 'Maharashtra'), ('CDSL', 'COUNTRY', '101', 'India')
 ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.branches (branchid, branchname, status, address1, city, pin) VALUES
@@ -89,3 +89,33 @@ DELETE FROM admin.wwrequestlog WHERE reqid IN ('TRYREQ1', 'TRYREQ2');
 INSERT INTO admin.wwrequestlog (time, reqid, script, remoteaddr, error) VALUES
     (localtimestamp, 'TRYREQ1', '/Default.aspx', '127.0.0.9', '1'),
     (localtimestamp, 'TRYREQ2', '/Other.aspx', '127.0.0.8', '0');
+INSERT INTO sh2526.kramaster (system, type, code, descr, ss_stacity) VALUES ('UCC_MCXSX', 'STATECITY', 'MUM', 'Mumbai', 'MH-MUM')
+ON CONFLICT DO NOTHING;
+INSERT INTO admin.colist (co) SELECT 'SH' WHERE NOT EXISTS (SELECT 1 FROM admin.colist WHERE co = 'SH');
+INSERT INTO sh2526.mailmast (id, mobileno, email, emailstat) SELECT 'CTRY0001', '5550100101', 'try.client@example.com', 'VERIFIED'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.mailmast WHERE id = 'CTRY0001');
+INSERT INTO sh2526.dlmast_reg2 (subcd, status, effectdate) SELECT 'TRY0001', 'ACTIVE', '2025-04-01'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast_reg2 WHERE subcd = 'TRY0001');
+UPDATE admin.colist SET system = 'NSE' WHERE co = 'SH' AND system = '';
+INSERT INTO sh2526.bankmast (bankcd, descr) SELECT 'UTIB', 'Axis Bank' WHERE NOT EXISTS (SELECT 1 FROM sh2526.bankmast WHERE bankcd = 'UTIB');
+INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type) SELECT 'TRY0001', '123456789', 'UTIB', 'Primary'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRY0001' AND acno = '123456789');
+UPDATE sh2526.bankmast SET rtgs = 'UTIB0000034', micrno = '700211009' WHERE bankcd = 'UTIB' AND rtgs = '';
+INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
+SELECT 'SH', 'TRY0001', '2025-04-10', 'BR', '1', 'Funds received', 0, 5000 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE subcd = 'TRY0001');
+INSERT INTO sh2526.dlagree (subcd) SELECT 'TRY0001' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlagree WHERE subcd = 'TRY0001');
+INSERT INTO admin.colist (co, system) SELECT 'CD', 'CDSL' WHERE NOT EXISTS (SELECT 1 FROM admin.colist WHERE co = 'CD');
+INSERT INTO sh2526.cdmast (subcd, clientid, dpid, type) VALUES ('TRY0001', '1200000000000001', '12000000', 'Primary'), ('TRY0001', '1200000000000002', '12000000', 'Secondary')
+ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.cllist (benacnum, co, nse_alias) VALUES ('1200000000000001', 'CD', 'TRYUCC01') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dptxn (co, benacnum, date, isin, descr, txntype, qty)
+SELECT 'CD', '1200000000000001', '2025-05-02', 'INE000A01010', 'Try Ltd', 'CREDIT', 10 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dptxn WHERE benacnum = '1200000000000001');
+INSERT INTO sh2526.bomast (bocode, co, benacnum, ucc, pan, ph1, email) VALUES ('1200000000000001', 'CD', '1200000000000001', 'TRYUCC01', 'ABCDE1234F', '5550100101', 'try.client@example.com')
+ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlmast_nominee (subcd, nomineeno, date, "percent", descr, relation, city) VALUES ('TRY0001', '1', '2025-04-01', 100, 'Try Nominee', 'Spouse', 'Mumbai')
+ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.settsummary (segment, subcd, trdt) SELECT 'NSE', 'TRY0001', '2025-06-02' WHERE NOT EXISTS (SELECT 1 FROM sh2526.settsummary WHERE subcd = 'TRY0001');
+INSERT INTO sh2526.ly_trades (segment, subcd, trdt) SELECT 'NSE', 'TRY0001', '2024-11-05' WHERE NOT EXISTS (SELECT 1 FROM sh2526.ly_trades WHERE subcd = 'TRY0001');
+UPDATE sh2526.bomast SET branchid = 'HO', boname = 'Try', cusrchnm = 'Client' WHERE bocode = '1200000000000001' AND boname = '';
+INSERT INTO sh2526.boothac (co, bocode, ppcode, slno, nomslno, name, relship, sharepr)
+SELECT 'CD', '1200000000000001', 6, 0, '1', 'Try Nominee', 'Spouse', '100' WHERE NOT EXISTS (SELECT 1 FROM sh2526.boothac WHERE bocode = '1200000000000001');
