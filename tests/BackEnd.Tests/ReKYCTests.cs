@@ -1,3 +1,4 @@
+using crypto;
 using Connect_DotNet;
 using Connect_DotNet.eKYC;
 using Xunit;
