@@ -28,3 +28,12 @@ INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status)
 VALUES (900001, '9876500001', 'Self', 'Validated Mobile OTP', '0')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '', email = '';
 INSERT INTO sh2526.dlmast (dlcode, pan_no) VALUES ('TRY001', 'ABCDE1234F') ON CONFLICT DO NOTHING;
+-- the exchanges behind the segments that selectSegments offers (checkbox values EQ, FO, CD, COMM, MF, SLB)
+INSERT INTO sh2526.realexchanges (system, co, segment, realexchange) VALUES
+    ('NSE', '01', 'EQ', 'NSE'), ('BSE', '02', 'EQ', 'BSE'), ('NFO', '03', 'FO', 'NSE'), ('MCX', '04', 'COMM', 'MCX')
+ON CONFLICT DO NOTHING;
+-- states for the address pages (KRA_CKYC codes)
+INSERT INTO sh2526.kramaster (system, type, code, descr, code2)
+SELECT 'KRA_CKYC', 'STATE', '27', 'Maharashtra', 'IN' WHERE NOT EXISTS (SELECT 1 FROM sh2526.kramaster WHERE system = 'KRA_CKYC' AND type = 'STATE' AND code = '27');
+INSERT INTO sh2526.kramaster (system, type, code, descr, code2)
+SELECT 'KRA_CKYC', 'COUNTRY', 'IN', 'India', '' WHERE NOT EXISTS (SELECT 1 FROM sh2526.kramaster WHERE system = 'KRA_CKYC' AND type = 'COUNTRY' AND code = 'IN');

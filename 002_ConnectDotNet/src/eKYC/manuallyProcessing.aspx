@@ -16,7 +16,7 @@
                 <span id="spanEmail" runat="server"></span>
                 <asp:Button ID="btnContinueClick" runat="server" Text="btnContinueClick" OnClick="btnContinueClick_Click" />
                 <input type="hidden" id="hdnBtnContinueClicked" runat="server" />
-                <asp:DropDownList ID="cmbGender" runat="server"></asp:DropDownList>
+                <asp:DropDownList ID="cmbGender" runat="server"><asp:ListItem Value="M">Male</asp:ListItem><asp:ListItem Value="F">Female</asp:ListItem><asp:ListItem Value="O">Other</asp:ListItem></asp:DropDownList>
                 <input type="text" id="txtNationality" runat="server" />
                 <input type="text" id="txtAadhaar" runat="server" />
                 <input type="text" id="txtAdd1" runat="server" />
