@@ -336,7 +336,7 @@ CREATE TABLE IF NOT EXISTS sh2526.ekyc_requests (
     acntstmntreq               varchar(100) NOT NULL DEFAULT '',
     settlementsrunacnt         varchar(100) NOT NULL DEFAULT '',
     annualreportflag           varchar(100) NOT NULL DEFAULT '',
-    ddpi                       varchar(100) NOT NULL DEFAULT '',
+    ddpi                       tbit         NOT NULL DEFAULT 0,
     dpautomaticcredit          varchar(100) NOT NULL DEFAULT '',
     dpdividendintrstdirect     varchar(100) NOT NULL DEFAULT '',
     dpelectholdstmnt           varchar(100) NOT NULL DEFAULT '',

@@ -21,7 +21,7 @@
                 <select id="selectMakeNominees" runat="server"></select>
                 <div id="divOptOutNominees" runat="server"></div>
                 <div id="divNominees" runat="server"></div>
-                <input type="hidden" id="hdnNomResidualPercent" runat="server" />
+                <input type="hidden" id="hdnNomResidualPercent" runat="server" value="100" />
                 <input type="hidden" id="hdnNominee1Share" runat="server" />
                 <input type="hidden" id="hdnNominee2Share" runat="server" />
                 <input type="hidden" id="hdnNominee3Share" runat="server" />

@@ -18,10 +18,10 @@
                 <asp:Button ID="btnContinueClick" runat="server" Text="btnContinueClick" OnClick="btnContinueClick_Click" />
                 <input type="hidden" id="hdnBtnContinueClicked" runat="server" />
                 <div id="divDematAccountSelect" runat="server"></div>
-                <select id="selectOpenDematAccount" runat="server"></select>
+                <select id="selectOpenDematAccount" runat="server"><option value="Yes">Yes</option><option value="No">No</option></select>
                 <div id="divDepository" runat="server"></div>
                 <select id="selectDepository" runat="server"></select>
-                <select id="selectExistingDematAccount" runat="server"></select>
+                <select id="selectExistingDematAccount" runat="server"><option value="Yes">Yes</option><option value="No">No</option></select>
                 <div id="divExistingDematAccount" runat="server"></div>
                 <input type="text" id="txtDPName" runat="server" />
                 <input type="text" id="txtDPID" runat="server" />
@@ -29,12 +29,12 @@
                 <ajaxToolkit:AsyncFileUpload ID="dpClientMasterAsyncFileUpload" runat="server" OnUploadedComplete="dpClientMasterAsyncFileUpload_UploadedComplete" />
                 <span id="spanDPClientMasterAsyncFileUpload" runat="server"></span>
                 <div id="divOtherDetails" runat="server"></div>
-                <select id="selectDDPI" runat="server"></select>
-                <select id="selectAutomaticCredit" runat="server"></select>
-                <select id="selectInstructPledgeInstructions" runat="server"></select>
-                <select id="selectShareEmailRTA" runat="server"></select>
-                <select id="selectElectronicHoldingStatement" runat="server"></select>
-                <select id="selectDividendInterestDirectly" runat="server"></select>
+                <select id="selectDDPI" runat="server"><option value="Yes">Yes</option><option value="No">No</option></select>
+                <select id="selectAutomaticCredit" runat="server"><option value="Yes">Yes</option><option value="No">No</option></select>
+                <select id="selectInstructPledgeInstructions" runat="server"><option value="Yes">Yes</option><option value="No">No</option></select>
+                <select id="selectShareEmailRTA" runat="server"><option value="Yes">Yes</option><option value="No">No</option></select>
+                <select id="selectElectronicHoldingStatement" runat="server"><option value="Yes">Yes</option><option value="No">No</option></select>
+                <select id="selectDividendInterestDirectly" runat="server"><option value="Yes">Yes</option><option value="No">No</option></select>
                 <input type="hidden" id="hdnDPTariffRadioValue" runat="server" />
                 <div id="divDPTariffCharges" runat="server"></div>
                 <button type="button" id="btnContinue" runat="server">btnContinue</button>
