@@ -520,6 +520,11 @@ CREATE TABLE IF NOT EXISTS sh2526.ekyc_authrep (
     PRIMARY KEY (ekycid)
 );
 
+-- EKYCBRKG: the brokerage schemes (baskets) offered at account opening, with their HTML description.
+CREATE TABLE IF NOT EXISTS admin.ekycbrkg (
+    basketcd  varchar(30) NOT NULL PRIMARY KEY,
+    html      text        NOT NULL DEFAULT ''
+);
 -- KRAMASTER: KRA / CKYC code lists (states, countries …); Code2 holds the country of a state.
 CREATE TABLE IF NOT EXISTS sh2526.kramaster (
     system  varchar(20)  NOT NULL DEFAULT '',

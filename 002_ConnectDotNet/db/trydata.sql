@@ -37,3 +37,5 @@ INSERT INTO sh2526.kramaster (system, type, code, descr, code2)
 SELECT 'KRA_CKYC', 'STATE', '27', 'Maharashtra', 'IN' WHERE NOT EXISTS (SELECT 1 FROM sh2526.kramaster WHERE system = 'KRA_CKYC' AND type = 'STATE' AND code = '27');
 INSERT INTO sh2526.kramaster (system, type, code, descr, code2)
 SELECT 'KRA_CKYC', 'COUNTRY', 'IN', 'India', '' WHERE NOT EXISTS (SELECT 1 FROM sh2526.kramaster WHERE system = 'KRA_CKYC' AND type = 'COUNTRY' AND code = 'IN');
+-- a brokerage scheme for brokerageScheme.aspx
+INSERT INTO admin.ekycbrkg (basketcd, html) VALUES ('BASIC', '<p>Basic plan: 0.03% per trade</p>') ON CONFLICT DO NOTHING;
