@@ -11,6 +11,8 @@ namespace Connect_DotNet
 {
     public class commonPageClass : System.Web.UI.Page
     {
+        /// <summary>The application context (its SessionVars hold this session's), as ssApp.oApp.</summary>
+        protected ssApp oApp { get { return ssApp.oApp; } }
         
         protected void Page_Load(object sender, EventArgs e)
         {

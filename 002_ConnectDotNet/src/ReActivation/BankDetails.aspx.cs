@@ -4,7 +4,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Xml.XPath;
-using Connect_DotNet.UCI;
 using static Connect_DotNet.eKYC.ReKYCFunctions;
 
 

@@ -10,8 +10,8 @@ namespace Connect_DotNet.ReActivation
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtBankIFSC;
         protected global::System.Web.UI.WebControls.Button btnFindBank;
         protected global::System.Web.UI.WebControls.DropDownList cmbBanks;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtBankAccountNumber;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtConfirmBankAccountNumber;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtBankAccountNumber;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtConfirmBankAccountNumber;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divBankValidation;
         protected global::System.Web.UI.HtmlControls.HtmlInputHidden hdnBankValidation;
         protected global::System.Web.UI.HtmlControls.HtmlSelect selectBankVerificationType;

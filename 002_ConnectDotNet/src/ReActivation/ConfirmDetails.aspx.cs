@@ -1,4 +1,3 @@
-using DevExpress.Utils;
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -10,7 +9,6 @@ using System.Diagnostics;
 using Newtonsoft.Json;
 using garvaNor;
 using Connect_DotNet.eKYC;
-using Razorpay.Api;
  
 
 namespace Connect_DotNet.ReActivation

@@ -9,8 +9,8 @@ namespace Connect_DotNet.ReActivation
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtPAN;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtUCC;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtName;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtMobile;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtEmail;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtMobile;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtEmail;
         protected global::System.Web.UI.HtmlControls.HtmlTextArea txtAddress;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtAnualIncome;
         protected global::System.Web.UI.UpdatePanel UpdatePanel2;
@@ -21,8 +21,8 @@ namespace Connect_DotNet.ReActivation
         protected global::System.Web.UI.HtmlControls.HtmlInputHidden hdnBtnRequestClicked;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divOTP;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl msgOTPSentSuccessfully;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtMobileOTP;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtEmailOTP;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtMobileOTP;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtEmailOTP;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanDebugOTP;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl divErrorMsg;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl spanError;

@@ -1,5 +1,4 @@
 using Connect_DotNet.eKYC;
-using MCPG.CCA.Util;
 using garvaNor;
 using System;
 using System.IO;

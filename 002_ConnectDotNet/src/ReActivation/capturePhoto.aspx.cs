@@ -69,8 +69,8 @@ namespace Connect_DotNet.ReActivation
                     spanMobile.InnerHtml = Convert.ToString(dt.Rows[0]["mobile"]).Trim();
                     spanEmail.InnerHtml = Convert.ToString(dt.Rows[0]["email"]).Trim();
 
-                    ImgAadhaar.Src = "../ekyc/images/photo-not-available.png";
-                    ImgLivePhotoCaptured.Src = "../ekyc/images/photo-not-available.png";
+                    ImgAadhaar.Src = "../eKYC/images/photo-not-available.png";
+                    ImgLivePhotoCaptured.Src = "../eKYC/images/photo-not-available.png";
 
 
                     ssDataTable dt2 = ssFunctions.getDataTable("REACT_documents", "requestId='" + requestId.Replace("'", "''") + "'", "");

@@ -6,8 +6,6 @@ using System.Text.RegularExpressions;
 using System.Web.UI;
 using Connect_DotNet.eKYC;
 using garvaNor;
-using ssConnApp;
-using ssCon = ssCommon.ssConnection;
 
 
 namespace Connect_DotNet.ReActivation

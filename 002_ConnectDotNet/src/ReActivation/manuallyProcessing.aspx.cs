@@ -9,7 +9,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using garvaNor;
 using System.Data.SqlClient;
-using Connect_DotNet.Entity_controls;
 using Connect_DotNet.eKYC;
 
 namespace Connect_DotNet.ReActivation

@@ -14,7 +14,7 @@ namespace Connect_DotNet.ReActivation
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtAdd2;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtAdd3;
         protected global::System.Web.UI.HtmlControls.HtmlInputText txtCity;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtPincode;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtPincode;
         protected global::System.Web.UI.WebControls.DropDownList cmbState;
         protected global::System.Web.UI.WebControls.DropDownList cmbCountry;
         protected global::System.Web.UI.HtmlControls.HtmlButton btnSaveContinue;

@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Data;
 using garvaNor;
 using System.Text.RegularExpressions;
-using Connect_DotNet.Entity_controls;
 using Connect_DotNet.eKYC;
 
 namespace Connect_DotNet.ReActivation
@@ -96,8 +95,8 @@ namespace Connect_DotNet.ReActivation
                     spanAddress.InnerHtml = Convert.ToString(dtMast.Rows[0]["ADD1"]) + ", " + Convert.ToString(dtMast.Rows[0]["ADD2"]) + ", " + Convert.ToString(dtMast.Rows[0]["ADD3"]) + ", " + Convert.ToString(dtMast.Rows[0]["CITY"]) + ", " + Convert.ToString(dtMast.Rows[0]["PIN"]) + ", " + Convert.ToString(dtMast.Rows[0]["STATECD"]) + ", " + Convert.ToString(dtMast.Rows[0]["COUNTRY"]);
                 }
 
-                ImgAadhaar.Src = "../ekyc/images/photo-not-available.png";
-                ImgLivePhotoCaptured.Src = "../ekyc/images/photo-not-available.png";
+                ImgAadhaar.Src = "../eKYC/images/photo-not-available.png";
+                ImgLivePhotoCaptured.Src = "../eKYC/images/photo-not-available.png";
                 ssDataTable dtPhoto = ssFunctions.getDataTable("REACT_documents", "requestId='" + requestId.Replace("'", "''") + "'", "");
                 if (dtPhoto.Rows.Count > 0)
                 {

@@ -7,9 +7,9 @@ namespace Connect_DotNet.ReActivation
         protected global::System.Web.UI.WebControls.Button btnContinueClick;
         protected global::System.Web.UI.HtmlControls.HtmlInputHidden hdnBtnContinueClicked;
         protected global::System.Web.UI.WebControls.RadioButtonList rdblMaritalStatus;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtAnnualIncome;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtAnnualIncome;
         protected global::System.Web.UI.WebControls.DropDownList cmbIncomeRange;
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtTradingExperience;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtTradingExperience;
         protected global::System.Web.UI.HtmlControls.HtmlSelect selectOccupation;
         protected global::System.Web.UI.HtmlControls.HtmlInputCheckBox checkPoliticallyExposed;
         protected global::System.Web.UI.HtmlControls.HtmlButton btnContinue;

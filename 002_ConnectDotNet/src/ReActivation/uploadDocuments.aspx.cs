@@ -5,7 +5,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using garvaNor;
 using System.Data.SqlClient;
-using Connect_DotNet.Entity_controls;
 using Connect_DotNet.eKYC;
 
 namespace Connect_DotNet.ReActivation
