@@ -36,7 +36,7 @@ namespace Connect_DotNet.eKYC
                         var qsArr = qsdata.Split(new string[] { "####" }, StringSplitOptions.None);
                         if (Convert.ToDateTime(qsArr[1]).AddMinutes(30) < DateTime.Now)
                         {
-                            Response.Redirect("ConfirmDetails.aspx");
+                            Response.Redirect("../ReKYC/ConfirmDetails.aspx");
                             return;
                         }
                         Session["ekycId"] = qsArr[0];
