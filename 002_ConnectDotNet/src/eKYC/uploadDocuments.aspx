@@ -16,7 +16,12 @@
             <input type="hidden" id="hdnMsgModalOpen" runat="server" />
             <div id="divIncomeProof" runat="server"></div>
             <input type="hidden" id="hdnIncomeProofFile" runat="server" />
-            <asp:DropDownList ID="cmbIncomeProof" runat="server"></asp:DropDownList>
+            <asp:DropDownList ID="cmbIncomeProof" runat="server"><asp:ListItem Value="Bank Statement">Bank Statement</asp:ListItem><asp:ListItem Value="Salary Slip">Salary Slip</asp:ListItem><asp:ListItem Value="ITR Acknowledgement">ITR Acknowledgement</asp:ListItem><asp:ListItem Value="Form 16">Form 16</asp:ListItem><asp:ListItem Value="Net Worth Certificate">Net Worth Certificate</asp:ListItem><asp:ListItem Value="Demat Holding Statement">Demat Holding Statement</asp:ListItem></asp:DropDownList>
+            <input type="file" name="IncomeProofFile" />
+            <input type="file" name="IncomeProofFile2" />
+            <input type="file" name="fileSignature" />
+            <input type="file" name="filePAN" />
+            <input type="file" name="fileAadhaar" />
             <div id="divSignature" runat="server"></div>
             <div id="divPANfile" runat="server"></div>
             <div id="divAadhaarFile" runat="server"></div>
