@@ -416,8 +416,8 @@ CREATE TABLE IF NOT EXISTS sh2526.ekyc_banks (
     rtgs                       varchar(100) NOT NULL DEFAULT '',
     verification               varchar(100) NOT NULL DEFAULT '',
     verificationfilename       varchar(100) NOT NULL DEFAULT '',
-    apisuccess                 varchar(100) NOT NULL DEFAULT '',
-    apivalidation              varchar(100) NOT NULL DEFAULT '',
+    apisuccess                 tbit         NOT NULL DEFAULT 0,
+    apivalidation              tbit         NOT NULL DEFAULT 0,
     verificationfilecontent    text         NOT NULL DEFAULT '',
     apiresponse                text         NOT NULL DEFAULT '',
     PRIMARY KEY (ekycid)

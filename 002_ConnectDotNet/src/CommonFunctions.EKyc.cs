@@ -3,6 +3,8 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using DocumentFormat.OpenXml.Wordprocessing;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -300,6 +302,94 @@ namespace Connect_DotNet
                 }
                 return result;
             }
+        }
+
+        // copied as they stand in area AccountModification (CommonFunctions.AccountModification.cs) and ReKYC (saveTempFile): eSign calls them
+        /// <summary>
+        /// Deletes the file when it is there.
+        /// </summary>
+        public static void deleteFile(string cFilePath)
+        {
+            if (File.Exists(cFilePath)) File.Delete(cFilePath);
+        }
+        /// <summary>
+        /// Converts a document to PDF into cOutDir with LibreOffice (soffice --headless; the INI's
+        /// libreOfficePath when it is set) and gives back LibreOffice's output or the error.
+        /// </summary>
+        public static string ConvertToPdf(string cLibreOfficePath, string cDocFile, string cOutDir)
+        {
+            try
+            {
+                var psi = new ProcessStartInfo(string.IsNullOrWhiteSpace(cLibreOfficePath) ? "soffice" : cLibreOfficePath,
+                    "--headless --convert-to pdf --outdir \"" + cOutDir + "\" \"" + cDocFile + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+                using (Process p = Process.Start(psi))
+                {
+                    string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+                    p.WaitForExit();
+                    return output;
+                }
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+        }
+        /// <summary>
+        /// Replaces the token with the value in every paragraph of the Word body. A token split
+        /// over several runs is first joined into the paragraph's first text.
+        /// </summary>
+        public static void ReplaceTextInWordDocumentBody(Body body, string cToken, string cValue)
+        {
+            foreach (Paragraph para in body.Descendants<Paragraph>())
+            {
+                if (!para.InnerText.Contains(cToken)) continue;
+                var texts = para.Descendants<Text>().ToList();
+                if (!texts.Any(t => t.Text.Contains(cToken)))
+                {
+                    texts[0].Text = string.Concat(texts.Select(t => t.Text));
+                    foreach (Text t in texts.Skip(1)) t.Text = "";
+                }
+                foreach (Text t in texts.Where(t => t.Text.Contains(cToken)))
+                {
+                    t.Text = t.Text.Replace(cToken, cValue ?? "");
+                    t.Space = DocumentFormat.OpenXml.SpaceProcessingModeValues.Preserve;
+                }
+            }
+        }
+        /// <summary>
+        /// A new log file path for a request type: BASE_FOLDER\<reqType>\log\<reqType>[_name][_id]_<time><ext>.
+        /// </summary>
+        public static string getKYCLogFilepath(string cBaseFolder, string cReqType, string cExtension, string cName = "", string cRequestId = "")
+        {
+            string cFolder = getFolder(cBaseFolder + "\\" + cReqType + "\\log");
+            return cFolder + "\\" + cReqType + (string.IsNullOrEmpty(cName) ? "" : "_" + cName) + (string.IsNullOrEmpty(cRequestId) ? "" : "_" + cRequestId) +
+                "_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + cExtension;
+        }
+        /// <summary>
+        /// The exception's message followed by those of its inner exceptions.
+        /// </summary>
+        public static string getErrorWithInnerException(Exception e)
+        {
+            return e == null ? "" : e.Message + (e.InnerException == null ? "" : " | " + getErrorWithInnerException(e.InnerException));
+        }
+        /// <summary>
+        /// A JSON value as text; a missing or empty number or boolean gives "0".
+        /// </summary>
+        public static string JsonToString(Newtonsoft.Json.Linq.JToken jValue, string cType = "String")
+        {
+            string cRet = Convert.ToString(jValue);
+            if (string.IsNullOrEmpty(cRet) && (cType == "Int" || cType == "Double" || cType == "Boolean")) cRet = "0";
+            return cRet;
+        }
+        /// <summary>
+        /// Writes the bytes to "temp_<id>_<timestamp>_<file name>" in the folder and gives its path.
+        /// </summary>
+        public static string saveTempFile(string cFolderPath, string cId, string cFileName, byte[] fileBytes)
+        {
+            string path = getFolder(cFolderPath) + @"\temp_" + cId + "_" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + "_" + Path.GetFileName(cFileName ?? "");
+            File.WriteAllBytes(path, fileBytes);
+            return path;
         }
     }
 }

@@ -2,7 +2,6 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using DocumentFormat.OpenXml.Wordprocessing;
-using MultiEsignDLL;
 using Org.BouncyCastle.Asn1.Ocsp;
 using TalmeDex;
 using garvaNor;
@@ -16,8 +15,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using static garvaNor.ssCommentFunctions;
-using ssDataTable = ssCommon.ssDataTable;
 
 namespace Connect_DotNet.eKYC
 

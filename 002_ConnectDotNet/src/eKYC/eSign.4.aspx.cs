@@ -1,4 +1,3 @@
-using Microsoft.Owin.Security;
 using Newtonsoft.Json;
 using garvaNor;
 using System;
@@ -13,7 +12,6 @@ using System.Web.Hosting;
 using System.Web.Http.Results;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Utl = ssCommon.ssUtility;
 namespace Connect_DotNet.eKYC
 {
     public partial class eSign : System.Web.UI.Page

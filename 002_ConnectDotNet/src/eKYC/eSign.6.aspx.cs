@@ -5,15 +5,10 @@ using System.Security.Cryptography;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Connect_DotNet.eKYC.APIs;
 using DocumentFormat.OpenXml.Office2010.Drawing;
 using Newtonsoft.Json;
 using Org.BouncyCastle.Crypto.Parameters;
-using PKCS7PDF;
 using garvaNor;
-using static garvaNor.CommonFunctions;
-using static garvaNor.ssCon;
-using ssControls;
 
 namespace Connect_DotNet.eKYC
 {
@@ -58,7 +53,7 @@ namespace Connect_DotNet.eKYC
                 CoordinatesFileContent += coordinates["AuthorizedRepresentative"];
             }
 
-            if (!string.IsNullOrEmpty(JsonToString(coordinates["LastPage"])))
+            if (!string.IsNullOrEmpty(CommonFunctions.JsonToString(coordinates["LastPage"])))
             {
                 CoordinatesFileContent += lastPageNo + "-" + coordinates["LastPage"];
             }

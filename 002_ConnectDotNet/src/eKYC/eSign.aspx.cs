@@ -2,7 +2,6 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Newtonsoft.Json;
 using garvaNor;
-using ssTools;
 using System;
 using System.Data;
 using System.Data.SqlClient;
