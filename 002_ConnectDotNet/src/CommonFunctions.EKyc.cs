@@ -3,6 +3,8 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using DocumentFormat.OpenXml.Wordprocessing;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -23,6 +25,33 @@ namespace Connect_DotNet
         public static bool IsValidMobileNumber(string cMobile)
         {
             return Regex.IsMatch(cMobile ?? "", @"^[6-9][0-9]{9}$");
+        }
+
+        /// <summary>AES-256-CBC with the 32-character key (IV: its first 16 bytes), base64.</summary>
+        public static string aesEncryptString(string cData, string cKey)
+        {
+            using (Aes aes = aesWithKey(cKey))
+            {
+                byte[] plain = Encoding.UTF8.GetBytes(cData);
+                return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
+            }
+        }
+
+        /// <summary>Reverses aesEncryptString; "" when the text does not decrypt.</summary>
+        public static string aesDecryptString(string cData, string cKey)
+        {
+            try
+            {
+                using (Aes aes = aesWithKey(cKey))
+                {
+                    byte[] cipher = Convert.FromBase64String(cData);
+                    return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(cipher, 0, cipher.Length));
+                }
+            }
+            catch (Exception)
+            {
+                return "";
+            }
         }
 
         private static Aes aesWithKey(string cKey)
@@ -71,5 +100,6 @@ namespace Connect_DotNet
             }
         }
 
+        // copied as they stand in area AccountModification (CommonFunctions.AccountModification.cs) and ReKYC (saveTempFile): eSign calls them
     }
 }
