@@ -119,7 +119,6 @@ INSERT INTO sh2526.ly_trades (segment, subcd, trdt) SELECT 'NSE', 'TRY0001', '20
 UPDATE sh2526.bomast SET branchid = 'HO', boname = 'Try', cusrchnm = 'Client' WHERE bocode = '1200000000000001' AND boname = '';
 INSERT INTO sh2526.boothac (co, bocode, ppcode, slno, nomslno, name, relship, sharepr)
 SELECT 'CD', '1200000000000001', 6, 0, '1', 'Try Nominee', 'Spouse', '100' WHERE NOT EXISTS (SELECT 1 FROM sh2526.boothac WHERE bocode = '1200000000000001');
-INSERT INTO sh2526.dlmast (dlcode, pan_no) VALUES ('TRY001', 'ABCDE1234F') ON CONFLICT DO NOTHING;
 -- the exchanges behind the segments that selectSegments offers (checkbox values EQ, FO, CD, COMM, MF, SLB)
 INSERT INTO sh2526.realexchanges (system, co, segment, realexchange) VALUES
     ('NSE', '01', 'EQ', 'NSE'), ('BSE', '02', 'EQ', 'BSE'), ('NFO', '03', 'FO', 'NSE'), ('MCX', '04', 'COMM', 'MCX')
