@@ -262,5 +262,29 @@ CREATE TABLE IF NOT EXISTS admin.apicallslog (
     responsetime      timestamp
 );
 
+-- Client status log (updatestatus.aspx): statuses, the staff tree, clients and the log rows
+CREATE TABLE IF NOT EXISTS sh2526.stfstatus (
+    statuscd varchar(10) NOT NULL PRIMARY KEY,
+    status   varchar(60) NOT NULL DEFAULT '',
+    type     varchar(20) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.orgtree (
+    orgcode varchar(20)  NOT NULL PRIMARY KEY,
+    descr   varchar(100) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.dlmast (subcd varchar(20) NOT NULL DEFAULT '');
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.stfinactivelog (
+    logcd            varchar(20)  NOT NULL PRIMARY KEY,
+    orgcode          varchar(20)  NOT NULL DEFAULT '',
+    entitytype       varchar(20)  NOT NULL DEFAULT '',
+    entitycd         varchar(20)  NOT NULL DEFAULT '',
+    logdate          varchar(30)  NOT NULL DEFAULT '',
+    statuscd         varchar(10)  NOT NULL DEFAULT '',
+    booked           tbit         NOT NULL DEFAULT 0,
+    remarks          text         NOT NULL DEFAULT '',
+    escalatedatetime varchar(20)  NOT NULL DEFAULT ''
+);
+
 -- keep this call last: it describes everything created above
 SELECT admin.ss_refresh_datadict();

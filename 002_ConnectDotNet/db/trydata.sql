@@ -17,3 +17,8 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 -- an option read through GetSysProp
 INSERT INTO sh2526.sysprop (idtype, optionkey, cvalue) VALUES ('SYSTEM', 'SYS_ACNOWEB', 'Simple')
 ON CONFLICT DO NOTHING;
+
+-- area: Root — statuses and a staff member for updatestatus.aspx?EntityCD=TRYCL01
+INSERT INTO sh2526.stfstatus (statuscd, status, type) VALUES ('CA', 'Call again', 'INACTIVE'), ('NI', 'Not interested', 'INACTIVE'),
+    ('FS', 'Form sent', 'INACTIVE'), ('FA', 'Form approved', 'INACTIVE') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.orgtree (orgcode, descr) VALUES ('TRY01', 'Try User') ON CONFLICT DO NOTHING;

@@ -1,6 +1,6 @@
 /*
  * CommonFunctions members called by the classes and pages of the top folder (area Root): error
- * text, JSON values as text, the log of outgoing/incoming API calls (table ApiCallsLog), Base64
+ * text, JSON values as text, the JSON answer of AJAX saves, the status log STFINACTIVELOG, the log of outgoing/incoming API calls (table ApiCallsLog), Base64
  * test and the CVL KRA AES helpers.
  */
 using System;
@@ -97,6 +97,29 @@ namespace Connect_DotNet
                 byte[] data = Convert.FromBase64String(parts[1]);
                 return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 0, data.Length));
             }
+        }
+
+        /// <summary>Answers an AJAX save (?buttonclicked) with {"success": …, "message": …} in place of the page.</summary>
+        public void GetJson(System.Web.HttpResponse response, string cMessage, bool lSuccess = false)
+        {
+            response.Clear();
+            response.ContentType = "application/json";
+            response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(new { success = lSuccess, message = cMessage }));
+            response.Flush();
+            response.SuppressContent = true;
+            System.Web.HttpContext.Current.ApplicationInstance.CompleteRequest();
+        }
+
+        /// <summary>Adds a status row for an entity (client, lead …) to STFINACTIVELOG; escalation date/time may be empty.</summary>
+        public void InsertSTFInactivelog(string cLogCd, string cOrgCode, string cEntityType, string cEntityCd, string cLogDate,
+            string cStatusCd, string cBooked, string cRemarks, string cEscalateDateTime)
+        {
+            ExecuteApiLog("INSERT INTO " + ssFunctions.GetDbTableName("STFINACTIVELOG") +
+                " (LOGCD, ORGCODE, ENTITYTYPE, ENTITYCD, LOGDATE, STATUSCD, BOOKED, REMARKS, ESCALATEDATETIME)" +
+                " VALUES (@logCd, @orgCode, @entityType, @entityCd, @logDate, @statusCd, @booked, @remarks, @escalate)",
+                new Dictionary<string, object> { { "@logCd", cLogCd }, { "@orgCode", cOrgCode ?? "" }, { "@entityType", cEntityType },
+                    { "@entityCd", cEntityCd ?? "" }, { "@logDate", cLogDate }, { "@statusCd", (cStatusCd ?? "").Trim() },
+                    { "@booked", Convert.ToBoolean(cBooked) }, { "@remarks", cRemarks ?? "" }, { "@escalate", cEscalateDateTime ?? "" } });
         }
 
         private static void ExecuteApiLog(string cSql, Dictionary<string, object> parameters)

@@ -28,6 +28,6 @@ namespace Connect_DotNet
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl hModaltitle;
 
-        protected global::System.Web.UI.HtmlControls.HtmlIframe ifrmInsertStatus;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl ifrmInsertStatus; // HtmlIframe: not in Mono's System.Web
     }
 }

@@ -44,7 +44,7 @@ namespace DevExpress.Web
         public object KeyValue { get; set; }
     }
 
-    public class ASPxGridView : WebControl, IPropertiesOwner
+    public partial class ASPxGridView : WebControl, IPropertiesOwner
     {
         readonly GridViewColumnCollection columns = new GridViewColumnCollection();
         readonly ASPxGridViewEditingSettings settingsEditing = new ASPxGridViewEditingSettings();
@@ -89,6 +89,8 @@ namespace DevExpress.Web
             foreach (object row in rows)
             {
                 PropertyDescriptorCollection fields = TypeDescriptor.GetProperties(row);
+                TableRow tableRow = OnHtmlRowPrepared(row, fields);
+                if (!tableRow.BackColor.IsEmpty) writer.AddStyleAttribute(HtmlTextWriterStyle.BackgroundColor, System.Drawing.ColorTranslator.ToHtml(tableRow.BackColor));
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
                 foreach (GridViewDataColumn column in columns)
                 {

@@ -8,7 +8,7 @@ namespace DevExpress.Web
 {
     public class ASPxButton : Button, IPropertiesOwner { }
 
-    public class ASPxCheckBox : CheckBox, IPropertiesOwner { }
+    public partial class ASPxCheckBox : CheckBox, IPropertiesOwner { }
 
     public class ASPxRadioButton : RadioButton, IPropertiesOwner { }
 
