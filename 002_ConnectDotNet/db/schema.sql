@@ -281,6 +281,12 @@ CREATE TABLE IF NOT EXISTS sh2526.orgtree (
 );
 CREATE TABLE IF NOT EXISTS sh2526.dlmast (subcd varchar(20) NOT NULL DEFAULT '');
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '';
+-- MTF registration (Client_MtfReg.aspx): the client's flag and the agreement text
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS reg_mtf tbit NOT NULL DEFAULT 0;
+CREATE TABLE IF NOT EXISTS sh2526.msgtemplates (
+    tempid varchar(40) NOT NULL PRIMARY KEY,
+    html   text        NOT NULL DEFAULT ''
+);
 CREATE TABLE IF NOT EXISTS sh2526.stfinactivelog (
     logcd            varchar(20)  NOT NULL PRIMARY KEY,
     orgcode          varchar(20)  NOT NULL DEFAULT '',

@@ -22,3 +22,10 @@ ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.stfstatus (statuscd, status, type) VALUES ('CA', 'Call again', 'INACTIVE'), ('NI', 'Not interested', 'INACTIVE'),
     ('FS', 'Form sent', 'INACTIVE'), ('FA', 'Form approved', 'INACTIVE') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.orgtree (orgcode, descr) VALUES ('TRY01', 'Try User') ON CONFLICT DO NOTHING;
+-- a client's web session (subcd TRYCL01) and the MTF agreement for Client_MtfReg.aspx
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYSESSIONROOT01', 'TRYCL01',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><username>TRYCL01</username><clogintype>CLIENT</clogintype>'
+     || '<admindbname>admin</admindbname><dbname>sh2526</dbname><subcd>TRYCL01</subcd>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+INSERT INTO sh2526.msgtemplates (tempid, html) VALUES ('CL_MTF_AGREEMENT', '<p>MTF agreement text</p>') ON CONFLICT DO NOTHING;

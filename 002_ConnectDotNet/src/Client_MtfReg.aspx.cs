@@ -1,12 +1,13 @@
 using System;
 using garvaNor;
 using DevExpress.Web;
-using SessionVars = ssApp.oApp.SessionVars;
 
 namespace Connect_DotNet
 {
 	public partial class Client_MtfReg: System.Web.UI.Page
 	{
+		ssConnectApplication SessionVars => ssApp.oApp.SessionVars;
+
 		protected void Page_Load(object sender, EventArgs e)
 		{
 			ssDataFilter oFlt = new ssDataFilter("DLMAST");
