@@ -261,8 +261,15 @@ CREATE TABLE IF NOT EXISTS admin.apicallslog (
     encryptedresponse text,
     responsetime      timestamp
 );
--- other areas make admin.apicallslog in another layout: the columns used here are added to it
+-- other areas make admin.apicallslog in another layout: the columns used here are added to it (and to sh2526.apicallslog, which
+-- GetDbTableName may find first)
 ALTER TABLE admin.apicallslog ADD COLUMN IF NOT EXISTS logid varchar(40), ADD COLUMN IF NOT EXISTS reference varchar(200),
+    ADD COLUMN IF NOT EXISTS apiname varchar(60), ADD COLUMN IF NOT EXISTS direction varchar(10), ADD COLUMN IF NOT EXISTS sourceurl text,
+    ADD COLUMN IF NOT EXISTS apiurl text, ADD COLUMN IF NOT EXISTS hostaddress varchar(60), ADD COLUMN IF NOT EXISTS requestheader text,
+    ADD COLUMN IF NOT EXISTS requestdata text, ADD COLUMN IF NOT EXISTS reqtype varchar(60), ADD COLUMN IF NOT EXISTS reqid varchar(60),
+    ADD COLUMN IF NOT EXISTS requesttime timestamp, ADD COLUMN IF NOT EXISTS responsedata text, ADD COLUMN IF NOT EXISTS encryptedresponse text,
+    ADD COLUMN IF NOT EXISTS responsetime timestamp;
+ALTER TABLE IF EXISTS sh2526.apicallslog ADD COLUMN IF NOT EXISTS logid varchar(40), ADD COLUMN IF NOT EXISTS reference varchar(200),
     ADD COLUMN IF NOT EXISTS apiname varchar(60), ADD COLUMN IF NOT EXISTS direction varchar(10), ADD COLUMN IF NOT EXISTS sourceurl text,
     ADD COLUMN IF NOT EXISTS apiurl text, ADD COLUMN IF NOT EXISTS hostaddress varchar(60), ADD COLUMN IF NOT EXISTS requestheader text,
     ADD COLUMN IF NOT EXISTS requestdata text, ADD COLUMN IF NOT EXISTS reqtype varchar(60), ADD COLUMN IF NOT EXISTS reqid varchar(60),
