@@ -47,9 +47,52 @@ namespace DevExpress.Web
         public bool ReadOnly { get { return !Enabled; } set { Enabled = !value; } }
     }
 
+    /// <summary>An item of a combo box, standing for an option of its list.</summary>
+    public class ListEditItem
+    {
+        internal readonly ListItem Item;
+
+        public ListEditItem(string text, object value) { Item = new ListItem(text, Convert.ToString(value)); }
+        internal ListEditItem(ListItem item) { Item = item; }
+
+        public string Text { get { return Item.Text; } set { Item.Text = value; } }
+        public object Value { get { return Item.Value; } set { Item.Value = Convert.ToString(value); } }
+        public bool Selected { get { return Item.Selected; } set { Item.Selected = value; } }
+    }
+
+    /// <summary>The items of a combo box, over the options of its list.</summary>
+    public class ListEditItemCollection : System.Collections.Generic.IEnumerable<ListEditItem>
+    {
+        readonly ListItemCollection items;
+
+        internal ListEditItemCollection(ListItemCollection items) { this.items = items; }
+
+        public int Count { get { return items.Count; } }
+        public ListEditItem this[int index] { get { return new ListEditItem(items[index]); } }
+        public void Add(ListEditItem item) { items.Add(item.Item); }
+        public ListEditItem Add(string text, object value) { ListEditItem item = new ListEditItem(text, value); items.Add(item.Item); return item; }
+        public void Clear() { items.Clear(); }
+
+        public System.Collections.Generic.IEnumerator<ListEditItem> GetEnumerator()
+        {
+            foreach (ListItem item in items) yield return new ListEditItem(item);
+        }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
     /// <summary>Combo box: a drop-down list; TextField/ValueField name the bound fields, Value is the selected item's value.</summary>
+    [System.Web.UI.ParseChildren(true)]
     public class ASPxComboBox : DropDownList, IPropertiesOwner
     {
+        public new ListEditItemCollection Items { get { return new ListEditItemCollection(base.Items); } }
+
+        /// <summary>Setting selects the list's option with the item's value.</summary>
+        public new ListEditItem SelectedItem
+        {
+            get { return base.SelectedItem == null ? null : new ListEditItem(base.SelectedItem); }
+            set { ClearSelection(); ListItem item = value == null ? null : base.Items.FindByValue(value.Item.Value); if (item != null) item.Selected = true; }
+        }
+
         public string TextField { get { return DataTextField; } set { DataTextField = value; } }
         public string ValueField { get { return DataValueField; } set { DataValueField = value; } }
         public object Value
@@ -63,7 +106,7 @@ namespace DevExpress.Web
         {
             string cValue = SelectedIndex >= 0 ? SelectedValue : null;
             base.PerformDataBinding(dataSource);
-            if (cValue != null && Items.FindByValue(cValue) != null) SelectedValue = cValue;
+            if (cValue != null && base.Items.FindByValue(cValue) != null) SelectedValue = cValue;
         }
     }
 
