@@ -2,9 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.X509;
-using PKCS7PDF.Signature;
-using ssAccounting;
-using ssAdmin;
 using garvaNor;
 using System;
 using System.Collections.Generic;
@@ -19,7 +16,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Web;
-using static ssAccounting.RuleFunctions;
 
 namespace Connect_DotNet
 {
