@@ -130,3 +130,17 @@ INSERT INTO sh2526.kramaster (system, type, code, descr, code2)
 SELECT 'KRA_CKYC', 'COUNTRY', 'IN', 'India', '' WHERE NOT EXISTS (SELECT 1 FROM sh2526.kramaster WHERE system = 'KRA_CKYC' AND type = 'COUNTRY' AND code = 'IN');
 -- a brokerage scheme for brokerageScheme.aspx
 INSERT INTO admin.ekycbrkg (basketcd, html) VALUES ('BASIC', '<p>Basic plan: 0.03% per trade</p>') ON CONFLICT DO NOTHING;
+-- area: Root — statuses and a staff member for updatestatus.aspx?EntityCD=TRYCL01
+INSERT INTO sh2526.stfstatus (statuscd, status, type) VALUES ('CA', 'Call again', 'INACTIVE'), ('NI', 'Not interested', 'INACTIVE'),
+    ('FS', 'Form sent', 'INACTIVE'), ('FA', 'Form approved', 'INACTIVE') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.orgtree (orgcode, descr) VALUES ('TRY01', 'Try User') ON CONFLICT DO NOTHING;
+-- a client's web session (subcd TRYCL01) and the MTF agreement for Client_MtfReg.aspx
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYSESSIONROOT01', 'TRYCL01',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><username>TRYCL01</username><clogintype>CLIENT</clogintype>'
+     || '<admindbname>admin</admindbname><dbname>sh2526</dbname><subcd>TRYCL01</subcd>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+INSERT INTO sh2526.msgtemplates (tempid, html) VALUES ('CL_MTF_AGREEMENT', '<p>MTF agreement text</p>') ON CONFLICT DO NOTHING;
+-- a product and suppliers for InventoryStockAddEdit.aspx?ProductCd=TRYPR01
+INSERT INTO sh2526.invproduct (productcd, descr) VALUES ('TRYPR01', 'Try Product') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.invsupplier (suppliercd, descr) VALUES ('OP', 'Opening'), ('SUP01', 'Try Supplier') ON CONFLICT DO NOTHING;

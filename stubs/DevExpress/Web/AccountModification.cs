@@ -4,12 +4,6 @@ using System;
 
 namespace DevExpress.Web
 {
-    public class ASPxGridViewTableRowEventArgs : EventArgs
-    {
-    }
-
-    public delegate void ASPxGridViewTableRowEventHandler(object sender, ASPxGridViewTableRowEventArgs e);
-
     public partial class ASPxGridView
     {
         public string KeyFieldName { get; set; }

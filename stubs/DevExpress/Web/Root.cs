@@ -1,7 +1,9 @@
-// Stand-in for DevExpress ASP.NET (DevExpress.Web v14.2): the members the top-folder pages of
-// 002_ConnectDotNet (area Root) call on the editors.
+// Stand-in for DevExpress ASP.NET (DevExpress.Web v14.2): the editors and grid members that the
+// top-folder pages of 002_ConnectDotNet (area Root) call. Each editor is the matching ASP.NET control.
 using System;
+using System.ComponentModel;
 using System.Globalization;
+using System.Web.UI.WebControls;
 
 namespace DevExpress.Web
 {
@@ -12,6 +14,151 @@ namespace DevExpress.Web
         {
             get { DateTime d; return DateTime.TryParse(Text, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d.Date : DateTime.MinValue; }
             set { Text = value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>The date as a DateTime, or null when the box is empty.</summary>
+        public object Value
+        {
+            get { return string.IsNullOrEmpty(Text) ? null : (object)Date; }
+            set { Text = value == null ? "" : ((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); }
+        }
+    }
+
+    /// <summary>Time editor, a text box holding HH:mm; Value is today at that time, or null.</summary>
+    public class ASPxTimeEdit : TextBox, IPropertiesOwner
+    {
+        public object Value
+        {
+            get { DateTime d; return DateTime.TryParse(Text, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? (object)d : null; }
+            set { Text = value == null ? "" : ((DateTime)value).ToString("HH:mm", CultureInfo.InvariantCulture); }
+        }
+    }
+
+    public class ASPxMemo : TextBox, IPropertiesOwner
+    {
+        public ASPxMemo() { TextMode = TextBoxMode.MultiLine; }
+    }
+
+    public class ASPxLabel : Label, IPropertiesOwner { }
+
+    public partial class ASPxCheckBox
+    {
+        /// <summary>A read-only box is shown disabled.</summary>
+        public bool ReadOnly { get { return !Enabled; } set { Enabled = !value; } }
+    }
+
+    /// <summary>An item of a combo box, standing for an option of its list.</summary>
+    public class ListEditItem
+    {
+        internal readonly ListItem Item;
+
+        public ListEditItem() { Item = new ListItem(); }
+        public ListEditItem(string text, object value) { Item = new ListItem(text, Convert.ToString(value)); }
+        internal ListEditItem(ListItem item) { Item = item; }
+
+        public string Text { get { return Item.Text; } set { Item.Text = value; } }
+        public object Value { get { return Item.Value; } set { Item.Value = Convert.ToString(value); } }
+        public bool Selected { get { return Item.Selected; } set { Item.Selected = value; } }
+
+        public static implicit operator ListItem(ListEditItem item) => item.Item;
+    }
+
+    /// <summary>The items of a combo box, over the options of its list.</summary>
+    public class ListEditItemCollection : System.Collections.Generic.IEnumerable<ListEditItem>
+    {
+        readonly ListItemCollection items;
+
+        internal ListEditItemCollection(ListItemCollection items) { this.items = items; }
+
+        public int Count { get { return items.Count; } }
+        public ListEditItem this[int index] { get { return new ListEditItem(items[index]); } }
+        public void Add(ListEditItem item) { items.Add(item.Item); }
+        public ListEditItem Add(string text, object value) { ListEditItem item = new ListEditItem(text, value); items.Add(item.Item); return item; }
+        public void Clear() { items.Clear(); }
+
+        public System.Collections.Generic.IEnumerator<ListEditItem> GetEnumerator()
+        {
+            foreach (ListItem item in items) yield return new ListEditItem(item);
+        }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    /// <summary>Combo box: a drop-down list; TextField/ValueField name the bound fields, Value is the selected item's value.</summary>
+    [System.Web.UI.ParseChildren(true)]
+    public class ASPxComboBox : DropDownList, IPropertiesOwner
+    {
+        public new ListEditItemCollection Items { get { return new ListEditItemCollection(base.Items); } }
+
+        /// <summary>Setting selects the list's option with the item's value.</summary>
+        public new ListEditItem SelectedItem
+        {
+            get { return base.SelectedItem == null ? null : new ListEditItem(base.SelectedItem); }
+            set { ClearSelection(); ListItem item = value == null ? null : base.Items.FindByValue(value.Item.Value); if (item != null) item.Selected = true; }
+        }
+
+        public string TextField { get { return DataTextField; } set { DataTextField = value; } }
+        public string ValueField { get { return DataValueField; } set { DataValueField = value; } }
+        public Type ValueType { get; set; }
+
+        /// <summary>The selected item's text; setting selects the item with that value.</summary>
+        public override string Text
+        {
+            get { return base.SelectedItem == null ? "" : base.SelectedItem.Text; }
+            set { SelectedValue = value; }
+        }
+
+        public object Value
+        {
+            get { return SelectedItem == null ? null : SelectedItem.Value; }
+            set { SelectedValue = value == null ? null : value.ToString(); }
+        }
+
+        /// <summary>Binding again keeps the chosen value when the new items still hold it.</summary>
+        protected override void PerformDataBinding(System.Collections.IEnumerable dataSource)
+        {
+            string cValue = SelectedIndex >= 0 ? SelectedValue : null;
+            base.PerformDataBinding(dataSource);
+            if (cValue != null && base.Items.FindByValue(cValue) != null) SelectedValue = cValue;
+        }
+    }
+
+    public enum GridViewRowType { Data }
+
+    public class ASPxGridViewTableRowEventArgs : EventArgs
+    {
+        readonly object row;
+        readonly PropertyDescriptorCollection fields;
+
+        public ASPxGridViewTableRowEventArgs(object row, PropertyDescriptorCollection fields, TableRow tableRow)
+        {
+            this.row = row;
+            this.fields = fields;
+            Row = tableRow;
+        }
+
+        public GridViewRowType RowType { get { return GridViewRowType.Data; } }
+        /// <summary>The row as rendered: a BackColor set here colours it.</summary>
+        public TableRow Row { get; private set; }
+        public object GetValue(string fieldName)
+        {
+            PropertyDescriptor field = fields.Find(fieldName, true);
+            object value = field == null ? null : field.GetValue(row);
+            return value is DBNull ? null : value;
+        }
+    }
+
+    public delegate void ASPxGridViewTableRowEventHandler(object sender, ASPxGridViewTableRowEventArgs e);
+
+    public partial class ASPxGridView
+    {
+        /// <summary>Raised for each data row as it is rendered.</summary>
+        public event ASPxGridViewTableRowEventHandler HtmlRowPrepared;
+
+        TableRow OnHtmlRowPrepared(object row, PropertyDescriptorCollection fields)
+        {
+            TableRow tableRow = new TableRow();
+            if (HtmlRowPrepared != null) HtmlRowPrepared(this, new ASPxGridViewTableRowEventArgs(row, fields, tableRow));
+            return tableRow;
         }
     }
 }
