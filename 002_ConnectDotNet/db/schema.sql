@@ -511,6 +511,8 @@ CREATE TABLE IF NOT EXISTS sh2526.externalfiles (
 );
 -- DLMAST: the clients already on the books (PAN_NO checked by PANVerification).
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS pan_no varchar(10) NOT NULL DEFAULT '';
+-- BANKMAST: the branch shown beside each bank that an IFSC finds (eKYC/addBank).
+ALTER TABLE sh2526.bankmast ADD COLUMN IF NOT EXISTS branch varchar(100) NOT NULL DEFAULT '';
 -- SEBI_DEBARRED: the SEBI list of debarred PANs (CommonFunctions.isPanBanned).
 CREATE TABLE IF NOT EXISTS sh2526.sebi_debarred (
     pan        varchar(10)  NOT NULL PRIMARY KEY,

@@ -67,6 +67,11 @@ INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status)
 VALUES (900001, '9876500001', 'Self', 'Validated Mobile OTP', '0')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '', email = '';
 INSERT INTO sh2526.dlmast (subcd, pan_no) VALUES ('TRY001', 'ABCDE1234F') ON CONFLICT DO NOTHING;
+-- area: EKyc — a request at step Profile: its next page is addBank.aspx
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate)
+VALUES (900002, '9876500002', 'Self', 'Profile', '0', 'Asha', 'Rao', 'asha.rao@example.com', '1990-05-01')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
+DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
 -- area: Other — a logged-in client (Subcd TRYCL01) and today's trades of it (Mobile/*, LiveTradesService)
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYCLIENTSESS0001', 'TRYCL01',
@@ -101,6 +106,7 @@ INSERT INTO sh2526.bankmast (bankcd, descr) SELECT 'UTIB', 'Axis Bank' WHERE NOT
 INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type) SELECT 'TRY0001', '123456789', 'UTIB', 'Primary'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRY0001' AND acno = '123456789');
 UPDATE sh2526.bankmast SET rtgs = 'UTIB0000034', micrno = '700211009' WHERE bankcd = 'UTIB' AND rtgs = '';
+UPDATE sh2526.bankmast SET branch = 'Kolkata Main' WHERE bankcd = 'UTIB' AND branch = ''; -- area: EKyc (addBank finds it by IFSC)
 INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
 SELECT 'SH', 'TRY0001', '2025-04-10', 'BR', '1', 'Funds received', 0, 5000 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE subcd = 'TRY0001');
 INSERT INTO sh2526.dlagree (subcd) SELECT 'TRY0001' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlagree WHERE subcd = 'TRY0001');
