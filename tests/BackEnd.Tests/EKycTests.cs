@@ -88,5 +88,30 @@ namespace BackEnd.Tests
             Assert.Equal("01-01-2026", orderDate);
             Assert.False(CommonFunctions.isPanBanned("PQRST6789K").Item1);
         }
+
+        [Fact]
+        public void AddBankFindsTheBranchesOfAnIfscAndNarrowsThemByMicr()
+        {
+            var bank = ssFunctions.getDataTable("BANKMAST", "bankcd=@cd", new Dictionary<string, object> { { "@cd", "TSTB" } });
+            if (bank.Rows.Count < 1) { bank.ssAppendBlank(); bank.ssReplace("bankcd", "TSTB"); }
+            bank.ssReplace("descr", "Test Bank");
+            bank.ssReplace("rtgs", "TSTB0000001");
+            bank.ssReplace("micrno", "999999001");
+            bank.ssReplace("branch", "Fort");
+            bank.ssUpdate();
+
+            var page = new addBank();
+            // the page reads the database name from the session's vars, as a web request has them
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/eKYC/addBank.aspx", ""), new System.Web.HttpResponse(new System.IO.StringWriter()));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(System.Web.HttpContext.Current, new System.Web.SessionState.HttpSessionStateContainer("aspnet-session-ekyc",
+                new System.Web.SessionState.SessionStateItemCollection(), new System.Web.HttpStaticObjectsCollection(), 20, true, System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            Connect_DotNet.ssApp.oApp.SessionVars = (ssConnectApplication)ssConnApp.oApp;
+            var getBanksDt = typeof(addBank).GetMethod("getBanksDt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var found = (System.Data.DataTable)getBanksDt.Invoke(page, new object[] { "TSTB0000001", "" });
+            Assert.Equal("Test Bank | MICR:999999001 | Fort", found.Rows[0]["dataText"]);
+            Assert.Equal("TSTB#TSTB0000001#999999001", found.Rows[0]["dataValue"]);
+            Assert.Equal(0, ((System.Data.DataTable)getBanksDt.Invoke(page, new object[] { "TSTB0000001", "999999002" })).Rows.Count);
+            System.Web.HttpContext.Current = null;
+        }
     }
 }
