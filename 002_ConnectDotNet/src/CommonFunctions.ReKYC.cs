@@ -259,5 +259,41 @@ namespace Connect_DotNet
                 .Where(w => w.Length > 0).OrderBy(w => w));
             return words(cName1) == words(cName2);
         }
+
+        /// <summary>
+        /// The SHA-256 hash of the text (UTF-8) in lower-case hex.
+        /// </summary>
+        public static string SHA256Encode(string cText)
+        {
+            using (SHA256 sha = SHA256.Create())
+                return string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(cText)).Select(b => b.ToString("x2")));
+        }
+
+        /// <summary>
+        /// The base URL (ending in "/") of the TorriRel cloud: shrdbms_web.ini [KYC] TORRIREL_CLOUD_URL.
+        /// </summary>
+        public static string getTorriRelCloudBaseURL()
+        {
+            return new INIFile("shrdbms_web.ini").Read("KYC", "TORRIREL_CLOUD_URL").Trim().TrimEnd('/') + "/";
+        }
+
+        /// <summary>
+        /// The subject of the signer's certificate (UserX509Certificate) in a Protean eSign response; "" when none.
+        /// </summary>
+        public static string getProteanEsignSubject(System.Xml.XmlDocument xmlDoc)
+        {
+            var nodes = xmlDoc.GetElementsByTagName("UserX509Certificate");
+            try { return nodes.Count == 0 ? "" : new System.Security.Cryptography.X509Certificates.X509Certificate2(Convert.FromBase64String(nodes[0].InnerText.Trim())).Subject; }
+            catch (Exception) { return ""; }
+        }
+
+        /// <summary>
+        /// The value of one attribute (CN, T …) of a certificate subject; "" when absent.
+        /// </summary>
+        public static string getProteanEsignCertificateAttribute(string cSubject, string cAttribute)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(cSubject ?? "", @"(?:^|,)\s*" + cAttribute + @"=(""[^""]*""|[^,]*)");
+            return m.Success ? m.Groups[1].Value.Trim().Trim('"') : "";
+        }
     }
 }

@@ -3,13 +3,11 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ssApp;
 using DevExpress.Web;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.Common;
 using System.Web.UI.HtmlControls;
-using DevExpress.Web.Data;
 using Connect_DotNet.eKYC;
 
 namespace Connect_DotNet.ReKYC

@@ -7,7 +7,6 @@ using System.Xml;
 using PKCS7PDF_Signature;
 using System.Text.RegularExpressions;
 using garvaNor;
-using ssApp;
 using Connect_DotNet.eKYC;
 using System.IO;
 
@@ -142,5 +141,8 @@ namespace Connect_DotNet.ReKYC
             objGentMail.GenerateMail();
 
         }
+
+        protected System.Web.UI.HtmlControls.HtmlGenericControl divmsg;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanName;
     }
 }

@@ -563,5 +563,39 @@ namespace Connect_DotNet.ReKYC
             dtReq.ssUpdate();
             Response.Redirect(ReKYCFunctions.getRedirectPage("eSign"));
         }
+
+        protected System.Web.UI.HtmlControls.HtmlInputHidden hdnMsgModalOpen;
+        protected System.Web.UI.WebControls.DropDownList cmbIncomeProof;
+        protected System.Web.UI.HtmlControls.HtmlImage ImgAadhaar;
+        protected System.Web.UI.HtmlControls.HtmlImage ImgLivePhotoCaptured;
+        protected System.Web.UI.HtmlControls.HtmlInputText txtAadhaarNo;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkAuthorizedRepresentative;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkBankDetails;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkCapturePhoto;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkChooseParameters;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkContact;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkDematAccount;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkDigiLocker;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkIncomeProfile;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkManuallyProcessing;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkNomination;
+        protected System.Web.UI.HtmlControls.HtmlAnchor hlinkTradingPreference;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl divAadhaarFile;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl divIncomeProof;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl divPANfile;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl divPhoto;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl divPreviousSteps;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl divSignature;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanAadhaar;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanAadhaarUploadNotes;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanDOB;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanFileAadhaar;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanFileIncomeProof;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanFilePAN;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanFileSignature;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanManuallyProcessing;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanPAN;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl spanUCC;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl hFullName;
     }
 }
