@@ -488,6 +488,29 @@ CREATE TABLE IF NOT EXISTS sh2526.mailmast (
     mobileno  varchar(20)  NOT NULL DEFAULT '',
     email     varchar(100) NOT NULL DEFAULT ''
 );
+-- The account modification / closure requests that the status page (ReKYC/ReKYCstatus) lists:
+-- the columns it reads.
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_requests (
+    requestid serial PRIMARY KEY, date timestamp NOT NULL DEFAULT localtimestamp, subcd varchar(20) NOT NULL DEFAULT '',
+    status integer NOT NULL DEFAULT 0, checkedon timestamp NULL, rejectreason varchar(500) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_address (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0);
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_authrep (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, name varchar(100) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_bank (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, operation char(1) NOT NULL DEFAULT '', bank varchar(100) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_ddpi (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, operation varchar(20) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_dob (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, dob timestamp NULL);
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_dp (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, operation char(1) NOT NULL DEFAULT '', dpid varchar(16) NOT NULL DEFAULT '', clientid varchar(16) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_email (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, newemail varchar(100) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_income (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0);
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_kra (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0);
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_mobile (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, newmobile varchar(20) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_nominee (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, operation char(1) NOT NULL DEFAULT '', descr varchar(100) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekycmod_segment (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, newstatus varchar(50) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_closure (
+    closureid serial PRIMARY KEY, date timestamp NOT NULL DEFAULT localtimestamp, subcd varchar(20) NOT NULL DEFAULT '',
+    status integer NOT NULL DEFAULT 0, checkedon timestamp NULL, rejectreason varchar(500) NOT NULL DEFAULT '', signedpdf text NULL);
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_closuredet (npk serial PRIMARY KEY, closureid integer NOT NULL DEFAULT 0,
+    type varchar(20) NOT NULL DEFAULT '', dpid varchar(16) NOT NULL DEFAULT '', clientid varchar(16) NOT NULL DEFAULT '');
+
 -- area: EKyc
 -- colist: the broker (co '01') whose name the eKYC pages show.
 CREATE TABLE IF NOT EXISTS admin.colist (

@@ -156,5 +156,8 @@ namespace Connect_DotNet.ReKYC
                 }
             }
         }
+
+        protected System.Web.UI.HtmlControls.HtmlSelect selectReKYCType;
+        protected DevExpress.Web.ASPxGridView grdReKYCStatus;
     }
 }

@@ -124,7 +124,7 @@ namespace DevExpress.Web
 
     public enum GridViewRowType { Data }
 
-    public class ASPxGridViewTableRowEventArgs : EventArgs
+    public partial class ASPxGridViewTableRowEventArgs : EventArgs
     {
         readonly object row;
         readonly PropertyDescriptorCollection fields;
