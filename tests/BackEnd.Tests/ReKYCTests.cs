@@ -37,5 +37,16 @@ namespace BackEnd.Tests
         {
             Assert.Equal("secret1", CryptoJsAes.Decrypt("U2FsdGVkX1+A77oPT5pK6dIzMR7W20eJS2hgoTV/DT4=", "<CRYPTOJS_AES_KEY>"));
         }
+
+        // pdfEsignSuccess takes the signer's name (CN) and Aadhaar digits (T) from the subject of the
+        // eSign certificate; a quoted value keeps its commas, and a missing attribute gives "".
+        [Fact]
+        public void SignerComesFromTheEsignCertificateSubject()
+        {
+            string subject = "CN=\"KUMAR, RAVI\", T=1234, O=Personal, C=IN";
+            Assert.Equal("KUMAR, RAVI", CommonFunctions.getProteanEsignCertificateAttribute(subject, "CN"));
+            Assert.Equal("1234", CommonFunctions.getProteanEsignCertificateAttribute(subject, "T"));
+            Assert.Equal("", CommonFunctions.getProteanEsignCertificateAttribute(subject, "L"));
+        }
     }
 }
