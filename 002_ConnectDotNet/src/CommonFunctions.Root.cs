@@ -1,7 +1,7 @@
 /*
  * CommonFunctions members called by the classes and pages of the top folder (area Root): error
  * text, JSON values as text, the JSON answer of AJAX saves, the status log STFINACTIVELOG, the log of outgoing/incoming API calls (table ApiCallsLog), Base64
- * test and the CVL KRA AES helpers.
+ * test, the CVL KRA AES helpers, SHA256Encode and the TorriRel cloud URL.
  */
 using System;
 using System.Collections.Generic;
@@ -15,6 +15,19 @@ namespace Connect_DotNet
 {
     public partial class CommonFunctions
     {
+        /// <summary>SHA-256 of the UTF-8 text as lower-case hex (the signedData of the TorriRel cloud calls).</summary>
+        public static string SHA256Encode(string cText)
+        {
+            using (SHA256 sha = SHA256.Create())
+                return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(cText))).Replace("-", "").ToLower();
+        }
+
+        /// <summary>Base URL of the TorriRel cloud (key TORRIREL_CLOUD_URL), ending in "/".</summary>
+        public static string getTorriRelCloudBaseURL()
+        {
+            return ssFunctions.GetKeyData("TORRIREL_CLOUD_URL", "", 0).Trim().TrimEnd('/') + "/";
+        }
+
         /// <summary>The message of the exception followed by those of its inner exceptions.</summary>
         public static string getErrorWithInnerException(Exception ex)
         {
