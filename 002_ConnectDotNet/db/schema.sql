@@ -955,6 +955,17 @@ CREATE TABLE IF NOT EXISTS sh2526.invproductstock (
     qty        numeric(12, 2) NOT NULL DEFAULT 0
 );
 
+-- Click-to-call report (CallStatusReport.aspx): the calls and the names of sub-brokers and leads called
+CREATE TABLE IF NOT EXISTS sh2526.clickcalllogs (
+    sourceid   varchar(20) NOT NULL DEFAULT '',
+    targetid   varchar(20) NOT NULL DEFAULT '',
+    targettype varchar(10) NOT NULL DEFAULT '',
+    type       varchar(10) NOT NULL DEFAULT '',
+    success    tbit        NOT NULL DEFAULT 0,
+    calltime   timestamp   NOT NULL DEFAULT now()
+);
+CREATE TABLE IF NOT EXISTS sh2526.sbmast (sbcode varchar(20) NOT NULL PRIMARY KEY, descr varchar(100) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.stfleadmast (leadcd varchar(20) NOT NULL PRIMARY KEY, descr varchar(100) NOT NULL DEFAULT '');
 -- keep this call last: it describes everything created above
 -- area: TorriRel
 -- TorriRelAPIController (api/torrirel/{prog}). The program's API objects <db>.api.X stand here as

@@ -11,7 +11,7 @@ INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYSESSION0000001', 'TRYUSER',
         '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try User</userfullname>'
      || '<username>TRYUSER</username><clogintype>USER</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
-     || '<user_id>1</user_id><usercode>TRY01</usercode><isheadoffice>Y</isheadoffice>')
+     || '<user_id>1</user_id><usercode>TRY01</usercode><isheadoffice>Y</isheadoffice><orgcode>TRY01</orgcode>')
 ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
 
 -- an option read through GetSysProp
@@ -144,3 +144,12 @@ INSERT INTO sh2526.msgtemplates (tempid, html) VALUES ('CL_MTF_AGREEMENT', '<p>M
 -- a product and suppliers for InventoryStockAddEdit.aspx?ProductCd=TRYPR01
 INSERT INTO sh2526.invproduct (productcd, descr) VALUES ('TRYPR01', 'Try Product') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.invsupplier (suppliercd, descr) VALUES ('OP', 'Opening'), ('SUP01', 'Try Supplier') ON CONFLICT DO NOTHING;
+
+-- click-to-call report (CallStatusReport.aspx): two successful calls of the try user today, to a client and to a lead
+INSERT INTO sh2526.stfleadmast (leadcd, descr) VALUES ('LEADTRY1', 'Try Lead') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.clickcalllogs (sourceid, targetid, targettype, type, success, calltime)
+SELECT 'TRY01', 'TRY0001', 'CLIENT', 'CLIENT', 1, date_trunc('day', localtimestamp)
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.clickcalllogs WHERE sourceid = 'TRY01' AND targetid = 'TRY0001');
+INSERT INTO sh2526.clickcalllogs (sourceid, targetid, targettype, type, success, calltime)
+SELECT 'TRY01', 'LEADTRY1', 'LEAD', 'LEAD', 1, date_trunc('day', localtimestamp)
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.clickcalllogs WHERE sourceid = 'TRY01' AND targetid = 'LEADTRY1');

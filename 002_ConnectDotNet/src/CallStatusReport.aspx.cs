@@ -7,10 +7,8 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using DevExpress.Web;
-using DevExpress.Web.Data;
 using garvaNor;
 using TalmeDex;
-using DevExpress.Data;
 using garvaNor.Controls.BrowserControls;
 using System.Data.SqlClient;
 
@@ -131,12 +129,14 @@ namespace Connect_DotNet
 					TypeCondition = "CC.Type='LEAD'";
 					break;
 			}
-			// Convert the comma-separated string into a List of strings
+			// Requested codes outside the session's own code and org list are dropped (as in App.cs's newer copy)
+			HashSet<string> permittedOrgs = new HashSet<string>((ssApp.oApp.SessionVars.OrgCode + "," + ssApp.oApp.SessionVars.OrgList).Split(',').Select(s => s.Trim()), StringComparer.OrdinalIgnoreCase);
 			List<string> orgCodeList = new List<string>();
 			foreach (var orgCode in OrgList.Split(','))
 			{
-				orgCodeList.Add(orgCode);
+				if (permittedOrgs.Contains(orgCode.Trim())) orgCodeList.Add(orgCode);
 			}
+			if (orgCodeList.Count == 0) orgCodeList.Add("");
 
 			// Generate parameter placeholders for each element in the list
 			List<string> parameterPlaceholders = orgCodeList.Select((c, index) => string.Format("@orgParam{0}", index)).ToList();

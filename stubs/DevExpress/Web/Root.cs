@@ -3,6 +3,7 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace DevExpress.Web
@@ -45,6 +46,7 @@ namespace DevExpress.Web
     {
         /// <summary>A read-only box is shown disabled.</summary>
         public bool ReadOnly { get { return !Enabled; } set { Enabled = !value; } }
+        public object Value { get { return Checked; } set { Checked = Convert.ToBoolean(value); } }
     }
 
     /// <summary>An item of a combo box, standing for an option of its list.</summary>
@@ -161,4 +163,39 @@ namespace DevExpress.Web
             return tableRow;
         }
     }
+
+    public class ASPxGridViewDetailSettings
+    {
+        public bool ShowDetailRow { get; set; }
+        public bool AllowOnlyOneMasterRowExpanded { get; set; }
+    }
+
+    public class ASPxGridViewDetailRowEventArgs : EventArgs
+    {
+        public int VisibleIndex { get; set; }
+    }
+
+    public delegate void ASPxGridViewDetailRowEventHandler(object sender, ASPxGridViewDetailRowEventArgs e);
+
+    /// <summary>The stand-in grid renders no detail rows: none is ever expanded, so none has template controls.</summary>
+    public partial class ASPxGridView
+    {
+        readonly ASPxGridViewDetailSettings settingsDetail = new ASPxGridViewDetailSettings();
+        public ASPxGridViewDetailSettings SettingsDetail { get { return settingsDetail; } }
+        public event ASPxGridViewDetailRowEventHandler DetailRowExpandedChanged;
+        public event EventHandler PageIndexChanged;
+        public Control FindDetailRowTemplateControl(int visibleIndex, string id) { return null; }
+    }
+
+    public class TabPage : Control
+    {
+        public string Text { get; set; }
+    }
+
+    public class TabControlCancelEventArgs : EventArgs
+    {
+        public TabPage Tab { get; set; }
+    }
+
+    public class ASPxPageControl : WebControl, IPropertiesOwner { }
 }
