@@ -966,6 +966,18 @@ CREATE TABLE IF NOT EXISTS sh2526.clickcalllogs (
 );
 CREATE TABLE IF NOT EXISTS sh2526.sbmast (sbcode varchar(20) NOT NULL PRIMARY KEY, descr varchar(100) NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.stfleadmast (leadcd varchar(20) NOT NULL PRIMARY KEY, descr varchar(100) NOT NULL DEFAULT '');
+-- Inventory holdings (InventoryStockHoldings.aspx): inventory heads, stock issued from/to HO, branch, staff and AP
+ALTER TABLE sh2526.invproduct ADD COLUMN IF NOT EXISTS parent varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.orgtree ADD COLUMN IF NOT EXISTS mapid varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.orgtree ADD COLUMN IF NOT EXISTS maptype varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.invtrfile (
+    productcd varchar(20)    NOT NULL DEFAULT '',
+    qty       numeric(12, 2) NOT NULL DEFAULT 0,
+    fromtype  varchar(10)    NOT NULL DEFAULT '',
+    "from"    varchar(20)    NOT NULL DEFAULT '',
+    totype    varchar(10)    NOT NULL DEFAULT '',
+    "to"      varchar(20)    NOT NULL DEFAULT ''
+);
 -- keep this call last: it describes everything created above
 -- area: TorriRel
 -- TorriRelAPIController (api/torrirel/{prog}). The program's API objects <db>.api.X stand here as

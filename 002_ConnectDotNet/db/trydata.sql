@@ -153,3 +153,9 @@ WHERE NOT EXISTS (SELECT 1 FROM sh2526.clickcalllogs WHERE sourceid = 'TRY01' AN
 INSERT INTO sh2526.clickcalllogs (sourceid, targetid, targettype, type, success, calltime)
 SELECT 'TRY01', 'LEADTRY1', 'LEAD', 'LEAD', 1, date_trunc('day', localtimestamp)
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.clickcalllogs WHERE sourceid = 'TRY01' AND targetid = 'LEADTRY1');
+
+-- inventory holdings (InventoryStockHoldings.aspx): head TRYHEAD with product TRYPEN, 10 in HO stock
+INSERT INTO sh2526.invproduct (productcd, descr) VALUES ('TRYHEAD', 'Try Stationery') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.invproduct (productcd, descr, parent) VALUES ('TRYPEN', 'Try Pen', 'TRYHEAD') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.invproductstock (productcd, qty, stockdate)
+SELECT 'TRYPEN', 10, localtimestamp WHERE NOT EXISTS (SELECT 1 FROM sh2526.invproductstock WHERE productcd = 'TRYPEN');
