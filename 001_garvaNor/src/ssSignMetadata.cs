@@ -4,7 +4,7 @@ namespace garvaNor
 {
     public class ssSignMetadata
     {
-        public enum SignPosition { BottomLeft, BottomMiddle, BottomRight, TopLeft, TopMiddle, TopRignt }
+        public enum SignPosition { BottomLeft, BottomMiddle, BottomRight, TopLeft, TopMiddle, TopRignt, Center }
 
         public string cPassword = "";
         public string cPasswordType = "none";
@@ -52,6 +52,9 @@ namespace garvaNor
                     break;
                 case SignPosition.TopRignt:
                     cSignPosition = "TOP RIGHT";
+                    break;
+                case SignPosition.Center:
+                    cSignPosition = "CENTER";
                     break;
                 default:
                     break;

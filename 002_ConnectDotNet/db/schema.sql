@@ -978,6 +978,9 @@ CREATE TABLE IF NOT EXISTS sh2526.invtrfile (
     totype    varchar(10)    NOT NULL DEFAULT '',
     "to"      varchar(20)    NOT NULL DEFAULT ''
 );
+-- MTF funding request (Client_MtfRequest.aspx): the client's MTF registration flag
+CREATE TABLE IF NOT EXISTS sh2526.dlagree (subcd varchar(20) PRIMARY KEY);
+ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS reg_mtf tbit NOT NULL DEFAULT 0;
 -- keep this call last: it describes everything created above
 -- area: TorriRel
 -- TorriRelAPIController (api/torrirel/{prog}). The program's API objects <db>.api.X stand here as

@@ -159,3 +159,11 @@ INSERT INTO sh2526.invproduct (productcd, descr) VALUES ('TRYHEAD', 'Try Station
 INSERT INTO sh2526.invproduct (productcd, descr, parent) VALUES ('TRYPEN', 'Try Pen', 'TRYHEAD') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.invproductstock (productcd, qty, stockdate)
 SELECT 'TRYPEN', 10, localtimestamp WHERE NOT EXISTS (SELECT 1 FROM sh2526.invproductstock WHERE productcd = 'TRYPEN');
+
+-- a logged-in client session (client TRY0001, not registered for MTF: Client_MtfRequest.aspx shows the registration note)
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYCLIENTSESSION1', 'TRY0001',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><username>TRY0001</username><clogintype>CLIENT</clogintype>'
+     || '<admindbname>admin</admindbname><dbname>sh2526</dbname><subcd>TRY0001</subcd>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+INSERT INTO sh2526.dlagree (subcd) VALUES ('TRY0001') ON CONFLICT DO NOTHING;

@@ -6,12 +6,12 @@ using System.Drawing;
 using garvaNor;
 using DevExpress.Web;
 using DevExpress.Web.Data;
-using SessionVars = ssApp.oApp.SessionVars;
 
 namespace Connect_DotNet
 {
 	public partial class Client_MtfRequest: System.Web.UI.Page
 	{
+		static ssConnectApplication SessionVars { get { return ssApp.oApp.SessionVars; } }
 		protected void Page_Load(object sender, EventArgs e)
 		{
 			if(Session["IsNotMtfReg"]!=null && bool.Parse(Session["IsNotMtfReg"].ToString()))

@@ -141,6 +141,8 @@ namespace DevExpress.Web
         public GridViewRowType RowType { get { return GridViewRowType.Data; } }
         /// <summary>The row as rendered: a BackColor set here colours it.</summary>
         public TableRow Row { get; private set; }
+        /// <summary>The value of the grid's KeyFieldName in the row.</summary>
+        public object KeyValue { get; set; }
         public object GetValue(string fieldName)
         {
             PropertyDescriptor field = fields.Find(fieldName, true);
@@ -159,7 +161,7 @@ namespace DevExpress.Web
         TableRow OnHtmlRowPrepared(object row, PropertyDescriptorCollection fields)
         {
             TableRow tableRow = new TableRow();
-            if (HtmlRowPrepared != null) HtmlRowPrepared(this, new ASPxGridViewTableRowEventArgs(row, fields, tableRow));
+            if (HtmlRowPrepared != null) HtmlRowPrepared(this, new ASPxGridViewTableRowEventArgs(row, fields, tableRow) { KeyValue = KeyFieldName == null ? null : fields.Find(KeyFieldName, true)?.GetValue(row) });
             return tableRow;
         }
     }
@@ -185,6 +187,9 @@ namespace DevExpress.Web
         public event ASPxGridViewDetailRowEventHandler DetailRowExpandedChanged;
         public event EventHandler PageIndexChanged;
         public Control FindDetailRowTemplateControl(int visibleIndex, string id) { return null; }
+        /// <summary>The stand-in grid has no edit form: no row update is ever raised.</summary>
+        public event EventHandler<Data.ASPxDataUpdatingEventArgs> RowUpdating;
+        public void CancelEdit() { }
     }
 
     public class TabPage : Control
@@ -198,4 +203,15 @@ namespace DevExpress.Web
     }
 
     public class ASPxPageControl : WebControl, IPropertiesOwner { }
+}
+
+namespace DevExpress.Web.Data
+{
+    /// <summary>The edited row of a grid update: its key and old/new field values.</summary>
+    public class ASPxDataUpdatingEventArgs : System.ComponentModel.CancelEventArgs
+    {
+        public System.Collections.Specialized.OrderedDictionary Keys { get; } = new System.Collections.Specialized.OrderedDictionary();
+        public System.Collections.Specialized.OrderedDictionary OldValues { get; } = new System.Collections.Specialized.OrderedDictionary();
+        public System.Collections.Specialized.OrderedDictionary NewValues { get; } = new System.Collections.Specialized.OrderedDictionary();
+    }
 }
