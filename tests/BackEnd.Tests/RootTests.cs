@@ -36,6 +36,13 @@ namespace BackEnd.Tests
         {
             Assert.Equal("dp-request", NsdlEpiCrypto.Decrypt(NsdlEpiCrypto.Encrypt("dp-request", Key), Key));
         }
+
+        [Fact]
+        public void MtfMailIsSignedInTheCentre()
+        {
+            // Client_MtfRequest signs its intimation mail with SignPosition.Center
+            Assert.Contains("<SIGNPOSITION>CENTER</SIGNPOSITION>", new garvaNor.ssSignMetadata().GetMetadata(garvaNor.ssSignMetadata.SignPosition.Center));
+        }
     }
 
     [Collection("database")]
