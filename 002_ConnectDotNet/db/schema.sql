@@ -980,6 +980,32 @@ CREATE TABLE IF NOT EXISTS sh2526.invproductstock (
     qty        numeric(12, 2) NOT NULL DEFAULT 0
 );
 
+-- Click-to-call report (CallStatusReport.aspx): the calls and the names of sub-brokers and leads called
+CREATE TABLE IF NOT EXISTS sh2526.clickcalllogs (
+    sourceid   varchar(20) NOT NULL DEFAULT '',
+    targetid   varchar(20) NOT NULL DEFAULT '',
+    targettype varchar(10) NOT NULL DEFAULT '',
+    type       varchar(10) NOT NULL DEFAULT '',
+    success    tbit        NOT NULL DEFAULT 0,
+    calltime   timestamp   NOT NULL DEFAULT now()
+);
+CREATE TABLE IF NOT EXISTS sh2526.sbmast (sbcode varchar(20) NOT NULL PRIMARY KEY, descr varchar(100) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.stfleadmast (leadcd varchar(20) NOT NULL PRIMARY KEY, descr varchar(100) NOT NULL DEFAULT '');
+-- Inventory holdings (InventoryStockHoldings.aspx): inventory heads, stock issued from/to HO, branch, staff and AP
+ALTER TABLE sh2526.invproduct ADD COLUMN IF NOT EXISTS parent varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.orgtree ADD COLUMN IF NOT EXISTS mapid varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.orgtree ADD COLUMN IF NOT EXISTS maptype varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.invtrfile (
+    productcd varchar(20)    NOT NULL DEFAULT '',
+    qty       numeric(12, 2) NOT NULL DEFAULT 0,
+    fromtype  varchar(10)    NOT NULL DEFAULT '',
+    "from"    varchar(20)    NOT NULL DEFAULT '',
+    totype    varchar(10)    NOT NULL DEFAULT '',
+    "to"      varchar(20)    NOT NULL DEFAULT ''
+);
+-- MTF funding request (Client_MtfRequest.aspx): the client's MTF registration flag
+CREATE TABLE IF NOT EXISTS sh2526.dlagree (subcd varchar(20) PRIMARY KEY);
+ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS reg_mtf tbit NOT NULL DEFAULT 0;
 -- keep this call last: it describes everything created above
 -- area: TorriRel
 -- TorriRelAPIController (api/torrirel/{prog}). The program's API objects <db>.api.X stand here as

@@ -3,6 +3,7 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace DevExpress.Web
@@ -45,6 +46,7 @@ namespace DevExpress.Web
     {
         /// <summary>A read-only box is shown disabled.</summary>
         public bool ReadOnly { get { return !Enabled; } set { Enabled = !value; } }
+        public object Value { get { return Checked; } set { Checked = Convert.ToBoolean(value); } }
     }
 
     /// <summary>An item of a combo box, standing for an option of its list.</summary>
@@ -139,6 +141,8 @@ namespace DevExpress.Web
         public GridViewRowType RowType { get { return GridViewRowType.Data; } }
         /// <summary>The row as rendered: a BackColor set here colours it.</summary>
         public TableRow Row { get; private set; }
+        /// <summary>The value of the grid's KeyFieldName in the row.</summary>
+        public object KeyValue { get; set; }
         public object GetValue(string fieldName)
         {
             PropertyDescriptor field = fields.Find(fieldName, true);
@@ -157,8 +161,57 @@ namespace DevExpress.Web
         TableRow OnHtmlRowPrepared(object row, PropertyDescriptorCollection fields)
         {
             TableRow tableRow = new TableRow();
-            if (HtmlRowPrepared != null) HtmlRowPrepared(this, new ASPxGridViewTableRowEventArgs(row, fields, tableRow));
+            if (HtmlRowPrepared != null) HtmlRowPrepared(this, new ASPxGridViewTableRowEventArgs(row, fields, tableRow) { KeyValue = KeyFieldName == null ? null : fields.Find(KeyFieldName, true)?.GetValue(row) });
             return tableRow;
         }
+    }
+
+    public class ASPxGridViewDetailSettings
+    {
+        public bool ShowDetailRow { get; set; }
+        public bool AllowOnlyOneMasterRowExpanded { get; set; }
+    }
+
+    public class ASPxGridViewDetailRowEventArgs : EventArgs
+    {
+        public int VisibleIndex { get; set; }
+    }
+
+    public delegate void ASPxGridViewDetailRowEventHandler(object sender, ASPxGridViewDetailRowEventArgs e);
+
+    /// <summary>The stand-in grid renders no detail rows: none is ever expanded, so none has template controls.</summary>
+    public partial class ASPxGridView
+    {
+        readonly ASPxGridViewDetailSettings settingsDetail = new ASPxGridViewDetailSettings();
+        public ASPxGridViewDetailSettings SettingsDetail { get { return settingsDetail; } }
+        public event ASPxGridViewDetailRowEventHandler DetailRowExpandedChanged;
+        public event EventHandler PageIndexChanged;
+        public Control FindDetailRowTemplateControl(int visibleIndex, string id) { return null; }
+        /// <summary>The stand-in grid has no edit form: no row update is ever raised.</summary>
+        public event EventHandler<Data.ASPxDataUpdatingEventArgs> RowUpdating;
+        public void CancelEdit() { }
+    }
+
+    public class TabPage : Control
+    {
+        public string Text { get; set; }
+    }
+
+    public class TabControlCancelEventArgs : EventArgs
+    {
+        public TabPage Tab { get; set; }
+    }
+
+    public class ASPxPageControl : WebControl, IPropertiesOwner { }
+}
+
+namespace DevExpress.Web.Data
+{
+    /// <summary>The edited row of a grid update: its key and old/new field values.</summary>
+    public class ASPxDataUpdatingEventArgs : System.ComponentModel.CancelEventArgs
+    {
+        public System.Collections.Specialized.OrderedDictionary Keys { get; } = new System.Collections.Specialized.OrderedDictionary();
+        public System.Collections.Specialized.OrderedDictionary OldValues { get; } = new System.Collections.Specialized.OrderedDictionary();
+        public System.Collections.Specialized.OrderedDictionary NewValues { get; } = new System.Collections.Specialized.OrderedDictionary();
     }
 }
