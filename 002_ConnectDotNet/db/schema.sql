@@ -676,7 +676,8 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('NSDL_PAN_USERID', 'V0123456', 'NSDL PAN verification user'),
     ('AMFI_URL', 'http://127.0.0.1:8092', 'AMFI site (members page)'),
     ('AMFI_PORTAL_URL', 'http://127.0.0.1:8092', 'AMFI portal (scheme download)'),
-    ('NSE_URL', 'http://127.0.0.1:8093', 'NSE site (mutual-fund schemes)')
+    ('NSE_URL', 'http://127.0.0.1:8093', 'NSE site (mutual-fund schemes)'),
+    ('TORRIREL_CLOUD_URL', 'http://127.0.0.1:9/', 'TorriRel cloud (eSign / DigiLocker gateway); no stand-in yet')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.

@@ -261,23 +261,6 @@ namespace Connect_DotNet
         }
 
         /// <summary>
-        /// The SHA-256 hash of the text (UTF-8) in lower-case hex.
-        /// </summary>
-        public static string SHA256Encode(string cText)
-        {
-            using (SHA256 sha = SHA256.Create())
-                return string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(cText)).Select(b => b.ToString("x2")));
-        }
-
-        /// <summary>
-        /// The base URL (ending in "/") of the TorriRel cloud: shrdbms_web.ini [KYC] TORRIREL_CLOUD_URL.
-        /// </summary>
-        public static string getTorriRelCloudBaseURL()
-        {
-            return new INIFile("shrdbms_web.ini").Read("KYC", "TORRIREL_CLOUD_URL").Trim().TrimEnd('/') + "/";
-        }
-
-        /// <summary>
         /// The subject of the signer's certificate (UserX509Certificate) in a Protean eSign response; "" when none.
         /// </summary>
         public static string getProteanEsignSubject(System.Xml.XmlDocument xmlDoc)
