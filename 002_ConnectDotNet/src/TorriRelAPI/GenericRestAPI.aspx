@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="GenericRestAPI.aspx.cs" Inherits="Connect_DotNet.TorriRelAPI.GenericRestAPI" %>
