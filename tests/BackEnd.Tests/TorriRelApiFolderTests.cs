@@ -135,5 +135,29 @@ namespace BackEnd.Tests
             byte[] png = Convert.FromBase64String(output.ToString());
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { png[0], png[1], png[2], png[3] });
         }
+
+        class PostRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            readonly byte[] body;
+            public PostRequest(string page, string query, string body, System.IO.TextWriter output) : base("/", "/tmp", page, query, output) { this.body = Encoding.UTF8.GetBytes(body); }
+            public override string GetHttpVerbName() => "POST";
+            public override byte[] GetPreloadedEntityBody() => body;
+            public override bool IsEntireEntityBodyIsPreloaded() => true;
+            public override string GetKnownRequestHeader(int index) => index == HeaderContentLength ? body.Length.ToString() : base.GetKnownRequestHeader(index);
+        }
+
+        [Fact]
+        public void GenericRestApiAsksForTheApiWhoseKeyEncryptsThePassword()
+        {
+            var output = new System.IO.StringWriter();
+            var context = new System.Web.HttpContext(new PostRequest("TorriRelAPI/GenericRestAPI.aspx", "getEncryptedPassword=1", "{\"password\":\"Secret@123\",\"key\":\"0123456789abcdef0123456789abcdef\"}", output));
+
+            try { new GenericRestAPI().ProcessRequest(context); } catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+            context.Response.Flush();
+
+            dynamic reply = JsonConvert.DeserializeObject(output.ToString());
+            Assert.Equal(0, (int)reply.success);
+            Assert.StartsWith("Please provide one of this query string parameter", (string)reply.errorMsg);
+        }
     }
 }
