@@ -653,6 +653,21 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('AMFI_PORTAL_URL', 'http://127.0.0.1:8092', 'AMFI portal (scheme download)'),
     ('NSE_URL', 'http://127.0.0.1:8093', 'NSE site (mutual-fund schemes)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- Cashfree bank-account verification, the DND scrub and mobile circle APIs, the WhatsApp Graph API.
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('CASHFBNKVERIF_URL', 'http://127.0.0.1:8094', 'Cashfree bank-account verification (stand-in host)'),
+    ('CASHFBNKVERIF_UAT', 'Y', 'Cashfree sandbox'),
+    ('CASHFBNKVERIF_CLIENTID', 'CF-TRY-CLIENT', 'Cashfree client id'),
+    ('CASHFBNKVERIF_SECRET', 'cf-try-secret', 'Cashfree client secret'),
+    ('DND_URL', 'http://127.0.0.1:8095/dnd/api', 'DND scrub API'),
+    ('DND_APIKEY', 'dnd-try-key', 'DND scrub API key'),
+    ('CIRCLE_URL', 'http://127.0.0.1:8096/v1/Accounts/<<sid>>/Numbers/', 'mobile circle API'),
+    ('CIRCLE_SID', 'trysid', 'mobile circle account SID'),
+    ('CIRCLE_TOKEN', 'try-circle-token', 'mobile circle token'),
+    ('WHATSAPP_GRAPH_URL', 'http://127.0.0.1:8097', 'WhatsApp Graph API host (stand-in)'),
+    ('WHATSAPP_PHONE_NUMBER_ID', '100200300400500', 'WhatsApp phone number id'),
+    ('WHATSAPP_ACCESSTOKEN', 'wa-try-token', 'WhatsApp access token')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (

@@ -96,6 +96,8 @@ namespace Connect_DotNet
         public const string Key_UAT = "CASHFBNKVERIF_UAT";
         public const string Key_ClientSecret = "CASHFBNKVERIF_SECRET";
         public const string Key_ClientId = "CASHFBNKVERIF_CLIENTID";
+        /// <summary>Key data CASHFBNKVERIF_URL, when set, takes the place of the scheme and host of the URLs above.</summary>
+        static string ApiUrl(string url) { string cBase = ssFunctions.GetKeyData("CASHFBNKVERIF_URL").Trim(); return cBase == "" ? url : cBase + new Uri(url).AbsolutePath; }
 
         /// <summary>
         /// Each field is read with getBankVerificationValue, which parses the text again for every
@@ -180,7 +182,7 @@ namespace Connect_DotNet
         public static string generateToken(string clientId, string clientSecret, bool isUAT, string bankAccount = "", string ifsc = "", string sourceURL = "", string userHostAddress = "")
         {
             string responseData = "";
-            string apiUrl = (isUAT == true) ? authorizeUAT_url : authorizeLive_url;
+            string apiUrl = ApiUrl((isUAT == true) ? authorizeUAT_url : authorizeLive_url);
             // The secret is masked before logging; only the id appears in the stored header text.
             string headerString = "X-Client-Secret: ****, X-Client-Id: " + clientId;
             // Account and branch code are joined with no separator as the log key;
@@ -239,7 +241,7 @@ namespace Connect_DotNet
 
         public static string callBankValidation(string bankAccount, string ifsc, string token, bool isUAT, string sourceURL = "", string userHostAddress = "")
         {
-            string apiUrl = (isUAT == true) ? validationUAT_url : validationLive_url;
+            string apiUrl = ApiUrl((isUAT == true) ? validationUAT_url : validationLive_url);
             apiUrl += "?bankAccount=" + bankAccount + "&ifsc=" + ifsc;
             string inRefKeyID = (bankAccount + ifsc);
             // Looks for an earlier logged call with the same key and full URL; when one exists,
@@ -318,7 +320,7 @@ namespace Connect_DotNet
                 clientId = ssFunctions.GetKeyData(Key_ClientId).Trim();
             }
 
-            string apiUrl = (isUAT == true) ? VerificationV2_UAT_url : VerificationV2_Live_url;
+            string apiUrl = ApiUrl((isUAT == true) ? VerificationV2_UAT_url : VerificationV2_Live_url);
             // The key puts a pipe between account and code, unlike the older way, so the two ways
             // log under different keys for the same pair; account 123 and code ABC0001 give
             // 123|ABC0001.

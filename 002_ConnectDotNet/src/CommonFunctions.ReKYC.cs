@@ -240,7 +240,7 @@ namespace Connect_DotNet
                 {
                     client.Headers[HttpRequestHeader.Authorization] = "Bearer " + ssFunctions.GetKeyData("WHATSAPP_ACCESSTOKEN").Trim();
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                    client.UploadString("https://graph.facebook.com/v20.0/" + ssFunctions.GetKeyData("WHATSAPP_PHONE_NUMBER_ID").Trim() + "/messages", json);
+                    client.UploadString(TorriRelAPI.WhatsappMessage.GraphUrl + "/v20.0/" + ssFunctions.GetKeyData("WHATSAPP_PHONE_NUMBER_ID").Trim() + "/messages", json);
                 }
                 return true;
             }

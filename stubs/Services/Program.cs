@@ -1,6 +1,8 @@
 // Stand-in for the outside services that the library jobs of 001_garvaNor / 003_TalmeDex call, all on
 // 127.0.0.1: the SMTP server (ssMail), the SMS gateway (ssSMS), NSDL PAN verification v4
-// (PANVerificationNSDLv4), the AMFI site (ssAMFI) and the NSE site (shNSE). One handler per service;
+// (PANVerificationNSDLv4), the AMFI site (ssAMFI), the NSE site (shNSE), Cashfree bank-account
+// verification, the DND scrub and mobile circle APIs (ssMobileAPIs) and the WhatsApp Graph API
+// send-message call. One handler per service;
 // what they keep (mails, SMS) goes under $SERVICES_DIR (default /tmp/backend-services), what they
 // know (users, PANs, downloads) comes from data/ beside the program.
 using System.Net;
@@ -25,6 +27,10 @@ static class Program
             [Port("NSDL_PORT", 8091)] = NsdlPan.Handle,
             [Port("AMFI_PORT", 8092)] = Downloads.Amfi,
             [Port("NSE_PORT", 8093)] = Downloads.Nse,
+            [Port("CASHFREE_PORT", 8094)] = Cashfree.Handle,
+            [Port("DND_PORT", 8095)] = MobileApis.Dnd,
+            [Port("CIRCLE_PORT", 8096)] = MobileApis.Circle,
+            [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -41,6 +47,7 @@ static class Program
                 Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url} -> {status}");
                 var bytes = System.Text.Encoding.UTF8.GetBytes(body);
                 ctx.Response.StatusCode = status;
+                if (status == 401) ctx.Response.AddHeader("WWW-Authenticate", "Basic realm=\"stand-in\"");
                 ctx.Response.ContentType = type + "; charset=utf-8";
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes);

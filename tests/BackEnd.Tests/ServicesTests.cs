@@ -122,5 +122,49 @@ namespace BackEnd.Tests
             Assert.Equal(3, data.Tables["Schemes"].Rows.Count);
             Assert.Equal("INF846K01164", data.Tables["Schemes"].Select("Scheme_Code = 'AXIS01'")[0]["ISIN"]);
         }
+    
+
+        [Fact]
+        public void BankAccountIsVerifiedWithCashfreeV2()
+        {
+            var api = new Connect_DotNet.CashFreeBankVerificationAPI();
+
+            api.BankVerificationV2("50100123456789", "HDFC0000123", "TEST", Guid.NewGuid().ToString("N"));
+
+            Assert.True(api.apiSuccess, api.apiResponse);
+            Assert.Equal("RAVI KUMAR TIWARI", api.name_at_bank);
+            Assert.Equal("FORT", api.branch);
+            Assert.Contains("\"accountExists\":\"NO\"", Connect_DotNet.CashFreeBankVerificationAPI.getBankVerificationDetails("50100123456789", "SBIN0001234"));
+        }
+
+        [Fact]
+        public void MobileNumberIsScrubbedForDndAndItsCircleFound()
+        {
+            var dnd = new ssMobileAPIs.DNDVerification().SingleScrubDNC("9876500002");
+            var circle = new ssMobileAPIs.MobileCircle().GetMobileCircle("09876500002");
+
+            Assert.Equal("OK", dnd["statusCode"]);
+            var cats = (System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)dnd["data"])["9876500002"])["categories"];
+            Assert.Equal(true, cats["education"]);
+            Assert.Equal(false, cats["call"]);
+            Assert.Equal("Maharashtra", circle["CircleName"]);
+            Assert.Equal("Yes", circle["DND"]);
+        }
+
+        [Fact]
+        public void WhatsAppMessageIsSentThroughTheGraphApiOfTheKeyData()
+        {
+            string id = Guid.NewGuid().ToString("N");
+            var msg = new Connect_DotNet.TorriRelAPI.WhatsappMessage { type = "text", to = "919876543210" };
+            msg.text.body = "Your statement " + id;
+
+            msg.SendMessage();
+
+            Assert.False(msg.sendingError, msg.errorMsg);
+            Assert.StartsWith("wamid.", msg.messageId);
+            string sent = File.ReadAllLines(Path.Combine(Kept, "whatsapp", "sent.txt")).Single(l => l.Contains(id));
+            Assert.StartsWith(msg.messageId + "|", sent);
+            Assert.Contains("|100200300400500|919876543210|text|", sent);
+        }
     }
 }

@@ -122,6 +122,8 @@ namespace Connect_DotNet.TorriRelAPI
         List<string[]> listButtons = new List<string[]>();
         // SendApi Calls
         // https://developers.facebook.com/docs/whatsapp/on-premises/reference/messages/#messages-calls-2       
+        /// <summary>The Graph API host: key data WHATSAPP_GRAPH_URL when set, else https://graph.facebook.com.</summary>
+        public static string GraphUrl { get { string cUrl = garvaNor.ssFunctions.GetKeyData("WHATSAPP_GRAPH_URL").Trim(); return cUrl == "" ? "https://graph.facebook.com" : cUrl; } }
         public WhatsappMessage()
         {
 
@@ -390,7 +392,7 @@ namespace Connect_DotNet.TorriRelAPI
                 // Call WhatsApp Cloud API to upload media
                 var httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("Authorization", cAuthorization);
-                var apiUrl = "https://graph.facebook.com/v20.0/" + cPhoneNumberID + "/media";
+                var apiUrl = WhatsappMessage.GraphUrl + "/v20.0/" + cPhoneNumberID + "/media";
                 var response = httpClient.PostAsync(apiUrl, content).Result;
                 var result = response.Content.ReadAsStringAsync().Result;
 
@@ -459,7 +461,7 @@ namespace Connect_DotNet.TorriRelAPI
 
                 var data = new System.Net.Http.StringContent(this.reqJsonString, Encoding.UTF8, "application/json");
 
-                this.url = "https://graph.facebook.com/v20.0/" + this.phoneNumberID + "/messages";
+                this.url = WhatsappMessage.GraphUrl + "/v20.0/" + this.phoneNumberID + "/messages";
                 var response = client.PostAsync(this.url, data).Result;
                 this.result = response;
 
