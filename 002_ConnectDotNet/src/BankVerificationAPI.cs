@@ -97,7 +97,7 @@ namespace Connect_DotNet
         public const string Key_ClientSecret = "CASHFBNKVERIF_SECRET";
         public const string Key_ClientId = "CASHFBNKVERIF_CLIENTID";
         /// <summary>Key data CASHFBNKVERIF_URL, when set, takes the place of the scheme and host of the URLs above.</summary>
-        static string ApiUrl(string url) { string cBase = ssFunctions.GetKeyData("CASHFBNKVERIF_URL").Trim(); return cBase == "" ? url : cBase + new Uri(url).AbsolutePath; }
+        public static string ApiUrl(string url) { string cBase = ssFunctions.GetKeyData("CASHFBNKVERIF_URL").Trim(); return cBase == "" ? url : cBase + new Uri(url).AbsolutePath; }
 
         /// <summary>
         /// Each field is read with getBankVerificationValue, which parses the text again for every

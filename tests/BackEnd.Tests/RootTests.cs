@@ -45,7 +45,7 @@ namespace BackEnd.Tests
         public void BankValidationReusesTheLoggedReply()
         {
             string account = "ACC" + Guid.NewGuid().ToString("N").Substring(0, 10), ifsc = "TEST0000001";
-            string url = CashFreeBankVerificationAPI.validationUAT_url + "?bankAccount=" + account + "&ifsc=" + ifsc;
+            string url = CashFreeBankVerificationAPI.ApiUrl(CashFreeBankVerificationAPI.validationUAT_url) + "?bankAccount=" + account + "&ifsc=" + ifsc;
             string logId = CommonFunctions.SaveApiCallsRequestLog(account + ifsc, BankVerificationAPI.CashFreeAPI, "OUT", "", url, "", "", "", "", "");
             CommonFunctions.SaveApiCallsResponseLog(account + ifsc, BankVerificationAPI.CashFreeAPI, "OUT", "{\"status\":\"SUCCESS\"}", logId);
 
