@@ -901,6 +901,28 @@ namespace garvaNor
                 return "";
             }
         }
+        public string GetSingleField(string cTableName, string cFieldname, ssDataFilter oFilter)
+        {
+            DataTable dt = GetDataTable(cTableName, oFilter, cFieldname);
+            return dt.Rows.Count > 0 ? Convert.ToString(dt.Rows[0][0]).Trim() : "";
+        }
+
+        public DataTable GetDataTable(string cTableName, ssDataFilter oFilter, string cColumns = "*")
+        {
+            SqlCommand cmd = new SqlCommand("SELECT " + cColumns + " FROM " + cTableName + (oFilter.WhereClause.Count > 0 ? " WHERE " + string.Join(" AND ", oFilter.WhereClause) : ""), oConnection);
+            cmd.Parameters.AddRange(oFilter.sqlParameters.ToArray());
+            DataTable dt = new DataTable();
+            new SqlDataAdapter(cmd).Fill(dt);
+            return dt;
+        }
+
+        public DataTable GetDataTable(List<string> columnNames, string cFrom, string cWhere, string cOrder)
+        {
+            DataTable dt = new DataTable();
+            new SqlDataAdapter("SELECT " + string.Join(",", columnNames) + " FROM " + cFrom + (cWhere == "" ? "" : " WHERE " + cWhere) + (cOrder == "" ? "" : " ORDER BY " + cOrder), oConnection).Fill(dt);
+            return dt;
+        }
+
         public string GetSingleField(string cSQL)
         {
 

@@ -305,6 +305,14 @@ namespace garvaNor
             return this;
         }
 
+        public ssDataFilter ssAdd(string cTable, string cField, string cValue)
+        {
+            addSqlParam(cField, cValue, cTable, cField, -1);
+            return AddWhere(cField + " = @" + cField);
+        }
+
+        public ssDataFilter ssAdd(string cField, string cValue) { return ssAdd(TableName, cField, cValue); }
+
         public void ClearWhere()
         {
             _whereClause.Clear();
@@ -579,6 +587,8 @@ namespace garvaNor
         public JoinType JoinType = JoinType.LeftJoin;
         public String JoinClause;
         public ComparisonOperator ComparisonOperator;
+        public String fromTable, whereClause;
+        public List<String> columnNames = new List<String>();
 
         public ssJoinClause() { }
 

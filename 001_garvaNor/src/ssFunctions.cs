@@ -77,6 +77,33 @@ namespace garvaNor
 			return df.getDataTable(parameters, true);
 		}
 
+		public static ssDataTable getDataTable(string tableName, ssDataFilter df)
+		{
+			df.TableName = tableName;
+			return df.getDataTable(true);
+		}
+
+		/// <summary>Text of the code in the dropdown master list of the type.</summary>
+		public static string getDescription(string cType, string cCode)
+		{
+			return ssApp.oApp.oDbEngine.getSingleFieldParameterized(ssApp.oApp.cAdminDbName + "..dropdownmaster", "text", "name=@name and value=@value", new Dictionary<string, object>() { { "@name", cType }, { "@value", cCode } });
+		}
+
+		/// <summary>Adds a log row (name/value pairs, stamped with LWDATE) to the table.</summary>
+		public static void addLWData(DbEngineMssql db, string cTable, params string[] aNameValues)
+		{
+			SqlCommand cmd = new SqlCommand("", db.oConnection);
+			string cNames = "LWDATE", cValues = "getdate()";
+			for (int i = 0; i + 1 < aNameValues.Length; i += 2)
+			{
+				cNames += "," + aNameValues[i]; cValues += ",@p" + i;
+				cmd.Parameters.AddWithValue("@p" + i, aNameValues[i + 1] ?? "");
+			}
+			cmd.CommandText = "INSERT INTO " + cTable + " (" + cNames + ") VALUES (" + cValues + ")";
+			if (db.oConnection.State == ConnectionState.Closed) db.oConnection.Open();
+			cmd.ExecuteNonQuery();
+		}
+
 		//Return SqlDataTable
 		public static DataTable getDataTable(string cSql)
 		{

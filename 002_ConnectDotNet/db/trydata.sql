@@ -144,3 +144,10 @@ INSERT INTO sh2526.msgtemplates (tempid, html) VALUES ('CL_MTF_AGREEMENT', '<p>M
 -- a product and suppliers for InventoryStockAddEdit.aspx?ProductCd=TRYPR01
 INSERT INTO sh2526.invproduct (productcd, descr) VALUES ('TRYPR01', 'Try Product') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.invsupplier (suppliercd, descr) VALUES ('OP', 'Opening'), ('SUP01', 'Try Supplier') ON CONFLICT DO NOTHING;
+-- a lead TRYBD01 with one status-log row (LeadManagement/LeadStatus.aspx?BD_NUM=TRYBD01)
+INSERT INTO admin.bd (descr, status) VALUES ('IN_CUSTOMER_ACCOUNT_OPENING_INITIATED', 'Initiated'), ('IN_CUSTOMER_ACCT_OPENING_WAIT_FOR_PAYMENT', 'Wait for payment') ON CONFLICT DO NOTHING;
+INSERT INTO admin.users (user_id, name) VALUES ('TRYU1', 'Try Staff') ON CONFLICT DO NOTHING;
+DELETE FROM admin.bd_status_lw WHERE bd_num = 'TRYBD01';
+INSERT INTO admin.bd_status_lw (lwdate, bd_num, status, remarks, user_id) VALUES (localtimestamp, 'TRYBD01', 'Initiated', 'called the lead', 'TRYU1');
+DELETE FROM admin.dropdownmaster WHERE name = 'KYC_FORM_TY';
+INSERT INTO admin.dropdownmaster (name, text, value) VALUES ('KYC_FORM_TY', 'Individual', 'I'), ('KYC_FORM_TY', 'Non-Individual', 'N');

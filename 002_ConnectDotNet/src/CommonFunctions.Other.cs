@@ -14,6 +14,11 @@ namespace Connect_DotNet
     {
         // key of the page tokens (Mobile pages → LiveTradesService); a token lives 60 s, so a key
         // of this process is enough
+        /// <summary>The lead (BD_NUM) the LeadStatus page is opened for.</summary>
+        public string getBDNum { get { return HttpContext.Current.Request.QueryString["BD_NUM"]; } }
+
+        public ssDataFilter getBDNumFilter { get { return new ssDataFilter().ssAdd("BD_NUM", getBDNum); } }
+
         private static readonly byte[] bCommonKey = ssFunctions.GenerateSessionKey();
 
         /// <summary>

@@ -44,6 +44,8 @@ namespace Connect_DotNet
             }
         }
 
+        public garvaNor.DbEngineMssql Db { get { return SessionVars.oDbEngine; } }
+
         public void DeleteSessionVars(string sessionId)
         {
             _SessionVars.Remove(sessionId);

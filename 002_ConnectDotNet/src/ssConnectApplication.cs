@@ -9,6 +9,7 @@ namespace Connect_DotNet
     public class ssConnectApplication : garvaNor.ssApplication
     {
         public const int AutocompleteCount = 10;
+        public string BrokerName { get; set; }
         #region Props
         private string _cSessionId = "";
         public string cSessionId

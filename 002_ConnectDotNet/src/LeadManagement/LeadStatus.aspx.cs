@@ -38,7 +38,7 @@ namespace Connect_DotNet.LeadManagement
             // populate combo data
             cboStatus.Items.Clear();
             cboStatus.Items.Add("");
-            foreach (string cName in garvaNor.ssFunctions.System.ssEnum.GetNames<AppEnum.eeBDStatus>())
+            foreach (string cName in garvaNor.ssFunctions.EnumArrayToStringArray(typeof(AppEnum.eeBDStatus)))
             {
                 DevExpress.Web.ListEditItem objItem = new DevExpress.Web.ListEditItem();
                 oDataFilter = new ssDataFilter();

@@ -26,6 +26,6 @@ namespace Connect_DotNet.LeadManagement
         protected global::System.Web.UI.WebControls.TextBox txtEntity;
         protected global::DevExpress.Web.ASPxGridView grdHistoryOfStatus;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl hModaltitle;
-        protected global::System.Web.UI.HtmlControls.HtmlIframe ifrmInsertStatus;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl ifrmInsertStatus; // HtmlIframe: not in Mono's System.Web
     }
 }

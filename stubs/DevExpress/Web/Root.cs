@@ -75,6 +75,8 @@ namespace DevExpress.Web
         public void Add(ListEditItem item) { items.Add(item.Item); }
         public ListEditItem Add(string text, object value) { ListEditItem item = new ListEditItem(text, value); items.Add(item.Item); return item; }
         public void Clear() { items.Clear(); }
+        public void Add(string text) { items.Add(text); }
+        public void Insert(int index, ListEditItem item) { items.Insert(index, item.Item); }
 
         public System.Collections.Generic.IEnumerator<ListEditItem> GetEnumerator()
         {
