@@ -1302,4 +1302,100 @@ CREATE TABLE IF NOT EXISTS sh2526.boothac (
     secresiflag varchar(100) NOT NULL DEFAULT ''
 );
 
+-- new clients (api.sp_NewClientRegistration, sp_NewCDSLClientRegistration, sp_NewNSDLClientRegistration):
+-- the client goes into the tables the other operations read; the fields a function does not list
+-- come in its jsonb "moreargs" (a PostgreSQL function takes at most 100 parameters)
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS birth_date date;
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS dpid varchar(8) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS name varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pan varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mobile varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bentype varchar(2) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bensubtype varchar(2) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS benaccat varchar(2) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS dob date;
+CREATE OR REPLACE FUNCTION sh2526.api_sp_newclientregistration(cucc text DEFAULT NULL, cclientname text DEFAULT NULL, dbirth_date text DEFAULT NULL,
+    cbranchid text DEFAULT NULL, cpan_no text DEFAULT NULL, cadd1 text DEFAULT NULL, cadd2 text DEFAULT NULL, cadd3 text DEFAULT NULL,
+    ccity text DEFAULT NULL, cpin text DEFAULT NULL, cstatecd text DEFAULT NULL, ccountry text DEFAULT NULL, cphone text DEFAULT NULL,
+    cfax text DEFAULT NULL, cresadd1 text DEFAULT NULL, cresadd2 text DEFAULT NULL, cresadd3 text DEFAULT NULL, crescity text DEFAULT NULL,
+    crespin text DEFAULT NULL, crestatecd text DEFAULT NULL, crescountry text DEFAULT NULL, cresphone text DEFAULT NULL, cresfax text DEFAULT NULL,
+    cemail text DEFAULT NULL, cmobile text DEFAULT NULL, cifsc text DEFAULT NULL, cactype text DEFAULT NULL, cacno text DEFAULT NULL,
+    cdpid text DEFAULT NULL, cbenacnum text DEFAULT NULL, moreargs jsonb DEFAULT NULL,
+    INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+DECLARE vucc text := upper(trim(coalesce(cucc, '')));
+BEGIN
+    lsuccess := false; cerrormsg := '';
+    IF vucc = '' THEN cerrormsg := cerrormsg || 'UCC is required!' || chr(13); END IF;
+    IF trim(coalesce(cclientname, '')) = '' THEN cerrormsg := cerrormsg || 'Client Name is required!' || chr(13); END IF;
+    IF trim(coalesce(cpan_no, '')) = '' THEN cerrormsg := cerrormsg || 'PAN is required!' || chr(13); END IF;
+    IF EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.subcd)) = vucc OR upper(trim(d.nse_alias)) = vucc) THEN
+        cerrormsg := cerrormsg || 'UCC ' || vucc || ' already exists!' || chr(13);
+    END IF;
+    IF cerrormsg <> '' THEN RETURN; END IF;
+    INSERT INTO sh2526.dlmast (subcd, nse_alias, ucc, descr, pan_no, birth_date, branchid, regdate, mobile, email1, add1, add2, add3, city, pin,
+        statecd, country, phones, fax, res_add1, res_add2, res_add3, res_city, res_pin, res_phones, res_fax)
+    VALUES (vucc, vucc, vucc, trim(cclientname), upper(trim(cpan_no)), nullif(trim(coalesce(dbirth_date, '')), '')::date, coalesce(cbranchid, ''),
+        current_date, coalesce(cmobile, ''), coalesce(cemail, ''), coalesce(cadd1, ''), coalesce(cadd2, ''), coalesce(cadd3, ''), coalesce(ccity, ''),
+        coalesce(cpin, ''), coalesce(cstatecd, ''), coalesce(ccountry, ''), coalesce(cphone, ''), coalesce(cfax, ''), coalesce(cresadd1, ''),
+        coalesce(cresadd2, ''), coalesce(cresadd3, ''), coalesce(crescity, ''), coalesce(crespin, ''), coalesce(cresphone, ''), coalesce(cresfax, ''));
+    INSERT INTO sh2526.dlagree (subcd, resstatecd, res_count) VALUES (vucc, coalesce(crestatecd, ''), coalesce(crescountry, ''))
+    ON CONFLICT (subcd) DO UPDATE SET resstatecd = EXCLUDED.resstatecd, res_count = EXCLUDED.res_count;
+    INSERT INTO sh2526.mailmast (id, mobileno, email) VALUES ('C' || vucc, coalesce(cmobile, ''), coalesce(cemail, ''))
+    ON CONFLICT (id) DO UPDATE SET mobileno = EXCLUDED.mobileno, email = EXCLUDED.email;
+    IF trim(coalesce(cacno, '')) <> '' THEN
+        INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type, clientname, actype)
+        VALUES (vucc, trim(cacno), coalesce((SELECT b.bankcd FROM sh2526.bankmast b WHERE upper(b.rtgs) = upper(trim(cifsc)) LIMIT 1), ''),
+            'Primary', trim(cclientname), coalesce(cactype, ''));
+    END IF;
+    IF trim(coalesce(cbenacnum, '')) <> '' THEN
+        INSERT INTO sh2526.cdmast (subcd, clientid, dpid, type) VALUES (vucc, trim(cbenacnum), coalesce(cdpid, ''), 'Primary');
+    END IF;
+    lsuccess := true;
+END $$;
+CREATE OR REPLACE FUNCTION sh2526.api_sp_newcdslclientregistration(companyid text DEFAULT NULL, branchid text DEFAULT NULL,
+    fhfirstname text DEFAULT NULL, fhmiddlename text DEFAULT NULL, fhlastname text DEFAULT NULL, fhdob text DEFAULT NULL, fhpan text DEFAULT NULL,
+    fhphone1 text DEFAULT NULL, fhemail text DEFAULT NULL, mobile text DEFAULT NULL, email2 text DEFAULT NULL, moreargs jsonb DEFAULT NULL,
+    INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+DECLARE vdpid text; vbocode text;
+BEGIN
+    lsuccess := false; cerrormsg := '';
+    SELECT c.dpid INTO vdpid FROM admin.colist c WHERE c.co = companyid AND upper(trim(c.system)) = 'CDSL';
+    IF NOT FOUND THEN cerrormsg := cerrormsg || 'Company ' || coalesce(companyid, '') || ' is not a CDSL company!' || chr(13); END IF;
+    IF trim(coalesce(fhfirstname, '')) = '' THEN cerrormsg := cerrormsg || 'First Holder Name is required!' || chr(13); END IF;
+    IF trim(coalesce(fhpan, '')) = '' THEN cerrormsg := cerrormsg || 'First Holder PAN is required!' || chr(13);
+    ELSIF EXISTS (SELECT 1 FROM sh2526.bomast b WHERE b.co = companyid AND upper(b.pan) = upper(trim(fhpan))) THEN
+        cerrormsg := cerrormsg || 'PAN ' || upper(trim(fhpan)) || ' already holds a BO account!' || chr(13);
+    END IF;
+    IF cerrormsg <> '' THEN RETURN; END IF;
+    SELECT lpad((coalesce(max(b.bocode::bigint), 0) + 1)::text, greatest(8, length((coalesce(max(b.bocode::bigint), 0) + 1)::text)), '0') INTO vbocode FROM sh2526.bomast b WHERE b.bocode ~ '^[0-9]{1,16}$';
+    INSERT INTO sh2526.bomast (bocode, co, benacnum, pan, dob, ph1, ph2, email, semail, branchid, boname, bomidname, cusrchnm)
+    VALUES (vbocode, companyid, coalesce(vdpid, '') || vbocode, upper(trim(fhpan)), nullif(trim(coalesce(fhdob, '')), '')::date,
+        coalesce(mobile, ''), coalesce(fhphone1, ''), coalesce(fhemail, ''), coalesce(email2, ''), coalesce(branchid, ''), trim(fhfirstname),
+        trim(coalesce(fhmiddlename, '')), upper(trim(concat_ws(' ', fhfirstname, fhmiddlename, fhlastname))));
+    lsuccess := true;
+END $$;
+CREATE OR REPLACE FUNCTION sh2526.api_sp_newnsdlclientregistration(companyid text DEFAULT NULL, branchid text DEFAULT NULL, fhname text DEFAULT NULL,
+    fhpan text DEFAULT NULL, fhmobile text DEFAULT NULL, fhemail text DEFAULT NULL, bentype text DEFAULT NULL, bensubtype text DEFAULT NULL,
+    bencategory text DEFAULT NULL, moreargs jsonb DEFAULT NULL, INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+DECLARE vbenacnum text;
+BEGIN
+    lsuccess := false; cerrormsg := '';
+    IF NOT EXISTS (SELECT 1 FROM admin.colist c WHERE c.co = companyid AND upper(trim(c.system)) = 'NSDL') THEN
+        cerrormsg := cerrormsg || 'Company ' || coalesce(companyid, '') || ' is not an NSDL company!' || chr(13);
+    END IF;
+    IF trim(coalesce(fhname, '')) = '' THEN cerrormsg := cerrormsg || 'First Holder Name is required!' || chr(13); END IF;
+    IF trim(coalesce(fhpan, '')) = '' THEN cerrormsg := cerrormsg || 'First Holder PAN is required!' || chr(13);
+    ELSIF EXISTS (SELECT 1 FROM sh2526.cllist l WHERE l.co = companyid AND upper(l.pan) = upper(trim(fhpan))) THEN
+        cerrormsg := cerrormsg || 'PAN ' || upper(trim(fhpan)) || ' already holds a beneficiary account!' || chr(13);
+    END IF;
+    IF cerrormsg <> '' THEN RETURN; END IF;
+    SELECT lpad((coalesce(max(l.benacnum::bigint), 0) + 1)::text, greatest(8, length((coalesce(max(l.benacnum::bigint), 0) + 1)::text)), '0') INTO vbenacnum FROM sh2526.cllist l
+    WHERE l.benacnum ~ '^[0-9]{1,16}$';
+    INSERT INTO sh2526.cllist (benacnum, co, branchid, name, pan, mobile, email, bentype, bensubtype, benaccat)
+    VALUES (vbenacnum, companyid, coalesce(branchid, ''), trim(fhname), upper(trim(fhpan)), coalesce(fhmobile, ''), coalesce(fhemail, ''),
+        coalesce(bentype, ''), coalesce(bensubtype, ''), coalesce(bencategory, ''));
+    lsuccess := true;
+END $$;
+
 SELECT admin.ss_refresh_datadict();

@@ -90,6 +90,7 @@ namespace Connect_DotNet
                     case "updateClientNomineeCM": return updateClientNomineeCM(jContent);
                     case "getClientNomineeCM": return getClientNomineeCM(jContent);
                     case "getClientNomineeCDSL": return getClientNomineeCDSL(jContent);
+                    case "updateClientNomineeCDSL": return updateClientNomineeCDSL(jContent);
                     case "updateEmailCDSL": return updateEmailCDSL(jContent);
                     case "updateMobileCDSL": return updateMobileCDSL(jContent);
                     case "getClientDetailsCDSL": return getClientDetailsCDSL(jContent);

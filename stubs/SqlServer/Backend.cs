@@ -949,12 +949,16 @@ namespace SqlServerStandIn
             var parts = new List<string>();
             var inArgs = pi.ArgNames.Select((n, i) => (n, m: pi.ArgModes[i])).Where(x => x.m == 'i' || x.m == 'b' || x.m == 'v').ToList();
             int positional = 0;
+            var more = new Dictionary<string, string>();
             foreach (var a in args)
             {
                 string pgName = a.Name?.ToLowerInvariant();
                 if (pgName != null)
                 {
                     int idx = pi.ArgNames.FindIndex(n => n == pgName);
+                    // a T-SQL procedure takes up to 2100 parameters, a PostgreSQL function 100: the named arguments a
+                    // function does not list go to its jsonb parameter "moreargs" as one object, when it has one
+                    if (idx < 0 && pi.ArgNames.Contains("moreargs")) { more[pgName] = a.Value is DBNull || a.Value == null ? null : TdsWriter.ToText(a.Value); continue; }
                     if (idx < 0) throw new TsqlException(8145, $"{a.Name} is not a parameter for procedure {pi.Name}.");
                     if (pi.ArgModes[idx] == 'o') continue;
                 }
@@ -966,6 +970,11 @@ namespace SqlServerStandIn
                 }
                 ps.Add(ToNpgsql(new Variable { Value = a.Value }));
                 parts.Add(Rewriter.PgIdent(pgName) + " => $" + ps.Count);
+            }
+            if (more.Count > 0)
+            {
+                ps.Add(new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Jsonb, Value = System.Text.Json.JsonSerializer.Serialize(more) });
+                parts.Add("moreargs => $" + ps.Count);
             }
             string sql = $"SELECT * FROM {Rewriter.PgIdent(pi.Schema)}.{Rewriter.PgIdent(pi.Name)}({string.Join(", ", parts)})";
             Log.Sql(sql);

@@ -78,6 +78,23 @@ namespace BackEnd.Tests
             Assert.Single(rows);
             Assert.Equal("2", (string)rows[0]["CODE"]);
         }
+
+        [Fact]
+        public void NewClientRegistrationAddsTheClientOnceOnly()
+        {
+            foreach (var t in new[] { "DLMAST:SUBCD", "DLAGREE:SUBCD", "MAILMAST:ID" })
+                CommonFunctions.executeParameterized("delete from " + ssFunctions.GetDbTableName(t.Split(':')[0]) + " where " + t.Split(':')[1] + " in (@ucc, @cucc)",
+                    new Dictionary<string, object> { { "@ucc", "ZTREG1" }, { "@cucc", "CZTREG1" } });
+            string body = "{\"key\":\"" + Key + "\",\"cUcc\":\"ZTREG1\",\"cClientName\":\"Test Client\",\"cPan_No\":\"ZZZZZ1234Z\",\"cMobile\":\"9000000001\"}";
+
+            var first = JObject.Parse(Text(Post("NewClientRegistration", body)));
+            Assert.Equal(1, (int)first["success"]);
+            Assert.Equal(1, (int)JObject.Parse(Text(Post("ClientUCCCheck", "{\"key\":\"" + Key + "\",\"ucc\":\"ZTREG1\"}")))["code"]);
+
+            var again = JObject.Parse(Text(Post("NewClientRegistration", body)));
+            Assert.Equal(0, (int)again["success"]);
+            Assert.Contains("already exists", (string)again["message"]);
+        }
     }
 
     /// <summary>HDFCBankAPIController as POST api/HDFCBankAPI/{prog} reaches it.</summary>
