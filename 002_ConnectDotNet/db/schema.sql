@@ -1311,7 +1311,7 @@ ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL
     ADD COLUMN IF NOT EXISTS pan varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mobile varchar(20) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bentype varchar(2) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS bensubtype varchar(2) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS benaccat varchar(2) NOT NULL DEFAULT '';
-ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS dob date;
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS dob varchar(10) NOT NULL DEFAULT '';
 CREATE OR REPLACE FUNCTION sh2526.api_sp_newclientregistration(cucc text DEFAULT NULL, cclientname text DEFAULT NULL, dbirth_date text DEFAULT NULL,
     cbranchid text DEFAULT NULL, cpan_no text DEFAULT NULL, cadd1 text DEFAULT NULL, cadd2 text DEFAULT NULL, cadd3 text DEFAULT NULL,
     ccity text DEFAULT NULL, cpin text DEFAULT NULL, cstatecd text DEFAULT NULL, ccountry text DEFAULT NULL, cphone text DEFAULT NULL,
@@ -1369,7 +1369,7 @@ BEGIN
     IF cerrormsg <> '' THEN RETURN; END IF;
     SELECT lpad((coalesce(max(b.bocode::bigint), 0) + 1)::text, greatest(8, length((coalesce(max(b.bocode::bigint), 0) + 1)::text)), '0') INTO vbocode FROM sh2526.bomast b WHERE b.bocode ~ '^[0-9]{1,16}$';
     INSERT INTO sh2526.bomast (bocode, co, benacnum, pan, dob, ph1, ph2, email, semail, branchid, boname, bomidname, cusrchnm)
-    VALUES (vbocode, companyid, coalesce(vdpid, '') || vbocode, upper(trim(fhpan)), nullif(trim(coalesce(fhdob, '')), '')::date,
+    VALUES (vbocode, companyid, coalesce(vdpid, '') || vbocode, upper(trim(fhpan)), trim(coalesce(fhdob, '')),
         coalesce(mobile, ''), coalesce(fhphone1, ''), coalesce(fhemail, ''), coalesce(email2, ''), coalesce(branchid, ''), trim(fhfirstname),
         trim(coalesce(fhmiddlename, '')), upper(trim(concat_ws(' ', fhfirstname, fhmiddlename, fhlastname))));
     lsuccess := true;
@@ -1397,5 +1397,96 @@ BEGIN
         coalesce(bentype, ''), coalesce(bensubtype, ''), coalesce(bencategory, ''));
     lsuccess := true;
 END $$;
+-- the BO columns getClientDetailsCDSL reads
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS addr1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS addr2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS addr3 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS adduser varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS allow varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS anualrpt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS basketcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bentaxded varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bocat varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bosettpl varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bostatcyc varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bosubstat varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bosuffix varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS botitle varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bsda varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS casmode varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cdslstatecd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS chid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS city varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cityseqno varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS clmemid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cntry varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS confwaive varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS declarec varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS depoflag varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS dpintno varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ecs varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS education varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS emailrta varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS emflag varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS exid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fax varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fhmother varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fhuid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fhuidflag varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fmlyaccflg varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fromdt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS geocd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS gpabpa varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS groupcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS gstin varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS gstregdt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS incomecd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS instra_id varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS itcir varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS langcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS mentdis varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS nationcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS occupation varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS operate varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS padd1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS padd2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS padd3 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS panflag varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pcdslstatecd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pcity varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pcntry varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pldgind varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS poaid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS poapurpcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS poaregno varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS poatype varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pph1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pph2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ppin varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS productno varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pstate varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS relation varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS remarks varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS rgess varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS rmcode varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sebi varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS setupdt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sex varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS shmother varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS staff_rel varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS staffcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS state varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS statecd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS thmother varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS todt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS tradid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS zipcode varchar(100) NOT NULL DEFAULT '';
+-- api.GetClientSegmentStatus(@cUCC): the client's registration status in force today, per company / segment
+CREATE OR REPLACE FUNCTION sh2526.api_getclientsegmentstatus(cucc text)
+RETURNS TABLE (ucc varchar, co varchar, segment varchar, status varchar) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, c.co, c.system,
+           coalesce((SELECT s.status FROM sh2526.itvfgetclientregstatus(d.subcd, c.co, localtimestamp) s), '')::varchar
+    FROM sh2526.dlmast d CROSS JOIN admin.colist c WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) AND c.system <> '' ORDER BY c.co
+$$;
 
 SELECT admin.ss_refresh_datadict();
