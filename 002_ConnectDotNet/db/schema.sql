@@ -1488,5 +1488,14 @@ RETURNS TABLE (ucc varchar, co varchar, segment varchar, status varchar) LANGUAG
            coalesce((SELECT s.status FROM sh2526.itvfgetclientregstatus(d.subcd, c.co, localtimestamp) s), '')::varchar
     FROM sh2526.dlmast d CROSS JOIN admin.colist c WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) AND c.system <> '' ORDER BY c.co
 $$;
+-- sub-brokers / authorised persons (ap_getClientsList, ap_getStatus, ap_registerClients): dates as text, '' when not yet
+CREATE TABLE IF NOT EXISTS sh2526.sbmast (sbcode varchar(10) PRIMARY KEY);
+ALTER TABLE sh2526.sbmast ADD COLUMN IF NOT EXISTS shortcode varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS dt_active varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS dt_close varchar(10) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS sbcode varchar(10) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.mailmast ADD COLUMN IF NOT EXISTS cc1 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cc2 varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.dlgroup (id serial PRIMARY KEY);
+ALTER TABLE sh2526.dlgroup ADD COLUMN IF NOT EXISTS effectdate timestamp, ADD COLUMN IF NOT EXISTS type varchar(5) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS code varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '';
 
 SELECT admin.ss_refresh_datadict();

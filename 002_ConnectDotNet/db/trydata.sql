@@ -144,3 +144,5 @@ INSERT INTO sh2526.msgtemplates (tempid, html) VALUES ('CL_MTF_AGREEMENT', '<p>M
 -- a product and suppliers for InventoryStockAddEdit.aspx?ProductCd=TRYPR01
 INSERT INTO sh2526.invproduct (productcd, descr) VALUES ('TRYPR01', 'Try Product') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.invsupplier (suppliercd, descr) VALUES ('OP', 'Opening'), ('SUP01', 'Try Supplier') ON CONFLICT DO NOTHING;
+-- an authorised person, active (TorriRel ap_* operations)
+INSERT INTO sh2526.sbmast (sbcode, shortcode, descr, dt_active) VALUES ('AP01', 'APONE', 'Try AP', '20250401') ON CONFLICT (sbcode) DO NOTHING;
