@@ -1497,5 +1497,8 @@ ALTER TABLE sh2526.mailmast ADD COLUMN IF NOT EXISTS cc1 varchar(100) NOT NULL D
 CREATE TABLE IF NOT EXISTS sh2526.dlgroup (id serial PRIMARY KEY);
 ALTER TABLE sh2526.dlgroup ADD COLUMN IF NOT EXISTS effectdate timestamp, ADD COLUMN IF NOT EXISTS type varchar(5) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS code varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '';
+-- getDocument (CONTRACT): the application a mail comes from and the signed copy of an attachment
+ALTER TABLE mail.ssmail2 ADD COLUMN IF NOT EXISTS appname varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE mail.ssmail2_attachment ADD COLUMN IF NOT EXISTS signed text NOT NULL DEFAULT '';
 
 SELECT admin.ss_refresh_datadict();
