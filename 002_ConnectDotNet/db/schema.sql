@@ -1374,4 +1374,203 @@ CREATE TABLE IF NOT EXISTS sh2526.boothac (
     secresiflag varchar(100) NOT NULL DEFAULT ''
 );
 
+-- new clients (api.sp_NewClientRegistration, sp_NewCDSLClientRegistration, sp_NewNSDLClientRegistration):
+-- the client goes into the tables the other operations read; the fields a function does not list
+-- come in its jsonb "moreargs" (a PostgreSQL function takes at most 100 parameters)
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS birth_date date;
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS dpid varchar(8) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS name varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pan varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mobile varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bentype varchar(2) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bensubtype varchar(2) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS benaccat varchar(2) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS dob varchar(10) NOT NULL DEFAULT '';
+CREATE OR REPLACE FUNCTION sh2526.api_sp_newclientregistration(cucc text DEFAULT NULL, cclientname text DEFAULT NULL, dbirth_date text DEFAULT NULL,
+    cbranchid text DEFAULT NULL, cpan_no text DEFAULT NULL, cadd1 text DEFAULT NULL, cadd2 text DEFAULT NULL, cadd3 text DEFAULT NULL,
+    ccity text DEFAULT NULL, cpin text DEFAULT NULL, cstatecd text DEFAULT NULL, ccountry text DEFAULT NULL, cphone text DEFAULT NULL,
+    cfax text DEFAULT NULL, cresadd1 text DEFAULT NULL, cresadd2 text DEFAULT NULL, cresadd3 text DEFAULT NULL, crescity text DEFAULT NULL,
+    crespin text DEFAULT NULL, crestatecd text DEFAULT NULL, crescountry text DEFAULT NULL, cresphone text DEFAULT NULL, cresfax text DEFAULT NULL,
+    cemail text DEFAULT NULL, cmobile text DEFAULT NULL, cifsc text DEFAULT NULL, cactype text DEFAULT NULL, cacno text DEFAULT NULL,
+    cdpid text DEFAULT NULL, cbenacnum text DEFAULT NULL, moreargs jsonb DEFAULT NULL,
+    INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+DECLARE vucc text := upper(trim(coalesce(cucc, '')));
+BEGIN
+    lsuccess := false; cerrormsg := '';
+    IF vucc = '' THEN cerrormsg := cerrormsg || 'UCC is required!' || chr(13); END IF;
+    IF trim(coalesce(cclientname, '')) = '' THEN cerrormsg := cerrormsg || 'Client Name is required!' || chr(13); END IF;
+    IF trim(coalesce(cpan_no, '')) = '' THEN cerrormsg := cerrormsg || 'PAN is required!' || chr(13); END IF;
+    IF EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.subcd)) = vucc OR upper(trim(d.nse_alias)) = vucc) THEN
+        cerrormsg := cerrormsg || 'UCC ' || vucc || ' already exists!' || chr(13);
+    END IF;
+    IF cerrormsg <> '' THEN RETURN; END IF;
+    INSERT INTO sh2526.dlmast (subcd, nse_alias, ucc, descr, pan_no, birth_date, branchid, regdate, mobile, email1, add1, add2, add3, city, pin,
+        statecd, country, phones, fax, res_add1, res_add2, res_add3, res_city, res_pin, res_phones, res_fax)
+    VALUES (vucc, vucc, vucc, trim(cclientname), upper(trim(cpan_no)), nullif(trim(coalesce(dbirth_date, '')), '')::date, coalesce(cbranchid, ''),
+        current_date, coalesce(cmobile, ''), coalesce(cemail, ''), coalesce(cadd1, ''), coalesce(cadd2, ''), coalesce(cadd3, ''), coalesce(ccity, ''),
+        coalesce(cpin, ''), coalesce(cstatecd, ''), coalesce(ccountry, ''), coalesce(cphone, ''), coalesce(cfax, ''), coalesce(cresadd1, ''),
+        coalesce(cresadd2, ''), coalesce(cresadd3, ''), coalesce(crescity, ''), coalesce(crespin, ''), coalesce(cresphone, ''), coalesce(cresfax, ''));
+    INSERT INTO sh2526.dlagree (subcd, resstatecd, res_count) VALUES (vucc, coalesce(crestatecd, ''), coalesce(crescountry, ''))
+    ON CONFLICT (subcd) DO UPDATE SET resstatecd = EXCLUDED.resstatecd, res_count = EXCLUDED.res_count;
+    INSERT INTO sh2526.mailmast (id, mobileno, email) VALUES ('C' || vucc, coalesce(cmobile, ''), coalesce(cemail, ''))
+    ON CONFLICT (id) DO UPDATE SET mobileno = EXCLUDED.mobileno, email = EXCLUDED.email;
+    IF trim(coalesce(cacno, '')) <> '' THEN
+        INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type, clientname, actype)
+        VALUES (vucc, trim(cacno), coalesce((SELECT b.bankcd FROM sh2526.bankmast b WHERE upper(b.rtgs) = upper(trim(cifsc)) LIMIT 1), ''),
+            'Primary', trim(cclientname), coalesce(cactype, ''));
+    END IF;
+    IF trim(coalesce(cbenacnum, '')) <> '' THEN
+        INSERT INTO sh2526.cdmast (subcd, clientid, dpid, type) VALUES (vucc, trim(cbenacnum), coalesce(cdpid, ''), 'Primary');
+    END IF;
+    lsuccess := true;
+END $$;
+CREATE OR REPLACE FUNCTION sh2526.api_sp_newcdslclientregistration(companyid text DEFAULT NULL, branchid text DEFAULT NULL,
+    fhfirstname text DEFAULT NULL, fhmiddlename text DEFAULT NULL, fhlastname text DEFAULT NULL, fhdob text DEFAULT NULL, fhpan text DEFAULT NULL,
+    fhphone1 text DEFAULT NULL, fhemail text DEFAULT NULL, mobile text DEFAULT NULL, email2 text DEFAULT NULL, moreargs jsonb DEFAULT NULL,
+    INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+DECLARE vdpid text; vbocode text;
+BEGIN
+    lsuccess := false; cerrormsg := '';
+    SELECT c.dpid INTO vdpid FROM admin.colist c WHERE c.co = companyid AND upper(trim(c.system)) = 'CDSL';
+    IF NOT FOUND THEN cerrormsg := cerrormsg || 'Company ' || coalesce(companyid, '') || ' is not a CDSL company!' || chr(13); END IF;
+    IF trim(coalesce(fhfirstname, '')) = '' THEN cerrormsg := cerrormsg || 'First Holder Name is required!' || chr(13); END IF;
+    IF trim(coalesce(fhpan, '')) = '' THEN cerrormsg := cerrormsg || 'First Holder PAN is required!' || chr(13);
+    ELSIF EXISTS (SELECT 1 FROM sh2526.bomast b WHERE b.co = companyid AND upper(b.pan) = upper(trim(fhpan))) THEN
+        cerrormsg := cerrormsg || 'PAN ' || upper(trim(fhpan)) || ' already holds a BO account!' || chr(13);
+    END IF;
+    IF cerrormsg <> '' THEN RETURN; END IF;
+    SELECT lpad((coalesce(max(b.bocode::bigint), 0) + 1)::text, greatest(8, length((coalesce(max(b.bocode::bigint), 0) + 1)::text)), '0') INTO vbocode FROM sh2526.bomast b WHERE b.bocode ~ '^[0-9]{1,16}$';
+    INSERT INTO sh2526.bomast (bocode, co, benacnum, pan, dob, ph1, ph2, email, semail, branchid, boname, bomidname, cusrchnm)
+    VALUES (vbocode, companyid, coalesce(vdpid, '') || vbocode, upper(trim(fhpan)), trim(coalesce(fhdob, '')),
+        coalesce(mobile, ''), coalesce(fhphone1, ''), coalesce(fhemail, ''), coalesce(email2, ''), coalesce(branchid, ''), trim(fhfirstname),
+        trim(coalesce(fhmiddlename, '')), upper(trim(concat_ws(' ', fhfirstname, fhmiddlename, fhlastname))));
+    lsuccess := true;
+END $$;
+CREATE OR REPLACE FUNCTION sh2526.api_sp_newnsdlclientregistration(companyid text DEFAULT NULL, branchid text DEFAULT NULL, fhname text DEFAULT NULL,
+    fhpan text DEFAULT NULL, fhmobile text DEFAULT NULL, fhemail text DEFAULT NULL, bentype text DEFAULT NULL, bensubtype text DEFAULT NULL,
+    bencategory text DEFAULT NULL, moreargs jsonb DEFAULT NULL, INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+DECLARE vbenacnum text;
+BEGIN
+    lsuccess := false; cerrormsg := '';
+    IF NOT EXISTS (SELECT 1 FROM admin.colist c WHERE c.co = companyid AND upper(trim(c.system)) = 'NSDL') THEN
+        cerrormsg := cerrormsg || 'Company ' || coalesce(companyid, '') || ' is not an NSDL company!' || chr(13);
+    END IF;
+    IF trim(coalesce(fhname, '')) = '' THEN cerrormsg := cerrormsg || 'First Holder Name is required!' || chr(13); END IF;
+    IF trim(coalesce(fhpan, '')) = '' THEN cerrormsg := cerrormsg || 'First Holder PAN is required!' || chr(13);
+    ELSIF EXISTS (SELECT 1 FROM sh2526.cllist l WHERE l.co = companyid AND upper(l.pan) = upper(trim(fhpan))) THEN
+        cerrormsg := cerrormsg || 'PAN ' || upper(trim(fhpan)) || ' already holds a beneficiary account!' || chr(13);
+    END IF;
+    IF cerrormsg <> '' THEN RETURN; END IF;
+    SELECT lpad((coalesce(max(l.benacnum::bigint), 0) + 1)::text, greatest(8, length((coalesce(max(l.benacnum::bigint), 0) + 1)::text)), '0') INTO vbenacnum FROM sh2526.cllist l
+    WHERE l.benacnum ~ '^[0-9]{1,16}$';
+    INSERT INTO sh2526.cllist (benacnum, co, branchid, name, pan, mobile, email, bentype, bensubtype, benaccat)
+    VALUES (vbenacnum, companyid, coalesce(branchid, ''), trim(fhname), upper(trim(fhpan)), coalesce(fhmobile, ''), coalesce(fhemail, ''),
+        coalesce(bentype, ''), coalesce(bensubtype, ''), coalesce(bencategory, ''));
+    lsuccess := true;
+END $$;
+-- the BO columns getClientDetailsCDSL reads
+ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS addr1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS addr2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS addr3 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS adduser varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS allow varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS anualrpt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS basketcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bentaxded varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bocat varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bosettpl varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bostatcyc varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bosubstat varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bosuffix varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS botitle varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bsda varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS casmode varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cdslstatecd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS chid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS city varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cityseqno varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS clmemid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cntry varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS confwaive varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS declarec varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS depoflag varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS dpintno varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ecs varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS education varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS emailrta varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS emflag varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS exid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fax varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fhmother varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fhuid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fhuidflag varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fmlyaccflg varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fromdt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS geocd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS gpabpa varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS groupcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS gstin varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS gstregdt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS incomecd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS instra_id varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS itcir varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS langcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS mentdis varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS nationcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS occupation varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS operate varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS padd1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS padd2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS padd3 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS panflag varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pcdslstatecd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pcity varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pcntry varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pldgind varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS poaid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS poapurpcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS poaregno varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS poatype varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pph1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pph2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ppin varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS productno varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pstate varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS relation varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS remarks varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS rgess varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS rmcode varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sebi varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS setupdt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sex varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS shmother varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS staff_rel varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS staffcd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS state varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS statecd varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS thmother varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS todt varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS tradid varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS zipcode varchar(100) NOT NULL DEFAULT '';
+-- api.GetClientSegmentStatus(@cUCC): the client's registration status in force today, per company / segment
+CREATE OR REPLACE FUNCTION sh2526.api_getclientsegmentstatus(cucc text)
+RETURNS TABLE (ucc varchar, co varchar, segment varchar, status varchar) LANGUAGE sql STABLE AS $$
+    SELECT trim(d.nse_alias)::varchar, c.co, c.system,
+           coalesce((SELECT s.status FROM sh2526.itvfgetclientregstatus(d.subcd, c.co, localtimestamp) s), '')::varchar
+    FROM sh2526.dlmast d CROSS JOIN admin.colist c WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) AND c.system <> '' ORDER BY c.co
+$$;
+-- sub-brokers / authorised persons (ap_getClientsList, ap_getStatus, ap_registerClients): dates as text, '' when not yet
+CREATE TABLE IF NOT EXISTS sh2526.sbmast (sbcode varchar(10) PRIMARY KEY);
+ALTER TABLE sh2526.sbmast ADD COLUMN IF NOT EXISTS shortcode varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS dt_active varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS dt_close varchar(10) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS sbcode varchar(10) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.mailmast ADD COLUMN IF NOT EXISTS cc1 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cc2 varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.dlgroup (id serial PRIMARY KEY);
+ALTER TABLE sh2526.dlgroup ADD COLUMN IF NOT EXISTS effectdate timestamp, ADD COLUMN IF NOT EXISTS type varchar(5) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS code varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '';
+-- getDocument (CONTRACT): the application a mail comes from and the signed copy of an attachment
+ALTER TABLE mail.ssmail2 ADD COLUMN IF NOT EXISTS appname varchar(20) NOT NULL DEFAULT '';
+ALTER TABLE mail.ssmail2_attachment ADD COLUMN IF NOT EXISTS signed text NOT NULL DEFAULT '';
+
 SELECT admin.ss_refresh_datadict();

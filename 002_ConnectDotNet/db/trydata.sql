@@ -180,3 +180,5 @@ DELETE FROM admin.bd_status_lw WHERE bd_num = 'TRYBD01';
 INSERT INTO admin.bd_status_lw (lwdate, bd_num, status, remarks, user_id) VALUES (localtimestamp, 'TRYBD01', 'Initiated', 'called the lead', 'TRYU1');
 DELETE FROM admin.dropdownmaster WHERE name = 'KYC_FORM_TY';
 INSERT INTO admin.dropdownmaster (name, text, value) VALUES ('KYC_FORM_TY', 'Individual', 'I'), ('KYC_FORM_TY', 'Non-Individual', 'N');
+-- an authorised person, active (TorriRel ap_* operations)
+INSERT INTO sh2526.sbmast (sbcode, shortcode, descr, dt_active) VALUES ('AP01', 'APONE', 'Try AP', '20250401') ON CONFLICT (sbcode) DO NOTHING;
