@@ -14,7 +14,7 @@ case "${1:-test}" in
     dotnet build BackEnd.sln
     # the database tests run against the SQL Server stand-in (left running afterwards)
     bash stubs/SqlServer/start-db.sh start
-    # the stand-ins of the outside services (mail, SMS, NSDL PAN, AMFI, NSE), left running too
+    # the stand-ins of the outside services (stubs/Services), left running too
     bash stubs/Services/services.sh start
     dotnet test tests/BackEnd.Tests/BackEnd.Tests.csproj --no-build
     ;;
