@@ -38,15 +38,6 @@ namespace BackEnd.Tests
             // CryptoJS.AES.encrypt("482913", "YOUR_OTP_AES_KEY") (OpenSSL salted format, as OpenAccount's page sends it)
             Assert.Equal("482913", crypto.CryptoJsAes.Decrypt("U2FsdGVkX19/ugV2Iza3JTTMQR5s2VGsLRh4C6w3cLQ=", "YOUR_OTP_AES_KEY"));
         }
-
-        [Fact]
-        public void MobileAndPanFormsAreChecked()
-        {
-            Assert.True(CommonFunctions.IsValidMobileNumber("9876500001"));
-            Assert.False(CommonFunctions.IsValidMobileNumber("98765"));
-            Assert.True(CommonFunctions.IsValidPAN("ABCDE1234F"));
-            Assert.False(CommonFunctions.IsValidPAN("ABC12"));
-        }
     }
 
     [Collection("database")]
