@@ -283,6 +283,8 @@ namespace SqlServerStandIn
             Apply(t);
             DefaultArgs(t);
             Globals(t);
+            TsqlForms(t);
+            XmlPathAgg(t);
             return t;
         }
 
@@ -520,6 +522,54 @@ namespace SqlServerStandIn
         {
             for (int i = 0; i < t.Count; i++)
                 if (t[i].K == K.Sys && SysVars.TryGetValue(t[i].V, out var r)) t[i] = Tok.Raw(r);
+        }
+
+        /// <summary>FORMAT(d, f) → setup.sql's tsql_format; AS 'alias' → AS alias; in a condition, x = '' / x &lt;&gt; '' → ''::text, so that
+        /// setup.sql's timestamp-text operators read '' as 1900-01-01 the way SQL Server does.</summary>
+        static void TsqlForms(List<Tok> t)
+        {
+            for (int i = 0; i + 1 < t.Count; i++)
+            {
+                if (t[i].Is("FORMAT") && t[i + 1].K == K.LP) t[i] = Tok.Raw("tsql_format");
+                if (t[i].Is("AS") && t[i + 1].K == K.Str) t[i + 1] = new Tok(K.Ident, PgIdent(t[i + 1].V), t[i + 1].V) { Quoted = true };
+                if (!(t[i + 1].K == K.Str && t[i + 1].V == "" && t[i].K == K.Op && (t[i].T == "=" || t[i].T == "<>" || t[i].T == "!="))) continue;
+                int depth = 0, k = i - 1;
+                for (; k >= 0; k--)
+                {
+                    if (t[k].K == K.RP) depth++;
+                    else if (t[k].K == K.LP) { if (depth-- == 0) break; }
+                    else if (depth == 0 && (t[k].K == K.Comma || t[k].IsAny("WHERE", "ON", "WHEN", "AND", "OR", "HAVING", "NOT", "IF", "SET", "SELECT"))) break;
+                }
+                if (k >= 0 && t[k].IsAny("WHERE", "ON", "WHEN", "AND", "OR", "HAVING", "NOT", "IF")) t[i + 1] = Tok.Raw("''::text");
+            }
+        }
+
+        /// <summary>(SELECT expr [AS alias] FROM … FOR XML PATH('')) → (SELECT string_agg(expr, '') FROM …).</summary>
+        static void XmlPathAgg(List<Tok> t)
+        {
+            for (int i = 0; i + 5 < t.Count; i++)
+            {
+                if (!(t[i].Is("FOR") && t[i + 1].Is("XML") && t[i + 2].Is("PATH") && t[i + 3].K == K.LP && t[i + 4].K == K.Str && t[i + 4].V == "" && t[i + 5].K == K.RP)) continue;
+                t.RemoveRange(i, 6);
+                int depth = 0, sel = i - 1, from = -1;
+                for (; sel >= 0; sel--)
+                {
+                    if (t[sel].K == K.RP) depth++;
+                    else if (t[sel].K == K.LP) depth--;
+                    else if (depth == 0 && t[sel].Is("FROM")) from = sel;
+                    else if (depth == 0 && t[sel].Is("SELECT")) break;
+                }
+                if (sel < 0 || from < 0) continue;
+                int end = from;
+                if (t[from - 2].Is("AS")) end = from - 2;
+                else if (t[from - 1].K == K.Ident && t[from - 1].Quoted) end = from - 1;
+                t.RemoveRange(end, from - end);
+                t.Insert(end, new Tok(K.RP, ")"));
+                t.Insert(end, Tok.Raw("''"));
+                t.Insert(end, new Tok(K.Comma, ","));
+                t.Insert(sel + 1, new Tok(K.LP, "("));
+                t.Insert(sel + 1, Tok.Raw("string_agg"));
+            }
         }
 
         // ------------------------------------------------------------------ helpers

@@ -201,3 +201,20 @@ EXCEPTION WHEN object_not_in_prerequisite_state THEN
 END $$;
 
 CREATE OR REPLACE FUNCTION public.newid() RETURNS uuid LANGUAGE sql VOLATILE AS 'SELECT gen_random_uuid()';
+
+-- datetime = '' / <> '': '' is 1900-01-01 in T-SQL (the rewriter types '' in a condition as text)
+CREATE OR REPLACE FUNCTION public.tsql_tstext(b text) RETURNS timestamp LANGUAGE sql IMMUTABLE AS
+    'SELECT CASE WHEN trim(b) = '''' THEN timestamp ''1900-01-01'' ELSE b::timestamp END';
+CREATE OR REPLACE FUNCTION public.tsql_tseqtext(a timestamp, b text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT a = public.tsql_tstext(b)';
+CREATE OR REPLACE FUNCTION public.tsql_tsnetext(a timestamp, b text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT a <> public.tsql_tstext(b)';
+DO $$ BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '=' AND oprleft = 'timestamp'::regtype AND oprright = 'text'::regtype) THEN
+        CREATE OPERATOR public.= (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = public.tsql_tseqtext);
+        CREATE OPERATOR public.<> (LEFTARG = timestamp, RIGHTARG = text, FUNCTION = public.tsql_tsnetext);
+    END IF;
+END $$;
+
+-- FORMAT(datetime, '.NET format'): the usual date/time patterns in to_char's words
+CREATE OR REPLACE FUNCTION public.tsql_format(d timestamp, f text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
+    SELECT to_char(d, replace(replace(replace(replace(replace(replace(f, 'mm', 'MI'), 'yyyy', 'YYYY'), 'dd', 'DD'), 'HH', 'HH24'), 'ss', 'SS'), 'tt', 'AM'))
+$$;
