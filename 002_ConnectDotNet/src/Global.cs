@@ -67,6 +67,15 @@ namespace Connect_DotNet
             ssApp.oApp.SessionVars = ssConnApp.oApp;
         }
 
+        // Mono's ScriptModule (PostAcquireRequestState) takes every JSON POST to a page for a page
+        // method (Page.aspx/Method); a JSON body posted to the page itself (NSDL's callbacks to
+        // NSDL_MPI/Success.aspx) is the page's own, so it is not offered to the module as JSON.
+        protected void Application_AcquireRequestState(object sender, EventArgs e)
+        {
+            if (Request.PathInfo.Length == 0 && Request.ContentType.StartsWith("application/json", StringComparison.OrdinalIgnoreCase))
+                Request.ContentType = "text/plain";
+        }
+
         protected void Session_End(object sender, EventArgs e)
         {
             ssApp.oApp.DeleteSessionVars(Session.SessionID);
