@@ -20,7 +20,7 @@ namespace BackEnd.Tests
         {
             var app = new ssConnectApplication();
             app.InitialApplication();
-            app.oDbEngine.cServerName = "127.0.0.1,14330";
+            app.oDbEngine.cServerName = "127.0.0.1," + (Environment.GetEnvironmentVariable("SQL_PORT") ?? "14330");
             app.cAdminDbName = "admin";
             garvaNor.ssApp.oApp = app;
             ssConnApp.oApp = app;
