@@ -507,6 +507,9 @@ namespace SqlServerStandIn
             return (sql, ps);
         }
 
+        /// <summary>PostgreSQL text can't hold NUL, which SQL Server's strings can (files kept as text): it is kept as this private-use character and given back as NUL.</summary>
+        const char Nul = '\uE000';
+
         /// <summary>Client values go as untyped text where T-SQL would convert them implicitly, so PostgreSQL infers the type.</summary>
         static NpgsqlParameter ToNpgsql(Variable v)
         {
@@ -519,7 +522,7 @@ namespace SqlServerStandIn
                 case byte[] b: return new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Bytea, Value = b };
                 case TimeSpan ts: return new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Time, Value = ts };
                 case bool bo: return new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = bo ? "1" : "0" };
-                case string s: return new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = s.Replace("\0", "") };
+                case string s: return new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = s.Replace('\0', Nul) };
                 default: return new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = TdsWriter.ToText(val) };
             }
         }
@@ -657,6 +660,7 @@ namespace SqlServerStandIn
                                 if (r.IsDBNull(i)) { row[i] = null; continue; }
                                 try { row[i] = r.GetValue(i); }
                                 catch (Exception) { row[i] = r.GetFieldValue<string>(i); }
+                                if (row[i] is string text && text.IndexOf(Nul) >= 0) row[i] = text.Replace(Nul, '\0');
                             }
                             rs.Rows.Add(row);
                         }
