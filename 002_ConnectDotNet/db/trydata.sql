@@ -72,6 +72,15 @@ INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firs
 VALUES (900002, '9876500002', 'Self', 'Profile', '0', 'Asha', 'Rao', 'asha.rao@example.com', '1990-05-01')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
 DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
+-- area: EKyc — a request at step Aadhaar KYC (next page capturePhoto.aspx, whose Send mails / texts the link
+-- that resumes it on another device) and the template of that message
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, pan)
+VALUES (900003, '9876500003', 'Self', 'Aadhaar KYC', '0', 'Ravi', 'Tiwari', 'ravi.tiwari@example.com', '1985-08-15', 'ABCPT1234K')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
+INSERT INTO sh2526.msgtemplates (tempid, html, sms)
+VALUES ('EKYC_PHOTO_CAPTURE', '<p>Dear <%= Name %>, capture your photo for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
+        'Dear <%= Name %>, capture your photo for <%= BrokerName %>: <%= Link %>')
+ON CONFLICT (tempid) DO NOTHING;
 -- area: Other — a logged-in client (Subcd TRYCL01) and today's trades of it (Mobile/*, LiveTradesService)
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYCLIENTSESS0001', 'TRYCL01',
