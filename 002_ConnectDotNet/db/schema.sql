@@ -699,6 +699,10 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('WHATSAPP_PHONE_NUMBER_ID', '100200300400500', 'WhatsApp phone number id'),
     ('WHATSAPP_ACCESSTOKEN', 'wa-try-token', 'WhatsApp access token')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- the password of the test certificate that services.sh makes for the NSDL PAN verification caller
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('NSDL_CERT_PWD', 'nsdl-try-pfx', 'NSDL PAN verification: password of the signing certificate (PFX)')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (

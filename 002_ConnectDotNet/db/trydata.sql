@@ -72,11 +72,16 @@ INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firs
 VALUES (900002, '9876500002', 'Self', 'Profile', '0', 'Asha', 'Rao', 'asha.rao@example.com', '1990-05-01')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
 DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
+-- area: EKyc — a request whose e-mail OTP is validated (next page PANVerification.aspx; NSDL's stand-in knows
+-- ABCPT1234K as RAVI KUMAR TIWARI, born 15/08/1985)
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, middlename, lastname, email)
+VALUES (900004, '9876500004', 'Self', 'Validated Email OTP', '0', 'Ravi', 'Kumar', 'Tiwari', 'ravi.k.tiwari@example.com')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
 -- area: EKyc — a request at step Aadhaar KYC (next page capturePhoto.aspx, whose Send mails / texts the link
 -- that resumes it on another device) and the template of that message
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, pan)
-VALUES (900003, '9876500003', 'Self', 'Aadhaar KYC', '0', 'Ravi', 'Tiwari', 'ravi.tiwari@example.com', '1985-08-15', 'ABCPT1234K')
-ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
+VALUES (900003, '9876500003', 'Self', 'Aadhaar KYC', '0', 'Ravi', 'Tiwari', 'ravi.tiwari@example.com', '1985-08-15', '')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
 INSERT INTO sh2526.msgtemplates (tempid, html, sms)
 VALUES ('EKYC_PHOTO_CAPTURE', '<p>Dear <%= Name %>, capture your photo for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
         'Dear <%= Name %>, capture your photo for <%= BrokerName %>: <%= Link %>')

@@ -4,7 +4,8 @@
 #                         mobile circle 8096, WhatsApp 8097 (ports from SMTP_PORT, SMS_PORT, NSDL_PORT,
 #                         AMFI_PORT, NSE_PORT, CASHFREE_PORT, DND_PORT, CIRCLE_PORT, WHATSAPP_PORT);
 #                         mails, SMS and WhatsApp messages kept in $SERVICES_DIR
-#                         (default /tmp/backend-services), log and pid file there too
+#                         (default /tmp/backend-services), log and pid file there too; makes the test
+#                         certificate that the NSDL PAN verification caller signs with when it is missing
 #   services.sh stop | status
 set -euo pipefail
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
@@ -15,6 +16,15 @@ case "${1:-start}" in
   start)
     running && { echo "services stand-in: running"; exit 0; }
     mkdir -p "$SERVICES_DIR"
+    # the self-signed test certificate that the NSDL PAN verification caller (eKYC/PANVerification) signs
+    # with: <[KYC] BASE_FOLDER of the INI>/eSignRequiredFiles/nsdlPANCert.pfx, password key data NSDL_CERT_PWD
+    kyc="$(sed -n 's/^BASE_FOLDER=//p' "$HERE/../../002_ConnectDotNet/shrdbms_web.ini" | tr -d '\r')"
+    pfx="${kyc:-/tmp/shrdbms-kyc}/eSignRequiredFiles/nsdlPANCert.pfx"
+    if [ ! -f "$pfx" ]; then
+      mkdir -p "$(dirname "$pfx")"
+      openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=nsdl-pan-try -days 3650 -keyout "$SERVICES_DIR/pan.key" -out "$SERVICES_DIR/pan.crt" 2>/dev/null
+      openssl pkcs12 -export -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -inkey "$SERVICES_DIR/pan.key" -in "$SERVICES_DIR/pan.crt" -passout pass:nsdl-try-pfx -out "$pfx"
+    fi
     dotnet build -c Release -v q -nologo "$HERE/Services.csproj" >/dev/null
     nohup dotnet "$HERE/bin/Release/ServicesStandIn.dll" >"$SERVICES_DIR/services.log" 2>&1 &
     echo $! >"$PID"
