@@ -517,6 +517,17 @@ CREATE TABLE IF NOT EXISTS admin.colist (
     co     varchar(10)  NOT NULL PRIMARY KEY,
     descr  varchar(100) NOT NULL DEFAULT ''
 );
+-- … and its address, contacts and registrations, which eSign fills into the opening kit.
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS add1 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS add2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS add3 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS city varchar(50) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pin varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS statecd varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS phones varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS telefax varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS sebi_reg varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS corpweb varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS compladd1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS compladd2 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS compladd3 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS complcity varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS complpin varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ccarephone varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ccareemail varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cocin varchar(30) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS gstin varchar(20) NOT NULL DEFAULT '';
 -- MsgTemplates: e-mail/HTML and SMS text by TempId (EKYC_OTP, EKYC_TERMS_FRONTPAGE …).
 CREATE TABLE IF NOT EXISTS sh2526.msgtemplates (
     tempid  varchar(40) NOT NULL PRIMARY KEY,
@@ -635,6 +646,8 @@ CREATE TABLE IF NOT EXISTS sh2526.ekyc_requests (
     panverified                tbit         NOT NULL DEFAULT 0,
     PRIMARY KEY (ekycid)
 );
+-- the applicant's title (Mr / Ms …), filled into the opening kit by eSign
+ALTER TABLE sh2526.ekyc_requests ADD COLUMN IF NOT EXISTS title varchar(10) NOT NULL DEFAULT '';
 
 -- EKYC_SEGMENTS: the segments chosen in selectSegments.
 CREATE TABLE IF NOT EXISTS sh2526.ekyc_segments (
