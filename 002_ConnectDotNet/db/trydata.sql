@@ -77,6 +77,14 @@ DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, middlename, lastname, email)
 VALUES (900004, '9876500004', 'Self', 'Validated Email OTP', '0', 'Ravi', 'Kumar', 'Tiwari', 'ravi.k.tiwari@example.com')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
+-- area: EKyc — a request at step Upload documents (next page eSign.aspx): scheme chosen, IPV video and a bank proof
+-- kept, no documents yet (eSign's generate goes back to uploadDocuments.aspx)
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, brokeragescheme)
+VALUES (900005, '9876500005', 'Self', 'Upload documents', '0', 'Meena', 'Iyer', 'meena.iyer@example.com', '1992-03-04', 'BASIC')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
+INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, verificationfilename, verificationfilecontent)
+SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 'cheque.pdf', '%PDF-1.4' WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);
 -- area: EKyc — a request at step Aadhaar KYC (next page capturePhoto.aspx, whose Send mails / texts the link
 -- that resumes it on another device) and the template of that message
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, pan)
