@@ -716,6 +716,12 @@ ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('NSDL_CERT_PWD', 'nsdl-try-pfx', 'NSDL PAN verification: password of the signing certificate (PFX)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- the CVL KRA stand-in's AES keys of user TRYBROKER01 (stubs/Services/data/cvlkra-users.txt), which CommonRestAPI
+-- encrypts CVL KRA calls with (encrDecrCVLKRA / encDecCvlKraNew)
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('CVL_KRA_AESKEY', 'wbVTXwn2jzzPbMjX7yNNw32o37JiETvZekZsm09HmRY=', 'CVL KRA: AES key (base64)'),
+    ('CVL_KRA_NEW_AESKEY', 'PkoJz2vVAPHbG41MO0leIknbS7ln1p3J_aAbNKYWK3E', 'CVL KRA new API: AES key (base64url)')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (
