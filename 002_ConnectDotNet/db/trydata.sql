@@ -72,6 +72,28 @@ INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firs
 VALUES (900002, '9876500002', 'Self', 'Profile', '0', 'Asha', 'Rao', 'asha.rao@example.com', '1990-05-01')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
 DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
+-- area: EKyc — a request whose e-mail OTP is validated (next page PANVerification.aspx; NSDL's stand-in knows
+-- ABCPT1234K as RAVI KUMAR TIWARI, born 15/08/1985)
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, middlename, lastname, email)
+VALUES (900004, '9876500004', 'Self', 'Validated Email OTP', '0', 'Ravi', 'Kumar', 'Tiwari', 'ravi.k.tiwari@example.com')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
+-- area: EKyc — a request at step Upload documents (next page eSign.aspx): scheme chosen, IPV video and a bank proof
+-- kept, no documents yet (eSign's generate goes back to uploadDocuments.aspx)
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, brokeragescheme)
+VALUES (900005, '9876500005', 'Self', 'Upload documents', '0', 'Meena', 'Iyer', 'meena.iyer@example.com', '1992-03-04', 'BASIC')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
+INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, verificationfilename, verificationfilecontent)
+SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 'cheque.pdf', '%PDF-1.4' WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);
+-- area: EKyc — a request at step Aadhaar KYC (next page capturePhoto.aspx, whose Send mails / texts the link
+-- that resumes it on another device) and the template of that message
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, pan)
+VALUES (900003, '9876500003', 'Self', 'Aadhaar KYC', '0', 'Ravi', 'Tiwari', 'ravi.tiwari@example.com', '1985-08-15', '')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
+INSERT INTO sh2526.msgtemplates (tempid, html, sms)
+VALUES ('EKYC_PHOTO_CAPTURE', '<p>Dear <%= Name %>, capture your photo for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
+        'Dear <%= Name %>, capture your photo for <%= BrokerName %>: <%= Link %>')
+ON CONFLICT (tempid) DO NOTHING;
 -- area: Other — a logged-in client (Subcd TRYCL01) and today's trades of it (Mobile/*, LiveTradesService)
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYCLIENTSESS0001', 'TRYCL01',
