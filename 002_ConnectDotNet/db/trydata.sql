@@ -82,6 +82,13 @@ ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, brokeragescheme)
 VALUES (900005, '9876500005', 'Self', 'Upload documents', '0', 'Meena', 'Iyer', 'meena.iyer@example.com', '1992-03-04', 'BASIC')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
+-- the opening-kit template (db/EKYC_OPENING_KIT_TEMPLATE.docx) in EXTERNALFILES, byte for byte as the Latin-1 text the
+-- code keeps files in (a NUL as U+E000, as the SQL Server stand-in keeps it); start-db.sh gives :root
+INSERT INTO sh2526.externalfiles (id, filename, size, contents)
+SELECT 'EKYC_OPENING_KIT_TEMPLATE', 'EKYC_OPENING_KIT_TEMPLATE.docx', length(f),
+       (SELECT string_agg(chr(CASE get_byte(f, i) WHEN 0 THEN 57344 ELSE get_byte(f, i) END), '' ORDER BY i) FROM generate_series(0, length(f) - 1) i)
+FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/EKYC_OPENING_KIT_TEMPLATE.docx') AS f) x
+ON CONFLICT (id) DO NOTHING;
 INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, verificationfilename, verificationfilecontent)
 SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 'cheque.pdf', '%PDF-1.4' WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);

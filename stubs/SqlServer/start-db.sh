@@ -95,7 +95,7 @@ do_start() {
     psql_db -d "$PG_DB" -f "$HERE/setup.sql"
     psql_db -d "$PG_DB" -f "$ROOT/002_ConnectDotNet/db/schema.sql" >/dev/null
     if [ "$TRYDATA" = "1" ] && [ -f "$ROOT/002_ConnectDotNet/db/trydata.sql" ]; then
-        psql_db -d "$PG_DB" -f "$ROOT/002_ConnectDotNet/db/trydata.sql" >/dev/null
+        psql_db -d "$PG_DB" -v root="$ROOT" -f "$ROOT/002_ConnectDotNet/db/trydata.sql" >/dev/null
     fi
 
     # 3. the stand-in: built when missing or older than its sources
