@@ -1573,4 +1573,133 @@ ALTER TABLE sh2526.dlgroup ADD COLUMN IF NOT EXISTS effectdate timestamp, ADD CO
 ALTER TABLE mail.ssmail2 ADD COLUMN IF NOT EXISTS appname varchar(20) NOT NULL DEFAULT '';
 ALTER TABLE mail.ssmail2_attachment ADD COLUMN IF NOT EXISTS signed text NOT NULL DEFAULT '';
 
+-- area: Root2
+-- DailyExposure: each client's fund position per segment and day (FUNDPOSHIST), the clients' org codes
+-- over time (ORGCLIENT; tree type MFA for the MF agents of MfAgentDashboard) and their dealer / RM codes
+CREATE TABLE IF NOT EXISTS sh2526.fundposhist (
+    id          serial        PRIMARY KEY,
+    date        timestamp     NOT NULL,
+    subcd       varchar(20)   NOT NULL DEFAULT '',
+    branchid    varchar(10)   NOT NULL DEFAULT '',
+    segment     varchar(10)   NOT NULL DEFAULT '',
+    todatebal   numeric(15,2) NOT NULL DEFAULT 0,
+    unclcr      numeric(15,2) NOT NULL DEFAULT 0,
+    cashmrgn    numeric(15,2) NOT NULL DEFAULT 0,
+    unclmrgn    numeric(15,2) NOT NULL DEFAULT 0,
+    sharecash   numeric(15,2) NOT NULL DEFAULT 0,
+    buydebit    numeric(15,2) NOT NULL DEFAULT 0,
+    cashcomp    numeric(15,2) NOT NULL DEFAULT 0,
+    sharemrgn   numeric(15,2) NOT NULL DEFAULT 0,
+    initmargin  numeric(15,2) NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS sh2526.orgclient (
+    id          serial      PRIMARY KEY,
+    subcd       varchar(20) NOT NULL DEFAULT '',
+    orgcode     varchar(20) NOT NULL DEFAULT '',
+    treetype    varchar(10) NOT NULL DEFAULT '',
+    effectdate  timestamp   NOT NULL DEFAULT localtimestamp
+);
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS dlrcode varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS rmcode varchar(10) NOT NULL DEFAULT '';
+-- mutual funds (MfAgentDashboard, MfClientDashboard): MF clients (MFCLLIST: group, category A/B/C…), their
+-- folios, folio balances per plan and transactions (TrType P purchase, Q switch in, T switch out, S redemption);
+-- schemes (MFSCHEMEMAST), their AMFI codes (MFSCHEMES) and plans (MFSCHPLANS), as AmfiData merges them
+CREATE TABLE IF NOT EXISTS sh2526.mfcllist (
+    mfsubcd  varchar(20)  PRIMARY KEY,
+    descr    varchar(100) NOT NULL DEFAULT '',
+    groupcd  varchar(20)  NOT NULL DEFAULT '',
+    cat      varchar(10)  NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.mffoliomast (
+    foliocd     varchar(20) PRIMARY KEY,
+    mfsubcd     varchar(20) NOT NULL DEFAULT '',
+    mfsubcd1    varchar(20) NOT NULL DEFAULT '',
+    mfsubcd2    varchar(20) NOT NULL DEFAULT '',
+    holdnature  varchar(10) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.mffol_bal (
+    foliocd    varchar(20)   NOT NULL,
+    mfsplancd  varchar(20)   NOT NULL,
+    units      numeric(18,4) NOT NULL DEFAULT 0,
+    PRIMARY KEY (foliocd, mfsplancd)
+);
+CREATE TABLE IF NOT EXISTS sh2526.mftran (
+    id          serial        PRIMARY KEY,
+    foliocd     varchar(20)   NOT NULL DEFAULT '',
+    mfsplancd   varchar(20)   NOT NULL DEFAULT '',
+    amfschcode  varchar(20)   NOT NULL DEFAULT '',
+    trtype      varchar(2)    NOT NULL DEFAULT '',
+    trdt        timestamp     NOT NULL,
+    qty         numeric(18,4) NOT NULL DEFAULT 0,
+    amount      numeric(15,2) NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS sh2526.mfschememast (
+    mfschmstcd     varchar(20)  PRIMARY KEY,
+    descr          varchar(200) NOT NULL DEFAULT '',
+    customcat      varchar(50)  NOT NULL DEFAULT '',
+    amfcat         varchar(100) NOT NULL DEFAULT '',
+    amccode        varchar(20)  NOT NULL DEFAULT '',
+    amftype        varchar(100) NOT NULL DEFAULT '',
+    closedflag     varchar(10)  NOT NULL DEFAULT '',
+    launch_date    timestamp,
+    maturity_date  timestamp,
+    tmp_loaddtl    text         NOT NULL DEFAULT '',
+    tmp_mindtl     text         NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.mfschemes (
+    amfschcode  varchar(20)  PRIMARY KEY,
+    mfschmstcd  varchar(20)  NOT NULL DEFAULT '',
+    descr_nav   varchar(200) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.mfschplans (
+    mfsplancd   varchar(20) PRIMARY KEY,
+    amfschcode  varchar(20) NOT NULL DEFAULT '',
+    plantype    varchar(20) NOT NULL DEFAULT '',
+    isincode    varchar(20) NOT NULL DEFAULT '',
+    rtaschcode  varchar(20) NOT NULL DEFAULT ''
+);
+-- the NAV database GB_MF: daily closing NAVs per AMFI scheme code; GetMfNavCloseRate(code, date) is the
+-- last NAV on or before the date (default today), GetPrevMfNavCloseRate the one before that; the current
+-- database has GetMfNavCloseRate too (MfAgentDashboard calls it there)
+CREATE SCHEMA IF NOT EXISTS gb_mf;
+CREATE TABLE IF NOT EXISTS gb_mf.mfnav (
+    amfschcode  varchar(20)   NOT NULL,
+    navdate     date          NOT NULL,
+    nav         numeric(18,4) NOT NULL,
+    PRIMARY KEY (amfschcode, navdate)
+);
+CREATE OR REPLACE FUNCTION gb_mf.getmfnavcloserate(camfschcode text, dt timestamp DEFAULT localtimestamp)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT coalesce((SELECT n.nav FROM gb_mf.mfnav n WHERE n.amfschcode = camfschcode AND n.navdate <= dt ORDER BY n.navdate DESC LIMIT 1), 0)
+$$;
+CREATE OR REPLACE FUNCTION gb_mf.getprevmfnavcloserate(camfschcode text, dt timestamp DEFAULT localtimestamp)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT coalesce((SELECT n.nav FROM gb_mf.mfnav n WHERE n.amfschcode = camfschcode AND n.navdate <= dt ORDER BY n.navdate DESC LIMIT 1 OFFSET 1), 0)
+$$;
+CREATE OR REPLACE FUNCTION sh2526.getmfnavcloserate(camfschcode text, dt timestamp DEFAULT localtimestamp)
+RETURNS numeric LANGUAGE sql STABLE AS $$ SELECT gb_mf.getmfnavcloserate(camfschcode, dt) $$;
+-- NewClientStatus: a client's registrations per company (dt_active / dt_close as yyyyMMdd text, '' when not
+-- yet), the lead it came from (DLAGREE.leadcd), the staff history of the leads, and the client's ledger
+-- balance over a comma-separated list of companies up to a date (debit - credit of the client ledger, account 62)
+CREATE TABLE IF NOT EXISTS sh2526.dlmast_reg (
+    subcd      varchar(20) NOT NULL,
+    co         varchar(10) NOT NULL,
+    dt_active  varchar(10) NOT NULL DEFAULT '',
+    dt_close   varchar(10) NOT NULL DEFAULT '',
+    PRIMARY KEY (subcd, co)
+);
+ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS leadcd varchar(20) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.stfleadhistory (
+    id       serial       PRIMARY KEY,
+    leadcd   varchar(20)  NOT NULL DEFAULT '',
+    staffcd  varchar(20)  NOT NULL DEFAULT '',
+    entrydt  timestamp    NOT NULL DEFAULT localtimestamp,
+    booked   tbit         NOT NULL DEFAULT 0,
+    remarks  varchar(250) NOT NULL DEFAULT ''
+);
+CREATE OR REPLACE FUNCTION sh2526.getledgerbalance(ccos text, caccd text, csubcd text, dt timestamp)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT coalesce(sum(l.debit - l.credit), 0) FROM sh2526.ledger l
+    WHERE l.subcd = csubcd AND l.co = ANY (string_to_array(replace(ccos, ' ', ''), ',')) AND l.date <= dt
+$$;
+
 SELECT admin.ss_refresh_datadict();

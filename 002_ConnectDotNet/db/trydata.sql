@@ -182,3 +182,39 @@ DELETE FROM admin.dropdownmaster WHERE name = 'KYC_FORM_TY';
 INSERT INTO admin.dropdownmaster (name, text, value) VALUES ('KYC_FORM_TY', 'Individual', 'I'), ('KYC_FORM_TY', 'Non-Individual', 'N');
 -- an authorised person, active (TorriRel ap_* operations)
 INSERT INTO sh2526.sbmast (sbcode, shortcode, descr, dt_active) VALUES ('AP01', 'APONE', 'Try AP', '20250401') ON CONFLICT (sbcode) DO NOTHING;
+-- area: Root2
+-- a branch login (DailyExposure.aspx) that is also an MF client (MfClientDashboard.aspx): session TRYSESSIONROOT02
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYSESSIONROOT02', 'TRYUSER',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><username>TRYUSER</username><clogintype>BRANCH</clogintype>'
+     || '<admindbname>admin</admindbname><dbname>sh2526</dbname><user_id>1</user_id><usercode>TRY01</usercode><orgcode>TRY01</orgcode><mfsubcd>MFTRY01</mfsubcd>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+DELETE FROM sh2526.fundposhist WHERE subcd = 'TRY0001';
+INSERT INTO sh2526.fundposhist (date, subcd, branchid, segment, todatebal, cashcomp, sharemrgn, initmargin)
+VALUES (date_trunc('day', localtimestamp), 'TRY0001', 'HO', 'CASH', 1500, 1000, 500, 200);
+-- an MF client MFTRY01 of agent TRY01 (category A) with one folio in two schemes, NAVs of yesterday and today
+INSERT INTO sh2526.orgclient (subcd, orgcode, treetype) SELECT 'MFTRY01', 'TRY01', 'MFA'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.orgclient WHERE subcd = 'MFTRY01');
+INSERT INTO sh2526.mfcllist (mfsubcd, descr, groupcd, cat) VALUES ('MFTRY01', 'Try MF Client', 'G1', 'A') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.mffoliomast (foliocd, mfsubcd, holdnature) VALUES ('FTRY001', 'MFTRY01', 'SI') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.mfschememast (mfschmstcd, descr, customcat, amfcat) VALUES ('STRY1', 'Try Equity Fund', 'Equity', 'GROWTH'),
+    ('STRY2', 'Try Liquid Fund', 'Liquid', 'LIQUID') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.mfschemes (amfschcode, mfschmstcd) VALUES ('900001', 'STRY1'), ('900002', 'STRY2') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.mfschplans (mfsplancd, amfschcode) VALUES ('PTRY1', '900001'), ('PTRY2', '900002') ON CONFLICT DO NOTHING;
+DELETE FROM sh2526.mffol_bal WHERE foliocd = 'FTRY001';
+INSERT INTO sh2526.mffol_bal (foliocd, mfsplancd, units) VALUES ('FTRY001', 'PTRY1', 1000000), ('FTRY001', 'PTRY2', 500000);
+DELETE FROM sh2526.mftran WHERE foliocd = 'FTRY001';
+INSERT INTO sh2526.mftran (foliocd, mfsplancd, amfschcode, trtype, trdt, qty, amount) VALUES
+    ('FTRY001', 'PTRY1', '900001', 'P', date_trunc('day', localtimestamp), 1000000, 1000000),
+    ('FTRY001', 'PTRY2', '900002', 'P', date_trunc('day', localtimestamp), 500000, 5000000);
+DELETE FROM gb_mf.mfnav WHERE amfschcode IN ('900001', '900002');
+INSERT INTO gb_mf.mfnav (amfschcode, navdate, nav) VALUES ('900001', current_date - 1, 10), ('900001', current_date, 11),
+    ('900002', current_date - 1, 100), ('900002', current_date, 99.5);
+-- NewClientStatus.aspx (session TRYSESSION0000001, staff TRY01): clients from its leads, TRYNC01 not paid, TRYNC02 paid; neither traded
+INSERT INTO sh2526.dlmast (subcd, nse_alias, descr) VALUES ('TRYNC01', 'TRYNC01', 'Try New Client'), ('TRYNC02', 'TRYNC02', 'Try Paid Client') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlagree (subcd, leadcd) VALUES ('TRYNC01', 'LEADNC1'), ('TRYNC02', 'LEADNC2') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlmast_reg (subcd, co, dt_active) VALUES ('TRYNC01', 'SH', '20250401'), ('TRYNC02', 'SH', '20250401') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.stfleadhistory (leadcd, staffcd, remarks) SELECT l, 'TRY01', 'converted' FROM (VALUES ('LEADNC1'), ('LEADNC2')) v(l)
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.stfleadhistory WHERE leadcd = l);
+DELETE FROM sh2526.ledger WHERE subcd = 'TRYNC02';
+INSERT INTO sh2526.ledger (co, subcd, date, vtype, narration, credit) VALUES ('SH', 'TRYNC02', current_date, 'RCPT', 'cheque received', 5000);

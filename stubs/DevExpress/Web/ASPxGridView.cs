@@ -72,11 +72,15 @@ namespace DevExpress.Web
             if (AutoGenerateColumns && columns.Count == 0 && rows.Count > 0)
                 foreach (PropertyDescriptor field in TypeDescriptor.GetProperties(rows[0]))
                     columns.Add(new GridViewDataTextColumn { Name = field.Name, Caption = field.Name, FieldName = field.Name });
+            AfterDataBind();
         }
+
+        partial void AfterDataBind();
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
             writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+            if (SettingsDetail.ShowDetailRow) { writer.RenderBeginTag(HtmlTextWriterTag.Th); writer.RenderEndTag(); }
             foreach (GridViewDataColumn column in columns)
             {
                 if (!column.Visible) continue;
@@ -86,12 +90,14 @@ namespace DevExpress.Web
                 writer.RenderEndTag();
             }
             writer.RenderEndTag();
-            foreach (object row in rows)
+            for (int index = 0; index < rows.Count; index++)
             {
+                object row = rows[index];
                 PropertyDescriptorCollection fields = TypeDescriptor.GetProperties(row);
                 TableRow tableRow = OnHtmlRowPrepared(row, fields);
                 if (!tableRow.BackColor.IsEmpty) writer.AddStyleAttribute(HtmlTextWriterStyle.BackgroundColor, System.Drawing.ColorTranslator.ToHtml(tableRow.BackColor));
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+                RenderExpandCell(writer, index, row);
                 foreach (GridViewDataColumn column in columns)
                 {
                     if (!column.Visible) continue;
@@ -102,6 +108,7 @@ namespace DevExpress.Web
                     writer.RenderEndTag();
                 }
                 writer.RenderEndTag();
+                RenderDetailRow(writer, index);
             }
         }
     }

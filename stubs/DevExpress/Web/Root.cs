@@ -181,20 +181,17 @@ namespace DevExpress.Web
 
     public delegate void ASPxGridViewDetailRowEventHandler(object sender, ASPxGridViewDetailRowEventArgs e);
 
-    /// <summary>The stand-in grid renders no detail rows: none is ever expanded, so none has template controls.</summary>
+    /// <summary>Detail rows: see Root2.cs.</summary>
     public partial class ASPxGridView
     {
         readonly ASPxGridViewDetailSettings settingsDetail = new ASPxGridViewDetailSettings();
         public ASPxGridViewDetailSettings SettingsDetail { get { return settingsDetail; } }
-        public event ASPxGridViewDetailRowEventHandler DetailRowExpandedChanged;
-        public event EventHandler PageIndexChanged;
-        public Control FindDetailRowTemplateControl(int visibleIndex, string id) { return null; }
         /// <summary>The stand-in grid has no edit form: no row update is ever raised.</summary>
         public event EventHandler<Data.ASPxDataUpdatingEventArgs> RowUpdating;
         public void CancelEdit() { }
     }
 
-    public class TabPage : Control
+    public partial class TabPage : Control
     {
         public string Text { get; set; }
     }
@@ -204,7 +201,7 @@ namespace DevExpress.Web
         public TabPage Tab { get; set; }
     }
 
-    public class ASPxPageControl : WebControl, IPropertiesOwner { }
+    public partial class ASPxPageControl : WebControl, IPropertiesOwner { }
 }
 
 namespace DevExpress.Web.Data
