@@ -218,3 +218,7 @@ INSERT INTO sh2526.stfleadhistory (leadcd, staffcd, remarks) SELECT l, 'TRY01', 
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.stfleadhistory WHERE leadcd = l);
 DELETE FROM sh2526.ledger WHERE subcd = 'TRYNC02';
 INSERT INTO sh2526.ledger (co, subcd, date, vtype, narration, credit) VALUES ('SH', 'TRYNC02', current_date, 'RCPT', 'cheque received', 5000);
+-- InventoryStockHoldings.aspx detail tab "Branch Holdings": 3 of TRYPEN issued from HO to the branch staff TRYBR1 of branch HO
+INSERT INTO sh2526.orgtree (orgcode, descr, mapid, maptype) VALUES ('TRYBR1', 'Try Branch Staff', 'HO', 'BRANCH') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.invtrfile (productcd, qty, fromtype, "from", totype, "to")
+SELECT 'TRYPEN', 3, 'HO', 'HO', 'BRANCH', 'TRYBR1' WHERE NOT EXISTS (SELECT 1 FROM sh2526.invtrfile WHERE productcd = 'TRYPEN' AND "to" = 'TRYBR1');

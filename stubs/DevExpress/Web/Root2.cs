@@ -76,14 +76,22 @@ namespace DevExpress.Web
             Controls.Add(detail);
         }
 
-        /// <summary>"expand:i" expands data row i (the one row expanded), raising DetailRowExpandedChanged.</summary>
+        /// <summary>The expanded row's template is there before the postback events.</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            EnsureChildControls();
+            base.OnLoad(e);
+        }
+
+        /// <summary>"expand:i" expands data row i (the one row expanded) or collapses it when expanded, raising DetailRowExpandedChanged.</summary>
         public void RaisePostBackEvent(string eventArgument)
         {
             if (!eventArgument.StartsWith("expand:")) return;
-            ExpandedIndex = int.Parse(eventArgument.Substring(7), CultureInfo.InvariantCulture);
+            int index = int.Parse(eventArgument.Substring(7), CultureInfo.InvariantCulture);
+            ExpandedIndex = index == ExpandedIndex ? -1 : index;
             ChildControlsCreated = false;
             EnsureChildControls();
-            if (DetailRowExpandedChanged != null) DetailRowExpandedChanged(this, new ASPxGridViewDetailRowEventArgs { VisibleIndex = ExpandedIndex });
+            if (DetailRowExpandedChanged != null) DetailRowExpandedChanged(this, new ASPxGridViewDetailRowEventArgs { VisibleIndex = index });
         }
 
         /// <summary>After a bind: no row is expanded, and the rows of a grid with detail rows are kept in the view state as text.</summary>
@@ -91,8 +99,9 @@ namespace DevExpress.Web
         {
             if (ExpandedIndex >= 0) { ExpandedIndex = -1; ChildControlsCreated = false; }
             if (!SettingsDetail.ShowDetailRow) return;
-            string[] fields = columns.Select(c => c.FieldName).Where(f => f != null).Distinct().ToArray();
-            ArrayList kept = new ArrayList { fields };
+            string[] shown = columns.Select(c => c.FieldName).Where(f => f != null).Distinct().ToArray();
+            string[] fields = KeyFieldName == null || shown.Contains(KeyFieldName) ? shown : shown.Concat(new[] { KeyFieldName }).ToArray();
+            ArrayList kept = new ArrayList { shown, fields };
             foreach (object row in rows)
             {
                 PropertyDescriptorCollection props = TypeDescriptor.GetProperties(row);
@@ -114,12 +123,10 @@ namespace DevExpress.Web
             ArrayList kept = ViewState["rows"] as ArrayList;
             if (kept == null || rows.Count > 0) return;
             DataTable table = new DataTable();
-            foreach (string field in (string[])kept[0])
-            {
-                table.Columns.Add(field);
-                if (!columns.Any(c => c.FieldName == field)) columns.Add(new GridViewDataTextColumn { Name = field, Caption = field, FieldName = field });
-            }
-            foreach (string[] values in kept.Cast<object>().Skip(1)) table.Rows.Add(values);
+            foreach (string field in (string[])kept[1]) table.Columns.Add(field);
+            if (columns.Count == 0)
+                foreach (string field in (string[])kept[0]) columns.Add(new GridViewDataTextColumn { Name = field, Caption = field, FieldName = field });
+            foreach (string[] values in kept.Cast<object>().Skip(2)) table.Rows.Add(values);
             rows = table.DefaultView.Cast<object>().ToList();
         }
 
