@@ -699,6 +699,12 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('WHATSAPP_PHONE_NUMBER_ID', '100200300400500', 'WhatsApp phone number id'),
     ('WHATSAPP_ACCESSTOKEN', 'wa-try-token', 'WhatsApp access token')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- DigiLocker (ssDigiLocker through digiLockerConnect.aspx, DIGLOCKER_MODE not 1): its host and this back end's client
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('DIGILOCKER_URL', 'http://127.0.0.1:8104', 'DigiLocker host (stand-in)'),
+    ('DIGLOCKER_CLIENT_ID', 'DLTRYCLIENT01', 'DigiLocker client id'),
+    ('DIGLOCKER_SECRET_KEY', 'dl-try-secret', 'DigiLocker client secret')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (

@@ -222,3 +222,8 @@ INSERT INTO sh2526.ledger (co, subcd, date, vtype, narration, credit) VALUES ('S
 INSERT INTO sh2526.orgtree (orgcode, descr, mapid, maptype) VALUES ('TRYBR1', 'Try Branch Staff', 'HO', 'BRANCH') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.invtrfile (productcd, qty, fromtype, "from", totype, "to")
 SELECT 'TRYPEN', 3, 'HO', 'HO', 'BRANCH', 'TRYBR1' WHERE NOT EXISTS (SELECT 1 FROM sh2526.invtrfile WHERE productcd = 'TRYPEN' AND "to" = 'TRYBR1');
+-- digiLockerConnect.aspx from the account-opening step Aadhaar KYC (eKYC/aadhaarKYC.aspx, reached with a resume link
+-- for request 900003); the applicant is DigiLocker stand-in user tryuser (PIN 123456): same PAN, name and birth date
+INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, pan, email, birthdate)
+VALUES (900003, '9876500003', 'Self', 'Segments updated', '0', 'Try', 'Client', 'ABCDE1234F', 'try.client@example.com', '1990-08-15')
+ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;

@@ -44,15 +44,17 @@ namespace Connect_DotNet
     #endregion
     public class ssDigiLocker
     {
-        public const string authorizationBaseUrl = "https://digilocker.meripehchaan.gov.in/public/oauth2/1/authorize";
-        public const string accessTokenOpenidConnectURL = "https://digilocker.meripehchaan.gov.in/public/oauth2/2/token";
-        public const string accessTokenConnectURL = "https://digilocker.meripehchaan.gov.in/public/oauth2/1/token";
-        public const string revokeTokenURL = "https://digilocker.meripehchaan.gov.in/public/oauth2/1/revoke";
-        public const string userDetailsURL = "https://digilocker.meripehchaan.gov.in/public/oauth2/1/user";
-        public const string fileBaseURL = "https://digilocker.meripehchaan.gov.in/public/oauth2/1/file/";
-        public const string xmlBaseURL = "https://digilocker.meripehchaan.gov.in/public/oauth2/1/xml/";
-        public const string eAadhaarURL = "https://digilocker.meripehchaan.gov.in/public/oauth2/3/xml/eaadhaar";
-        public const string issuedDocumentsURL = "https://digilocker.meripehchaan.gov.in/public/oauth2/2/files/issued";
+        /// <summary>Key data DIGILOCKER_URL, when set, takes the place of the scheme and host of the URLs below.</summary>
+        static string host { get { string c = garvaNor.ssFunctions.GetKeyData("DIGILOCKER_URL").Trim(); return c == "" ? "https://digilocker.meripehchaan.gov.in" : c; } }
+        public static string authorizationBaseUrl => host + "/public/oauth2/1/authorize";
+        public static string accessTokenOpenidConnectURL => host + "/public/oauth2/2/token";
+        public static string accessTokenConnectURL => host + "/public/oauth2/1/token";
+        public static string revokeTokenURL => host + "/public/oauth2/1/revoke";
+        public static string userDetailsURL => host + "/public/oauth2/1/user";
+        public static string fileBaseURL => host + "/public/oauth2/1/file/";
+        public static string xmlBaseURL => host + "/public/oauth2/1/xml/";
+        public static string eAadhaarURL => host + "/public/oauth2/3/xml/eaadhaar";
+        public static string issuedDocumentsURL => host + "/public/oauth2/2/files/issued";
         public const string doctypePANCR = "PANCR";
         public const string doctypeADHAR = "ADHAR";
 

@@ -2,7 +2,7 @@
 // 127.0.0.1: the SMTP server (ssMail), the SMS gateway (ssSMS), NSDL PAN verification v4
 // (PANVerificationNSDLv4), the AMFI site (ssAMFI), the NSE site (shNSE), Cashfree bank-account
 // verification, the DND scrub and mobile circle APIs (ssMobileAPIs) and the WhatsApp Graph API
-// send-message call. One handler per service;
+// send-message call and DigiLocker's OAuth2 API. One handler per service (a 302 reply's body is its Location);
 // what they keep (mails, SMS) goes under $SERVICES_DIR (default /tmp/backend-services), what they
 // know (users, PANs, downloads) comes from data/ beside the program.
 using System.Net;
@@ -31,6 +31,7 @@ static class Program
             [Port("DND_PORT", 8095)] = MobileApis.Dnd,
             [Port("CIRCLE_PORT", 8096)] = MobileApis.Circle,
             [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
+            [Port("DIGILOCKER_PORT", 8104)] = DigiLocker.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -48,6 +49,7 @@ static class Program
                 var bytes = System.Text.Encoding.UTF8.GetBytes(body);
                 ctx.Response.StatusCode = status;
                 if (status == 401) ctx.Response.AddHeader("WWW-Authenticate", "Basic realm=\"stand-in\"");
+                if (status == 302) ctx.Response.RedirectLocation = body;
                 ctx.Response.ContentType = type + "; charset=utf-8";
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes);
