@@ -370,6 +370,51 @@ CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
     lpayment          tbit          NOT NULL DEFAULT 0,
     action            varchar(20)   NOT NULL DEFAULT ''
 );
+-- the client's brokerage rates per company from their effect date (the rates of NewClientRegistration:
+-- delivery / intraday cash and futures in % of the value, options in Rs per lot)
+CREATE TABLE IF NOT EXISTS sh2526.clbrkg (
+    subcd        varchar(20)   NOT NULL,
+    co           varchar(10)   NOT NULL DEFAULT '',
+    effectdate   date          NOT NULL DEFAULT '1900-01-01',
+    delcmbrkg    numeric(9,4)  NOT NULL DEFAULT 0,
+    sqcmbrkg     numeric(9,4)  NOT NULL DEFAULT 0,
+    futbrkg      numeric(9,4)  NOT NULL DEFAULT 0,
+    optbrkg      numeric(9,2)  NOT NULL DEFAULT 0,
+    PRIMARY KEY (subcd, co, effectdate)
+);
+-- dbo.GetClientBrkgAndChargesCursor(subcd, co, trade date, instrument, order value, lot size (lots), product, series, B/S):
+-- the brokerage of the order at the client's rates in force on the trade date and the statutory charges on it
+-- (STT, exchange transaction charges, GST 18% on brokerage + charges, SEBI fee Rs 10 per crore, stamp duty on buys)
+CREATE OR REPLACE FUNCTION sh2526.getclientbrkgandchargescursor(csubcd text, cco text, dtrdt text, cinstrument text, norderval text,
+    nlotsize text, cproduct text, cseries text, ctran_type text)
+RETURNS TABLE (ucc_code varchar, exchange varchar, instrument varchar, orderval numeric, lot_size numeric, product varchar, series varchar,
+    tran_type varchar, brokerage numeric, gstonbrkg numeric, ttax numeric, stt numeric, stamp numeric, sebi numeric, tot_charges numeric, tot_value numeric)
+LANGUAGE sql STABLE AS $$
+    WITH o AS (
+        SELECT d.nse_alias AS ucc, c.system AS seg, coalesce(nullif(norderval, '')::numeric, 0) AS val, coalesce(nullif(nlotsize, '')::numeric, 0) AS lots,
+               upper(left(ctran_type, 1)) = 'S' AS sell,
+               CASE WHEN cinstrument LIKE 'FUT%' OR cinstrument = 'FUT' THEN 'FUT' WHEN cinstrument LIKE 'OPT%' OR cinstrument = 'OPT' THEN 'OPT'
+                    WHEN upper(cproduct) IN ('MIS', 'I', 'INTRADAY') THEN 'SQ' ELSE 'DEL' END AS kind,
+               b.delcmbrkg, b.sqcmbrkg, b.futbrkg, b.optbrkg
+        FROM sh2526.dlmast d JOIN admin.colist c ON c.co = cco
+        LEFT JOIN LATERAL (SELECT * FROM sh2526.clbrkg x WHERE x.subcd = csubcd AND x.co IN (cco, '') AND x.effectdate <= dtrdt::date
+                           ORDER BY x.co DESC, x.effectdate DESC LIMIT 1) b ON true
+        WHERE d.subcd = csubcd),
+    r AS (
+        SELECT o.*, round(CASE kind WHEN 'OPT' THEN coalesce(optbrkg, 0) * greatest(lots, 1)
+                   ELSE val * coalesce(CASE kind WHEN 'DEL' THEN delcmbrkg WHEN 'SQ' THEN sqcmbrkg ELSE futbrkg END, 0) / 100 END, 2) AS brk,
+               round(val * CASE kind WHEN 'DEL' THEN 0.1 WHEN 'SQ' THEN CASE WHEN sell THEN 0.025 ELSE 0 END
+                                     WHEN 'FUT' THEN CASE WHEN sell THEN 0.02 ELSE 0 END ELSE CASE WHEN sell THEN 0.1 ELSE 0 END END / 100, 2) AS stt,
+               round(val * CASE kind WHEN 'OPT' THEN 0.03503 WHEN 'FUT' THEN 0.00173 ELSE 0.00297 END / 100, 2) AS ttax,
+               round(val * 0.000001, 2) AS sebi,
+               round(CASE WHEN sell THEN 0 ELSE val * CASE kind WHEN 'DEL' THEN 0.015 WHEN 'FUT' THEN 0.002 ELSE 0.003 END / 100 END, 2) AS stamp
+        FROM o)
+    SELECT ucc, CASE WHEN seg LIKE 'B%' OR seg LIKE 'CB%' THEN 'BSE' WHEN seg LIKE 'MC%' THEN 'MCX' ELSE 'NSE' END::varchar, cinstrument::varchar,
+           val, lots, cproduct::varchar, cseries::varchar, ctran_type::varchar, brk, round((brk + ttax + sebi) * 0.18, 2), ttax, stt, stamp, sebi,
+           brk + round((brk + ttax + sebi) * 0.18, 2) + ttax + stt + stamp + sebi,
+           val + CASE WHEN sell THEN -1 ELSE 1 END * (brk + round((brk + ttax + sebi) * 0.18, 2) + ttax + stt + stamp + sebi)
+    FROM r
+$$;
 -- area: ReKYC
 -- The re-KYC request (one open row per client: status<>2); step names the next page
 -- (ReKYCFunctions.getRedirectPage). Status 0 draft, 1 submitted, 2 closed, 3 rejected (RejectStep).
@@ -698,6 +743,9 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('WHATSAPP_GRAPH_URL', 'http://127.0.0.1:8097', 'WhatsApp Graph API host (stand-in)'),
     ('WHATSAPP_PHONE_NUMBER_ID', '100200300400500', 'WhatsApp phone number id'),
     ('WHATSAPP_ACCESSTOKEN', 'wa-try-token', 'WhatsApp access token')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- the back office's report server (stubs/Services ReportServer; reached at RootUrl/*.api through nginx): its key
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('TORRIREL_REPORTSERVER_KEY', 'rs-try-key', 'report server key (stand-in)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.

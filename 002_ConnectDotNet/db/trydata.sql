@@ -40,6 +40,9 @@ ON CONFLICT DO NOTHING;
 INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('ODINFT_IPRESTRICTION', '127.0.0.1'),
                                                   ('WHATSAPP_CALLBACK_VERIFICATION_TOKEN', 'try-verify-token')
 ON CONFLICT DO NOTHING;
+-- the brokerage rates of client TRY0001 (UCC TRYUCC01) on NSE cash (co SH) for IntegratedAPI rupeeseedBrokerage
+INSERT INTO sh2526.clbrkg (subcd, co, effectdate, delcmbrkg, sqcmbrkg, futbrkg, optbrkg) VALUES ('TRY0001', 'SH', '2020-04-01', 0.3, 0.03, 0.03, 50)
+ON CONFLICT DO NOTHING;
 -- area: AccountModification — a logged-in client web session (Subcd TRYAM01) for the ReKYC pages
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYAMCLIENT00001', 'TRYAM01',

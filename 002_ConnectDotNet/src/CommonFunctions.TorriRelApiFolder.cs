@@ -87,5 +87,14 @@ namespace Connect_DotNet
             return list;
         }
 
+        /// <summary>
+        /// The effect date of the client's last activation or reactivation (ReKYC ConfirmDetails and the WhatsApp bot).
+        /// </summary>
+        public static string GetLastActiveReactivatedReqDate(string subcd, ssConnectApplication oVars)
+        {
+            string cFunction = "select Top 1 effectdate from " + oVars.cDbName + "..DLMAST_REG2 where subcd='" + subcd + "' AND status in ('REACTIVATED', 'ACTIVE') order by effectdate desc" ;
+            return oVars.oDbEngine.GetSingleField(cFunction).Trim();
+        }
+
     }
 }

@@ -227,8 +227,7 @@ namespace Connect_DotNet.ReKYC
 
         private string GetLastActiveReactivatedReqDate()
         {
-            string cFunction = "select Top 1 effectdate from " + ssCon.vars().cDbName + "..DLMAST_REG2 where subcd='" + ssApp.oApp.SessionVars.Subcd + "' AND status in ('REACTIVATED', 'ACTIVE') order by effectdate desc" ;
-            return ssCon.Db().GetSingleField(cFunction).Trim();
+            return CommonFunctions.GetLastActiveReactivatedReqDate(ssApp.oApp.SessionVars.Subcd, ssCon.vars());
         }
 
         private void bindData()

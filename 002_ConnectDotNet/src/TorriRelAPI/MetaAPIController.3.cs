@@ -151,7 +151,7 @@ namespace Connect_DotNet.TorriRelAPI
                                 bool is2yearsInactive = lastTradeDate.AddYears(2) < Convert.ToDateTime(serverDate);
                                 if (is2yearsInactive)
                                 {
-                                    var lastReactivateDateString = GetLastActiveReactivatedReqDate(subcode);
+                                    var lastReactivateDateString = CommonFunctions.GetLastActiveReactivatedReqDate(subcode, ssConnApp.oApp);
                                     if (!string.IsNullOrEmpty(lastReactivateDateString))
                                         is2yearsInactive = Convert.ToDateTime(lastReactivateDateString).AddYears(2) < Convert.ToDateTime(serverDate);
                                 }

@@ -198,16 +198,6 @@ namespace Connect_DotNet.TorriRelAPI
         }
 
         /// <summary>
-        /// The effect date of the client's last activation or reactivation.
-        /// </summary>
-        private string GetLastActiveReactivatedReqDate(string subcd)
-        {
-            return ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select top 1 effectdate from " + ssConnApp.oApp.cDbName +
-                "..DLMAST_REG2 where subcd = @subcd and status in ('REACTIVATED', 'ACTIVE') order by effectdate desc",
-                new Dictionary<string, object> { { "@subcd", subcd } }).Trim();
-        }
-
-        /// <summary>
         /// The financial year (April–March) n years back as "2024-25".
         /// </summary>
         private string getPreviousYear(int n)
