@@ -30,7 +30,7 @@ static class WhatsApp
         if (m.Groups[2].Value == "media") return Media(req);
         string text = new StreamReader(req.InputStream).ReadToEnd();
         JsonObject body;
-        try { body = JsonNode.Parse(text).AsObject(); }
+        try { body = JsonNode.Parse(text, documentOptions: new System.Text.Json.JsonDocumentOptions { AllowTrailingCommas = true }).AsObject(); } // Graph takes the trailing commas the media components leave
         catch { return Error(400, 100, "Invalid JSON body"); }
         string to = (string)body["to"] ?? "", type = (string)body["type"] ?? "text";
         if ((string)body["messaging_product"] != "whatsapp") return Error(400, 100, "messaging_product must be whatsapp");

@@ -101,6 +101,50 @@ namespace BackEnd.Tests
             Assert.Equal("UCC_Code is a mandatory parameter. Please make sure to pass it", (string)json.responseData);
         }
 
+        static void Exec(string sql) => new System.Data.SqlClient.SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
+
+        [Fact]
+        public void RupeeseedBrokerageAddsTheClientsBrokerageAndTheStatutoryCharges()
+        {
+            Exec("insert into " + ssFunctions.GetDbTableName("DLMAST") + " (subcd, nse_alias) select 'TESTBRK1', 'TESTBRK1' where not exists (select 1 from " + ssFunctions.GetDbTableName("DLMAST") + " where subcd = 'TESTBRK1')");
+            Exec("insert into " + ssFunctions.GetDbTableName("COLIST") + " (co, system) select 'TN', 'NSE' where not exists (select 1 from " + ssFunctions.GetDbTableName("COLIST") + " where system = 'NSE')");
+            Exec("delete from " + ssFunctions.GetDbTableName("CLBRKG") + " where subcd = 'TESTBRK1'");
+            Exec("insert into " + ssFunctions.GetDbTableName("CLBRKG") + " (subcd, co, effectdate, delcmbrkg, sqcmbrkg, futbrkg, optbrkg) values ('TESTBRK1', '', '2020-04-01', 0.3, 0.03, 0.03, 50)");
+            var api = Controller(new IntegratedAPIController(), "http://127.0.0.1/api/IntegratedAPI/rupeeseedBrokerage",
+                "{\"UCC_Code\":\"TESTBRK1\",\"Exchange\":\"NSE\",\"Instrument\":\"EQUITY\",\"Order_Value\":\"200000\",\"Lot_Size\":\"0\",\"Product\":\"MIS\",\"Series\":\"EQ\",\"Transaction_Type\":\"S\"}");
+
+            dynamic json = JsonConvert.DeserializeObject(Text(api.Get("rupeeseedBrokerage")));
+
+            Assert.Equal("Success", (string)json.status);
+            Assert.Equal(60m, (decimal)json.responseData.Brokerage);
+            Assert.Equal(50m, (decimal)json.responseData.STT);
+            Assert.Equal(128.05m, (decimal)json.responseData.Total_Charges);
+            Assert.Equal(199871.95m, (decimal)json.responseData.Total_Value);
+        }
+
+        [Fact]
+        public void ChatbotReportComesFromTheReportServerAsPdfAndUploadsToWhatsapp()
+        {
+            string rootUrl = ssConnApp.oApp.cRootUrl;
+            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("REPORTSERVER_PORT") ?? "8112");
+            var report = new ShareProReportAPI { report = "ledger", ucc = "TRYUCC01", datefrom = "01/04/2026", dateto = "31/03/2027" };
+            var unknown = new ShareProReportAPI { report = "ledger", ucc = "NOSUCHUCC" };
+            try { report.GetReport(); unknown.GetReport(); }
+            finally { ssConnApp.oApp.cRootUrl = rootUrl; }
+            var msg = new WhatsappMessage { type = "document", to = "915550100100" };
+            msg.media.filecontent = report.filedata;
+            msg.media.filename = report.filename;
+
+            string reply = msg.SendMessage();
+
+            Assert.True(report.success);
+            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(Convert.FromBase64String(report.filedata), 0, 4));
+            Assert.False(unknown.success);
+            Assert.Equal("No client found with UCC NOSUCHUCC", unknown.message);
+            Assert.True(msg.resultStatus == HttpStatusCode.OK, reply);
+            Assert.Matches("\"document\":\\s*\\{\\s*\"id\": \"[0-9]+\"", msg.reqJsonString);
+        }
+
         [Fact]
         public void OdinWithdrawalFromAnUnregisteredIpIsRefused()
         {
