@@ -747,6 +747,19 @@ ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 -- the back office's report server (stubs/Services ReportServer; reached at RootUrl/*.api through nginx): its key
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('TORRIREL_REPORTSERVER_KEY', 'rs-try-key', 'report server key (stand-in)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- the exchanges' UCC APIs (stubs/Services Ucc; the back office names the endpoint in the GenericRestAPI relay): MCX's
+-- AES-GCM key and BSE's public key for the checksum
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('MCX_UCI_CLIENTUPLOAD_AESGSM', '9Wdanh6VjVvluFdCzNAV9B3Qb6GCC21t', 'MCX UCC API AES-GCM key (stand-in)'),
+    ('BSE_UCI_CLIENTUPLOAD_PUBLICKEY', '-----BEGIN PUBLIC KEY-----
+MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAv2p4FNriANGY0OqQnZUK
+2ELx/HATFBJiJFpLAV87jwxbtgqASSF7nZ+1j4thC2MW6hsqzvrk54fzMfWYIIiF
+4w04cNIa17QxmbW3NMK5i88quT6AvK07viGM/BCgib/d/P+AgXp6Jmt+vurpnoQM
+X5iaUVB1U9fgXJaTcs2mNC8ofI5wM3J92Vlfv5Gupugyp27FBNK3x8LayJpGBP9S
+PrrDSaFFd70uFj4vCNwECgD9Gmc0rXlCwVfoN+1iCQvwc76Z7nTVNXLD+fxkLHWf
+8JwLGAFP/ERzsgPXe/8raqJgX/HeS+M+D35TBOtAlzJfKUTfNJsG+sxv5LWgO5Z2
+0QIDAQAB
+-----END PUBLIC KEY-----', 'BSE UCC API public key (stand-in)')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (

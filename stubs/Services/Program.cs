@@ -31,6 +31,7 @@ static class Program
             [Port("DND_PORT", 8095)] = MobileApis.Dnd,
             [Port("CIRCLE_PORT", 8096)] = MobileApis.Circle,
             [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
+            [Port("UCC_PORT", 8102)] = Ucc.Handle,
             [Port("REPORTSERVER_PORT", 8112)] = ReportServer.Handle,
         };
         var listener = new HttpListener();

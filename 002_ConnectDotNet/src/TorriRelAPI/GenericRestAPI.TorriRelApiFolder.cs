@@ -18,7 +18,7 @@ namespace Connect_DotNet.TorriRelAPI
             Response.End();
         }
 
-        /// <summary>Body {endpoint, method, dataType, headers:{name:value}, data}: sends it and returns the reply in responseData.</summary>
+        /// <summary>Body {endpoint, method, dataType, headers:{name:value}, data[, options of CommonRestAPI]}: sends it and returns the reply in responseData.</summary>
         private void connectGenericRestAPI()
         {
             int success = 1;
@@ -26,12 +26,8 @@ namespace Connect_DotNet.TorriRelAPI
             try
             {
                 dynamic json = getJSONContentFromIncomingRequest();
-                CommonRestAPI api = new CommonRestAPI
-                {
-                    endpoint = CommonFunctions.JsonToString(json["endpoint"]),
-                    method = CommonFunctions.JsonToString(json["method"]),
-                    dataType = CommonFunctions.JsonToString(json["dataType"])
-                };
+                // endpoint, method, dataType and the relay's options by name (apiGateway, isUAT, encrBseUcc, encrNSDLepiCo, ContentType …)
+                CommonRestAPI api = ((Newtonsoft.Json.Linq.JObject)json).ToObject<CommonRestAPI>();
                 if (json["headers"] != null)
                     foreach (dynamic h in json["headers"]) api.addHeader((string)h.Name, Convert.ToString(h.Value));
                 api.addData(Convert.ToString(json["data"]));
