@@ -32,6 +32,7 @@ static class Program
             [Port("CIRCLE_PORT", 8096)] = MobileApis.Circle,
             [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
             [Port("UCC_PORT", 8102)] = Ucc.Handle,
+            [Port("ODIN_PORT", 8103)] = Odin.Handle,
             [Port("REPORTSERVER_PORT", 8112)] = ReportServer.Handle,
         };
         var listener = new HttpListener();
