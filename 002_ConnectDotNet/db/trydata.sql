@@ -36,9 +36,11 @@ INSERT INTO sh2526.branches (branchid, branchname, status, address1, city, pin) 
 ON CONFLICT DO NOTHING;
 -- area: TorriRelApiFolder
 -- IntegratedAPI odinFW / PaymentGatewayAPI odinFT accept calls from this machine (they then stop at
--- the licence check); the verify token that Meta's webhook subscription must send (hub.verify_token)
+-- the licence check); the verify token that Meta's webhook subscription must send (hub.verify_token);
+-- the AES key of NSDL's e-PI responses for company SH (IntegratedAPI NSDLEPI/SH)
 INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('ODINFT_IPRESTRICTION', '127.0.0.1'),
-                                                  ('WHATSAPP_CALLBACK_VERIFICATION_TOKEN', 'try-verify-token')
+                                                  ('WHATSAPP_CALLBACK_VERIFICATION_TOKEN', 'try-verify-token'),
+                                                  ('NSDL_EP_API_ASEKEY_SH', '6Fd3oedq4ZEsNF1N8NihFQQpBPX/t5IRGjhpEOsVsTY=')
 ON CONFLICT DO NOTHING;
 -- the brokerage rates of client TRY0001 (UCC TRYUCC01) on NSE cash (co SH) for IntegratedAPI rupeeseedBrokerage
 INSERT INTO sh2526.clbrkg (subcd, co, effectdate, delcmbrkg, sqcmbrkg, futbrkg, optbrkg) VALUES ('TRY0001', 'SH', '2020-04-01', 0.3, 0.03, 0.03, 50)
