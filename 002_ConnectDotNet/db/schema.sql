@@ -370,6 +370,8 @@ CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
     lpayment          tbit          NOT NULL DEFAULT 0,
     action            varchar(20)   NOT NULL DEFAULT ''
 );
+-- SQL Server trims a date as its text yyyy-mm-dd (the chatbot's LTRIM(RTRIM(DlMast.BIRTH_DATE)))
+CREATE OR REPLACE FUNCTION public.rtrim(d date) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT to_char(d, ''YYYY-MM-DD'')';
 -- the client's brokerage rates per company from their effect date (the rates of NewClientRegistration:
 -- delivery / intraday cash and futures in % of the value, options in Rs per lot)
 CREATE TABLE IF NOT EXISTS sh2526.clbrkg (

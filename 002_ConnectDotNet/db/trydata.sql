@@ -45,6 +45,8 @@ ON CONFLICT DO NOTHING;
 -- the brokerage rates of client TRY0001 (UCC TRYUCC01) on NSE cash (co SH) for IntegratedAPI rupeeseedBrokerage
 INSERT INTO sh2526.clbrkg (subcd, co, effectdate, delcmbrkg, sqcmbrkg, futbrkg, optbrkg) VALUES ('TRY0001', 'SH', '2020-04-01', 0.3, 0.03, 0.03, 50)
 ON CONFLICT DO NOTHING;
+-- the chatbot greets client TRY0001 (mobile 5550100101 in MAILMAST) by its birth date
+UPDATE sh2526.dlmast SET birth_date = '1980-05-15' WHERE subcd = 'TRY0001' AND birth_date IS NULL;
 -- area: AccountModification — a logged-in client web session (Subcd TRYAM01) for the ReKYC pages
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYAMCLIENT00001', 'TRYAM01',

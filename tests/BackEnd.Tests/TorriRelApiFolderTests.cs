@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -57,9 +58,9 @@ namespace BackEnd.Tests
             Assert.Equal("Verify token mismatch!", Text(refused));
         }
 
-        static dynamic InboundText(string waMsgId, DateTime sent) => JsonConvert.DeserializeObject(
-            "{\"entry\":[{\"changes\":[{\"value\":{\"contacts\":[{\"profile\":{\"name\":\"Test\"},\"wa_id\":\"915550100100\"}]," +
-            "\"messages\":[{\"from\":\"915550100100\",\"id\":\"" + waMsgId + "\",\"timestamp\":\"" + new DateTimeOffset(sent).ToUnixTimeSeconds() +
+        static dynamic InboundText(string waMsgId, DateTime sent, string from = "915550100100") => JsonConvert.DeserializeObject(
+            "{\"entry\":[{\"changes\":[{\"value\":{\"contacts\":[{\"profile\":{\"name\":\"Test\"},\"wa_id\":\"" + from + "\"}]," +
+            "\"messages\":[{\"from\":\"" + from + "\",\"id\":\"" + waMsgId + "\",\"timestamp\":\"" + new DateTimeOffset(sent).ToUnixTimeSeconds() +
             "\",\"type\":\"text\",\"text\":{\"body\":\"Hi\"}}]}}]}]}");
 
         [Fact]
@@ -75,6 +76,24 @@ namespace BackEnd.Tests
 
             Assert.Contains("expired after 30 minutes", stale);
             Assert.Contains("Statuses already updated", repeated);
+        }
+
+        [Fact]
+        public void ChatbotFindsTheClientByMobileAndSendsTheMainMenu()
+        {
+            Exec("insert into " + ssFunctions.GetDbTableName("DLMAST") + " (subcd, nse_alias, descr, birth_date) select 'TESTWA01', 'TESTUCC01', 'Test Client', '1980-05-15' where not exists (select 1 from " + ssFunctions.GetDbTableName("DLMAST") + " where subcd = 'TESTWA01')");
+            Exec("insert into " + ssFunctions.GetDbTableName("MAILMAST") + " (id, mobileno) select 'CTESTWA01', '5550100199' where not exists (select 1 from " + ssFunctions.GetDbTableName("MAILMAST") + " where id = 'CTESTWA01')");
+            string waMsgId = "wamid.TEST" + Guid.NewGuid().ToString("N"), rootUrl = ssConnApp.oApp.cRootUrl;
+            var meta = Controller(new MetaAPIController(), "http://127.0.0.1/shrdbms/dotnet/api/MetaAPI/whatsappWebhook");
+            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("REPORTSERVER_PORT") ?? "8112");
+            string sent = System.IO.Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR") ?? "/tmp/backend-services", "whatsapp", "sent.txt");
+            int before = System.IO.File.Exists(sent) ? System.IO.File.ReadAllLines(sent).Length : 0;
+            try { meta.whatsappApiWebhooksCall(InboundText(waMsgId, DateTime.Now, "915550100199")); }
+            finally { ssConnApp.oApp.cRootUrl = rootUrl; }
+
+            Assert.Equal("TESTWA01", garvaNor.ssApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("WhatsappResMessages"), "sscode", "wa_msgId = @id",
+                new Dictionary<string, object> { { "@id", waMsgId } }).Trim());
+            Assert.Contains(System.IO.File.ReadAllLines(sent).Skip(before), line => line.Contains("|915550100199|interactive|") && line.Contains("Trade Reports"));
         }
 
         [Fact]
