@@ -3,7 +3,8 @@
 // whose *.api requests nginx hands on to this port). Checks the Bearer key (TORRIREL_REPORTSERVER_KEY)
 // against data/reportserver-keys.txt; knows the clients of data/reportserver-clients.txt:
 //   GET getClientRegStatus.api, getAvailableSegments.api, getLedgerBalance.api, getDPAccountsWithusList.api,
-//       getTradesLastnDates.api, getContractLastnDates.api, getMarginStatementLastnDates.api ?ucc=[&segment=]
+//       getTradesLastnDates.api, getContractLastnDates.api, getMarginStatementLastnDates.api,
+//       getLastnPaymentsReceipts.api ?ucc=[&segment=]
 //   POST getReport.api {report, ucc, segment, date, datefrom, dateto, dpid, clientid, outputto}: a PDF of the
 //       report for the client and period (the client's records that fall in it), base64 in filedata, kept
 //       in $SERVICES_DIR/reports.
@@ -38,7 +39,8 @@ static class ReportServer
         }
         string ucc = (req.QueryString["ucc"] ?? (string)body["ucc"] ?? "").Trim();
         if (ucc == "") return Json(Fail("ucc can't be empty!"));
-        // ucc|name|trading status|MTF status|PMS status|last trade date|segment:co,…|ledger balance|MTF balance|dpid:clientid,…|trade dates,…
+        // ucc|name|trading status|MTF status|PMS status|last trade date|segment:co,…|ledger balance|MTF balance|dpid:clientid,…|trade dates,…|
+        // payments and receipts (date:P|R:amount:client bank:account:reference),…
         string[] c = Program.Records("reportserver-clients.txt").FirstOrDefault(r => r[0].Equals(ucc, StringComparison.OrdinalIgnoreCase));
         if (c == null) return Json(Fail("No client found with UCC " + ucc));
         decimal ledger = decimal.Parse(c[7], CultureInfo.InvariantCulture), mtf = decimal.Parse(c[8], CultureInfo.InvariantCulture);
@@ -58,6 +60,10 @@ static class ReportServer
                 return Json(new() { ["success"] = "1", ["noofaccounts"] = dps.Count, ["data"] = List(dps.Select(d => new JsonObject { ["dpid"] = d[0], ["clientid"] = d[1] })) });
             case "getTradesLastnDates.api": case "getContractLastnDates.api": case "getMarginStatementLastnDates.api":
                 return Json(new() { ["success"] = "1", ["data"] = List(dates.Take(5).Select(d => new JsonObject { ["trdt"] = d.ToString("yyyy-MM-dd") })) });
+            case "getLastnPaymentsReceipts.api":
+                var pr = c.Length > 11 ? c[11].Split(',', StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split(':')).OrderByDescending(p => p[0]).Take(5) : [];
+                return Json(new() { ["success"] = "1", ["data"] = List(pr.Select(p => new JsonObject { ["p_r"] = p[1], ["vrdt"] = p[0], ["payment"] = p[1] == "P" ? p[2] : "0",
+                    ["receipt"] = p[1] == "R" ? p[2] : "0", ["clientbank"] = p[3], ["acno"] = p[4], ["bankref"] = p[5], ["cheqno"] = "", ["bankcd"] = "", ["brokerbank"] = "" })) });
             case "getReport.api" when req.HttpMethod == "POST":
                 return Report(body, c, ledger, mtf, dates);
         }
