@@ -6,7 +6,8 @@
 // $SERVICES_DIR/whatsapp/sent.txt and answers {"messaging_product","contacts","messages":[{"id",
 // "message_status":"accepted"}]} or a Graph error. Media upload, POST /v20.0/<phone number id>/media
 // (WhatsappMessage.UploadMedia; multipart messaging_product=whatsapp and file): keeps the file as
-// $SERVICES_DIR/whatsapp/media/<media id> and answers {"id"}; a message naming a media id must name a kept one.
+// $SERVICES_DIR/whatsapp/media/<media id> and answers {"id"}; a message naming a media id must name a kept one,
+// a button message needs its buttons.
 using System.Net;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -36,6 +37,8 @@ static class WhatsApp
         if ((string)body["messaging_product"] != "whatsapp") return Error(400, 100, "messaging_product must be whatsapp");
         if (!Regex.IsMatch(to, "^\\+?[1-9][0-9]{9,14}$")) return Error(400, 131030, "Recipient phone number not valid: " + to);
         if (body[type] == null) return Error(400, 100, "The parameter " + type + " is required");
+        if (type == "interactive" && (string)body[type]["type"] == "button" && (body[type]["action"]?["buttons"] as JsonArray)?.Count is null or 0)
+            return Error(400, 131009, "Parameter value is not valid: interactive.action.buttons is required");
         if (body[type]["id"] is JsonNode mediaId && !File.Exists(Path.Combine(Program.KeepDir, "whatsapp", "media", (string)mediaId)))
             return Error(400, 131053, "Media upload error: unknown media id " + mediaId);
         string folder = Path.Combine(Program.KeepDir, "whatsapp"), file = Path.Combine(folder, "sent.txt");
