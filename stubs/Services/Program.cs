@@ -1,10 +1,7 @@
-// Stand-in for the outside services that the library jobs of 001_garvaNor / 003_TalmeDex call, all on
-// 127.0.0.1: the SMTP server (ssMail), the SMS gateway (ssSMS), NSDL PAN verification v4
-// (PANVerificationNSDLv4), the AMFI site (ssAMFI), the NSE site (shNSE), Cashfree bank-account
-// verification, the DND scrub and mobile circle APIs (ssMobileAPIs) and the WhatsApp Graph API
-// send-message call, the CVL KRA services and DigiLocker's OAuth2 API. One handler per service (a 302 reply's body is its Location);
-// what they keep (mails, SMS) goes under $SERVICES_DIR (default /tmp/backend-services), what they
-// know (users, PANs, downloads) comes from data/ beside the program.
+// Stand-in for the outside services that the jobs call, all on 127.0.0.1: one handler per service, each
+// file saying at its top what it stands in for (a 302 reply's body is its Location); what they keep
+// (mails, SMS …) goes under $SERVICES_DIR (default /tmp/backend-services), what they know (users, PANs,
+// downloads …) comes from data/ beside the program.
 using System.Net;
 
 namespace ServicesStandIn;
@@ -33,6 +30,9 @@ static class Program
             [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
             [Port("CVLKRA_PORT", 8100)] = CvlKra.Handle,
             [Port("DIGILOCKER_PORT", 8104)] = DigiLocker.Handle,
+            [Port("UCC_PORT", 8102)] = Ucc.Handle,
+            [Port("ODIN_PORT", 8103)] = Odin.Handle,
+            [Port("REPORTSERVER_PORT", 8112)] = ReportServer.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");

@@ -218,3 +218,13 @@ END $$;
 CREATE OR REPLACE FUNCTION public.tsql_format(d timestamp, f text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
     SELECT to_char(d, replace(replace(replace(replace(replace(replace(f, 'mm', 'MI'), 'yyyy', 'YYYY'), 'dd', 'DD'), 'HH', 'HH24'), 'ss', 'SS'), 'tt', 'AM'))
 $$;
+-- FORMAT(number, 'N[d]'): group separators and d decimals (2 when not given), as the default culture writes it
+CREATE OR REPLACE FUNCTION public.tsql_format(n numeric, f text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
+    SELECT CASE WHEN upper(left(f, 1)) = 'N'
+        THEN to_char(round(n, coalesce(nullif(substr(f, 2), '')::int, 2)), 'FM999,999,999,999,999,990'
+             || rpad('.', coalesce(nullif(substr(f, 2), '')::int, 2) + 1, '0'))
+        ELSE n::text END
+$$;
+CREATE OR REPLACE FUNCTION public.tsql_format(n float8, f text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
+    SELECT public.tsql_format(n::numeric, f)
+$$;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -57,9 +58,9 @@ namespace BackEnd.Tests
             Assert.Equal("Verify token mismatch!", Text(refused));
         }
 
-        static dynamic InboundText(string waMsgId, DateTime sent) => JsonConvert.DeserializeObject(
-            "{\"entry\":[{\"changes\":[{\"value\":{\"contacts\":[{\"profile\":{\"name\":\"Test\"},\"wa_id\":\"915550100100\"}]," +
-            "\"messages\":[{\"from\":\"915550100100\",\"id\":\"" + waMsgId + "\",\"timestamp\":\"" + new DateTimeOffset(sent).ToUnixTimeSeconds() +
+        static dynamic InboundText(string waMsgId, DateTime sent, string from = "915550100100") => JsonConvert.DeserializeObject(
+            "{\"entry\":[{\"changes\":[{\"value\":{\"contacts\":[{\"profile\":{\"name\":\"Test\"},\"wa_id\":\"" + from + "\"}]," +
+            "\"messages\":[{\"from\":\"" + from + "\",\"id\":\"" + waMsgId + "\",\"timestamp\":\"" + new DateTimeOffset(sent).ToUnixTimeSeconds() +
             "\",\"type\":\"text\",\"text\":{\"body\":\"Hi\"}}]}}]}]}");
 
         [Fact]
@@ -75,6 +76,24 @@ namespace BackEnd.Tests
 
             Assert.Contains("expired after 30 minutes", stale);
             Assert.Contains("Statuses already updated", repeated);
+        }
+
+        [Fact]
+        public void ChatbotFindsTheClientByMobileAndSendsTheMainMenu()
+        {
+            Exec("insert into " + ssFunctions.GetDbTableName("DLMAST") + " (subcd, nse_alias, descr, birth_date) select 'TESTWA01', 'TESTUCC01', 'Test Client', '1980-05-15' where not exists (select 1 from " + ssFunctions.GetDbTableName("DLMAST") + " where subcd = 'TESTWA01')");
+            Exec("insert into " + ssFunctions.GetDbTableName("MAILMAST") + " (id, mobileno) select 'CTESTWA01', '5550100199' where not exists (select 1 from " + ssFunctions.GetDbTableName("MAILMAST") + " where id = 'CTESTWA01')");
+            string waMsgId = "wamid.TEST" + Guid.NewGuid().ToString("N"), rootUrl = ssConnApp.oApp.cRootUrl;
+            var meta = Controller(new MetaAPIController(), "http://127.0.0.1/shrdbms/dotnet/api/MetaAPI/whatsappWebhook");
+            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("REPORTSERVER_PORT") ?? "8112");
+            string sent = System.IO.Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR") ?? "/tmp/backend-services", "whatsapp", "sent.txt");
+            int before = System.IO.File.Exists(sent) ? System.IO.File.ReadAllLines(sent).Length : 0;
+            try { meta.whatsappApiWebhooksCall(InboundText(waMsgId, DateTime.Now, "915550100199")); }
+            finally { ssConnApp.oApp.cRootUrl = rootUrl; }
+
+            Assert.Equal("TESTWA01", garvaNor.ssApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("WhatsappResMessages"), "sscode", "wa_msgId = @id",
+                new Dictionary<string, object> { { "@id", waMsgId } }).Trim());
+            Assert.Contains(System.IO.File.ReadAllLines(sent).Skip(before), line => line.Contains("|915550100199|interactive|") && line.Contains("Trade Reports"));
         }
 
         [Fact]
@@ -99,6 +118,50 @@ namespace BackEnd.Tests
             dynamic json = JsonConvert.DeserializeObject(Text(response));
             Assert.Equal("Error", (string)json.status);
             Assert.Equal("UCC_Code is a mandatory parameter. Please make sure to pass it", (string)json.responseData);
+        }
+
+        static void Exec(string sql) => new System.Data.SqlClient.SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
+
+        [Fact]
+        public void RupeeseedBrokerageAddsTheClientsBrokerageAndTheStatutoryCharges()
+        {
+            Exec("insert into " + ssFunctions.GetDbTableName("DLMAST") + " (subcd, nse_alias) select 'TESTBRK1', 'TESTBRK1' where not exists (select 1 from " + ssFunctions.GetDbTableName("DLMAST") + " where subcd = 'TESTBRK1')");
+            Exec("insert into " + ssFunctions.GetDbTableName("COLIST") + " (co, system) select 'TN', 'NSE' where not exists (select 1 from " + ssFunctions.GetDbTableName("COLIST") + " where system = 'NSE')");
+            Exec("delete from " + ssFunctions.GetDbTableName("CLBRKG") + " where subcd = 'TESTBRK1'");
+            Exec("insert into " + ssFunctions.GetDbTableName("CLBRKG") + " (subcd, co, effectdate, delcmbrkg, sqcmbrkg, futbrkg, optbrkg) values ('TESTBRK1', '', '2020-04-01', 0.3, 0.03, 0.03, 50)");
+            var api = Controller(new IntegratedAPIController(), "http://127.0.0.1/api/IntegratedAPI/rupeeseedBrokerage",
+                "{\"UCC_Code\":\"TESTBRK1\",\"Exchange\":\"NSE\",\"Instrument\":\"EQUITY\",\"Order_Value\":\"200000\",\"Lot_Size\":\"0\",\"Product\":\"MIS\",\"Series\":\"EQ\",\"Transaction_Type\":\"S\"}");
+
+            dynamic json = JsonConvert.DeserializeObject(Text(api.Get("rupeeseedBrokerage")));
+
+            Assert.Equal("Success", (string)json.status);
+            Assert.Equal(60m, (decimal)json.responseData.Brokerage);
+            Assert.Equal(50m, (decimal)json.responseData.STT);
+            Assert.Equal(128.05m, (decimal)json.responseData.Total_Charges);
+            Assert.Equal(199871.95m, (decimal)json.responseData.Total_Value);
+        }
+
+        [Fact]
+        public void ChatbotReportComesFromTheReportServerAsPdfAndUploadsToWhatsapp()
+        {
+            string rootUrl = ssConnApp.oApp.cRootUrl;
+            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("REPORTSERVER_PORT") ?? "8112");
+            var report = new ShareProReportAPI { report = "ledger", ucc = "TRYUCC01", datefrom = "01/04/2026", dateto = "31/03/2027" };
+            var unknown = new ShareProReportAPI { report = "ledger", ucc = "NOSUCHUCC" };
+            try { report.GetReport(); unknown.GetReport(); }
+            finally { ssConnApp.oApp.cRootUrl = rootUrl; }
+            var msg = new WhatsappMessage { type = "document", to = "915550100100" };
+            msg.media.filecontent = report.filedata;
+            msg.media.filename = report.filename;
+
+            string reply = msg.SendMessage();
+
+            Assert.True(report.success);
+            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(Convert.FromBase64String(report.filedata), 0, 4));
+            Assert.False(unknown.success);
+            Assert.Equal("No client found with UCC NOSUCHUCC", unknown.message);
+            Assert.True(msg.resultStatus == HttpStatusCode.OK, reply);
+            Assert.Matches("\"document\":\\s*\\{\\s*\"id\": \"[0-9]+\"", msg.reqJsonString);
         }
 
         [Fact]
