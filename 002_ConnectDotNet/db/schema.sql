@@ -682,7 +682,12 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('AMFI_URL', 'http://127.0.0.1:8092', 'AMFI site (members page)'),
     ('AMFI_PORTAL_URL', 'http://127.0.0.1:8092', 'AMFI portal (scheme download)'),
     ('NSE_URL', 'http://127.0.0.1:8093', 'NSE site (mutual-fund schemes)'),
-    ('TORRIREL_CLOUD_URL', 'http://127.0.0.1:9/', 'TorriRel cloud (eSign / DigiLocker gateway); no stand-in yet')
+    ('TORRIREL_CLOUD_URL', 'http://127.0.0.1:8111/', 'TorriRel cloud (eSign / DigiLocker gateway, stand-in)')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- The TorriRel cloud's Aadhaar masking (CommonFunctions.maskingAadhaarNumberWithTorriRelCloud) and its Bearer key.
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('AADHAARMASK_URL', 'http://127.0.0.1:8111/ekyc/api/maskAadhaar', 'TorriRel cloud Aadhaar masking (stand-in)'),
+    ('TORRIREL_REPORTSERVER_KEY', 'TRYMASKKEY0001', 'TorriRel cloud key (Bearer)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 -- Cashfree bank-account verification, the DND scrub and mobile circle APIs, the WhatsApp Graph API.
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
