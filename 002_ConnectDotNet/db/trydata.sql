@@ -57,6 +57,16 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 INSERT INTO sh2526.rekyc_requests (subcd, ucc, status, changes, step)
 SELECT 'TRYRK01', 'TRYRK01', 0, 'Income,Segments', 'IncomeProfile'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.rekyc_requests WHERE subcd = 'TRYRK01' AND status <> 2);
+-- its master rows (ConfirmDetails.getMastData), a DP and a bank by IFSC for the step pages, and an account
+-- modification request 9001 with KRA changes at the photo step (capturePhoto)
+INSERT INTO sh2526.dlmast (subcd, nse_alias, pan_no, descr, add1, city, pin, clientcat, birth_date)
+SELECT 'TRYRK01', 'TRYRK01', 'ABCPT1234K', 'RAVI KUMAR TIWARI', '12 MG ROAD', 'MUMBAI', '400069', '01', '1985-08-15'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast WHERE subcd = 'TRYRK01');
+INSERT INTO sh2526.dlagree (subcd, uid) VALUES ('TRYRK01', '234567890123') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.mailmast (id, mobileno, email) VALUES ('CTRYRK01', '9876500011', 'ravi.try@example.com') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dpmast (dpcode, dpid, descr) VALUES ('TRYDP1', 'IN300999', 'TRY DEPOSITORY PARTICIPANT') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.bankmast (bankcd, descr, rtgs, micrno) VALUES ('TRYBK1', 'TRY BANK LTD', 'TRYB0000123', '400999001') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.rekycmod_requests (requestid, subcd, status, iskra) VALUES (9001, 'TRYRK01', 0, 1) ON CONFLICT DO NOTHING;
 -- area: EKyc — the broker, the OTP template and an account-opening request whose mobile OTP is
 -- validated (reach it through OpenAccount.aspx?qsdata=…, see the README)
 INSERT INTO admin.colist (co, descr) VALUES ('01', 'Try Broking Ltd') ON CONFLICT (co) DO NOTHING;

@@ -1,3 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI.HtmlControls;
 using crypto;
 using Connect_DotNet;
 using Connect_DotNet.eKYC;
@@ -18,6 +27,84 @@ namespace BackEnd.Tests
             Assert.Equal("DematAccount", ReKYCFunctions.getNextStepFromChanges("Segments,DDPI", "TradingPreference"));
             Assert.Equal("IPV", ReKYCFunctions.getNextStepFromChanges("Income", "IncomeProfile"));
             Assert.Equal("IncomeProfile.aspx", ReKYCFunctions.getRedirectPage("IncomeProfile"));
+        }
+    }
+
+    /// <summary>
+    /// The re-KYC steps behind the licence check and the TorriRel cloud they call, on the database
+    /// and the services stand-in (key data TORRIREL_CLOUD_URL, AADHAARMASK_URL).
+    /// </summary>
+    [Collection("database")]
+    public class ReKYCDatabaseTests : IDisposable
+    {
+        static ReKYCDatabaseTests()
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "BackEnd.sln"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            GarvaNorTests.Run("bash", Path.Combine(dir, "stubs/Services/services.sh") + " start");
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
+            typeof(ssConnectApplication).GetField("_Subcd", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ssConnApp.oApp, "");
+        }
+
+        // pdfEsign's hand-off asks the cloud for a token with the licensee's encrypted GUID; the
+        // cloud refuses a wrong one.
+        [Fact]
+        public void PdfEsignGetsAnESignTokenFromTheCloud()
+        {
+            string callback = HttpUtility.UrlEncode("http://127.0.0.1/ReKYC/pdfEsignSuccess.aspx?qsdata=x");
+            string Token(string guid)
+            {
+                string enc = CommonFunctions.aesEncryptString(guid, "YOUR-16CHAR-KEY!", false);
+                string reply = new Connect_DotNet.ReKYC.pdfEsign().generateToken("TRYLICENSEE", "REKYC", "1", true, enc, CommonFunctions.SHA256Encode("TRYLICENSEE:" + enc + ":" + callback), callback);
+                return Convert.ToString(Newtonsoft.Json.Linq.JObject.Parse(reply)["token"]);
+            }
+            Assert.Matches("^[0-9a-f]{32}$", Token("0b7c5e2a-41d3-4c6f-9a8e-5d2f1c3b4a60"));
+            Assert.Equal("", Token("not-the-guid"));
+        }
+
+        // uploadDocuments has the Aadhaar copy masked by the cloud before keeping it.
+        [Fact]
+        public void AadhaarCopyComesBackMasked()
+        {
+            var result = CommonFunctions.maskingAadhaarNumberWithTorriRelCloud("REKYC", "1", "aadhaar.txt", Encoding.ASCII.GetBytes("Aadhaar 2345 6789 0123"));
+            Assert.Equal("Aadhaar XXXX XXXX 0123", Encoding.ASCII.GetString(Convert.FromBase64String(result[2])));
+        }
+
+        // The BankDetails step of an open request refuses an IFSC that no bank has (a known one is
+        // kept and the page redirects, which needs the web host: tried over HTTP).
+        [Fact]
+        public void BankDetailsRefusesAnIfscNoBankHas()
+        {
+            var db = garvaNor.ssApp.oApp.oDbEngine.oConnection;
+            new SqlCommand("DELETE FROM sh2526..rekyc_requests WHERE subcd = 'TESTRKBANK'; INSERT INTO sh2526..rekyc_requests (subcd, ucc, changes, step) VALUES ('TESTRKBANK', 'TESTRKBANK', 'Bank', 'BankDetails')", db).ExecuteNonQuery();
+            // the data dictionary is loaded before a context is set (see AccountModificationTests)
+            garvaNor.ssFunctions.GetDbTableName("DLMAST");
+            Assert.NotNull(garvaNor.ssApp.oApp.oDbEngine.DataTbl);
+            var page = new Connect_DotNet.ReKYC.BankDetails();
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/ReKYC/BankDetails.aspx", ""), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-rk",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            HttpContext.Current.Session["dtMast"] = new System.Data.DataTable();
+            // the page as the web request sets it up (its context, request and response)
+            foreach (var f in new Dictionary<string, object> { { "_context", HttpContext.Current }, { "_request", HttpContext.Current.Request }, { "_response", HttpContext.Current.Response } })
+                typeof(System.Web.UI.Page).GetField(f.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, f.Value);
+            var app = (ssConnectApplication)ssConnApp.oApp;
+            Connect_DotNet.ssApp.oApp.SessionVars = app;
+            typeof(ssConnectApplication).GetField("_Subcd", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(app, "TESTRKBANK");
+            var fields = new Dictionary<string, HtmlControl> { { "txtBankIFSC", new HtmlInputText() }, { "txtBankAccountNumber", new HtmlInputText() },
+                { "txtConfirmBankAccountNumber", new HtmlInputText() }, { "txtAccountName", new HtmlInputText() }, { "spanMsg", new HtmlGenericControl("span") } };
+            foreach (var f in fields) typeof(Connect_DotNet.ReKYC.BankDetails).GetField(f.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, f.Value);
+            var args = new object[] { page, EventArgs.Empty };
+            MethodInfo Handler(string name) => typeof(Connect_DotNet.ReKYC.BankDetails).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            Handler("Page_Load").Invoke(page, args);
+            ((HtmlInputText)fields["txtBankAccountNumber"]).Value = ((HtmlInputText)fields["txtConfirmBankAccountNumber"]).Value = "5550001";
+            ((HtmlInputText)fields["txtBankIFSC"]).Value = "NONE0000000";
+            Handler("btnContinueClick_Click").Invoke(page, args);
+            Assert.Equal("No bank has the IFSC NONE0000000.", ((HtmlGenericControl)fields["spanMsg"]).InnerHtml);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Connect_DotNet.ReKYC
             if (!Page.IsPostBack)
             {
                 ssDataTable dtReq = ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='" + Convert.ToString(ssApp.oApp.SessionVars.Subcd).Replace("'", "''") + "' AND status<>2", "");
-                if (dtReq.Rows.Count < 1)
+                if (dtReq.Rows.Count < 1 || Session["dtMast"] == null)
                     Response.Redirect("ConfirmDetails.aspx");
 
                 string requestId = Convert.ToString(dtReq.Rows[0]["requestId"]);
