@@ -907,6 +907,7 @@ ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 -- The TorriRel cloud's Aadhaar masking (CommonFunctions.maskingAadhaarNumberWithTorriRelCloud) and its Bearer key.
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('AADHAARMASK_URL', 'http://127.0.0.1:8111/ekyc/api/maskAadhaar', 'TorriRel cloud Aadhaar masking (stand-in)'),
+    ('AADHAARMASK_MODE', '1', 'mask uploaded Aadhaar copies through the TorriRel cloud'),
     ('TORRIREL_REPORTSERVER_KEY', 'TRYMASKKEY0001', 'TorriRel cloud key (Bearer)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 -- Cashfree bank-account verification, the DND scrub and mobile circle APIs, the WhatsApp Graph API.

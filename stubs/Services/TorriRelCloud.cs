@@ -8,7 +8,7 @@
 //        "signs" the PDF (a rubber-stamp annotation "eSigned by <name>" at each coordinate, the file kept under
 //        $SERVICES_DIR/torrirel) and posts it back to the callback URL as dataContent (encrypted with the return key);
 //   POST ekyc/digiLocker.aspx: a sign-in form asking the Aadhaar number; posted with one known in
-//        data/digilocker-people.txt it posts the eAadhaar and PAN XML back to the callback URL (encrypted);
+//        data/digilocker-people.txt it posts the e-Aadhaar and e-PAN (XML and a one-page PDF) back to the callback URL (encrypted);
 //   POST ekyc/api/maskAadhaar (Bearer key): JSON {fileName, fileBase64} -> the file with every 12-digit Aadhaar
 //        number in its text masked to XXXX XXXX nnnn: {fileName, fileBase64, masked}.
 // Nothing is signed for real and no OTP is asked: a plain stand-in that lets the code run.
@@ -155,15 +155,61 @@ static class TorriRelCloud
         string xml = $"<Certificate><CertificateData><KycRes code=\"{Guid.NewGuid():N}\" ret=\"Y\" ts=\"{DateTime.Now:s}\" ttl=\"{DateTime.Now.AddDays(1):s}\" txn=\"{tk.ReqId}\">"
             + $"<UidData tkn=\"\" uid=\"xxxxxxxx{p[0][^4..]}\"><Poi dob=\"{A(p[2])}\" gender=\"{A(p[3])}\" name=\"{A(p[1])}\" />"
             + $"<Poa co=\"{A(p[4])}\" house=\"{A(p[5])}\" street=\"{A(p[6])}\" lm=\"\" loc=\"{A(p[7])}\" vtc=\"{A(p[7])}\" po=\"\" subdist=\"\" dist=\"{A(p[8])}\" state=\"{A(p[9])}\" pc=\"{A(p[10])}\" country=\"India\" />"
-            + "<LData co=\"\" lang=\"\" loc=\"\" name=\"\" house=\"\" street=\"\" lm=\"\" dist=\"\" vtc=\"\" pc=\"\" state=\"\" country=\"\" /><Pht></Pht></UidData></KycRes></CertificateData></Certificate>";
+            + $"<LData co=\"\" lang=\"\" loc=\"\" name=\"\" house=\"\" street=\"\" lm=\"\" dist=\"\" vtc=\"\" pc=\"\" state=\"\" country=\"\" /><Pht>{Convert.ToBase64String(Photo(p[0]))}</Pht></UidData></KycRes></CertificateData></Certificate>";
         string pan = $"<Certificate language=\"99\" number=\"{A(p[11])}\" issuedAt=\"Income Tax Department\" issueDate=\"\" validFromDate=\"\" status=\"A\"><IssuedTo>"
             + $"<Person uid=\"xxxxxxxx{p[0][^4..]}\" name=\"{A(p[1])}\" dob=\"{A(p[2])}\" gender=\"{A(p[3])}\" swd=\"{A(p[4])}\" swdIndicator=\"\" maritalStatus=\"\" religion=\"\" phone=\"\" email=\"\"><Photo format=\"jpeg\" /></Person>"
             + $"</IssuedTo><CertificateData><PAN verifiedOn=\"{DateTime.Now:dd-MM-yyyy}\" /></CertificateData></Certificate>";
         var result = new { success = true, errorCode = "", msg = "", issuedDocuments = "[{\"doctype\":\"ADHAR\"},{\"doctype\":\"PANCR\"}]",
             eAadhaarXML = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)), panXML = Convert.ToBase64String(Encoding.UTF8.GetBytes(pan)),
-            panBase64 = "", aadhaarBase64 = "", uriPAN = "in.gov.pan-PANCR-" + p[11], uriADHAR = "in.gov.uidai-ADHAR-xxxxxxxx" + p[0][^4..] };
+            panBase64 = Convert.ToBase64String(Pdf($"e-PAN {p[11]} {p[1]} {p[2]}")), aadhaarBase64 = Convert.ToBase64String(Pdf($"e-Aadhaar xxxxxxxx{p[0][^4..]} {p[1]} {p[2]} {p[5]} {p[6]} {p[7]} {p[8]} {p[9]} {p[10]}")), uriPAN = "in.gov.pan-PANCR-" + p[11], uriADHAR = "in.gov.uidai-ADHAR-xxxxxxxx" + p[0][^4..] };
         tokens.TryRemove(token, out _);
         return PostBack(tk.CallbackUrl, Encrypt(JsonSerializer.Serialize(result), Key("digilocker"), false));
+    }
+
+    // The Aadhaar photo: a 40x50 grey PNG whose shade comes from the number.
+    static byte[] Photo(string aadhaar)
+    {
+        byte shade = (byte)(64 + Math.Abs(aadhaar.GetHashCode() % 128));
+        var raw = new MemoryStream();
+        for (int y = 0; y < 50; y++) { raw.WriteByte(0); for (int x = 0; x < 40; x++) raw.WriteByte(shade); }
+        var z = new MemoryStream();
+        using (var zs = new System.IO.Compression.ZLibStream(z, System.IO.Compression.CompressionLevel.Optimal, true)) raw.WriteTo(zs);
+        var png = new MemoryStream();
+        png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+        void Chunk(string type, byte[] data)
+        {
+            byte[] t = Encoding.ASCII.GetBytes(type);
+            png.Write(BitConverter.GetBytes(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(data.Length)));
+            png.Write(t); png.Write(data);
+            png.Write(BitConverter.GetBytes(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(Crc32(t.Concat(data)))));
+        }
+        Chunk("IHDR", new byte[] { 0, 0, 0, 40, 0, 0, 0, 50, 8, 0, 0, 0, 0 });
+        Chunk("IDAT", z.ToArray());
+        Chunk("IEND", Array.Empty<byte>());
+        return png.ToArray();
+    }
+
+    static uint Crc32(IEnumerable<byte> bytes)
+    {
+        uint c = 0xFFFFFFFF;
+        foreach (byte b in bytes) { c ^= b; for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1; }
+        return ~c;
+    }
+
+    // A one-page PDF showing the line (the issued document as DigiLocker gives it).
+    static byte[] Pdf(string line)
+    {
+        string text = "BT /F1 10 Tf 20 50 Td (" + line.Replace("\\", "").Replace("(", "").Replace(")", "") + ") Tj ET";
+        var objs = new[] { "<< /Type /Catalog /Pages 2 0 R >>", "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 600 100] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+            $"<< /Length {text.Length} >>\nstream\n{text}\nendstream", "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>" };
+        var pdf = new StringBuilder("%PDF-1.4\n"); var offsets = new List<int>();
+        for (int i = 0; i < objs.Length; i++) { offsets.Add(pdf.Length); pdf.Append($"{i + 1} 0 obj\n{objs[i]}\nendobj\n"); }
+        int xref = pdf.Length;
+        pdf.Append($"xref\n0 {objs.Length + 1}\n0000000000 65535 f \n");
+        foreach (int o in offsets) pdf.Append($"{o:D10} 00000 n \n");
+        pdf.Append($"trailer\n<< /Size {objs.Length + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
+        return Encoding.Latin1.GetBytes(pdf.ToString());
     }
 
     static (int, string, string) MaskAadhaar(HttpListenerRequest req, string body)
