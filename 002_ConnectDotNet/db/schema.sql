@@ -558,6 +558,225 @@ CREATE TABLE IF NOT EXISTS sh2526.rekyc_closure (
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_closuredet (npk serial PRIMARY KEY, closureid integer NOT NULL DEFAULT 0,
     type varchar(20) NOT NULL DEFAULT '', dpid varchar(16) NOT NULL DEFAULT '', clientid varchar(16) NOT NULL DEFAULT '');
 
+-- The client master as ConfirmDetails.getMastData / capturePhoto.getMastData read it (Session dtMast): their
+-- columns of DLMAST, DLAGREE and MAILMAST (text trimmed by the query, dates, else numbers and flags).
+ALTER TABLE sh2526.dlmast
+    ADD COLUMN IF NOT EXISTS subbranchid varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS exchange varchar(200) NOT NULL DEFAULT '', ADD COLUMN
+    IF NOT EXISTS membercode varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS clienttype varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS res_email varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS contact2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    c_desig2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS contact3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_desig3
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_pan1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_pan2 varchar(200) NOT
+    NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_pan3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_add1 varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS c_add2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_add3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS c_phone1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_phone2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    c_phone3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_email1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_email2
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_email3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS email2 varchar(200) NOT
+    NULL DEFAULT '', ADD COLUMN IF NOT EXISTS email3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS website varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS marriage_anniv varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS other_occation varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS other_occation_type varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS other_occation_date varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS intro_by varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS itfileno varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS groupcd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS sbrok_per numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF
+    NOT EXISTS driskgrp varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS friskgrp varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    mriskgrp varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS margin varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS operationmode
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mindeposit numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS maxdeposit
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS cf_charged varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS slabcd varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS extra_cf numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS del_pref numeric(18,4) NOT NULL
+    DEFAULT 0, ADD COLUMN IF NOT EXISTS bd_margin numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS obl_limit numeric(18,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS mark varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS sebi_reg varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS notes varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mapin_id varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS photoprf
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS addprf varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pan_verify numeric(18,4)
+    NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS gir_no varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS trancharge numeric(18,4) NOT NULL
+    DEFAULT 0, ADD COLUMN IF NOT EXISTS demcharge numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS bdlcharge numeric(18,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS bncharge numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS staxcharge numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN
+    IF NOT EXISTS acc_accd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS acc_subcod varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS holdfundpo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS holddelv numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS
+    holdalways numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS excludeholdbackrelease numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT
+    EXISTS del2branch numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS delmargin numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS
+    whichmrgn varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS delalways numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS cb_del
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS cb_holdr numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS cb_fundp numeric(18,4)
+    NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS cb_exp numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS ndcf numeric(18,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS ge_margin numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS cont_group varchar(200) NOT NULL DEFAULT '', ADD COLUMN
+    IF NOT EXISTS form_ab varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS reg_recvd numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS
+    print_df varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS print_delv varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS dlrcode
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS clientcat varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS preflanguage
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS diff_brkg numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS intro_rel varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intro_id varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS wardcircle varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS passport varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pp_place varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pp_date varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pp_edate varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS drvlicense varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS dl_place varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    dl_date varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS dl_edate varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS voter_id
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS vid_place varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS vid_date varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS rationid varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS rc_place varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS rc_date varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS reg_no varchar(200) NOT NULL DEFAULT '', ADD
+    COLUMN IF NOT EXISTS reg_auth varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS reg_place varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS reg_date varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bank varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bankbranch
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bankactype varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bankacnum
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS micrno varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS more_accnt varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS sett_mode varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS client_oth varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS contact varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS clientcatd varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ordervalue varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS introdescr varchar(200) NOT NULL DEFAULT '', ADD COLUMN
+    IF NOT EXISTS reg_nse numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_nfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS
+    reg_bse numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_bfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_cse
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_dse numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_ncdex numeric(18,4)
+    NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_mcx numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_mf numeric(18,4) NOT NULL DEFAULT
+    0, ADD COLUMN IF NOT EXISTS reg_nbfc numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_dgcx numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN
+    IF NOT EXISTS reg_nmceil numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_cnfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT
+    EXISTS reg_cmfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_cbfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_pms
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_icfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_nmfs numeric(18,4)
+    NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_nsfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_kcfo numeric(18,4) NOT NULL
+    DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_usfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS sbcode_mf varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS fathernm varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS empname varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS guardian varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cntfather varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    designatn varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS state varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS commncedt
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intro_cat varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intro_fath
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS tm_relatn varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS tm_relasta
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS tm_dirctnm varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS directcl varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS dealmode varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS familycd varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS schemecd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cust_nsecd varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cust_nsecd97a numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS cust_bsecd varchar(200) NOT NULL DEFAULT '', ADD
+    COLUMN IF NOT EXISTS cbankcd_bse varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cust_nfocd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS cust_bfocd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cust_mcfocd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS cust_ucc varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS shortucc varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS showstt
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS rmcode varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS srepcode varchar(200) NOT
+    NULL DEFAULT '', ADD COLUMN IF NOT EXISTS collectinststt numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS swapuccmapin numeric(18,4) NOT
+    NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS web_login numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS fpwdchange numeric(18,4) NOT NULL
+    DEFAULT 0, ADD COLUMN IF NOT EXISTS pwdseton numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS locked numeric(18,4) NOT NULL DEFAULT 0, ADD
+    COLUMN IF NOT EXISTS managercd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS stptype varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS funding varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS fundint numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS
+    nointerest numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS econtract numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS
+    rbipermissionno varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS printcode varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    nbfc_mrgn numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS nbfc_max numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS nbfc_tt
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cm_tt varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nbfcactivedt varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nbfcsuspdt varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS fobranchid varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS fogroupid varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS annincome varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS verifydone numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS closeoutdt timestamp NULL, ADD COLUMN IF NOT EXISTS
+    ispms numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS donotprint numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS dailyexp
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS pmsscheme varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS feescode varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pmsstartdt varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS clriskprofile varchar(200) NOT
+    NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ignorezero numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS lshortcntrno varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS occupation varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS gender varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS provstt numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS retcheqflag numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN
+    IF NOT EXISTS runningdt varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS code_occupation varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS taxstatus varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS kycstatus varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    paymentmode varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS guardiannm varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    guardianpan varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nomineenm varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nomineerel
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nmfs_state varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS csc_dtl varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS figsttax numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS showbnt numeric(18,4) NOT NULL
+    DEFAULT 0;
+CREATE TABLE IF NOT EXISTS sh2526.dlagree (subcd varchar(20) PRIMARY KEY);
+ALTER TABLE sh2526.dlagree
+    ADD COLUMN IF NOT EXISTS intadd1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intadd2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS intadd3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intcity varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    intpin varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intph varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intcountry
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intidproof varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intno varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS intexpdt timestamp NULL, ADD COLUMN IF NOT EXISTS othaction varchar(200) NOT NULL DEFAULT '', ADD COLUMN
+    IF NOT EXISTS regpending numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS othnotes varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS nbfc_roce numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS orgcode varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS paymode
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS isucctrade numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS disallowbk
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS pmsmodalcd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pmssegtype
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pmscustucc varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS isemail numeric(18,4)
+    NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS issms numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS uid varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS rbipermissiondt timestamp NULL, ADD COLUMN IF NOT EXISTS nri_nro varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    relationship varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS masterpan varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS applno
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS appldt timestamp NULL, ADD COLUMN IF NOT EXISTS panflg varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS exempt varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS exemptcat varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS panexemptprof varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ipvdt timestamp NULL, ADD COLUMN IF NOT EXISTS nation varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nationoth varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS compstatus varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS compstatusoth varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS resindstatus varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS resnindstatus varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS corstate varchar(200) NOT NULL DEFAULT
+    '', ADD COLUMN IF NOT EXISTS corcountry varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS coraddrprof varchar(200) NOT NULL DEFAULT '', ADD
+    COLUMN IF NOT EXISTS coraddrprofid varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS coraddrprofdt timestamp NULL, ADD COLUMN IF NOT EXISTS
+    ispermaddr varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS permstate varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS permcountry
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS permaddrprof varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS permaddrprofid
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS permaddrprofdt timestamp NULL, ADD COLUMN IF NOT EXISTS grossincome varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS occupdtl varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS occupdtloth varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pepconn varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS docsubmdtl varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS interrefno varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS maritalstatus varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS networth varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS networthdt timestamp NULL, ADD COLUMN IF NOT EXISTS incorplace varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS othinfo varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS krarelation varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS kraexpdt timestamp NULL, ADD COLUMN IF NOT EXISTS kraverifdt timestamp NULL, ADD COLUMN IF NOT EXISTS kradescr
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nbfcfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS nbfcfocash numeric(18,4)
+    NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS ipvname varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ipvdesig varchar(200) NOT NULL DEFAULT
+    '', ADD COLUMN IF NOT EXISTS ipvorg varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_city1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS c_city2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_city3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    c_pin1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_pin2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_pin3
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_state1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_state2 varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_state3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_country1 varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS c_country2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS c_country3 varchar(200) NOT NULL DEFAULT
+    '', ADD COLUMN IF NOT EXISTS idproof varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS idproofoth varchar(200) NOT NULL DEFAULT '', ADD
+    COLUMN IF NOT EXISTS partnernos varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS reg_csense numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF
+    NOT EXISTS reg_csenfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_mxeq numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS
+    reg_mxfo numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_ucx numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_nseds
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_bmfs numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_nslb numeric(18,4)
+    NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_nspt numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_nfocom numeric(18,4) NOT NULL
+    DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_bfocom numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS reg_bfoinx numeric(18,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS reg_nfoinx numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS incomedt timestamp NULL, ADD COLUMN IF NOT EXISTS
+    dincont1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS dincont2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS dincont3
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS statecity varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nbfcnotes varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mtfnotes varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS spiceexpdt timestamp NULL, ADD
+    COLUMN IF NOT EXISTS agreementformno varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS plshareper numeric(18,4) NOT NULL DEFAULT 0, ADD
+    COLUMN IF NOT EXISTS f_add1 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS f_add2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT
+    EXISTS f_add3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS f_city varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS f_pin
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS f_state varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS f_country varchar(200)
+    NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS f_resphone varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS f_resfax varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS f_offphone varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS f_offfax varchar(200) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS f_mobile varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS modeofac varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS jholdname2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS jholdname3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    jholdpan2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS jholdpan3 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS emailact
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS emailactdt timestamp NULL, ADD COLUMN IF NOT EXISTS nomineeadd1 varchar(200) NOT NULL
+    DEFAULT '', ADD COLUMN IF NOT EXISTS nomineeadd2 varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nomineecity varchar(200) NOT NULL DEFAULT
+    '', ADD COLUMN IF NOT EXISTS nomineepin varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nomineephone varchar(200) NOT NULL DEFAULT '', ADD
+    COLUMN IF NOT EXISTS nomineepan varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nomineeadhar varchar(200) NOT NULL DEFAULT '', ADD COLUMN
+    IF NOT EXISTS nomineeemail varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS orderfileformat varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS ischrgsms numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS kyccd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS
+    guardkyccd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS jhld2kyccd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS jhld3kyccd
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cont1kyccd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cont2kyccd
+    varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cont3kyccd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mailverification
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS physicalverification numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS excludep5
+    numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS leadcd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS fatkaletdt timestamp
+    NULL, ADD COLUMN IF NOT EXISTS gstin varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS gstregdt timestamp NULL, ADD COLUMN IF NOT EXISTS
+    ldonotbackcaltaxableval numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS pmsdivtarget numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT
+    EXISTS cust_cdscd varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mindeposit_debit numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT
+    EXISTS netbrkgrndtype varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nameonpan varchar(200) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.mailmast
+    ADD COLUMN IF NOT EXISTS iddescr varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cc1stat varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF
+    NOT EXISTS cc2stat varchar(200) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS automatic numeric(18,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS
+    regpending numeric(18,4) NOT NULL DEFAULT 0;
+-- RTRIM of a date column (DLMAST.BIRTH_DATE is a date here) gives its yyyy-mm-dd text, as T-SQL converts it.
+-- The new bank account, nominee, demat account and authorised representative of a request (the step pages
+-- BankDetails, Nomination, DematAccount, AuthorizedRepresentative; eSign reads them), and the DPs by DP id.
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_banks (
+    requestid integer NOT NULL, type varchar(10) NOT NULL DEFAULT 'Primary', bankcd varchar(10) NOT NULL DEFAULT '',
+    bank varchar(100) NOT NULL DEFAULT '', rtgs varchar(11) NOT NULL DEFAULT '', micr varchar(9) NOT NULL DEFAULT '',
+    acname varchar(100) NOT NULL DEFAULT '', acno varchar(30) NOT NULL DEFAULT '', actype varchar(20) NOT NULL DEFAULT '',
+    PRIMARY KEY (requestid, type));
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_nominees (
+    requestid integer NOT NULL, nomineeno varchar(2) NOT NULL, name varchar(100) NOT NULL DEFAULT '',
+    relation varchar(50) NOT NULL DEFAULT '', "percent" numeric(6,2) NOT NULL DEFAULT 0, address varchar(300) NOT NULL DEFAULT '',
+    PRIMARY KEY (requestid, nomineeno));
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_dp (
+    requestid integer NOT NULL, type varchar(10) NOT NULL DEFAULT 'Primary', dpid varchar(16) NOT NULL DEFAULT '',
+    clientid varchar(16) NOT NULL DEFAULT '', dpname varchar(100) NOT NULL DEFAULT '', dpstatus varchar(20) NOT NULL DEFAULT '',
+    freezecode varchar(10) NOT NULL DEFAULT '', unfreezereq tbit NOT NULL DEFAULT 0, PRIMARY KEY (requestid, type));
+CREATE TABLE IF NOT EXISTS sh2526.rekyc_authrep (
+    requestid integer NOT NULL PRIMARY KEY, name varchar(100) NOT NULL DEFAULT '', relation varchar(50) NOT NULL DEFAULT '',
+    mobile varchar(20) NOT NULL DEFAULT '', email varchar(100) NOT NULL DEFAULT '', address varchar(300) NOT NULL DEFAULT '',
+    kycno varchar(20) NOT NULL DEFAULT '', fatherspousename varchar(100) NOT NULL DEFAULT '', mothername varchar(100) NOT NULL DEFAULT '',
+    dob timestamp NULL, gender varchar(1) NOT NULL DEFAULT '', nationality varchar(30) NOT NULL DEFAULT '',
+    pan varchar(10) NOT NULL DEFAULT '', aadhaar varchar(12) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.dpmast (dpcode varchar(10) PRIMARY KEY, dpid varchar(8) NOT NULL DEFAULT '', descr varchar(100) NOT NULL DEFAULT '');
+-- capturePhoto (REKYCMOD flow): the request's KRA flag, its new photo and e-Aadhaar photo, its new address.
+ALTER TABLE sh2526.rekycmod_requests ADD COLUMN IF NOT EXISTS iskra tbit NOT NULL DEFAULT 0;
+ALTER TABLE sh2526.rekycmod_kra ADD COLUMN IF NOT EXISTS eaadhaarphotofilecontent text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS latestphotofilecontent text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS latestphotofilename varchar(200) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.rekycmod_address ADD COLUMN IF NOT EXISTS add1 text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS add2 text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS add3 text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS city text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS pin text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS state text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS country text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cor_add1 text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cor_add2 text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cor_add3 text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cor_city text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cor_pin text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cor_state text NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cor_country text NOT NULL DEFAULT '';
+
 -- area: EKyc
 -- colist: the broker (co '01') whose name the eKYC pages show.
 CREATE TABLE IF NOT EXISTS admin.colist (
@@ -742,7 +961,13 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('AMFI_URL', 'http://127.0.0.1:8092', 'AMFI site (members page)'),
     ('AMFI_PORTAL_URL', 'http://127.0.0.1:8092', 'AMFI portal (scheme download)'),
     ('NSE_URL', 'http://127.0.0.1:8093', 'NSE site (mutual-fund schemes)'),
-    ('TORRIREL_CLOUD_URL', 'http://127.0.0.1:9/', 'TorriRel cloud (eSign / DigiLocker gateway); no stand-in yet')
+    ('TORRIREL_CLOUD_URL', 'http://127.0.0.1:8111/', 'TorriRel cloud (eSign / DigiLocker gateway, stand-in)')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- The TorriRel cloud's Aadhaar masking (CommonFunctions.maskingAadhaarNumberWithTorriRelCloud; its Bearer key is
+-- TORRIREL_REPORTSERVER_KEY, below).
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('AADHAARMASK_URL', 'http://127.0.0.1:8111/ekyc/api/maskAadhaar', 'TorriRel cloud Aadhaar masking (stand-in)'),
+    ('AADHAARMASK_MODE', '1', 'mask uploaded Aadhaar copies through the TorriRel cloud')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 -- Cashfree bank-account verification, the DND scrub and mobile circle APIs, the WhatsApp Graph API.
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES

@@ -33,6 +33,7 @@ static class Program
             [Port("UCC_PORT", 8102)] = Ucc.Handle,
             [Port("ODIN_PORT", 8103)] = Odin.Handle,
             [Port("REPORTSERVER_PORT", 8112)] = ReportServer.Handle,
+            [Port("TORRIRELCLOUD_PORT", 8111)] = TorriRelCloud.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");
