@@ -27,41 +27,6 @@ namespace Connect_DotNet
             return Regex.IsMatch(cMobile ?? "", @"^[6-9][0-9]{9}$");
         }
 
-        /// <summary>AES-256-CBC with the 32-character key (IV: its first 16 bytes), base64.</summary>
-        public static string aesEncryptString(string cData, string cKey)
-        {
-            using (Aes aes = aesWithKey(cKey))
-            {
-                byte[] plain = Encoding.UTF8.GetBytes(cData);
-                return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
-            }
-        }
-
-        /// <summary>Reverses aesEncryptString; "" when the text does not decrypt.</summary>
-        public static string aesDecryptString(string cData, string cKey)
-        {
-            try
-            {
-                using (Aes aes = aesWithKey(cKey))
-                {
-                    byte[] cipher = Convert.FromBase64String(cData);
-                    return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(cipher, 0, cipher.Length));
-                }
-            }
-            catch (Exception)
-            {
-                return "";
-            }
-        }
-
-        private static Aes aesWithKey(string cKey)
-        {
-            Aes aes = Aes.Create();
-            aes.Key = Encoding.UTF8.GetBytes(cKey);
-            aes.IV = aes.Key.Take(16).ToArray();
-            return aes;
-        }
-
         /// <summary>Five letters, four digits, one letter (the PAN's form).</summary>
         public static bool IsValidPAN(string cPan)
         {
