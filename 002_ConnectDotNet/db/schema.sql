@@ -1974,6 +1974,11 @@ CREATE TABLE IF NOT EXISTS sh2526.mfschplans (
     isincode    varchar(20) NOT NULL DEFAULT '',
     rtaschcode  varchar(20) NOT NULL DEFAULT ''
 );
+-- the AMCs by AMFI's name for them (AmfiData gives a new scheme its amccode from here)
+CREATE TABLE IF NOT EXISTS sh2526.mfamcmast (
+    amfamccode  varchar(100) PRIMARY KEY,
+    amccode     varchar(20)  NOT NULL DEFAULT ''
+);
 -- the NAV database GB_MF: daily closing NAVs per AMFI scheme code; GetMfNavCloseRate(code, date) is the
 -- last NAV on or before the date (default today), GetPrevMfNavCloseRate the one before that; the current
 -- database has GetMfNavCloseRate too (MfAgentDashboard calls it there)
