@@ -1100,30 +1100,39 @@ RETURNS TABLE (status varchar) LANGUAGE sql STABLE AS $$
 $$;
 ALTER TABLE sh2526.kramaster ADD COLUMN IF NOT EXISTS ss_stacity varchar(20) NOT NULL DEFAULT '';
 
--- client images (api.sp_InsertClientImage)
+-- client images (api.sp_InsertClientImage; getDocument KYC): a row belongs to the client by id = DLMAST.SUBCD
+DO $$ BEGIN -- an older shape keyed by a serial id
+    IF (SELECT data_type FROM information_schema.columns WHERE table_schema = 'mail' AND table_name = 'scanimage' AND column_name = 'id') = 'integer' THEN
+        DROP TABLE mail.scanimage;
+    END IF;
+END $$;
 CREATE TABLE IF NOT EXISTS mail.scanimage (
-    id           serial       PRIMARY KEY,
+    srlno        serial       PRIMARY KEY,
+    id           varchar(20)  NOT NULL DEFAULT '',
+    idtype       varchar(10)  NOT NULL DEFAULT '',
+    imagetype    varchar(20)  NOT NULL DEFAULT '',
+    date         timestamp    NOT NULL DEFAULT localtimestamp,
     ucc          varchar(20)  NOT NULL DEFAULT '',
     segment      varchar(10)  NOT NULL DEFAULT '',
     category     varchar(20)  NOT NULL DEFAULT '',
     filetype     varchar(20)  NOT NULL DEFAULT '',
     descr        varchar(200) NOT NULL DEFAULT '',
     notes        text         NOT NULL DEFAULT '',
-    imgfilename  varchar(200) NOT NULL DEFAULT '',
+    filename     varchar(200) NOT NULL DEFAULT '',
     img          text         NOT NULL DEFAULT '',
     mod_dttime   timestamp    NOT NULL DEFAULT localtimestamp
 );
 CREATE OR REPLACE FUNCTION sh2526.api_sp_insertclientimage(cucc text, csegment text, ccategory text, cdescr text, cnotes text,
     cimgfilename text, cimg text, filetype text DEFAULT '', INOUT lsuccess boolean DEFAULT NULL, INOUT cerrormsg text DEFAULT NULL)
 LANGUAGE plpgsql AS $$
+DECLARE vsubcd text;
 BEGIN
     lsuccess := false;
-    IF NOT EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(cucc))) THEN
-        cerrormsg := 'UCC ' || coalesce(cucc, '') || ' does not exist!'; RETURN;
-    END IF;
+    SELECT d.subcd INTO vsubcd FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(cucc)) LIMIT 1;
+    IF vsubcd IS NULL THEN cerrormsg := 'UCC ' || coalesce(cucc, '') || ' does not exist!'; RETURN; END IF;
     IF coalesce(cimg, '') = '' THEN cerrormsg := 'Image is not provided!'; RETURN; END IF;
-    INSERT INTO mail.scanimage (ucc, segment, category, filetype, descr, notes, imgfilename, img)
-    VALUES (cucc, coalesce(csegment, ''), coalesce(ccategory, ''), coalesce(filetype, ''), coalesce(cdescr, ''), coalesce(cnotes, ''), coalesce(cimgfilename, ''), cimg);
+    INSERT INTO mail.scanimage (id, idtype, ucc, segment, category, filetype, descr, notes, filename, img)
+    VALUES (vsubcd, 'CLIENT', cucc, coalesce(csegment, ''), coalesce(ccategory, ''), coalesce(filetype, ''), coalesce(cdescr, ''), coalesce(cnotes, ''), coalesce(cimgfilename, ''), cimg);
     lsuccess := true; cerrormsg := '';
 END $$;
 -- pay-ins received (api.sp_addOnlineReceipt)
@@ -1572,5 +1581,52 @@ ALTER TABLE sh2526.dlgroup ADD COLUMN IF NOT EXISTS effectdate timestamp, ADD CO
 -- getDocument (CONTRACT): the application a mail comes from and the signed copy of an attachment
 ALTER TABLE mail.ssmail2 ADD COLUMN IF NOT EXISTS appname varchar(20) NOT NULL DEFAULT '';
 ALTER TABLE mail.ssmail2_attachment ADD COLUMN IF NOT EXISTS signed text NOT NULL DEFAULT '';
+
+-- updateIncomeRange: the DP master (DPCODE → DPID), the client's BO / beneficiary modification requests (BOMODMST for CDSL,
+-- BENACMOD for NSDL), the income fields of DLMAST / DLAGREE and the yearly net worth (PMLGI_DMST)
+CREATE TABLE IF NOT EXISTS sh2526.dpmast (dpcode varchar(10) PRIMARY KEY, dpid varchar(8) NOT NULL DEFAULT '');
+ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS benacccat varchar(2) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.bomodmst (id serial PRIMARY KEY, co varchar(10) NOT NULL DEFAULT '', benacnum varchar(16) NOT NULL DEFAULT '',
+    branchid varchar(10) NOT NULL DEFAULT '', bocat varchar(2) NOT NULL DEFAULT '', incomecd varchar(2) NOT NULL DEFAULT '', entrydt timestamp NOT NULL DEFAULT localtimestamp);
+CREATE TABLE IF NOT EXISTS sh2526.benacmod (id serial PRIMARY KEY, co varchar(10) NOT NULL DEFAULT '', bencode varchar(16) NOT NULL DEFAULT '',
+    branchid varchar(10) NOT NULL DEFAULT '', bencat varchar(2) NOT NULL DEFAULT '', bentype varchar(2) NOT NULL DEFAULT '',
+    bensubtype varchar(2) NOT NULL DEFAULT '', grossincome varchar(2) NOT NULL DEFAULT '', entrydt timestamp NOT NULL DEFAULT localtimestamp);
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS annincome varchar(50) NOT NULL DEFAULT '';
+ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS grossincome varchar(2) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS incomedt timestamp;
+CREATE TABLE IF NOT EXISTS sh2526.pmlgi_dmst (id serial PRIMARY KEY, subcd varchar(20) NOT NULL DEFAULT '', acc_descr varchar(20) NOT NULL DEFAULT '',
+    networth varchar(20) NOT NULL DEFAULT '', networthdt varchar(10) NOT NULL DEFAULT '', annincome varchar(50) NOT NULL DEFAULT '');
+-- ap_getCommission: brokerage per trade of the clients an AP (commcode) brings, and the AP's commission per unit
+CREATE TABLE IF NOT EXISTS sh2526.trcommission (id serial PRIMARY KEY, trdt timestamp NOT NULL, subcd varchar(20) NOT NULL DEFAULT '',
+    commcode varchar(10) NOT NULL DEFAULT '', qty numeric(18,3) NOT NULL DEFAULT 0, brkg_to numeric(15,4) NOT NULL DEFAULT 0,
+    commission numeric(15,4) NOT NULL DEFAULT 0);
+-- dbo.genLedgerData(companies, account group, account, from, to): the account's opening balance before the period (type 'A')
+-- and its vouchers in the period (type 'V'), over the companies listed; the ledger keeps an AP's account under its SBCODE
+ALTER TABLE sh2526.ledger ADD COLUMN IF NOT EXISTS cheqno varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cheqdt date;
+CREATE OR REPLACE FUNCTION sh2526.genledgerdata(ccolist text, cgroup text, caccd text, ddatefrom timestamp, ddateto timestamp)
+RETURNS TABLE (type varchar, vrdt date, vrno varchar, narr varchar, cheqno varchar, cheqdt date, amtdr numeric, amtcr numeric) LANGUAGE sql STABLE AS $$
+    SELECT 'A'::varchar, ddatefrom::date, ''::varchar, 'Opening Balance'::varchar, ''::varchar, NULL::date,
+           greatest(sum(l.debit - l.credit), 0), greatest(sum(l.credit - l.debit), 0)
+    FROM sh2526.ledger l WHERE l.co = ANY (string_to_array(ccolist, ',')) AND l.subcd = caccd AND l.date < ddatefrom::date
+    UNION ALL
+    SELECT 'V', l.date, l.vno, l.narration, l.cheqno, l.cheqdt, l.debit, l.credit
+    FROM sh2526.ledger l WHERE l.co = ANY (string_to_array(ccolist, ',')) AND l.subcd = caccd AND l.date BETWEEN ddatefrom::date AND ddateto::date
+$$;
+-- dbo.genDpHoldingData(companies | NULL, subcd | NULL, date): holdings per beneficiary account and ISIN as of the date, from the DP transactions
+CREATE OR REPLACE FUNCTION sh2526.gendpholdingdata(cco text, csubcd text, ddate timestamp)
+RETURNS TABLE (co varchar, subcd varchar, benacnum varchar, isin varchar, descr varchar, qty numeric) LANGUAGE sql STABLE AS $$
+    SELECT t.co, coalesce(c.subcd, '')::varchar, t.benacnum, t.isin, max(t.descr)::varchar, sum(CASE WHEN t.txntype = 'DEBIT' THEN -t.qty ELSE t.qty END)
+    FROM sh2526.dptxn t LEFT JOIN sh2526.cdmast c ON c.clientid = t.benacnum
+    WHERE (cco IS NULL OR t.co = ANY (string_to_array(replace(cco, ' ', ''), ','))) AND (csubcd IS NULL OR c.subcd = csubcd) AND t.date <= ddate::date
+    GROUP BY t.co, c.subcd, t.benacnum, t.isin HAVING sum(CASE WHEN t.txntype = 'DEBIT' THEN -t.qty ELSE t.qty END) <> 0
+    ORDER BY t.benacnum, t.isin
+$$;
+
+-- cash / bank vouchers (BCFILE): GenerateCashBankVoucher refuses a bank reference already entered; the back office's
+-- GenerateEntry.ssnp (its stand-in) writes them
+CREATE TABLE IF NOT EXISTS sh2526.bcfile (id serial PRIMARY KEY, vrno varchar(20) NOT NULL DEFAULT '', vrdt date, co varchar(10) NOT NULL DEFAULT '',
+    subcd varchar(20) NOT NULL DEFAULT '', p_r varchar(1) NOT NULL DEFAULT '', amount numeric(15,2) NOT NULL DEFAULT 0, acno varchar(30) NOT NULL DEFAULT '',
+    cheqno varchar(20) NOT NULL DEFAULT '', cheqdt varchar(10) NOT NULL DEFAULT '', bankref varchar(50) NOT NULL DEFAULT '', narr varchar(250) NOT NULL DEFAULT '',
+    gateway varchar(20) NOT NULL DEFAULT '');
 
 SELECT admin.ss_refresh_datadict();

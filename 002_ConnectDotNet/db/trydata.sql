@@ -182,3 +182,19 @@ DELETE FROM admin.dropdownmaster WHERE name = 'KYC_FORM_TY';
 INSERT INTO admin.dropdownmaster (name, text, value) VALUES ('KYC_FORM_TY', 'Individual', 'I'), ('KYC_FORM_TY', 'Non-Individual', 'N');
 -- an authorised person, active (TorriRel ap_* operations)
 INSERT INTO sh2526.sbmast (sbcode, shortcode, descr, dt_active) VALUES ('AP01', 'APONE', 'Try AP', '20250401') ON CONFLICT (sbcode) DO NOTHING;
+-- area: TorriRel — an NSDL company and account (GetNsdlDpTxn), the DP master for updateIncomeRange, a KYC image
+-- (getDocument KYC), the AP's brokerage / commission (ap_getCommission) and ledger (ap_getLedger)
+INSERT INTO admin.colist (co, system) SELECT 'NS', 'NSDL' WHERE NOT EXISTS (SELECT 1 FROM admin.colist WHERE co = 'NS');
+INSERT INTO sh2526.cllist (benacnum, co, nse_alias) VALUES ('IN30000010000001', 'NS', 'TRYUCC01N') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dptxn (co, benacnum, date, isin, descr, txntype, qty)
+SELECT 'NS', 'IN30000010000001', '2025-05-05', 'INE000A01010', 'Try Ltd', 'CREDIT', 25 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dptxn WHERE benacnum = 'IN30000010000001');
+INSERT INTO sh2526.dpmast (dpcode, dpid) VALUES ('CD1', '12000000') ON CONFLICT DO NOTHING;
+UPDATE admin.colist SET dpid = '12000000' WHERE co = 'CD' AND dpid = '';
+UPDATE sh2526.cdmast SET dpcode = 'CD1' WHERE subcd = 'TRY0001' AND clientid = '1200000000000001' AND dpcode = '';
+INSERT INTO mail.scanimage (id, idtype, ucc, category, filetype, filename, img, date)
+SELECT 'TRY0001', 'CLIENT', 'TRYUCC01', 'PAN', 'jpg', 'pan.jpg', 'try image bytes', '2025-04-02' WHERE NOT EXISTS (SELECT 1 FROM mail.scanimage WHERE id = 'TRY0001');
+INSERT INTO sh2526.trcommission (trdt, subcd, commcode, qty, brkg_to, commission)
+SELECT '2025-05-06', 'TRY0001', 'AP01', 100, 0.5, 0.2 WHERE NOT EXISTS (SELECT 1 FROM sh2526.trcommission WHERE commcode = 'AP01');
+INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
+SELECT '01', 'AP01', d, 'JV', v, n, 0, a FROM (VALUES ('2025-03-31'::date, '1', 'Commission March', 800), ('2025-05-31'::date, '2', 'Commission May', 40)) x(d, v, n, a)
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE subcd = 'AP01');

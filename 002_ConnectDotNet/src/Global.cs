@@ -39,6 +39,9 @@ namespace Connect_DotNet
         public static void RegisterRoutes(HttpConfiguration config)
         {
             object getOrPost = new { httpMethod = new HttpMethodConstraint(HttpMethod.Get, HttpMethod.Post) };
+            // Web API's JSON contract resolver writes [Serializable] types by their fields (Tuple → m_Item1);
+            // the replies mean their public properties (Item1, Item2 …)
+            ((Newtonsoft.Json.Serialization.DefaultContractResolver)config.Formatters.JsonFormatter.SerializerSettings.ContractResolver).IgnoreSerializableAttribute = true;
             // POST api/torrirel/{prog}: TorriRelAPIController.Post(string prog); its PUT and DELETE
             // take prog too (apiKey from the query string)
             config.Routes.MapHttpRoute("TorriRelAPI", "api/torrirel/{prog}",

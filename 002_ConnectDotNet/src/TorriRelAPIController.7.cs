@@ -49,6 +49,7 @@ namespace Connect_DotNet
                 WebResponse tResponse = tRequest.GetResponse();
                 StreamReader reader = new StreamReader(tResponse.GetResponseStream());
                 string response = reader.ReadToEnd();
+                tResponse.Close();
 
 
                 var resp = new { statusCd = 0, statusMsg = response };

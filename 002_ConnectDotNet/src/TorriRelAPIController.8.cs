@@ -62,6 +62,7 @@ namespace Connect_DotNet
 				WebResponse ws = wr.GetResponse();
 				sr = new StreamReader(ws.GetResponseStream());
 				var result = sr.ReadToEnd();
+				ws.Close();
 				try
 				{
 					JObject jObject = JObject.Parse(result);

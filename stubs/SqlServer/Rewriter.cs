@@ -282,6 +282,7 @@ namespace SqlServerStandIn
             Top(t);
             Apply(t);
             DefaultArgs(t);
+            LeadingDefaultArgs(t);
             Globals(t);
             TsqlForms(t);
             XmlPathAgg(t);
@@ -515,6 +516,19 @@ namespace SqlServerStandIn
                     if (t[close - 2].K == K.Comma) { t.RemoveRange(close - 2, 2); close -= 2; }
                     else { t.RemoveAt(close - 1); close--; }
                 }
+            }
+        }
+
+        /// <summary>fn(default, default, @d) → fn(NULL, NULL, @d): a default before a given argument (after DefaultArgs dropped the
+        /// trailing ones) is passed as NULL, which the schema's functions take as "not given".</summary>
+        static void LeadingDefaultArgs(List<Tok> t)
+        {
+            for (int i = 0; i + 1 < t.Count; i++)
+            {
+                if (!(t[i].K == K.Ident && t[i + 1].K == K.LP) || t[i].IsAny("VALUES", "IN", "EXISTS")) continue;
+                int close = MatchParen(t, i + 1);
+                for (int j = i + 2; j + 1 < close; j++)
+                    if (t[j].Is("DEFAULT") && (t[j - 1].K == K.Comma || t[j - 1].K == K.LP) && t[j + 1].K == K.Comma) t[j] = Tok.Raw("NULL");
             }
         }
 
