@@ -1028,6 +1028,14 @@ CREATE TABLE IF NOT EXISTS sh2526.invtrfile (
 CREATE TABLE IF NOT EXISTS sh2526.dlagree (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS reg_mtf tbit NOT NULL DEFAULT 0;
 -- keep this call last: it describes everything created above
+-- Cazaayan eKYC (CazaayanEKycController): the vendor's client-data, documents, file download and status URLs (stubs/Services Cazaayan.cs)
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('CAZAAYAN_EKYC_DATA_URL', 'http://127.0.0.1:8109/ekyc/GetClientData', 'Cazaayan eKYC client data'),
+    ('CAZAAYAN_EKYC_DOC_URL', 'http://127.0.0.1:8109/ekyc/GetClientDocuments', 'Cazaayan eKYC client documents'),
+    ('CAZAAYAN_EKYC_DOWNLOAD_URL', 'http://127.0.0.1:8109/ekyc/files/', 'Cazaayan eKYC file download'),
+    ('CAZAAYAN_EKYC_STSTUS_URL', 'http://127.0.0.1:8109/ekyc/UpdateStatus', 'Cazaayan eKYC import status')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+
 -- area: TorriRel
 -- TorriRelAPIController (api/torrirel/{prog}). The program's API objects <db>.api.X stand here as
 -- <db>.api_x (the stand-in maps db.api.X to db.api_x). Columns are added one by one so that the
@@ -1387,6 +1395,7 @@ CREATE TABLE IF NOT EXISTS sh2526.boothac (
 -- the client goes into the tables the other operations read; the fields a function does not list
 -- come in its jsonb "moreargs" (a PostgreSQL function takes at most 100 parameters)
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS birth_date date;
+ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS add_user varchar(30) NOT NULL DEFAULT '';
 ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS dpid varchar(8) NOT NULL DEFAULT '';
 ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS name varchar(100) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS pan varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS mobile varchar(20) NOT NULL DEFAULT '',
@@ -1405,7 +1414,9 @@ LANGUAGE plpgsql AS $$
 DECLARE vucc text := upper(trim(coalesce(cucc, '')));
 BEGIN
     lsuccess := false; cerrormsg := '';
-    IF vucc = '' THEN cerrormsg := cerrormsg || 'UCC is required!' || chr(13); END IF;
+    IF vucc = '' THEN -- an import without a code (Cazaayan eKYC) gets the next CLnnnnn
+        SELECT 'CL' || lpad((coalesce(max(substr(d.subcd, 3)::int), 0) + 1)::text, 5, '0') INTO vucc FROM sh2526.dlmast d WHERE d.subcd ~ '^CL[0-9]{1,9}$';
+    END IF;
     IF trim(coalesce(cclientname, '')) = '' THEN cerrormsg := cerrormsg || 'Client Name is required!' || chr(13); END IF;
     IF trim(coalesce(cpan_no, '')) = '' THEN cerrormsg := cerrormsg || 'PAN is required!' || chr(13); END IF;
     IF EXISTS (SELECT 1 FROM sh2526.dlmast d WHERE upper(trim(d.subcd)) = vucc OR upper(trim(d.nse_alias)) = vucc) THEN
@@ -1413,11 +1424,12 @@ BEGIN
     END IF;
     IF cerrormsg <> '' THEN RETURN; END IF;
     INSERT INTO sh2526.dlmast (subcd, nse_alias, ucc, descr, pan_no, birth_date, branchid, regdate, mobile, email1, add1, add2, add3, city, pin,
-        statecd, country, phones, fax, res_add1, res_add2, res_add3, res_city, res_pin, res_phones, res_fax)
+        statecd, country, phones, fax, res_add1, res_add2, res_add3, res_city, res_pin, res_phones, res_fax, add_user)
     VALUES (vucc, vucc, vucc, trim(cclientname), upper(trim(cpan_no)), nullif(trim(coalesce(dbirth_date, '')), '')::date, coalesce(cbranchid, ''),
         current_date, coalesce(cmobile, ''), coalesce(cemail, ''), coalesce(cadd1, ''), coalesce(cadd2, ''), coalesce(cadd3, ''), coalesce(ccity, ''),
         coalesce(cpin, ''), coalesce(cstatecd, ''), coalesce(ccountry, ''), coalesce(cphone, ''), coalesce(cfax, ''), coalesce(cresadd1, ''),
-        coalesce(cresadd2, ''), coalesce(cresadd3, ''), coalesce(crescity, ''), coalesce(crespin, ''), coalesce(cresphone, ''), coalesce(cresfax, ''));
+        coalesce(cresadd2, ''), coalesce(cresadd3, ''), coalesce(crescity, ''), coalesce(crespin, ''), coalesce(cresphone, ''), coalesce(cresfax, ''),
+        coalesce(moreargs->>'adduser', ''));
     INSERT INTO sh2526.dlagree (subcd, resstatecd, res_count) VALUES (vucc, coalesce(crestatecd, ''), coalesce(crescountry, ''))
     ON CONFLICT (subcd) DO UPDATE SET resstatecd = EXCLUDED.resstatecd, res_count = EXCLUDED.res_count;
     INSERT INTO sh2526.mailmast (id, mobileno, email) VALUES ('C' || vucc, coalesce(cmobile, ''), coalesce(cemail, ''))

@@ -32,6 +32,7 @@ static class Program
             [Port("CIRCLE_PORT", 8096)] = MobileApis.Circle,
             [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
             [Port("BACKOFFICE_PORT", 8098)] = BackOffice.Handle,
+            [Port("CAZAAYAN_PORT", 8109)] = Cazaayan.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");
