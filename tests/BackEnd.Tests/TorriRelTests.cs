@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web.Http;
 using Connect_DotNet;
 using garvaNor;
@@ -23,11 +27,22 @@ namespace BackEnd.Tests
             {
                 Content = new StringContent(body, Encoding.UTF8, "application/json")
             };
-            request.SetConfiguration(new HttpConfiguration());
+            var config = new HttpConfiguration();
+            Global.RegisterRoutes(config);
+            request.SetConfiguration(config);
             return new TorriRelAPIController { Request = request }.Post(prog);
         }
 
         static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
+
+        /// <summary>Runs T-SQL statements on the rows a test makes (table names: program's names, through GetDbTableName).</summary>
+        static void Sql(params string[] statements)
+        {
+            foreach (string sql in statements)
+                CommonFunctions.executeParameterized(Regex.Replace(sql, @"\{(\w+)\}", m => ssFunctions.GetDbTableName(m.Groups[1].Value)), new Dictionary<string, object>());
+        }
+
+        static string Body(string fields) => "{\"key\":\"" + Key + "\"," + fields + "}";
 
         [Fact]
         public void RequestWithoutBodyOrWithWrongKeyIsRefused()
@@ -94,6 +109,109 @@ namespace BackEnd.Tests
             var again = JObject.Parse(Text(Post("NewClientRegistration", body)));
             Assert.Equal(0, (int)again["success"]);
             Assert.Contains("already exists", (string)again["message"]);
+        }
+
+        [Fact]
+        public void DpHoldingOfAClientNetsItsTransactions()
+        {
+            // the stand-in once refused the leading "default" arguments of dbo.genDpHoldingData(default, @SubCd, @Date)
+            Sql("delete from {DLMAST} where SUBCD = 'ZTDP1'", "delete from {CDMAST} where SUBCD = 'ZTDP1'", "delete from {DPTXN} where BENACNUM = 'ZT00000000000001'",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS) values ('ZTDP1', 'ZTDP1')", "insert into {CDMAST} (SUBCD, CLIENTID) values ('ZTDP1', 'ZT00000000000001')",
+                "insert into {DPTXN} (CO, BENACNUM, DATE, ISIN, TXNTYPE, QTY) values ('ZT', 'ZT00000000000001', '2025-05-02', 'INE000Z01010', 'CREDIT', 10), " +
+                "('ZT', 'ZT00000000000001', '2025-05-03', 'INE000Z01010', 'DEBIT', 4)");
+
+            var rows = JArray.Parse(Text(Post("genDpHoldingData", Body("\"ucc\":\"ZTDP1\""))));
+
+            Assert.Single(rows);
+            Assert.Equal(6m, (decimal)rows[0]["qty"]);
+        }
+
+        [Fact]
+        public void KycDocumentsAreTheClientsImages()
+        {
+            // SCANIMAGE rows belong to the client by id = DLMAST.SUBCD
+            string scanImage = ssConnApp.oApp.GetSSMailDbname("SCANIMAGE");
+            Sql("delete from {DLMAST} where SUBCD = 'ZTDOC1'", "delete from " + scanImage + " where ID = 'ZTDOC1'",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS) values ('ZTDOC1', 'ZTDOCU1')",
+                "insert into " + scanImage + " (ID, CATEGORY, FILENAME, IMG) values ('ZTDOC1', 'PAN', 'pan.jpg', 'image')");
+
+            var rows = JArray.Parse(Text(Post("getDocument", Body("\"UCC\":\"ZTDOCU1\",\"documentType\":\"KYC\""))));
+
+            Assert.Equal("pan.jpg", (string)Assert.Single(rows)["FileName"]);
+            Assert.Equal("aW1hZ2U=", (string)rows[0]["FileData"]);
+        }
+
+        [Fact]
+        public void IncomeRangeUpdatesTheClientsIncome()
+        {
+            Sql("delete from {DLMAST} where SUBCD = 'ZTINC1'", "delete from {DLAGREE} where SUBCD = 'ZTINC1'",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS) values ('ZTINC1', 'ZTINC1')", "insert into {DLAGREE} (SUBCD) values ('ZTINC1')");
+
+            Assert.Equal(HttpStatusCode.BadRequest, Post("updateIncomeRange", Body("\"UCC\":\"ZTINC1\",\"incomeRange\":\"2\"")).StatusCode);
+            Assert.Equal(1, (int)JObject.Parse(Text(Post("updateIncomeRange", Body("\"UCC\":\"ZTINC1\",\"incomeRange\":\"8\""))))["Status"]);
+
+            Assert.Equal("04", ssConnApp.oApp.oDbEngine.GetSingleField("select GROSSINCOME from " + ssFunctions.GetDbTableName("DLAGREE") + " where SUBCD = 'ZTINC1'"));
+            Assert.Equal("Rs. 1000000 - 2500000", ssConnApp.oApp.oDbEngine.GetSingleField("select ANNINCOME from " + ssFunctions.GetDbTableName("DLMAST") + " where SUBCD = 'ZTINC1'"));
+        }
+
+        [Fact]
+        public void ApCommissionAndLedgerOfAnAp()
+        {
+            Sql("delete from {SBMAST} where SBCODE = 'ZTAP1'", "delete from {TRCOMMISSION} where COMMCODE = 'ZTAP1'", "delete from {LEDGER} where SUBCD = 'ZTAP1'",
+                "insert into {SBMAST} (SBCODE, SHORTCODE) values ('ZTAP1', 'ZTAPS')",
+                "insert into {TRCOMMISSION} (TRDT, SUBCD, COMMCODE, QTY, BRKG_TO, COMMISSION) values ('2025-05-06', 'X', 'ZTAP1', 100, 1, 0.25)",
+                "insert into {LEDGER} (CO, SUBCD, DATE, NARRATION, CREDIT) values ('01', 'ZTAP1', '2025-03-31', 'March', 800), ('01', 'ZTAP1', '2025-05-31', 'May', 40)");
+            string period = "\"datefrom\":\"2025-04-01\",\"dateto\":\"2025-06-30\"";
+
+            var commission = Assert.Single(JArray.Parse(Text(Post("ap_getCommission", Body("\"shortcode\":\"ZTAPS\",\"type\":\"summary\"," + period)))));
+            Assert.Equal(25m, (decimal)commission["commission_accrued"]);
+
+            var ledger = JArray.Parse(Text(Post("ap_getLedger", Body("\"apcode\":\"ZTAP1\"," + period))));
+            Assert.Equal(new[] { "Open", "Voucher" }, ledger.Select(r => (string)r["type"]));
+            Assert.Equal(800m, (decimal)ledger[0]["amountCredit"]);
+        }
+
+        [Fact]
+        public void NomineeRepliesNameTheirParts()
+        {
+            // Web API's resolver wrote the Tuple parts by their fields (m_Item1)
+            Sql("delete from {BOMAST} where BOCODE = 'ZT00000000000009'",
+                "insert into {BOMAST} (BOCODE, CO, BENACNUM, UCC, BONAME) values ('ZT00000000000009', 'ZT', 'ZT00000000000009', 'ZTNOM1', 'Nom')");
+
+            var reply = JObject.Parse(Text(Post("getClientNomineeCDSL", Body("\"BoCode\":\"ZT00000000000009\""))));
+
+            Assert.Equal("BO Details", (string)reply["Details"]["Item1"]);
+        }
+
+        [Fact]
+        public void BackOfficeEntryAndReportsOfAClient()
+        {
+            // the *.ssnp endpoints of the back office (its stand-in)
+            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("BACKOFFICE_PORT") ?? "8098");
+            Sql("delete from {DLMAST} where SUBCD = 'ZTBO1'", "delete from {BCFILE} where BANKREF = 'ZTUTR1'", "delete from {LEDGER} where SUBCD = 'ZTBO1'",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS) values ('ZTBO1', 'ZTBO1')",
+                "insert into {COLIST} (CO, SYSTEM) select 'ZB', 'ZTSEG' where not exists (select 1 from {COLIST} where CO = 'ZB')");
+            string voucher = Body("\"Segment\":\"ZTSEG\",\"UCC\":\"ZTBO1\",\"PR\":\"R\",\"Vrdt\":\"2025-06-10\",\"Amount\":\"2500\",\"BankRef\":\"ZTUTR1\"");
+
+            Assert.Equal(1, (int)JObject.Parse(Text(Post("GenerateCashBankVoucher", voucher)))["code"]);
+            Assert.Contains("duplicate entry", (string)JObject.Parse(Text(Post("GenerateCashBankVoucher", voucher)))["status"]);
+
+            var ledger = JObject.Parse(Text(Post("clientLedgerData", Body("\"ucc\":\"ZTBO1\",\"datefrom\":\"2025-04-01\",\"dateto\":\"2026-03-31\""))));
+            Assert.Equal(-2500m, (decimal)ledger["rows"].Last["balance"]);
+        }
+
+        [Fact]
+        public void CazaayanRegistrationIsImported()
+        {
+            Sql("delete from {DLMAST} where ADD_USER = 'CazREG1001'",
+                "insert into {COLIST} (CO, SYSTEM) select 'ZB', 'ZTSEG' where not exists (select 1 from {COLIST} where CO = 'ZB')");
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/CazaayanEKyc");
+            request.SetConfiguration(new HttpConfiguration());
+            var data = new PostData { RegId = "REG1001", DataTokenId = "DT-1001-a7", DocTokenId = "DOC-1001-b3", StatusTokenId = "ST-1001-c9" };
+            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "CazaayanEKyc_Log"));
+
+            Assert.Equal(HttpStatusCode.OK, new CazaayanEKycController { Request = request }.Post(data).StatusCode);
+            Assert.Equal("Asha Rao", ssConnApp.oApp.oDbEngine.GetSingleField("select DESCR from " + ssFunctions.GetDbTableName("DLMAST") + " where ADD_USER = 'CazREG1001'"));
         }
     }
 
