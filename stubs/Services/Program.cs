@@ -34,6 +34,8 @@ static class Program
             [Port("ODIN_PORT", 8103)] = Odin.Handle,
             [Port("REPORTSERVER_PORT", 8112)] = ReportServer.Handle,
             [Port("TORRIRELCLOUD_PORT", 8111)] = TorriRelCloud.Handle,
+            [Port("BACKOFFICE_PORT", 8098)] = BackOffice.Handle,
+            [Port("CAZAAYAN_PORT", 8109)] = Cazaayan.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");
