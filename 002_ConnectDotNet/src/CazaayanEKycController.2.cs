@@ -29,7 +29,7 @@ namespace Connect_DotNet
         bool isCDSL = false;
         string cPan = "";
         string cOutErrorMsg = "";
-        string cFolderPath = Path.Combine(Path.GetTempPath(), "CazaayanEKyc_Log");
+        string cFolderPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "CazaayanEKyc_Log")).FullName;
 
         [HttpGet]
         public HttpResponseMessage Get()
