@@ -88,10 +88,14 @@ namespace DevExpress.Web
     }
 
     /// <summary>Combo box: a drop-down list; TextField/ValueField name the bound fields, Value is the selected item's value.</summary>
-    [System.Web.UI.ParseChildren(true)]
+    [System.Web.UI.ParseChildren(true, "ListItems")]
     public class ASPxComboBox : DropDownList, IPropertiesOwner
     {
         public new ListEditItemCollection Items { get { return new ListEditItemCollection(base.Items); } }
+
+        /// <summary>The list's items as the markup gives them (&lt;asp:ListItem&gt; children).</summary>
+        [System.Web.UI.PersistenceMode(System.Web.UI.PersistenceMode.InnerDefaultProperty)]
+        public ListItemCollection ListItems { get { return base.Items; } }
 
         /// <summary>Setting selects the list's option with the item's value.</summary>
         public new ListEditItem SelectedItem
