@@ -662,6 +662,33 @@ CREATE TABLE IF NOT EXISTS sh2526.trfile (
     id serial PRIMARY KEY, co varchar(10), subcd varchar(20), ordno varchar(50), itemcd varchar(20),
     trdt timestamp, qty numeric(14,0), rate numeric(14,4)
 );
+-- margin pledge (NSDL_MPI, CDSLMPI): depositories, pool accounts, the client's demat, holdings, prices, pledges
+CREATE TABLE IF NOT EXISTS sh2526.dpmast (dpcode varchar(10) PRIMARY KEY);
+ALTER TABLE sh2526.dpmast ADD COLUMN IF NOT EXISTS dpid varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.dpacmast (
+    dpcode varchar(10) NOT NULL, clientid varchar(16) NOT NULL, clientname varchar(100) NOT NULL DEFAULT '',
+    type varchar(30) NOT NULL DEFAULT '', inactive tbit NOT NULL DEFAULT 0, code varchar(20) NOT NULL DEFAULT '', PRIMARY KEY (dpcode, clientid)
+);
+ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS poa_recvd varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.hold (
+    co varchar(10) NOT NULL, holddate timestamp NOT NULL, benacnum varchar(16) NOT NULL, isincd varchar(12) NOT NULL,
+    balance numeric(18,3) NOT NULL DEFAULT 0, locinbal numeric(18,3) NOT NULL DEFAULT 0, pldgbal numeric(18,3) NOT NULL DEFAULT 0,
+    ermbal numeric(18,3) NOT NULL DEFAULT 0, bllock varchar(2) NOT NULL DEFAULT 'F', bentype varchar(4) NOT NULL DEFAULT '11'
+);
+CREATE TABLE IF NOT EXISTS sh2526.pledgebatch (
+    id serial PRIMARY KEY, bo_batch varchar(50) DEFAULT '', typeofpldg varchar(20) DEFAULT '', pldgstatus varchar(20) DEFAULT '',
+    type varchar(10) DEFAULT '', slipdt timestamp, code varchar(20) DEFAULT '', subcd varchar(20) DEFAULT '', dpcode varchar(10) DEFAULT '',
+    clientid varchar(16) DEFAULT '', itemcd varchar(20) DEFAULT '', isincd varchar(12) DEFAULT '', qty numeric(18,3) DEFAULT 0,
+    ref varchar(50) DEFAULT '', remarks varchar(100) DEFAULT '', pledgsegid varchar(10) DEFAULT '', cmid varchar(20) DEFAULT '',
+    tmid varchar(20) DEFAULT '', intrefno varchar(50) DEFAULT '', add_user varchar(20) DEFAULT '', add_application varchar(100) DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS sh2526.dpprice (isincd varchar(12) NOT NULL, actdate timestamp NOT NULL, rate numeric(18,4) NOT NULL DEFAULT 0);
+CREATE TABLE IF NOT EXISTS sh2526.isinlist (isincd varchar(12) PRIMARY KEY, compname varchar(100) NOT NULL DEFAULT '', isinshort varchar(60) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.isinmast (isincd varchar(12) PRIMARY KEY, itemcd varchar(20) NOT NULL DEFAULT '');
+-- payment gateways per segment (RazorPay Order/OrderNew/Charge/webhooks) and the client's Razorpay ids (DLAGREE2)
+CREATE TABLE IF NOT EXISTS sh2526.m_atomsetup (co varchar(10) PRIMARY KEY, segment varchar(30) NOT NULL DEFAULT '', productid varchar(30) NOT NULL DEFAULT '');
+ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS rpay_virtualacid varchar(50) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS rpay_virtualacno varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS rpay_customerid varchar(50) NOT NULL DEFAULT '';
 -- area: Services
 -- Key data pointing the outside services at their stand-ins on 127.0.0.1 (stubs/Services, started by
 -- run.sh): the SMTP server of ssMail/ssGenerateMail, the SMS gateway URL template of ssSMS, NSDL PAN

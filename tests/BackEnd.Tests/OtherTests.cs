@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Web.SessionState;
 using System.Web;
@@ -39,6 +40,14 @@ namespace BackEnd.Tests
             Assert.Equal("136", Connect_DotNet.Odin.UpdatePGLimit.GenerateCheckSum(request.ToCharArray(), request.Length));
         }
 
+        static void InSession(string url, string query)
+        {
+            HttpContext.Current = new HttpContext(new HttpRequest("", url, query), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-other",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            Connect_DotNet.ssApp.oApp.SessionVars = (ssConnectApplication)ssConnApp.oApp;
+        }
+
         [Fact]
         public void LeadStatusListsTheStatusLogOfTheLeadWithTheUserName()
         {
@@ -47,10 +56,7 @@ namespace BackEnd.Tests
                 "INSERT INTO admin..users (user_id, name) VALUES ('TESTU1', 'Test Staff');" +
                 "INSERT INTO admin..bd_status_lw (lwdate, bd_num, status, remarks, user_id) VALUES (getdate(), 'TESTBD1', 'Initiated', 'called', 'TESTU1')",
                 garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/LeadManagement/LeadStatus.aspx", "BD_NUM=TESTBD1"), new HttpResponse(new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-lead",
-                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            Connect_DotNet.ssApp.oApp.SessionVars = (ssConnectApplication)ssConnApp.oApp;
+            InSession("http://127.0.0.1/LeadManagement/LeadStatus.aspx", "BD_NUM=TESTBD1");
             var grid = new DevExpress.Web.ASPxGridView();
             typeof(Connect_DotNet.LeadManagement.LeadStatus).GetField("grdHistoryOfStatus", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, grid);
 
@@ -58,6 +64,31 @@ namespace BackEnd.Tests
 
             DataRow row = ((DataTable)grid.DataSource).Rows[0];
             Assert.Equal("Test Staff|Initiated", row["NAME"] + "|" + row["STATUS"]);
+            HttpContext.Current = null;
+        }
+
+        static object Call(object page, string method, params object[] args) =>
+            page.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, args);
+
+        static void Sql(string sql) => new SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
+
+        [Fact]
+        public void NsdlPledgeOffersTheHoldingLessTodaysPendingPledges()
+        {
+            Sql("DELETE FROM admin..colist WHERE co = 'TNS'; DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO01'; DELETE FROM sh2526..pledgebatch WHERE clientid = 'TESTBO01';" +
+                "INSERT INTO admin..colist (co, system, dpid) VALUES ('TNS', 'NSDL', 'INTEST01');" +
+                "INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000001', 100), ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000002', 50);" +
+                "INSERT INTO sh2526..pledgebatch (typeofpldg, type, pldgstatus, slipdt, clientid, isincd, qty) VALUES ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000001', 30)," +
+                " ('PLEDGE', 'OT', 'PENDING', getdate() - 1, 'TESTBO01', 'INTEST000001', 20), ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000002', 50)");
+            var page = new Connect_DotNet.NSDL_MPI.pledgeSetup();
+            InSession("http://127.0.0.1/NSDL_MPI/pledgeSetup.aspx", "");
+            var pledgor = new System.Web.UI.WebControls.DropDownList();
+            pledgor.Items.Add("INTEST01#TESTBO01#TN01");
+            typeof(Connect_DotNet.NSDL_MPI.pledgeSetup).GetField("cboPledgor", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, pledgor);
+
+            DataTable securities = (DataTable)Call(page, "getSecDtlsDataTable");
+
+            Assert.Equal("INTEST000001|70000", string.Join(";", securities.Select().Select(r => r["isin"] + "|" + r["quantity"])));
             HttpContext.Current = null;
         }
     }
