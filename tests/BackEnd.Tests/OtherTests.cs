@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Web.SessionState;
 using System.Web;
 using Connect_DotNet;
@@ -90,6 +91,39 @@ namespace BackEnd.Tests
 
             Assert.Equal("INTEST000001|70000", string.Join(";", securities.Select().Select(r => r["isin"] + "|" + r["quantity"])));
             HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void NsdlPledgeRequestIsSignedWithTheStoredCertificateOfTheKeyDataSerial()
+        {
+            // the broker's signing certificate, made with openssl and put (with its key) where the code looks: Mono's machine trusted roots
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nsdl-mpi-test")).FullName, keys = "/usr/share/.mono/keypairs";
+            string[] keysBefore = Directory.Exists(keys) ? Directory.GetFiles(keys) : new string[0];
+            foreach (string cmd in new[] { "openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=TestPledgeSigner -days 2 -keyout key.pem -out cert.pem",
+                "openssl pkcs12 -export -in cert.pem -inkey key.pem -out cert.pfx -passout pass:test -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1",
+                "openssl x509 -in cert.pem -outform der -out cert.cer", "certmgr -add -c -m Trust cert.cer", "certmgr -importKey -c -m -p test Trust cert.pfx" })
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(cmd.Split(' ')[0], cmd.Substring(cmd.IndexOf(' ') + 1)) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true }).WaitForExit();
+            var cert = new X509Certificate2(Path.Combine(dir, "cert.cer"));
+            garvaNor.ssFunctions.SetKeyData("PldgServerCertSerialKEY", cert.SerialNumber);
+            string homeDir = garvaNor.ssApp.oApp.cHomeDir;
+            garvaNor.ssApp.oApp.cHomeDir = Path.GetFullPath("../../../../002_ConnectDotNet");  // shrdbms_web.ini: [NSDLMPI] logPath
+            Directory.CreateDirectory(new Connect_DotNet.INIFile("shrdbms_web.ini").Read("NSDLMPI", "logPath"));
+            try
+            {
+                string signature = Connect_DotNet.NSDL_MPI.DSCSigner.Encrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=TEST");
+
+                Assert.True(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=TEST", signature));
+                Assert.False(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=OTHER", signature));
+            }
+            finally
+            {
+                var store = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
+                store.Open(OpenFlags.ReadWrite);
+                store.Remove(cert);
+                store.Close();
+                foreach (string key in Directory.GetFiles(keys).Except(keysBefore)) File.Delete(key);
+                garvaNor.ssApp.oApp.cHomeDir = homeDir;
+            }
         }
     }
 }
