@@ -726,6 +726,14 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('WHATSAPP_PHONE_NUMBER_ID', '100200300400500', 'WhatsApp phone number id'),
     ('WHATSAPP_ACCESSTOKEN', 'wa-try-token', 'WhatsApp access token')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- 63 moons ODIN FT (UserCreation SOAP service, silent-login session check) and Symphony's token check (stubs/Services OdinWcf.cs, Symphony.cs).
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('FTODIN_USERCREATIONURL', 'http://127.0.0.1:8113/UserCreation.svc', 'ODIN FT UserCreation service (stand-in)'),
+    ('API_FTODINID_USERID', 'FTTRYADMIN', 'ODIN FT user id'),
+    ('API_FTODINID_PASSWORD', 'odin-try-pass', 'ODIN FT password'),
+    ('API_FT_SILENT_VALIDATION_URL', 'http://127.0.0.1:8113/SilentLoginValidation', '63 moons silent-login session check (stand-in)'),
+    ('API_SYMPHONY_SILENT_VERIFY_URL', 'http://127.0.0.1:8114/auth/verifytoken', 'Symphony silent-login token check (stand-in)')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (

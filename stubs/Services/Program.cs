@@ -31,6 +31,8 @@ static class Program
             [Port("DND_PORT", 8095)] = MobileApis.Dnd,
             [Port("CIRCLE_PORT", 8096)] = MobileApis.Circle,
             [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
+            [Port("ODINWCF_PORT", 8113)] = OdinWcf.Handle,
+            [Port("SYMPHONY_PORT", 8114)] = Symphony.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");

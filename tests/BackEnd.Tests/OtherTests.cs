@@ -125,5 +125,40 @@ namespace BackEnd.Tests
                 garvaNor.ssApp.oApp.cHomeDir = homeDir;
             }
         }
+
+        [Fact]
+        public void OdinPGLimitLogsInToOdinAndUpdatesTheLimitOncePerTransaction()
+        {
+            var page = new Connect_DotNet.Odin.UpdatePGLimit();
+            string transRef = "T" + DateTime.Now.Ticks;
+            typeof(Connect_DotNet.Odin.UpdatePGLimit).GetField("cTransReff", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, transRef);
+            var odin = new Connect_DotNet.OdinServiceReference.UserCreationClient(new System.ServiceModel.BasicHttpBinding(),
+                new System.ServiceModel.EndpointAddress(garvaNor.ssFunctions.GetKeyData("FTODIN_USERCREATIONURL")));
+
+            string login = (string)Call(page, "LoginCreateSession", odin, garvaNor.ssFunctions.GetKeyData("API_FTODINID_USERID"), garvaNor.ssFunctions.GetKeyData("API_FTODINID_PASSWORD"));
+            string session = login.Split('|')[4].Substring(2);
+
+            Assert.Contains("PG Limit updated successfully", (string)Call(page, "updatePgLimit", odin, garvaNor.ssFunctions.GetKeyData("API_FTODINID_USERID"), session, "TRY0001", "HO", "5000"));
+            Assert.Contains("Transaction No already exist", (string)Call(page, "updatePgLimit", odin, garvaNor.ssFunctions.GetKeyData("API_FTODINID_USERID"), session, "TRY0001", "HO", "5000"));
+        }
+
+        [Fact]
+        public void Odin63MoonsSilentLoginAcceptsOnlyASessionThat63MoonsConfirms()
+        {
+            var page = new Connect_DotNet.Odin63Moons.SilentLogin();
+
+            Assert.Equal("", Call(page, "ValidateBackOffice63URL", "TRY0001", "S63TRY0001SESSION", ""));
+            Assert.Contains("<Code>10001</Code>", (string)Call(page, "ValidateBackOffice63URL", "TRY0001", "S63OTHER", ""));
+        }
+
+        [Fact]
+        public void SymphonySilentLoginVerifiesTheTokenOfTheUser()
+        {
+            var page = new Connect_DotNet.Symphony.BOSilentLogin();
+            typeof(System.Web.UI.Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, new HttpRequest("", "http://127.0.0.1/Symphony/BOSilentLogin.aspx", ""));
+
+            Assert.True((bool)Call(page, "VerifyTokenSymphony", "TRY0001", "symphony-try-token"));
+            Assert.False((bool)Call(page, "VerifyTokenSymphony", "TRY0002", "symphony-try-token"));
+        }
     }
 }
