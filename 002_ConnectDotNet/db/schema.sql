@@ -685,6 +685,9 @@ CREATE TABLE IF NOT EXISTS sh2526.pledgebatch (
 CREATE TABLE IF NOT EXISTS sh2526.dpprice (isincd varchar(12) NOT NULL, actdate timestamp NOT NULL, rate numeric(18,4) NOT NULL DEFAULT 0);
 CREATE TABLE IF NOT EXISTS sh2526.isinlist (isincd varchar(12) PRIMARY KEY, compname varchar(100) NOT NULL DEFAULT '', isinshort varchar(60) NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.isinmast (isincd varchar(12) PRIMARY KEY, itemcd varchar(20) NOT NULL DEFAULT '');
+-- the year database's serials (pledge references PLDGINIT_<year>, PLEDGE …: USE [year db] EXEC dbo.GetNewSerial), kept with the admin ones
+CREATE OR REPLACE FUNCTION sh2526.getnewserial(cserialkey text, nautoincrement integer DEFAULT 1, INOUT nreturnserial integer DEFAULT NULL)
+LANGUAGE sql AS $$ SELECT admin.getnewserial(cserialkey, nautoincrement) $$;
 -- payment gateways per segment (RazorPay Order/OrderNew/Charge/webhooks) and the client's Razorpay ids (DLAGREE2)
 CREATE TABLE IF NOT EXISTS sh2526.m_atomsetup (co varchar(10) PRIMARY KEY, segment varchar(30) NOT NULL DEFAULT '', productid varchar(30) NOT NULL DEFAULT '');
 ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS rpay_virtualacid varchar(50) NOT NULL DEFAULT '',

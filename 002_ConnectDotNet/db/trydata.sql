@@ -195,3 +195,15 @@ INSERT INTO sh2526.isinmast (isincd, itemcd) VALUES ('INE000A01011', 'TRYIND'), 
 INSERT INTO sh2526.dpprice (isincd, actdate, rate) SELECT 'INE000A01011', '2026-04-01', 250.5 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dpprice WHERE isincd = 'INE000A01011');
 -- the payment-gateway segment (RazorPay Order / OrderNew, behind the PAYMENT_RAZORPAY licence)
 INSERT INTO sh2526.m_atomsetup (co, segment, productid) VALUES ('SH', 'NSE Cash', 'TRYNSE') ON CONFLICT DO NOTHING;
+-- margin-pledge requests of TRY0001 waiting for the depository's answer (POST NSDL_MPI/Success.aspx, CDSLMPI/response.aspx)
+DELETE FROM sh2526.pledgebatch WHERE bo_batch IN ('TRYNSDL0001', 'TRYCDSL0001');
+DELETE FROM sh2526.mpiapiorders WHERE requestreference IN ('TRYNSDL0001', 'TRYCDSL0001');
+INSERT INTO sh2526.mpiapiorders (requestreference, subcd, transactiontype, requestorid, channel, requesttime, brokerorderno, exchange, segment, numofsecurities, secdtls,
+    pledgordpid, pledgordpcode, pledgorclientid, pledgorucc, pledgeedpid, pledgeedpcode, pledgeeclientid, tmid, cmid, sessionid) VALUES
+    ('TRYNSDL0001', 'TRY0001', 'PLEDGE', 'IN300000', 'WEB', '2026-04-01T11:03:12', 'TRYBRK0001', 'NSE', 'CM', '1', '', 'IN300000', 'CD01', '1200000000000001', 'TRY0001',
+     'IN300000', 'CD01', '1200000000009999', 'TM01', 'CM01', 'TRYCLIENTSESSION1'),
+    ('TRYCDSL0001', 'TRY0001', 'MP', '000', 'CDSL', '01042026110312', '', 'NSE', 'CM', '1',
+     '{"isindtls":[{"prfnumber":"2526_1","pledgorintref":"1","isinreqid":"TRYREQ1","isin":"INE000A01011","quantity":"10"}]}',
+     '12000000', 'CD01', '1200000000000001', 'TRY0001', '12000000', 'CD01', '1200000000009999', 'TM01', 'CM01', 'TRYCLIENTSESSION1');
+-- the CDSL API key of segment CD (32 characters: AES-256 key of the pledge request and answer)
+INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('CDSL_EP_API_KEY_CD', 'TRYCDSLAPIKEY0000000000000000001') ON CONFLICT DO NOTHING;

@@ -160,5 +160,23 @@ namespace BackEnd.Tests
             Assert.True((bool)Call(page, "VerifyTokenSymphony", "TRY0001", "symphony-try-token"));
             Assert.False((bool)Call(page, "VerifyTokenSymphony", "TRY0002", "symphony-try-token"));
         }
+
+        [Fact]
+        public void NsdlAcceptedPledgeIsSavedPerSecurityInUnitsSkippingRejectedOnes()
+        {
+            Sql("DELETE FROM sh2526..mpiapiorders WHERE requestreference = 'TESTMPI1'; DELETE FROM sh2526..pledgebatch WHERE bo_batch = 'TESTMPI1';" +
+                "INSERT INTO sh2526..mpiapiorders (requestreference, subcd, requesttime, pledgorclientid) VALUES ('TESTMPI1', 'TESTCL1', '2026-04-01T11:03:12', 'TESTBO01')");
+            var page = new Connect_DotNet.NSDL_MPI.Success();
+            InSession("http://127.0.0.1/NSDL_MPI/Success.aspx", "");
+
+            Assert.True((bool)Call(page, "UpdateData", "TESTMPI1", "TX1", "{\"orderDtls\":{\"secDtls\":[{\"isin\":\"INTEST000001\",\"quantity\":\"061400\",\"pledgeStatus\":\"00\"},{\"isin\":\"INTEST000002\",\"quantity\":\"5000\",\"pledgeStatus\":\"13\"}]}}"));
+
+            var saved = new SqlCommand("SELECT isincd, qty, slipdt FROM sh2526..pledgebatch WHERE bo_batch = 'TESTMPI1'", garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteReader();
+            Assert.True(saved.Read());
+            Assert.Equal("INTEST000001|61.400|2026-04-01", saved[0] + "|" + saved[1] + "|" + ((DateTime)saved[2]).ToString("yyyy-MM-dd"));
+            Assert.False(saved.Read());
+            saved.Close();
+            HttpContext.Current = null;
+        }
     }
 }

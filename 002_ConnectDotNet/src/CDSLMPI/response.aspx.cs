@@ -108,7 +108,7 @@ namespace Connect_DotNet.CDSLMPI
                     cmd.Parameters.AddWithValue("@TypeOfPldg", "PLEDGE");
                     cmd.Parameters.AddWithValue("@PldgStatus", "PENDING");
                     cmd.Parameters.AddWithValue("@TYPE", "OT");
-                    cmd.Parameters.AddWithValue("@SLIPDT", requestTime);
+                    cmd.Parameters.AddWithValue("@SLIPDT", DateTime.ParseExact(requestTime, "ddMMyyyyHHmmss", null)); // pledgeSetup keeps it as ddMMyyyyHHmmss
                     cmd.Parameters.AddWithValue("@CODE", pledgeeUCC);
                     cmd.Parameters.AddWithValue("@SUBCD", subcd);
                     cmd.Parameters.AddWithValue("@DPCODE", pledgorDpCode);
