@@ -11,11 +11,11 @@
             <tr><td><dx:ASPxLabel ID="ShLabel4" runat="server" Text="Name" /></td><td><asp:TextBox ID="txtName" runat="server" ReadOnly="true" /></td></tr>
             <tr><td><dx:ASPxLabel ID="ASPxLabel1" runat="server" Text="Pledgor" /></td><td><dx:ASPxComboBox ID="cboPledgor" runat="server" /></td></tr>
             <tr><td><dx:ASPxLabel ID="ASPxLabel2" runat="server" Text="Exchange" /></td><td>
-                <dx:ASPxComboBox ID="cboExchange" runat="server"><asp:ListItem Text="NSE" Value="NSE" /><asp:ListItem Text="BSE" Value="BSE" /></dx:ASPxComboBox></td></tr>
+                <dx:ASPxComboBox ID="cboExchange" runat="server" /></td></tr>
             <tr id="trSegment" runat="server"><td><dx:ASPxLabel ID="ShLabel1" runat="server" Text="Segment" /></td><td>
-                <dx:ASPxComboBox ID="cboSegment" runat="server"><asp:ListItem Text="CM" Value="CM" /><asp:ListItem Text="FO" Value="FO" /></dx:ASPxComboBox></td></tr>
+                <dx:ASPxComboBox ID="cboSegment" runat="server" /></td></tr>
             <tr id="trMethod" runat="server"><td><dx:ASPxLabel ID="ASPxLabel3" runat="server" Text="Method" /></td><td>
-                <dx:ASPxComboBox ID="cboMethod" runat="server"><asp:ListItem Text="Margin Pledge" Value="MP" /></dx:ASPxComboBox></td></tr>
+                <dx:ASPxComboBox ID="cboMethod" runat="server" /></td></tr>
             <tr><td><dx:ASPxLabel ID="ASPxLabel11" runat="server" Text="Pledgee" /></td><td><dx:ASPxComboBox ID="cboPledgee" runat="server" /></td></tr>
         </table>
         <asp:Button ID="btnMPIOrder" runat="server" Text="Submit" OnClick="btnMPIOrder_Click" />

@@ -13,11 +13,7 @@
             <tr id="trName" runat="server"><td><dx:ASPxLabel ID="ShLabel4" runat="server" Text="Name" /></td><td><asp:TextBox ID="txtName" runat="server" ReadOnly="true" /></td></tr>
             <tr id="trSegment" runat="server"><td><dx:ASPxLabel ID="ShLabel1" runat="server" Text="Segment" /></td><td><dx:ASPxComboBox ID="cboSegment" runat="server" /></td></tr>
             <tr id="trMethod" runat="server"><td><dx:ASPxLabel ID="ASPxLabel3" runat="server" Text="Method" /></td><td>
-                <dx:ASPxComboBox ID="cboMethod" runat="server">
-                    <asp:ListItem Text="Net Banking" Value="netbanking" />
-                    <asp:ListItem Text="UPI" Value="upi" />
-                    <asp:ListItem Text="Bank Transfer (NEFT/RTGS)" Value="banktransfer" />
-                </dx:ASPxComboBox></td></tr>
+                <dx:ASPxComboBox ID="cboMethod" runat="server" /></td></tr>
             <tr id="trBank" runat="server"><td><dx:ASPxLabel ID="ShLabel5" runat="server" Text="Bank" /></td><td><dx:ASPxComboBox ID="cboBank" runat="server" /></td></tr>
             <tr id="trAmount" runat="server"><td><dx:ASPxLabel ID="ShLabel12" runat="server" Text="Amount" /></td><td><asp:TextBox ID="txtAmount" runat="server" /></td></tr>
         </table>
