@@ -43,6 +43,8 @@ namespace BackEnd.Tests
 
         static void InSession(string url, string query)
         {
+            garvaNor.ssFunctions.GetTableColumns("sysdata");  // reads the data dictionaries while there is no web context, which XML reading under Mono needs
+            garvaNor.ssFunctions.GetDbTableName("sysdata");
             HttpContext.Current = new HttpContext(new HttpRequest("", url, query), new HttpResponse(new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-other",
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
@@ -176,6 +178,21 @@ namespace BackEnd.Tests
             Assert.Equal("INTEST000001|61.400|2026-04-01", saved[0] + "|" + saved[1] + "|" + ((DateTime)saved[2]).ToString("yyyy-MM-dd"));
             Assert.False(saved.Read());
             saved.Close();
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void RazorpayChargeMarksTheDepositOfTheOrderPaid()
+        {
+            Sql("DELETE FROM sh2526..livedrcr WHERE mer_txnid = 'order_TEST1'; INSERT INTO sh2526..livedrcr (co, subcd, mer_txnid, amount, bank_name) VALUES ('SH', 'TESTCL1', 'order_TEST1', 500, 'Test Bank')");
+            var page = new Connect_DotNet.RazorPay.Charge();
+            foreach (FieldInfo control in typeof(Connect_DotNet.RazorPay.Charge).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(System.Web.UI.HtmlControls.HtmlGenericControl)))
+                control.SetValue(page, new System.Web.UI.HtmlControls.HtmlGenericControl("div"));
+            InSession("http://127.0.0.1/RazorPay/Charge.aspx", "");
+
+            Call(page, "Update_Data", "order_TEST1", "pay_TEST1", true);
+
+            Assert.Equal("1|pay_TEST1", Convert.ToString(new SqlCommand("SELECT CAST(lsuccess AS varchar) + '|' + gw_txnid FROM sh2526..livedrcr WHERE mer_txnid = 'order_TEST1'", garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteScalar()));
             HttpContext.Current = null;
         }
     }
