@@ -185,9 +185,10 @@ INSERT INTO sh2526.sbmast (sbcode, shortcode, descr, dt_active) VALUES ('AP01', 
 -- margin pledge of TRY0001 (NSDL_MPI / CDSLMPI pledgeSetup, behind the MPIAPI / CDSLMPIAPI licences): the CDSL demat
 -- 1200000000000001 at DP CD01, the broker's pool account there, free holdings and prices
 UPDATE admin.colist SET dpid = '12000000' WHERE co = 'CD' AND dpid = '';
-INSERT INTO sh2526.dpmast (dpcode, dpid, descr) VALUES ('CD01', '12000000', 'Try CDSL DP') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dpmast (dpcode, dpid, descr) SELECT 'CD01', '12000000', 'Try CDSL DP' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dpmast WHERE dpcode = 'CD01');
 UPDATE sh2526.cdmast SET dpcode = 'CD01' WHERE subcd = 'TRY0001' AND clientid = '1200000000000001';
-INSERT INTO sh2526.dpacmast (dpcode, clientid, clientname, type, code) VALUES ('CD01', '1200000000009999', 'Try Broking Pool', 'TM-CMPA', 'POOL01') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dpacmast (dpcode, clientid, clientname, type, code) SELECT 'CD01', '1200000000009999', 'Try Broking Pool', 'TM-CMPA', 'POOL01'
+    WHERE NOT EXISTS (SELECT 1 FROM sh2526.dpacmast WHERE dpcode = 'CD01' AND clientid = '1200000000009999');
 DELETE FROM sh2526.hold WHERE benacnum = '1200000000000001';
 INSERT INTO sh2526.hold (co, holddate, benacnum, isincd, balance, pldgbal) VALUES ('CD', '2026-04-01', '1200000000000001', 'INE000A01011', 100, 0), ('CD', '2026-04-01', '1200000000000001', 'INE000B01012', 50, 50);
 INSERT INTO sh2526.isinlist (isincd, compname, isinshort) VALUES ('INE000A01011', 'Try Industries', 'EQ'), ('INE000B01012', 'Try Power', 'EQ') ON CONFLICT DO NOTHING;
