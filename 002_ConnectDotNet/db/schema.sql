@@ -670,6 +670,7 @@ CREATE TABLE IF NOT EXISTS sh2526.dpacmast (
     type varchar(30) NOT NULL DEFAULT '', inactive tbit NOT NULL DEFAULT 0, code varchar(20) NOT NULL DEFAULT '', PRIMARY KEY (dpcode, clientid)
 );
 ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS poa_recvd varchar(10) NOT NULL DEFAULT '';
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '';
 CREATE TABLE IF NOT EXISTS sh2526.hold (
     co varchar(10) NOT NULL, holddate timestamp NOT NULL, benacnum varchar(16) NOT NULL, isincd varchar(12) NOT NULL,
     balance numeric(18,3) NOT NULL DEFAULT 0, locinbal numeric(18,3) NOT NULL DEFAULT 0, pldgbal numeric(18,3) NOT NULL DEFAULT 0,

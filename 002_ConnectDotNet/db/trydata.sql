@@ -184,7 +184,7 @@ INSERT INTO admin.dropdownmaster (name, text, value) VALUES ('KYC_FORM_TY', 'Ind
 INSERT INTO sh2526.sbmast (sbcode, shortcode, descr, dt_active) VALUES ('AP01', 'APONE', 'Try AP', '20250401') ON CONFLICT (sbcode) DO NOTHING;
 -- margin pledge of TRY0001 (NSDL_MPI / CDSLMPI pledgeSetup, behind the MPIAPI / CDSLMPIAPI licences): the CDSL demat
 -- 1200000000000001 at DP CD01, the broker's pool account there, free holdings and prices
-UPDATE admin.colist SET dpid = '12000000' WHERE co = 'CD' AND dpid = '';
+UPDATE admin.colist SET dpid = '12000000', dpcode = 'CD01' WHERE co = 'CD';
 INSERT INTO sh2526.dpmast (dpcode, dpid, descr) SELECT 'CD01', '12000000', 'Try CDSL DP' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dpmast WHERE dpcode = 'CD01');
 UPDATE sh2526.cdmast SET dpcode = 'CD01' WHERE subcd = 'TRY0001' AND clientid = '1200000000000001';
 INSERT INTO sh2526.dpacmast (dpcode, clientid, clientname, type, code) SELECT 'CD01', '1200000000009999', 'Try Broking Pool', 'TM-CMPA', 'POOL01'
