@@ -289,3 +289,29 @@ SELECT '2025-05-06', 'TRY0001', 'AP01', 100, 0.5, 0.2 WHERE NOT EXISTS (SELECT 1
 INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
 SELECT '01', 'AP01', d, 'JV', v, n, 0, a FROM (VALUES ('2025-03-31'::date, '1', 'Commission March', 800), ('2025-05-31'::date, '2', 'Commission May', 40)) x(d, v, n, a)
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE subcd = 'AP01');
+-- margin pledge of TRY0001 (NSDL_MPI / CDSLMPI pledgeSetup, behind the MPIAPI / CDSLMPIAPI licences): the CDSL demat
+-- 1200000000000001 at DP CD01, the broker's pool account there, free holdings and prices
+UPDATE admin.colist SET dpid = '12000000', dpcode = 'CD01' WHERE co = 'CD';
+INSERT INTO sh2526.dpmast (dpcode, dpid, descr) SELECT 'CD01', '12000000', 'Try CDSL DP' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dpmast WHERE dpcode = 'CD01');
+UPDATE sh2526.cdmast SET dpcode = 'CD01' WHERE subcd = 'TRY0001' AND clientid = '1200000000000001';
+INSERT INTO sh2526.dpacmast (dpcode, clientid, clientname, type, code) SELECT 'CD01', '1200000000009999', 'Try Broking Pool', 'TM-CMPA', 'POOL01'
+    WHERE NOT EXISTS (SELECT 1 FROM sh2526.dpacmast WHERE dpcode = 'CD01' AND clientid = '1200000000009999');
+DELETE FROM sh2526.hold WHERE benacnum = '1200000000000001';
+INSERT INTO sh2526.hold (co, holddate, benacnum, isincd, balance, pldgbal) VALUES ('CD', '2026-04-01', '1200000000000001', 'INE000A01011', 100, 0), ('CD', '2026-04-01', '1200000000000001', 'INE000B01012', 50, 50);
+INSERT INTO sh2526.isinlist (isincd, compname, isinshort) VALUES ('INE000A01011', 'Try Industries', 'EQ'), ('INE000B01012', 'Try Power', 'EQ') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.isinmast (isincd, itemcd) VALUES ('INE000A01011', 'TRYIND'), ('INE000B01012', 'TRYPWR') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dpprice (isincd, actdate, rate) SELECT 'INE000A01011', '2026-04-01', 250.5 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dpprice WHERE isincd = 'INE000A01011');
+-- the payment-gateway segment (RazorPay Order / OrderNew, behind the PAYMENT_RAZORPAY licence)
+INSERT INTO sh2526.m_atomsetup (co, segment, productid) VALUES ('SH', 'NSE Cash', 'TRYNSE') ON CONFLICT DO NOTHING;
+-- margin-pledge requests of TRY0001 waiting for the depository's answer (POST NSDL_MPI/Success.aspx, CDSLMPI/response.aspx)
+DELETE FROM sh2526.pledgebatch WHERE bo_batch IN ('TRYNSDL0001', 'TRYCDSL0001');
+DELETE FROM sh2526.mpiapiorders WHERE requestreference IN ('TRYNSDL0001', 'TRYCDSL0001');
+INSERT INTO sh2526.mpiapiorders (requestreference, subcd, transactiontype, requestorid, channel, requesttime, brokerorderno, exchange, segment, numofsecurities, secdtls,
+    pledgordpid, pledgordpcode, pledgorclientid, pledgorucc, pledgeedpid, pledgeedpcode, pledgeeclientid, tmid, cmid, sessionid) VALUES
+    ('TRYNSDL0001', 'TRY0001', 'PLEDGE', 'IN300000', 'WEB', '2026-04-01T11:03:12', 'TRYBRK0001', 'NSE', 'CM', '1', '', 'IN300000', 'CD01', '1200000000000001', 'TRY0001',
+     'IN300000', 'CD01', '1200000000009999', 'TM01', 'CM01', 'TRYCLIENTSESSION1'),
+    ('TRYCDSL0001', 'TRY0001', 'MP', '000', 'CDSL', '01042026110312', '', 'NSE', 'CM', '1',
+     '{"isindtls":[{"prfnumber":"2526_1","pledgorintref":"1","isinreqid":"TRYREQ1","isin":"INE000A01011","quantity":"10"}]}',
+     '12000000', 'CD01', '1200000000000001', 'TRY0001', '12000000', 'CD01', '1200000000009999', 'TM01', 'CM01', 'TRYCLIENTSESSION1');
+-- the CDSL API key of segment CD (32 characters: AES-256 key of the pledge request and answer)
+INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('CDSL_EP_API_KEY_CD', 'TRYCDSLAPIKEY0000000000000000001') ON CONFLICT DO NOTHING;

@@ -36,6 +36,8 @@ static class Program
             [Port("TORRIRELCLOUD_PORT", 8111)] = TorriRelCloud.Handle,
             [Port("BACKOFFICE_PORT", 8098)] = BackOffice.Handle,
             [Port("CAZAAYAN_PORT", 8109)] = Cazaayan.Handle,
+            [Port("ODINWCF_PORT", 8113)] = OdinWcf.Handle,
+            [Port("SYMPHONY_PORT", 8114)] = Symphony.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");
