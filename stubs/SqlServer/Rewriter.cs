@@ -243,7 +243,9 @@ namespace SqlServerStandIn
         static bool StartsStatement(Tok t, List<Tok> cur, string verb, string mainVerb, bool insertBodySeen, Tok next)
         {
             var prev = cur[cur.Count - 1];
-            if (verb == "CREATE" || verb == "ALTER" && t.IsAny("DROP", "ADD")) return false;
+            // CREATE TABLE t (…) ends at its closing parenthesis; other CREATEs (procedures, functions) run on
+            if (verb == "CREATE") return cur.Count > 2 && cur[1].Is("TABLE") && prev.K == K.RP && (t.IsAny(AlwaysNew) || t.IsAny("SELECT", "UPDATE", "SET"));
+            if (verb == "ALTER" && t.IsAny("DROP", "ADD")) return false;
             if (verb == "BEGIN" && cur.Count == 1 && t.IsAny("TRAN", "TRANSACTION")) return false;
             if (verb == "IF" || verb == "WHILE") return false;     // the executor handles the guarded statement itself
             bool withOpen = verb == "WITH" && mainVerb == null;
