@@ -101,7 +101,7 @@ namespace BackEnd.Tests
             // the broker's signing certificate, made with openssl and put (with its key) where the code looks: Mono's machine trusted roots
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nsdl-mpi-test")).FullName, keys = "/usr/share/.mono/keypairs";
             string[] keysBefore = Directory.Exists(keys) ? Directory.GetFiles(keys) : new string[0];
-            foreach (string cmd in new[] { "openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=TestPledgeSigner -days 2 -keyout key.pem -out cert.pem",
+            foreach (string cmd in new[] { "openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=TestPledgeSigner -days 2 -set_serial " + (DateTime.Now.Ticks % 1000000000 + 1) + " -keyout key.pem -out cert.pem",
                 "openssl pkcs12 -export -in cert.pem -inkey key.pem -out cert.pfx -passout pass:test -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1",
                 "openssl x509 -in cert.pem -outform der -out cert.cer", "certmgr -add -c -m Trust cert.cer", "certmgr -importKey -c -m -p test Trust cert.pfx" })
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(cmd.Split(' ')[0], cmd.Substring(cmd.IndexOf(' ') + 1)) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true }).WaitForExit();
