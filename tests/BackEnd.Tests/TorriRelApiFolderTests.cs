@@ -58,10 +58,10 @@ namespace BackEnd.Tests
             Assert.Equal("Verify token mismatch!", Text(refused));
         }
 
-        static dynamic InboundText(string waMsgId, DateTime sent, string from = "915550100100") => JsonConvert.DeserializeObject(
+        static dynamic InboundText(string waMsgId, DateTime sent, string from = "915550100100", string message = "\"type\":\"text\",\"text\":{\"body\":\"Hi\"}") => JsonConvert.DeserializeObject(
             "{\"entry\":[{\"changes\":[{\"value\":{\"contacts\":[{\"profile\":{\"name\":\"Test\"},\"wa_id\":\"" + from + "\"}]," +
             "\"messages\":[{\"from\":\"" + from + "\",\"id\":\"" + waMsgId + "\",\"timestamp\":\"" + new DateTimeOffset(sent).ToUnixTimeSeconds() +
-            "\",\"type\":\"text\",\"text\":{\"body\":\"Hi\"}}]}}]}]}");
+            "\"," + message + "}]}}]}]}");
 
         [Fact]
         public void ChatbotIgnoresStaleAndRepeatedMessages()
@@ -78,22 +78,45 @@ namespace BackEnd.Tests
             Assert.Contains("Statuses already updated", repeated);
         }
 
-        [Fact]
-        public void ChatbotFindsTheClientByMobileAndSendsTheMainMenu()
+        static string SentFile => System.IO.Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR") ?? "/tmp/backend-services", "whatsapp", "sent.txt");
+
+        /// <summary>The test client (UCC TESTUCC01 of the report server's stand-in, mobile 5550100199) sends a message; the lines WhatsApp was sent.</summary>
+        static string[] ChatAsTestClient(string waMsgId, string message = "\"type\":\"text\",\"text\":{\"body\":\"Hi\"}")
         {
             Exec("insert into " + ssFunctions.GetDbTableName("DLMAST") + " (subcd, nse_alias, descr, birth_date) select 'TESTWA01', 'TESTUCC01', 'Test Client', '1980-05-15' where not exists (select 1 from " + ssFunctions.GetDbTableName("DLMAST") + " where subcd = 'TESTWA01')");
             Exec("insert into " + ssFunctions.GetDbTableName("MAILMAST") + " (id, mobileno) select 'CTESTWA01', '5550100199' where not exists (select 1 from " + ssFunctions.GetDbTableName("MAILMAST") + " where id = 'CTESTWA01')");
-            string waMsgId = "wamid.TEST" + Guid.NewGuid().ToString("N"), rootUrl = ssConnApp.oApp.cRootUrl;
+            string rootUrl = ssConnApp.oApp.cRootUrl;
             var meta = Controller(new MetaAPIController(), "http://127.0.0.1/shrdbms/dotnet/api/MetaAPI/whatsappWebhook");
             ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("REPORTSERVER_PORT") ?? "8112");
-            string sent = System.IO.Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR") ?? "/tmp/backend-services", "whatsapp", "sent.txt");
-            int before = System.IO.File.Exists(sent) ? System.IO.File.ReadAllLines(sent).Length : 0;
-            try { meta.whatsappApiWebhooksCall(InboundText(waMsgId, DateTime.Now, "915550100199")); }
+            int before = System.IO.File.Exists(SentFile) ? System.IO.File.ReadAllLines(SentFile).Length : 0;
+            try { meta.whatsappApiWebhooksCall(InboundText(waMsgId, DateTime.Now, "915550100199", message)); }
             finally { ssConnApp.oApp.cRootUrl = rootUrl; }
+            return System.IO.File.ReadAllLines(SentFile).Skip(before).ToArray();
+        }
 
-            Assert.Equal("TESTWA01", garvaNor.ssApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("WhatsappResMessages"), "sscode", "wa_msgId = @id",
-                new Dictionary<string, object> { { "@id", waMsgId } }).Trim());
-            Assert.Contains(System.IO.File.ReadAllLines(sent).Skip(before), line => line.Contains("|915550100199|interactive|") && line.Contains("Trade Reports"));
+        static string WhatsappResMessage(string column, string waMsgId) => garvaNor.ssApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("WhatsappResMessages"),
+            column, "wa_msgId = @id", new Dictionary<string, object> { { "@id", waMsgId } }).Trim();
+
+        [Fact]
+        public void ChatbotFindsTheClientByMobileAndSendsTheMainMenu()
+        {
+            string waMsgId = "wamid.TEST" + Guid.NewGuid().ToString("N");
+
+            string[] sent = ChatAsTestClient(waMsgId);
+
+            Assert.Equal("TESTWA01", WhatsappResMessage("sscode", waMsgId));
+            Assert.Contains(sent, line => line.Contains("|915550100199|interactive|") && line.Contains("Trade Reports"));
+        }
+
+        [Fact]
+        public void ChatbotMenuChoiceSendsItsReportAsDocument()
+        {
+            string waMsgId = "wamid.TEST" + Guid.NewGuid().ToString("N");
+
+            string[] sent = ChatAsTestClient(waMsgId, "\"type\":\"interactive\",\"interactive\":{\"type\":\"list_reply\",\"list_reply\":{\"id\":\"SummaryStatement\",\"title\":\"Summary Statement\"}}");
+
+            Assert.Contains(sent, line => line.Contains("|915550100199|document|") && line.Contains("Summary Statement"));
+            Assert.Equal("Summary Statement", WhatsappResMessage("action", waMsgId));
         }
 
         [Fact]
@@ -209,18 +232,161 @@ namespace BackEnd.Tests
             public override string GetKnownRequestHeader(int index) => index == HeaderContentLength ? body.Length.ToString() : base.GetKnownRequestHeader(index);
         }
 
-        [Fact]
-        public void GenericRestApiAsksForTheApiWhoseKeyEncryptsThePassword()
+        static dynamic GenericRestApi(string query, object body)
         {
             var output = new System.IO.StringWriter();
-            var context = new System.Web.HttpContext(new PostRequest("TorriRelAPI/GenericRestAPI.aspx", "getEncryptedPassword=1", "{\"password\":\"Secret@123\",\"key\":\"0123456789abcdef0123456789abcdef\"}", output));
-
+            var context = new System.Web.HttpContext(new PostRequest("TorriRelAPI/GenericRestAPI.aspx", query, JsonConvert.SerializeObject(body), output));
             try { new GenericRestAPI().ProcessRequest(context); } catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
             context.Response.Flush();
+            return JsonConvert.DeserializeObject(output.ToString());
+        }
 
-            dynamic reply = JsonConvert.DeserializeObject(output.ToString());
-            Assert.Equal(0, (int)reply.success);
-            Assert.StartsWith("Please provide one of this query string parameter", (string)reply.errorMsg);
+        [Fact]
+        public void GenericRestApiEncryptsThePasswordWithTheKeyForTheApiNamed()
+        {
+            const string key = "0123456789abcdef0123456789abcdef";
+            foreach (string api in new[] { "NSEWeeklyUploadAPI", "BSEWeeklyUploadAPI", "NSEExtranetDownloadAPI" })
+            {
+                dynamic reply = GenericRestApi("getEncryptedPassword=1&API=" + api, new { password = "Secret@123", key });
+                using (var aes = System.Security.Cryptography.Aes.Create())
+                {
+                    byte[] cipher = Convert.FromBase64String((string)reply.encryptedPassword);
+                    var decryptor = aes.CreateDecryptor(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(key.Substring(0, 16)));
+                    Assert.Equal("Secret@123", Encoding.UTF8.GetString(decryptor.TransformFinalBlock(cipher, 0, cipher.Length)));
+                }
+            }
+            dynamic unnamed = GenericRestApi("getEncryptedPassword=1", new { password = "Secret@123", key });
+            Assert.Equal(0, (int)unnamed.success);
+            Assert.StartsWith("Please provide one of this query string parameter", (string)unnamed.errorMsg);
+        }
+
+        [Fact]
+        public void GenericRestApiBseUccChecksumIsTheDataHashUnderTheExchangesKey()
+        {
+            var keys = (Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair)new Org.BouncyCastle.OpenSsl.PemReader(new System.IO.StreamReader(
+                System.IO.Path.Combine(AppContext.BaseDirectory, "../../../../stubs/Services/data/ucc-bse-private.pem"))).ReadObject();
+            var publicKey = new System.IO.StringWriter();
+            new Org.BouncyCastle.OpenSsl.PemWriter(publicKey).WriteObject(keys.Public);
+
+            dynamic reply = GenericRestApi("getChecksumBSEUCCService=1", new { data = "{\"ClientCode\":\"T1\"}", key = publicKey.ToString(), fromBase64encoded = "0" });
+
+            var rsa = new Org.BouncyCastle.Crypto.Encodings.Pkcs1Encoding(new Org.BouncyCastle.Crypto.Engines.RsaEngine());
+            rsa.Init(false, keys.Private);
+            byte[] checksum = Convert.FromBase64String((string)reply.encodedData);
+            Assert.Equal(System.Security.Cryptography.SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("{\"ClientCode\":\"T1\"}")), rsa.ProcessBlock(checksum, 0, checksum.Length));
+        }
+
+        [Fact]
+        public void GenericRestApiSignsARupeeSeedFundsTransferWithHmacSha256()
+        {
+            string ft = "{\"clientId\":\"TRYUCC01\",\"amount\":\"100\",\"transRefNo\":\"FT1\"}";
+
+            dynamic reply = GenericRestApi("getRupeeSeedWSFtUpdateSignature=1", new { data = Convert.ToBase64String(Encoding.UTF8.GetBytes(ft)), key = "rs-try-secret", fromBase64encoded = "1" });
+
+            using (var hmac = new System.Security.Cryptography.HMACSHA256(Encoding.UTF8.GetBytes("rs-try-secret")))
+                Assert.Equal(Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(ft))), (string)reply.encodedData);
+        }
+
+        [Fact]
+        public void GenericRestApiEncryptsAndDecryptsForMcxUccAndCvlKra()
+        {
+            foreach (var (flag, key) in new[] { ("encodeDecodeMcxUCC", "9Wdanh6VjVvluFdCzNAV9B3Qb6GCC21t"), ("encrDecrCVLKRA", "MDEyMzQ1Njc4OWFiY2RlZjAxMjM0NTY3ODlhYmNkZWY=") })
+            {
+                dynamic encrypted = GenericRestApi(flag + "=1", new { data = new { pan = "ABCDE1234F" }, key });
+                dynamic decrypted = GenericRestApi(flag + "=0", new { data = (string)encrypted.responseData, key });
+
+                Assert.DoesNotContain("ABCDE1234F", (string)encrypted.responseData);
+                Assert.Equal("ABCDE1234F", (string)decrypted.responseData.pan);
+            }
+        }
+
+        static T FromRegisteredIp<T>(T controller) where T : ApiController
+        {
+            Assert.True(ssFunctions.SetKeyData("ODINFT_IPRESTRICTION", "127.0.0.1"));
+            controller.Request.Properties["MS_HttpContext"] = new System.Web.HttpContextWrapper(new System.Web.HttpContext(new PostRequest("api", "", "", new System.IO.StringWriter())));
+            return controller;
+        }
+
+        [Fact]
+        public void OdinWithdrawalAndPayInFromTheRegisteredIpStopAtTheLicence()
+        {
+            string body = "{\"FromAccNo\":\"50100012345678\",\"Amount\":\"10\"}";
+
+            HttpResponseMessage withdrawal = FromRegisteredIp(Controller(new IntegratedAPIController(), "http://127.0.0.1/api/IntegratedAPI/odinFW", body)).Get("odinFW");
+            HttpResponseMessage payIn = FromRegisteredIp(Controller(new PaymentGatewayAPIController(), "http://127.0.0.1/api/PaymentGatewayAPI/odinFT/RAZOR", body)).Get("odinFT", "RAZOR");
+
+            Assert.StartsWith("\"You do not have licence", Text(withdrawal));
+            Assert.StartsWith("\"You do not have licence", Text(payIn));
+        }
+
+        [Fact]
+        public void NsdlEpiResponseIsDecryptedWithTheCompanysKeyAndSavedByTheBackOffice()
+        {
+            const string key = "MDEyMzQ1Njc4OWFiY2RlZjAxMjM0NTY3ODlhYmNkZWY=";
+            Assert.True(ssFunctions.SetKeyData("NSDL_EP_API_ASEKEY_TS", key));
+            string body = JsonConvert.SerializeObject(new { epiresponse = NsdlEpiCrypto.Encrypt("{\"reqId\":\"EPITEST1\",\"status\":\"SUCCESS\"}", key), signature = "" });
+            string rootUrl = ssConnApp.oApp.cRootUrl;
+            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("BACKOFFICE_PORT") ?? "8098");
+            dynamic reply;
+            try { reply = JsonConvert.DeserializeObject(Text(Controller(new IntegratedAPIController(), "http://127.0.0.1/api/IntegratedAPI/NSDLEPI/TS", body).Post("NSDLEPI", "TS"))); }
+            finally { ssConnApp.oApp.cRootUrl = rootUrl; }
+
+            Assert.Equal(1, (int)reply.ResStatus);
+            Assert.Equal("Data updated successfully in SharePro", (string)reply.ResponseData);
+        }
+
+        [Fact]
+        public void NsdlCmaAndCvlKraCallbacksAreLogged()
+        {
+            foreach (var (prog, api) in new[] { ("NSDLCMA", "NSDLCMARES"), ("CVLKRA", "NSDLCVLKRARES") })
+            {
+                string marker = Guid.NewGuid().ToString("N");
+
+                HttpResponseMessage response = Controller(new IntegratedAPIController(), "http://127.0.0.1/api/IntegratedAPI/" + prog, "{\"ref\":\"" + marker + "\"}").Post(prog);
+
+                Assert.Equal("\"Data saved successfully\"", Text(response));
+                Assert.Equal("Data saved successfully", garvaNor.ssApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("APICALLSLOG"), "ResponseData",
+                    "ApiName = @api and RequestHeader like @marker", new Dictionary<string, object> { { "@api", api }, { "@marker", "%" + marker + "%" } }).Trim());
+            }
+        }
+
+        [Fact]
+        public void WhatsappProxiesSendTheMessageThroughGraph()
+        {
+            var meta = Controller(new MetaAPIController(), "http://127.0.0.1/api/MetaAPI/whatsappProxy");
+            dynamic simple = JsonConvert.DeserializeObject("{\"to\":\"915550100100\",\"type\":\"text\",\"text\":\"Proxy test\"}");
+            dynamic complete = JsonConvert.DeserializeObject("{\"messaging_product\":\"whatsapp\",\"to\":\"915550100100\",\"type\":\"text\",\"text\":{\"body\":\"Complete proxy test\"}}");
+
+            var proxied = (HttpResponseMessage)typeof(MetaAPIController).GetMethod("whatsappProxyConnect", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(meta, new object[] { "127.0.0.1", simple });
+            HttpResponseMessage completed = meta.whatsappProxyCompleteConnect("127.0.0.1", complete);
+
+            Assert.Contains("wamid.", Text(proxied));
+            Assert.Contains("wamid.", Text(completed));
+            Assert.Contains(System.IO.File.ReadAllLines(SentFile), line => line.Contains("|915550100100|text|") && line.Contains("Complete proxy test"));
+        }
+
+        [Fact]
+        public void ApiTestFormPostsTheSampleOfTheChosenMethodAndShowsTheReply()
+        {
+            var page = new WebForm1();
+            var controls = new Dictionary<string, object> { { "ddlAPIList", new System.Web.UI.WebControls.DropDownList() }, { "txtJson", new System.Web.UI.WebControls.TextBox() }, { "txtOtherAPI", new System.Web.UI.WebControls.TextBox() },
+                { "lblFullURL", new System.Web.UI.WebControls.Label() }, { "divResult", new System.Web.UI.HtmlControls.HtmlGenericControl("div") },
+                { "pResult", new System.Web.UI.HtmlControls.HtmlGenericControl("p") }, { "DemoDesignModalHeading", new System.Web.UI.HtmlControls.HtmlGenericControl("h4") },
+                { "DemoDesignModalbody", new System.Web.UI.HtmlControls.HtmlGenericControl("div") } };
+            foreach (var c in controls) typeof(WebForm1).GetField(c.Key, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, c.Value);
+            var list = (System.Web.UI.WebControls.DropDownList)controls["ddlAPIList"];
+            list.Items.Add("ClientPANCheck");
+            list.Items.Add("ClientUCCCheck");
+            list.SelectedValue = "ClientUCCCheck";
+            ((System.Web.UI.WebControls.Label)controls["lblFullURL"]).Text = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("ODIN_PORT") ?? "8103") + "/ws/FtUpdate";
+
+            foreach (string handler in new[] { "ddlAPIList_SelectedIndexChanged", "btnPost_Click" })
+                typeof(WebForm1).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { list, EventArgs.Empty });
+
+            Assert.Contains("\"ucc\": \"34400\"", ((System.Web.UI.WebControls.TextBox)controls["txtJson"]).Text);
+            Assert.StartsWith("Unauthorized :", ((System.Web.UI.HtmlControls.HtmlGenericControl)controls["pResult"]).InnerHtml);
+            Assert.Contains("Invalid apikey", ((System.Web.UI.HtmlControls.HtmlGenericControl)controls["DemoDesignModalbody"]).InnerHtml);
         }
     }
 }
