@@ -14,9 +14,9 @@ using Xunit;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// The API controllers of TorriRelAPI/ (MetaAPI: WhatsApp webhook and chatbot, IntegratedAPI,
-    /// PaymentGatewayAPI) as Web API calls them, against the SQL Server stand-in; none of these
-    /// paths reaches an outside service.
+    /// The API controllers of TorriRelAPI/ (MetaAPI: WhatsApp webhook, proxies and chatbot, IntegratedAPI,
+    /// PaymentGatewayAPI) as Web API calls them, and its pages (GenericRestAPI, genQRCode, the API test
+    /// form), against the SQL Server stand-in and the outside services' stand-ins.
     /// </summary>
     [Collection("database")]
     public class TorriRelApiFolderTests
@@ -68,8 +68,7 @@ namespace BackEnd.Tests
         {
             string waMsgId = "wamid.TEST" + Guid.NewGuid().ToString("N");
             var meta = Controller(new MetaAPIController(), "http://127.0.0.1/shrdbms/dotnet/api/MetaAPI/whatsappWebhook");
-            new System.Data.SqlClient.SqlCommand("insert into " + ssFunctions.GetDbTableName("WhatsappResMessages") + " (fromno, wa_msgId) values ('915550100100', '" + waMsgId + "')",
-                garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
+            Exec("insert into " + ssFunctions.GetDbTableName("WhatsappResMessages") + " (fromno, wa_msgId) values ('915550100100', '" + waMsgId + "')");
 
             string stale = Text(meta.whatsappApiWebhooksCall(InboundText("wamid.OLD", DateTime.Now.AddDays(-2))));
             string repeated = Text(meta.whatsappApiWebhooksCall(InboundText(waMsgId, DateTime.Now)));
@@ -317,6 +316,35 @@ namespace BackEnd.Tests
 
             Assert.StartsWith("\"You do not have licence", Text(withdrawal));
             Assert.StartsWith("\"You do not have licence", Text(payIn));
+        }
+
+        static dynamic Behind(ApiController controller, string method, params object[] args) => JsonConvert.DeserializeObject(Text((HttpResponseMessage)controller.GetType()
+            .GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(controller, args)));
+
+        [Fact]
+        public void OdinWithdrawalIsBookedAndCancelledAndPayInBookedBehindTheLicence()
+        {
+            Exec("insert into " + ssFunctions.GetDbTableName("DLMAST") + " (subcd, nse_alias) select 'TESTOD01', 'TESTOD01' where not exists (select 1 from " + ssFunctions.GetDbTableName("DLMAST") + " where subcd = 'TESTOD01')");
+            Exec("insert into " + ssFunctions.GetDbTableName("BKMAST") + " (subcd, bankcd, acno) select 'TESTOD01', 'TB', '5550100111' where not exists (select 1 from " + ssFunctions.GetDbTableName("BKMAST") + " where subcd = 'TESTOD01')");
+            Exec("insert into " + ssFunctions.GetDbTableName("COLIST") + " (co, system) select '01', 'NSE' where not exists (select 1 from " + ssFunctions.GetDbTableName("COLIST") + " where co = '01')");
+            Exec("update " + ssFunctions.GetDbTableName("COLIST") + " set system = 'NSE' where co = '01' and system = ''");
+            Exec("delete from " + ssFunctions.GetDbTableName("CHQREQUEST") + " where subcd = 'TESTOD01'");
+            string txn = "T" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            dynamic request = JsonConvert.DeserializeObject("{\"ClientId\":\"TESTOD01\",\"DateTime\":\"18/12/2026 10:00:00\",\"Amount\":\"500\",\"FromAccNo\":\"5550100111\",\"TransactionRefNo\":\"" + txn + "\",\"BankRefNo\":\"" + txn + "\"}");
+            var withdrawal = Controller(new IntegratedAPIController(), "http://127.0.0.1/api/IntegratedAPI/odinFW");
+
+            dynamic requested = Behind(withdrawal, "updateOdinFW", request, "127.0.0.1");
+            request.RequestType = "FWCancel";
+            dynamic cancelled = Behind(withdrawal, "updateOdinFW", request, "127.0.0.1");
+            dynamic paidIn = Behind(Controller(new PaymentGatewayAPIController(), "http://127.0.0.1/api/PaymentGatewayAPI/odinFT/RAZOR"), "updateOdinFT", request, "127.0.0.1", "RAZOR");
+
+            Assert.Equal("Success", (string)requested.resMsg);
+            Assert.Equal("Fund Withdrawal Cancellation Success", (string)cancelled.resMsg);
+            Assert.Equal("Rejected", garvaNor.ssApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("CHQREQUEST"), "action", "transactionRefNo = @txn",
+                new Dictionary<string, object> { { "@txn", txn } }).Trim());
+            Assert.Equal("Success", (string)paidIn.resMsg);
+            Assert.Equal(500m, Convert.ToDecimal(garvaNor.ssApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("LIVEDRCR"), "amount", "bank_txnid = @txn",
+                new Dictionary<string, object> { { "@txn", txn } })));
         }
 
         [Fact]
