@@ -414,45 +414,6 @@ namespace Connect_DotNet.ReKYC
             }
         }
 
-        private NameValueCollection getHttpPostedFileInfo(string fileName)
-        {
-            NameValueCollection posteddocvalues = new NameValueCollection();
-
-            if (Request.Files[fileName] != null)
-            {
-                HttpPostedFile httpPostedFile = Request.Files[fileName];
-
-                try
-                {
-                    if (httpPostedFile.ContentLength > 0)
-                    {
-                        string filename = httpPostedFile.FileName;
-                        byte[] docbytes = null;
-
-                        using (BinaryReader br = new BinaryReader(httpPostedFile.InputStream))
-                        {
-                            docbytes = br.ReadBytes(httpPostedFile.ContentLength);
-                        }
-
-                        var fileExtn = Path.GetExtension(filename).Replace(".", "");
-
-                        if (docbytes != null)
-                        {
-                            posteddocvalues.Add("fileName", filename);
-                            posteddocvalues.Add("fileExtension", fileExtn);
-                            posteddocvalues.Add("fileContentBase64", Convert.ToBase64String(docbytes));
-                            posteddocvalues.Add("fileContentEncodingDefault", System.Text.Encoding.Default.GetString(docbytes));
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    //Not required to handle as files are optional and we have fail-safe condidition of appropriate null checks 07th Sep 2022
-                }
-            }
-            return posteddocvalues;
-        }
-
         private string saveCloserRequest()
         {
             string closureId = "";
@@ -499,7 +460,7 @@ namespace Connect_DotNet.ReKYC
                             string cDepositoryTargetClientId = Request.Form["txtTargetClientId" + cDPID + cCLIENTID];
                             string cDepositoryReason = Request.Form["depositoryClosureReason" + cDPID + cCLIENTID];
 
-                            NameValueCollection httpPostedFileInfo = getHttpPostedFileInfo("targetDPmasterFile" + cDPID + cCLIENTID);
+                            NameValueCollection httpPostedFileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["targetDPmasterFile" + cDPID + cCLIENTID]);
                             string attachedFileName = setEmptyDefaultValue(httpPostedFileInfo["fileName"], string.Empty);
                             string attachedFileContent = setEmptyDefaultValue(httpPostedFileInfo["fileContentEncodingDefault"], string.Empty);
 
@@ -649,7 +610,7 @@ namespace Connect_DotNet.ReKYC
                             string filenameDPClientSignatureimage = httpPostedDPClientSignatureimage.FileName;
                             string fileExtnDPClientSignatureimageimage = Path.GetExtension(filenameDPClientSignatureimage).Replace(".", "");
 
-                            NameValueCollection DPClientSignatureimage = getHttpPostedFileInfo("DPClientSignatureimage" + cDPID + cCLIENTID);
+                            NameValueCollection DPClientSignatureimage = CommonFunctions.getHttpPostedFileInfo(Request.Files["DPClientSignatureimage" + cDPID + cCLIENTID]);
                             string DPClientSignatureimagebase64 = setEmptyDefaultValue(DPClientSignatureimage["fileContentBase64"], "");
 
                             if (fileExtnDPClientSignatureimageimage.ToLower() == "jpg".ToLower() || fileExtnDPClientSignatureimageimage.ToLower() == "png".ToLower())

@@ -184,11 +184,11 @@ namespace Connect_DotNet.ReKYC
             {
                 ssDT.ssReplace("documentType", cmbDerivativesIncomeProof.SelectedItem.Value);
 
-                NameValueCollection derivativesIncomeProofFileInfoFile1 = getHttpPostedFileInfo("derivativesIncomeProofFile");
+                NameValueCollection derivativesIncomeProofFileInfoFile1 = CommonFunctions.getHttpPostedFileInfo(Request.Files["derivativesIncomeProofFile"]);
                 ssDT.ssReplace("documentFileContent", CommonFunctions.setEmptyDefaultValue(derivativesIncomeProofFileInfoFile1["fileContentEncodingDefault"], string.Empty));
                 ssDT.ssReplace("documentFileName", CommonFunctions.setEmptyDefaultValue(derivativesIncomeProofFileInfoFile1["fileName"], string.Empty));
 
-                NameValueCollection derivativesIncomeProofFileInfoFile2 = getHttpPostedFileInfo("derivativesIncomeProofFile2");
+                NameValueCollection derivativesIncomeProofFileInfoFile2 = CommonFunctions.getHttpPostedFileInfo(Request.Files["derivativesIncomeProofFile2"]);
                 if (derivativesIncomeProofFileInfoFile2.Count > 0)
                 {
                     ssDT.ssReplace("documentFile2Content", CommonFunctions.setEmptyDefaultValue(derivativesIncomeProofFileInfoFile2["fileContentEncodingDefault"], string.Empty));

@@ -6,9 +6,7 @@
  * authorised-representative sections each read one row from a REKYCMOD_* table keyed by request
  * id. Bank and nominee types are only flagged inside the loop; afterwards getTemplatesBanks and
  * getTemplatesNomination render them, adding one template copy per matching row. Dropdowns on the
- * page serve as code-to-text lookups, so building the document leaves their selections changed;
- * getHttpPostedFileInfo separately turns an upload into name, extension, base64 and
- * Encoding.Default text.
+ * page serve as code-to-text lookups, so building the document leaves their selections changed.
  */
 #region
 
@@ -668,62 +666,5 @@ namespace Connect_DotNet.ReKYC
         }
 
         #endregion
-        /// <summary>
-        /// Gets the posted file info.
-        /// </summary>
-        /// <param name="fileIdName">Name of the file identifier.</param>
-        /// <returns>NameValueCollection.</returns>
-        private NameValueCollection getHttpPostedFileInfo(string fileIdName)
-        {
-            // On success the collection holds four keys: fileName, fileExtension,
-            // fileContentBase64 and fileContentEncodingDefault. Otherwise it comes back empty, so
-            // callers should check for a key before using it.
-            NameValueCollection result = new NameValueCollection();
-            // Request.Files returns null when no form field has this name; in that case an empty
-            // collection is returned.
-            if (Request.Files[fileIdName] != null)
-            {
-                HttpPostedFile file = Request.Files[fileIdName];
-                try
-                {
-                    // A posted field with no file has zero length and also yields an empty
-                    // collection.
-                    if (file.ContentLength > 0)
-                    {
-                        string fileName = file.FileName;
-                        byte[] fileContent = null;
-                        string fileExtension;
-
-                        // Disposing the BinaryReader also closes the upload's InputStream, so the
-                        // stream cannot be read a second time afterwards.
-                        using (BinaryReader br = new BinaryReader(file.InputStream))
-                        {
-                            fileContent = br.ReadBytes(file.ContentLength);
-                        }
-
-                        // Extension handling matches the template code: only the leading dot is
-                        // removed and case is kept, so "id.JPG" gives "JPG".
-                        fileExtension = Path.GetExtension(fileName).Replace(".", "");
-                        if (fileContent != null)
-                        {
-                            result.Add("fileName", fileName);
-                            result.Add("fileExtension", fileExtension);
-                            result.Add("fileContentBase64", Convert.ToBase64String(fileContent));
-                            // This is the text form of the bytes under Encoding.Default. The
-                            // template code turns such text back into bytes with
-                            // Encoding.Default.GetBytes before base64-encoding it.
-                            result.Add("fileContentEncodingDefault", System.Text.Encoding.Default.GetString(fileContent));
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-                }
-            }
-            // If an exception occurs during reading, it is caught and whatever has been collected
-            // so far is returned. Because the Add calls run only after the full read, this is
-            // normally an empty collection.
-            return result;
-        }
     }
 }

@@ -289,7 +289,7 @@ namespace Connect_DotNet.ReKYC
                         }
                         else
                         {
-                            NameValueCollection afileInfo = getHttpPostedFileInfo("AddressProofFile");
+                            NameValueCollection afileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["AddressProofFile"]);
                             // The name and content come from getHttpPostedFileInfo, with
                             // string.Empty passed as the default for each key.
                             AddPrfFileContent = CommonFunctions.setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty);
@@ -312,7 +312,7 @@ namespace Connect_DotNet.ReKYC
                         if (!chkCorrAddrSameAsPerm.Checked)
                         {
                             dtReKYCModAdd.ssReplace("COR_AddPrf", cmbCorrAddressProof.SelectedItem.Value);
-                            NameValueCollection cfileInfo = getHttpPostedFileInfo("corrAddressProofFile");
+                            NameValueCollection cfileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["corrAddressProofFile"]);
                             dtReKYCModAdd.ssReplace("COR_AddPrfFileContent", CommonFunctions.setEmptyDefaultValue(cfileInfo["fileContentEncodingDefault"], string.Empty));
                             dtReKYCModAdd.ssReplace("COR_AddPrfFileName", CommonFunctions.setEmptyDefaultValue(cfileInfo["fileName"], string.Empty));
                             dtReKYCModAdd.ssReplace("COR_ADD1", txtCorrAddress1.Value);
@@ -362,7 +362,7 @@ namespace Connect_DotNet.ReKYC
                         }
                         else
                         {
-                            NameValueCollection afileInfo = getHttpPostedFileInfo("DOBProofFile");
+                            NameValueCollection afileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["DOBProofFile"]);
                             DOBPrfFileContent = CommonFunctions.setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty);
                             DOBPrfFileName = CommonFunctions.setEmptyDefaultValue(afileInfo["fileName"], string.Empty);
                         }
@@ -388,11 +388,11 @@ namespace Connect_DotNet.ReKYC
 
                         // The first income proof is always written, using string.Empty as the
                         // default when nothing was posted.
-                        NameValueCollection afileInfo = getHttpPostedFileInfo("IncomeProofFile");
+                        NameValueCollection afileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["IncomeProofFile"]);
                         dtReKYCModInc.ssReplace("IncomePrfFileContent", CommonFunctions.setEmptyDefaultValue(afileInfo["fileContentEncodingDefault"], string.Empty));
                         dtReKYCModInc.ssReplace("IncomePrfFileName", CommonFunctions.setEmptyDefaultValue(afileInfo["fileName"], string.Empty));
 
-                        NameValueCollection afileInfo2 = getHttpPostedFileInfo("IncomeProofFile2");
+                        NameValueCollection afileInfo2 = CommonFunctions.getHttpPostedFileInfo(Request.Files["IncomeProofFile2"]);
                         // The second income proof is written only when getHttpPostedFileInfo
                         // returns entries. With none, its columns stay as the blank row had them.
                         if (afileInfo2.Count > 0)
@@ -578,19 +578,19 @@ namespace Connect_DotNet.ReKYC
                         dtReKYCModAuthRep.ssReplace("Mobile", authorizedRepresentativeMobile.Value);
                         dtReKYCModAuthRep.ssReplace("Email", authorizedRepresentativeEmail.Value);
 
-                        NameValueCollection photoFileInfo = getHttpPostedFileInfo("authorizedRepresentativePassportSizePhotoFile");
+                        NameValueCollection photoFileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["authorizedRepresentativePassportSizePhotoFile"]);
                         dtReKYCModAuthRep.ssReplace("PhotoFileContent", CommonFunctions.setEmptyDefaultValue(photoFileInfo["fileContentEncodingDefault"], string.Empty));
                         dtReKYCModAuthRep.ssReplace("PhotoFileName", CommonFunctions.setEmptyDefaultValue(photoFileInfo["fileName"], string.Empty));
 
-                        NameValueCollection signatureFileInfo = getHttpPostedFileInfo("authorizedRepresentativeSignatureImageFile");
+                        NameValueCollection signatureFileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["authorizedRepresentativeSignatureImageFile"]);
                         dtReKYCModAuthRep.ssReplace("SignatureFileContent", CommonFunctions.setEmptyDefaultValue(signatureFileInfo["fileContentEncodingDefault"], string.Empty));
                         dtReKYCModAuthRep.ssReplace("SignatureFileName", CommonFunctions.setEmptyDefaultValue(signatureFileInfo["fileName"], string.Empty));
 
-                        NameValueCollection panFileInfo = getHttpPostedFileInfo("authorizedRepresentativePANFile");
+                        NameValueCollection panFileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["authorizedRepresentativePANFile"]);
                         dtReKYCModAuthRep.ssReplace("PANFileContent", CommonFunctions.setEmptyDefaultValue(panFileInfo["fileContentEncodingDefault"], string.Empty));
                         dtReKYCModAuthRep.ssReplace("PANFileName", CommonFunctions.setEmptyDefaultValue(panFileInfo["fileName"], string.Empty));
 
-                        NameValueCollection aadhaarFileInfo = getHttpPostedFileInfo("authorizedRepresentativeAadhaarFile");
+                        NameValueCollection aadhaarFileInfo = CommonFunctions.getHttpPostedFileInfo(Request.Files["authorizedRepresentativeAadhaarFile"]);
                         dtReKYCModAuthRep.ssReplace("AadhaarFileContent", CommonFunctions.setEmptyDefaultValue(aadhaarFileInfo["fileContentEncodingDefault"], string.Empty));
                         dtReKYCModAuthRep.ssReplace("AadhaarFileName", CommonFunctions.setEmptyDefaultValue(aadhaarFileInfo["fileName"], string.Empty));
 

@@ -757,7 +757,7 @@ namespace Connect_DotNet.ReKYC
             // the filePAN upload.
             if (string.IsNullOrEmpty(PANFileContent.Trim()))
             {
-                NameValueCollection filePAN_info = getHttpPostedFileInfo("filePAN");
+                NameValueCollection filePAN_info = CommonFunctions.getHttpPostedFileInfo(Request.Files["filePAN"]);
                 PANFileContent = setEmptyDefaultValue(filePAN_info["fileContentEncodingDefault"]);
                 PANFileName = setEmptyDefaultValue(filePAN_info["fileName"]);
             }
@@ -765,7 +765,7 @@ namespace Connect_DotNet.ReKYC
             // Aadhaar follows the same rule with the fileAadhaar upload.
             if (string.IsNullOrEmpty(AadhaarFileContent.Trim()))
             {
-                NameValueCollection fileAadhaar_info = getHttpPostedFileInfo("fileAadhaar");
+                NameValueCollection fileAadhaar_info = CommonFunctions.getHttpPostedFileInfo(Request.Files["fileAadhaar"]);
                 AadhaarFileContent = setEmptyDefaultValue(fileAadhaar_info["fileContentEncodingDefault"]);
                 AadhaarFileName = setEmptyDefaultValue(fileAadhaar_info["fileName"]);
             }
@@ -773,13 +773,13 @@ namespace Connect_DotNet.ReKYC
             // The photo follows the same rule with the filePhoto upload.
             if (string.IsNullOrEmpty(PhotoFileContent.Trim()))
             {
-                NameValueCollection filePhoto_info = getHttpPostedFileInfo("filePhoto");
+                NameValueCollection filePhoto_info = CommonFunctions.getHttpPostedFileInfo(Request.Files["filePhoto"]);
                 PhotoFileContent = setEmptyDefaultValue(filePhoto_info["fileContentEncodingDefault"]);
                 PhotoFileName = setEmptyDefaultValue(filePhoto_info["fileName"]);
             }
 
             // The signature is always taken from this post, never from the stored row.
-            NameValueCollection fileSignature_info = getHttpPostedFileInfo("fileSignature");
+            NameValueCollection fileSignature_info = CommonFunctions.getHttpPostedFileInfo(Request.Files["fileSignature"]);
             string fileSignatureContent = setEmptyDefaultValue(fileSignature_info["fileContentEncodingDefault"]);
             string fileSignatureName = setEmptyDefaultValue(fileSignature_info["fileName"]);
 
@@ -827,8 +827,8 @@ namespace Connect_DotNet.ReKYC
 
             // Photo and signature are written to temp files because insertImageToPDF takes an
             // image path.
-            string tmpPhoto_path = saveTempFile(baseFolderPath, requestId, pdfPath, PhotoFileName, bytes);
-            string tmpSignature_path = saveTempFile(baseFolderPath, requestId, pdfPath, fileSignatureName, bytes2);
+            string tmpPhoto_path = CommonFunctions.saveTempFile(baseFolderPath + @"\ReKYC\Modification\temp", requestId, PhotoFileName, bytes);
+            string tmpSignature_path = CommonFunctions.saveTempFile(baseFolderPath + @"\ReKYC\Modification\temp", requestId, fileSignatureName, bytes2);
             // Both stamp lists come from the same setup JSON as the e-sign coordinates, under
             // PDFphoto and PDFWetSignature.
             string setupCoordinatesJson = garvaNor.ssFunctions.GetKeyData("REKYC_MOD_COORDINATES_KRA_SETUP", "", 0).Trim();
@@ -930,22 +930,6 @@ namespace Connect_DotNet.ReKYC
         }
 
         /// <summary>
-        /// Writes the bytes to the shared temp folder under a name unique to this request and
-        /// instant, and returns the full path. The caller owns the file and deletes it.
-        /// </summary>
-        private string saveTempFile(string baseFolderPath, string requestId, string pdfPath, string fileName, byte[] fileBytes)
-        {
-            string tmpFolderPath = CommonFunctions.getFolder(baseFolderPath + @"\ReKYC\Modification\temp");
-            // Path.GetFileName keeps only the last part of the given name, dropping any folder
-            // part, and a null name becomes empty. The timestamp goes down to ten-thousandths of a
-            // second, so two saves in the same instant would get the same name.
-            string outputFileName = "temp_" + requestId + "_" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + "_" + Path.GetFileName(fileName ?? "");
-            string out_path = tmpFolderPath + @"\" + outputFileName;
-            File.WriteAllBytes(out_path, fileBytes);
-            return out_path;
-        }
-
-        /// <summary>
         /// Appends one uploaded document to the PDF, as pages when its name ends in .pdf and as an
         /// image otherwise, labelled with fileFor when one is given.
         /// </summary>
@@ -953,7 +937,7 @@ namespace Connect_DotNet.ReKYC
         {
             // The document is written to a temp file first because both insert helpers take a file
             // path.
-            string tmp_path = saveTempFile(baseFolderPath, requestId, pdfPath, fileName, fileBytes);
+            string tmp_path = CommonFunctions.saveTempFile(baseFolderPath + @"\ReKYC\Modification\temp", requestId, fileName, fileBytes);
             // Label example: fileFor "PAN card" and fileName "pan.jpg" give "PAN card: pan.jpg";
             // with no fileFor the bare file name is used.
             string pdfFileName = string.IsNullOrEmpty(fileFor) ? fileName : (fileFor + ": " + fileName);
@@ -975,60 +959,6 @@ namespace Connect_DotNet.ReKYC
 
             // The temp copy is removed after the insert.
             CommonFunctions.deleteFile(tmp_path);
-        }
-
-        /// <summary>
-        /// Reads one posted file by input name into a collection with the keys fileName,
-        /// fileExtension, fileContentBase64 and fileContentEncodingDefault. A missing input, an
-        /// empty file or any read error gives an empty collection, and callers then read null for
-        /// every key.
-        /// </summary>
-        private NameValueCollection getHttpPostedFileInfo(string fileIdName)
-        {
-            NameValueCollection HttpPostedFileInfo = new NameValueCollection();
-
-            // The Request.Files indexer returns null when no input of that name was posted.
-            if (Request.Files[fileIdName] != null)
-            {
-                var file = Request.Files[fileIdName];
-                // Any exception while reading is swallowed, so the caller can't tell a failed read
-                // from a missing upload.
-                try
-                {
-                    // Zero-length uploads, which browsers send for an empty file field, are
-                    // skipped.
-                    if (file.ContentLength > 0)
-                    {
-                        var fileName = file.FileName;
-                        byte[] fileBytes = null;
-                        // Reads exactly ContentLength bytes from the upload stream; disposing the
-                        // reader also closes that stream.
-                        using (System.IO.BinaryReader theReader = new System.IO.BinaryReader(file.InputStream))
-                        {
-                            fileBytes = theReader.ReadBytes(file.ContentLength);
-                        }
-
-                        // Extension without its dot, e.g. "scan.PDF" gives "PDF"; a name with no
-                        // extension gives an empty string.
-                        var fileExtension = Path.GetExtension(fileName).Replace(".", "");
-                        if (fileBytes != null)
-                        {
-                            HttpPostedFileInfo.Add("fileName", fileName);
-                            HttpPostedFileInfo.Add("fileExtension", fileExtension);
-                            // The same bytes are stored twice: as Base64 and as text decoded with
-                            // Encoding.Default, the form the rest of this page uses.
-                            HttpPostedFileInfo.Add("fileContentBase64", Convert.ToBase64String(fileBytes));
-                            HttpPostedFileInfo.Add("fileContentEncodingDefault", Encoding.Default.GetString(fileBytes));
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-
-                }
-            }
-
-            return HttpPostedFileInfo;
         }
 
         /// <summary>
