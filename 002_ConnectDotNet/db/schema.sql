@@ -699,6 +699,11 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('WHATSAPP_PHONE_NUMBER_ID', '100200300400500', 'WhatsApp phone number id'),
     ('WHATSAPP_ACCESSTOKEN', 'wa-try-token', 'WhatsApp access token')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- Protean (NSDL) eSign: where ReKYC/pdfEsign posts the request XML, and the ASP id the stand-in knows.
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('NSDL_ESIGN_URL', 'http://127.0.0.1:8105/nsdl-esp/authenticate/esign-doc/', 'Protean eSign (stand-in)'),
+    ('NSDL_ESIGN_ASPID', 'TRYASP001', 'Protean eSign ASP id')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (

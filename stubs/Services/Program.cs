@@ -2,7 +2,7 @@
 // 127.0.0.1: the SMTP server (ssMail), the SMS gateway (ssSMS), NSDL PAN verification v4
 // (PANVerificationNSDLv4), the AMFI site (ssAMFI), the NSE site (shNSE), Cashfree bank-account
 // verification, the DND scrub and mobile circle APIs (ssMobileAPIs) and the WhatsApp Graph API
-// send-message call. One handler per service;
+// send-message call and Protean (NSDL) eSign. One handler per service;
 // what they keep (mails, SMS) goes under $SERVICES_DIR (default /tmp/backend-services), what they
 // know (users, PANs, downloads) comes from data/ beside the program.
 using System.Net;
@@ -31,6 +31,7 @@ static class Program
             [Port("DND_PORT", 8095)] = MobileApis.Dnd,
             [Port("CIRCLE_PORT", 8096)] = MobileApis.Circle,
             [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
+            [Port("ESIGN_PORT", 8105)] = ProteanEsign.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");

@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # Stand-ins for the outside services (see Program.cs): builds and starts (or stops) them on 127.0.0.1.
 #   services.sh [start]   SMTP 2525, SMS 8090, NSDL PAN 8091, AMFI 8092, NSE 8093, Cashfree 8094, DND 8095,
-#                         mobile circle 8096, WhatsApp 8097 (ports from SMTP_PORT, SMS_PORT, NSDL_PORT,
-#                         AMFI_PORT, NSE_PORT, CASHFREE_PORT, DND_PORT, CIRCLE_PORT, WHATSAPP_PORT);
+#                         mobile circle 8096, WhatsApp 8097, Protean eSign 8105 (ports from SMTP_PORT, SMS_PORT, NSDL_PORT,
+#                         AMFI_PORT, NSE_PORT, CASHFREE_PORT, DND_PORT, CIRCLE_PORT, WHATSAPP_PORT, ESIGN_PORT);
 #                         mails, SMS and WhatsApp messages kept in $SERVICES_DIR
 #                         (default /tmp/backend-services), log and pid file there too
 #   services.sh stop | status

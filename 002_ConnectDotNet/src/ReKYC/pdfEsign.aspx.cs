@@ -552,7 +552,8 @@ namespace Connect_DotNet.ReKYC
             NameValueCollection postData = new NameValueCollection();
             postData.Add("msg", msg2);
 
-            string post_url = IsUAT ? proteanUrlUAT : proteanUrlLive;
+            string post_url = garvaNor.ssFunctions.GetKeyData("NSDL_ESIGN_URL", "", 0).Trim();
+            if (post_url == "") post_url = IsUAT ? proteanUrlUAT : proteanUrlLive;
             string sb = "<html><head>";
             sb += "</head><body onload='document.forms[0].submit()'>";
             sb += String.Format("<form name='PostForm' method='POST' action='{0}' enctype='multipart/form-data'>", post_url);
