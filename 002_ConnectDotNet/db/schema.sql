@@ -1578,4 +1578,34 @@ ALTER TABLE sh2526.dlgroup ADD COLUMN IF NOT EXISTS effectdate timestamp, ADD CO
 ALTER TABLE mail.ssmail2 ADD COLUMN IF NOT EXISTS appname varchar(20) NOT NULL DEFAULT '';
 ALTER TABLE mail.ssmail2_attachment ADD COLUMN IF NOT EXISTS signed text NOT NULL DEFAULT '';
 
+-- area: AccountModification
+-- The REKYCMOD_* columns that accountModification's save (saveRequestsAndGeneratePDF, saveBank/DP/DDPI/Segment)
+-- writes and its form PDF reads, and the REKYC_CLOSURE(DET) ones of accountClosure's save (text, or tbit where marked :bit); uploads are text (Encoding.Default) as the code keeps them.
+DO $$
+DECLARE r record; c text;
+BEGIN
+    FOR r IN SELECT * FROM (VALUES
+        ('rekycmod_requests', 'ucc fetchdatafrom latitude longitude timestamp iskra:bit'),
+        ('rekycmod_kra', 'subcd ucc panfilename panfilecontent epanfilename epanfilecontent aadhaarfilename aadhaarfilecontent eaadhaarfilename eaadhaarfilecontent eaadhaarphotofilename eaadhaarphotofilecontent'),
+        ('rekycmod_mobile', 'subcd ucc'),
+        ('rekycmod_email', 'subcd ucc'),
+        ('rekycmod_address', 'subcd ucc addprf add1 add2 add3 city pin state country addprffilename addprffilecontent cor_addprf cor_add1 cor_add2 cor_add3 cor_city cor_pin cor_state cor_country cor_addprffilename cor_addprffilecontent'),
+        ('rekycmod_dob', 'subcd ucc dobprf dobprffilename dobprffilecontent'),
+        ('rekycmod_income', 'subcd ucc incomeprf incomerange incomeprffilename incomeprffilecontent incomeprffile2name incomeprffile2content'),
+        ('rekycmod_authrep', 'subcd ucc kycno relation fatherspousename mothername dob gender nationality address pan aadhaar mobile email photofilename photofilecontent signaturefilename signaturefilecontent panfilename panfilecontent aadhaarfilename aadhaarfilecontent'),
+        ('rekycmod_bank', 'subcd ucc type bankcd rtgs micr acno acname validation apivalidation apisuccess apiresponse bankvalidationfilename bankvalidationfilecontent'),
+        ('rekycmod_dp', 'subcd ucc type dpname clientmasterfilename clientmasterfilecontent'),
+        ('rekycmod_ddpi', 'subcd ucc'),
+        ('rekycmod_nominee', 'subcd ucc nomineeno prefix relation percent add1 add2 add3 city pincode state country mobile phone email idtype idnumber idfilename idfilecontent dob isminor:bit gdprefix gddescr gdrelation gdadd1 gdadd2 gdadd3 gdcity gdpincode gdstate gdcountry gdmobile gdphone gdemail gdidtype gdidnumber gdidfilename gdidfilecontent'),
+        ('rekycmod_segment', 'subcd ucc system co currentstatus documenttype documentfilename documentfilecontent documentfile2name documentfile2content'),
+        ('rekyc_closure', 'latitude longitude timestamp'),
+        ('rekyc_closuredet', 'reason targetdpid targetclientid attachedfilename attachedfilecontent')
+    ) v(t, cols) LOOP
+        FOREACH c IN ARRAY string_to_array(r.cols, ' ') LOOP
+            EXECUTE format('ALTER TABLE sh2526.%I ADD COLUMN IF NOT EXISTS %I %s', r.t, split_part(c, ':', 1),
+                CASE WHEN c LIKE '%:bit' THEN 'tbit NOT NULL DEFAULT 0' ELSE 'text NOT NULL DEFAULT ''''' END);
+        END LOOP;
+    END LOOP;
+END $$;
+
 SELECT admin.ss_refresh_datadict();

@@ -181,8 +181,8 @@ namespace Connect_DotNet
         }
 
         /// <summary>
-        /// Writes the HTML to a log file of the request type and converts it to PDF (wkhtmltopdf);
-        /// gives back the PDF's path, or "" when the conversion failed.
+        /// Writes the HTML to a log file of the request type and converts it to PDF (ssHtmlToPdf's
+        /// in-process converter, wkhtmltopdf); gives back the PDF's path, or "" when it failed.
         /// </summary>
         public static string generateRekycHTMLtoPDF(string cBaseFolder, string cHtml, string cReqType)
         {
@@ -190,7 +190,7 @@ namespace Connect_DotNet
             File.WriteAllText(cHtmlFile, cHtml);
             string cPdfFile = Path.ChangeExtension(cHtmlFile, ".pdf");
             ssHtmlToPdf oHtmlToPdf = new ssHtmlToPdf();
-            oHtmlToPdf.nHtml2PdfConvMethod = 2;
+            oHtmlToPdf.nHtml2PdfConvMethod = 1;
             return oHtmlToPdf.ConvertHtmlToPdf(cHtmlFile, cPdfFile) ? cPdfFile : "";
         }
 

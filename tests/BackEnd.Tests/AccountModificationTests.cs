@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -19,12 +20,14 @@ namespace BackEnd.Tests
     [Collection("database")]
     public class AccountModificationTests : IDisposable
     {
-        // Mono's DataSet.ReadXml reads its configuration through the web configuration while an
-        // HttpContext is set, which a test has no host for: the data dictionary is loaded first.
+        // Mono's DataSet.ReadXml, ServicePointManager and WebRequest read their configuration through the
+        // web configuration while an HttpContext is set, which a test has no host for: they are loaded first.
         public AccountModificationTests()
         {
             HttpContext.Current = null;
             garvaNor.ssFunctions.GetDbTableName("DLMAST");
+            System.Net.ServicePointManager.Expect100Continue.ToString();
+            System.Net.WebRequest.Create("http://127.0.0.1/").Proxy.ToString();
             Assert.NotNull(garvaNor.ssApp.oApp.oDbEngine.DataTbl);
         }
 
@@ -58,7 +61,38 @@ namespace BackEnd.Tests
             return spanError.InnerHtml;
         }
 
-        const string ClientVars = "<co>SH</co><accyear>2526</accyear><username>TRYAM01</username><clogintype>CLIENT</clogintype>" +
+        const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+        static readonly string Kept = Environment.GetEnvironmentVariable("SERVICES_DIR") ?? "/tmp/backend-services";
+
+        static void Set(object page, string field, object value) => page.GetType().GetField(field, Members).SetValue(page, value);
+
+        static object Call(object page, string method, params object[] args) => page.GetType().GetMethod(method, Members).Invoke(page, args);
+
+        static object Sql(string cSql, bool scalar = false)
+        {
+            var cmd = new SqlCommand(cSql.Replace("db..", Connect_DotNet.ssConnApp.oApp.cDbName + ".."), garvaNor.ssApp.oApp.oDbEngine.oConnection);
+            return scalar ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery();
+        }
+
+        /// <summary>The broker and a message template the pages fill.</summary>
+        static void Templates(string cTempId, string cHtml, string cSms)
+        {
+            Sql("INSERT INTO admin..COLIST (CO, DESCR) SELECT '01', 'Try Broking Ltd' WHERE NOT EXISTS (SELECT 1 FROM admin..COLIST WHERE CO = '01')");
+            Sql("DELETE FROM db..MsgTemplates WHERE TempId = '" + cTempId + "'; INSERT INTO db..MsgTemplates (TempId, Html, Sms) VALUES ('" + cTempId + "', '" + cHtml + "', '" + cSms + "')");
+        }
+
+        /// <summary>Runs the action with the INI of a home folder of its own ([KYC] lines given), the KYC base folder in it.</summary>
+        static void WithKycFolder(string cKycLines, Action<string> action)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "am-home-" + Guid.NewGuid().ToString("N")), oldHome = garvaNor.ssApp.oApp.cHomeDir;
+            Directory.CreateDirectory(home);
+            File.WriteAllText(Path.Combine(home, "shrdbms_web.ini"), "[KYC]\nBASE_FOLDER=" + home + "/kyc\n" + cKycLines + "\n");
+            garvaNor.ssApp.oApp.cHomeDir = home;
+            try { action(home + "/kyc"); }
+            finally { garvaNor.ssApp.oApp.cHomeDir = oldHome; }
+        }
+
+        const string ClientVars = "<co>SH</co><accyear>2526</accyear><userfullname>Try Client</userfullname><username>TRYAM01</username><clogintype>CLIENT</clogintype>" +
             "<admindbname>admin</admindbname><dbname>sh2526</dbname><subcd>TRYAM01</subcd>";
 
         [Fact]
@@ -96,6 +130,62 @@ namespace BackEnd.Tests
 
             Assert.Equal("Name: Asha end", body.Elements<Paragraph>().First().InnerText);
             Assert.Equal("UCC TRYAM01", body.Elements<Paragraph>().Last().InnerText);
+        }
+        [Fact]
+        public void AMobileChangeIsConfirmedOnlyByTheOtpSentToTheNewNumber()
+        {
+            Templates("REKYC_OTP", "OTP <%= OTP %>", "OTP <%= OTP %> for <%= UCC %>");
+            var page = new Connect_DotNet.ReKYC.accountModification();
+            HandOff("TESTAMOTP1", ClientVars);
+            var step = new HtmlInputHidden { Value = Connect_DotNet.ReKYC.accountModification.sentOTP };
+            var typed = new HtmlInputText();
+            Set(page, "hdnBtnUpdateMobileClicked", step);
+            Set(page, "txtMobile", new HtmlInputText { Value = "9876512345" });
+            Set(page, "txtMobileOTP", typed);
+            Set(page, "btnSendMobileOTP", new HtmlButton());
+
+            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
+            string otp = (string)HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"];
+            Assert.EndsWith("|919876512345||OTP " + otp + " for TRYAM01", File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp)));
+
+            step.Value = Connect_DotNet.ReKYC.accountModification.validateOTP;
+            typed.Value = otp == "000000" ? "111111" : "000000";
+            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
+            Assert.Equal(otp, HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
+            typed.Value = otp;
+            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
+            Assert.Null(HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
+        }
+
+        [Fact]
+        public void SubmittedChangesAreSavedAndPrintedOnTheFormPdf()
+        {
+            WithKycFolder("HTMLtoPDF=Y", kyc =>
+            {
+                CommonFunctions.CopyFolder(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/ReKYC"), kyc + "/ReKYC");
+                var page = new Connect_DotNet.ReKYC.accountModification();
+                HandOff("TESTAMSAVE1", ClientVars);
+                var changes = new DataTable();
+                foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) changes.Columns.Add(column);
+                changes.Rows.Add("1", Connect_DotNet.ReKYC.accountModification.typeUpdateMobile, "", "Mobile", "9876512345");
+                HttpContext.Current.Session["dtAccountModification"] = changes;
+                HttpContext.Current.Session["newMobile"] = "9876512345";
+                foreach (string field in new[] { "hdnDigiLockerOpenTab", "hdnErrorMsgModalOpen", "hdnBtnSubmitModificationRequestsClicked" })
+                    Set(page, field, new HtmlInputHidden());
+                Set(page, "hdnLatitude", new HtmlInputHidden { Value = "18.52" });
+                Set(page, "hdnLongitude", new HtmlInputHidden { Value = "73.85" });
+                Set(page, "hdnTimestamp", new HtmlInputHidden { Value = "1766059200" });
+                Set(page, "txtMobileOld", new HtmlInputText { Value = "9876500000" });
+
+                Call(page, "saveRequestsAndGeneratePDF");
+
+                string requestId = (string)HttpContext.Current.Session["requestId"], pdf = (string)HttpContext.Current.Session["Pdfpath"];
+                Assert.Equal("9876512345", Sql("SELECT newMobile FROM db..REKYCMOD_MOBILE WHERE requestId = " + requestId, true));
+                Assert.Equal("1", Convert.ToString(Sql("SELECT COUNT(*) FROM db..REKYCMOD_REQUESTS WHERE requestId = " + requestId + " AND subcd = 'TRYAM01' AND isKRA = 1", true)));
+                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+                Assert.Contains("<tr><td>Old mobile</td><td>9876500000</td></tr>\n<tr><td>New mobile</td><td>9876512345</td></tr>", File.ReadAllText(Path.ChangeExtension(pdf, ".htm")));
+                Assert.Null(HttpContext.Current.Session["dtAccountModification"]);
+            });
         }
     }
 }

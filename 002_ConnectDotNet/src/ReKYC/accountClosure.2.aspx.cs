@@ -725,7 +725,7 @@ namespace Connect_DotNet.ReKYC
             string tempfilenamepdf = tempfilenamehtmlpath + ".pdf";
 
             ssHtmlToPdf oHtmlToPdf = new ssHtmlToPdf();
-            oHtmlToPdf.nHtml2PdfConvMethod = 2;
+            oHtmlToPdf.nHtml2PdfConvMethod = 1;
             bool pdfGenerated = oHtmlToPdf.ConvertHtmlToPdf(tempfilenamehtml, tempfilenamepdf);
 
             if (!pdfGenerated) {
