@@ -1580,12 +1580,14 @@ ALTER TABLE mail.ssmail2_attachment ADD COLUMN IF NOT EXISTS signed text NOT NUL
 
 -- area: AccountModification
 -- The REKYCMOD_* columns that accountModification's save (saveRequestsAndGeneratePDF, saveBank/DP/DDPI/Segment)
--- writes and its form PDF reads, and the REKYC_CLOSURE(DET) ones of accountClosure's save (text, or tbit where marked :bit); uploads are text (Encoding.Default) as the code keeps them.
+-- writes and its form PDF reads, the REKYC_CLOSURE(DET) ones of accountClosure's save, and the DLMAST / DLAGREE /
+-- MAILMAST ones of its client master data (getMastData): text, or tbit (:b), numeric (:n), timestamp (:d).
+-- Uploads are text (Encoding.Default), as the code keeps them.
 DO $$
 DECLARE r record; c text;
 BEGIN
     FOR r IN SELECT * FROM (VALUES
-        ('rekycmod_requests', 'ucc fetchdatafrom latitude longitude timestamp iskra:bit'),
+        ('rekycmod_requests', 'ucc fetchdatafrom latitude longitude timestamp iskra:b'),
         ('rekycmod_kra', 'subcd ucc panfilename panfilecontent epanfilename epanfilecontent aadhaarfilename aadhaarfilecontent eaadhaarfilename eaadhaarfilecontent eaadhaarphotofilename eaadhaarphotofilecontent'),
         ('rekycmod_mobile', 'subcd ucc'),
         ('rekycmod_email', 'subcd ucc'),
@@ -1596,16 +1598,62 @@ BEGIN
         ('rekycmod_bank', 'subcd ucc type bankcd rtgs micr acno acname validation apivalidation apisuccess apiresponse bankvalidationfilename bankvalidationfilecontent'),
         ('rekycmod_dp', 'subcd ucc type dpname clientmasterfilename clientmasterfilecontent'),
         ('rekycmod_ddpi', 'subcd ucc'),
-        ('rekycmod_nominee', 'subcd ucc nomineeno prefix relation percent add1 add2 add3 city pincode state country mobile phone email idtype idnumber idfilename idfilecontent dob isminor:bit gdprefix gddescr gdrelation gdadd1 gdadd2 gdadd3 gdcity gdpincode gdstate gdcountry gdmobile gdphone gdemail gdidtype gdidnumber gdidfilename gdidfilecontent'),
+        ('rekycmod_nominee', 'subcd ucc nomineeno prefix relation percent add1 add2 add3 city pincode state country mobile phone email idtype idnumber idfilename idfilecontent dob isminor:b gdprefix gddescr gdrelation gdadd1 gdadd2 gdadd3 gdcity gdpincode gdstate gdcountry gdmobile gdphone gdemail gdidtype gdidnumber gdidfilename gdidfilecontent'),
         ('rekycmod_segment', 'subcd ucc system co currentstatus documenttype documentfilename documentfilecontent documentfile2name documentfile2content'),
         ('rekyc_closure', 'latitude longitude timestamp'),
-        ('rekyc_closuredet', 'reason targetdpid targetclientid attachedfilename attachedfilecontent')
+        ('rekyc_closuredet', 'reason targetdpid targetclientid attachedfilename attachedfilecontent'),
+        ('dlmast', 'subbranchid exchange membercode clienttype res_email contact2 c_desig2 contact3 c_desig3 c_pan1 c_pan2 c_pan3 c_add1 c_add2 c_add3 c_phone1 c_phone2
+            c_phone3 c_email1 c_email2 c_email3 email2 email3 website marriage_anniv other_occation other_occation_type other_occation_date intro_by itfileno
+            groupcd sbrok_per:n driskgrp friskgrp mriskgrp margin operationmode mindeposit:n maxdeposit:n cf_charged slabcd extra_cf:n del_pref bd_margin:n
+            obl_limit:n mark sebi_reg notes mapin_id photoprf addprf pan_verify:b gir_no trancharge:n demcharge:n bdlcharge:n bncharge:n staxcharge:n acc_accd
+            acc_subcod holdfundpo:b holddelv:b holdalways:b excludeholdbackrelease:b del2branch:b delmargin:n whichmrgn delalways:b cb_del:b cb_holdr:b cb_fundp:b
+            cb_exp:b ndcf:n ge_margin:n cont_group form_ab reg_recvd:b print_df print_delv dlrcode clientcat preflanguage diff_brkg:b intro_rel intro_id
+            wardcircle passport pp_place pp_date pp_edate drvlicense dl_place dl_date dl_edate voter_id vid_place vid_date rationid rc_place rc_date reg_no
+            reg_auth reg_place reg_date bank bankbranch bankactype bankacnum micrno more_accnt sett_mode client_oth contact clientcatd ordervalue introdescr
+            reg_nse:b reg_nfo:b reg_bse:b reg_bfo:b reg_cse:b reg_dse:b reg_ncdex:b reg_mcx:b reg_mf:b reg_nbfc:b reg_dgcx:b reg_nmceil:b reg_cnfo:b reg_cmfo:b
+            reg_cbfo:b reg_pms:b reg_icfo:b reg_nmfs:b reg_nsfo:b reg_kcfo:b reg_usfo:b sbcode_mf fathernm empname guardian cntfather designatn state commncedt
+            intro_cat intro_fath tm_relatn tm_relasta tm_dirctnm directcl dealmode familycd schemecd cust_nsecd cust_nsecd97a cust_bsecd cbankcd_bse cust_nfocd
+            cust_bfocd cust_mcfocd cust_ucc shortucc showstt:b rmcode srepcode collectinststt:b swapuccmapin:b web_login:b fpwdchange:b pwdseton:d locked:b
+            managercd stptype funding fundint:b nointerest:b econtract:b rbipermissionno printcode nbfc_mrgn:n nbfc_max:n nbfc_tt cm_tt nbfcactivedt nbfcsuspdt
+            fobranchid fogroupid annincome verifydone:b closeoutdt:d ispms:b donotprint:b dailyexp:b pmsscheme feescode pmsstartdt clriskprofile ignorezero:b
+            lshortcntrno occupation gender provstt:b retcheqflag:b runningdt code_occupation taxstatus kycstatus paymentmode guardiannm guardianpan nomineenm
+            nomineerel nmfs_state csc_dtl figsttax:b showbnt:b'),
+        ('dlagree', 'intadd1 intadd2 intadd3 intcity intpin intph intcountry intidproof intno intexpdt:d othaction regpending othnotes nbfc_roce:n orgcode paymode
+            isucctrade:b disallowbk:b pmsmodalcd pmssegtype pmscustucc isemail:b issms:b uid rbipermissiondt:d nri_nro relationship masterpan applno appldt:d
+            panflg exempt exemptcat panexemptprof ipvdt:d nation nationoth compstatus compstatusoth resindstatus resnindstatus corstate corcountry coraddrprof
+            coraddrprofid coraddrprofdt:d ispermaddr permstate permcountry permaddrprof permaddrprofid permaddrprofdt:d grossincome occupdtl occupdtloth pepconn
+            docsubmdtl interrefno maritalstatus networth networthdt:d incorplace othinfo krarelation kraexpdt:d kraverifdt:d kradescr nbfcfo:b nbfcfocash:b
+            ipvname ipvdesig ipvorg c_city1 c_city2 c_city3 c_pin1 c_pin2 c_pin3 c_state1 c_state2 c_state3 c_country1 c_country2 c_country3 idproof idproofoth
+            partnernos reg_csense:b reg_csenfo:b reg_mxeq:b reg_mxfo:b reg_ucx:b reg_nseds:b reg_bmfs:b reg_nslb:b reg_nspt:b reg_nfocom:b reg_bfocom:b
+            reg_bfoinx:b reg_nfoinx:b incomedt:d dincont1 dincont2 dincont3 statecity nbfcnotes mtfnotes spiceexpdt:d agreementformno plshareper:n f_add1 f_add2
+            f_add3 f_city f_pin f_state f_country f_resphone f_resfax f_offphone f_offfax f_mobile modeofac jholdname2 jholdname3 jholdpan2 jholdpan3 emailact:b
+            emailactdt:d nomineeadd1 nomineeadd2 nomineecity nomineepin nomineephone nomineepan nomineeadhar nomineeemail orderfileformat ischrgsms:b kyccd
+            guardkyccd jhld2kyccd jhld3kyccd cont1kyccd cont2kyccd cont3kyccd mailverification:b physicalverification:b excludep5:b leadcd fatkaletdt:d gstin
+            gstregdt:d ldonotbackcaltaxableval:b pmsdivtarget:n cust_cdscd mindeposit_debit:n netbrkgrndtype nameonpan'),
+        ('mailmast', 'iddescr cc1stat cc2stat automatic:b regpending')
     ) v(t, cols) LOOP
-        FOREACH c IN ARRAY string_to_array(r.cols, ' ') LOOP
-            EXECUTE format('ALTER TABLE sh2526.%I ADD COLUMN IF NOT EXISTS %I %s', r.t, split_part(c, ':', 1),
-                CASE WHEN c LIKE '%:bit' THEN 'tbit NOT NULL DEFAULT 0' ELSE 'text NOT NULL DEFAULT ''''' END);
+        FOREACH c IN ARRAY regexp_split_to_array(trim(r.cols), '\s+') LOOP
+            EXECUTE format('ALTER TABLE sh2526.%I ADD COLUMN IF NOT EXISTS %I %s', r.t, split_part(c, ':', 1), CASE split_part(c, ':', 2)
+                WHEN 'b' THEN 'tbit NOT NULL DEFAULT 0' WHEN 'n' THEN 'numeric(18,4) NOT NULL DEFAULT 0' WHEN 'd' THEN 'timestamp NULL' ELSE 'text NOT NULL DEFAULT ''''' END);
         END LOOP;
     END LOOP;
 END $$;
+-- the broker's address, contacts and registrations, which the modification form prints (the eKYC opening kit reads them too)
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS add1 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS add2 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS add3 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS city varchar(50) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS pin varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS statecd varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS phones varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS email varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS telefax varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS sebi_reg varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS corpweb varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS compladd1 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS compladd2 varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS compladd3 varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS complcity varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS complpin varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ccarephone varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ccareemail varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS cocin varchar(30) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS gstin varchar(20) NOT NULL DEFAULT '';
+-- where the client signs the modification form (page-x,y,height,width; of the plain db/REKYC_MODIFICATION_KIT_TEMPLATE.docx)
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('REKYC_MOD_COORDINATES_KYC_SETUP',
+    '{"CommonPages":"1-20,30,60,103;","Nomination":"","OptOutNomination":"","DDPIAddition":""}', 'modification form: e-sign places')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- RTRIM of a date (getMastData trims DLMAST.BIRTH_DATE): SQL Server trims the date's text
+CREATE OR REPLACE FUNCTION public.rtrim(d date) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT rtrim(d::text)';
 
 SELECT admin.ss_refresh_datadict();

@@ -187,5 +187,35 @@ namespace BackEnd.Tests
                 Assert.Null(HttpContext.Current.Session["dtAccountModification"]);
             });
         }
+        [Fact]
+        public void TheWordFormIsFilledFromTheMasterDataAndTurnedIntoAPdfByLibreOffice()
+        {
+            Sql("DELETE FROM db..DLMAST WHERE SUBCD = 'TRYAM01'; DELETE FROM db..DLAGREE WHERE SUBCD = 'TRYAM01'; DELETE FROM db..MAILMAST WHERE id = 'CTRYAM01';" +
+                "INSERT INTO db..DLMAST (SUBCD, DESCR, PAN_NO, ADD1, CITY, PIN, BIRTH_DATE) VALUES ('TRYAM01', 'Try Client', 'ABCPT1234K', '12 MG Road', 'Pune', '411001', '1985-08-15');" +
+                "INSERT INTO db..DLAGREE (SUBCD) VALUES ('TRYAM01'); INSERT INTO db..MAILMAST (id, email, mobileno) VALUES ('CTRYAM01', 'try@example.com', '9876500000')");
+            WithKycFolder("", kyc =>
+            {
+                var page = new Connect_DotNet.ReKYC.accountModification();
+                HandOff("TESTAMWORD1", ClientVars);
+                var changes = new DataTable();
+                foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) changes.Columns.Add(column);
+                changes.Rows.Add("1", Connect_DotNet.ReKYC.accountModification.typeUpdateMobile, "", "Mobile", "9876512345");
+                HttpContext.Current.Session["newMobile"] = "9876512345";
+                foreach (string field in new[] { "hdnLatitude", "hdnLongitude", "hdnTimestamp" }) Set(page, field, new HtmlInputHidden { Value = "1" });
+                Directory.CreateDirectory(kyc);
+                string doc = kyc + "/form.docx";
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/REKYC_MODIFICATION_KIT_TEMPLATE.docx"), doc);
+
+                string pdf = (string)Call(page, "DocToPDFUsingLibreOffice", new INIFile("shrdbms_web.ini"), "77", changes, doc);
+
+                using (var filled = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(doc, false))
+                {
+                    string text = filled.MainDocumentPart.Document.Body.InnerText;
+                    Assert.Contains("Client: Try Client UCC: TRYAM01 PAN: ABCPT1234K Date of birth: 15-08-1985", text);
+                    Assert.Contains("New mobile: 9876512345", text);
+                }
+                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+            });
+        }
     }
 }
