@@ -168,7 +168,12 @@ namespace BackEnd.Tests
                 var changes = new DataTable();
                 foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) changes.Columns.Add(column);
                 changes.Rows.Add("1", Connect_DotNet.ReKYC.accountModification.typeUpdateMobile, "", "Mobile", "9876512345");
+                changes.Rows.Add("2", "DDPI", "DDPI", "DDPI : Addition", "Addition");
+                changes.Rows.Add("3", "NSE Segment", "Segment", "NSE : Deactivate", "NSE#SH#Active#Deactivate");
                 HttpContext.Current.Session["dtAccountModification"] = changes;
+                var ddpi = new System.Web.UI.WebControls.RadioButtonList();
+                ddpi.Items.Add("Addition"); ddpi.Items.Add("Revocation"); ddpi.SelectedIndex = 0;
+                Set(page, "rblDDPIAdditionRevocation", ddpi);
                 HttpContext.Current.Session["newMobile"] = "9876512345";
                 foreach (string field in new[] { "hdnDigiLockerOpenTab", "hdnErrorMsgModalOpen", "hdnBtnSubmitModificationRequestsClicked" })
                     Set(page, field, new HtmlInputHidden());
@@ -182,6 +187,8 @@ namespace BackEnd.Tests
                 string requestId = (string)HttpContext.Current.Session["requestId"], pdf = (string)HttpContext.Current.Session["Pdfpath"];
                 Assert.Equal("9876512345", Sql("SELECT newMobile FROM db..REKYCMOD_MOBILE WHERE requestId = " + requestId, true));
                 Assert.Equal("1", Convert.ToString(Sql("SELECT COUNT(*) FROM db..REKYCMOD_REQUESTS WHERE requestId = " + requestId + " AND subcd = 'TRYAM01' AND isKRA = 1", true)));
+                Assert.Equal("Addition", Sql("SELECT Operation FROM db..REKYCMOD_DDPI WHERE requestId = " + requestId, true));
+                Assert.Equal("NSE Deactivate", Sql("SELECT system + ' ' + newStatus FROM db..REKYCMOD_Segment WHERE requestId = " + requestId, true));
                 Assert.StartsWith("%PDF", File.ReadAllText(pdf));
                 Assert.Contains("<tr><td>Old mobile</td><td>9876500000</td></tr>\n<tr><td>New mobile</td><td>9876512345</td></tr>", File.ReadAllText(Path.ChangeExtension(pdf, ".htm")));
                 Assert.Null(HttpContext.Current.Session["dtAccountModification"]);
@@ -216,6 +223,59 @@ namespace BackEnd.Tests
                 }
                 Assert.StartsWith("%PDF", File.ReadAllText(pdf));
             });
+        }
+        static Connect_DotNet.ReKYC.accountClosure ClosurePage(string cSessionId)
+        {
+            var page = new Connect_DotNet.ReKYC.accountClosure();
+            HandOff(cSessionId, ClientVars);
+            foreach (string field in new[] { "hdnBtnSubmiClicked", "hdnBtnOTPClicked", "hdnLatitude", "hdnLongitude", "hdnTimestamp" })
+                Set(page, field, new HtmlInputHidden { Value = "1" });
+            foreach (string field in new[] { "tradingucc", "tradingname", "tradingLedgerbalance", "txtOTP" }) Set(page, field, new HtmlInputText { Value = "TRYAM01" });
+            foreach (string field in new[] { "divMainErrorMsg", "divMain", "spanError", "divOTPValidate", "divLoading", "spanOTP", "spanMsg" }) Set(page, field, new HtmlGenericControl("div"));
+            Set(page, "tradingClosureReason", new HtmlTextArea { InnerHtml = "Moving abroad" });
+            var types = new System.Web.UI.WebControls.CheckBoxList();
+            types.Items.Add("Trading"); types.Items.Add("Depository"); types.Items[0].Selected = true;
+            Set(page, "chblAccountType", types);
+            Set(page, "chblDepositories", new System.Web.UI.WebControls.CheckBoxList());
+            return page;
+        }
+
+        [Fact]
+        public void ATradingAccountClosureIsSavedWithItsFormPdf()
+        {
+            Templates("CLOSURE_MAIN_FORM", "<h2>Closure <%= requestId %></h2><%= ClosureRequestedFor %><%= TemplatesTradingAccountPart %><p><%= Latitude %></p>", "");
+            Templates("CLOSURE_TR_FORM", "<p>UCC <%= UCC %> reason <%= ClosureReason %></p>", "");
+            Templates("CLOSURE_TERMS", "<p>Terms of <%= BrokerName %></p>", "");
+            WithKycFolder("", kyc =>
+            {
+                var page = ClosurePage("TESTAMCLOSE2");
+
+                Call(page, "btnSubmit_Click", page, EventArgs.Empty);
+
+                string closureId = Convert.ToString(HttpContext.Current.Session["closureId"]), pdf = (string)HttpContext.Current.Session["Pdfpath"];
+                Assert.Equal("Trading", Sql("SELECT type FROM db..REKYC_CLOSUREDET WHERE closureId = " + closureId, true));
+                Assert.Contains("<p>UCC TRYAM01 reason Moving abroad</p>", File.ReadAllText(Path.ChangeExtension(pdf, ".htm")));
+                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+            });
+        }
+
+        [Fact]
+        public void OnlyTheRightClosureOtpLeadsToTheESign()
+        {
+            var page = ClosurePage("TESTAMCLOSE3");
+            HttpContext.Current.Session["pdjdjdjldsdkjdsjdshjdshjdhjss"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("482913"));
+            HttpContext.Current.Session["Pdfpath"] = "/tmp/closure.pdf";
+            Set(page, "hdnBtnOTPClicked", new HtmlInputHidden { Value = "2" });
+            Set(page, "txtOTP", new HtmlInputText { Value = "482914" });
+
+            Call(page, "btnOTP_Click", page, EventArgs.Empty);
+
+            Assert.Equal("/tmp/closure.pdf", HttpContext.Current.Session["Pdfpath"]);
+            Assert.Null(((HtmlGenericControl)page.GetType().GetField("divLoading", Members).GetValue(page)).Style["display"]);
+
+            Set(page, "txtOTP", new HtmlInputText { Value = "482913" });
+            Assert.ThrowsAny<Exception>(() => Call(page, "btnOTP_Click", page, EventArgs.Empty));
+            Assert.Null(HttpContext.Current.Session["Pdfpath"]);
         }
     }
 }
