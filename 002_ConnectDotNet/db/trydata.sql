@@ -47,6 +47,21 @@ VALUES ('TRYAMCLIENT00001', 'TRYAM01',
      || '<username>TRYAM01</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
      || '<subcd>TRYAM01</subcd><user_id>0</user_id>')
 ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+-- … its master data, the OTP / closure message templates and the instructions the pages show
+INSERT INTO sh2526.dlmast (subcd, descr, pan_no, add1, city, pin, birth_date) SELECT 'TRYAM01', 'Try Client', 'ABCPT1234K', '12 MG Road', 'Pune', '411001', '1985-08-15'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast WHERE subcd = 'TRYAM01');
+INSERT INTO sh2526.dlagree (subcd) SELECT 'TRYAM01' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlagree WHERE subcd = 'TRYAM01');
+INSERT INTO sh2526.mailmast (id, email, mobileno) SELECT 'CTRYAM01', 'try.client@example.com', '9876500000' WHERE NOT EXISTS (SELECT 1 FROM sh2526.mailmast WHERE id = 'CTRYAM01');
+INSERT INTO sh2526.msgtemplates (tempid, html, sms) VALUES
+    ('REKYC_OTP', 'Dear <%= Name %>, your OTP for the change of your account with <%= BrokerName %> is <%= OTP %>', 'OTP <%= OTP %> for <%= UCC %> - <%= BrokerName %>'),
+    ('REKYC_INSTRUCTIONS', '<p>Pick the details to change, then submit and e-sign the form.</p>', ''),
+    ('REKYC_TERMS', '<p>I confirm the changes requested with <%= BrokerName %>.</p>', ''),
+    ('CLOSURE_OTP', 'Dear <%= Name %>, your account closure OTP is <%= OTP %>', 'Closure OTP <%= OTP %> for <%= UCC %>'),
+    ('CLOSURE_TERMS', '<p>I request <%= BrokerName %> to close the accounts below.</p>', ''),
+    ('CLOSURE_MAIN_FORM', '<h2>Account closure request <%= requestId %></h2><%= ClosureRequestedFor %><%= TemplatesTradingAccountPart %><%= TemplateDepositoryAccountPart %><p><%= Date %> <%= Latitude %>, <%= Longitude %></p>', ''),
+    ('CLOSURE_TR_FORM', '<p>Trading account <%= UCC %> (<%= Name %>), ledger balance <%= LedgerBalance %>, reason: <%= ClosureReason %></p>', ''),
+    ('CLOSURE_DP_FORM', '<p>DP account <%= DPID %> <%= ClientId %> (<%= FirstHolder %>), holdings <%= TotalHoldings %>, to <%= TargetDPID %> <%= TargetClientId %>, reason: <%= ClosureReason %></p>', '')
+ON CONFLICT (tempid) DO NOTHING;
 -- area: ReKYC: a client's web session and an open re-KYC request (step IncomeProfile) for it
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYREKYCSESS0001', 'TRYRK01',

@@ -25,21 +25,21 @@ function addUpdatEmailRequest() { document.getElementById('hdnModType').value = 
     <ajaxToolkit:AsyncFileUpload ID="nomMinorGuardianDocAsyncFileUpload" runat="server" OnUploadedComplete="nomMinorGuardianDocAsyncFileUpload_UploadedComplete" />
     <asp:CheckBoxList ID="chblSegments" runat="server" />
     <asp:DropDownList ID="cmbAddressCountry" runat="server" />
-    <asp:DropDownList ID="cmbAddressProof" runat="server" />
+    <asp:DropDownList ID="cmbAddressProof" runat="server"><asp:ListItem Value="Aadhaar">Aadhaar</asp:ListItem><asp:ListItem Value="Passport">Passport</asp:ListItem><asp:ListItem Value="Voter ID">Voter ID</asp:ListItem><asp:ListItem Value="Driving Licence">Driving Licence</asp:ListItem></asp:DropDownList>
     <asp:DropDownList ID="cmbAddressState" runat="server" />
-    <asp:DropDownList ID="cmbAuthorizedRepresentativeGender" runat="server" />
+    <asp:DropDownList ID="cmbAuthorizedRepresentativeGender" runat="server"><asp:ListItem Value="M">Male</asp:ListItem><asp:ListItem Value="F">Female</asp:ListItem><asp:ListItem Value="O">Other</asp:ListItem></asp:DropDownList>
     <asp:DropDownList ID="cmbBanks" runat="server" />
     <asp:DropDownList ID="cmbCorrAddressCountry" runat="server" />
-    <asp:DropDownList ID="cmbCorrAddressProof" runat="server" />
+    <asp:DropDownList ID="cmbCorrAddressProof" runat="server"><asp:ListItem Value="Aadhaar">Aadhaar</asp:ListItem><asp:ListItem Value="Passport">Passport</asp:ListItem><asp:ListItem Value="Voter ID">Voter ID</asp:ListItem><asp:ListItem Value="Driving Licence">Driving Licence</asp:ListItem></asp:DropDownList>
     <asp:DropDownList ID="cmbCorrAddressState" runat="server" />
-    <asp:DropDownList ID="cmbDateofBirthProof" runat="server" />
-    <asp:DropDownList ID="cmbDerivativesIncomeProof" runat="server" />
-    <asp:DropDownList ID="cmbIncomeProof" runat="server" />
-    <asp:DropDownList ID="cmbIncomeRange" runat="server" />
+    <asp:DropDownList ID="cmbDateofBirthProof" runat="server"><asp:ListItem Value="PAN">PAN</asp:ListItem><asp:ListItem Value="Passport">Passport</asp:ListItem><asp:ListItem Value="Birth Certificate">Birth Certificate</asp:ListItem></asp:DropDownList>
+    <asp:DropDownList ID="cmbDerivativesIncomeProof" runat="server"><asp:ListItem Value="Bank Statement">Bank Statement</asp:ListItem><asp:ListItem Value="Salary Slip">Salary Slip</asp:ListItem><asp:ListItem Value="ITR Acknowledgement">ITR Acknowledgement</asp:ListItem><asp:ListItem Value="Form 16">Form 16</asp:ListItem><asp:ListItem Value="Net Worth Certificate">Net Worth Certificate</asp:ListItem><asp:ListItem Value="Demat Holding Statement">Demat Holding Statement</asp:ListItem></asp:DropDownList>
+    <asp:DropDownList ID="cmbIncomeProof" runat="server"><asp:ListItem Value="Bank Statement">Bank Statement</asp:ListItem><asp:ListItem Value="Salary Slip">Salary Slip</asp:ListItem><asp:ListItem Value="ITR Acknowledgement">ITR Acknowledgement</asp:ListItem><asp:ListItem Value="Form 16">Form 16</asp:ListItem><asp:ListItem Value="Net Worth Certificate">Net Worth Certificate</asp:ListItem><asp:ListItem Value="Demat Holding Statement">Demat Holding Statement</asp:ListItem></asp:DropDownList>
+    <asp:DropDownList ID="cmbIncomeRange" runat="server"><asp:ListItem Value="01">Below 1 Lac</asp:ListItem><asp:ListItem Value="02">1-5 Lac</asp:ListItem><asp:ListItem Value="03">5-10 Lac</asp:ListItem><asp:ListItem Value="04">10-25 Lac</asp:ListItem><asp:ListItem Value="05">More than 25 Lac</asp:ListItem></asp:DropDownList>
     <asp:DropDownList ID="cmbNomCountry" runat="server" />
-    <asp:DropDownList ID="cmbNomIdType" runat="server" />
+    <asp:DropDownList ID="cmbNomIdType" runat="server"><asp:ListItem Value="PAN">PAN</asp:ListItem><asp:ListItem Value="Aadhaar">Aadhaar</asp:ListItem><asp:ListItem Value="Passport">Passport</asp:ListItem></asp:DropDownList>
     <asp:DropDownList ID="cmbNomMinorGuardianCountry" runat="server" />
-    <asp:DropDownList ID="cmbNomMinorGuardianIdType" runat="server" />
+    <asp:DropDownList ID="cmbNomMinorGuardianIdType" runat="server"><asp:ListItem Value="PAN">PAN</asp:ListItem><asp:ListItem Value="Aadhaar">Aadhaar</asp:ListItem><asp:ListItem Value="Passport">Passport</asp:ListItem></asp:DropDownList>
     <asp:DropDownList ID="cmbNomMinorGuardianState" runat="server" />
     <asp:DropDownList ID="cmbNomState" runat="server" />
     <button type="button" id="btnSendEmailOTP" runat="server">btnSendEmailOTP</button>
