@@ -277,5 +277,23 @@ namespace BackEnd.Tests
             Assert.ThrowsAny<Exception>(() => Call(page, "btnOTP_Click", page, EventArgs.Empty));
             Assert.Null(HttpContext.Current.Session["Pdfpath"]);
         }
+        [Fact]
+        public void ANewBankAccountVerifiedByCashfreeFindsItsBankByIfscAndMicr()
+        {
+            Sql("DELETE FROM db..BANKMAST WHERE BANKCD IN ('TAM1', 'TAM2');" +
+                "INSERT INTO db..BANKMAST (BANKCD, DESCR, RTGS, MICRNO) VALUES ('TAM1', 'HDFC BANK', 'HDFC0000123', '400240001'), ('TAM2', 'HDFC BANK', 'HDFC0000123', '400240002')");
+            var page = new Connect_DotNet.ReKYC.accountModification();
+            HandOff("TESTAMBANK1", ClientVars);
+            var banks = new System.Web.UI.WebControls.DropDownList();
+            Set(page, "cmbBanks", banks);
+            Set(page, "txtBankIFSC", new HtmlInputText { Value = "HDFC0000123" });
+            Set(page, "txtBankAcNo", new HtmlInputText { Value = "50100123456789" });
+            Set(page, "hdnBankValidation", new HtmlInputHidden { Value = "CashFreeAPI" });
+
+            Call(page, "btnFindBank_Click", page, EventArgs.Empty);
+
+            Assert.Equal("TAM2", Assert.Single(banks.Items.Cast<System.Web.UI.WebControls.ListItem>()).Value);
+            Assert.StartsWith("TAM2|HDFC BANK|HDFC0000123|400240002|50100123456789|RAVI KUMAR TIWARI|", (string)HttpContext.Current.Session["BankVerificationAPIdata"]);
+        }
     }
 }
