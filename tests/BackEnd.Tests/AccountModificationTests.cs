@@ -295,5 +295,28 @@ namespace BackEnd.Tests
             Assert.Equal("TAM2", Assert.Single(banks.Items.Cast<System.Web.UI.WebControls.ListItem>()).Value);
             Assert.StartsWith("TAM2|HDFC BANK|HDFC0000123|400240002|50100123456789|RAVI KUMAR TIWARI|", (string)HttpContext.Current.Session["BankVerificationAPIdata"]);
         }
+        [Fact]
+        public void PastTheLicenceThePageShowsTheClientsMasterData()
+        {
+            Templates("REKYC_INSTRUCTIONS", "<p>Pick the changes</p>", "");
+            Sql("DELETE FROM db..DLMAST WHERE SUBCD = 'TRYAM01'; DELETE FROM db..DLAGREE WHERE SUBCD = 'TRYAM01'; DELETE FROM db..MAILMAST WHERE id = 'CTRYAM01';" +
+                "INSERT INTO db..DLMAST (SUBCD, DESCR, PAN_NO, ADD1, CITY, PIN, BIRTH_DATE) VALUES ('TRYAM01', 'Try Client', 'ABCPT1234K', '12 MG Road', 'Pune', '411001', '1985-08-15');" +
+                "INSERT INTO db..DLAGREE (SUBCD, UID) VALUES ('TRYAM01', '999941057058'); INSERT INTO db..MAILMAST (id, email, mobileno) VALUES ('CTRYAM01', 'try@example.com', '9876500000');" +
+                "INSERT INTO db..KRAMASTER (SYSTEM, TYPE, CODE, DESCR) SELECT 'KRA_CKYC', 'COUNTRY', 'IN', 'India' WHERE NOT EXISTS (SELECT 1 FROM db..KRAMASTER WHERE SYSTEM = 'KRA_CKYC' AND TYPE = 'COUNTRY' AND CODE = 'IN')");
+            var page = new Connect_DotNet.ReKYC.accountModification();
+            HandOff("TESTAMSHOW1", ClientVars);
+            foreach (FieldInfo field in page.GetType().GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(System.Web.UI.Control).IsAssignableFrom(f.FieldType)))
+                field.SetValue(page, Activator.CreateInstance(field.FieldType));
+            var bankType = (HtmlSelect)page.GetType().GetField("selectBankType", Members).GetValue(page);
+            bankType.Items.Add("Primary"); bankType.Items.Add("Secondary");
+
+            foreach (string step in new[] { "setInstruction", "AddtermsandconditionsHTML", "populateData", "bindData", "bindBankAcounts", "bindNominees" })
+                Call(page, step);
+
+            string Shown(string span) => ((HtmlGenericControl)page.GetType().GetField(span, Members).GetValue(page)).InnerHtml;
+            Assert.Equal("Try Client", Shown("spanName"));
+            Assert.Equal("xxxxxxxx7058", Shown("spanAadhaar"));
+            Assert.Equal("9876500000", ((HtmlInputText)page.GetType().GetField("txtMobileOld", Members).GetValue(page)).Value);
+        }
     }
 }

@@ -144,10 +144,10 @@ function addUpdatEmailRequest() { document.getElementById('hdnModType').value = 
     <input type="text" id="txtNomRelation" runat="server" />
     <input type="text" id="txtPAN" runat="server" />
     <input type="text" id="txtUCC" runat="server" />
-    <select id="selectBankType" runat="server"></select>
-    <select id="selectBankValidationType" runat="server"></select>
-    <select id="selectNomMinorGuardianPrefix" runat="server"></select>
-    <select id="selectNomPrefix" runat="server"></select>
+    <select id="selectBankType" runat="server"><option>Primary</option><option>Secondary</option></select>
+    <select id="selectBankValidationType" runat="server"><option>Cancelled Cheque</option><option>Bank Statement</option></select>
+    <select id="selectNomMinorGuardianPrefix" runat="server"><option>Mr</option><option>Mrs</option><option>Ms</option></select>
+    <select id="selectNomPrefix" runat="server"><option>Mr</option><option>Mrs</option><option>Ms</option></select>
     <textarea id="authorizedRepresentativeAddress" runat="server"></textarea>
     <textarea id="txtOldCorrAddress" runat="server"></textarea>
     <textarea id="txtOldPermAddress" runat="server"></textarea>
