@@ -38,6 +38,7 @@ static class Program
             [Port("CAZAAYAN_PORT", 8109)] = Cazaayan.Handle,
             [Port("ODINWCF_PORT", 8113)] = OdinWcf.Handle,
             [Port("SYMPHONY_PORT", 8114)] = Symphony.Handle,
+            [Port("ESIGN_PORT", 8105)] = ProteanEsign.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -19,12 +20,14 @@ namespace BackEnd.Tests
     [Collection("database")]
     public class AccountModificationTests : IDisposable
     {
-        // Mono's DataSet.ReadXml reads its configuration through the web configuration while an
-        // HttpContext is set, which a test has no host for: the data dictionary is loaded first.
+        // Mono's DataSet.ReadXml, ServicePointManager and WebRequest read their configuration through the
+        // web configuration while an HttpContext is set, which a test has no host for: they are loaded first.
         public AccountModificationTests()
         {
             HttpContext.Current = null;
             garvaNor.ssFunctions.GetDbTableName("DLMAST");
+            System.Net.ServicePointManager.Expect100Continue.ToString();
+            System.Net.WebRequest.Create("http://127.0.0.1/").Proxy.ToString();
             Assert.NotNull(garvaNor.ssApp.oApp.oDbEngine.DataTbl);
         }
 
@@ -58,7 +61,38 @@ namespace BackEnd.Tests
             return spanError.InnerHtml;
         }
 
-        const string ClientVars = "<co>SH</co><accyear>2526</accyear><username>TRYAM01</username><clogintype>CLIENT</clogintype>" +
+        const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+        static readonly string Kept = Environment.GetEnvironmentVariable("SERVICES_DIR") ?? "/tmp/backend-services";
+
+        static void Set(object page, string field, object value) => page.GetType().GetField(field, Members).SetValue(page, value);
+
+        static object Call(object page, string method, params object[] args) => page.GetType().GetMethod(method, Members).Invoke(page, args);
+
+        static object Sql(string cSql, bool scalar = false)
+        {
+            var cmd = new SqlCommand(cSql.Replace("db..", Connect_DotNet.ssConnApp.oApp.cDbName + ".."), garvaNor.ssApp.oApp.oDbEngine.oConnection);
+            return scalar ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery();
+        }
+
+        /// <summary>The broker and a message template the pages fill.</summary>
+        static void Templates(string cTempId, string cHtml, string cSms)
+        {
+            Sql("INSERT INTO admin..COLIST (CO, DESCR) SELECT '01', 'Try Broking Ltd' WHERE NOT EXISTS (SELECT 1 FROM admin..COLIST WHERE CO = '01')");
+            Sql("DELETE FROM db..MsgTemplates WHERE TempId = '" + cTempId + "'; INSERT INTO db..MsgTemplates (TempId, Html, Sms) VALUES ('" + cTempId + "', '" + cHtml + "', '" + cSms + "')");
+        }
+
+        /// <summary>Runs the action with the INI of a home folder of its own ([KYC] lines given), the KYC base folder in it.</summary>
+        static void WithKycFolder(string cKycLines, Action<string> action)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "am-home-" + Guid.NewGuid().ToString("N")), oldHome = garvaNor.ssApp.oApp.cHomeDir;
+            Directory.CreateDirectory(home);
+            File.WriteAllText(Path.Combine(home, "shrdbms_web.ini"), "[KYC]\nBASE_FOLDER=" + home + "/kyc\n" + cKycLines + "\n");
+            garvaNor.ssApp.oApp.cHomeDir = home;
+            try { action(home + "/kyc"); }
+            finally { garvaNor.ssApp.oApp.cHomeDir = oldHome; }
+        }
+
+        const string ClientVars = "<co>SH</co><accyear>2526</accyear><userfullname>Try Client</userfullname><username>TRYAM01</username><clogintype>CLIENT</clogintype>" +
             "<admindbname>admin</admindbname><dbname>sh2526</dbname><subcd>TRYAM01</subcd>";
 
         [Fact]
@@ -96,6 +130,193 @@ namespace BackEnd.Tests
 
             Assert.Equal("Name: Asha end", body.Elements<Paragraph>().First().InnerText);
             Assert.Equal("UCC TRYAM01", body.Elements<Paragraph>().Last().InnerText);
+        }
+        [Fact]
+        public void AMobileChangeIsConfirmedOnlyByTheOtpSentToTheNewNumber()
+        {
+            Templates("REKYC_OTP", "OTP <%= OTP %>", "OTP <%= OTP %> for <%= UCC %>");
+            var page = new Connect_DotNet.ReKYC.accountModification();
+            HandOff("TESTAMOTP1", ClientVars);
+            var step = new HtmlInputHidden { Value = Connect_DotNet.ReKYC.accountModification.sentOTP };
+            var typed = new HtmlInputText();
+            Set(page, "hdnBtnUpdateMobileClicked", step);
+            Set(page, "txtMobile", new HtmlInputText { Value = "9876512345" });
+            Set(page, "txtMobileOTP", typed);
+            Set(page, "btnSendMobileOTP", new HtmlButton());
+
+            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
+            string otp = (string)HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"];
+            Assert.EndsWith("|919876512345||OTP " + otp + " for TRYAM01", File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp)));
+
+            step.Value = Connect_DotNet.ReKYC.accountModification.validateOTP;
+            typed.Value = otp == "000000" ? "111111" : "000000";
+            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
+            Assert.Equal(otp, HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
+            typed.Value = otp;
+            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
+            Assert.Null(HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
+        }
+
+        [Fact]
+        public void SubmittedChangesAreSavedAndPrintedOnTheFormPdf()
+        {
+            WithKycFolder("HTMLtoPDF=Y", kyc =>
+            {
+                CommonFunctions.CopyFolder(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/ReKYC"), kyc + "/ReKYC");
+                var page = new Connect_DotNet.ReKYC.accountModification();
+                HandOff("TESTAMSAVE1", ClientVars);
+                var changes = new DataTable();
+                foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) changes.Columns.Add(column);
+                changes.Rows.Add("1", Connect_DotNet.ReKYC.accountModification.typeUpdateMobile, "", "Mobile", "9876512345");
+                changes.Rows.Add("2", "DDPI", "DDPI", "DDPI : Addition", "Addition");
+                changes.Rows.Add("3", "NSE Segment", "Segment", "NSE : Deactivate", "NSE#SH#Active#Deactivate");
+                HttpContext.Current.Session["dtAccountModification"] = changes;
+                var ddpi = new System.Web.UI.WebControls.RadioButtonList();
+                ddpi.Items.Add("Addition"); ddpi.Items.Add("Revocation"); ddpi.SelectedIndex = 0;
+                Set(page, "rblDDPIAdditionRevocation", ddpi);
+                HttpContext.Current.Session["newMobile"] = "9876512345";
+                foreach (string field in new[] { "hdnDigiLockerOpenTab", "hdnErrorMsgModalOpen", "hdnBtnSubmitModificationRequestsClicked" })
+                    Set(page, field, new HtmlInputHidden());
+                Set(page, "hdnLatitude", new HtmlInputHidden { Value = "18.52" });
+                Set(page, "hdnLongitude", new HtmlInputHidden { Value = "73.85" });
+                Set(page, "hdnTimestamp", new HtmlInputHidden { Value = "1766059200" });
+                Set(page, "txtMobileOld", new HtmlInputText { Value = "9876500000" });
+
+                Call(page, "saveRequestsAndGeneratePDF");
+
+                string requestId = (string)HttpContext.Current.Session["requestId"], pdf = (string)HttpContext.Current.Session["Pdfpath"];
+                Assert.Equal("9876512345", Sql("SELECT newMobile FROM db..REKYCMOD_MOBILE WHERE requestId = " + requestId, true));
+                Assert.Equal("1", Convert.ToString(Sql("SELECT COUNT(*) FROM db..REKYCMOD_REQUESTS WHERE requestId = " + requestId + " AND subcd = 'TRYAM01' AND isKRA = 1", true)));
+                Assert.Equal("Addition", Sql("SELECT Operation FROM db..REKYCMOD_DDPI WHERE requestId = " + requestId, true));
+                Assert.Equal("NSE Deactivate", Sql("SELECT system + ' ' + newStatus FROM db..REKYCMOD_Segment WHERE requestId = " + requestId, true));
+                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+                Assert.Contains("<tr><td>Old mobile</td><td>9876500000</td></tr>\n<tr><td>New mobile</td><td>9876512345</td></tr>", File.ReadAllText(Path.ChangeExtension(pdf, ".htm")));
+                Assert.Null(HttpContext.Current.Session["dtAccountModification"]);
+            });
+        }
+        [Fact]
+        public void TheWordFormIsFilledFromTheMasterDataAndTurnedIntoAPdfByLibreOffice()
+        {
+            Sql("DELETE FROM db..DLMAST WHERE SUBCD = 'TRYAM01'; DELETE FROM db..DLAGREE WHERE SUBCD = 'TRYAM01'; DELETE FROM db..MAILMAST WHERE id = 'CTRYAM01';" +
+                "INSERT INTO db..DLMAST (SUBCD, DESCR, PAN_NO, ADD1, CITY, PIN, BIRTH_DATE) VALUES ('TRYAM01', 'Try Client', 'ABCPT1234K', '12 MG Road', 'Pune', '411001', '1985-08-15');" +
+                "INSERT INTO db..DLAGREE (SUBCD) VALUES ('TRYAM01'); INSERT INTO db..MAILMAST (id, email, mobileno) VALUES ('CTRYAM01', 'try@example.com', '9876500000')");
+            WithKycFolder("", kyc =>
+            {
+                var page = new Connect_DotNet.ReKYC.accountModification();
+                HandOff("TESTAMWORD1", ClientVars);
+                var changes = new DataTable();
+                foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) changes.Columns.Add(column);
+                changes.Rows.Add("1", Connect_DotNet.ReKYC.accountModification.typeUpdateMobile, "", "Mobile", "9876512345");
+                HttpContext.Current.Session["newMobile"] = "9876512345";
+                foreach (string field in new[] { "hdnLatitude", "hdnLongitude", "hdnTimestamp" }) Set(page, field, new HtmlInputHidden { Value = "1" });
+                Directory.CreateDirectory(kyc);
+                string doc = kyc + "/form.docx";
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/REKYC_MODIFICATION_KIT_TEMPLATE.docx"), doc);
+
+                string pdf = (string)Call(page, "DocToPDFUsingLibreOffice", new INIFile("shrdbms_web.ini"), "77", changes, doc);
+
+                using (var filled = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(doc, false))
+                {
+                    string text = filled.MainDocumentPart.Document.Body.InnerText;
+                    Assert.Contains("Client: Try Client UCC: TRYAM01 PAN: ABCPT1234K Date of birth: 15-08-1985", text);
+                    Assert.Contains("New mobile: 9876512345", text);
+                }
+                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+            });
+        }
+        static Connect_DotNet.ReKYC.accountClosure ClosurePage(string cSessionId)
+        {
+            var page = new Connect_DotNet.ReKYC.accountClosure();
+            HandOff(cSessionId, ClientVars);
+            foreach (string field in new[] { "hdnBtnSubmiClicked", "hdnBtnOTPClicked", "hdnLatitude", "hdnLongitude", "hdnTimestamp" })
+                Set(page, field, new HtmlInputHidden { Value = "1" });
+            foreach (string field in new[] { "tradingucc", "tradingname", "tradingLedgerbalance", "txtOTP" }) Set(page, field, new HtmlInputText { Value = "TRYAM01" });
+            foreach (string field in new[] { "divMainErrorMsg", "divMain", "spanError", "divOTPValidate", "divLoading", "spanOTP", "spanMsg" }) Set(page, field, new HtmlGenericControl("div"));
+            Set(page, "tradingClosureReason", new HtmlTextArea { InnerHtml = "Moving abroad" });
+            var types = new System.Web.UI.WebControls.CheckBoxList();
+            types.Items.Add("Trading"); types.Items.Add("Depository"); types.Items[0].Selected = true;
+            Set(page, "chblAccountType", types);
+            Set(page, "chblDepositories", new System.Web.UI.WebControls.CheckBoxList());
+            return page;
+        }
+
+        [Fact]
+        public void ATradingAccountClosureIsSavedWithItsFormPdf()
+        {
+            Templates("CLOSURE_MAIN_FORM", "<h2>Closure <%= requestId %></h2><%= ClosureRequestedFor %><%= TemplatesTradingAccountPart %><p><%= Latitude %></p>", "");
+            Templates("CLOSURE_TR_FORM", "<p>UCC <%= UCC %> reason <%= ClosureReason %></p>", "");
+            Templates("CLOSURE_TERMS", "<p>Terms of <%= BrokerName %></p>", "");
+            WithKycFolder("", kyc =>
+            {
+                var page = ClosurePage("TESTAMCLOSE2");
+
+                Call(page, "btnSubmit_Click", page, EventArgs.Empty);
+
+                string closureId = Convert.ToString(HttpContext.Current.Session["closureId"]), pdf = (string)HttpContext.Current.Session["Pdfpath"];
+                Assert.Equal("Trading", Sql("SELECT type FROM db..REKYC_CLOSUREDET WHERE closureId = " + closureId, true));
+                Assert.Contains("<p>UCC TRYAM01 reason Moving abroad</p>", File.ReadAllText(Path.ChangeExtension(pdf, ".htm")));
+                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+            });
+        }
+
+        [Fact]
+        public void OnlyTheRightClosureOtpLeadsToTheESign()
+        {
+            var page = ClosurePage("TESTAMCLOSE3");
+            HttpContext.Current.Session["pdjdjdjldsdkjdsjdshjdshjdhjss"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("482913"));
+            HttpContext.Current.Session["Pdfpath"] = "/tmp/closure.pdf";
+            Set(page, "hdnBtnOTPClicked", new HtmlInputHidden { Value = "2" });
+            Set(page, "txtOTP", new HtmlInputText { Value = "482914" });
+
+            Call(page, "btnOTP_Click", page, EventArgs.Empty);
+
+            Assert.Equal("/tmp/closure.pdf", HttpContext.Current.Session["Pdfpath"]);
+            Assert.Null(((HtmlGenericControl)page.GetType().GetField("divLoading", Members).GetValue(page)).Style["display"]);
+
+            Set(page, "txtOTP", new HtmlInputText { Value = "482913" });
+            Assert.ThrowsAny<Exception>(() => Call(page, "btnOTP_Click", page, EventArgs.Empty));
+            Assert.Null(HttpContext.Current.Session["Pdfpath"]);
+        }
+        [Fact]
+        public void ANewBankAccountVerifiedByCashfreeFindsItsBankByIfscAndMicr()
+        {
+            Sql("DELETE FROM db..BANKMAST WHERE BANKCD IN ('TAM1', 'TAM2');" +
+                "INSERT INTO db..BANKMAST (BANKCD, DESCR, RTGS, MICRNO) VALUES ('TAM1', 'HDFC BANK', 'HDFC0000123', '400240001'), ('TAM2', 'HDFC BANK', 'HDFC0000123', '400240002')");
+            var page = new Connect_DotNet.ReKYC.accountModification();
+            HandOff("TESTAMBANK1", ClientVars);
+            var banks = new System.Web.UI.WebControls.DropDownList();
+            Set(page, "cmbBanks", banks);
+            Set(page, "txtBankIFSC", new HtmlInputText { Value = "HDFC0000123" });
+            Set(page, "txtBankAcNo", new HtmlInputText { Value = "50100123456789" });
+            Set(page, "hdnBankValidation", new HtmlInputHidden { Value = "CashFreeAPI" });
+
+            Call(page, "btnFindBank_Click", page, EventArgs.Empty);
+
+            Assert.Equal("TAM2", Assert.Single(banks.Items.Cast<System.Web.UI.WebControls.ListItem>()).Value);
+            Assert.StartsWith("TAM2|HDFC BANK|HDFC0000123|400240002|50100123456789|RAVI KUMAR TIWARI|", (string)HttpContext.Current.Session["BankVerificationAPIdata"]);
+        }
+        [Fact]
+        public void PastTheLicenceThePageShowsTheClientsMasterData()
+        {
+            Templates("REKYC_INSTRUCTIONS", "<p>Pick the changes</p>", "");
+            Sql("DELETE FROM db..DLMAST WHERE SUBCD = 'TRYAM01'; DELETE FROM db..DLAGREE WHERE SUBCD = 'TRYAM01'; DELETE FROM db..MAILMAST WHERE id = 'CTRYAM01';" +
+                "INSERT INTO db..DLMAST (SUBCD, DESCR, PAN_NO, ADD1, CITY, PIN, BIRTH_DATE) VALUES ('TRYAM01', 'Try Client', 'ABCPT1234K', '12 MG Road', 'Pune', '411001', '1985-08-15');" +
+                "INSERT INTO db..DLAGREE (SUBCD, UID) VALUES ('TRYAM01', '999941057058'); INSERT INTO db..MAILMAST (id, email, mobileno) VALUES ('CTRYAM01', 'try@example.com', '9876500000');" +
+                "INSERT INTO db..KRAMASTER (SYSTEM, TYPE, CODE, DESCR) SELECT 'KRA_CKYC', 'COUNTRY', 'IN', 'India' WHERE NOT EXISTS (SELECT 1 FROM db..KRAMASTER WHERE SYSTEM = 'KRA_CKYC' AND TYPE = 'COUNTRY' AND CODE = 'IN')");
+            var page = new Connect_DotNet.ReKYC.accountModification();
+            HandOff("TESTAMSHOW1", ClientVars);
+            foreach (FieldInfo field in page.GetType().GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(System.Web.UI.Control).IsAssignableFrom(f.FieldType)))
+                field.SetValue(page, Activator.CreateInstance(field.FieldType));
+            var bankType = (HtmlSelect)page.GetType().GetField("selectBankType", Members).GetValue(page);
+            bankType.Items.Add("Primary"); bankType.Items.Add("Secondary");
+
+            foreach (string step in new[] { "setInstruction", "AddtermsandconditionsHTML", "populateData", "bindData", "bindBankAcounts", "bindNominees" })
+                Call(page, step);
+
+            string Shown(string span) => ((HtmlGenericControl)page.GetType().GetField(span, Members).GetValue(page)).InnerHtml;
+            Assert.Equal("Try Client", Shown("spanName"));
+            Assert.Equal("xxxxxxxx7058", Shown("spanAadhaar"));
+            Assert.Equal("9876500000", ((HtmlInputText)page.GetType().GetField("txtMobileOld", Members).GetValue(page)).Value);
         }
     }
 }
