@@ -1473,7 +1473,7 @@ LANGUAGE plpgsql AS $$
 DECLARE vsubcd text; vco text;
 BEGIN
     lsuccess := false;
-    SELECT d.subcd INTO vsubcd FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(ucc)) LIMIT 1;
+    SELECT d.subcd INTO vsubcd FROM sh2526.dlmast d WHERE upper(trim(d.nse_alias)) = upper(trim(api_sp_addonlinereceipt.ucc)) LIMIT 1;
     IF vsubcd IS NULL THEN cerrormsg := 'UCC ' || coalesce(ucc, '') || ' does not exist!'; RETURN; END IF;
     SELECT c.co INTO vco FROM admin.colist c WHERE upper(trim(c.system)) = upper(trim(api_sp_addonlinereceipt.system)) LIMIT 1;
     IF vco IS NULL THEN cerrormsg := 'System ' || coalesce(api_sp_addonlinereceipt.system, '') || ' does not exist!'; RETURN; END IF;
@@ -1603,7 +1603,7 @@ CREATE TABLE IF NOT EXISTS sh2526.dlmast_nominee (
     nomineeno  varchar(2)   NOT NULL,
     date       timestamp,
     "percent"  numeric(6,2) NOT NULL DEFAULT 0,
-    isminor    varchar(1)   NOT NULL DEFAULT '',
+    isminor    tbit         NOT NULL DEFAULT 0,
     minordob   timestamp,
     add1       varchar(100) NOT NULL DEFAULT '',
     add2       varchar(100) NOT NULL DEFAULT '',
@@ -1637,6 +1637,13 @@ CREATE TABLE IF NOT EXISTS sh2526.dlmast_nominee (
     state      varchar(100) NOT NULL DEFAULT '',
     PRIMARY KEY (subcd, nomineeno)
 );
+DO $$ BEGIN -- an older shape kept IsMinor (a bit: updateClientNomineeCM writes a bool) as text
+    IF (SELECT data_type FROM information_schema.columns WHERE table_schema = 'sh2526' AND table_name = 'dlmast_nominee' AND column_name = 'isminor') = 'character varying' THEN
+        ALTER TABLE sh2526.dlmast_nominee ALTER COLUMN isminor DROP DEFAULT, ALTER COLUMN isminor TYPE tbit USING (CASE WHEN isminor = '1' THEN 1 ELSE 0 END), ALTER COLUMN isminor SET DEFAULT 0;
+    END IF;
+END $$;
+-- LTRIM(RTRIM(IsMinor)) of getClientNomineeDT: SQL Server turns the bit into text
+CREATE OR REPLACE FUNCTION public.rtrim(b tbit) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT b::text';
 CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS nomoptoutdt timestamp;
 
@@ -1777,7 +1784,8 @@ BEGIN
         cerrormsg := cerrormsg || 'PAN ' || upper(trim(fhpan)) || ' already holds a BO account!' || chr(13);
     END IF;
     IF cerrormsg <> '' THEN RETURN; END IF;
-    SELECT lpad((coalesce(max(b.bocode::bigint), 0) + 1)::text, greatest(8, length((coalesce(max(b.bocode::bigint), 0) + 1)::text)), '0') INTO vbocode FROM sh2526.bomast b WHERE b.bocode ~ '^[0-9]{1,16}$';
+    -- the next client id of the company: the last 8 digits of its 16-digit BO ids (DP id + client id)
+    SELECT lpad((coalesce(max(right(b.benacnum, 8)::bigint), 0) + 1)::text, 8, '0') INTO vbocode FROM sh2526.bomast b WHERE b.co = companyid AND b.benacnum ~ '^[0-9]{16}$';
     INSERT INTO sh2526.bomast (bocode, co, benacnum, pan, dob, ph1, ph2, email, semail, branchid, boname, bomidname, cusrchnm)
     VALUES (vbocode, companyid, coalesce(vdpid, '') || vbocode, upper(trim(fhpan)), trim(coalesce(fhdob, '')),
         coalesce(mobile, ''), coalesce(fhphone1, ''), coalesce(fhemail, ''), coalesce(email2, ''), coalesce(branchid, ''), trim(fhfirstname),
@@ -1807,6 +1815,8 @@ BEGIN
         coalesce(bentype, ''), coalesce(bensubtype, ''), coalesce(bencategory, ''));
     lsuccess := true;
 END $$;
+-- the CKYC state code of a state (getKRAMASTERCode: the GST state code of STATES)
+ALTER TABLE sh2526.kramaster ADD COLUMN IF NOT EXISTS sharepro_v varchar(20) NOT NULL DEFAULT '';
 -- the BO columns getClientDetailsCDSL reads
 ALTER TABLE sh2526.bomast ADD COLUMN IF NOT EXISTS addr1 varchar(100) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS addr2 varchar(100) NOT NULL DEFAULT '',

@@ -133,12 +133,13 @@ namespace Connect_DotNet
                 dtBkMast.ssUpdate();
                 if (!String.IsNullOrEmpty(sPrimaryBank) && sBkType == "Primary")
                 {
-                    string sQueryToUpadteToSecondary = "Update " + ssConnApp.oApp.cDbName + "..BKMAST set [TYPE]=@TYPE where  subcd = @SUBCD and BANKCD=@BANKCD";
+                    string sQueryToUpadteToSecondary = "Update " + ssConnApp.oApp.cDbName + "..BKMAST set [TYPE]=@TYPE where  subcd = @SUBCD and BANKCD=@BANKCD and ACNO<>@ACNO";
 
                     SqlCommand SC_UpdateToSecondary = new SqlCommand(sQueryToUpadteToSecondary, ssConnApp.oApp.oDbEngine.oConnection);
                     SC_UpdateToSecondary.Parameters.AddWithValue("@TYPE", "Secondary");
                     SC_UpdateToSecondary.Parameters.AddWithValue("@SUBCD", sBankcd);
                     SC_UpdateToSecondary.Parameters.AddWithValue("@BANKCD", sPrimaryBank);
+                    SC_UpdateToSecondary.Parameters.AddWithValue("@ACNO", sAcno);
                     SC_UpdateToSecondary.ExecuteNonQuery();
                 }
                 return Request.CreateResponse(HttpStatusCode.OK, new { StatusID = 1, Status = sBkType + " Bank Account inserted Successfully" });
