@@ -213,22 +213,200 @@ namespace BackEnd.Tests
             Assert.Equal(HttpStatusCode.OK, new CazaayanEKycController { Request = request }.Post(data).StatusCode);
             Assert.Equal("Asha Rao", ssConnApp.oApp.oDbEngine.GetSingleField("select DESCR from " + ssFunctions.GetDbTableName("DLMAST") + " where ADD_USER = 'CazREG1001'"));
         }
+
+        /// <summary>The reply of an operation, which must answer 200.</summary>
+        static string OkText(string prog, string fields)
+        {
+            var response = Post(prog, Body(fields));
+            Assert.True(response.StatusCode == HttpStatusCode.OK, prog + ": " + response.StatusCode + " " + Text(response));
+            return Text(response);
+        }
+
+        static JToken Ok(string prog, string fields) => JToken.Parse(OkText(prog, fields));
+
+        static string Field(string table, string column, string where) =>
+            ssConnApp.oApp.oDbEngine.GetSingleField("select " + column + " from " + ssFunctions.GetDbTableName(table) + " where " + where).Trim();
+
+        /// <summary>Operations on the rows made here, one case each; the body and the expected part of the reply use ' for ".</summary>
+        [Theory]
+        [InlineData("getKRAPhotoIdProofList", "'cSystem':'ZTSYS','cSearch':'asspo'", "[{'CODE':'Z1','DESCR':'Passport'}]")]
+        [InlineData("getKRAAddressProofList", "'cSystem':'ZTSYS'", "[{'CODE':'Z2','DESCR':'Utility Bill'}]")]
+        [InlineData("getKRAStateCodeList", "'cSystem':'ZTSYS','cCode':'Z3'", "[{'CODE':'Z3','DESCR':'Zedland'}]")]
+        [InlineData("getKRAStateCityList", "'cSearch':'Zedcity'", "[{'KraStateCity':'ZQ01','DESCR':'Zedcity'}]")]
+        [InlineData("getBranchesList", "'cSearch':'Zedtown'", "[{'BranchId':'ZTB1','BranchName':'Main',")]
+        [InlineData("ClientPANCheck", "'pan':'ZTDAT1234Z'", "{'code':1,")]
+        [InlineData("ClientCredentialCheck", "'ucc':'ZTDAT1','pwd':'pw-1'", "{'code':1,")]
+        [InlineData("ClientUpdatePwd", "'cUCC':'ZTDAT1','cOldPwd':'pw-1','cNewPwd':'pw-2'", "{'success':1,")]
+        [InlineData("ClientUCCCheckList", "'UCCList':['ZTDAT1','ZTNONE9']", "[{'ucc':'ZTDAT1','code':1,'status':'UCC exists'},{'ucc':'ZTNONE9','code':0,")]
+        [InlineData("getUCCSUBCDbyMobile", "'cMobile':'+919100000071'", "[{'UCC':'ZTDAT1','SUBCD':'ZTDAT1','ClientName':'Data Client',")]
+        [InlineData("getUCCSUBCDbyEmail", "'cEmail':'zt.dat1@example.com'", "'ClientStatus':'ACTIVE','Email':'zt.dat1@example.com'")]
+        [InlineData("getClientRegStatus", "'PAN':'ZTDAT1234Z'", "'RegStatus':'ACTIVE'")]
+        [InlineData("GetClientDetails", "'ucc':'ZTDAT1'", "'clientname':'Data Client','pan':'ZTDAT1234Z','mobile':'9100000071'")]
+        [InlineData("GetClientBankDetails", "'ucc':'ZTDAT1'", "'bankname':'Zed Data Bank','acno':'ZTAC-D1'")]
+        [InlineData("GetClientDPDetails", "'ucc':'ZTDAT1'", "'clientid':'ZT00000000000021'")]
+        [InlineData("GetClientLedgerBalances", "'ucc':'ZTDAT1'", "'co':'01','balance':150.00")]
+        [InlineData("GetClientSegmentStatus", "'ucc':'ZTDAT1'", "'segment':'ZTSEG','status':'ACTIVE'")]
+        [InlineData("GetClientLast10Deposits", "'ucc':'ZTDAT1'", "'gateway':'ZTGW','acno':'ZTAC-D1','amount':500.00")]
+        [InlineData("GetClientLast10Withdrawals", "'ucc':'ZTDAT1'", "'acno':'ZTAC-D1','amount':700.00")]
+        [InlineData("GetLedgerData", "'ucc':'ZTDAT1'", "'debit':0.00,'credit':50.00,'balance':150.00}]")]
+        [InlineData("GetNsdlDpTxn", "'ucc':'ZTDAT1','datefrom':'2025-05-01','dateto':'2025-05-31'", "'isin':'INE000Z01028','descr':'','txntype':'CREDIT','qty':7.000}]")]
+        [InlineData("GetCdslDpTxn", "'benacnum':'ZT00000000000021','datefrom':'2025-05-01','dateto':'2025-05-31'", "'txntype':'CREDIT','qty':7.000}]")]
+        [InlineData("GetFirstLastTradedDateSegmentWise", "'UCC':'ZTDAT1'", "'FirstTradeDate':'2024-06-10T00:00:00','LastTradeDate':'2025-04-03T00:00:00','Segment':'ZS'}]")]
+        [InlineData("ap_getClientsList", "'shortcode':'ZTAPS2'", "[{'apcode':'ZTAP2','ucc':'ZTDAT1','clientname':'Data Client','mobile':'9100000071',")]
+        [InlineData("ap_getStatus", "'shortcode':'ZTAPS2'", "{'apcode':'ZTAP2','status':'ACTIVE'}")]
+        public void OperationAnswersFromItsRows(string prog, string fields, string expected)
+        {
+            Sql("delete from {KRAMASTER} where SYSTEM = 'ZTSYS' or CODE = 'ZQ01'", "delete from {BRANCHES} where BRANCHID like 'ZTB%'",
+                "delete from {DLMAST} where SUBCD = 'ZTDAT1'", "delete from {MAILMAST} where ID = 'CZTDAT1'", "delete from {DLMAST_REG2} where SUBCD = 'ZTDAT1'",
+                "delete from {BKMAST} where SUBCD = 'ZTDAT1'", "delete from {CDMAST} where SUBCD = 'ZTDAT1'", "delete from {CLLIST} where BENACNUM = 'ZT00000000000021'",
+                "delete from {LEDGER} where SUBCD = 'ZTDAT1'", "delete from {LIVEDRCR} where SUBCD = 'ZTDAT1'", "delete from {CHQREQUEST} where SUBCD = 'ZTDAT1'",
+                "delete from {DPTXN} where BENACNUM = 'ZT00000000000021'", "delete from {SETTSUMMARY} where SUBCD = 'ZTDAT1'", "delete from {LY_TRADES} where SUBCD = 'ZTDAT1'",
+                "delete from {SBMAST} where SBCODE = 'ZTAP2'", "delete from {BANKMAST} where BANKCD = 'ZTBKD'",
+                "insert into {KRAMASTER} (SYSTEM, TYPE, CODE, DESCR, SS_STACITY) values ('ZTSYS', 'IDPROOF', 'Z1', 'Passport', ''), ('ZTSYS', 'IDPROOF', 'Z5', 'Voter Card', ''), " +
+                "('ZTSYS', 'ADDPROOF', 'Z2', 'Utility Bill', ''), ('ZTSYS', 'STATE', 'Z3', 'Zedland', ''), ('ZTSYS', 'STATE', 'Z4', 'Otherland', ''), ('UCC_MCXSX', 'STATECITY', 'ZQ01', 'Zedcity', 'ZQ01')",
+                "insert into {BRANCHES} (BRANCHID, BRANCHNAME, CITY) values ('ZTB1', 'Main', 'Zedtown'), ('ZTB2', 'Other', 'Elsewhere')",
+                "insert into {COLIST} (CO, SYSTEM) select 'ZB', 'ZTSEG' where not exists (select 1 from {COLIST} where CO = 'ZB')",
+                "insert into {COLIST} (CO, SYSTEM) select 'ZN', 'NSDL' where not exists (select 1 from {COLIST} where SYSTEM = 'NSDL')",
+                "insert into {COLIST} (CO, SYSTEM) select 'ZD', 'CDSL' where not exists (select 1 from {COLIST} where SYSTEM = 'CDSL')",
+                "insert into {SBMAST} (SBCODE, SHORTCODE, DT_ACTIVE) values ('ZTAP2', 'ZTAPS2', '2025-01-01')",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS, DESCR, PAN_NO, WEB_PWD, SBCODE) values ('ZTDAT1', 'ZTDAT1', 'Data Client', 'ZTDAT1234Z', 'pw-1', 'ZTAP2')",
+                "insert into {MAILMAST} (ID, MOBILENO, EMAIL) values ('CZTDAT1', '9100000071', 'zt.dat1@example.com')",
+                "insert into {DLMAST_REG2} (SUBCD, STATUS, EFFECTDATE) values ('ZTDAT1', 'ACTIVE', '2025-01-01')",
+                "insert into {BANKMAST} (BANKCD, DESCR) values ('ZTBKD', 'Zed Data Bank')", "insert into {BKMAST} (SUBCD, ACNO, BANKCD, TYPE) values ('ZTDAT1', 'ZTAC-D1', 'ZTBKD', 'Primary')",
+                "insert into {CDMAST} (SUBCD, CLIENTID, TYPE) values ('ZTDAT1', 'ZT00000000000021', 'Primary')",
+                "insert into {CLLIST} (BENACNUM, NSE_ALIAS) values ('ZT00000000000021', 'ZTDAT1')",
+                "insert into {LEDGER} (CO, SUBCD, DATE, DEBIT, CREDIT) values ('01', 'ZTDAT1', '2025-05-01', 200, 0), ('01', 'ZTDAT1', '2025-05-02', 0, 50)",
+                "insert into {LIVEDRCR} (SUBCD, DATE, GATEWAY, ACNO, AMOUNT) values ('ZTDAT1', '2025-05-03', 'ZTGW', 'ZTAC-D1', 500)",
+                "insert into {CHQREQUEST} (SUBCD, DATE, ACNO, AMOUNT) values ('ZTDAT1', '2025-05-04', 'ZTAC-D1', 700)",
+                "insert into {DPTXN} (CO, BENACNUM, DATE, ISIN, TXNTYPE, QTY) select CO, 'ZT00000000000021', '2025-05-02', 'INE000Z01028', 'CREDIT', 7 from {COLIST} where SYSTEM in ('NSDL', 'CDSL')",
+                "insert into {SETTSUMMARY} (SEGMENT, SUBCD, TRDT) values ('ZS', 'ZTDAT1', '2025-04-03')", "insert into {LY_TRADES} (SEGMENT, SUBCD, TRDT) values ('ZS', 'ZTDAT1', '2024-06-10')");
+
+            Assert.Contains(expected.Replace('\'', '"'), OkText(prog, fields.Replace('\'', '"')));
+        }
+
+        [Fact]
+        public void BankAccountsPaymentsReceiptsAndImagesOfAClient()
+        {
+            Sql("delete from {DLMAST} where SUBCD = 'ZTBNK1'", "delete from {BKMAST} where SUBCD = 'ZTBNK1'", "delete from {CDMAST} where SUBCD = 'ZTBNK1'",
+                "delete from {CHQREQUEST} where SUBCD = 'ZTBNK1'", "delete from {LIVEDRCR} where SUBCD = 'ZTBNK1'", "delete from {BANKMAST} where BANKCD = 'ZTBK2'",
+                "delete from " + ssConnApp.oApp.GetSSMailDbname("SCANIMAGE") + " where ID = 'ZTBNK1'",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS, DESCR) values ('ZTBNK1', 'ZTBNK1', 'Bank Client')",
+                "insert into {BANKMAST} (BANKCD, DESCR, RTGS) values ('ZTBK2', 'Zed Bank', 'ZTBK0000002')",
+                "insert into {BKMAST} (SUBCD, ACNO, BANKCD, TYPE) values ('ZTBNK1', 'ZTAC-OLD', 'ZTBK2', 'Primary')",
+                "insert into {CDMAST} (SUBCD, CLIENTID, TYPE) values ('ZTBNK1', 'ZT00000000000031', 'Primary'), ('ZTBNK1', 'ZT00000000000032', 'Secondary')",
+                "insert into {COLIST} (CO, SYSTEM) select 'ZB', 'ZTSEG' where not exists (select 1 from {COLIST} where CO = 'ZB')");
+
+            Assert.Equal(1, (int)Ok("AddBankAccount", "\"UCC\":\"ZTBNK1\",\"IFSC\":\"ZTBK0000002\",\"AcType\":\"Savings\",\"Acno\":\"ZTAC-NEW\",\"bIsPrimary\":1")["StatusID"]);
+            Assert.Equal("Primary", Field("BKMAST", "TYPE", "ACNO = 'ZTAC-NEW'"));
+            Assert.Equal(1, (int)Ok("SetPrimaryBank", "\"UCC\":\"ZTBNK1\",\"Acno\":\"ZTAC-OLD\"")["code"]);
+            Assert.Equal("Primary", Field("BKMAST", "TYPE", "ACNO = 'ZTAC-OLD'"));
+            Assert.Equal(1, (int)Ok("SetPrimaryDP", "\"UCC\":\"ZTBNK1\",\"ClientID\":\"ZT00000000000032\"")["STATUS"]);
+            Assert.Equal("Secondary", Field("CDMAST", "TYPE", "CLIENTID = 'ZT00000000000031'"));
+            Assert.Equal(1, (int)Ok("AddPaymentRequest", "\"ucc\":\"ZTBNK1\",\"segment\":\"SEC\",\"amount\":\"1200\"")["code"]);
+            Assert.Equal("ZTBK2", Field("CHQREQUEST", "BANKCD", "SUBCD = 'ZTBNK1' and AMOUNT = 1200"));
+            Assert.Equal(1, (int)Ok("AddOnlineReceipt", "\"gateway\":\"ZTGW\",\"ucc\":\"ZTBNK1\",\"system\":\"ZTSEG\",\"amount\":\"321.5\"")["status"]);
+            Assert.Equal("ZB", Field("LIVEDRCR", "CO", "SUBCD = 'ZTBNK1' and AMOUNT = 321.5"));
+            Assert.Equal(1, (int)Ok("InsertClientImage", "\"cUcc\":\"ZTBNK1\",\"cCategory\":\"PAN\",\"cImgFileName\":\"p.jpg\",\"cImg\":\"aW1hZ2U=\"")["cStatus"]);
+            Assert.Equal("image", ssConnApp.oApp.oDbEngine.GetSingleField("select IMG from " + ssConnApp.oApp.GetSSMailDbname("SCANIMAGE") + " where ID = 'ZTBNK1'"));
+        }
+
+        [Fact]
+        public void ContactAddressAndNomineeUpdatesAreKept()
+        {
+            Sql("delete from {DLMAST} where SUBCD = 'ZTUPD1'", "delete from {MAILMAST} where ID = 'CZTUPD1'", "delete from {DLAGREE} where SUBCD = 'ZTUPD1'",
+                "delete from {DLAGREE2} where SUBCD = 'ZTUPD1'", "delete from {DLMAST_NOMINEE} where SUBCD = 'ZTUPD1'", "delete from {STATES} where STATECD = 'ZW'",
+                "delete from {KRAMASTER} where SYSTEM = 'KRA_CKYC' and CODE in ('ZW1', 'ZTC')",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS, DESCR) values ('ZTUPD1', 'ZTUPD1', 'Update Client')", "insert into {DLAGREE} (SUBCD) values ('ZTUPD1')",
+                "insert into {MAILMAST} (ID, MOBILENO, EMAIL) values ('CZTUPD1', '9100000081', 'zt.old@example.com')",
+                "insert into {STATES} (STATECD, DESCR, GSTSTATECD, GSTSTATENO) values ('ZW', 'Zedwest', 'ZW', '98')",
+                "insert into {KRAMASTER} (SYSTEM, TYPE, CODE, DESCR, CODE2) values ('KRA_CKYC', 'STATE', 'ZW1', 'Zedwest', 'IN'), ('KRA_CKYC', 'IDPROOF', 'ZTC', 'ZT PAN', '')");
+            string ucc = "\"UCC\":\"ZTUPD1\",";
+
+            Assert.Equal(1, (int)Ok("updateMobile", ucc + "\"OldMobile\":\"+919100000081\",\"Mobile\":\"9100000082\"")["status"]);
+            Assert.Equal("9100000082", Field("DLMAST", "MOBILE", "SUBCD = 'ZTUPD1'"));
+            Assert.Equal(1, (int)Ok("updateEmail", ucc + "\"OldEmail\":\"zt.old@example.com\",\"Email\":\"zt.new@example.com\"")["status"]);
+            Assert.Equal("zt.new@example.com", Field("MAILMAST", "EMAIL", "ID = 'CZTUPD1'"));
+            Assert.Equal(1, (int)Ok("updateClientAddress", ucc + "\"cResAdd1\":\"1 Zed Road\",\"cResStateCd\":\"ZW\",\"cResCountry\":\"India\"")["result"]);
+            Assert.Equal("India", Field("DLAGREE", "RES_COUNT", "SUBCD = 'ZTUPD1'"));
+            Assert.Equal(1, (int)Ok("updateClientNomineeCM_old", ucc + "\"NomineeNm\":\"Old Nominee\",\"NomineeCity\":\"Zedtown\"")["ecode"]);
+            Assert.Equal("Zedtown", (string)Assert.Single(Ok("getClientNomineeCM_old", ucc + "\"SUBCD\":\"\""))["NomineeCity"]);
+            Assert.Equal(1, (int)Ok("updateClientNomineeCM", ucc + "\"EffectDate\":\"2025-06-01\",\"NomineeNo\":1,\"Percent\":\"100\",\"Descr\":\"New Nominee\",\"Add1\":\"2 Zed Road\",\"Pincode\":\"400001\",\"State\":\"ZW\",\"IdType\":\"ZTC\"")["stat"]);
+            var nominee = Assert.Single(Ok("getClientNomineeCM", ucc + "\"SUBCD\":\"\",\"NomineeNo\":\"1\",\"NomineeName\":\"new nominee\""));
+            Assert.Equal("ZW1", (string)nominee["State"]);
+        }
+
+        [Fact]
+        public void DepositoryAccountsAreOpenedAndKept()
+        {
+            Sql("delete from {BOMAST} where BOCODE = 'ZT00000000000041' or PAN = 'ZTCDS1234Z'", "delete from {BOOTHAC} where BOCODE = 'ZT00000000000041'",
+                "delete from {CLLIST} where PAN = 'ZTNSD1234Z'",
+                "insert into {COLIST} (CO, SYSTEM, DPID) select 'ZC', 'CDSL', '12099900' where not exists (select 1 from {COLIST} where CO = 'ZC')",
+                "insert into {COLIST} (CO, SYSTEM) select 'ZN', 'NSDL' where not exists (select 1 from {COLIST} where CO = 'ZN')",
+                "insert into {BOMAST} (BOCODE, CO, BENACNUM, UCC, BONAME, PH1, EMAIL) values ('ZT00000000000041', 'ZT', 'ZT00000000000041', 'ZTCDS1', 'Cdsl', '9100000091', 'zt.cdsl@example.com')");
+            string bo = "\"BoCode\":\"ZT00000000000041\",\"CompanyId\":\"ZT\",";
+
+            Assert.Equal(1, (int)Ok("updateMobileCDSL", bo + "\"OldMobile\":\"9100000091\",\"Mobile\":\"9100000092\"")["status"]);
+            Assert.Equal(1, (int)Ok("updateEmailCDSL", bo + "\"OldEmail\":\"zt.cdsl@example.com\",\"Email\":\"zt.cdsl2@example.com\"")["success"]);
+            var details = Assert.Single(Ok("getClientDetailsCDSL", bo)["Description"]);
+            Assert.Equal("9100000092 zt.cdsl2@example.com", details["Mobile"] + " " + details["Email"]);
+            Assert.Equal(1, (int)Ok("updateClientNomineeCDSL", bo + "\"NomineeNo\":\"2\",\"FirstName\":\"Nomi\",\"SharePer\":\"100\"")["success"]);
+            Assert.Equal("62", Field("BOOTHAC", "PPCODE", "BOCODE = 'ZT00000000000041' and NAME = 'Nomi'"));
+            Assert.Equal(1, (int)Ok("NewCDSLClientRegistration", "\"companyId\":\"ZC\",\"fhFirstName\":\"Zed\",\"fhPan\":\"ZTCDS1234Z\",\"mobile\":\"9100000093\"")["success"]);
+            Assert.Equal("1209990000000001", Field("BOMAST", "BENACNUM", "PAN = 'ZTCDS1234Z'"));
+            Assert.Equal(1, (int)Ok("NewNSDLClientRegistration", "\"companyId\":\"ZN\",\"fhName\":\"Zed N\",\"fhPan\":\"ZTNSD1234Z\"")["success"]);
+            Assert.Equal("Zed N", Field("CLLIST", "NAME", "PAN = 'ZTNSD1234Z'"));
+        }
+
+        [Fact]
+        public void ApRegistersAClient()
+        {
+            Sql("delete from {DLMAST} where SUBCD = 'ZTAPC1'", "delete from {DLGROUP} where SUBCD = 'ZTAPC1'",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS, DESCR) values ('ZTAPC1', 'ZTAPC1', 'AP Client')");
+
+            Assert.Equal(1, (int)Ok("ap_registerClients", "\"ucc\":\"ZTAPC1\",\"newAPcode\":\"ZTAP9\",\"date\":\"2025-06-01\"")["code"]);
+            Assert.Equal("ZTAP9", Field("DLMAST", "SBCODE", "SUBCD = 'ZTAPC1'"));
+            Assert.Equal("ZTAP9", Field("DLGROUP", "CODE", "SUBCD = 'ZTAPC1' and TYPE = 'SB'"));
+        }
+
+        [Fact]
+        public void BackOfficeHoldingsPositionsAndBrokerage()
+        {
+            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("BACKOFFICE_PORT") ?? "8098");
+            Sql("delete from {DLMAST} where SUBCD = 'ZTHLD1'", "delete from {CDMAST} where SUBCD = 'ZTHLD1'", "delete from {DPTXN} where BENACNUM = 'ZT00000000000051'",
+                "delete from {TRCOMMISSION} where COMMCODE = 'ZTBRK'",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS) values ('ZTHLD1', 'ZTHLD1')", "insert into {CDMAST} (SUBCD, CLIENTID) values ('ZTHLD1', 'ZT00000000000051')",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS) select 'ZTFO1', 'TRYUCC01' where not exists (select 1 from {DLMAST} where NSE_ALIAS = 'TRYUCC01')",
+                "insert into {COLIST} (CO, SYSTEM) select 'ZN', 'NSDL' where not exists (select 1 from {COLIST} where CO = 'ZN')",
+                "insert into {DPTXN} (CO, BENACNUM, DATE, ISIN, TXNTYPE, QTY) values ('ZN', 'ZT00000000000051', '2025-05-02', 'INE000Z01036', 'CREDIT', 9), " +
+                "('ZT', 'ZT00000000000051', '2025-05-02', 'INE000Z01036', 'CREDIT', 3)",
+                "insert into {TRCOMMISSION} (TRDT, SUBCD, COMMCODE, QTY, BRKG_TO) values ('2019-03-05', 'ZTHLD1', 'ZTBRK', 10, 2), ('2019-03-05', 'ZTHLD1', 'ZTBRK', -5, 2)");
+
+            Assert.Equal(12m, (decimal)Assert.Single(Ok("clientPortfolioCM", "\"ucc\":\"ZTHLD1\"")["rows"])["qty"]);
+            Assert.Equal(9m, (decimal)Assert.Single(Ok("GetDpHoldingData", "\"ucc\":\"ZTHLD1\",\"segments\":\"ZN\",\"date\":\"2025-06-01\"")["rows"])["qty"]);
+            Assert.Equal(5000m, (decimal)Ok("clientFOpl", "\"ucc\":\"TRYUCC01\"")["rows"][0]["bookedpl"]);
+            Assert.Equal(30m, (decimal)Assert.Single(Ok("BrokerageAnalysis", "\"type\":\"DATE\",\"datefrom\":\"2019-03-05\",\"dateto\":\"2019-03-05\"")["rows"])["brokerage"]);
+        }
     }
 
     /// <summary>HDFCBankAPIController as POST api/HDFCBankAPI/{prog} reaches it.</summary>
     [Collection("database")]
     public class HdfcBankApiTests
     {
-        [Fact]
-        public void ECmsAlertWithoutLicenceIsRefused()
+        [Theory]
+        [InlineData("eCMSAlert", "{\"GenericCorporateAlertRequest\":[]}")]
+        [InlineData("eCollection", "{\"CustomerCode\":\"ZT\"}")]
+        [InlineData("eCollectionGetEncrypted", "{\"CustomerCode\":\"ZT\"}")]
+        [InlineData("eCollAxis", "{\"UTR\":\"ZTUTR9\"}")]
+        [InlineData("odinFT", "{\"ClientId\":\"ZT\"}")]
+        public void BankOperationWithoutLicenceIsRefused(string prog, string body)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/HDFCBankAPI/eCMSAlert")
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/HDFCBankAPI/" + prog)
             {
-                Content = new StringContent("{\"GenericCorporateAlertRequest\":[]}", Encoding.UTF8, "application/json")
+                Content = new StringContent(body, Encoding.UTF8, "application/json")
             };
             request.SetConfiguration(new HttpConfiguration());
 
-            var response = new Connect_DotNet.HDFC.HDFCBankAPIController { Request = request }.Post("eCMSAlert");
+            var response = new Connect_DotNet.HDFC.HDFCBankAPIController { Request = request }.Post(prog);
 
             Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
             Assert.Contains("licence", response.Content.ReadAsStringAsync().Result);
