@@ -513,7 +513,7 @@ namespace SqlServerStandIn
                 if (!(t[i].K == K.Ident && t[i + 1].K == K.LP) || t[i].IsAny("VALUES", "IN", "EXISTS")) continue;
                 int close = MatchParen(t, i + 1);
                 if (close < 0) continue;
-                while (close - 2 > i + 1 && t[close - 1].Is("DEFAULT") && (t[close - 2].K == K.Comma || t[close - 2].K == K.LP))
+                while (close - 2 >= i + 1 && t[close - 1].Is("DEFAULT") && (t[close - 2].K == K.Comma || t[close - 2].K == K.LP))
                 {
                     if (t[close - 2].K == K.Comma) { t.RemoveRange(close - 2, 2); close -= 2; }
                     else { t.RemoveAt(close - 1); close--; }
