@@ -43,7 +43,7 @@ namespace Connect_DotNet.eKYC
                         cRedirectUrl = qsArr[2];
 
                     }
-                    catch (Exception)
+                    catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException)) // not the end of the expired link's redirect
                     {
                         Response.Redirect("OpenAccount.aspx");
                         return;

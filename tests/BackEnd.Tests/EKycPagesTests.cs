@@ -1,0 +1,342 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using Connect_DotNet;
+using Connect_DotNet.eKYC;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    /// <summary>Each page of the account-opening wizard (eKYC/) and of ReActivation/, through its own handler as a request runs it.</summary>
+    [Collection("database")]
+    public class EKycPagesTests : IDisposable
+    {
+        const BindingFlags Own = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        // Outside the web host the app's virtual and physical paths are unset, and Response.Redirect's look at the
+        // app's configuration fails (and leaves the configuration broken for later pages): give them, as the host does.
+        public EKycPagesTests()
+        {
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
+            AppDomain.CurrentDomain.SetData(".appVPath", null);
+            AppDomain.CurrentDomain.SetData(".appPath", null);
+        }
+
+        /// <summary>The page as a request to eKYC/ (or <paramref name="folder"/>) sets it up: context, session with <c>ekycId</c>, and each control it declares.</summary>
+        static T Open<T>(string ekycId, string query = "", string folder = "eKYC") where T : Page, new()
+        {
+            var page = new T();
+            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/" + folder + "/" + typeof(T).Name + ".aspx", query), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("aspnet-session-pages", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            HttpContext.Current = context;
+            typeof(HttpContext).GetField("timeout_possible", Own).SetValue(context, 1); // Redirect ends the request, as in the host
+            if (ekycId != null) context.Session["ekycId"] = ekycId;
+            foreach (var f in new Dictionary<string, object> { { "_context", context }, { "_request", context.Request }, { "_response", context.Response } })
+                typeof(Page).GetField(f.Key, Own).SetValue(page, f.Value);
+            for (var t = typeof(T); t != typeof(Page); t = t.BaseType)
+                foreach (var f in t.GetFields(Own | BindingFlags.DeclaredOnly))
+                    if (typeof(Control).IsAssignableFrom(f.FieldType) && f.GetValue(page) == null && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(page, Activator.CreateInstance(f.FieldType));
+            // the ScriptManager of its markup, which takes the alerts the code registers
+            page.Items[typeof(ScriptManager).GetField("ScriptManagerKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)] = new ScriptManager();
+            ssApp.oApp.SessionVars = (ssConnectApplication)ssConnApp.oApp;
+            return page;
+        }
+
+        /// <summary>Runs a handler of the page on a thread of its own, as a request does (Redirect ends it); returns where it redirected ("" if it did not).</summary>
+        static string Run(Page page, string handler)
+        {
+            var context = HttpContext.Current;
+            Exception error = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                HttpContext.Current = context;
+                try { page.GetType().GetMethod(handler, Own | BindingFlags.DeclaredOnly).Invoke(page, new object[] { page, EventArgs.Empty }); }
+                catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+                catch (TargetInvocationException e) when (e.InnerException is System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+                catch (TargetInvocationException e) { error = e.InnerException; }
+            });
+            thread.Start();
+            thread.Join();
+            if (error != null) throw new Exception(handler + " failed", error);
+            return (page.Response.RedirectLocation ?? "").TrimStart('/');
+        }
+
+        /// <summary>Fills the page's controls as the browser posts them (a list gets the posted item).</summary>
+        static void Set(Page page, params (string name, object value)[] values)
+        {
+            foreach (var (name, value) in values)
+            {
+                var field = page.GetType().GetField(name, Own);
+                switch (field.GetValue(page))
+                {
+                    case System.Web.UI.WebControls.ListControl list: list.Items.Add((string)value); list.SelectedValue = (string)value; break;
+                    case HtmlSelect select: select.Items.Add((string)value); select.Value = (string)value; break;
+                    case HtmlInputCheckBox box: box.Checked = (bool)value; break;
+                    case Control control: control.GetType().GetProperty("Value").SetValue(control, value); break;
+                    default: field.SetValue(page, value); break;
+                }
+            }
+        }
+
+        static T Get<T>(Page page, string name) => (T)page.GetType().GetField(name, Own).GetValue(page);
+
+        /// <summary>The scripts the page registered to run in the browser (its alerts).</summary>
+        static string Scripts(Page page)
+        {
+            string all = "";
+            for (object entry = typeof(ClientScriptManager).GetField("startupScriptBlocks", Own).GetValue(page.ClientScript); entry != null;
+                 entry = entry.GetType().GetField("Next", Own | BindingFlags.Public).GetValue(entry))
+                all += entry.GetType().GetField("Script", Own | BindingFlags.Public).GetValue(entry);
+            return all;
+        }
+
+        static void Sql(string sql) =>
+            new SqlCommand(sql.Replace("db..", ssConnApp.oApp.cDbName + "..").Replace("adm..", ssConnApp.oApp.cAdminDbName + ".."), ssConnApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
+
+        /// <summary>A fresh account-opening request at <paramref name="step"/> (nothing else of it kept).</summary>
+        static string NewRequest(int id, string step)
+        {
+            Sql($@"DELETE FROM db..EKYC_REQUESTS WHERE ekycId={id}; DELETE FROM db..EKYC_documents WHERE ekycId={id}; DELETE FROM db..EKYC_Address WHERE ekycId={id};
+                INSERT INTO db..EKYC_REQUESTS (ekycId, mobile, firstName, lastName, email, birthdate, step) VALUES ({id}, '9876{id}', 'RAVI', 'TIWARI', 'ravi@example.com', '1985-08-15', '{step}')");
+            return id.ToString();
+        }
+
+        static string Column(string table, int id, string column) =>
+            Convert.ToString(new SqlCommand($"SELECT {column} FROM {ssConnApp.oApp.cDbName}..{table} WHERE ekycId={id}", ssConnApp.oApp.oDbEngine.oConnection).ExecuteScalar()).Trim();
+
+        // A resume link puts its request in the session and opens its page, an expired one goes to ConfirmDetails;
+        // opened plainly, the page refuses without the eKYC licence.
+        [Fact]
+        public void OpenAccountFollowsItsLinkAndRefusesWithoutTheLicence()
+        {
+            string Link(DateTime time) => "qsdata=" + HttpUtility.UrlEncode(eKYCfunctions.getQSdata("990201####" + time.ToString("yyyy-MM-dd HH:mm:ss") + "####capturePhoto.aspx"));
+            var page = Open<OpenAccount>(null, Link(DateTime.Now));
+            Assert.Equal("capturePhoto.aspx", Run(page, "Page_Load"));
+            Assert.Equal("990201", page.Session["ekycId"]);
+            Assert.Equal("ReKYC/ConfirmDetails.aspx", Run(Open<OpenAccount>(null, Link(DateTime.Now.AddHours(-1))), "Page_Load"));
+
+            page = Open<OpenAccount>(null);
+            Assert.Equal("", Run(page, "Page_Load"));
+            Assert.StartsWith("You do not have licence for eKYC!", Get<HtmlGenericControl>(page, "spanError").InnerHtml);
+            Assert.False(Get<Control>(page, "divMain").Visible);
+        }
+
+        // The e-mail OTP: a wrong one is refused, the one sent moves the request on to PAN verification.
+        [Fact]
+        public void YourDetailsTakesOnlyTheOtpItSent()
+        {
+            var page = Open<YourDetails>(NewRequest(990202, "Validated Mobile OTP"));
+            page.Session[eKYCconst.emailOTPSessionName] = "482913";
+            Set(page, ("ekycId", "990202"), ("hdnBtnEmailVerificationClicked", "Validate OTP"), ("txtEmail", "ravi@example.com"), ("txtEmailOTP", "482914"));
+            Assert.Equal("", Run(page, "btnEmailVerification_Click"));
+            Assert.Contains("Invalid OTP entered!", Scripts(page));
+
+            Set(page, ("txtEmailOTP", "482913"));
+            Assert.Equal("PANVerification.aspx", Run(page, "btnEmailVerification_Click"));
+            Assert.Equal("Validated Email OTP", Column("EKYC_REQUESTS", 990202, "step"));
+        }
+
+        [Fact]
+        public void SelectSegmentsKeepsTheTickedSegments()
+        {
+            var page = Open<selectSegments>(NewRequest(990203, "PAN verified"));
+            Sql("DELETE FROM db..EKYC_SEGMENTS WHERE ekycId=990203");
+            Set(page, ("ekycId", "990203"), ("checkEquity", true), ("checkMF", true));
+            Assert.Equal("aadhaarKYC.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("1|0|1", Column("EKYC_SEGMENTS", 990203, "CONCAT(Equity, '|', Derivative, '|', MF)"));
+            Assert.Equal("Segments updated", Column("EKYC_REQUESTS", 990203, "step"));
+        }
+
+        // Aadhaar: DigiLocker is asked with the request handed over in the session; otherwise the details are typed in.
+        [Fact]
+        public void AadhaarKycGoesToDigiLockerOrToManualEntry()
+        {
+            var page = Open<aadhaarKYC>(NewRequest(990204, "Segments updated"));
+            Set(page, ("ekycId", "990204"), ("hdnBtnContinueClicked", "DigiLocker"));
+            Assert.Equal("digiLockerConnect.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("EKYC|990204", page.Session["digiLockerReqType"] + "|" + page.Session["digiLockerReqId"]);
+
+            page = Open<aadhaarKYC>("990204");
+            Set(page, ("ekycId", "990204"), ("hdnBtnContinueClicked", "Manual"));
+            Assert.Equal("manuallyProcessing.aspx", Run(page, "btnContinueClick_Click"));
+        }
+
+        [Fact]
+        public void ManuallyProcessingKeepsTheTypedAddressAndTheAadhaarsLastDigits()
+        {
+            var page = Open<manuallyProcessing>(NewRequest(990205, "Segments updated"));
+            Set(page, ("ekycId", "990205"), ("txtAadhaar", "234567890123"), ("cmbGender", "M"), ("txtNationality", "Indian"), ("txtAdd1", "12 MG Road"),
+                ("txtCity", "Pune"), ("txtPincode", "411001"), ("cmbState", "MH"), ("cmbCountry", "IN"));
+            Assert.Equal("capturePhoto.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("0123|Manually|Aadhaar KYC", Column("EKYC_REQUESTS", 990205, "CONCAT(aadhaar, '|', fetchDataFrom, '|', step)"));
+            Assert.Equal("Pune|MH|Pune", Column("EKYC_Address", 990205, "CONCAT(City, '|', State, '|', cor_City)"));
+        }
+
+        // Save without a captured photo is refused; with one it is kept and the request goes on to the profile.
+        [Fact]
+        public void CapturePhotoSavesTheCapturedPhoto()
+        {
+            var page = Open<capturePhoto>(NewRequest(990206, "Aadhaar KYC"));
+            Set(page, ("ekycId", "990206"), ("hdnBtnContinueClicked", "Save"));
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.Contains("Unable to capture photo", Scripts(page));
+
+            page.Session["capturedPhotoBase64String"] = Convert.ToBase64String(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' });
+            Assert.Equal("profile.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("capturedPhoto_990206.png", Column("EKYC_documents", 990206, "capturePhotoFileName"));
+            Assert.Equal("Photo Captured", Column("EKYC_REQUESTS", 990206, "step"));
+        }
+
+        [Fact]
+        public void ProfileKeepsTheApplicantsDetails()
+        {
+            var page = Open<profile>(NewRequest(990207, "Photo Captured"));
+            Set(page, ("ekycId", "990207"), ("rdblMaritalStatus", "M"), ("txtFatherFirstName", " ramesh "), ("cmbIntroducerType", ""), ("txtIntroducerCode", "AP01"),
+                ("txtAnnualIncome", "500000"), ("selectFATCAStatus", "No"), ("selectTaxResidentOtherThanIndia", "Yes"), ("txtTaxResidentCountry", "US"));
+            Assert.Equal("addBank.aspx", Run(page, "btnContinueClick_Click"));
+            // no introducer type: the code typed is dropped; no FATCA: no other tax residence
+            Assert.Equal("M|RAMESH||500000|", Column("EKYC_REQUESTS", 990207, "CONCAT(maritalStatus, '|', fatherFirstName, '|', introducerCode, '|', annualIncome, '|', TaxResCountry)"));
+            Assert.Equal("Profile", Column("EKYC_REQUESTS", 990207, "step"));
+        }
+
+        // Shares must add up to 100% (a residue is refused); opting out keeps three blank nominees marked opted out.
+        [Fact]
+        public void NominationRefusesALeftOverShareAndKeepsAnOptOut()
+        {
+            var page = Open<Nomination>(NewRequest(990208, "Added Bank"));
+            Sql("DELETE FROM db..EKYC_Nominees WHERE ekycId=990208");
+            Set(page, ("ekycId", "990208"), ("hdnNomResidualPercent", "40"), ("hdnBtnContinueClicked", ""));
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.Contains("40 % nominations share available!", Scripts(page));
+
+            Set(page, ("hdnBtnContinueClicked", "Opt Out"));
+            Assert.Equal("dematAccount.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("3", Column("EKYC_Nominees", 990208, "SUM(CASE WHEN optOut=1 THEN 1 ELSE 0 END)"));
+            Assert.Equal("Nomination", Column("EKYC_REQUESTS", 990208, "step"));
+        }
+
+        // An existing demat account needs its client master copy; a new one is kept with its depository and DDPI.
+        [Fact]
+        public void DematAccountKeepsTheNewAccountAndAsksForTheExistingOnesCopy()
+        {
+            var page = Open<dematAccount>(NewRequest(990209, "Nomination"));
+            Sql("DELETE FROM db..EKYC_DP WHERE ekycId=990209");
+            Set(page, ("ekycId", "990209"), ("selectOpenDematAccount", "Yes"), ("selectDepository", "CDSL"), ("selectExistingDematAccount", "Yes"), ("selectDDPI", "Yes"));
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.Contains("validateFileExtensionByFileName", Scripts(page));
+
+            Set(page, ("selectExistingDematAccount", "No"));
+            Assert.Equal("authRepresentative.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("CDSL", Column("EKYC_DP", 990209, "MAX(depository)"));
+            Assert.Equal("1|Demat Account", Column("EKYC_REQUESTS", 990209, "CONCAT(DDPI, '|', step)"));
+        }
+
+        [Fact]
+        public void AuthRepresentativeRecordsThatThereIsNone()
+        {
+            var page = Open<authRepresentative>(NewRequest(990210, "Demat Account"));
+            Sql("DELETE FROM db..EKYC_AUTHREP WHERE ekycId=990210");
+            Set(page, ("ekycId", "990210"));
+            Assert.Equal("IPV.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("Skip", Column("EKYC_AUTHREP", 990210, "NAME"));
+            Assert.Equal("Authorized Representative", Column("EKYC_REQUESTS", 990210, "step"));
+        }
+
+        // Send texts and mails the IPV link (to the stand-ins) and says so; back from the selfie the page goes on.
+        [Fact]
+        public void IpvSendsItsLink()
+        {
+            var page = Open<IPV>(NewRequest(990211, "Authorized Representative"));
+            Set(page, ("ekycId", "990211"), ("hdnBtnContinueClicked", "Send"));
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.Contains("IPV link send successfully to your mobile <b>9876990211</b>", Scripts(page));
+            Assert.Equal("uploadDocuments.aspx", Run(Open<IPV>("990211", "res=1"), "Page_Load"));
+        }
+
+        // Without a signature the page asks for one first; Continue without the income proof is refused.
+        [Fact]
+        public void UploadDocumentsWantsASignatureAndTheIncomeProof()
+        {
+            Assert.Equal("SignaturePad.aspx", Run(Open<uploadDocuments>(NewRequest(990212, "IPV")), "Page_Load"));
+            var page = Open<uploadDocuments>("990212");
+            Set(page, ("ekycId", "990212"), ("hdnIncomeProofFile", "Yes"));
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.Contains("Please upload Income proof", Get<HtmlInputHidden>(page, "hdnMsgModalOpen").Value);
+        }
+
+        // A drawn signature is kept (an empty pad is refused) and the request goes on to eSign.
+        [Fact]
+        public void SignaturePadKeepsTheDrawnSignature()
+        {
+            var page = Open<SignaturePad>(NewRequest(990213, "IPV"));
+            Set(page, ("ekycId", "990213"));
+            Assert.Equal("", Run(page, "btnSave_Click"));
+            Assert.Equal("No signature found. Please draw your signature again.", Get<System.Web.UI.WebControls.Label>(page, "lblMessage").Text);
+
+            using (var image = new System.Drawing.Bitmap(200, 80))
+            using (var pen = new System.Drawing.Pen(System.Drawing.Color.Black, 3))
+            using (var png = new MemoryStream())
+            {
+                using (var g = System.Drawing.Graphics.FromImage(image)) { g.Clear(System.Drawing.Color.White); g.DrawLine(pen, 10, 60, 190, 20); }
+                image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                Set(page, ("hfSignatureData", "data:image/png;base64," + Convert.ToBase64String(png.ToArray())));
+            }
+            Assert.Equal("eSign.aspx", Run(page, "btnSave_Click"));
+            Assert.StartsWith("drawsignature_", Column("EKYC_documents", 990213, "signatureFileName"));
+            Assert.Equal("Upload documents", Column("EKYC_REQUESTS", 990213, "step"));
+        }
+
+        // The plans of EKYCBRKG are offered; Continue without one picked stays, with one keeps it and goes to eSign.
+        [Fact]
+        public void BrokerageSchemeOffersThePlansAndKeepsThePickedOne()
+        {
+            Sql("DELETE FROM adm..EKYCBRKG WHERE BasketCd='TESTPLAN'; INSERT INTO adm..EKYCBRKG (BasketCd, Html) VALUES ('TESTPLAN', '<p>Test plan</p>')");
+            var page = Open<brokerageScheme>(NewRequest(990214, "Upload documents"));
+            Assert.Equal("", Run(page, "Page_Load"));
+            Assert.Contains("value=\"TESTPLAN\"", Get<HtmlGenericControl>(page, "schemesGrid").InnerHtml);
+
+            Assert.Equal("eKYC/brokerageScheme.aspx", Run(page, "btnContinueClick_Click"));
+            page = Open<brokerageScheme>("990214");
+            Set(page, ("ekycId", "990214"), ("hdnSelectedScheme", "TESTPLAN"));
+            Assert.Equal("eSign.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("TESTPLAN", Column("EKYC_REQUESTS", 990214, "brokerageScheme"));
+        }
+
+        [Fact]
+        public void TermsShowsThePickedTermsWithTheBrokersName()
+        {
+            Sql("DELETE FROM db..MsgTemplates WHERE TempId='EKYC_DDPI'; INSERT INTO db..MsgTemplates (TempId, Html) VALUES ('EKYC_DDPI', '<html><body>DDPI of <%= BrokerName %></body></html>')");
+            var page = Open<terms>(null, "type=DDPI");
+            Run(page, "Page_Load");
+            Assert.Equal("Sell Stocks Without TPIN", Get<HtmlGenericControl>(page, "spanTopHeader").InnerHtml);
+            Assert.Contains("DDPI of " + new SqlCommand($"SELECT descr FROM {ssConnApp.oApp.cAdminDbName}..colist WHERE co='01'", ssConnApp.oApp.oDbEngine.oConnection).ExecuteScalar(), page.termsandconditionsHTML);
+        }
+
+        // ReActivation's pages all send the client back to its ConfirmDetails, which sends on to re-KYC's.
+        [Fact]
+        public void ReActivationPagesGoBackToConfirmDetails()
+        {
+            foreach (var page in new Page[] { Open<Connect_DotNet.ReActivation.AuthorizedRepresentative>(null, "", "ReActivation"), Open<Connect_DotNet.ReActivation.BankDetails>(null, "", "ReActivation"),
+                Open<Connect_DotNet.ReActivation.DigiLockerKYC>(null, "", "ReActivation"), Open<Connect_DotNet.ReActivation.capturePhoto>(null, "", "ReActivation"),
+                Open<Connect_DotNet.ReActivation.contact>(null, "", "ReActivation"), Open<Connect_DotNet.ReActivation.dematAccount>(null, "", "ReActivation"),
+                Open<Connect_DotNet.ReActivation.eSign>(null, "", "ReActivation"), Open<Connect_DotNet.ReActivation.manuallyProcessing>(null, "", "ReActivation"),
+                Open<Connect_DotNet.ReActivation.profile>(null, "", "ReActivation"), Open<Connect_DotNet.ReActivation.uploadDocuments>(null, "", "ReActivation") })
+                Assert.Equal("ConfirmDetails.aspx", Run(page, "Page_Load"));
+            Assert.Equal("ReKYC/ConfirmDetails.aspx", Run(Open<Connect_DotNet.ReActivation.ConfirmDetails>(null, "", "ReActivation"), "Page_Load"));
+        }
+    }
+}
