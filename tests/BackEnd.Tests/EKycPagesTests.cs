@@ -59,7 +59,7 @@ namespace BackEnd.Tests
         /// <summary>Runs a handler of the page on a thread of its own, as a request does (Redirect ends it); returns where it redirected ("" if it did not).</summary>
         static string Run(Page page, string handler)
         {
-            var context = HttpContext.Current;
+            var context = (HttpContext)typeof(Page).GetField("_context", Own).GetValue(page);
             Exception error = null;
             var thread = new System.Threading.Thread(() =>
             {
