@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using Connect_DotNet;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    /// <summary>The pages of the top folder of 002_ConnectDotNet, each opened as its request opens it (a back-office
+    /// session handed off, the view's controls, query and form) and its handlers run as the load or postback runs them.</summary>
+    [Collection("database")]
+    public class RootPagesTests : IDisposable
+    {
+        const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+        static string Root(string dir) => File.Exists(Path.Combine(dir, "BackEnd.sln")) ? dir : Root(Path.GetDirectoryName(dir.TrimEnd('/')));
+        static readonly string WebRoot = Path.Combine(Root(AppContext.BaseDirectory), "002_ConnectDotNet", "src") + "/";
+        StringWriter output;
+
+        // Mono reads DataSet.ReadXml's, JavaScriptSerializer's and WebRequest's configuration through the web configuration while a context is set: loaded first
+        public RootPagesTests()
+        {
+            HttpContext.Current = null;
+            garvaNor.ssFunctions.GetDbTableName("DLMAST");
+            Assert.NotNull(garvaNor.ssApp.oApp.oDbEngine.DataTbl);
+            AjaxControlToolkit.AutoCompleteExtender.CreateAutoCompleteItem("", "");
+            System.Net.WebRequest.Create("http://127.0.0.1/").Proxy.ToString();
+        }
+
+        public void Dispose() { HttpContext.Current = null; }
+
+        static void Exec(string sql) => new SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
+
+        static object Scalar(string sql) => new SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteScalar();
+
+        class Request : System.Web.Hosting.SimpleWorkerRequest
+        {
+            readonly byte[] body;
+            public Request(string page, string query, string form, TextWriter output) : base("/", WebRoot, page, query, output) { body = form == null ? null : Encoding.UTF8.GetBytes(form); }
+            public override string GetHttpVerbName() => body == null ? "GET" : "POST";
+            public override byte[] GetPreloadedEntityBody() => body;
+            public override bool IsEntireEntityBodyIsPreloaded() => body != null;
+            public override string GetKnownRequestHeader(int index) => body == null ? base.GetKnownRequestHeader(index) :
+                index == HeaderContentLength ? body.Length.ToString() : index == HeaderContentType ? "application/x-www-form-urlencoded" : base.GetKnownRequestHeader(index);
+        }
+
+        /// <summary>The page T on back-office session TESTROOTPAGES with these vars: its request (a POST when a form is given),
+        /// postback or not, and each control its code declares.</summary>
+        T Open<T>(string vars, string query = "", bool postBack = false, string form = null) where T : Page, new()
+        {
+            HttpContext.Current = null;
+            var page = new T(); // a page reads its configuration without a context
+            Exec("DELETE FROM admin..wwsession WHERE sessionid = 'TESTROOTPAGES'; INSERT INTO admin..wwsession (sessionid, userid, vars) VALUES ('TESTROOTPAGES', 'TESTU', '" +
+                "<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><admindbname>admin</admindbname><dbname>sh2526</dbname>" + vars + "')");
+            output = new StringWriter();
+            var context = HttpContext.Current = new HttpContext(new Request(typeof(T).Name + ".aspx", query, form, output)) { ApplicationInstance = new HttpApplication() };
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("aspnet-session-rootpages",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            var app = (ssConnectApplication)ssConnApp.oApp;
+            Connect_DotNet.ssApp.oApp.DeleteSessionVars("aspnet-session-rootpages");
+            Connect_DotNet.ssApp.oApp.SessionVars = app;
+            app.cSessionId = "TESTROOTPAGES";
+            foreach (var f in new Dictionary<string, object> { { "_context", context }, { "_request", context.Request }, { "_response", context.Response }, { "isPostBack", postBack } })
+                typeof(Page).GetField(f.Key, Members).SetValue(page, f.Value);
+            foreach (FieldInfo f in typeof(T).GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(Control).IsAssignableFrom(f.FieldType)))
+                f.SetValue(page, f.FieldType == typeof(System.Web.UI.HtmlControls.HtmlGenericControl) ? new System.Web.UI.HtmlControls.HtmlGenericControl("div") : Activator.CreateInstance(f.FieldType));
+            return page;
+        }
+
+        static C Get<C>(object page, string control) => (C)page.GetType().GetField(control, Members).GetValue(page);
+
+        static object Run(object page, string handler, params object[] args)
+        {
+            MethodInfo m = page.GetType().GetMethod(handler, Members | BindingFlags.Static);
+            try { return m.Invoke(page, m.GetParameters().Length == 2 && args.Length == 0 ? new object[] { page, EventArgs.Empty } : args); }
+            catch (TargetInvocationException e) when (e.InnerException is System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); return null; }
+        }
+
+        static DataTable Table(string sql) { var t = new DataTable(); new SqlDataAdapter(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).Fill(t); return t; }
+
+        string Output() => output.ToString();
+
+        static string[] Rows(object dataSource, string columns) => (dataSource is DataView v ? v.ToTable() : (DataTable)dataSource).Select()
+            .Select(r => string.Join("|", columns.Split(',').Select(c => Convert.ToString(r[c]).Trim()))).ToArray();
+
+        const string Manager = "<clogintype>BRANCH</clogintype><username>MANAGER</username>";
+
+        [Fact]
+        public void PageResponseAnalysisListsTheRequestLogToTheBranchManagerOnly()
+        {
+            Exec("DELETE FROM admin..wwrequestlog WHERE reqid = 'TESTPRA1'; INSERT INTO admin..wwrequestlog (time, reqid, script) VALUES (GETDATE(), 'TESTPRA1', 'TestPage.aspx')");
+            var page = Open<PageResponseAnalysis>("<clogintype>CLIENT</clogintype><username>TESTCL</username>", postBack: true);
+            Run(page, "Page_Load");
+            Assert.True(Get<System.Web.UI.WebControls.Panel>(page, "pnlAccessMessage").Visible && Get<DevExpress.Web.ASPxGridView>(page, "grdAnlytics").DataSource == null);
+
+            page = Open<PageResponseAnalysis>(Manager, postBack: true);
+            Get<DevExpress.Web.ASPxDateEdit>(page, "dtFrom").Date = Get<DevExpress.Web.ASPxDateEdit>(page, "dtTo").Date = DateTime.Today;
+            Run(page, "Page_Load");
+            Assert.Contains("TESTPRA1|TestPage.aspx", Rows(Get<DevExpress.Web.ASPxGridView>(page, "grdAnlytics").DataSource, "reqid,script"));
+        }
+
+        [Fact]
+        public void UpdateStatusShowsTheClientsHistoryAndAddsAStatusWithRemarksOnly()
+        {
+            Exec("DELETE FROM sh2526..stfinactivelog WHERE entitycd = 'TESTUS1'; DELETE FROM sh2526..dlmast WHERE subcd = 'TESTUS1';" +
+                "INSERT INTO sh2526..dlmast (subcd, nse_alias, descr) VALUES ('TESTUS1', 'TESTUS1', 'Status Client');" +
+                "INSERT INTO sh2526..stfinactivelog (logcd, orgcode, entitytype, entitycd, logdate, statuscd, remarks) VALUES ('TESTUSL1', 'TRY01', 'CLIENT', 'TESTUS1', '2026-01-01', 'NI', 'first call')");
+            var page = Open<Connect_DotNet.UpdateStatus>("<clogintype>USER</clogintype><usercode>TRY01</usercode>", "EntityCD=TESTUS1&buttonclicked=ok", true);
+            Get<DevExpress.Web.ASPxComboBox>(page, "cmbStatus").TextField = "STATUS";
+            Get<DevExpress.Web.ASPxComboBox>(page, "cmbStatus").ValueField = "STATUSCD";
+            Run(page, "Page_Load");
+            Assert.Equal("Status Client", Get<DevExpress.Web.ASPxLabel>(page, "lblClient").Text);
+            Assert.Equal(new[] { "Not interested|Try User" }, Rows(Get<DevExpress.Web.ASPxGridView>(page, "grdHistoryOfStatus").DataSource, "STATUS,STAFFNAME"));
+            Assert.Equal("{\"success\":false,\"message\":\"Remarks can not be blank !!!\"}", Output());
+
+            page = Open<Connect_DotNet.UpdateStatus>("<clogintype>USER</clogintype><usercode>TRY01</usercode>", "EntityCD=TESTUS1&buttonclicked=ok", true);
+            Get<DevExpress.Web.ASPxComboBox>(page, "cmbStatus").ValueField = "STATUSCD";
+            Get<DevExpress.Web.ASPxMemo>(page, "MemoRemarks").Text = "called again";
+            Run(page, "Page_Load");
+            Assert.Equal("{\"success\":true,\"message\":\"\"}", Output());
+            Assert.Equal("called again", Scalar("SELECT remarks FROM sh2526..stfinactivelog WHERE entitycd = 'TESTUS1' AND logcd <> 'TESTUSL1'"));
+        }
+
+        [Fact]
+        public void InventoryStockAddEditShowsTheProductAndSavesAQuantity()
+        {
+            Exec("DELETE FROM sh2526..invproductstock WHERE productcd = 'TESTSA1'; DELETE FROM sh2526..invproduct WHERE productcd = 'TESTSA1';" +
+                "INSERT INTO sh2526..invproduct (productcd, descr) VALUES ('TESTSA1', 'Stock Pen')");
+            var page = Open<InventoryStockAddEdit>(Manager, "ProductCd=TESTSA1");
+            Run(page, "Page_Load");
+            var product = Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(page, "txtProduct");
+            Assert.Equal("Stock Pen|TESTSA1|SUP01", product.Text + "|" + product.Attributes["ProductCd"] + "|" + Get<DevExpress.Web.ASPxComboBox>(page, "cboSuppliers").Value);
+
+            foreach (string quantity in new[] { "0", "5" })
+            {
+                var save = Open<InventoryStockAddEdit>(Manager, "ProductCd=TESTSA1&buttonclicked=1", true);
+                Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(save, "txtProduct").Attributes["ProductCd"] = "TESTSA1";
+                Get<DevExpress.Web.ASPxComboBox>(save, "cboSuppliers").Items.Add("Try Supplier", "SUP01");
+                Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(save, "txtQuantity").Text = quantity;
+                Run(save, "Page_Load");
+                Assert.Equal(quantity == "0" ? "{\"success\":false,\"message\":\"Please enter quantity . . . !<br/>\"}" : "{\"success\":true,\"message\":\"\"}", Output());
+            }
+            Assert.Equal("SUP01|5", Rows(Table("SELECT suppliercd, qty FROM sh2526..invproductstock WHERE productcd = 'TESTSA1'"), "suppliercd,qty").Single().Replace(".00", ""));
+        }
+
+        [Fact]
+        public void ClientMtfRegShowsTheAgreementUntilTheClientIsRegistered()
+        {
+            Exec("DELETE FROM sh2526..dlmast WHERE subcd = 'TESTMR1'; INSERT INTO sh2526..dlmast (subcd, nse_alias, descr) VALUES ('TESTMR1', 'TESTMR1', 'MTF Client')");
+            var page = Open<Client_MtfReg>("<clogintype>CLIENT</clogintype><subcd>TESTMR1</subcd>");
+            Run(page, "Page_Load");
+            Assert.Equal("<p>MTF agreement text</p>|T", Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divAgreement").InnerHtml + "|" + Get<System.Web.UI.WebControls.HiddenField>(page, "hdnIsAgreementPresent").Value);
+
+            Exec("UPDATE sh2526..dlmast SET reg_mtf = 1 WHERE subcd = 'TESTMR1'");
+            page = Open<Client_MtfReg>("<clogintype>CLIENT</clogintype><subcd>TESTMR1</subcd>");
+            Run(page, "Page_Load");
+            Assert.True(Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divSuccessful").Visible && !Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divAgreement").Visible);
+        }
+
+        [Fact]
+        public void ClientMtfRequestTellsAnUnregisteredClientToRegister()
+        {
+            Exec("DELETE FROM sh2526..dlagree WHERE subcd = 'TESTMQ1'; INSERT INTO sh2526..dlagree (subcd, reg_mtf) VALUES ('TESTMQ1', 0)");
+            var page = Open<Client_MtfRequest>("<clogintype>CLIENT</clogintype><subcd>TESTMQ1</subcd>");
+            Run(page, "Page_Load");
+            Assert.True(Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divMtfReg").Visible && !Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divGrid").Visible);
+            Assert.Equal(true, HttpContext.Current.Session["IsNotMtfReg"]);
+        }
+
+        [Fact]
+        public void ChequeEntryChecksTheLoginAndTheEntry()
+        {
+            var page = Open<ChequeEntryAddEdit>("<clogintype>CLIENT</clogintype><username>TESTCL</username>");
+            Run(page, "Page_Load");
+            Assert.Equal("none", Get<System.Web.UI.HtmlControls.HtmlForm>(page, "frmChequeEntries").Style["display"]);
+
+            page = Open<ChequeEntryAddEdit>(Manager, "buttonclicked=1", true);
+            Run(page, "Page_Load");
+            Assert.StartsWith("{\"success\":false,\"message\":\"Segment not selected . . . !<br/>The receiving bank account is not selected . . . !<br/>Client not selected", Output());
+
+        }
+
+        [Fact]
+        public void SubmitDataEncryptsThePostedPaymentRequest()
+        {
+            var page = Open<SubmitData>("", form: "merchant_id=M100&order_id=TESTORD1&amount=250.00&__VIEWSTATE=");
+            Run(page, "Page_Load");
+            Assert.Equal("M100", page.strMerchantId);
+            Assert.Equal("merchant_id=M100&order_id=TESTORD1&amount=250.00&", Encoding.UTF8.GetString(Enumerable.Range(0, page.strEncRequest.Length / 2)
+                .Select(i => Convert.ToByte(page.strEncRequest.Substring(i * 2, 2), 16)).ToArray()));
+        }
+
+        [Fact]
+        public void DotnetConnectTakesOverTheBackOfficeSession()
+        {
+            var page = Open<dotnetConnect>(Manager, "sesmithuntest=TESTROOTPAGES");
+            Run(page, "Page_Load");
+            Assert.Equal("TESTROOTPAGES|BRANCH|MANAGER", HttpContext.Current.Session["connectSessionid"] + "|" + Connect_DotNet.ssApp.oApp.SessionVars.cLoginType + "|" + Connect_DotNet.ssApp.oApp.SessionVars.UserName);
+        }
+
+        [Fact]
+        public void CallStatusReportCountsTheCallsOfTheUsersOwnCodesOnly()
+        {
+            Exec("DELETE FROM sh2526..clickcalllogs WHERE sourceid = 'TESTCS1'; DELETE FROM sh2526..orgtree WHERE orgcode = 'TESTCS1'; DELETE FROM sh2526..dlmast WHERE subcd = 'TESTCSC1';" +
+                "INSERT INTO sh2526..orgtree (orgcode, descr) VALUES ('TESTCS1', 'Caller One'); INSERT INTO sh2526..dlmast (subcd, nse_alias, descr) VALUES ('TESTCSC1', 'TESTCSC1', 'Called Client');" +
+                "INSERT INTO sh2526..clickcalllogs (sourceid, targetid, targettype, type, success, calltime) VALUES ('TESTCS1', 'TESTCSC1', 'CLIENT', 'CLIENT', 1, CAST(GETDATE() AS date))");
+            var page = Open<CallStatusReport>("<clogintype>USER</clogintype><orgcode>TESTCS1</orgcode>");
+            Run(page, "Page_Load");
+            Get<garvaNor.Controls.BrowserControls.ASPxCheckBox>(page, "chkSuccess").Checked = true;
+            Run(page, "btnView_Click");
+            Assert.Equal(new[] { "TESTCS1|Caller One|1" }, Rows(Get<DevExpress.Web.ASPxGridView>(page, "grdParent").DataSource, "SourceId,CalledBy,Client"));
+
+            var child = new DevExpress.Web.ASPxGridView { ID = "grdChildClient" };
+            foreach (string source in new[] { "TESTCS1", "OTHERORG" }) // the "+" of a caller, or of a code not the user's
+            {
+                Get<System.Web.UI.WebControls.HiddenField>(page, "hdnSourceId").Value = source;
+                Run(page, "grdChild_PageIndexChanged", child, EventArgs.Empty);
+                Assert.Equal(source == "TESTCS1" ? new[] { "TESTCSC1|Called Client" } : new string[0], Rows(child.DataSource, "TargetId,CalledTo"));
+            }
+        }
+
+        [Fact]
+        public void InventoryStockHoldingsSumsTheHoldingsOfAHead()
+        {
+            Exec("DELETE FROM sh2526..invproduct WHERE productcd IN ('TESTIH', 'TESTIP'); DELETE FROM sh2526..invproductstock WHERE productcd = 'TESTIP'; DELETE FROM sh2526..invtrfile WHERE productcd = 'TESTIP';" +
+                "DELETE FROM sh2526..orgtree WHERE orgcode = 'TESTIS1'; INSERT INTO sh2526..orgtree (orgcode, descr) VALUES ('TESTIS1', 'Inventory Staff');" +
+                "INSERT INTO sh2526..invproduct (productcd, descr, parent) VALUES ('TESTIH', 'Test Head', ''), ('TESTIP', 'Test Pad', 'TESTIH');" +
+                "INSERT INTO sh2526..invproductstock (productcd, qty, stockdate) VALUES ('TESTIP', 10, GETDATE());" +
+                "INSERT INTO sh2526..invtrfile (productcd, qty, fromtype, \"from\", totype, \"to\") VALUES ('TESTIP', 4, 'HO', 'HO', 'CRM', 'TESTIS1')");
+            var page = Open<InventoryStockHoldings>(Manager);
+            Run(page, "Page_Load");
+            var heads = Get<DevExpress.Web.ASPxComboBox>(page, "cboInventoryHeads");
+            heads.Value = "TESTIH";
+            Run(page, "btnView_Click");
+            Assert.Equal("TESTIH", heads.Value);
+            Assert.Equal(new[] { "TESTIP|6|4|10" }, Rows(Get<DevExpress.Web.ASPxGridView>(page, "grdHoldings").DataSource, "ProductCd,HO Holdings,Staff Holdings,Net Holdings"));
+        }
+
+        [Fact]
+        public void InventoryTransferOffersTheUsersEntitiesAndKeepsToTheStockInHand()
+        {
+            Exec("DELETE FROM sh2526..sysprop WHERE entityid = 'TESTIT1'; DELETE FROM sh2526..invproduct WHERE productcd = 'TESTIT'; DELETE FROM sh2526..invtrfile WHERE productcd = 'TESTIT';" +
+                "INSERT INTO sh2526..sysprop (idtype, optionkey, entityid, cvalue) VALUES ('STF_ACCESS', 'STF_INV_STAFF', 'TESTIT1', 'YES');" +
+                "INSERT INTO sh2526..invproduct (productcd, descr) VALUES ('TESTIT', 'Test Diary');" +
+                "INSERT INTO sh2526..invtrfile (productcd, qty, fromtype, \"from\", totype, \"to\") VALUES ('TESTIT', 5, 'HO', 'HO', 'CRM', 'TESTIT1')");
+            const string staff = "<clogintype>CRM</clogintype><usercode>TESTIT1</usercode>";
+            var page = Open<InventoryTransfer>(staff, "ProductCd=TESTIT");
+            Run(page, "OnInitComplete", EventArgs.Empty);
+            Run(page, "Page_Load");
+            Assert.Equal("Staff:CRM|5", string.Join(",", Get<DevExpress.Web.ASPxComboBox>(page, "cboEntities").Items.Select(i => i.Text + ":" + i.Value)) + "|" + Get<DevExpress.Web.ASPxLabel>(page, "lblStockInHand").Text);
+
+            page = Open<InventoryTransfer>(staff, "ProductCd=TESTIT&buttonclicked=1", true);
+            Get<DevExpress.Web.ASPxComboBox>(page, "cboEntities").Items.Add("Staff", "CRM");
+            Get<DevExpress.Web.ASPxLabel>(page, "lblStockInHand").Text = "5";
+            Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(page, "txtQuantity").Text = "9";
+            Run(page, "Page_Load");
+            Assert.Equal("{\"success\":false,\"message\":\"Please select a receiver . . . !<br/>Requested quantity cannot be greater than stock in hand . . . !<br/>\"}", Output());
+        }
+
+        [Fact]
+        public void PanDataReadsTheIssuedPanRecord()
+        {
+            var pan = new PANdata { panXML = "<Certificate language=\"99\" number=\"ABCDE1234F\" status=\"A\"><IssuedTo><Person uid=\"xxxxxxxx7777\" name=\"TRY CLIENT\" dob=\"01-01-1990\" gender=\"M\"><Photo format=\"jpeg\"/></Person></IssuedTo>" +
+                "<CertificateData><PAN verifiedOn=\"01-04-2025\"/></CertificateData></Certificate>" };
+            Assert.Equal("ABCDE1234F|TRY CLIENT|01-01-1990|M|jpeg|01-04-2025", string.Join("|", pan.number, pan.name, pan.dob, pan.gender, pan.Photo, pan.verifiedOn));
+            Assert.Equal("", new PANdata { panXML = "not xml" }.number);
+        }
+
+        [Fact]
+        public void PdfModificationMergesPdfsAndTellsAPdfFromOtherFiles()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rootpages-pdf")).FullName, merged = Path.Combine(dir, "merged.pdf");
+            string[] parts = { Path.Combine(dir, "a.pdf"), Path.Combine(dir, "b.pdf") };
+            foreach (string part in parts) { var doc = new PdfSharp.Pdf.PdfDocument(); doc.AddPage(); doc.Save(part); }
+            File.WriteAllText(Path.Combine(dir, "note.pdf"), "not a pdf");
+
+            pdfModification.MergeMultiplePDFIntoSinglePDF(merged, parts);
+            Assert.Equal(2, pdfModification.getPdfDocumentLastPageNo(merged));
+            Assert.True(pdfModification.IsPdfValid(merged) && !pdfModification.IsPdfValid(Path.Combine(dir, "note.pdf")));
+        }
+    }
+}
