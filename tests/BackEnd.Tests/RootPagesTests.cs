@@ -285,5 +285,39 @@ namespace BackEnd.Tests
             Assert.Equal(2, pdfModification.getPdfDocumentLastPageNo(merged));
             Assert.True(pdfModification.IsPdfValid(merged) && !pdfModification.IsPdfValid(Path.Combine(dir, "note.pdf")));
         }
+
+        /// <summary>What the hubs send to the browsers' connections.</summary>
+        class Connection : Microsoft.AspNet.SignalR.IConnection
+        {
+            public readonly List<string> Sent = new List<string>();
+            public string DefaultSignal => "";
+            public System.Threading.Tasks.Task Send(Microsoft.AspNet.SignalR.ConnectionMessage message)
+            {
+                var call = (Microsoft.AspNet.SignalR.Hubs.ClientHubInvocation)message.Value;
+                Sent.Add(message.Signal + ":" + call.Method + "(" + string.Join(",", call.Args.Where(a => !(a is string t && t.Contains(":")))) + ")");
+                return System.Threading.Tasks.Task.FromResult(0);
+            }
+        }
+
+        static T Hub<T>(Connection connection, string connectionId, string query) where T : Microsoft.AspNet.SignalR.Hub, new() => new T
+        {
+            Context = new Microsoft.AspNet.SignalR.Hubs.HubCallerContext(new Microsoft.AspNet.SignalR.Owin.ServerRequest(new Dictionary<string, object> { { "owin.RequestQueryString", query } }), connectionId),
+            Clients = new Microsoft.AspNet.SignalR.Hubs.HubConnectionContext((Microsoft.AspNet.SignalR.Hubs.IHubPipelineInvoker)Microsoft.AspNet.SignalR.GlobalHost.DependencyResolver.GetService(typeof(Microsoft.AspNet.SignalR.Hubs.IHubPipelineInvoker)),
+                connection, typeof(T).Name, connectionId, new Microsoft.AspNet.SignalR.Hubs.StateChangeTracker())
+        };
+
+        [Fact]
+        public void HubsSendAChatToItsReceiverOnlyAndANoticeToTheLoginType()
+        {
+            var connection = new Connection();
+            Hub<ChatHub>(connection, "conn-ch1", "userId=TESTCH1&userName=Chat+One&userType=CRM").OnConnected().Wait();
+            Hub<ChatHub>(connection, "conn-ch2", "userId=TESTCH2&userName=Chat+Two&userType=CRM").OnConnected().Wait();
+            var hub = Hub<ChatHub>(connection, "conn-ch1", "userId=TESTCH1");
+            hub.SendMsgToParticular("TESTCH1", "TESTNOBODY", "CRM", "lost"); // not connected: nothing is sent
+            hub.SendMsgToParticular("TESTCH1", "TESTCH2", "CRM", "hello");
+            Hub<NotifyHub>(connection, "conn-n1", "userId=TESTCH1").BroadcastMsgToAll("Manager", "BRANCH", "market closes early");
+
+            Assert.Equal(new[] { "hc-ChatHub.conn-ch2:recieveMessage(TESTCH1,TESTCH2,hello)", "hg-NotifyHub.BRANCH:recieveMessage(Manager,market closes early)" }, connection.Sent);
+        }
     }
 }
