@@ -20,8 +20,7 @@ namespace BackEnd.Tests
     public class RootPagesTests : IDisposable
     {
         const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-        static string Root(string dir) => File.Exists(Path.Combine(dir, "BackEnd.sln")) ? dir : Root(Path.GetDirectoryName(dir.TrimEnd('/')));
-        static readonly string WebRoot = Path.Combine(Root(AppContext.BaseDirectory), "002_ConnectDotNet", "src") + "/";
+        static readonly string AppDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rootpages-web")).FullName + "/";
         StringWriter output;
 
         // Mono reads DataSet.ReadXml's, JavaScriptSerializer's and WebRequest's configuration through the web configuration while a context is set: loaded first
@@ -38,12 +37,23 @@ namespace BackEnd.Tests
 
         static void Exec(string sql) => new SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
 
+        /// <summary>Runs the action as under the web host: Mono then knows the application's path, so MapPath, Redirect and the web
+        /// configuration work (the application's folder is an empty one: no Web.config is read); afterwards it is unknown again.</summary>
+        static void InHost(Action action)
+        {
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", AppDir);
+            try { action(); }
+            finally { AppDomain.CurrentDomain.SetData(".appVPath", null); AppDomain.CurrentDomain.SetData(".appPath", null); }
+        }
+
         static object Scalar(string sql) => new SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteScalar();
 
         class Request : System.Web.Hosting.SimpleWorkerRequest
         {
             readonly byte[] body;
-            public Request(string page, string query, string form, TextWriter output) : base("/", WebRoot, page, query, output) { body = form == null ? null : Encoding.UTF8.GetBytes(form); }
+            public Request(string page, string query, string form, TextWriter output) : base("/", AppDir, page, query, output) { body = form == null ? null : Encoding.UTF8.GetBytes(form); }
+            public override string MapPath(string path) => Path.Combine(AppDir, path.TrimStart('~', '/'));
             public override string GetHttpVerbName() => body == null ? "GET" : "POST";
             public override byte[] GetPreloadedEntityBody() => body;
             public override bool IsEntireEntityBodyIsPreloaded() => body != null;
@@ -85,7 +95,11 @@ namespace BackEnd.Tests
 
         static DataTable Table(string sql) { var t = new DataTable(); new SqlDataAdapter(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).Fill(t); return t; }
 
-        string Output() => output.ToString();
+        string Output()
+        {
+            try { HttpContext.Current.Response.Flush(); } catch (HttpException) { } // a response the page completed is written already
+            return output.ToString();
+        }
 
         static string[] Rows(object dataSource, string columns) => (dataSource is DataView v ? v.ToTable() : (DataTable)dataSource).Select()
             .Select(r => string.Join("|", columns.Split(',').Select(c => Convert.ToString(r[c]).Trim()))).ToArray();
@@ -318,6 +332,71 @@ namespace BackEnd.Tests
             Hub<NotifyHub>(connection, "conn-n1", "userId=TESTCH1").BroadcastMsgToAll("Manager", "BRANCH", "market closes early");
 
             Assert.Equal(new[] { "hc-ChatHub.conn-ch2:recieveMessage(TESTCH1,TESTCH2,hello)", "hg-NotifyHub.BRANCH:recieveMessage(Manager,market closes early)" }, connection.Sent);
+        }
+
+        [Fact]
+        public void AmfiDataMergesTheSchemeListAndNseDataSendsTheSchemesAsCsv()
+        {
+            Exec("DELETE FROM sh2526..mfschplans WHERE amfschcode = '112277'");
+            InHost(() => Run(Open<AmfiData>(""), "Page_Load"));
+            Assert.Equal("Success", Output());
+            Assert.Equal(new[] { "INF846K01172|P001122770", "INF846K01180|P001122771" }, Rows(Table("SELECT isincode, mfsplancd FROM sh2526..mfschplans WHERE amfschcode = '112277' ORDER BY isincode"), "isincode,mfsplancd"));
+
+            InHost(() => Run(Open<NseData>(""), "Page_Load"));
+            Assert.Contains("INF846K01164", Output());
+            Assert.Equal("attachment;filename=NseData.csv", HttpContext.Current.Response.Headers["content-disposition"]);
+        }
+
+        [Fact]
+        public void ResponseHandlerPassesTheDecodedReplyToTheBackOffice()
+        {
+            garvaNor.ssFunctions.SetKeyData("HDFC_REGISTERED_DOMAIN", "https://backoffice.test");
+            InHost(() => Run(Open<ResponseHandler>("", form: "encResp=0a1b2c"), "Page_Load"));
+            Assert.Equal("https://backoffice.test/shrdbms/html/WebFundTransferResponse.swcx?order_status=Failure&failure_message=payment%20stand-in%3A%20not%20paid", HttpContext.Current.Response.RedirectLocation);
+        }
+
+        [Fact]
+        public void DigiLockerConnectSendsTheUserToSignInAndKeepsTheDocumentsHeComesBackWith()
+        {
+            string authorize = null, verifier = null;
+            InHost(() => Run(Open<digiLockerConnect>(""), "Page_Load"));
+            authorize = HttpContext.Current.Response.RedirectLocation;
+            verifier = (string)HttpContext.Current.Session["digiLockerCodeVerifier"];
+            Assert.StartsWith("http://127.0.0.1:" + Environment.GetEnvironmentVariable("DIGILOCKER_PORT"), authorize);
+
+            var form = new Dictionary<string, string> { { "username", "tryuser" }, { "pin", "123456" } };
+            foreach (var q in new Uri(authorize).Query.TrimStart('?').Split('&')) form[q.Split('=')[0]] = Uri.UnescapeDataString(q.Split('=')[1]);
+            string back; // the query DigiLocker sends the browser back with
+            using (var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false }))
+                back = http.PostAsync(authorize.Split('?')[0], new System.Net.Http.FormUrlEncodedContent(form)).Result.Headers.Location.Query.TrimStart('?');
+
+            InHost(() =>
+            {
+                var page = Open<digiLockerConnect>("", back);
+                HttpContext.Current.Session["digiLockerCodeVerifier"] = verifier;
+                HttpContext.Current.Session["digiLockerCallbackUrl"] = "http://127.0.0.1/eKYC/aadhaarKYC.aspx";
+                Run(page, "Page_Load");
+            });
+            Assert.Equal("http://127.0.0.1/eKYC/aadhaarKYC.aspx|in.gov.pan-PANCR-ABCDE1234F", HttpContext.Current.Response.RedirectLocation + "|" + HttpContext.Current.Session["uriPAN"]);
+            Assert.Contains("TRY CLIENT", (string)HttpContext.Current.Session["eAadhaarXML"]);
+        }
+
+        [Fact]
+        public void CommonRestApiSendsTheRequestAndGivesTheReply()
+        {
+            string endpoint = "http://127.0.0.1:" + Environment.GetEnvironmentVariable("CVLKRA_PORT") + "/int/getToken", reply = null, refused = null;
+            InHost(() =>
+            {
+                Open<ErrorPage>("");
+                foreach (string password in new[] { "cvl-try-pass", "wrong" })
+                {
+                    var api = new CommonRestAPI { endpoint = endpoint, method = "POST", dataType = "json" };
+                    api.addData("{\"username\":\"TRYBROKER01\",\"password\":\"" + password + "\"}");
+                    if (password == "wrong") refused = api.sendRequest() + "|" + api.resultStatus; else reply = api.sendRequest();
+                }
+            });
+            Assert.Contains("\"token\"", reply);
+            Assert.DoesNotContain("\"token\"", refused);
         }
     }
 }
