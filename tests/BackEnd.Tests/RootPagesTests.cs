@@ -270,12 +270,20 @@ namespace BackEnd.Tests
             Run(page, "Page_Load");
             Assert.Equal("Staff:CRM|5", string.Join(",", Get<DevExpress.Web.ASPxComboBox>(page, "cboEntities").Items.Select(i => i.Text + ":" + i.Value)) + "|" + Get<DevExpress.Web.ASPxLabel>(page, "lblStockInHand").Text);
 
-            page = Open<InventoryTransfer>(staff, "ProductCd=TESTIT&buttonclicked=1", true);
-            Get<DevExpress.Web.ASPxComboBox>(page, "cboEntities").Items.Add("Staff", "CRM");
-            Get<DevExpress.Web.ASPxLabel>(page, "lblStockInHand").Text = "5";
-            Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(page, "txtQuantity").Text = "9";
-            Run(page, "Page_Load");
-            Assert.Equal("{\"success\":false,\"message\":\"Please select a receiver . . . !<br/>Requested quantity cannot be greater than stock in hand . . . !<br/>\"}", Output());
+            foreach (string quantity in new[] { "9", "2" }) // more than in hand without a receiver, then 2 to TESTIT2
+            {
+                page = Open<InventoryTransfer>(staff, "ProductCd=TESTIT&buttonclicked=1", true);
+                Get<DevExpress.Web.ASPxComboBox>(page, "cboEntities").Items.Add("Staff", "CRM");
+                Get<DevExpress.Web.ASPxLabel>(page, "lblStockInHand").Text = "5";
+                Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(page, "txtQuantity").Text = quantity;
+                Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(page, "txtProduct").Attributes["ProductCd"] = "TESTIT";
+                Get<System.Web.UI.WebControls.TextBox>(page, "txtEntity").Text = quantity == "2" ? "Other Staff [TESTIT2]" : "";
+                Get<System.Web.UI.WebControls.HiddenField>(page, "hdnEntity").Value = "TESTIT2";
+                Run(page, "Page_Load");
+                Assert.Equal(quantity == "9" ? "{\"success\":false,\"message\":\"Please select a receiver . . . !<br/>Requested quantity cannot be greater than stock in hand . . . !<br/>\"}" :
+                    "{\"success\":true,\"message\":\"\"}", Output());
+            }
+            Assert.Equal(new[] { "TESTIT1|TESTIT2|CRM|2" }, Rows(Table("SELECT \"from\", \"to\", totype, qty FROM sh2526..invtrfile WHERE productcd = 'TESTIT' AND \"from\" = 'TESTIT1'"), "from,to,totype,qty").Select(r => r.Replace(".00", "")));
         }
 
         [Fact]
