@@ -417,6 +417,12 @@ LANGUAGE sql STABLE AS $$
            val + CASE WHEN sell THEN -1 ELSE 1 END * (brk + round((brk + ttax + sebi) * 0.18, 2) + ttax + stt + stamp + sebi)
     FROM r
 $$;
+-- the chats ChatHub (SignalR) keeps: MCADMIN.dbo.Chats
+CREATE SCHEMA IF NOT EXISTS mcadmin;
+CREATE TABLE IF NOT EXISTS mcadmin.chats (
+    id serial PRIMARY KEY, fromid varchar(20) NOT NULL DEFAULT '', fromname varchar(100) NOT NULL DEFAULT '',
+    toid varchar(20) NOT NULL DEFAULT '', toname varchar(100) NOT NULL DEFAULT '', dttm timestamp, msg text NOT NULL DEFAULT ''
+);
 -- area: ReKYC
 -- The re-KYC request (one open row per client: status<>2); step names the next page
 -- (ReKYCFunctions.getRedirectPage). Status 0 draft, 1 submitted, 2 closed, 3 rejected (RejectStep).

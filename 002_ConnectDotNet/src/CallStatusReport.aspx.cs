@@ -190,8 +190,8 @@ namespace Connect_DotNet
 					command.Parameters.AddWithValue(string.Format("@orgParam{0}", i), orgCodeList[i]);
 				}
 
-				command.Parameters.AddWithValue("@dtFrom", dtFrom.Date.ssToSqlDate());
-				command.Parameters.AddWithValue("@dtTo", dtTo.Date.ssToSqlDate());
+				command.Parameters.AddWithValue("@dtFrom", dtFrom.Date);
+				command.Parameters.AddWithValue("@dtTo", dtTo.Date);
 				command.Parameters.AddWithValue("@Success", Convert.ToInt32(chkSuccess.Value));
 
 				SqlDataAdapter da = new SqlDataAdapter(command);

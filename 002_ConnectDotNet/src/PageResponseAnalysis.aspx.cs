@@ -48,8 +48,8 @@ namespace Connect_DotNet
 							ORDER BY CONVERT(date,R.time) DESC, R.duration DESC, R.memused DESC";
             using (SqlCommand oCmd = new SqlCommand(cSql, ssApp.oApp.SessionVars.oDbEngine.oConnection))
             {
-                oCmd.Parameters.AddWithValue("@dtFrom", dtFrom.Date.ssToSqlDate());
-                oCmd.Parameters.AddWithValue("@dtTo", dtTo.Date.ssToSqlDate());
+                oCmd.Parameters.AddWithValue("@dtFrom", dtFrom.Date);
+                oCmd.Parameters.AddWithValue("@dtTo", dtTo.Date);
 
                 SqlDataAdapter oAdapter = new SqlDataAdapter(oCmd);
                 DataTable oTable = new DataTable();

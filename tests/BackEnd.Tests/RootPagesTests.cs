@@ -109,7 +109,7 @@ namespace BackEnd.Tests
         [Fact]
         public void PageResponseAnalysisListsTheRequestLogToTheBranchManagerOnly()
         {
-            Exec("DELETE FROM admin..wwrequestlog WHERE reqid = 'TESTPRA1'; INSERT INTO admin..wwrequestlog (time, reqid, script) VALUES (GETDATE(), 'TESTPRA1', 'TestPage.aspx')");
+            Exec("DELETE FROM admin..wwrequestlog WHERE reqid LIKE 'TESTPRA%'; INSERT INTO admin..wwrequestlog (time, reqid, script) VALUES (GETDATE(), 'TESTPRA1', 'TestPage.aspx'), (DATEADD(dd, -3, GETDATE()), 'TESTPRA0', 'Old.aspx')");
             var page = Open<PageResponseAnalysis>("<clogintype>CLIENT</clogintype><username>TESTCL</username>", postBack: true);
             Run(page, "Page_Load");
             Assert.True(Get<System.Web.UI.WebControls.Panel>(page, "pnlAccessMessage").Visible && Get<DevExpress.Web.ASPxGridView>(page, "grdAnlytics").DataSource == null);
@@ -117,7 +117,7 @@ namespace BackEnd.Tests
             page = Open<PageResponseAnalysis>(Manager, postBack: true);
             Get<DevExpress.Web.ASPxDateEdit>(page, "dtFrom").Date = Get<DevExpress.Web.ASPxDateEdit>(page, "dtTo").Date = DateTime.Today;
             Run(page, "Page_Load");
-            Assert.Contains("TESTPRA1|TestPage.aspx", Rows(Get<DevExpress.Web.ASPxGridView>(page, "grdAnlytics").DataSource, "reqid,script"));
+            Assert.Equal(new[] { "TESTPRA1|TestPage.aspx" }, Rows(Get<DevExpress.Web.ASPxGridView>(page, "grdAnlytics").DataSource, "reqid,script").Where(r => r.StartsWith("TESTPRA")));
         }
 
         [Fact]
@@ -331,6 +331,7 @@ namespace BackEnd.Tests
         [Fact]
         public void HubsSendAChatToItsReceiverOnlyAndANoticeToTheLoginType()
         {
+            Exec("DELETE FROM mcadmin..chats WHERE fromid = 'TESTCH1'");
             var connection = new Connection();
             Hub<ChatHub>(connection, "conn-ch1", "userId=TESTCH1&userName=Chat+One&userType=CRM").OnConnected().Wait();
             Hub<ChatHub>(connection, "conn-ch2", "userId=TESTCH2&userName=Chat+Two&userType=CRM").OnConnected().Wait();
@@ -340,6 +341,8 @@ namespace BackEnd.Tests
             Hub<NotifyHub>(connection, "conn-n1", "userId=TESTCH1").BroadcastMsgToAll("Manager", "BRANCH", "market closes early");
 
             Assert.Equal(new[] { "hc-ChatHub.conn-ch2:recieveMessage(TESTCH1,TESTCH2,hello)", "hg-NotifyHub.BRANCH:recieveMessage(Manager,market closes early)" }, connection.Sent);
+            for (int i = 0; i < 50 && Convert.ToInt32(Scalar("SELECT COUNT(*) FROM mcadmin..chats WHERE fromid = 'TESTCH1'")) == 0; i++) System.Threading.Thread.Sleep(100); // kept without waiting
+            Assert.Equal(new[] { "Chat One|TESTCH2|Chat Two|hello" }, Rows(Table("SELECT fromname, toid, toname, msg FROM mcadmin..chats WHERE fromid = 'TESTCH1'"), "fromname,toid,toname,msg"));
         }
 
         [Fact]
