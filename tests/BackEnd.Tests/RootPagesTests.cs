@@ -409,5 +409,14 @@ namespace BackEnd.Tests
             Assert.Contains("\"token\"", reply);
             Assert.DoesNotContain("\"token\"", refused);
         }
+
+        [Fact]
+        public void ChequeEntrySuggestsTheClientsOfTheLogin()
+        {
+            Exec("DELETE FROM sh2526..dlmast WHERE subcd = 'TESTCQ1'; INSERT INTO sh2526..dlmast (subcd, nse_alias, descr) VALUES ('TESTCQ1', 'UCCCQ1', 'Cheque Client')");
+            List<string> items = null;
+            InHost(() => { Run(Open<ChequeEntryAddEdit>(Manager), "Page_Load"); items = ChequeEntryAddEdit.GetCompletionList("Cheque Cl", 10); });
+            Assert.Equal(new[] { "{\"First\":\"Cheque Client [TESTCQ1] [UCCCQ1]\",\"Second\":\"TESTCQ1\"}" }, items);
+        }
     }
 }
