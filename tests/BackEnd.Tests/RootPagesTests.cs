@@ -373,7 +373,7 @@ namespace BackEnd.Tests
             InHost(() => Run(Open<digiLockerConnect>(""), "Page_Load"));
             authorize = HttpContext.Current.Response.RedirectLocation;
             verifier = (string)HttpContext.Current.Session["digiLockerCodeVerifier"];
-            Assert.StartsWith("http://127.0.0.1:" + Environment.GetEnvironmentVariable("DIGILOCKER_PORT"), authorize);
+            Assert.StartsWith("http://127.0.0.1:" + (Environment.GetEnvironmentVariable("DIGILOCKER_PORT") ?? "8104"), authorize);
 
             var form = new Dictionary<string, string> { { "username", "tryuser" }, { "pin", "123456" } };
             foreach (var q in new Uri(authorize).Query.TrimStart('?').Split('&')) form[q.Split('=')[0]] = Uri.UnescapeDataString(q.Split('=')[1]);
@@ -395,7 +395,7 @@ namespace BackEnd.Tests
         [Fact]
         public void CommonRestApiSendsTheRequestAndGivesTheReply()
         {
-            string endpoint = "http://127.0.0.1:" + Environment.GetEnvironmentVariable("CVLKRA_PORT") + "/int/getToken", reply = null, refused = null;
+            string endpoint = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("CVLKRA_PORT") ?? "8100") + "/int/getToken", reply = null, refused = null;
             InHost(() =>
             {
                 Open<ErrorPage>("");
