@@ -189,7 +189,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void ChequeEntryChecksTheLoginAndTheEntry()
+        public void ChequeEntryChecksTheLoginAndTheEntryAndSavesTheReceipt()
         {
             var page = Open<ChequeEntryAddEdit>("<clogintype>CLIENT</clogintype><username>TESTCL</username>");
             Run(page, "Page_Load");
@@ -198,6 +198,21 @@ namespace BackEnd.Tests
             page = Open<ChequeEntryAddEdit>(Manager, "buttonclicked=1", true);
             Run(page, "Page_Load");
             Assert.StartsWith("{\"success\":false,\"message\":\"Segment not selected . . . !<br/>The receiving bank account is not selected . . . !<br/>Client not selected", Output());
+
+            Exec("DELETE FROM sh2526..branchq WHERE subcode = 'TESTCQ2'; DELETE FROM sh2526..dlmast WHERE subcd = 'TESTCQ2'; INSERT INTO sh2526..dlmast (subcd, nse_alias, descr, branchid) VALUES ('TESTCQ2', 'TESTCQ2', 'Cheque Payer', 'BR7')");
+            page = Open<ChequeEntryAddEdit>(Manager, "buttonclicked=1", true);
+            foreach (var (combo, text, value) in new[] { ("cboSegment", "NSE", "SH"), ("cboRecvBank", "Try Bank", "BK - 1001"), ("cboAccNo", "SAV - 5550001", "B01,HDFC Bank") })
+                Get<DevExpress.Web.ASPxComboBox>(page, combo).Items.Add(text, value);
+            Get<DevExpress.Web.ASPxTextBox>(page, "txtAccNo").Visible = false; // the account is picked from the list (SYS_ACNOWEB Simple)
+            Get<System.Web.UI.WebControls.TextBox>(page, "txtClient").Text = "Cheque Payer";
+            Get<System.Web.UI.WebControls.HiddenField>(page, "hdnSubCd").Value = "TESTCQ2";
+            Get<DevExpress.Web.ASPxTextBox>(page, "txtAmount").Text = "1500";
+            Get<DevExpress.Web.ASPxTextBox>(page, "txtChequeNo").Text = "123456";
+            Get<DevExpress.Web.ASPxDateEdit>(page, "dtCheque").Value = DateTime.Today;
+            Get<DevExpress.Web.ASPxMemo>(page, "txtNarration").Text = "margin money";
+            Run(page, "Page_Load");
+            Assert.Equal("{\"success\":true,\"message\":\"\"}", Output());
+            Assert.Equal(new[] { "SH|BK|62|BR7|B01|5550001|1500.00|BRANCH|MANAGER" }, Rows(Table("SELECT * FROM sh2526..branchq WHERE subcode = 'TESTCQ2'"), "co,tt,accd,branchid,bankcd,acno,amtcr,weblogin,webuser"));
 
         }
 
