@@ -962,6 +962,7 @@ CREATE TABLE IF NOT EXISTS sh2526.dpacmast (
     dpcode varchar(10) NOT NULL, clientid varchar(16) NOT NULL, clientname varchar(100) NOT NULL DEFAULT '',
     type varchar(30) NOT NULL DEFAULT '', inactive tbit NOT NULL DEFAULT 0, code varchar(20) NOT NULL DEFAULT '', PRIMARY KEY (dpcode, clientid)
 );
+CREATE TABLE IF NOT EXISTS sh2526.cdmast (subcd varchar(20) NOT NULL, clientid varchar(16) NOT NULL, PRIMARY KEY (subcd, clientid));
 ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS poa_recvd varchar(10) NOT NULL DEFAULT '';
 ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '';
 CREATE TABLE IF NOT EXISTS sh2526.hold (
@@ -984,6 +985,7 @@ CREATE OR REPLACE FUNCTION sh2526.getnewserial(cserialkey text, nautoincrement i
 LANGUAGE sql AS $$ SELECT admin.getnewserial(cserialkey, nautoincrement) $$;
 -- payment gateways per segment (RazorPay Order/OrderNew/Charge/webhooks) and the client's Razorpay ids (DLAGREE2)
 CREATE TABLE IF NOT EXISTS sh2526.m_atomsetup (co varchar(10) PRIMARY KEY, segment varchar(30) NOT NULL DEFAULT '', productid varchar(30) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS rpay_virtualacid varchar(50) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS rpay_virtualacno varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS rpay_customerid varchar(50) NOT NULL DEFAULT '';
 -- area: Services
@@ -1623,7 +1625,6 @@ CREATE TABLE IF NOT EXISTS sh2526.dlagree (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree ADD COLUMN IF NOT EXISTS resstatecd varchar(5) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS res_count varchar(50) NOT NULL DEFAULT '';
 
 -- the client's DP accounts: CDMAST (Primary / Secondary, SetPrimaryDP) and CLLIST (UCC → beneficiary account)
-CREATE TABLE IF NOT EXISTS sh2526.cdmast (subcd varchar(20) NOT NULL, clientid varchar(16) NOT NULL, PRIMARY KEY (subcd, clientid));
 ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpid varchar(8) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS type varchar(10) NOT NULL DEFAULT '';
 CREATE TABLE IF NOT EXISTS sh2526.cllist (benacnum varchar(16) PRIMARY KEY);
 ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS co varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '';
@@ -1704,7 +1705,6 @@ DO $$ BEGIN -- an older shape kept IsMinor (a bit: updateClientNomineeCM writes 
 END $$;
 -- LTRIM(RTRIM(IsMinor)) of getClientNomineeDT: SQL Server turns the bit into text
 CREATE OR REPLACE FUNCTION public.rtrim(b tbit) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT b::text';
-CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS nomoptoutdt timestamp;
 
 -- api.GetClientDPDetails / GetClientLedgerBalances / GetClientLast10Deposits / GetClientLast10Withdrawals(@cUCC)
