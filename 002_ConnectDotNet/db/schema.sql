@@ -974,6 +974,12 @@ CREATE TABLE IF NOT EXISTS sh2526.m_atomsetup (co varchar(10) PRIMARY KEY, segme
 CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS rpay_virtualacid varchar(50) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS rpay_virtualacno varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS rpay_customerid varchar(50) NOT NULL DEFAULT '';
+-- the broker's own bank accounts (RazorPay/OrderNew shows the collection account; TalmeDex shSegmentBanks, HDFC)
+CREATE TABLE IF NOT EXISTS sh2526.mastmsfile (
+    tt varchar(10) NOT NULL DEFAULT '', descr varchar(100) NOT NULL DEFAULT '', acno varchar(30) NOT NULL DEFAULT '', vacno varchar(30) NOT NULL DEFAULT '',
+    bankcd varchar(10) NOT NULL DEFAULT '', accttype varchar(30) NOT NULL DEFAULT '', exchange varchar(30) NOT NULL DEFAULT '',
+    lwebdallow tbit NOT NULL DEFAULT 0, closeddt varchar(10) NOT NULL DEFAULT ''
+);
 -- area: Services
 -- Key data pointing the outside services at their stand-ins on 127.0.0.1 (stubs/Services, started by
 -- run.sh): the SMTP server of ssMail/ssGenerateMail, the SMS gateway URL template of ssSMS, NSDL PAN

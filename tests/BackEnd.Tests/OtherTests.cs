@@ -16,6 +16,15 @@ namespace BackEnd.Tests
     [Collection("database")]
     public class OtherTests
     {
+        // Mono's ServicePointManager and WebRequest read their configuration through the web configuration
+        // while an HttpContext is set, which a test has no host for: they are loaded first.
+        public OtherTests()
+        {
+            HttpContext.Current = null;
+            System.Net.ServicePointManager.Expect100Continue.ToString();
+            System.Net.WebRequest.Create("http://127.0.0.1/").Proxy.ToString();
+        }
+
         static StringWriter NewRequest()
         {
             var output = new StringWriter();
@@ -193,6 +202,136 @@ namespace BackEnd.Tests
             Call(page, "Update_Data", "order_TEST1", "pay_TEST1", true);
 
             Assert.Equal("1|pay_TEST1", Convert.ToString(new SqlCommand("SELECT CAST(lsuccess AS varchar) + '|' + gw_txnid FROM sh2526..livedrcr WHERE mer_txnid = 'order_TEST1'", garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteScalar()));
+            HttpContext.Current = null;
+        }
+    
+        /// <summary>A posted request as the web server hands it over (form or raw body, extra headers), answered into output.</summary>
+        class Posted : System.Web.Hosting.SimpleWorkerRequest
+        {
+            readonly byte[] body; readonly string[][] headers;
+            public Posted(string page, string body, TextWriter output, params string[] headers) : base("/", Path.GetTempPath(), page, "", output)
+            {
+                this.body = System.Text.Encoding.UTF8.GetBytes(body);
+                this.headers = headers.Select(h => h.Split(new[] { ": " }, 2, StringSplitOptions.None)).ToArray();
+            }
+            public override string GetHttpVerbName() => "POST";
+            public override byte[] GetPreloadedEntityBody() => body;
+            public override int GetPreloadedEntityBodyLength() => body.Length;
+            public override bool IsEntireEntityBodyIsPreloaded() => true;
+            public override string GetKnownRequestHeader(int index) => index == HeaderContentType ? "application/x-www-form-urlencoded" : index == HeaderContentLength ? body.Length.ToString() : null;
+            public override string[][] GetUnknownRequestHeaders() => headers;
+        }
+
+        /// <summary>The page takes the current context as the web server gives it to a page, its controls of the given types made.</summary>
+        static T Hosted<T>(T page, params Type[] controls) where T : System.Web.UI.Page
+        {
+            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(f => controls.Contains(f.FieldType)))
+                field.SetValue(page, Activator.CreateInstance(field.FieldType));
+            typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { HttpContext.Current });
+            return page;
+        }
+
+        static object Field(object page, string name) => page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+
+        static object Scalar(string sql) => new SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteScalar();
+
+        static readonly Type[] WebControls = { typeof(System.Web.UI.WebControls.HiddenField), typeof(System.Web.UI.WebControls.Label), typeof(System.Web.UI.WebControls.TextBox),
+            typeof(System.Web.UI.WebControls.Button), typeof(System.Web.UI.HtmlControls.HtmlInputHidden), typeof(System.Web.UI.HtmlControls.HtmlGenericControl),
+            typeof(System.Web.UI.HtmlControls.HtmlInputText), typeof(System.Web.UI.HtmlControls.HtmlTable), typeof(System.Web.UI.HtmlControls.HtmlTableRow),
+            typeof(System.Web.UI.HtmlControls.HtmlImage), typeof(System.Web.UI.HtmlControls.HtmlAnchor), typeof(System.Web.UI.WebControls.DropDownList),
+            typeof(DevExpress.Web.ASPxComboBox), typeof(System.Web.UI.HtmlControls.HtmlInputRadioButton), typeof(System.Web.UI.WebControls.PlaceHolder) };
+
+        static void Pick(System.Web.UI.WebControls.DropDownList list, string text, string value)
+        {
+            list.Items.Clear();
+            list.Items.Add(new System.Web.UI.WebControls.ListItem(text, value) { Selected = true });
+        }
+
+        const string Client = "DELETE FROM sh2526..dlmast WHERE subcd IN ('TESTRP1', 'TESTRP2'); DELETE FROM sh2526..bankmast WHERE bankcd = 'TRP1'; DELETE FROM sh2526..bkmast WHERE subcd = 'TESTRP1';" +
+            "DELETE FROM sh2526..livedrcr WHERE subcd = 'TESTRP1'; DELETE FROM sh2526..m_atomsetup WHERE co = 'TRP';" +
+            "INSERT INTO sh2526..dlmast (subcd, nse_alias, descr, regpending) VALUES ('TESTRP1', 'RPUCC1', 'Razor Client', 0), ('TESTRP2', 'RPUCC2', 'New Client', 1);" +
+            "INSERT INTO sh2526..bankmast (bankcd, descr) VALUES ('TRP1', 'Test Bank'); INSERT INTO sh2526..m_atomsetup (co, segment) VALUES ('TRP', 'NSE Cash');" +
+            "INSERT INTO sh2526..bkmast (subcd, bankcd, acno, type) VALUES ('TESTRP1', 'TRP1', '123456789', 'Primary')";
+
+        [Fact]
+        public void RazorpayOrderSavesTheDepositOfTheOrderItMakes()
+        {
+            Sql(Client);
+            var page = new Connect_DotNet.RazorPay.Order();
+            InSession("http://127.0.0.1/RazorPay/Order.aspx", "");
+            Hosted(page, WebControls);
+            var set = (Action<string, string>)((name, value) => ((System.Web.UI.WebControls.HiddenField)Field(page, name)).Value = value);
+            set("hdnSubcd", "TESTRP1");
+            ((System.Web.UI.WebControls.TextBox)Field(page, "txtClientCode")).Text = "RPUCC1";
+            ((System.Web.UI.WebControls.TextBox)Field(page, "txtAmount")).Text = "2500";
+            ((System.Web.UI.WebControls.Button)Field(page, "btnPayment")).Text = Connect_DotNet.RazorPay.Order.MakePayment;
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "NSE Cash", "TRP");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboMethod"), "Net banking", "netbanking");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboBank"), "Test Bank", "TRP1#123456789#TRPB0000001");
+
+            Call(page, "btnPayment_Click", page, EventArgs.Empty);
+
+            Assert.Equal("1", ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnRazorpayPaymentClick")).Value);
+            Assert.Equal(page.orderId + "|TRP|2500.00|netbanking|Test Bank|0", Convert.ToString(Scalar("SELECT mer_txnid + '|' + co + '|' + CAST(amount AS varchar) + '|' + paymode + '|' + bank_name + '|' + CAST(lsuccess AS varchar) FROM sh2526..livedrcr WHERE subcd = 'TESTRP1'")));
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void RazorpayOrderNewFindsTheClientByItsCodeButNotAnUnregisteredOne()
+        {
+            Sql(Client);
+            var page = new Connect_DotNet.RazorPay.OrderNew();
+            InSession("http://127.0.0.1/RazorPay/OrderNew.aspx", "");
+            Hosted(page, WebControls);
+            var button = (System.Web.UI.WebControls.Button)Field(page, "btnPay");
+            var code = (System.Web.UI.HtmlControls.HtmlInputText)Field(page, "txtClientCode");
+
+            button.Text = Connect_DotNet.RazorPay.OrderNew.GotoPayment;
+            code.Value = "RPUCC2";
+            Call(page, "btnPay_Click", page, EventArgs.Empty);
+            Assert.Equal("You are trying to make payment for Client which is not yet registered !!!", ((System.Web.UI.WebControls.Label)Field(page, "lblmsg")).Text);
+
+            code.Value = " RPUCC1 ";
+            Call(page, "btnPay_Click", page, EventArgs.Empty);
+            Assert.Equal(Connect_DotNet.RazorPay.OrderNew.MakePayment + "|Razor Client [ RPUCC1 ]|NSE Cash|[**789] Test Bank - ", button.Text + "|" + ((System.Web.UI.HtmlControls.HtmlInputText)Field(page, "txtName")).Value + "|" +
+                ((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment")).Items[0].Text + "|" + ((System.Web.UI.WebControls.DropDownList)Field(page, "cboBank")).Items[0].Text);
+            HttpContext.Current = null;
+        }
+
+        static string Webhook(string json)
+        {
+            var output = new StringWriter();
+            HttpContext.Current = null;
+            var page = new Connect_DotNet.RazorPay.webhooks();
+            InSession("http://127.0.0.1/RazorPay/webhooks.aspx", "");
+            typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { new HttpContext(HttpContext.Current.Request, new HttpResponse(output)) });
+            dynamic data = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(json);
+            Call(page, (string)data["event"] == Connect_DotNet.RazorPay.webhooks.eventPaymentCaptured ? "PaymentCaptured" : "VirtualAccountCredited", data);
+            page.Response.Flush();
+            return output.ToString();
+        }
+
+        [Fact]
+        public void RazorpayWebhookOfACapturedPaymentMarksItsDepositPaidOnce()
+        {
+            Sql(Client + "; INSERT INTO sh2526..livedrcr (co, subcd, mer_txnid, amount) VALUES ('TRP', 'TESTRP1', 'order_TESTWH1', 700)");
+            string captured = "{\"event\":\"payment.captured\",\"payload\":{\"payment\":{\"entity\":{\"id\":\"pay_TESTWH1\",\"order_id\":\"order_TESTWH1\",\"status\":\"captured\",\"amount\":70000,\"method\":\"upi\"}}}}";
+
+            Assert.Equal("Data updated successfully", Webhook(captured));
+            Assert.Equal("1|pay_TESTWH1", Convert.ToString(Scalar("SELECT CAST(lsuccess AS varchar) + '|' + gw_txnid FROM sh2526..livedrcr WHERE mer_txnid = 'order_TESTWH1'")));
+            Assert.Equal("Error: Data was already updated !!!", Webhook(captured));
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void RazorpayWebhookOfAVirtualAccountCreditSavesAPaidDepositOfItsClient()
+        {
+            Sql(Client + "; DELETE FROM sh2526..dlagree2 WHERE subcd = 'TESTRP1'; INSERT INTO sh2526..dlagree2 (subcd, rpay_virtualacid) VALUES ('TESTRP1', 'va_TEST1')");
+            string credited = "{\"event\":\"virtual_account.credited\",\"payload\":{\"payment\":{\"entity\":{\"id\":\"pay_TESTVA1\",\"amount\":125050}},\"virtual_account\":{\"entity\":{\"id\":\"va_TEST1\"}}}}";
+
+            Assert.Equal("Data updated successfully", Webhook(credited));
+            Assert.Equal("1250.50|bank_transfer|1", Convert.ToString(Scalar("SELECT CAST(amount AS varchar) + '|' + paymode + '|' + CAST(lsuccess AS varchar) FROM sh2526..livedrcr WHERE subcd = 'TESTRP1' AND gw_txnid = 'pay_TESTVA1'")));
+            Assert.Equal("Error: Invalid Data !!!", Webhook(credited.Replace("va_TEST1", "va_OTHER")));
             HttpContext.Current = null;
         }
     }

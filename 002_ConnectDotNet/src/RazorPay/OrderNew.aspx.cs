@@ -177,7 +177,7 @@ namespace Connect_DotNet.RazorPay
             oBankFilter.AddWhere(@"M.SubCd=@subCd");
             oBankFilter.OrderByClause = "CASE M.[TYPE] WHEN 'Primary' THEN 1 ELSE 2 END";
 
-            garvaNor.ssDataTable dtBankData = oBankFilter.getDataTable(new Dictionary<string, object> { { "@subCd", subCd } });
+            garvaNor.ssDataTable dtBankData = oBankFilter.getDataTable(new Dictionary<string, object> { { "@subCd", subCd } }, false);
             this.cboBank.DataSource = dtBankData;
             this.cboBank.DataValueField = "Accdetails";
             this.cboBank.DataTextField = "Descr2";
@@ -234,7 +234,7 @@ namespace Connect_DotNet.RazorPay
             garvaNor.ssJoinClause oJoin = oBankFilter.AddJoin("BANKMAST", "BankCd");
             oJoin.JoinTableAlias = "B";
             oBankFilter.AddWhere(@"M.SubCd=@Subcd");
-            garvaNor.ssDataTable dtBankData = oBankFilter.getDataTable(new Dictionary<string, object> { { "@Subcd", this.hdnSubcd.Value } });
+            garvaNor.ssDataTable dtBankData = oBankFilter.getDataTable(new Dictionary<string, object> { { "@Subcd", this.hdnSubcd.Value } }, false);
             Dictionary<string, object>[] allowed_payers = new Dictionary<string, object>[dtBankData.Rows.Count];
             for (int i = 0; i < dtBankData.Rows.Count; i++)
             {
