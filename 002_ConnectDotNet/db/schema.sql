@@ -1111,9 +1111,11 @@ CREATE TABLE IF NOT EXISTS sh2526.mpiapiorders (
     exchange varchar(20) DEFAULT '', segment varchar(20) DEFAULT '', numofsecurities varchar(10) DEFAULT '', secdtls text DEFAULT '',
     pledgordpid varchar(20) DEFAULT '', pledgordpcode varchar(20) DEFAULT '', pledgorclientid varchar(20) DEFAULT '', pledgorucc varchar(20) DEFAULT '',
     pledgeedpid varchar(20) DEFAULT '', pledgeedpcode varchar(20) DEFAULT '', pledgeeclientid varchar(20) DEFAULT '',
-    tmid varchar(20) DEFAULT '', cmid varchar(20) DEFAULT '', execdt varchar(20) DEFAULT '', sessionid varchar(100) DEFAULT '',
+    tmid varchar(20) DEFAULT '', cmid varchar(20) DEFAULT '', execdt varchar(30) DEFAULT '', sessionid varchar(100) DEFAULT '',
     signdata text DEFAULT '', status tbit NOT NULL DEFAULT 0, transactionrefno varchar(50) DEFAULT '', jtransresp text DEFAULT ''
 );
+-- the pledge pages keep the server time with its milliseconds (23 characters)
+ALTER TABLE sh2526.mpiapiorders ALTER COLUMN execdt TYPE varchar(30);
 
 -- the segments' DP ids and inactive flag (CDSLMPI/response, pledgeSetup)
 CREATE TABLE IF NOT EXISTS admin.colist (

@@ -23,6 +23,7 @@ namespace BackEnd.Tests
             HttpContext.Current = null;
             System.Net.ServicePointManager.Expect100Continue.ToString();
             System.Net.WebRequest.Create("http://127.0.0.1/").Proxy.ToString();
+            new System.Web.Script.Serialization.JavaScriptSerializer().Serialize("");
         }
 
         static StringWriter NewRequest()
@@ -50,11 +51,11 @@ namespace BackEnd.Tests
             Assert.Equal("136", Connect_DotNet.Odin.UpdatePGLimit.GenerateCheckSum(request.ToCharArray(), request.Length));
         }
 
-        static void InSession(string url, string query)
+        static void InSession(string url, string query, TextWriter output = null)
         {
             garvaNor.ssFunctions.GetTableColumns("sysdata");  // reads the data dictionaries while there is no web context, which XML reading under Mono needs
             garvaNor.ssFunctions.GetDbTableName("sysdata");
-            HttpContext.Current = new HttpContext(new HttpRequest("", url, query), new HttpResponse(new StringWriter()));
+            HttpContext.Current = new HttpContext(new HttpRequest("", url, query), new HttpResponse(output ?? new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-other",
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             Connect_DotNet.ssApp.oApp.SessionVars = (ssConnectApplication)ssConnApp.oApp;
@@ -220,15 +221,26 @@ namespace BackEnd.Tests
             public override bool IsEntireEntityBodyIsPreloaded() => true;
             public override string GetKnownRequestHeader(int index) => index == HeaderContentType ? "application/x-www-form-urlencoded" : index == HeaderContentLength ? body.Length.ToString() : null;
             public override string[][] GetUnknownRequestHeaders() => headers;
+            public override string MapPath(string virtualPath) => Path.GetTempPath();
         }
 
         /// <summary>The page takes the current context as the web server gives it to a page, its controls of the given types made.</summary>
         static T Hosted<T>(T page, params Type[] controls) where T : System.Web.UI.Page
         {
-            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(f => controls.Contains(f.FieldType)))
+            foreach (FieldInfo field in page.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(f => controls.Contains(f.FieldType)))
                 field.SetValue(page, Activator.CreateInstance(field.FieldType));
             typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { HttpContext.Current });
             return page;
+        }
+
+        /// <summary>Runs the action with the application's virtual root as a web host sets it, so that Mono's web configuration
+        /// (JavaScriptSerializer, Debug's listeners) can be read under the test's context; unset again after.</summary>
+        static void AsHosted(Action action)
+        {
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "other-tests-app")).FullName + "/");
+            try { action(); }
+            finally { AppDomain.CurrentDomain.SetData(".appVPath", null); AppDomain.CurrentDomain.SetData(".appPath", null); }
         }
 
         static object Field(object page, string name) => page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
@@ -332,6 +344,198 @@ namespace BackEnd.Tests
             Assert.Equal("Data updated successfully", Webhook(credited));
             Assert.Equal("1250.50|bank_transfer|1", Convert.ToString(Scalar("SELECT CAST(amount AS varchar) + '|' + paymode + '|' + CAST(lsuccess AS varchar) FROM sh2526..livedrcr WHERE subcd = 'TESTRP1' AND gw_txnid = 'pay_TESTVA1'")));
             Assert.Equal("Error: Invalid Data !!!", Webhook(credited.Replace("va_TEST1", "va_OTHER")));
+            HttpContext.Current = null;
+        }
+    
+        [Fact]
+        public void LiveTradesServiceAnswersTodaysTradesTheirAverageRatesAndTheNetPosition()
+        {
+            Sql("DELETE FROM sh2526..livetrades WHERE subcd = 'TESTLT1'; DELETE FROM sh2526..trfile WHERE subcd = 'TESTLT1'; DELETE FROM sh2526..itc WHERE itemcd = 'TLT1'; DELETE FROM sh2526..liveitc WHERE itemcd = 'TLT1';" +
+                "INSERT INTO sh2526..itc (itemcd, descr, nse_itemcd, nse_series) VALUES ('TLT1', 'Test Steel', 'TSTEEL', 'EQ'); INSERT INTO sh2526..liveitc (itemcd, descr) VALUES ('TLT1', 'Test Steel');" +
+                "INSERT INTO sh2526..livetrades (co, subcd, ordno, itemcd, trdt, trdtime, qty, act_rate) VALUES ('SH', 'TESTLT1', 'O1', 'TLT1', getdate(), '10:01:00', 10, 100)," +
+                " ('SH', 'TESTLT1', 'O1', 'TLT1', getdate(), '10:02:00', 30, 104), ('SH', 'TESTLT1', 'O0', 'TLT1', getdate() - 1, '10:00:00', 5, 90);" +
+                "INSERT INTO sh2526..trfile (co, subcd, ordno, itemcd, trdt, qty, rate) VALUES ('SH', 'TESTLT1', 'O2', 'TLT1', getdate(), -20, 50), ('SH', 'TESTLT1', 'O2', 'TLT1', getdate(), -20, 60)");
+            string token = CommonFunctions.getCommonEncryptData("TESTLT1|" + DateTime.Now.ToString("yyyyMMddHHmmss"), true);
+            string Answer(Action<LiveTradesService> method) { StringWriter output = NewRequest(); AsHosted(() => method(new LiveTradesService())); HttpContext.Current.Response.Flush(); return output.ToString(); }
+
+            var trades = Newtonsoft.Json.JsonConvert.DeserializeObject<LiveTradesRecord[]>(Answer(s => s.GetLiveTrades(token, "", "")));
+            Assert.Equal("10:02:00 TSTEEL EQ Bought 30 104;10:01:00 TSTEEL EQ Bought 10 100", string.Join(";", trades.Select(t => t.TrdTime + " " + t.TrdProduct + " " + t.TrdStatus + " " + t.TrdUnit + " " + t.TrdRate)));
+            var average = Assert.Single(Newtonsoft.Json.JsonConvert.DeserializeObject<LiveAvgTradesRecord[]>(Answer(s => s.GetLiveTradesAvgRate(token, "10:01:30"))));
+            Assert.Equal("O1 Test Steel Bought 40 103", average.TrdOrdno + " " + average.TrdProduct + " " + average.TrdStatus + " " + average.TrdUnit + " " + average.TrdRate);
+            var net = Assert.Single(Newtonsoft.Json.JsonConvert.DeserializeObject<LiveTradesNetPositionRecord[]>(Answer(s => s.GetLiveTradesNetPosition(token, "", ""))));
+            Assert.Equal("O2 Test Steel -40 55 danger", net.TrdOrdno + " " + net.TrdProduct + " " + net.TrdUnit + " " + net.TrdAvgRate + " " + net.RowClass);
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void MobileTradePagesGiveALoggedInClientATokenOfItsCodeAndOthersTheLoginMessage()
+        {
+            foreach (Func<System.Web.UI.Page> make in new Func<System.Web.UI.Page>[] { () => new livetrades(), () => new livetrades_sngl(), () => new TradesNetPosition() })
+                foreach (string session in new[] { "TRYCLIENTSESSION1", "" })
+                {
+                    HttpContext.Current = null;
+                    System.Web.UI.Page page = make();
+                    InSession("http://127.0.0.1/Mobile/livetrades.aspx", "");
+                    HttpContext.Current.Session["connectSessionid"] = session;
+                    Hosted(page, typeof(System.Web.UI.HtmlControls.HtmlGenericControl));
+                    page.GetType().GetMethod("Page_Load", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Invoke(page, new object[] { page, EventArgs.Empty });
+
+                    string token = (string)page.GetType().GetField("token").GetValue(page);
+                    if (session == "")
+                        Assert.Equal("", token);
+                    else
+                        Assert.StartsWith("TRY0001|" + DateTime.Now.ToString("yyyyMMdd"), CommonFunctions.getCommonEncryptData(token, false));
+                }
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void RequestLogsListsTheLogRowsOfTheFilter()
+        {
+            Sql("DELETE FROM admin..wwrequestlog WHERE reqid LIKE 'TESTLOG%';" +
+                "INSERT INTO admin..wwrequestlog (time, reqid, script, remoteaddr, error) VALUES (getdate(), 'TESTLOG1', '/NSDL_MPI/Success.aspx', '10.0.0.7', '0')," +
+                " (getdate(), 'TESTLOG2', '/NSDL_MPI/Success.aspx', '10.0.0.8', '1'), (getdate() - 3, 'TESTLOG3', '/NSDL_MPI/Success.aspx', '10.0.0.7', '0')");
+            var page = new Connect_DotNet.Admin.RequestLog();
+            InSession("http://127.0.0.1/Admin/RequestLogs.aspx", "");
+            Hosted(page, typeof(System.Web.UI.WebControls.TextBox), typeof(System.Web.UI.WebControls.DropDownList), typeof(System.Web.UI.WebControls.GridView));
+            var grid = (System.Web.UI.WebControls.GridView)Field(page, "gvLogs");
+            ((System.Web.UI.WebControls.TextBox)Field(page, "txtFrom")).Text = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
+            ((System.Web.UI.WebControls.TextBox)Field(page, "txtReqId")).Text = "TESTLOG";
+            ((System.Web.UI.WebControls.TextBox)Field(page, "txtIP")).Text = "10.0.0.7";
+
+            Call(page, "btnSearch_Click", page, EventArgs.Empty);
+
+            Assert.Equal("TESTLOG1", Assert.Single(((DataTable)grid.DataSource).Select())["reqid"]);
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void QrCodeTestShowsTheQrCodeOfTheTextAsAPng()
+        {
+            var page = new Connect_DotNet.testing.QRCodeTest();
+            NewRequest();
+            Hosted(page, typeof(System.Web.UI.WebControls.TextBox), typeof(System.Web.UI.WebControls.PlaceHolder));
+            ((System.Web.UI.WebControls.TextBox)Field(page, "txtQRCode")).Text = "https://127.0.0.1/pay?ucc=TRY0001";
+
+            Call(page, "btnGenerate_Click", page, EventArgs.Empty);
+
+            var image = (System.Web.UI.WebControls.Image)Assert.Single(((System.Web.UI.WebControls.PlaceHolder)Field(page, "plBarCode")).Controls.Cast<System.Web.UI.Control>());
+            using (var png = new System.Drawing.Bitmap(new MemoryStream(Convert.FromBase64String(image.ImageUrl.Substring("data:image/png;base64,".Length)))))
+                Assert.Equal(png.Width, png.Height);
+        }
+
+        [Fact]
+        public void NsdlMpiFailureLogsTheAnswerAndItsHeaders()
+        {
+            string homeDir = garvaNor.ssApp.oApp.cHomeDir;
+            garvaNor.ssApp.oApp.cHomeDir = Path.GetFullPath("../../../../002_ConnectDotNet");  // shrdbms_web.ini: [NSDLMPI] logPath
+            string log = new Connect_DotNet.INIFile("shrdbms_web.ini").Read("NSDLMPI", "logPath") + "\\resdata.txt";
+            try
+            {
+                HttpContext.Current = null;
+                var page = new Connect_DotNet.NSDL_MPI.failure();
+                HttpContext.Current = new HttpContext(new Posted("NSDL_MPI/MPIFailure.aspx", "{\"errorCode\":\"TESTFAIL1\"}", new StringWriter(), "requestReference: TESTREF1"));
+                Hosted(page);
+
+                Call(page, "Page_Load", page, EventArgs.Empty);
+
+                string[] lines = File.ReadAllLines(log);
+                Assert.Equal("{\"errorCode\":\"TESTFAIL1\"}", lines[Array.FindLastIndex(lines, l => l.StartsWith("Error: Date Time:")) + 1]);
+                Assert.Contains("requestReference: TESTREF1", lines.Skip(lines.Length - 7));
+            }
+            finally { garvaNor.ssApp.oApp.cHomeDir = homeDir; HttpContext.Current = null; }
+        }
+
+        [Fact]
+        public void NsdlMpiOrderRefusesAnotherClientsDematAndOneWithoutFreeHoldings()
+        {
+            Sql("DELETE FROM admin..colist WHERE co = 'TNO'; DELETE FROM sh2526..dpmast WHERE dpcode = 'TNO1'; DELETE FROM sh2526..cdmast WHERE subcd = 'TESTNO1';" +
+                "INSERT INTO admin..colist (co, system, dpid, dpcode) VALUES ('TNO', 'NSDL', 'INTEST09', 'TNO1'); INSERT INTO sh2526..dpmast (dpcode, dpid, descr) VALUES ('TNO1', 'INTEST09', 'Test NSDL DP');" +
+                "INSERT INTO sh2526..cdmast (subcd, clientid, dpid, type, dpcode) VALUES ('TESTNO1', 'TESTBO09', 'INTEST09', 'Primary', 'TNO1')");
+            var page = new Connect_DotNet.NSDL_MPI.Order();
+            InSession("http://127.0.0.1/NSDL_MPI/Order.aspx", "");
+            Hosted(page, WebControls);
+            ((System.Web.UI.WebControls.HiddenField)Field(page, "hdnSubcd")).Value = "TESTNO1";
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "Pool", "IN300999#POOL0001#Test Pool#TNO1");
+            var pledgor = (System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor");
+            var message = (System.Web.UI.WebControls.Label)Field(page, "lblmsg");
+
+            Pick(pledgor, "Other", "INTEST09#TESTBO99#TNO1");
+            Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
+            Assert.Equal("Selected pledgor account does not belong to the logged-in client!!!", message.Text);
+
+            Pick(pledgor, "Own", "INTEST09#TESTBO09#TNO1");
+            Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
+            Assert.Equal("You are trying to make pledge request without having Securities quantity!!!", message.Text);
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void CdslPledgeIsSavedAndPostedToCdslEncryptedWithTheSegmentsKey()
+        {
+            garvaNor.ssFunctions.SetKeyData("CmIdKEY", "CM01");
+            garvaNor.ssFunctions.SetKeyData("TmIdKEY", "TM01");
+            Sql("DELETE FROM sh2526..mpiapiorders WHERE pledgorclientid = '1200000000000001' AND requestreference NOT LIKE 'TRY%'");
+            var page = new Connect_DotNet.CDSLMPI.pledgeSetup();
+            var output = new StringWriter();
+            InSession("http://127.0.0.1/CDSLMPI/pledgeSetup.aspx", "", output);
+            HttpContext.Current.Session["connectSessionid"] = "TRYCLIENTSESSION1";
+            CommonFunctions.NewSessionVars("TRYCLIENTSESSION1");
+            Hosted(page, WebControls);
+            page.Controls.Add((System.Web.UI.Control)Field(page, "phSecurities"));
+            ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnBtnRequestClicked")).Value = "Confirm";
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor"), "Own", "12000000#1200000000000001#CD01");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "Pool", "12000000#1200000000009999#Try Broking Pool#CD01");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE", "NSE");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM", "CM");
+            var securities = new DataTable();
+            securities.Columns.Add("ISIN"); securities.Columns.Add("ISINName"); securities.Columns.Add("Quantity", typeof(int));
+            securities.Rows.Add("INE000A01011", "Try Industries EQ", 100);
+            ((System.Web.UI.StateBag)typeof(System.Web.UI.Control).GetProperty("ViewState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page))["Securities"] = securities;
+            Call(page, "CreateDynamicControls", securities);
+            ((System.Web.UI.WebControls.CheckBox)page.FindControl("chk_INE000A01011")).Checked = true;
+            var quantity = (System.Web.UI.WebControls.TextBox)page.FindControl("txtQty_INE000A01011");
+
+            quantity.Text = "101";
+            AsHosted(() => Call(page, "btnPledgeRequest_Click", page, EventArgs.Empty));
+            Assert.Equal("❗ Try Industries EQ: Quantity exceeds available (100)", ((System.Web.UI.WebControls.Label)Field(page, "lblmsg")).Text);
+
+            quantity.Text = "40";
+            AsHosted(() => Call(page, "btnPledgeRequest_Click", page, EventArgs.Empty));
+            page.Response.Flush();
+            string reqid = System.Text.RegularExpressions.Regex.Match(output.ToString(), "name='reqid' value='([^']*)'").Groups[1].Value,
+                sent = CommonFunctions.aesDecryptString(HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(output.ToString(), "name='pledgedtls' value='([^']*)'").Groups[1].Value), "TRYCDSLAPIKEY0000000000000000001", false);
+            Assert.Contains("\"isin\":\"INE000A01011\",\"quantity\":\"40\",\"value\":\"10020.0000\"", sent);
+            Assert.Equal(sent, Scalar("SELECT secdtls FROM sh2526..mpiapiorders WHERE requestreference = '" + reqid + "' AND channel = 'CDSL' AND pledgeeclientid = '1200000000009999'"));
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void CdslResponseSavesThePledgesOfTheAcceptedSecurities()
+        {
+            Sql("DELETE FROM sh2526..mpiapiorders WHERE requestreference = 'TESTCDSL1'; DELETE FROM sh2526..pledgebatch WHERE bo_batch = 'TESTCDSL1';" +
+                "INSERT INTO sh2526..mpiapiorders (requestreference, subcd, requesttime, segment, secdtls, pledgordpid, pledgordpcode, pledgorclientid, pledgeedpcode, pledgeeclientid, sessionid) VALUES" +
+                " ('TESTCDSL1', 'TRY0001', '01042026110312', 'CM', '{\"isindtls\":[{\"prfnumber\":\"2526_9\",\"isinreqid\":\"R1\",\"isin\":\"INE000A01011\"}]}', '12000000', 'CD01', '1200000000000001', 'CD01', '1200000000009999', 'TRYCLIENTSESSION1')");
+            string answer = "{\"pledgeresdtls\":{\"reqid\":\"TESTCDSL1\",\"resid\":\"CDSLRES1\",\"resstatus\":\"0\",\"remarks\":\"\",\"isinresdtls\":[" +
+                "{\"isinreqid\":\"R1\",\"isinresid\":\"S1\",\"isin\":\"INE000A01011\",\"quantity\":\"40\",\"status\":\"0\",\"errorcode\":\"\",\"errormsg\":\"\"},{\"isinreqid\":\"R2\",\"isinresid\":\"S2\",\"isin\":\"INE000B01012\",\"quantity\":\"5\",\"status\":\"1\",\"errorcode\":\"E1\",\"errormsg\":\"Not free\"}]}}";
+            string Respond(string reqid)
+            {
+                HttpContext.Current = null;
+                garvaNor.ssFunctions.GetTableColumns("mpiapiorders");
+                var page = new Connect_DotNet.CDSLMPI.response();
+                HttpContext.Current = new HttpContext(new Posted("CDSLMPI/response.aspx", "reqid=" + reqid + "&pledgeidentifier=MP&pledgeresdtls=" +
+                    HttpUtility.UrlEncode(CommonFunctions.aesEncryptString(answer, "TRYCDSLAPIKEY0000000000000000001", false)), new StringWriter()));
+                SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-cdsl",
+                    new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                Hosted(page, typeof(System.Web.UI.HtmlControls.HtmlGenericControl));
+                AsHosted(() => Call(page, "Page_Load", page, EventArgs.Empty));
+                return ((System.Web.UI.HtmlControls.HtmlGenericControl)Field(page, "divResponse")).InnerHtml;
+            }
+
+            Assert.Equal("<h3>Error: Something went to wrong, Data not match with SharePro!</h3>", Respond("TESTCDSL9"));
+            Assert.Contains("<td>INE000A01011</td>", Respond("TESTCDSL1"));
+            Assert.Equal("INE000A01011|40.000|2526_9|CDSLRES1", Convert.ToString(Scalar("SELECT isincd + '|' + CAST(qty AS varchar) + '|' + intrefno + '|' + ref FROM sh2526..pledgebatch WHERE bo_batch = 'TESTCDSL1'")));
+            Assert.Equal("1|CDSLRES1", Convert.ToString(Scalar("SELECT CAST(status AS varchar) + '|' + transactionrefno FROM sh2526..mpiapiorders WHERE requestreference = 'TESTCDSL1'")));
             HttpContext.Current = null;
         }
     }

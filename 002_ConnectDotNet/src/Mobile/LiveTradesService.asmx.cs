@@ -145,11 +145,11 @@ namespace Connect_DotNet.Mobile
                 {
                     int nTrdUnit = Convert.ToInt32(dr["qty"]);
                     string cRowClass = "warning";
-                    string cTrdStatus = "Sale";
+                    string cTrdStatus = "Bought";
                     if (nTrdUnit < 0)
                     {
                         cRowClass = "danger";
-                        cTrdStatus = "Bought";
+                        cTrdStatus = "Sale";
                     }
 
                     LiveAvgTradesRecord record = new LiveAvgTradesRecord();
@@ -261,7 +261,7 @@ namespace Connect_DotNet.Mobile
             string cQuery = @";with cte_executed As (
 	                            select co,ordno,itemcd,sum(qty) As Qty,sum(qty*rate) As Amount
 	                            from " + garvaNor.ssFunctions.GetDbTableName("trfile") + @" 
-	                            where trdt='20200403' and subcd=@subcd
+	                            where trdt>= DATEADD(dd, 0, DATEDIFF(dd, 0, GETDATE())) and subcd=@subcd
 	                            group by co,ordno,itemcd
                             )
                             select ordno,itc.descr,qty,CAST((amount/qty) aS nUMERIC(14,4)) As AvgRate
