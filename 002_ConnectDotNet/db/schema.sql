@@ -2215,6 +2215,8 @@ ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS add1 varchar(100) NOT NULL DEF
     ADD COLUMN IF NOT EXISTS complcity varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS complpin varchar(10) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS ccarephone varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ccareemail varchar(100) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS cocin varchar(30) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS gstin varchar(20) NOT NULL DEFAULT '';
+-- the client's open, registered demat accounts that the page lists (getDPTable)
+ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS closed tbit NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS regpending tbit NOT NULL DEFAULT 0;
 -- where the client signs the modification form (page-x,y,height,width; of the plain db/REKYC_MODIFICATION_KIT_TEMPLATE.docx)
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('REKYC_MOD_COORDINATES_KYC_SETUP',
     '{"CommonPages":"1-20,30,60,103;","Nomination":"","OptOutNomination":"","DDPIAddition":""}', 'modification form: e-sign places')

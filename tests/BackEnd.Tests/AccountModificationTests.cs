@@ -36,11 +36,11 @@ namespace BackEnd.Tests
             HttpContext.Current = null;
         }
 
-        static void HandOff(string cSessionId, string cVars)
+        static void HandOff(string cSessionId, string cVars, string cUrl = "http://127.0.0.1/ReKYC/")
         {
             new SqlCommand("DELETE FROM admin..wwsession WHERE sessionid = @id; INSERT INTO admin..wwsession (sessionid, userid, vars) VALUES (@id, 'TRYAM01', @vars)",
                 garvaNor.ssApp.oApp.oDbEngine.oConnection) { Parameters = { new SqlParameter("@id", cSessionId), new SqlParameter("@vars", cVars) } }.ExecuteNonQuery();
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/ReKYC/", ""), new HttpResponse(new StringWriter()));
+            HttpContext.Current = new HttpContext(new HttpRequest("", cUrl, ""), new HttpResponse(new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-am",
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             // The fixture's context takes the session, as CommonFunctions.NewSessionVars does with a new one.
@@ -317,6 +317,177 @@ namespace BackEnd.Tests
             Assert.Equal("Try Client", Shown("spanName"));
             Assert.Equal("xxxxxxxx7058", Shown("spanAadhaar"));
             Assert.Equal("9876500000", ((HtmlInputText)page.GetType().GetField("txtMobileOld", Members).GetValue(page)).Value);
+        }
+    
+        [Fact]
+        public void AnEmailChangeIsConfirmedOnlyByTheOtpMailedToTheNewAddress()
+        {
+            Templates("REKYC_OTP", "Your OTP <%= OTP %> for <%= UCC %>", "");
+            var page = new Connect_DotNet.ReKYC.accountModification();
+            HandOff("TESTAMMAIL1", ClientVars, "http://127.0.0.1/ReKYC/accountModification.aspx");  // a path whose web configuration no other test has asked for
+            var step = new HtmlInputHidden { Value = Connect_DotNet.ReKYC.accountModification.sentOTP };
+            var typed = new HtmlInputText();
+            Set(page, "hdnBtnUpdateEmailClicked", step);
+            Set(page, "txtEmail", new HtmlInputText { Value = "new.try@example.com" });
+            Set(page, "txtEmailOTP", typed);
+            Set(page, "btnSendEmailOTP", new HtmlButton());
+
+            OtherTests.AsHosted(() => Call(page, "btnUpdateEmail_Click", page, EventArgs.Empty));
+            string otp = (string)HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"];
+            string mail = File.ReadAllText(new DirectoryInfo(Path.Combine(Kept, "mail")).GetFiles("*.eml").OrderBy(f => f.Name).Last().FullName);
+            Assert.Contains("To: new.try@example.com", mail);
+            Assert.Equal("Your OTP " + otp + " for TRYAM01", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\r\n\r\n")).Trim())));
+
+            step.Value = Connect_DotNet.ReKYC.accountModification.validateOTP;
+            typed.Value = otp == "000000" ? "111111" : "000000";
+            Call(page, "btnUpdateEmail_Click", page, EventArgs.Empty);
+            Assert.Equal(otp, HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
+            typed.Value = otp;
+            Call(page, "btnUpdateEmail_Click", page, EventArgs.Empty);
+            Assert.Null(HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
+        }
+
+        /// <summary>
+        /// Saves the changes ("modType|Modification|ModificationValue") as the page's submit does, on the
+        /// page's controls as fill sets them, the form printed from the HTML templates; gives the request id
+        /// and the printed form (or the error the page shows).
+        /// </summary>
+        static string[] SaveChanges(Action<Connect_DotNet.ReKYC.accountModification> fill, params string[] changes)
+        {
+            string[] saved = null;
+            HttpContext.Current = null;
+            WithKycFolder("HTMLtoPDF=Y", kyc =>
+            {
+                CommonFunctions.CopyFolder(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/ReKYC"), kyc + "/ReKYC");
+                var page = new Connect_DotNet.ReKYC.accountModification();
+                HandOff("TESTAMSAVE2", ClientVars);
+                foreach (FieldInfo field in page.GetType().GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(System.Web.UI.Control).IsAssignableFrom(f.FieldType)))
+                    field.SetValue(page, Activator.CreateInstance(field.FieldType));
+                typeof(System.Web.UI.Page).GetMethod("SetContext", Members).Invoke(page, new object[] { HttpContext.Current });
+                var table = new DataTable();
+                foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) table.Columns.Add(column);
+                foreach (string change in changes) table.Rows.Add(table.Rows.Count + 1, change.Split('|')[0], "", change.Split('|')[1], change.Split('|')[2]);
+                HttpContext.Current.Session["dtAccountModification"] = table;
+                fill(page);
+
+                Call(page, "saveRequestsAndGeneratePDF");
+
+                string pdf = (string)HttpContext.Current.Session["Pdfpath"], requestId = Convert.ToString(Sql("SELECT MAX(requestId) FROM db..REKYCMOD_REQUESTS WHERE subcd = 'TRYAM01'", true));
+                if (pdf == null)
+                    saved = new[] { requestId, ((HtmlInputHidden)page.GetType().GetField("hdnErrorMsgModalOpen", Members).GetValue(page)).Value };
+                else
+                {
+                    Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+                    saved = new[] { requestId, File.ReadAllText(Path.ChangeExtension(pdf, ".htm")) };
+                }
+            });
+            return saved;
+        }
+
+        static void Pick(object page, string list, string text, string value)
+        {
+            var control = (System.Web.UI.WebControls.ListControl)page.GetType().GetField(list, Members).GetValue(page);
+            control.Items.Add(new System.Web.UI.WebControls.ListItem(text, value) { Selected = true });
+        }
+
+        static void Type(object page, string field, string value) => ((dynamic)page.GetType().GetField(field, Members).GetValue(page)).Value = value;
+
+        [Fact]
+        public void ANewAddressIsSavedAsPermanentAndCorrespondenceAddressAndPrinted()
+        {
+            string[] saved = SaveChanges(page =>
+            {
+                Type(page, "txtAddress1", "14 FC Road"); Type(page, "txtAddressCity", "Pune"); Type(page, "txtAddressPincode", "411004");
+                foreach (string prefix in new[] { "cmbAddress", "cmbCorrAddress" })
+                {
+                    Pick(page, prefix + "Proof", "Aadhaar", "12"); Pick(page, prefix + "State", "Maharashtra", "MH"); Pick(page, prefix + "Country", "India", "IN");
+                }
+                ((HtmlInputCheckBox)page.GetType().GetField("chkCorrAddrSameAsPerm", Members).GetValue(page)).Checked = true;
+            }, Connect_DotNet.ReKYC.accountModification.typeUpdateAddress + "|Address|14 FC Road");
+
+            Assert.Equal("14 FC Road|Pune|411004|MH|14 FC Road|12", Sql("SELECT ADD1 + '|' + CITY + '|' + PIN + '|' + STATE + '|' + COR_ADD1 + '|' + COR_AddPrf FROM db..REKYCMOD_ADDRESS WHERE requestId = " + saved[0], true));
+            Assert.Equal("1", Convert.ToString(Sql("SELECT CAST(isKRA AS int) FROM db..REKYCMOD_REQUESTS WHERE requestId = " + saved[0], true)));
+            Assert.Contains("14 FC Road", saved[1]);
+        }
+
+        [Fact]
+        public void ANewDateOfBirthIsSavedWithItsProofType()
+        {
+            string[] saved = SaveChanges(page => { Type(page, "dtDateofBirth", "1985-08-16"); Pick(page, "cmbDateofBirthProof", "PAN card", "PAN"); },
+                Connect_DotNet.ReKYC.accountModification.typeUpdateDOB + "|Date of birth|16/08/1985");
+
+            Assert.Equal("1985-08-16|PAN", Sql("SELECT CAST(CAST(DOB AS date) AS varchar) + '|' + DOBPrf FROM db..REKYCMOD_DOB WHERE requestId = " + saved[0], true));
+        }
+
+        [Fact]
+        public void ANewIncomeRangeIsSavedAsARequestWithoutKraChange()
+        {
+            string[] saved = SaveChanges(page => { Pick(page, "cmbIncomeRange", "5-10 Lac", "04"); Pick(page, "cmbIncomeProof", "ITR", "ITR"); },
+                Connect_DotNet.ReKYC.accountModification.typeUpdateIncomeRange + "|Income range|5-10 Lac");
+
+            Assert.Equal("04|ITR", Sql("SELECT IncomeRange + '|' + IncomePrf FROM db..REKYCMOD_INCOME WHERE requestId = " + saved[0], true));
+            Assert.Equal("0", Convert.ToString(Sql("SELECT CAST(isKRA AS int) FROM db..REKYCMOD_REQUESTS WHERE requestId = " + saved[0], true)));
+        }
+
+        [Fact]
+        public void AnAddedNomineeIsSavedWithItsIdFileAndAnOptOutAsOneRow()
+        {
+            var nominees = new DataTable();
+            foreach (string column in new[] { "modStatus", "NomineeNo", "Descr", "Prefix", "Relation", "Percent", "Add1", "Add2", "Add3", "City", "Pincode", "State", "Country",
+                "Mobile", "Phone", "Email", "IdType", "IdNumber", "DOB", "IsMinor" }) nominees.Columns.Add(column);
+            nominees.Rows.Add("Add", "1", "Meera Client", "Mrs", "Spouse", "100", "12 MG Road", "", "", "Pune", "411001", "MH", "IN", "9876500001", "", "", "PAN", "ABCPM1234K", "1988-01-02", "false");
+            var files = new DataTable();
+            foreach (string column in new[] { "NomineeNo", "fileContent", "fileName" }) files.Columns.Add(column);
+            var image = new MemoryStream();
+            new System.Drawing.Bitmap(40, 20).Save(image, System.Drawing.Imaging.ImageFormat.Png);
+            files.Rows.Add("1", System.Text.Encoding.Default.GetString(image.ToArray()), "meera-pan.png");
+
+            string[] saved = SaveChanges(page =>
+            {
+                HttpContext.Current.Session["dtNominees"] = nominees; HttpContext.Current.Session["dtNomDocFilesUpload"] = files;
+                Pick(page, "cmbNomState", "Maharashtra", "MH"); Pick(page, "cmbNomCountry", "India", "IN"); Pick(page, "cmbNomIdType", "PAN", "PAN");
+            },
+                Connect_DotNet.ReKYC.accountModification.typeAddNominee + "|Nominee|1");
+            Assert.Equal("A||Meera Client|100|meera-pan.png", Sql("SELECT Operation + '|' + NomineeNo + '|' + Descr + '|' + CAST(Percent AS varchar) + '|' + IDFileName FROM db..REKYCMOD_NOMINEE WHERE requestId = " + saved[0], true));
+
+            saved = SaveChanges(page => { }, Connect_DotNet.ReKYC.accountModification.typeOptoutNomination + "|Nomination|Opt Out");
+            Assert.Equal("O", Sql("SELECT Operation FROM db..REKYCMOD_NOMINEE WHERE requestId = " + saved[0], true));
+        }
+
+        [Fact]
+        public void ANewBankAccountVerifiedByCashfreeIsSavedAsAnAddition()
+        {
+            string[] saved = SaveChanges(page =>
+            {
+                var banks = (DataTable)Call(page, "getBanksTable", "");
+                DataRow bank = banks.NewRow();
+                foreach (var value in new (string, object)[] { ("ID", "50100123456789TRYAM01"), ("TYPE", "Secondary"), ("BANKCD", "TAM2"), ("BANK", "HDFC BANK"), ("RTGS", "HDFC0000123"),
+                    ("MICR", "400240002"), ("ACNO", "50100123456789"), ("CLIENTNAME", "RAVI KUMAR TIWARI"), ("modStatus", "Add"), ("apiValidation", true), ("apiSuccess", true) })
+                    bank[value.Item1] = value.Item2;
+                banks.Rows.Add(bank);
+                HttpContext.Current.Session["dtBanks"] = banks;
+            }, Connect_DotNet.ReKYC.accountModification.typeAddBank + "|Bank|50100123456789");
+
+            Assert.Equal("TAM2|50100123456789|CashFreeAPI", Sql("SELECT BANKCD + '|' + ACNO + '|' + Validation FROM db..REKYCMOD_BANK WHERE requestId = " + saved[0], true));
+            Assert.Contains("50100123456789", saved[1]);
+        }
+
+        [Fact]
+        public void ANewDematAccountIsSavedButAClientMasterThatIsNoPdfIsRefused()
+        {
+            string[] saved = SaveChanges(page =>
+            {
+                var dps = (DataTable)Call(page, "getDPTable", "");
+                dps.Rows.Add("IN3000001234567", "Secondary", "IN300000", "Try DP", "1234567", "Add");
+                var files = new DataTable();
+                foreach (string column in new[] { "ID", "DPID", "CLIENTID", "mode", "fileContent", "fileName" }) files.Columns.Add(column);
+                files.Rows.Add("IN3000001234567", "IN300000", "1234567", "Add", "cml bytes", "cml.pdf");
+                HttpContext.Current.Session["dtDP"] = dps;
+                HttpContext.Current.Session["dtDPClientMasterAsyncFileUpload"] = files;
+            }, Connect_DotNet.ReKYC.accountModification.typeAddDP + "|DP|IN3000001234567");
+
+            Assert.Equal("IN300000|1234567|Try DP|cml.pdf", Sql("SELECT DPID + '|' + CLIENTID + '|' + DPName + '|' + ClientMasterFileName FROM db..REKYCMOD_DP WHERE requestId = " + saved[0], true));
+            Assert.Equal("Error in PDF file####The file is not a valid PDF document.", saved[1]);
         }
     }
 }

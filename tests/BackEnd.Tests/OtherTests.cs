@@ -235,7 +235,7 @@ namespace BackEnd.Tests
 
         /// <summary>Runs the action with the application's virtual root as a web host sets it, so that Mono's web configuration
         /// (JavaScriptSerializer, Debug's listeners) can be read under the test's context; unset again after.</summary>
-        static void AsHosted(Action action)
+        internal static void AsHosted(Action action)
         {
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".appPath", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "other-tests-app")).FullName + "/");
