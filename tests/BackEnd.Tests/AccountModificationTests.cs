@@ -489,5 +489,31 @@ namespace BackEnd.Tests
             Assert.Equal("IN300000|1234567|Try DP|cml.pdf", Sql("SELECT DPID + '|' + CLIENTID + '|' + DPName + '|' + ClientMasterFileName FROM db..REKYCMOD_DP WHERE requestId = " + saved[0], true));
             Assert.Equal("Error in PDF file####The file is not a valid PDF document.", saved[1]);
         }
+    
+        [Fact]
+        public void AnAuthorisedRepresentativeIsSavedAndPrinted()
+        {
+            string[] saved = SaveChanges(page =>
+            {
+                Type(page, "authorizedRepresentativeName", "Anil Client"); Type(page, "authorizedRepresentativePanCard", "ABCPA1234K");
+                Type(page, "authorizedRepresentativeDOB", "1960-05-04"); Type(page, "authorizedRepresentativeRelation", "Father");
+                Pick(page, "cmbAuthorizedRepresentativeGender", "Male", "M");
+            }, Connect_DotNet.ReKYC.accountModification.typeAddAuthorizedRepresentative + "|Authorized representative|Anil Client");
+
+            Assert.Equal("Anil Client|ABCPA1234K|M|Father", Sql("SELECT NAME + '|' + PAN + '|' + Gender + '|' + Relation FROM db..REKYCMOD_AUTHREP WHERE requestId = " + saved[0], true));
+            Assert.Contains("Anil Client", saved[1]);
+        }
+
+        [Fact]
+        public void KraDocumentsSendsTheClientToConfirmDetailsWhereTheStepNowIs()
+        {
+            var page = new Connect_DotNet.ReKYC.kraDocuments();
+            HandOff("TESTAMKRA1", ClientVars, "http://127.0.0.1/ReKYC/kraDocuments.aspx");
+            typeof(System.Web.UI.Page).GetMethod("SetContext", Members).Invoke(page, new object[] { HttpContext.Current });
+
+            OtherTests.AsHosted(() => Call(page, "Page_Load", page, EventArgs.Empty));
+
+            Assert.EndsWith("/ConfirmDetails.aspx", HttpContext.Current.Response.RedirectLocation);
+        }
     }
 }
