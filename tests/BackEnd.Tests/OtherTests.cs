@@ -365,6 +365,7 @@ namespace BackEnd.Tests
             var net = Assert.Single(Newtonsoft.Json.JsonConvert.DeserializeObject<LiveTradesNetPositionRecord[]>(Answer(s => s.GetLiveTradesNetPosition(token, "", ""))));
             Assert.Equal("O2 Test Steel -40 55 danger", net.TrdOrdno + " " + net.TrdProduct + " " + net.TrdUnit + " " + net.TrdAvgRate + " " + net.RowClass);
             HttpContext.Current = null;
+            Sql("DELETE FROM sh2526..liveitc WHERE itemcd = 'TLT1'");  // a filled LIVEITC takes the place of ITC for every client
         }
 
         [Fact]
