@@ -988,6 +988,12 @@ CREATE TABLE IF NOT EXISTS sh2526.m_atomsetup (co varchar(10) PRIMARY KEY, segme
 CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS rpay_virtualacid varchar(50) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS rpay_virtualacno varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS rpay_customerid varchar(50) NOT NULL DEFAULT '';
+-- the broker's own bank accounts (RazorPay/OrderNew shows the collection account; TalmeDex shSegmentBanks, HDFC)
+CREATE TABLE IF NOT EXISTS sh2526.mastmsfile (
+    tt varchar(10) NOT NULL DEFAULT '', descr varchar(100) NOT NULL DEFAULT '', acno varchar(30) NOT NULL DEFAULT '', vacno varchar(30) NOT NULL DEFAULT '',
+    bankcd varchar(10) NOT NULL DEFAULT '', accttype varchar(30) NOT NULL DEFAULT '', exchange varchar(30) NOT NULL DEFAULT '',
+    lwebdallow tbit NOT NULL DEFAULT 0, closeddt varchar(10) NOT NULL DEFAULT ''
+);
 -- area: Services
 -- Key data pointing the outside services at their stand-ins on 127.0.0.1 (stubs/Services, started by
 -- run.sh): the SMTP server of ssMail/ssGenerateMail, the SMS gateway URL template of ssSMS, NSDL PAN
@@ -1119,9 +1125,11 @@ CREATE TABLE IF NOT EXISTS sh2526.mpiapiorders (
     exchange varchar(20) DEFAULT '', segment varchar(20) DEFAULT '', numofsecurities varchar(10) DEFAULT '', secdtls text DEFAULT '',
     pledgordpid varchar(20) DEFAULT '', pledgordpcode varchar(20) DEFAULT '', pledgorclientid varchar(20) DEFAULT '', pledgorucc varchar(20) DEFAULT '',
     pledgeedpid varchar(20) DEFAULT '', pledgeedpcode varchar(20) DEFAULT '', pledgeeclientid varchar(20) DEFAULT '',
-    tmid varchar(20) DEFAULT '', cmid varchar(20) DEFAULT '', execdt varchar(20) DEFAULT '', sessionid varchar(100) DEFAULT '',
+    tmid varchar(20) DEFAULT '', cmid varchar(20) DEFAULT '', execdt varchar(30) DEFAULT '', sessionid varchar(100) DEFAULT '',
     signdata text DEFAULT '', status tbit NOT NULL DEFAULT 0, transactionrefno varchar(50) DEFAULT '', jtransresp text DEFAULT ''
 );
+-- the pledge pages keep the server time with its milliseconds (23 characters)
+ALTER TABLE sh2526.mpiapiorders ALTER COLUMN execdt TYPE varchar(30);
 
 -- the segments' DP ids and inactive flag (CDSLMPI/response, pledgeSetup)
 CREATE TABLE IF NOT EXISTS admin.colist (
@@ -2231,6 +2239,8 @@ ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS add1 varchar(100) NOT NULL DEF
     ADD COLUMN IF NOT EXISTS complcity varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS complpin varchar(10) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS ccarephone varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ccareemail varchar(100) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS cocin varchar(30) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS gstin varchar(20) NOT NULL DEFAULT '';
+-- the client's open, registered demat accounts that the page lists (getDPTable)
+ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS closed tbit NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS regpending tbit NOT NULL DEFAULT 0;
 -- where the client signs the modification form (page-x,y,height,width; of the plain db/REKYC_MODIFICATION_KIT_TEMPLATE.docx)
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('REKYC_MOD_COORDINATES_KYC_SETUP',
     '{"CommonPages":"1-20,30,60,103;","Nomination":"","OptOutNomination":"","DDPIAddition":""}', 'modification form: e-sign places')
