@@ -12,8 +12,8 @@ export LANG=en_US.ISO-8859-1 LC_ALL=en_US.ISO-8859-1 MONO_IOMAP=all
 case "${1:-test}" in
   test)
     dotnet build BackEnd.sln
-    # the database tests run against the SQL Server stand-in (left running afterwards)
-    bash stubs/SqlServer/start-db.sh start
+    # the database tests run against the SQL Server stand-in (left running afterwards), with the try rows
+    bash stubs/SqlServer/start-db.sh start --trydata
     # the stand-ins of the outside services (stubs/Services), left running too
     bash stubs/Services/services.sh start
     dotnet test tests/BackEnd.Tests/BackEnd.Tests.csproj --no-build
