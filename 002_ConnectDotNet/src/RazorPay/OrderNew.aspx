@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="OrderNew.aspx.cs" Inherits="Connect_DotNet.RazorPay.OrderNew" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="OrderNew.aspx.cs" Inherits="Connect_DotNet.RazorPay.OrderNew" EnableEventValidation="false" %>
 <!DOCTYPE html>
 <html>
 <head runat="server"><title>OrderNew</title></head>
