@@ -539,6 +539,20 @@ namespace garvaNor
         /// Gets a data table filled by the given SQL statement, or by the filter's own query when none is given,
         /// using the SqlParameter objects associated with the DataFilter
         /// </summary>
+        // The fluent form the web pages write: Fields, Table, From (with alias), Join, GetData.
+        public ssDataFilter Fields(string cColumns) { Columns = cColumns; return this; }
+        public ssDataFilter Table(string cTableName) { TableName = cTableName; return this; }
+        public ssDataFilter From(string cTableName, string cAlias) { TableName = cTableName; TableAlias = cAlias; return this; }
+
+        /// <summary>A join clause with no join column only narrows the rows: its Where becomes a condition.</summary>
+        public ssDataFilter Join(ssJoinClause oJoin)
+        {
+            if (ssExtensions.ssEmpty(oJoin.JoinColumn)) AddWhere(oJoin.whereClause); else AddJoin(oJoin);
+            return this;
+        }
+
+        public ssDataTable GetData() { return getDataTable(); }
+
         public ssDataTable getDataTable(string cSql, Boolean updatable = true)
         {
             if (ssExtensions.ssEmpty(cSql))
@@ -591,6 +605,15 @@ namespace garvaNor
         public List<String> columnNames = new List<String>();
 
         public ssJoinClause() { }
+
+        public ssJoinClause Table(String joinTable) { JoinTable = joinTable; return this; }
+        public ssJoinClause From(String fromTableAlias) { fromTable = fromTableAlias; return this; }
+        /// <summary>The condition "column op value" on the From alias (value written as given).</summary>
+        public ssJoinClause Where(String column, String op, String value)
+        {
+            whereClause = (ssExtensions.ssEmpty(fromTable) ? "" : fromTable + ".") + column + " " + op + " " + value;
+            return this;
+        }
 
         public ssJoinClause(String joinClause)
         {

@@ -284,5 +284,14 @@ namespace garvaNor
                 throw x;
             }
         }
+
+        /// <summary>True when the table holds a row.</summary>
+        public bool HasRows { get { return Rows.Count > 0; } }
+
+        /// <summary>The first row, or null when there is none.</summary>
+        public DataRow FirstRow()
+        {
+            return Rows.Count > 0 ? Rows[0] : null;
+        }
     }
 }

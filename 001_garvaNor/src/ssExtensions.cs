@@ -16,6 +16,12 @@ namespace garvaNor
 {
     public static class ssExtensions
     {
+        /// <summary>True when the table holds a row.</summary>
+        public static bool HasRows(this System.Data.DataTable dt)
+        {
+            return dt.Rows.Count > 0;
+        }
+
         public static bool IsValidEmail(this string cMailId)
         {
             var strRegex = @"^[0-9a-z]+(\.[0-9a-z]+|_[0-9a-z]+)*@([0-9a-z]|[0-9a-z]+(\.[0-9a-z]+|_[0-9a-z]+)*)+\.(([a-z]{2}\.[a-z]{2})|[a-z]{2,3})$";

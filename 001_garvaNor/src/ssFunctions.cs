@@ -104,6 +104,14 @@ namespace garvaNor
 			cmd.ExecuteNonQuery();
 		}
 
+		/// <summary>Runs an UPDATE/INSERT/DELETE text on the application's connection; true when it touched a row.</summary>
+		public static bool UpdateData(string cSql)
+		{
+			SqlConnection cn = ssApp.oApp.oDbEngine.oConnection;
+			if (cn.State == ConnectionState.Closed) cn.Open();
+			return SqlHelper.ExecuteNonQuery(cn, CommandType.Text, cSql) > 0;
+		}
+
 		//Return SqlDataTable
 		public static DataTable getDataTable(string cSql)
 		{

@@ -288,6 +288,31 @@ namespace garvaNor
 
 
 
+
+        // The names the web pages set: ToId, Subject and Body are the mail's to, subject and body,
+        // FromId the sender's address and UserId the user who made it; ssSendMail sends it at once
+        // through the key data's mail account (SCH_MAIL_*), so UserId/Password give no account.
+        public string ToId { get => _cTo; set => _cTo = value; }
+        public string Subject { get => _cSubject; set => _cSubject = value; }
+        public string Body { get => _cBodyText; set => _cBodyText = value; }
+        public string AlternateBody { get; set; }
+        public string UserId { get => _cUser; set => _cUser = value; }
+        public string Password { get; set; }
+        public string FromId { get => _cUserName; set => _cUserName = value; }
+        /// <summary>The sent mail is always kept in ssMail2.</summary>
+        public bool SaveMail { get; set; } = true;
+
+        /// <summary>Names the mail (its idname in ssMail2), e.g. "KYC Resend Mail - client".</summary>
+        public void ssCreateTask(string cTaskName)
+        {
+            _cIdName = cTaskName;
+        }
+
+        /// <summary>Keeps the mail in ssMail2 and sends it (GenerateInstantMail).</summary>
+        public bool ssSendMail()
+        {
+            return GenerateInstantMail();
+        }
     }
 
     class GenAttachment

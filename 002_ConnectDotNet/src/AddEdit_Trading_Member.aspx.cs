@@ -1,5 +1,3 @@
-using DevExpress.Data.Filtering;
-using DevExpress.Utils;
 using DevExpress.Web;
 using System;
 using System.Configuration;

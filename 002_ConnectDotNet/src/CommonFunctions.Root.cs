@@ -1,7 +1,8 @@
 /*
  * CommonFunctions members called by the classes and pages of the top folder (area Root): error
  * text, JSON values as text, the JSON answer of AJAX saves, the status log STFINACTIVELOG, the log of outgoing/incoming API calls (table ApiCallsLog), Base64
- * test, the CVL KRA AES helpers, SHA256Encode and the TorriRel cloud URL.
+ * test, the CVL KRA AES helpers, SHA256Encode, the TorriRel cloud URL, statements run by the
+ * DP / trading-member / KYC cross-verification pages (ExecQuery) and the first-load test of a page.
  */
 using System;
 using System.Collections.Generic;
@@ -110,6 +111,26 @@ namespace Connect_DotNet
                 new Dictionary<string, object> { { "@logCd", cLogCd }, { "@orgCode", cOrgCode ?? "" }, { "@entityType", cEntityType },
                     { "@entityCd", cEntityCd ?? "" }, { "@logDate", cLogDate }, { "@statusCd", (cStatusCd ?? "").Trim() },
                     { "@booked", Convert.ToBoolean(cBooked) }, { "@remarks", cRemarks ?? "" }, { "@escalate", cEscalateDateTime ?? "" } });
+        }
+
+        /// <summary>Runs a statement (INSERT/UPDATE …) on the program's database (ssConnApp.oApp's engine); the rows it touched.</summary>
+        public int ExecQuery(string cSql)
+        {
+            SqlConnection oConnection = ssConnApp.oApp.oDbEngine.oConnection;
+            if (oConnection.State == System.Data.ConnectionState.Closed) oConnection.Open();
+            return SqlHelper.ExecuteNonQuery(oConnection, System.Data.CommandType.Text, cSql);
+        }
+
+        public int ExecuteQuery(string cSql) { return ExecQuery(cSql); }
+
+        /// <summary>The Fusion EMS client table (FUSION_CLTMAS_EMSONLY) is kept in the program's database too.</summary>
+        public int ExecQuery_ODBC(string cSql) { return ExecQuery(cSql); }
+
+        /// <summary>True on a page's first request: neither a postback nor a callback.</summary>
+        public object hasPageLoadedForTheFirstTime()
+        {
+            System.Web.UI.Page oPage = System.Web.HttpContext.Current.Handler as System.Web.UI.Page;
+            return oPage != null && !oPage.IsPostBack && !oPage.IsCallback;
         }
 
         private static void ExecuteApiLog(string cSql, Dictionary<string, object> parameters)

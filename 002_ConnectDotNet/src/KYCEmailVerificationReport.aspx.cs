@@ -34,7 +34,7 @@ namespace Connect_DotNet
             dfFilter.Fields("PAN_NO,NSE_ALIAS,SUBCD,DESCR,statuscode,STATUS,PhoneCall,EMAIL,BranchID,BranchName,SBCODE,AP,orgcode,StaffName");
             dfFilter.Table("kyc_summary");
             dfFilter.From("kyc_summary");
-            dfFilter.Where("statuscode", "=", "'D",shDataFilterOperands.Equals, shDataFilterCValue.No).OpenBracket();
+            dfFilter.Where("statuscode", "=", "'D'",shDataFilterOperands.Equals, shDataFilterCValue.No).OpenBracket();
             dfFilter.Where("stafdesig", "=", "'BA'",shDataFilterOperands.Like,shDataFilterCValue.No);
             dfFilter.Or("stafdesig", "=", "'CA'", shDataFilterOperands.Like, shDataFilterCValue.No).CloseBracket();
             dfFilter.Or("STATUS", "=", "'6'");
@@ -85,7 +85,7 @@ namespace Connect_DotNet
             if (e.RowType != GridViewRowType.Data) return;
 
             var grid = sender as ASPxGridView;
-            var row = e.Row as HtmlTableRow;
+            var row = e.Row;
 
             strVerificationStatus = grid.GetRowValues(e.VisibleIndex, "VerificationStatusCode").ToString();
 
@@ -94,15 +94,15 @@ namespace Connect_DotNet
                 switch (strVerificationStatus)
                 {
                     case "6":
-                        row.BgColor = "#FF9800";
+                        row.BackColor = System.Drawing.ColorTranslator.FromHtml("#FF9800");
                         row.Attributes.Add("style", "font-size:12px;font-weight:bold;color:Black");
                         break;
                     case "7":
-                        row.BgColor = "#FF9800";
+                        row.BackColor = System.Drawing.ColorTranslator.FromHtml("#FF9800");
                         row.Attributes.Add("style", "font-size:12px;font-weight:bold;color:Black");
                         break;
                     case "8":
-                        row.BgColor = "#FF9800";
+                        row.BackColor = System.Drawing.ColorTranslator.FromHtml("#FF9800");
                         row.Attributes.Add("style", "font-size:12px;font-weight:bold;color:Black");
                         break;
                     default:

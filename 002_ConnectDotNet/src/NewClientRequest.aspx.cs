@@ -21,7 +21,7 @@ public partial class NewClientRequest : commonPageClass
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (Session["sscServerDB"].ToString() != "CCa") { Response.Redirect("NewClientRequest_Coffee.aspx"); }
+        if (Convert.ToString(Session["sscServerDB"]) != "CCa") { Response.Redirect("NewClientRequest_Coffee.aspx"); }
 
         if (!IsPostBack)
         {
@@ -280,6 +280,15 @@ public partial class NewClientRequest : commonPageClass
     }
 
 
+    // The client being converted (?Subcd=), and the KYC tables' clean-up of getKycDetails, which
+    // nothing calls yet: like the page's other steps they do nothing so far and report success.
+    string SubCd { get { return hdnSubcd.Value; } }
+    private bool _getClientDetails() { return true; }
+    private bool _getClientScanImageDetails() { return true; }
+    private bool _deleteKycBankAccount() { return true; }
+    private bool _deleteKycScanImage() { return true; }
+    private bool _deleteKycDepositoryDetails() { return true; }
+
     #region WebMethods
     protected void btnNewRequest_Click(object sender, EventArgs e)
     {
@@ -329,5 +338,21 @@ public partial class NewClientRequest : commonPageClass
         
     }
     #endregion
+}
+
+/// <summary>Where a new-client request starts (?Src=): typed in, from a lead, or converting a client.</summary>
+public enum obzKycSource { manual, lead, conversion }
+
+/// <summary>The page's shared database adaptor: the transaction it has open on the program's connection.</summary>
+public static class GlobalObjects
+{
+    public static readonly ssDBAdaptorClass ssDBAdaptor = new ssDBAdaptorClass();
+
+    public class ssDBAdaptorClass
+    {
+        [ThreadStatic] static SqlTransaction oTransaction;
+        public object hasPendingTransaction() { return oTransaction != null && oTransaction.Connection != null; }
+        public void rollbackTransaction() { oTransaction.Rollback(); oTransaction = null; }
+    }
 }
 }

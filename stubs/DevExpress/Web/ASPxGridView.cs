@@ -19,7 +19,7 @@ namespace DevExpress.Web
     }
 
     /// <summary>A column showing the data field FieldName under the header Caption.</summary>
-    public class GridViewDataColumn
+    public partial class GridViewDataColumn
     {
         public GridViewDataColumn()
         {
@@ -35,7 +35,7 @@ namespace DevExpress.Web
 
     public class GridViewDataTextColumn : GridViewDataColumn, IPropertiesOwner { }
 
-    public class GridViewColumnCollection : Collection<GridViewDataColumn> { }
+    public partial class GridViewColumnCollection : Collection<GridViewDataColumn> { }
 
     /// <summary>The control a data cell's template is instantiated in.</summary>
     public class GridViewDataItemTemplateContainer : Control

@@ -157,13 +157,23 @@ namespace DevExpress.Web
 
     public partial class ASPxGridView
     {
-        /// <summary>Raised for each data row as it is rendered.</summary>
+        /// <summary>Raised for each data row as it is rendered (HtmlRowCreated first).</summary>
         public event ASPxGridViewTableRowEventHandler HtmlRowPrepared;
+
+        /// <summary>The field's value in the row at that index of the bound rows (null when none).</summary>
+        public object GetRowValues(int visibleIndex, string fieldName)
+        {
+            if (visibleIndex < 0 || visibleIndex >= rows.Count) return null;
+            PropertyDescriptor field = TypeDescriptor.GetProperties(rows[visibleIndex]).Find(fieldName, true);
+            return field == null ? null : field.GetValue(rows[visibleIndex]);
+        }
 
         TableRow OnHtmlRowPrepared(object row, PropertyDescriptorCollection fields)
         {
             TableRow tableRow = new TableRow();
-            if (HtmlRowPrepared != null) HtmlRowPrepared(this, new ASPxGridViewTableRowEventArgs(row, fields, tableRow) { KeyValue = KeyFieldName == null ? null : fields.Find(KeyFieldName, true)?.GetValue(row) });
+            ASPxGridViewTableRowEventArgs e = new ASPxGridViewTableRowEventArgs(row, fields, tableRow) { KeyValue = KeyFieldName == null ? null : fields.Find(KeyFieldName, true)?.GetValue(row), VisibleIndex = rows.IndexOf(row) };
+            if (HtmlRowCreated != null) HtmlRowCreated(this, e);
+            if (HtmlRowPrepared != null) HtmlRowPrepared(this, e);
             return tableRow;
         }
     }
@@ -215,5 +225,57 @@ namespace DevExpress.Web.Data
         public System.Collections.Specialized.OrderedDictionary Keys { get; } = new System.Collections.Specialized.OrderedDictionary();
         public System.Collections.Specialized.OrderedDictionary OldValues { get; } = new System.Collections.Specialized.OrderedDictionary();
         public System.Collections.Specialized.OrderedDictionary NewValues { get; } = new System.Collections.Specialized.OrderedDictionary();
+    }
+}
+
+namespace DevExpress.Web
+{
+    /// <summary>A callback's argument (the stand-in raises callbacks as postbacks with this argument).</summary>
+    public class CallbackEventArgsBase : EventArgs
+    {
+        public CallbackEventArgsBase(string parameter) { Parameter = parameter; }
+        public string Parameter { get; private set; }
+    }
+
+    public class ASPxGridViewCustomCallbackEventArgs : CallbackEventArgsBase
+    {
+        public ASPxGridViewCustomCallbackEventArgs(string parameter) : base(parameter) { }
+    }
+
+    public delegate void CallbackEventHandlerBase(object sender, CallbackEventArgsBase e);
+    public delegate void ASPxGridViewCustomCallbackEventHandler(object sender, ASPxGridViewCustomCallbackEventArgs e);
+
+    /// <summary>A panel whose Callback is raised by a postback to it (__EVENTTARGET its UniqueID, __EVENTARGUMENT the parameter);
+    /// JSProperties are written into the page as the panel's data-* attributes.</summary>
+    public class ASPxCallbackPanel : Panel, IPropertiesOwner, IPostBackEventHandler
+    {
+        public System.Collections.Generic.Dictionary<string, object> JSProperties { get; } = new System.Collections.Generic.Dictionary<string, object>();
+        public event CallbackEventHandlerBase Callback;
+        public void RaisePostBackEvent(string eventArgument) { if (Callback != null) Callback(this, new CallbackEventArgsBase(eventArgument)); }
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            foreach (var p in JSProperties) writer.AddAttribute("data-" + p.Key, Convert.ToString(p.Value));
+        }
+    }
+
+    public partial class ASPxGridView : IPostBackEventHandler
+    {
+        /// <summary>Raised by a postback to the grid (__EVENTTARGET its UniqueID, __EVENTARGUMENT the parameter).</summary>
+        public event ASPxGridViewCustomCallbackEventHandler CustomCallback;
+        public void RaisePostBackEvent(string eventArgument) { if (CustomCallback != null) CustomCallback(this, new ASPxGridViewCustomCallbackEventArgs(eventArgument)); }
+        /// <summary>Groups by the column: the stand-in marks the column (GroupIndex) and renders the rows flat.</summary>
+        public int GroupBy(GridViewDataColumn column, int value) { if (column != null) column.GroupIndex = value; return value; }
+    }
+
+    public partial class GridViewDataColumn
+    {
+        public int GroupIndex { get; set; } = -1;
+    }
+
+    public partial class GridViewColumnCollection
+    {
+        /// <summary>The column with that name, field name or caption (null when none).</summary>
+        public GridViewDataColumn this[string name] { get { foreach (GridViewDataColumn c in this) if (c.Name == name || c.FieldName == name || c.Caption == name) return c; return null; } }
     }
 }
