@@ -370,6 +370,47 @@ CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
     lpayment          tbit          NOT NULL DEFAULT 0,
     action            varchar(20)   NOT NULL DEFAULT ''
 );
+-- connect settings (key/value) of the company; AddEdit_DP_Account reads cKey 'AccType'
+CREATE TABLE IF NOT EXISTS sh2526.cconnectsetting (
+    ckey    varchar(30)  PRIMARY KEY,
+    cvalue  varchar(100) NOT NULL DEFAULT ''
+);
+-- DP accounts of clients (NewClientEmailActivation); ssfunpangen gives the PAN a reference code holds
+CREATE TABLE IF NOT EXISTS sh2526.dpaccount (
+    subcd      varchar(20) NOT NULL DEFAULT '',
+    refcd      varchar(20) NOT NULL DEFAULT '',
+    accstatus  varchar(2)  NOT NULL DEFAULT ''
+);
+CREATE OR REPLACE FUNCTION public.ssfunpangen(crefcd varchar) RETURNS varchar LANGUAGE sql IMMUTABLE AS
+$$ SELECT upper(trim(crefcd))::varchar $$;
+-- KYC cross-verification requests (KycCrossVerification)
+CREATE TABLE IF NOT EXISTS sh2526.kyc_cross_verification_mast (
+    refno     varchar(20)  PRIMARY KEY,
+    name      varchar(100) NOT NULL DEFAULT '',
+    mob       varchar(20)  NOT NULL DEFAULT '',
+    pan       varchar(10)  NOT NULL DEFAULT '',
+    email_id  varchar(100) NOT NULL DEFAULT '',
+    refdate   timestamp,
+    username  varchar(20)  NOT NULL DEFAULT ''
+);
+-- the order-confirmation database (mimer): online order-confirmation registrations (NewClientEmailActivation ?ID=orgcode)
+CREATE SCHEMA IF NOT EXISTS mimer;
+CREATE TABLE IF NOT EXISTS mimer.onlinefororderconf (
+    orgcode         varchar(20) PRIMARY KEY,
+    subcd           varchar(20) NOT NULL DEFAULT '',
+    pan             varchar(10) NOT NULL DEFAULT '',
+    newcliemailact  varchar(1)  NOT NULL DEFAULT '',
+    consent         tbit        NOT NULL DEFAULT 0
+);
+-- the company database reaches it by its plain name (its UPDATEs name no database), as through a synonym
+CREATE OR REPLACE VIEW sh2526.onlinefororderconf AS SELECT * FROM mimer.onlinefororderconf;
+-- the demat database (ANGEL_DEMAT): depository participants (AddEdit_DP_Account's DP list)
+CREATE SCHEMA IF NOT EXISTS angel_demat;
+CREATE TABLE IF NOT EXISTS angel_demat.demconmast (
+    pa_code  varchar(20)  PRIMARY KEY,
+    pa_name  varchar(100) NOT NULL DEFAULT '',
+    distrid  varchar(20)  NOT NULL DEFAULT ''
+);
 -- area: ReKYC
 -- The re-KYC request (one open row per client: status<>2); step names the next page
 -- (ReKYCFunctions.getRedirectPage). Status 0 draft, 1 submitted, 2 closed, 3 rejected (RejectStep).

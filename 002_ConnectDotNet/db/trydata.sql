@@ -182,3 +182,9 @@ DELETE FROM admin.dropdownmaster WHERE name = 'KYC_FORM_TY';
 INSERT INTO admin.dropdownmaster (name, text, value) VALUES ('KYC_FORM_TY', 'Individual', 'I'), ('KYC_FORM_TY', 'Non-Individual', 'N');
 -- an authorised person, active (TorriRel ap_* operations)
 INSERT INTO sh2526.sbmast (sbcode, shortcode, descr, dt_active) VALUES ('AP01', 'APONE', 'Try AP', '20250401') ON CONFLICT (sbcode) DO NOTHING;
+-- Root: DP account type setting, two DPs, an order-confirmation registration (orgcode TRYORG01, PAN on one DP account)
+INSERT INTO sh2526.cconnectsetting (ckey, cvalue) VALUES ('AccType', 'BO') ON CONFLICT (ckey) DO NOTHING;
+INSERT INTO angel_demat.demconmast (pa_code, pa_name, distrid) VALUES ('IN300126', 'Try Depository Participant', 'D1'), ('IN300999', 'Other DP', 'D2') ON CONFLICT (pa_code) DO NOTHING;
+INSERT INTO mimer.onlinefororderconf (orgcode, subcd, pan) VALUES ('TRYORG01', 'TRYC01', 'ABCDE1234F') ON CONFLICT (orgcode) DO NOTHING;
+DELETE FROM sh2526.dpaccount WHERE subcd = 'TRYC01';
+INSERT INTO sh2526.dpaccount (subcd, refcd, accstatus) VALUES ('TRYC01', 'abcde1234f', '');

@@ -43,6 +43,26 @@ namespace BackEnd.Tests
             // Client_MtfRequest signs its intimation mail with SignPosition.Center
             Assert.Contains("<SIGNPOSITION>CENTER</SIGNPOSITION>", new garvaNor.ssSignMetadata().GetMetadata(garvaNor.ssSignMetadata.SignPosition.Center));
         }
+
+        [Fact]
+        public void FluentWhereStartsAfreshButGoesOnInsideABracket()
+        {
+            // NewClientEmailActivation reuses one filter: a new Where drops the last query's condition
+            var f = new TalmeDex.shDataFilter();
+            f.Where("orgcode", "=", "'X'");
+            f.Where("subcd", "=", "'C1'").And("accstatus", "<>", "'D'");
+            Assert.Equal(" WHERE subcd = 'C1' AND accstatus <> 'D'", f.getWhereClause());
+            // KYCEmailVerificationReport: Where right after OpenBracket goes on inside it
+            f.Where("statuscode", "=", "'D'").OpenBracket();
+            f.Where("stafdesig", "=", "'BA'", TalmeDex.shDataFilterOperands.Like).Or("stafdesig", "=", "'CA'", TalmeDex.shDataFilterOperands.Like).CloseBracket();
+            Assert.Equal(" WHERE statuscode = 'D' AND (stafdesig LIKE 'BA' OR stafdesig LIKE 'CA')", f.getWhereClause());
+        }
+
+        [Fact]
+        public void KycMailIsNotResentWithoutAnAddress()
+        {
+            Assert.False(KYCEmailVerificationReport.ResendEmail("TRYC01", "Try", "", "TRYUSER", "SB"));
+        }
     }
 
     [Collection("database")]
@@ -58,6 +78,41 @@ namespace BackEnd.Tests
 
             // answered from the log: no request goes out (the token is not even looked at)
             Assert.Equal("{\"status\":\"SUCCESS\"}", CashFreeBankVerificationAPI.callBankValidation(account, ifsc, "", true));
+        }
+
+        [Fact]
+        public void DpListOffersOnlyIndianDpsMatchingTheText()
+        {
+            string code = "IN" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper();
+            new CommonFunctions().ExecQuery("INSERT INTO ANGEL_DEMAT.DBO.DemConMast (pa_code, pa_name, distrid) VALUES ('" + code + "', 'Test DP " + code + "', 'D9'), ('X" + code + "', 'Test DP X" + code + "', 'D9')");
+
+            var items = AddEdit_DP_Account.GetDPCompletionList(code, 10);
+
+            Assert.Single(items);
+            Assert.Contains(code, items[0]);
+            Assert.Throws<ArgumentException>(() => DataAccess.GetDataTable("SELECT 1", "Data Source=elsewhere"));
+        }
+
+        [Fact]
+        public void CrossVerificationRowIsWrittenOnce()
+        {
+            string refNo = "T" + Guid.NewGuid().ToString("N").Substring(0, 9);
+            string insert = "INSERT INTO KYC_CROSS_VERIFICATION_MAST (REFNO,NAME,MOB,PAN,EMAIL_ID,REFDATE,USERNAME) VALUES ('" + refNo + "','Try','915550100101','ABCDE1234F','t@example.com',GETDATE(),'WEBKYC')";
+
+            Assert.Equal(1, new CommonFunctions().ExecuteQuery(insert));
+            Assert.ThrowsAny<Exception>(() => new CommonFunctions().ExecuteQuery(insert));
+        }
+
+        [Fact]
+        public void EmailActivationReadsTheOrderConfirmationDatabase()
+        {
+            string org = "T" + Guid.NewGuid().ToString("N").Substring(0, 9);
+            Assert.True(garvaNor.ssFunctions.UpdateData("INSERT INTO mimer.dbo.onlinefororderconf (orgcode, subcd, pan) VALUES ('" + org + "', 'C1', 'ABCDE1234F')"));
+
+            var f = new TalmeDex.shDataFilter();
+            f.Fields("*"); f.Table("onlinefororderconf"); f.From("onlinefororderconf"); f.Where("orgcode", "=", "'" + org + "'");
+            Assert.Equal("ABCDE1234F", f.GetDataTable("mimer").Rows[0]["pan"]);
+            Assert.False(garvaNor.ssFunctions.UpdateData("update onlinefororderconf set consent=1 where orgcode='NO" + org + "'"));
         }
     }
 }
