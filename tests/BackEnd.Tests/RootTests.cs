@@ -97,7 +97,7 @@ namespace BackEnd.Tests
         public void CrossVerificationRowIsWrittenOnce()
         {
             string refNo = "T" + Guid.NewGuid().ToString("N").Substring(0, 9);
-            string insert = "INSERT INTO KYC_CROSS_VERIFICATION_MAST (REFNO,NAME,MOB,PAN,EMAIL_ID,REFDATE,USERNAME) VALUES ('" + refNo + "','Try','915550100101','ABCDE1234F','t@example.com',GETDATE(),'WEBKYC')";
+            string insert = "INSERT INTO " + garvaNor.ssFunctions.GetDbTableName("KYC_CROSS_VERIFICATION_MAST") + " (REFNO,NAME,MOB,PAN,EMAIL_ID,REFDATE,USERNAME) VALUES ('" + refNo + "','Try','915550100101','ABCDE1234F','t@example.com',GETDATE(),'WEBKYC')";
 
             Assert.Equal(1, new CommonFunctions().ExecuteQuery(insert));
             Assert.ThrowsAny<Exception>(() => new CommonFunctions().ExecuteQuery(insert));
@@ -112,7 +112,7 @@ namespace BackEnd.Tests
             var f = new TalmeDex.shDataFilter();
             f.Fields("*"); f.Table("onlinefororderconf"); f.From("onlinefororderconf"); f.Where("orgcode", "=", "'" + org + "'");
             Assert.Equal("ABCDE1234F", f.GetDataTable("mimer").Rows[0]["pan"]);
-            Assert.False(garvaNor.ssFunctions.UpdateData("update onlinefororderconf set consent=1 where orgcode='NO" + org + "'"));
+            Assert.False(garvaNor.ssFunctions.UpdateData("update " + garvaNor.ssFunctions.GetDbTableName("onlinefororderconf") + " set consent=1 where orgcode='NO" + org + "'"));
         }
     }
 }
