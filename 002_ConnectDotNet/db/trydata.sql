@@ -330,3 +330,9 @@ INSERT INTO sh2526.mpiapiorders (requestreference, subcd, transactiontype, reque
      '12000000', 'CD01', '1200000000000001', 'TRY0001', '12000000', 'CD01', '1200000000009999', 'TM01', 'CM01', 'TRYCLIENTSESSION1');
 -- the CDSL API key of segment CD (32 characters: AES-256 key of the pledge request and answer)
 INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('CDSL_EP_API_KEY_CD', 'TRYCDSLAPIKEY0000000000000000001') ON CONFLICT DO NOTHING;
+-- Root: DP account type setting, two DPs, an order-confirmation registration (orgcode TRYORG01, PAN on one DP account)
+INSERT INTO sh2526.cconnectsetting (ckey, cvalue) VALUES ('AccType', 'BO') ON CONFLICT (ckey) DO NOTHING;
+INSERT INTO angel_demat.demconmast (pa_code, pa_name, distrid) VALUES ('IN300126', 'Try Depository Participant', 'D1'), ('IN300999', 'Other DP', 'D2') ON CONFLICT (pa_code) DO NOTHING;
+INSERT INTO mimer.onlinefororderconf (orgcode, subcd, pan) VALUES ('TRYORG01', 'TRYC01', 'ABCDE1234F') ON CONFLICT (orgcode) DO NOTHING;
+DELETE FROM sh2526.dpaccount WHERE subcd = 'TRYC01';
+INSERT INTO sh2526.dpaccount (subcd, refcd, accstatus) VALUES ('TRYC01', 'abcde1234f', '');
