@@ -262,9 +262,8 @@ namespace DevExpress.Web
 
     public partial class ASPxGridView : IPostBackEventHandler
     {
-        /// <summary>Raised by a postback to the grid (__EVENTTARGET its UniqueID, __EVENTARGUMENT the parameter).</summary>
+        /// <summary>Raised by a postback to the grid (__EVENTTARGET its UniqueID, __EVENTARGUMENT the parameter) other than a detail row's expand.</summary>
         public event ASPxGridViewCustomCallbackEventHandler CustomCallback;
-        public void RaisePostBackEvent(string eventArgument) { if (CustomCallback != null) CustomCallback(this, new ASPxGridViewCustomCallbackEventArgs(eventArgument)); }
         /// <summary>Groups by the column: the stand-in marks the column (GroupIndex) and renders the rows flat.</summary>
         public int GroupBy(GridViewDataColumn column, int value) { if (column != null) column.GroupIndex = value; return value; }
     }

@@ -83,10 +83,11 @@ namespace DevExpress.Web
             base.OnLoad(e);
         }
 
-        /// <summary>"expand:i" expands data row i (the one row expanded) or collapses it when expanded, raising DetailRowExpandedChanged.</summary>
+        /// <summary>"expand:i" expands data row i (the one row expanded) or collapses it when expanded, raising DetailRowExpandedChanged;
+        /// any other argument raises CustomCallback.</summary>
         public void RaisePostBackEvent(string eventArgument)
         {
-            if (!eventArgument.StartsWith("expand:")) return;
+            if (!eventArgument.StartsWith("expand:")) { if (CustomCallback != null) CustomCallback(this, new ASPxGridViewCustomCallbackEventArgs(eventArgument)); return; }
             int index = int.Parse(eventArgument.Substring(7), CultureInfo.InvariantCulture);
             ExpandedIndex = index == ExpandedIndex ? -1 : index;
             ChildControlsCreated = false;
