@@ -2247,4 +2247,36 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('REKYC_MOD_COORDINATES
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 -- RTRIM of a date (getMastData trims DLMAST.BIRTH_DATE): public.rtrim(date), in the TorriRelApiFolder block
 
+-- area: Root4
+-- Client_MtfRequest: the MTF company's compliance mail (COLIST), the day's settlement trades (SETTSH), the exchanges'
+-- group-1 security lists by date (GROUP1SEC) and the client's MTF funding requests (MTFREQUEST: Qty < 0 funds a purchase)
+ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS complemail varchar(100) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.settsh (id serial PRIMARY KEY, co varchar(10) NOT NULL DEFAULT '', trdt timestamp NOT NULL,
+    subcd varchar(20) NOT NULL DEFAULT '', itemcd varchar(20) NOT NULL DEFAULT '', type varchar(20) NOT NULL DEFAULT '',
+    buyqty numeric(14,0) NOT NULL DEFAULT 0, buyrate numeric(14,4) NOT NULL DEFAULT 0, buycost numeric(14,4) NOT NULL DEFAULT 0,
+    saleqty numeric(14,0) NOT NULL DEFAULT 0, salerate numeric(14,4) NOT NULL DEFAULT 0, salecost numeric(14,4) NOT NULL DEFAULT 0);
+CREATE TABLE IF NOT EXISTS sh2526.group1sec (id serial PRIMARY KEY, dt date NOT NULL, system varchar(10) NOT NULL DEFAULT '',
+    itemcd varchar(20) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.mtfrequest (npk serial PRIMARY KEY, co varchar(10) NOT NULL DEFAULT '', trdt timestamp NOT NULL,
+    subcd varchar(20) NOT NULL DEFAULT '', itemcd varchar(20) NOT NULL DEFAULT '', qty numeric(14,0) NOT NULL DEFAULT 0,
+    actrate numeric(14,4) NOT NULL DEFAULT 0, netrate numeric(14,4) NOT NULL DEFAULT 0, amount numeric(15,2) NOT NULL DEFAULT 0,
+    loginby varchar(20) NOT NULL DEFAULT '', loginusername varchar(50) NOT NULL DEFAULT '', confdtime timestamp,
+    ipaddress varchar(50) NOT NULL DEFAULT '');
+-- dbo.getMTFStock(subcd, itemcd, date): the client's MTF-funded quantity of the item up to the date
+CREATE OR REPLACE FUNCTION sh2526.getmtfstock(csubcd text, citemcd text, dt timestamp)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT coalesce(sum(r.qty), 0) FROM sh2526.mtfrequest r WHERE r.subcd = csubcd AND r.itemcd = citemcd AND r.trdt <= dt
+$$;
+-- dbo.IsGroup1Sec(itemcd, date, system): 1 when the item is on the exchange's latest group-1 list of or before the date
+CREATE OR REPLACE FUNCTION sh2526.isgroup1sec(citemcd text, ddate timestamp, csystem text)
+RETURNS int LANGUAGE sql STABLE AS $$
+    SELECT CASE WHEN EXISTS (SELECT 1 FROM sh2526.group1sec g WHERE g.itemcd = citemcd AND g.system = csystem
+        AND g.dt = (SELECT max(l.dt) FROM sh2526.group1sec l WHERE l.system = csystem AND l.dt <= ddate::date)) THEN 1 ELSE 0 END
+$$;
+-- dbo.getSingleLedgerBalance(co, account group, subcd, date): the account's balance (debit - credit) in one company up to the date
+CREATE OR REPLACE FUNCTION sh2526.getsingleledgerbalance(cco text, caccd text, csubcd text, dt timestamp)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT coalesce(sum(l.debit - l.credit), 0) FROM sh2526.ledger l WHERE l.co = cco AND l.subcd = csubcd AND l.date <= dt
+$$;
+
 SELECT admin.ss_refresh_datadict();

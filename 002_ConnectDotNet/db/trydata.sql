@@ -227,7 +227,7 @@ INSERT INTO sh2526.invproduct (productcd, descr, parent) VALUES ('TRYPEN', 'Try 
 INSERT INTO sh2526.invproductstock (productcd, qty, stockdate)
 SELECT 'TRYPEN', 10, localtimestamp WHERE NOT EXISTS (SELECT 1 FROM sh2526.invproductstock WHERE productcd = 'TRYPEN');
 
--- a logged-in client session (client TRY0001, not registered for MTF: Client_MtfRequest.aspx shows the registration note)
+-- a logged-in client session (client TRY0001, registered for MTF in DLAGREE: Client_MtfRequest.aspx lists today's trades)
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYCLIENTSESSION1', 'TRY0001',
         '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><username>TRY0001</username><clogintype>CLIENT</clogintype>'
@@ -330,3 +330,20 @@ INSERT INTO sh2526.mpiapiorders (requestreference, subcd, transactiontype, reque
      '12000000', 'CD01', '1200000000000001', 'TRY0001', '12000000', 'CD01', '1200000000009999', 'TM01', 'CM01', 'TRYCLIENTSESSION1');
 -- the CDSL API key of segment CD (32 characters: AES-256 key of the pledge request and answer)
 INSERT INTO admin.sysdata (cdataid, cdata) VALUES ('CDSL_EP_API_KEY_CD', 'TRYCDSLAPIKEY0000000000000000001') ON CONFLICT DO NOTHING;
+-- area: Root4 (Client_MtfRequest.aspx): TRY0001 registered for MTF, today's delivery trades on NSE (SH) and BSE (BS), both
+-- securities on group 1, an earlier MTF funding of TRYITEM2 and the client's balance in the MTF company (MT)
+UPDATE sh2526.dlagree SET reg_mtf = 1 WHERE subcd = 'TRY0001';
+INSERT INTO admin.colist (co, descr, system) VALUES ('BS', 'Try Broking BSE', 'BSE'), ('MT', 'Try Broking MTF', 'MTF') ON CONFLICT (co) DO NOTHING;
+UPDATE admin.colist SET complemail = 'mtf.compliance@example.com' WHERE co = 'MT';
+INSERT INTO sh2526.itc (itemcd, descr, nse_itemcd, nse_series) VALUES ('TRYITEM2', 'TRY POWER LTD', '', '') ON CONFLICT (itemcd) DO NOTHING;
+DELETE FROM sh2526.settsh WHERE subcd = 'TRY0001';
+INSERT INTO sh2526.settsh (co, trdt, subcd, itemcd, type, buyqty, buyrate, buycost, saleqty, salerate, salecost) VALUES
+    ('SH', current_date, 'TRY0001', 'TRYITEM1', 'Delivery', 10, 101.5, 101.6, 0, 0, 0),
+    ('BS', current_date, 'TRY0001', 'TRYITEM2', 'Delivery', 0, 0, 0, 5, 50, 49.9);
+DELETE FROM sh2526.group1sec WHERE itemcd IN ('TRYITEM1', 'TRYITEM2');
+INSERT INTO sh2526.group1sec (dt, system, itemcd) VALUES ('2025-04-01', 'NSE', 'TRYITEM1'), ('2025-04-01', 'BSE', 'TRYITEM2');
+INSERT INTO sh2526.mtfrequest (co, trdt, subcd, itemcd, qty, actrate, netrate, amount, loginby, loginusername, confdtime)
+SELECT 'BS', '2025-04-15', 'TRY0001', 'TRYITEM2', -20, 48, 48.1, -962, 'CLIENT', 'TRY0001', '2025-04-15 10:00'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.mtfrequest WHERE subcd = 'TRY0001' AND trdt = '2025-04-15');
+INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
+SELECT 'MT', 'TRY0001', '2025-04-15', 'JV', 'MTF1', 'MTF funding', 962, 0 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE co = 'MT' AND subcd = 'TRY0001');

@@ -8,7 +8,20 @@
     <form id="frmClMtfReq" runat="server">
         <div id="divTop" runat="server"><dx:ASPxLabel ID="lblDate" runat="server" /></div>
         <div id="divGrid" runat="server">
-            <dx:ASPxGridView ID="grdTrades" runat="server" KeyFieldName="Npk" OnRowUpdating="grdTrades_RowUpdating" OnHtmlRowPrepared="grdTrades_HtmlRowPrepared" />
+            <dx:ASPxGridView ID="grdTrades" runat="server" KeyFieldName="Npk" OnRowUpdating="grdTrades_RowUpdating" OnHtmlRowPrepared="grdTrades_HtmlRowPrepared">
+                <Columns>
+                    <dx:GridViewDataTextColumn FieldName="IsSelected" Caption="Select" />
+                    <dx:GridViewDataTextColumn FieldName="Share" Caption="Share Name" />
+                    <dx:GridViewDataTextColumn FieldName="Exchange" Caption="Exchange" />
+                    <dx:GridViewDataTextColumn FieldName="BuySale" Caption="Transaction Type" />
+                    <dx:GridViewDataTextColumn FieldName="Qty" Caption="No. Of Shares" />
+                    <dx:GridViewDataTextColumn FieldName="Holdings" Caption="MTF Holdings" />
+                    <dx:GridViewDataTextColumn FieldName="FundedQty" Caption="Funded Quantity" />
+                    <dx:GridViewDataTextColumn FieldName="ActRate" Caption="Average Rate" />
+                    <dx:GridViewDataTextColumn FieldName="NetRate" Caption="Net MTF Rate" />
+                    <dx:GridViewDataTextColumn FieldName="FundedVal" Caption="Funded Value" />
+                </Columns>
+            </dx:ASPxGridView>
         </div>
         <div id="divSummary" runat="server">
             <dx:ASPxLabel ID="lblCurrent" runat="server" />

@@ -251,7 +251,7 @@ namespace Connect_DotNet
 			loEmail.cIdName = SessionVars.UserFullName;
 			loEmail.lReport = false;
 			loEmail.cReportCat = "MTF Req Intmtn";
-			loEmail.dDate = DateTime.ParseExact(ssFunctions.GetServerDateTime(false), "yyyy-MM-dd HH:mm:ss", null);
+			loEmail.dDate = DateTime.ParseExact(ssFunctions.GetServerDateTime(false), "yyyy-MM-dd HH:mm:ss.fff", null);
 
 			ssDataFilter loFltMail = new ssDataFilter("MailMast");
 			loFltMail.Columns = "email";

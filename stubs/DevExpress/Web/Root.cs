@@ -190,9 +190,21 @@ namespace DevExpress.Web
     {
         readonly ASPxGridViewDetailSettings settingsDetail = new ASPxGridViewDetailSettings();
         public ASPxGridViewDetailSettings SettingsDetail { get { return settingsDetail; } }
-        /// <summary>The stand-in grid has no edit form: no row update is ever raised.</summary>
+        /// <summary>The stand-in grid has no edit form: a postback "update:key;Field=value;…" raises RowUpdating for the row of that key
+        /// (values typed as the bound rows' fields).</summary>
         public event EventHandler<Data.ASPxDataUpdatingEventArgs> RowUpdating;
         public void CancelEdit() { }
+        void UpdateRow(string argument)
+        {
+            string[] parts = argument.Split(';');
+            PropertyDescriptorCollection fields = rows.Count == 0 ? PropertyDescriptorCollection.Empty : TypeDescriptor.GetProperties(rows[0]);
+            Func<string, string, object> typed = (name, text) => { PropertyDescriptor f = fields.Find(name, true);
+                return f == null ? text : Convert.ChangeType(text, Nullable.GetUnderlyingType(f.PropertyType) ?? f.PropertyType, CultureInfo.InvariantCulture); };
+            var e = new Data.ASPxDataUpdatingEventArgs();
+            e.Keys[KeyFieldName] = typed(KeyFieldName, parts[0]);
+            for (int i = 1; i < parts.Length; i++) { string[] kv = parts[i].Split(new[] { '=' }, 2); e.NewValues[kv[0]] = typed(kv[0], kv[1]); }
+            if (RowUpdating != null) RowUpdating(this, e);
+        }
     }
 
     public partial class TabPage : Control

@@ -83,9 +83,10 @@ namespace DevExpress.Web
             base.OnLoad(e);
         }
 
-        /// <summary>"expand:i" expands data row i (the one row expanded) or collapses it when expanded, raising DetailRowExpandedChanged.</summary>
+        /// <summary>"update:…": see UpdateRow. "expand:i" expands data row i (the one row expanded) or collapses it when expanded, raising DetailRowExpandedChanged.</summary>
         public void RaisePostBackEvent(string eventArgument)
         {
+            if (eventArgument.StartsWith("update:")) { UpdateRow(eventArgument.Substring(7)); return; }
             if (!eventArgument.StartsWith("expand:")) return;
             int index = int.Parse(eventArgument.Substring(7), CultureInfo.InvariantCulture);
             ExpandedIndex = index == ExpandedIndex ? -1 : index;
