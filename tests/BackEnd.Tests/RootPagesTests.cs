@@ -17,7 +17,7 @@ namespace BackEnd.Tests
     /// <summary>The pages of the top folder of 002_ConnectDotNet, each opened as its request opens it (a back-office
     /// session handed off, the view's controls, query and form) and its handlers run as the load or postback runs them.</summary>
     [Collection("database")]
-    public class RootPagesTests : IDisposable
+    public partial class RootPagesTests : IDisposable
     {
         const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
         static readonly string AppDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rootpages-web")).FullName + "/";
