@@ -11,6 +11,8 @@ namespace BackEnd.Tests
         public void ClientMtfRequestListsTodaysGroup1DeliveryTradesSavesTheFundingAndRefusesASecondRequest()
         {
             string today = DateTime.Today.ToString("yyyy-MM-dd");
+            // the page finds one company per segment (NSE SH, BSE BS, MTF MT of the try rows); another test makes co '01' an NSE one too
+            Exec("UPDATE admin..colist SET system = '' WHERE system IN ('NSE', 'BSE', 'MTF') AND co NOT IN ('SH', 'BS', 'MT')");
             Exec("DELETE FROM sh2526..mtfrequest WHERE subcd = 'TESTMQ2'; DELETE FROM sh2526..settsh WHERE subcd = 'TESTMQ2'; DELETE FROM sh2526..dlagree WHERE subcd = 'TESTMQ2';" +
                 "DELETE FROM sh2526..group1sec WHERE itemcd = 'TESTMQI'; DELETE FROM sh2526..itc WHERE itemcd IN ('TESTMQI', 'TESTMQJ');" +
                 "INSERT INTO sh2526..dlagree (subcd, reg_mtf) VALUES ('TESTMQ2', 1); INSERT INTO sh2526..itc (itemcd, descr) VALUES ('TESTMQI', 'MTF ITEM'), ('TESTMQJ', 'NOT GROUP 1');" +
