@@ -36,7 +36,7 @@ namespace Connect_DotNet
         {
             string strRefNo = getRefNo();
 
-            SqlDataAdapter adapter = new SqlDataAdapter("select REFNO from KYC_CROSS_VERIFICATION_MAST (NOLOCK) WHERE PAN=@Pan AND EMAIL_ID=@Email", ssConnApp.oApp.oDbEngine.oConnection);
+            SqlDataAdapter adapter = new SqlDataAdapter("select REFNO from KYC_CROSS_VERIFICATION_MAST (NOLOCK) WHERE PAN=@Pan AND EMAIL_ID=@Email", ConfigurationSettings.AppSettings.Get("MINI_TICKER_SQL_CONNECT"));
             adapter.SelectCommand.Parameters.AddWithValue("@Pan", txtPan.Text);
             adapter.SelectCommand.Parameters.AddWithValue("@Email", txtEmail.Text);
             DataTable odataTable = new DataTable();
@@ -52,7 +52,7 @@ namespace Connect_DotNet
             else
                 strRefNos = "''";
 
-            SqlDataAdapter adapter1 = new SqlDataAdapter("SELECT REFNO FROM KYC_CROSS_VERIFICATION_MAST (NOLOCK) WHERE REFNO IN (" + strRefNos + ") AND MOB=@Mobile AND NAME=@Name", ssConnApp.oApp.oDbEngine.oConnection);
+            SqlDataAdapter adapter1 = new SqlDataAdapter("SELECT REFNO FROM KYC_CROSS_VERIFICATION_MAST (NOLOCK) WHERE REFNO IN (" + strRefNos + ") AND MOB=@Mobile AND NAME=@Name", ConfigurationSettings.AppSettings.Get("MINI_TICKER_SQL_CONNECT"));
             adapter1.SelectCommand.Parameters.AddWithValue("@Mobile", txtStd.Text + txtMobile.Text);
             adapter1.SelectCommand.Parameters.AddWithValue("@Name", txtName.Text);
             DataTable odataTable1 = new DataTable();
