@@ -948,6 +948,7 @@ CREATE TABLE IF NOT EXISTS sh2526.dpacmast (
     dpcode varchar(10) NOT NULL, clientid varchar(16) NOT NULL, clientname varchar(100) NOT NULL DEFAULT '',
     type varchar(30) NOT NULL DEFAULT '', inactive tbit NOT NULL DEFAULT 0, code varchar(20) NOT NULL DEFAULT '', PRIMARY KEY (dpcode, clientid)
 );
+CREATE TABLE IF NOT EXISTS sh2526.cdmast (subcd varchar(20) NOT NULL, clientid varchar(16) NOT NULL, PRIMARY KEY (subcd, clientid));
 ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS poa_recvd varchar(10) NOT NULL DEFAULT '';
 ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '';
 CREATE TABLE IF NOT EXISTS sh2526.hold (
@@ -970,6 +971,7 @@ CREATE OR REPLACE FUNCTION sh2526.getnewserial(cserialkey text, nautoincrement i
 LANGUAGE sql AS $$ SELECT admin.getnewserial(cserialkey, nautoincrement) $$;
 -- payment gateways per segment (RazorPay Order/OrderNew/Charge/webhooks) and the client's Razorpay ids (DLAGREE2)
 CREATE TABLE IF NOT EXISTS sh2526.m_atomsetup (co varchar(10) PRIMARY KEY, segment varchar(30) NOT NULL DEFAULT '', productid varchar(30) NOT NULL DEFAULT '');
+CREATE TABLE IF NOT EXISTS sh2526.dlagree2 (subcd varchar(20) PRIMARY KEY);
 ALTER TABLE sh2526.dlagree2 ADD COLUMN IF NOT EXISTS rpay_virtualacid varchar(50) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS rpay_virtualacno varchar(50) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS rpay_customerid varchar(50) NOT NULL DEFAULT '';
 -- area: Services
