@@ -418,6 +418,12 @@ LANGUAGE sql STABLE AS $$
     FROM r
 $$;
 -- area: ReKYC
+-- dbo.getClientRegStatus(subcd, company list, date) and dbo.GetLastTradeDate(subcd, date, company list) (ConfirmDetails):
+-- the client's status in force on the date and its last trade up to it (1900-01-01 when none)
+CREATE OR REPLACE FUNCTION sh2526.getclientregstatus(csubcd text, ccompanylist text, ddate timestamp) RETURNS varchar LANGUAGE plpgsql STABLE AS $$
+BEGIN RETURN coalesce((SELECT s.status FROM sh2526.itvfgetclientregstatus(csubcd, ccompanylist, ddate) s), ''); END $$;
+CREATE OR REPLACE FUNCTION sh2526.getlasttradedate(csubcd text, ddate timestamp, ccompanylist text) RETURNS timestamp LANGUAGE plpgsql STABLE AS $$
+BEGIN RETURN coalesce((SELECT max(t.trdt) FROM sh2526.trfile t WHERE t.subcd = csubcd AND t.trdt <= ddate), '1900-01-01'); END $$;
 -- The re-KYC request (one open row per client: status<>2); step names the next page
 -- (ReKYCFunctions.getRedirectPage). Status 0 draft, 1 submitted, 2 closed, 3 rejected (RejectStep).
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_requests (

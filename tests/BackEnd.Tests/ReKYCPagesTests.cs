@@ -1,0 +1,294 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using Connect_DotNet;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    /// <summary>
+    /// The re-KYC flow's pages driven through their own handlers, as a load or postback of client TRYRK01
+    /// (back-office hand-off TRYREKYCSESS0001 of db/trydata.sql) runs them: the master data ConfirmDetails
+    /// keeps in the session and the client's open REKYC_REQUESTS row at the page's step. No licence rows:
+    /// where a page checks the licence first, the refusal is what it shows.
+    /// </summary>
+    [Collection("database")]
+    public class ReKYCPagesTests : IDisposable
+    {
+        const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+
+        public ReKYCPagesTests()
+        {
+            // read before a context is set (see AccountModificationTests)
+            HttpContext.Current = null;
+            garvaNor.ssFunctions.GetDbTableName("DLMAST");
+            System.Net.ServicePointManager.Expect100Continue.ToString();
+            System.Net.WebRequest.Create("http://127.0.0.1/").Proxy.ToString();
+            Assert.NotNull(garvaNor.ssApp.oApp.oDbEngine.DataTbl);
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
+        }
+
+        static object Sql(string cSql, bool scalar = false)
+        {
+            var cmd = new SqlCommand(cSql.Replace("db..", ssConnApp.oApp.cDbName + ".."), garvaNor.ssApp.oApp.oDbEngine.oConnection);
+            return scalar ? Convert.ToString(cmd.ExecuteScalar()) : (object)cmd.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// The page in a request of TRYRK01's session, its controls in place; with <paramref name="changes"/> the client's open
+        /// request is made anew at <paramref name="step"/>, and the master data is in the session as ConfirmDetails leaves it.
+        /// </summary>
+        internal static T Open<T>(string changes = null, string step = "", string query = "", bool master = true) where T : Page, new()
+        {
+            if (changes != null)
+                Sql("DELETE FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01'; INSERT INTO db..REKYC_REQUESTS (subcd, ucc, status, changes, step) VALUES ('TRYRK01', 'TRYRK01', 0, '"
+                    + changes + "', '" + step + "')");
+            // pages are made before the context is set (Page's constructor reads the web configuration then)
+            HttpContext.Current = null;
+            var page = new T();
+            var confirm = new Connect_DotNet.ReKYC.ConfirmDetails();
+            var scripts = new ScriptManager();
+            // Response.Redirect and SmtpClient read the web configuration of the request's path, which has no host to map it
+            // here: the root's, as read without a context, stands for it
+            var configPaths = (System.Collections.Hashtable)typeof(System.Web.Configuration.WebConfigurationManager).GetField("configPaths", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            foreach (string path in new[] { "/", "/ReKYC/" + typeof(T).Name + ".aspx" })
+                configPaths[path] = Activator.CreateInstance(typeof(System.Web.Configuration.WebConfigurationManager).GetNestedType("ConfigPath", BindingFlags.NonPublic), Members, null, new object[] { "/", false }, null);
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/ReKYC/" + typeof(T).Name + ".aspx", query), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-rkp",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            var app = (ssConnectApplication)ssConnApp.oApp;
+            Connect_DotNet.ssApp.oApp.SessionVars = app;
+            app.cSessionId = "TRYREKYCSESS0001";
+            foreach (var f in new[] { ("_context", (object)HttpContext.Current), ("_request", HttpContext.Current.Request), ("_response", HttpContext.Current.Response) })
+                typeof(Page).GetField(f.Item1, Members).SetValue(page, f.Item2);
+            foreach (FieldInfo field in typeof(T).GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(Control).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract))
+                field.SetValue(page, Activator.CreateInstance(field.FieldType));
+            page.Items[typeof(ScriptManager).GetField("ScriptManagerKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)] = scripts;
+            if (master)
+                HttpContext.Current.Session["dtMast"] = typeof(Connect_DotNet.ReKYC.ConfirmDetails).GetMethod("getMastData", Members).Invoke(confirm, null);
+            return page;
+        }
+
+        /// <summary>Runs the page's handler; gives where it redirects to ("" when it stays).</summary>
+        internal static string Run(Page page, string handler)
+        {
+            try { page.GetType().GetMethod(handler, Members | BindingFlags.DeclaredOnly).Invoke(page, new object[] { page, EventArgs.Empty }); }
+            catch (TargetInvocationException e) when (e.InnerException is ThreadAbortException) { Thread.ResetAbort(); }
+            return (HttpContext.Current.Response.RedirectLocation ?? "").TrimStart('/');
+        }
+
+        static void Set(object page, string field, object value) => page.GetType().GetField(field, Members).SetValue(page, value);
+
+        /// <summary>The scripts the page registered to run on the browser (its alerts).</summary>
+        static string Script(Page page)
+        {
+            string all = "";
+            for (object e = typeof(ClientScriptManager).GetField("startupScriptBlocks", Members).GetValue(page.ClientScript); e != null; e = e.GetType().GetField("Next").GetValue(e))
+                all += e.GetType().GetField("Script").GetValue(e);
+            return all;
+        }
+
+        static string Request(string column) => (string)Sql("SELECT CAST(" + column + " AS varchar(200)) FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01' AND status <> 2", true);
+
+        static T Get<T>(object page, string field) => (T)page.GetType().GetField(field, Members).GetValue(page);
+
+        [Fact]
+        public void TradingPreferenceKeepsTheSegmentsAndGoesOn()
+        {
+            var page = Open<Connect_DotNet.ReKYC.TradingPreference>("Segments,Bank", "TradingPreference");
+            Get<HtmlInputCheckBox>(page, "checkEquity").Checked = Get<HtmlInputCheckBox>(page, "checkMF").Checked = true;
+            Assert.Equal("BankDetails.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("BankDetails", Request("step"));
+            Assert.Equal("1 0 1", Sql("SELECT CAST(s.equity AS varchar) + ' ' + CAST(s.derivative AS varchar) + ' ' + CAST(s.mf AS varchar) FROM db..REKYC_SEGMENTS s JOIN db..REKYC_REQUESTS r ON r.requestId = s.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+        }
+
+        [Fact]
+        public void IncomeProfileRefusesNoIncomeAndKeepsTheProfile()
+        {
+            var page = Open<Connect_DotNet.ReKYC.incomeProfile>("Income,Segments", "IncomeProfile");
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.Contains("Please enter your Annual Income!", Script(page));
+            Get<HtmlInputText>(page, "txtAnnualIncome").Value = "750000";
+            var marital = Get<System.Web.UI.WebControls.RadioButtonList>(page, "rdblMaritalStatus");
+            marital.Items.Add("M"); marital.SelectedIndex = 0;
+            Assert.Equal("TradingPreference.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("750000.00 M TradingPreference", Request("annualIncome") + " " + Request("maritalStatus") + " " + Request("step"));
+        }
+
+        [Fact]
+        public void NominationAsksAShareUpToAHundredAndKeepsTheNominee()
+        {
+            var page = Open<Connect_DotNet.ReKYC.Nomination>("Nomination", "Nomination");
+            Run(page, "Page_Load");
+            Get<HtmlInputText>(page, "txtNomineeName").Value = "Asha Tiwari";
+            Get<HtmlInputText>(page, "txtRelation").Value = "Spouse";
+            Get<HtmlInputText>(page, "txtPercent").Value = "120";
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("The nominee's share must be more than 0 and at most 100 %.", Get<HtmlGenericControl>(page, "spanMsg").InnerHtml);
+            Get<HtmlInputText>(page, "txtPercent").Value = "100";
+            Assert.Equal("IPV.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("ASHA TIWARI", Sql("SELECT n.name FROM db..REKYC_Nominees n JOIN db..REKYC_REQUESTS r ON r.requestId = n.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+        }
+
+        [Fact]
+        public void ManuallyProcessingKeepsTheNewAddressAndGoesToThePhoto()
+        {
+            var page = Open<Connect_DotNet.ReKYC.manuallyProcessing>("Address", "DigiLockerKYC");
+            Run(page, "Page_Load");
+            Get<HtmlInputText>(page, "txtAdd1").Value = "7 Hill Road";
+            Get<HtmlInputText>(page, "txtCity").Value = "Pune";
+            foreach (string combo in new[] { "cmbState", "cmbCountry" })
+            {
+                var list = Get<System.Web.UI.WebControls.DropDownList>(page, combo);
+                list.Items.Clear(); list.Items.Add(combo == "cmbState" ? "MH" : "IN");
+            }
+            Assert.Equal("takePhoto.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("Manually takePhoto", Request("fetchDataFrom") + " " + Request("step"));
+            Assert.Equal("7 Hill Road Pune MH", Sql("SELECT a.add1 + ' ' + a.city + ' ' + a.state FROM db..REKYC_Address a JOIN db..REKYC_REQUESTS r ON r.requestId = a.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+        }
+
+        [Fact]
+        public void DigiLockerKYCSendsTheClientToDigiLockerOrTheManualForm()
+        {
+            var page = Open<Connect_DotNet.ReKYC.DigiLockerKYC>("Address,DOB", "DigiLockerKYC");
+            Run(page, "Page_Load");
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "DigiLocker";
+            Assert.Equal("digiLockerConnect.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("REKYC " + Request("requestId"), HttpContext.Current.Session["digiLockerReqType"] + " " + HttpContext.Current.Session["digiLockerReqId"]);
+            page = Open<Connect_DotNet.ReKYC.DigiLockerKYC>();
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "other";
+            Assert.Equal("manuallyProcessing.aspx", Run(page, "btnContinueClick_Click"));
+        }
+
+        [Fact]
+        public void ContactTakesTheNewMobileOnlyWithBothOtps()
+        {
+            var page = Open<Connect_DotNet.ReKYC.contact>("Mobile", "contact");
+            Get<HtmlInputHidden>(page, "hdnBtnRequestClicked").Value = "Sent OTP";
+            Get<HtmlInputText>(page, "txtMobileNew").Value = "9876512345";
+            Get<HtmlInputText>(page, "txtEmail").Value = "ravi.try@example.com";
+            Run(page, "btnRequest_Click");
+            Assert.Equal("startCountdown();", Script(page));
+            string[] otps = { (string)HttpContext.Current.Session["mo2558544425"], (string)HttpContext.Current.Session["eo7008512281"] };
+            foreach (bool right in new[] { false, true })
+            {
+                // each postback is a page of its own, in the same session
+                page = Open<Connect_DotNet.ReKYC.contact>();
+                HttpContext.Current.Session["mo2558544425"] = otps[0];
+                HttpContext.Current.Session["eo7008512281"] = otps[1];
+                Get<HtmlInputHidden>(page, "hdnBtnRequestClicked").Value = "Validate OTP";
+                Get<HtmlInputText>(page, "txtMobileNew").Value = "9876512345";
+                Get<HtmlInputText>(page, "txtEmail").Value = "ravi.try@example.com";
+                Get<System.Web.UI.WebControls.DropDownList>(page, "cmbMobileDependancy").Items.Add("Self");
+                Get<HtmlInputText>(page, "txtMobileOTP").Value = right ? otps[0].Split('#')[0] : "x";
+                Get<HtmlInputText>(page, "txtEmailOTP").Value = otps[1].Split('#')[0];
+                Assert.Equal(right ? "DigiLockerKYC.aspx" : "", Run(page, "btnRequest_Click"));
+                if (!right) Assert.Contains("Invalid Mobile OTP entered", Script(page));
+            }
+            Assert.Equal("9876512345 Self", Request("mobile") + " " + Request("mobileStat"));
+        }
+
+        [Fact]
+        public void IpvIsSkippedWithoutAReactivation()
+        {
+            var page = Open<Connect_DotNet.ReKYC.IPV>("Income", "IPV");
+            Assert.Equal("uploadDocuments.aspx", Run(page, "Page_Load"));
+            Assert.Equal("uploadDocuments", Request("step"));
+        }
+
+        [Fact]
+        public void UploadDocumentsAsksForADrawnSignatureFirst()
+        {
+            var page = Open<Connect_DotNet.ReKYC.uploadDocuments>("Income", "uploadDocuments");
+            Assert.Equal("SignaturePad.aspx", Run(page, "Page_Load"));
+        }
+
+        [Fact]
+        public void SignaturePadRefusesABlankSignatureAndKeepsADrawnOne()
+        {
+            string Png(bool drawn)
+            {
+                using (var bitmap = new System.Drawing.Bitmap(40, 20))
+                using (var ms = new MemoryStream())
+                {
+                    using (var g = System.Drawing.Graphics.FromImage(bitmap))
+                    {
+                        g.Clear(System.Drawing.Color.White);
+                        if (drawn) g.DrawLine(new System.Drawing.Pen(System.Drawing.Color.Black, 3), 2, 2, 38, 18);
+                    }
+                    bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    return "data:image/png;base64," + Convert.ToBase64String(ms.ToArray());
+                }
+            }
+            var page = Open<Connect_DotNet.ReKYC.SignaturePad>("Income", "uploadDocuments");
+            Get<System.Web.UI.WebControls.HiddenField>(page, "hfSignatureData").Value = Png(false);
+            Assert.Equal("", Run(page, "btnSave_Click"));
+            Assert.Equal("Signature is blank. Please draw a signature first.", Get<System.Web.UI.WebControls.Label>(page, "lblMessage").Text);
+            Get<System.Web.UI.WebControls.HiddenField>(page, "hfSignatureData").Value = Png(true);
+            Assert.Equal("eSign.aspx", Run(page, "btnSave_Click"));
+            Assert.Equal("eSign", Request("step"));
+            Assert.StartsWith("drawsignature_", (string)Sql("SELECT d.signatureFileName FROM db..REKYC_documents d JOIN db..REKYC_REQUESTS r ON r.requestId = d.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+        }
+
+        [Fact]
+        public void ESignSendsTheClientBackToAStepLeftUndone()
+        {
+            var page = Open<Connect_DotNet.ReKYC.eSign>("Income", "eSign");
+            Assert.Equal("IncomeProfile.aspx", Run(page, "Page_Load"));
+        }
+
+        [Fact]
+        public void LoginAndConfirmDetailsShowTheLicenceRefusal()
+        {
+            var login = Open<Connect_DotNet.ReKYC.Login>(master: false);
+            Run(login, "Page_Load");
+            Assert.StartsWith("You do not have licence for reKYC!", Get<HtmlGenericControl>(login, "spanError").InnerHtml);
+            var confirm = Open<Connect_DotNet.ReKYC.ConfirmDetails>(master: false);
+            Run(confirm, "Page_Load");
+            Assert.StartsWith("You do not have licence for reKYC!", Get<HtmlGenericControl>(confirm, "spanError").InnerHtml);
+        }
+
+        // Behind the licence: the UCC typed at Login gets an OTP by SMS; an unknown one is refused.
+        [Fact]
+        public void LoginSendsAnOtpForAKnownUcc()
+        {
+            Sql("DELETE FROM admin..logininfo WHERE userid = 'TRYRK01'; INSERT INTO admin..logininfo (userid, type, web_pwd) VALUES ('TRYRK01', 'CLIENT', 'try-pass')");
+            var page = Open<Connect_DotNet.ReKYC.Login>(master: false);
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "Validating";
+            foreach (string user in new[] { "NOSUCHUCC", "ABCPT1234K" })
+            {
+                Get<HtmlInputText>(page, "txtUserId").Value = user;
+                // the placeholder password as the page's script posts it (CryptoJS, with Login's passphrase)
+                Get<HtmlInputPassword>(page, "txtPassword").Value = "U2FsdGVkX18qVG6SrYUgXmPlHvb2ynmQM8kX7NjtnUynuo/yPEBV0/MvRk+vyjGy";
+                Run(page, "btnContinueClicked_Click");
+                if (user == "NOSUCHUCC") Assert.Contains("Invalid UCC/PAN", Script(page));
+            }
+            Assert.Matches(@"^\d{6}\|.+\|TRYRK01\|try-pass$", (string)HttpContext.Current.Session["log35247762118"]);
+            Assert.Equal("XXXXXX0011", Get<HtmlGenericControl>(page, "spanMobileNumber").InnerHtml);
+        }
+
+        // Behind the licence: the ticked changes open the client's request at the first changed item's step.
+        [Fact]
+        public void ConfirmDetailsOpensTheRequestAtItsFirstStep()
+        {
+            Sql("DELETE FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01'");
+            var page = Open<Connect_DotNet.ReKYC.ConfirmDetails>();
+            Get<HtmlInputHidden>(page, "hdnRequestMode").Value = "Modification";
+            Get<HtmlInputHidden>(page, "hdnBtnRequestClicked").Value = "Nomination";
+            // no trade and no registration status: a reactivation, which starts at the contact step and asks the income
+            Assert.Equal("contact.aspx", Run(page, "btnRequest_Click"));
+            Assert.Equal("contact Nomination,Income", Request("step") + " " + Request("changes"));
+        }
+    }
+}
