@@ -37,6 +37,8 @@ namespace BackEnd.Tests
         public void Dispose()
         {
             HttpContext.Current = null;
+            // the client's open request as db/trydata.sql leaves it for trying
+            Sql("DELETE FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01'; INSERT INTO db..REKYC_REQUESTS (subcd, ucc, status, changes, step) VALUES ('TRYRK01', 'TRYRK01', 0, 'Income,Segments', 'IncomeProfile')");
         }
 
         static object Sql(string cSql, bool scalar = false)
@@ -94,12 +96,26 @@ namespace BackEnd.Tests
         static string Script(Page page)
         {
             string all = "";
-            for (object e = typeof(ClientScriptManager).GetField("startupScriptBlocks", Members).GetValue(page.ClientScript); e != null; e = e.GetType().GetField("Next").GetValue(e))
-                all += e.GetType().GetField("Script").GetValue(e);
+            foreach (string list in new[] { "clientScriptBlocks", "startupScriptBlocks" })
+                for (object e = typeof(ClientScriptManager).GetField(list, Members).GetValue(page.ClientScript); e != null; e = e.GetType().GetField("Next").GetValue(e))
+                    all += e.GetType().GetField("Script").GetValue(e);
             return all;
         }
 
         static string Request(string column) => (string)Sql("SELECT CAST(" + column + " AS varchar(200)) FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01' AND status <> 2", true);
+
+        /// <summary>A photo as the browser's camera posts it (a data URL of a PNG), its size in the hidden fields.</summary>
+        static void Photo(Page page)
+        {
+            using (var bitmap = new System.Drawing.Bitmap(60, 40))
+            using (var ms = new MemoryStream())
+            {
+                bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                Get<HtmlInputHidden>(page, "hdnImage").Value = "data:image/png;base64," + Convert.ToBase64String(ms.ToArray());
+            }
+            foreach (var (field, value) in new[] { ("hdnActualWidth", "60"), ("hdnActualHeight", "40"), ("hdnActualAspectRatio", "1.5") })
+                Get<HtmlInputHidden>(page, field).Value = value;
+        }
 
         static T Get<T>(object page, string field) => (T)page.GetType().GetField(field, Members).GetValue(page);
 
@@ -289,6 +305,97 @@ namespace BackEnd.Tests
             // no trade and no registration status: a reactivation, which starts at the contact step and asks the income
             Assert.Equal("contact.aspx", Run(page, "btnRequest_Click"));
             Assert.Equal("contact Nomination,Income", Request("step") + " " + Request("changes"));
+        }
+        [Fact]
+        public void DematAccountKeepsAWellFormedDpAccountWithItsDpName()
+        {
+            var page = Open<Connect_DotNet.ReKYC.DematAccount>("DP", "DematAccount");
+            Run(page, "Page_Load");
+            Get<HtmlInputText>(page, "txtDPID").Value = "IN300999";
+            Get<HtmlInputText>(page, "txtClientId").Value = "1234";
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.StartsWith("Enter the DP id", Get<HtmlGenericControl>(page, "spanMsg").InnerHtml);
+            Get<HtmlInputText>(page, "txtClientId").Value = "12345678";
+            Assert.Equal("IPV.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("TRY DEPOSITORY PARTICIPANT", Sql("SELECT d.DPName FROM db..REKYC_DP d JOIN db..REKYC_REQUESTS r ON r.requestId = d.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+        }
+
+        [Fact]
+        public void AuthorizedRepresentativeAsksAValidPanOrNone()
+        {
+            var page = Open<Connect_DotNet.ReKYC.AuthorizedRepresentative>("Authorized Representative", "AuthorizedRepresentative");
+            Run(page, "Page_Load");
+            Get<HtmlInputText>(page, "txtName").Value = "Asha Tiwari";
+            Get<HtmlInputText>(page, "txtPAN").Value = "ABC123";
+            Get<HtmlInputText>(page, "txtMobile").Value = "9876500022";
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            Assert.StartsWith("Enter the representative's name, a valid PAN", Get<HtmlGenericControl>(page, "spanMsg").InnerHtml);
+            Get<HtmlInputCheckBox>(page, "checkSkip").Checked = true;
+            Assert.Equal("IPV.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("Skip", Sql("SELECT a.NAME FROM db..REKYC_AUTHREP a JOIN db..REKYC_REQUESTS r ON r.requestId = a.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+        }
+
+        [Fact]
+        public void TakePhotoKeepsTheCroppedPhotoAndGoesOn()
+        {
+            var page = Open<Connect_DotNet.ReKYC.takePhoto>("Address,Income", "takePhoto");
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "Save";
+            Run(page, "btnContinueClick_Click");
+            Assert.Contains("Unable to capture photo", Script(page));
+            Photo(page);
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "Capture";
+            Run(page, "btnContinueClick_Click");
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "Save";
+            Assert.Equal("IncomeProfile.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("IncomeProfile Manually", Request("step") + " " + Request("fetchDataFrom"));
+            Assert.StartsWith("capturedPhoto_", (string)Sql("SELECT d.capturePhotoFileName FROM db..REKYC_documents d JOIN db..REKYC_REQUESTS r ON r.requestId = d.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+        }
+
+        // The account-modification request's photo (REKYCMOD flow): only a request with KRA changes at status 0 takes one.
+        [Fact]
+        public void CapturePhotoKeepsTheNewPhotoOfAKraRequest()
+        {
+            // (another request sends the client back to ~/ReKYC/accountModification.aspx: an application-rooted path, which needs the web host)
+            Sql("DELETE FROM db..REKYCMOD_KRA WHERE requestId = 9001; UPDATE db..REKYCMOD_REQUESTS SET status = 0 WHERE requestId = 9001");
+            var page = Open<Connect_DotNet.ReKYC.capturePhoto>(query: "qsdata=" + HttpUtility.UrlEncode(Connect_DotNet.eKYC.eKYCfunctions.getQSdata("9001####TRYREKYCSESS0001####1", true)));
+            Assert.Equal("", Run(page, "Page_Load"));
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "Save";
+            Run(page, "btnContinueClick_Click");
+            Assert.Contains("Unable to capture photo", Script(page));
+            Photo(page);
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "Capture";
+            Run(page, "btnContinueClick_Click");
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "Save";
+            Assert.StartsWith("kraDocuments.aspx?qsdata=", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("capturedPhoto_9001.png", Sql("SELECT LatestPhotoFileName FROM db..REKYCMOD_KRA WHERE requestId = 9001", true));
+        }
+
+        [Fact]
+        public void ReKYCstatusListsTheClientsClosureRequests()
+        {
+            Sql("DELETE FROM db..REKYC_CLOSUREDET WHERE closureId IN (SELECT closureId FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01'); DELETE FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01';" +
+                "INSERT INTO db..REKYC_CLOSURE (subcd, status, rejectReason) VALUES ('TRYRK01', 3, 'Dues pending');" +
+                "INSERT INTO db..REKYC_CLOSUREDET (closureId, type) SELECT closureId, 'Trading' FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01'");
+            var page = Open<Connect_DotNet.ReKYC.ReKYCstatus>(master: false);
+            Get<HtmlSelect>(page, "selectReKYCType").Items.Add("Account Closure");
+            Run(page, "Page_Load");
+            var row = Assert.Single(((System.Data.DataView)Get<DevExpress.Web.ASPxGridView>(page, "grdReKYCStatus").DataSource).ToTable().Rows.Cast<System.Data.DataRow>());
+            Assert.Equal("Trading - Account Closure Request Rejected Dues pending", row["Service"] + " " + row["status"] + " " + row["rejectReason"]);
+        }
+
+        // eSign's hand-off and its two returns check the licence first.
+        [Fact]
+        public void TheESignPagesShowTheLicenceRefusal()
+        {
+            string link = Connect_DotNet.eKYC.eKYCfunctions.getQSdata("REKYC####1####/tmp/none.pdf", true);
+            var pages = new Func<Page>[] { () => Open<Connect_DotNet.ReKYC.pdfEsign>(query: "qsdata=" + HttpUtility.UrlEncode(link)),
+                () => Open<Connect_DotNet.ReKYC.pdfEsignSuccess>(master: false), () => Open<Connect_DotNet.ReKYC.success>(master: false) };
+            foreach (var open in pages)
+            {
+                var page = open();
+                Run(page, "Page_Load");
+                Assert.Matches("^alert\\('You do not have licence for (EKYC/)?ReKYC!", Script(page));
+            }
         }
     }
 }
