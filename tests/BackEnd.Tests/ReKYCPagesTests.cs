@@ -397,5 +397,34 @@ namespace BackEnd.Tests
                 Assert.Matches("^alert\\('You do not have licence for (EKYC/)?ReKYC!", Script(page));
             }
         }
+        // Behind the licence: eSign's return keeps the signed form on the request and sets it submitted, unless the signer's
+        // name is not the client's.
+        [Fact]
+        public void ESignReturnKeepsTheSignedFormOfTheSignersOwnRequest()
+        {
+            var page = Open<Connect_DotNet.ReKYC.pdfEsignSuccess>("Income", "eSign");
+            string requestId = Request("requestId"), pdf = Path.Combine(Path.GetTempPath(), "rekyc-signed-" + requestId + ".pdf");
+            File.WriteAllText(pdf, "%PDF-1.4 signed");
+            foreach (string signer in new[] { "ASHA RAO", "RAVI KUMAR TIWARI" })
+            {
+                Set(page, "esignUserName", signer);
+                page.GetType().GetMethod("updateData", Members).Invoke(page, new object[] { requestId, "REKYC", "RAVI KUMAR TIWARI", Path.GetTempPath(), pdf });
+                Assert.Equal(signer == "ASHA RAO" ? "0" : "1", Request("status"));
+            }
+            Assert.Equal("Your account Modification request [#" + requestId + "] has been recorded successfully.", Get<HtmlGenericControl>(page, "spanMsg").InnerHtml);
+            Assert.Equal("%PDF-1.4 signed", Request("signedPDF"));
+        }
+        // Behind eSignKRA's button: the KRA form is filled from the request and the client's master data.
+        [Fact]
+        public void ESignKraFillsTheKraFormOfTheRequest()
+        {
+            var page = Open<Connect_DotNet.ReKYC.eSignKRA>("Address", "eSign");
+            var body = new DocumentFormat.OpenXml.Wordprocessing.Body(new DocumentFormat.OpenXml.Wordprocessing.Paragraph(
+                new DocumentFormat.OpenXml.Wordprocessing.Run(new DocumentFormat.OpenXml.Wordprocessing.Text("##Name## ##PAN##"))));
+            var request = garvaNor.ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='TRYRK01' AND status<>2", "");
+            Set(page, "requestId", Request("requestId"));
+            page.GetType().GetMethod("replaceVariables", Members).Invoke(page, new object[] { body, request });
+            Assert.Equal("TRY REKYC CLIENT ABCPT1234K", body.InnerText);
+        }
     }
 }
