@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.UI;
@@ -82,11 +81,13 @@ namespace BackEnd.Tests
             return page;
         }
 
-        /// <summary>Runs the page's handler; gives where it redirects to ("" when it stays).</summary>
+        /// <summary>
+        /// Runs the page's handler; gives where it redirects to ("" when it stays). Outside the web host Response.End does not
+        /// abort the thread, so a handler goes on after its redirect: the tests take paths that end there.
+        /// </summary>
         internal static string Run(Page page, string handler)
         {
-            try { page.GetType().GetMethod(handler, Members | BindingFlags.DeclaredOnly).Invoke(page, new object[] { page, EventArgs.Empty }); }
-            catch (TargetInvocationException e) when (e.InnerException is ThreadAbortException) { Thread.ResetAbort(); }
+            page.GetType().GetMethod(handler, Members | BindingFlags.DeclaredOnly).Invoke(page, new object[] { page, EventArgs.Empty });
             return (HttpContext.Current.Response.RedirectLocation ?? "").TrimStart('/');
         }
 
