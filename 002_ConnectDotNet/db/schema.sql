@@ -914,6 +914,9 @@ CREATE TABLE IF NOT EXISTS sh2526.ekyc_requests (
 );
 -- the applicant's title (Mr / Ms …), filled into the opening kit by eSign
 ALTER TABLE sh2526.ekyc_requests ADD COLUMN IF NOT EXISTS title varchar(10) NOT NULL DEFAULT '';
+-- where and when the applicant generated the opening kit (the browser's location, eSign)
+ALTER TABLE sh2526.ekyc_requests ADD COLUMN IF NOT EXISTS timestamp varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS latitude varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS longitude varchar(100) NOT NULL DEFAULT '';
 
 -- EKYC_SEGMENTS: the segments chosen in selectSegments.
 CREATE TABLE IF NOT EXISTS sh2526.ekyc_segments (

@@ -94,21 +94,40 @@ DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, middlename, lastname, email)
 VALUES (900004, '9876500004', 'Self', 'Validated Email OTP', '0', 'Ravi', 'Kumar', 'Tiwari', 'ravi.k.tiwari@example.com')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
--- area: EKyc — a request at step Upload documents (next page eSign.aspx): scheme chosen, IPV video and a bank proof
+-- area: EKyc — a request at step Upload documents (next page eSign.aspx): scheme chosen, IPV video and a bank account
 -- kept, no documents yet (eSign's generate goes back to uploadDocuments.aspx)
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, brokeragescheme)
 VALUES (900005, '9876500005', 'Self', 'Upload documents', '0', 'Meena', 'Iyer', 'meena.iyer@example.com', '1992-03-04', 'BASIC')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
--- the opening-kit template (db/EKYC_OPENING_KIT_TEMPLATE.docx) in EXTERNALFILES, byte for byte as the Latin-1 text the
--- code keeps files in (a NUL as U+E000, as the SQL Server stand-in keeps it); start-db.sh gives :root
+-- the opening-kit template (db/EKYC_OPENING_KIT_TEMPLATE.docx) in EXTERNALFILES, byte for byte as the text the code keeps
+-- files in (Encoding.Default, Windows-1252; a NUL as U+E000, as the SQL Server stand-in keeps it); start-db.sh gives :root
+CREATE FUNCTION pg_temp.win1252(f bytea) RETURNS text LANGUAGE sql AS $$
+    SELECT string_agg(CASE WHEN b = 0 THEN chr(57344) WHEN b BETWEEN 128 AND 159 AND b NOT IN (129, 141, 143, 144, 157)
+                           THEN convert_from(set_byte('\x00'::bytea, 0, b), 'WIN1252') ELSE chr(b) END, '' ORDER BY i)
+    FROM generate_series(0, length(f) - 1) i, get_byte(f, i) b $$;
 INSERT INTO sh2526.externalfiles (id, filename, size, contents)
-SELECT 'EKYC_OPENING_KIT_TEMPLATE', 'EKYC_OPENING_KIT_TEMPLATE.docx', length(f),
-       (SELECT string_agg(chr(CASE get_byte(f, i) WHEN 0 THEN 57344 ELSE get_byte(f, i) END), '' ORDER BY i) FROM generate_series(0, length(f) - 1) i)
+SELECT 'EKYC_OPENING_KIT_TEMPLATE', 'EKYC_OPENING_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
 FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/EKYC_OPENING_KIT_TEMPLATE.docx') AS f) x
-ON CONFLICT (id) DO NOTHING;
+ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
 INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
-INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, verificationfilename, verificationfilecontent)
-SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 'cheque.pdf', '%PDF-1.4' WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);
+INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, apivalidation, apisuccess)
+SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 1, 1 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);
+-- what the steps before kept for 900005: profile, manual address (last 4 Aadhaar digits), equity, opt-out of nomination,
+-- a new NSDL demat account (dematAccount keeps an Open and an Existing row), no authorised representative; the
+-- documents row goes, so SignaturePad, capturePhoto and uploadDocuments fill it again; the opening kit's placement
+-- of photo, signature and eSign boxes (page,w,h,x,y for images; page-x,y,h,w; for eSign)
+UPDATE sh2526.ekyc_requests SET fetchdatafrom = 'Manually', aadhaar = '9012', pan = 'AAAPI1234C', title = 'Ms', gender = 'F',
+       nationality = 'Indian', maritalstatus = 'S', fatherfirstname = 'Ramesh', fatherlastname = 'Iyer', annualincome = '600000',
+       occupation = 'Service', emailstat = 'Self', ddpi = 0, status = '0' WHERE ekycid = 900005;
+INSERT INTO sh2526.ekyc_address (ekycid, add1, add2, city, state, country, pin) VALUES (900005, '4 Lake View', 'Adyar', 'Chennai', 'Tamil Nadu', 'India', '600020') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.ekyc_segments (ekycid, equity) SELECT 900005, 1 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_segments WHERE ekycid = 900005);
+INSERT INTO sh2526.ekyc_nominees (ekycid, nomineeno, optout) VALUES (900005, 1, 1) ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.ekyc_dp (ekycid, type, depository, dptariffscheme) VALUES (900005, 'Open', 'NSDL', 'BASIC'), (900005, 'Existing', '', '') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.ekyc_authrep (ekycid, name) VALUES (900005, 'Skip') ON CONFLICT DO NOTHING;
+DELETE FROM sh2526.ekyc_documents WHERE ekycid = 900005;
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('COORDINATES_KYC_SETUP',
+  '{"PDFphoto":"1,90,110,460,60","PDFWetSignature":"1,150,50,60,700","Logo":"","LogoPortrait":"","AuthorizedRepresentativeNA":"1,60,20,300,560","NominationNA":"1,60,20,300,600","OptOutNominationNA":"1,60,20,300,600","CommonPages":"","ApplicantEsign":"1-400,60,50,150;","DDPIAddition":"","Nomination":"","OptOutNomination":"","AuthorizedRepresentative":"","LastPage":"400,60,50,150;"}',
+  'eKYC opening kit: where photo, signature, NA marks and eSign boxes go (try data)') ON CONFLICT DO NOTHING;
 -- area: EKyc — a request at step Aadhaar KYC (next page capturePhoto.aspx, whose Send mails / texts the link
 -- that resumes it on another device) and the template of that message
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, pan)

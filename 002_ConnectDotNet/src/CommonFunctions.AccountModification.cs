@@ -117,14 +117,15 @@ namespace Connect_DotNet
 
         /// <summary>
         /// Converts a document to PDF into cOutDir with LibreOffice (soffice --headless; the INI's
-        /// libreOfficePath when it is set) and gives back LibreOffice's output or the error.
+        /// libreOfficePath when it is set) and gives back LibreOffice's output or the error. The callers'
+        /// Windows paths are handed to it with this system's separator (Mono maps them only for its own file calls).
         /// </summary>
         public static string ConvertToPdf(string cLibreOfficePath, string cDocFile, string cOutDir)
         {
             try
             {
                 var psi = new ProcessStartInfo(string.IsNullOrWhiteSpace(cLibreOfficePath) ? "soffice" : cLibreOfficePath,
-                    "--headless --convert-to pdf --outdir \"" + cOutDir + "\" \"" + cDocFile + "\"")
+                    ("--headless --convert-to pdf --outdir \"" + cOutDir + "\" \"" + cDocFile + "\"").Replace('\\', Path.DirectorySeparatorChar))
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
                 using (Process p = Process.Start(psi))
                 {

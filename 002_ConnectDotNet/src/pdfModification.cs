@@ -10,6 +10,11 @@ namespace Connect_DotNet
 {
     public class pdfModification
     {
+        static pdfModification()
+        {
+            if (PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver == null) PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver = new FontFiles();
+        }
+
         public static void MergeMultiplePDFIntoSinglePDF(string outputFilePath, string[] pdfFiles)
         {
 

@@ -1,7 +1,7 @@
 // Part of the stand-in for the vendor PDF-signing library (see PDFSign.cs): the pieces that
 // PDFsharp needs from its user to sign a document. BouncyCastleSigner makes the detached CMS
 // (PKCS#7) signature with BouncyCastle, because the framework's SignedCms is not usable under
-// Mono; SignatureAppearance draws the visible signature box; FontFiles gives PDFsharp the
+// Mono; SignatureAppearance draws the visible signature box; FontFiles (FontFiles.cs) gives PDFsharp the
 // TrueType fonts of the machine (Debian: fonts-dejavu-core), which it cannot find by itself off
 // Windows.
 
@@ -170,59 +170,5 @@ internal sealed class SignatureAppearance : IAnnotationAppearanceHandler
             if (y > rect.Bottom - 2) break;
             gfx.DrawString(line, font, XBrushes.Black, x, y);
         }
-    }
-}
-
-/// <summary>Resolves every family to a TrueType font file installed on the machine.</summary>
-internal sealed class FontFiles : IFontResolver
-{
-    public const string Family = "DejaVu Sans";
-
-    private static readonly string[] Folders = { "/usr/share/fonts", "/usr/local/share/fonts", Environment.GetFolderPath(Environment.SpecialFolder.Fonts) };
-    private static readonly string[] Regular = { "DejaVuSans.ttf", "LiberationSans-Regular.ttf", "FreeSans.ttf", "arial.ttf" };
-    private static readonly string[] Bold = { "DejaVuSans-Bold.ttf", "LiberationSans-Bold.ttf", "FreeSansBold.ttf", "arialbd.ttf" };
-
-    private readonly Dictionary<string, string> _files;
-
-    public FontFiles()
-    {
-        _files = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        foreach (string folder in Folders.Where(f => !string.IsNullOrEmpty(f) && Directory.Exists(f)))
-        {
-            IEnumerable<string> files;
-            try { files = Directory.EnumerateFiles(folder, "*.ttf", SearchOption.AllDirectories).ToList(); }
-            catch (IOException) { continue; }
-            catch (UnauthorizedAccessException) { continue; }
-            foreach (string file in files)
-            {
-                string name = Path.GetFileName(file);
-                if (!_files.ContainsKey(name)) _files[name] = file;
-            }
-        }
-    }
-
-    public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
-    {
-        string face = Pick(isBold ? Bold : Regular);
-        bool simulateBold = false;
-        if (face == null && isBold)
-        {
-            face = Pick(Regular);
-            simulateBold = true;
-        }
-        if (face == null) face = _files.Keys.OrderBy(k => k, StringComparer.OrdinalIgnoreCase).FirstOrDefault();
-        if (face == null) return null;
-        return new FontResolverInfo(face, simulateBold, isItalic);
-    }
-
-    public byte[] GetFont(string faceName)
-    {
-        string file;
-        return _files.TryGetValue(faceName, out file) ? File.ReadAllBytes(file) : null;
-    }
-
-    private string Pick(IEnumerable<string> names)
-    {
-        return names.FirstOrDefault(n => _files.ContainsKey(n));
     }
 }
