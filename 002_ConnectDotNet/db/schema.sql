@@ -478,6 +478,8 @@ CREATE TABLE IF NOT EXISTS sh2526.rekyc_documents (
     incomeprffile2content text NOT NULL DEFAULT '',
     incomeprffile2name text NOT NULL DEFAULT ''
 );
+-- the kind of income proof uploaded (uploadDocuments)
+ALTER TABLE sh2526.rekyc_documents ADD COLUMN IF NOT EXISTS incomeprf varchar(100) NOT NULL DEFAULT '';
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_address (
     requestid integer NOT NULL PRIMARY KEY,
     add1 text NOT NULL DEFAULT '',
@@ -2021,5 +2023,16 @@ RETURNS numeric LANGUAGE sql STABLE AS $$
     SELECT coalesce(sum(l.debit - l.credit), 0) FROM sh2526.ledger l
     WHERE l.subcd = csubcd AND l.co = ANY (string_to_array(replace(ccos, ' ', ''), ',')) AND l.date <= dt
 $$;
+
+-- area: ReKYC (eSign): the client's DP accounts as ReKYC/eSign reads them for the kit (getDPDetailsDataTable)
+ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS poa_recvd tbit NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS nbfc_poa tbit NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS regpending tbit NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS closed tbit NOT NULL DEFAULT 0;
+ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bentype varchar(10) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ben1holder varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS ben2holder varchar(100) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS ben3holder varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bosuspdt varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS benclosedt varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS activedt varchar(20) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS benstat varchar(20) NOT NULL DEFAULT '';
+-- the nominee rows' opt-out flag and name as createEsignCoordinatesFile reads them
+ALTER TABLE sh2526.rekyc_nominees ADD COLUMN IF NOT EXISTS optout tbit NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '';
 
 SELECT admin.ss_refresh_datadict();

@@ -109,6 +109,11 @@ INSERT INTO sh2526.externalfiles (id, filename, size, contents)
 SELECT 'EKYC_OPENING_KIT_TEMPLATE', 'EKYC_OPENING_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
 FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/EKYC_OPENING_KIT_TEMPLATE.docx') AS f) x
 ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
+-- the re-KYC / re-activation kit (ReKYC/eSign) the same way
+INSERT INTO sh2526.externalfiles (id, filename, size, contents)
+SELECT 'REACTIVATION_KIT_TEMPLATE', 'REACTIVATION_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
+FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/REACTIVATION_KIT_TEMPLATE.docx') AS f) x
+ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
 INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, apivalidation, apisuccess)
 SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 1, 1 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);
@@ -292,3 +297,25 @@ SELECT 'TRYPEN', 3, 'HO', 'HO', 'BRANCH', 'TRYBR1' WHERE NOT EXISTS (SELECT 1 FR
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, pan, email, birthdate)
 VALUES (900003, '9876500003', 'Self', 'Segments updated', '0', 'Try', 'Client', 'ABCDE1234F', 'try.client@example.com', '1990-08-15')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
+-- area: EKyc (ReKYC eSign) — a client (TRYRK02, session TRYREKYCSESS0002) whose re-KYC request changes the income and
+-- stands at uploadDocuments (income profile kept, nomination opted out before); where the kit's photo, signature and
+-- eSign boxes go (page,w,h,x,y; page-x,y,h,w;)
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYREKYCSESS0002', 'TRYRK02',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try ReKYC Client 2</userfullname>'
+     || '<username>TRYRK02</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
+     || '<subcd>TRYRK02</subcd><user_id>0</user_id>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+INSERT INTO sh2526.dlmast (subcd, nse_alias, pan_no, descr, add1, city, pin, clientcat, birth_date)
+SELECT 'TRYRK02', 'TRYRK02', 'AAAPS1234D', 'SUNITA SHARMA', '7 PARK STREET', 'KOLKATA', '700016', '01', '1980-02-10'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast WHERE subcd = 'TRYRK02');
+INSERT INTO sh2526.dlagree (subcd, uid) VALUES ('TRYRK02', '345678901234') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlagree2 (subcd, nomoptoutdt) VALUES ('TRYRK02', '2024-04-01') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.mailmast (id, mobileno, email) VALUES ('CTRYRK02', '9876500012', 'sunita.try@example.com') ON CONFLICT DO NOTHING;
+DELETE FROM sh2526.rekyc_documents WHERE requestid IN (SELECT requestid FROM sh2526.rekyc_requests WHERE subcd = 'TRYRK02');
+DELETE FROM sh2526.rekyc_requests WHERE subcd = 'TRYRK02';
+INSERT INTO sh2526.rekyc_requests (subcd, ucc, status, changes, step, annualincome, occupation)
+VALUES ('TRYRK02', 'TRYRK02', 0, 'Income', 'uploadDocuments', 700000, 'Service');
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('COORDINATES_REACT_SETUP',
+  '{"PDFphoto":"1,90,110,460,60","PDFWetSignature":"1,150,50,60,700","CommonPages":"","DDPI":"","Nomination":"","OptOutNomination":"","LastPage":"400,60,50,150;"}',
+  're-KYC / re-activation kit: where photo, signature and eSign boxes go (try data)') ON CONFLICT DO NOTHING;
