@@ -109,10 +109,14 @@ INSERT INTO sh2526.externalfiles (id, filename, size, contents)
 SELECT 'EKYC_OPENING_KIT_TEMPLATE', 'EKYC_OPENING_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
 FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/EKYC_OPENING_KIT_TEMPLATE.docx') AS f) x
 ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
--- the re-KYC / re-activation kit (ReKYC/eSign) the same way
+-- the re-KYC / re-activation kit (ReKYC/eSign) and the KRA form (ReKYC/eSignKRA) the same way
 INSERT INTO sh2526.externalfiles (id, filename, size, contents)
 SELECT 'REACTIVATION_KIT_TEMPLATE', 'REACTIVATION_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
 FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/REACTIVATION_KIT_TEMPLATE.docx') AS f) x
+ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
+INSERT INTO sh2526.externalfiles (id, filename, size, contents)
+SELECT 'REACT_KRA_FORM_TEMPLATE', 'REACT_KRA_FORM_TEMPLATE.docx', length(f), pg_temp.win1252(f)
+FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/REACT_KRA_FORM_TEMPLATE.docx') AS f) x
 ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
 INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, apivalidation, apisuccess)
@@ -319,3 +323,6 @@ VALUES ('TRYRK02', 'TRYRK02', 0, 'Income', 'uploadDocuments', 700000, 'Service')
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('COORDINATES_REACT_SETUP',
   '{"PDFphoto":"1,90,110,460,60","PDFWetSignature":"1,150,50,60,700","CommonPages":"","DDPI":"","Nomination":"","OptOutNomination":"","LastPage":"400,60,50,150;"}',
   're-KYC / re-activation kit: where photo, signature and eSign boxes go (try data)') ON CONFLICT DO NOTHING;
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('COORDINATES_REACT_KRA',
+  '{"PDFphoto":"1,90,110,460,60","PDFWetSignature":"1,150,50,60,700","CommonPages":"","ApplicantEsign":"","LastPage":"400,60,50,150;"}',
+  'KRA form of a re-KYC: where photo, signature and eSign boxes go (try data)') ON CONFLICT DO NOTHING;
