@@ -106,5 +106,39 @@ namespace BackEnd.Tests
             Handler("btnContinueClick_Click").Invoke(page, args);
             Assert.Equal("No bank has the IFSC NONE0000000.", ((HtmlGenericControl)fields["spanMsg"]).InnerHtml);
         }
+
+        // eSignKRA fills the KRA form template from the client's master data and turns it into a PDF
+        // with LibreOffice, whose paths come in the code's Windows form.
+        [Fact]
+        public void KraFormIsFilledFromTheClientMasterAndTurnedIntoAPdf()
+        {
+            var db = garvaNor.ssApp.oApp.oDbEngine.oConnection;
+            new SqlCommand(@"DELETE FROM sh2526..rekyc_requests WHERE subcd = 'TESTRKKRA'; DELETE FROM sh2526..dlmast WHERE subcd = 'TESTRKKRA';
+                DELETE FROM sh2526..dlagree WHERE subcd = 'TESTRKKRA'; DELETE FROM sh2526..mailmast WHERE id = 'CTESTRKKRA';
+                INSERT INTO sh2526..dlagree (subcd) VALUES ('TESTRKKRA'); INSERT INTO sh2526..mailmast (id, mobileno) VALUES ('CTESTRKKRA', '9876500099');
+                INSERT INTO sh2526..dlmast (subcd, nse_alias, pan_no, descr, add1, city, pin) VALUES ('TESTRKKRA', 'TESTRKKRA', 'AAAPK1234E', 'KIRAN RAO', '3 HILL ROAD', 'PUNE', '411001');
+                INSERT INTO sh2526..rekyc_requests (subcd, ucc, changes, step) VALUES ('TESTRKKRA', 'TESTRKKRA', 'Address', 'eSign')", db).ExecuteNonQuery();
+            // read and made before a context is set (the data dictionary, see BankDetails above)
+            var request = garvaNor.ssFunctions.getDataTable("REKYC_REQUESTS", "subcd='TESTRKKRA'", "");
+            var page = new Connect_DotNet.ReKYC.eSignKRA();
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/ReKYC/eSignKRA.aspx", ""), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-kra",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            var app = (ssConnectApplication)ssConnApp.oApp;
+            Connect_DotNet.ssApp.oApp.SessionVars = app;
+            typeof(ssConnectApplication).GetField("_Subcd", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(app, "TESTRKKRA");
+            string dir = Path.Combine(Path.GetTempPath(), "rekyc-kra-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string docFile = dir + "\\kra.docx", pdf = dir + "\\kra-out.pdf";
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/REACT_KRA_FORM_TEMPLATE.docx"), Path.Combine(dir, "kra.docx"));
+
+            typeof(Connect_DotNet.ReKYC.eSignKRA).GetField("requestId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, Convert.ToString(request.Rows[0]["requestId"]));
+            typeof(Connect_DotNet.ReKYC.eSignKRA).GetMethod("DocToPDFUsingLibreOffice", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(page, new object[] { request, docFile, pdf });
+
+            using (var doc = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(Path.Combine(dir, "kra.docx"), false))
+                Assert.Contains("PAN: AAAPK1234E", doc.MainDocumentPart.Document.Body.InnerText);
+            Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(dir, "kra-out.pdf")));
+        }
     }
 }
