@@ -127,6 +127,7 @@ namespace BackEnd.Tests
             var app = (ssConnectApplication)ssConnApp.oApp;
             Connect_DotNet.ssApp.oApp.SessionVars = app;
             typeof(ssConnectApplication).GetField("_Subcd", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(app, "TESTRKKRA");
+            typeof(ssConnectApplication).GetField("_UserFullName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(app, "Kiran Rao");
             string dir = Path.Combine(Path.GetTempPath(), "rekyc-kra-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string docFile = dir + "\\kra.docx", pdf = dir + "\\kra-out.pdf";
