@@ -109,21 +109,49 @@ DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, middlename, lastname, email)
 VALUES (900004, '9876500004', 'Self', 'Validated Email OTP', '0', 'Ravi', 'Kumar', 'Tiwari', 'ravi.k.tiwari@example.com')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
--- area: EKyc — a request at step Upload documents (next page eSign.aspx): scheme chosen, IPV video and a bank proof
+-- area: EKyc — a request at step Upload documents (next page eSign.aspx): scheme chosen, IPV video and a bank account
 -- kept, no documents yet (eSign's generate goes back to uploadDocuments.aspx)
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, brokeragescheme)
 VALUES (900005, '9876500005', 'Self', 'Upload documents', '0', 'Meena', 'Iyer', 'meena.iyer@example.com', '1992-03-04', 'BASIC')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
--- the opening-kit template (db/EKYC_OPENING_KIT_TEMPLATE.docx) in EXTERNALFILES, byte for byte as the Latin-1 text the
--- code keeps files in (a NUL as U+E000, as the SQL Server stand-in keeps it); start-db.sh gives :root
+-- the opening-kit template (db/EKYC_OPENING_KIT_TEMPLATE.docx) in EXTERNALFILES, byte for byte as the text the code keeps
+-- files in (Encoding.Default, Windows-1252; a NUL as U+E000, as the SQL Server stand-in keeps it); start-db.sh gives :root
+CREATE FUNCTION pg_temp.win1252(f bytea) RETURNS text LANGUAGE sql AS $$
+    SELECT string_agg(CASE WHEN b = 0 THEN chr(57344) WHEN b BETWEEN 128 AND 159 AND b NOT IN (129, 141, 143, 144, 157)
+                           THEN convert_from(set_byte('\x00'::bytea, 0, b), 'WIN1252') ELSE chr(b) END, '' ORDER BY i)
+    FROM generate_series(0, length(f) - 1) i, get_byte(f, i) b $$;
 INSERT INTO sh2526.externalfiles (id, filename, size, contents)
-SELECT 'EKYC_OPENING_KIT_TEMPLATE', 'EKYC_OPENING_KIT_TEMPLATE.docx', length(f),
-       (SELECT string_agg(chr(CASE get_byte(f, i) WHEN 0 THEN 57344 ELSE get_byte(f, i) END), '' ORDER BY i) FROM generate_series(0, length(f) - 1) i)
+SELECT 'EKYC_OPENING_KIT_TEMPLATE', 'EKYC_OPENING_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
 FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/EKYC_OPENING_KIT_TEMPLATE.docx') AS f) x
-ON CONFLICT (id) DO NOTHING;
+ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
+-- the re-KYC / re-activation kit (ReKYC/eSign) and the KRA form (ReKYC/eSignKRA) the same way
+INSERT INTO sh2526.externalfiles (id, filename, size, contents)
+SELECT 'REACTIVATION_KIT_TEMPLATE', 'REACTIVATION_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
+FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/REACTIVATION_KIT_TEMPLATE.docx') AS f) x
+ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
+INSERT INTO sh2526.externalfiles (id, filename, size, contents)
+SELECT 'REACT_KRA_FORM_TEMPLATE', 'REACT_KRA_FORM_TEMPLATE.docx', length(f), pg_temp.win1252(f)
+FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/REACT_KRA_FORM_TEMPLATE.docx') AS f) x
+ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
 INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
-INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, verificationfilename, verificationfilecontent)
-SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 'cheque.pdf', '%PDF-1.4' WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);
+INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, apivalidation, apisuccess)
+SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 1, 1 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);
+-- what the steps before kept for 900005: profile, manual address (last 4 Aadhaar digits), equity, opt-out of nomination,
+-- a new NSDL demat account (dematAccount keeps an Open and an Existing row), no authorised representative; the
+-- documents row goes, so SignaturePad, capturePhoto and uploadDocuments fill it again; the opening kit's placement
+-- of photo, signature and eSign boxes (page,w,h,x,y for images; page-x,y,h,w; for eSign)
+UPDATE sh2526.ekyc_requests SET fetchdatafrom = 'Manually', aadhaar = '9012', pan = 'AAAPI1234C', title = 'Ms', gender = 'F',
+       nationality = 'Indian', maritalstatus = 'S', fatherfirstname = 'Ramesh', fatherlastname = 'Iyer', annualincome = '600000',
+       occupation = 'Service', emailstat = 'Self', ddpi = 0, status = '0' WHERE ekycid = 900005;
+INSERT INTO sh2526.ekyc_address (ekycid, add1, add2, city, state, country, pin) VALUES (900005, '4 Lake View', 'Adyar', 'Chennai', 'Tamil Nadu', 'India', '600020') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.ekyc_segments (ekycid, equity) SELECT 900005, 1 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_segments WHERE ekycid = 900005);
+INSERT INTO sh2526.ekyc_nominees (ekycid, nomineeno, optout) VALUES (900005, 1, 1) ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.ekyc_dp (ekycid, type, depository, dptariffscheme) VALUES (900005, 'Open', 'NSDL', 'BASIC'), (900005, 'Existing', '', '') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.ekyc_authrep (ekycid, name) VALUES (900005, 'Skip') ON CONFLICT DO NOTHING;
+DELETE FROM sh2526.ekyc_documents WHERE ekycid = 900005;
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('COORDINATES_KYC_SETUP',
+  '{"PDFphoto":"1,90,110,460,60","PDFWetSignature":"1,150,50,60,700","Logo":"","LogoPortrait":"","AuthorizedRepresentativeNA":"1,60,20,300,560","NominationNA":"1,60,20,300,600","OptOutNominationNA":"1,60,20,300,600","CommonPages":"","ApplicantEsign":"1-400,60,50,150;","DDPIAddition":"","Nomination":"","OptOutNomination":"","AuthorizedRepresentative":"","LastPage":"400,60,50,150;"}',
+  'eKYC opening kit: where photo, signature, NA marks and eSign boxes go (try data)') ON CONFLICT DO NOTHING;
 -- area: EKyc — a request at step Aadhaar KYC (next page capturePhoto.aspx, whose Send mails / texts the link
 -- that resumes it on another device) and the template of that message
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, pan)
@@ -353,3 +381,28 @@ SELECT 'BS', '2025-04-15', 'TRY0001', 'TRYITEM2', -20, 48, 48.1, -962, 'CLIENT',
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.mtfrequest WHERE subcd = 'TRY0001' AND trdt = '2025-04-15');
 INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
 SELECT 'MT', 'TRY0001', '2025-04-15', 'JV', 'MTF1', 'MTF funding', 962, 0 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE co = 'MT' AND subcd = 'TRY0001');
+-- area: EKyc (ReKYC eSign) — a client (TRYRK02, session TRYREKYCSESS0002) whose re-KYC request changes the income and
+-- stands at uploadDocuments (income profile kept, nomination opted out before); where the kit's photo, signature and
+-- eSign boxes go (page,w,h,x,y; page-x,y,h,w;)
+INSERT INTO admin.wwsession (sessionid, userid, vars)
+VALUES ('TRYREKYCSESS0002', 'TRYRK02',
+        '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try ReKYC Client 2</userfullname>'
+     || '<username>TRYRK02</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
+     || '<subcd>TRYRK02</subcd><user_id>0</user_id>')
+ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
+INSERT INTO sh2526.dlmast (subcd, nse_alias, pan_no, descr, add1, city, pin, clientcat, birth_date)
+SELECT 'TRYRK02', 'TRYRK02', 'AAAPS1234D', 'SUNITA SHARMA', '7 PARK STREET', 'KOLKATA', '700016', '01', '1980-02-10'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast WHERE subcd = 'TRYRK02');
+INSERT INTO sh2526.dlagree (subcd, uid) VALUES ('TRYRK02', '345678901234') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlagree2 (subcd, nomoptoutdt) VALUES ('TRYRK02', '2024-04-01') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.mailmast (id, mobileno, email) VALUES ('CTRYRK02', '9876500012', 'sunita.try@example.com') ON CONFLICT DO NOTHING;
+DELETE FROM sh2526.rekyc_documents WHERE requestid IN (SELECT requestid FROM sh2526.rekyc_requests WHERE subcd = 'TRYRK02');
+DELETE FROM sh2526.rekyc_requests WHERE subcd = 'TRYRK02';
+INSERT INTO sh2526.rekyc_requests (subcd, ucc, status, changes, step, annualincome, occupation)
+VALUES ('TRYRK02', 'TRYRK02', 0, 'Income', 'uploadDocuments', 700000, 'Service');
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('COORDINATES_REACT_SETUP',
+  '{"PDFphoto":"1,90,110,460,60","PDFWetSignature":"1,150,50,60,700","CommonPages":"","DDPI":"","Nomination":"","OptOutNomination":"","LastPage":"400,60,50,150;"}',
+  're-KYC / re-activation kit: where photo, signature and eSign boxes go (try data)') ON CONFLICT DO NOTHING;
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('COORDINATES_REACT_KRA',
+  '{"PDFphoto":"1,90,110,460,60","PDFWetSignature":"1,150,50,60,700","CommonPages":"","ApplicantEsign":"","LastPage":"400,60,50,150;"}',
+  'KRA form of a re-KYC: where photo, signature and eSign boxes go (try data)') ON CONFLICT DO NOTHING;
