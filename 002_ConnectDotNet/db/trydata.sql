@@ -20,7 +20,7 @@ ON CONFLICT DO NOTHING;
 
 -- area: TorriRel. The API key the TorriRel API checks (body "key"), a client, and the code lists.
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('API_TORRIRELRESTAPI_APIKEY', 'TRYAPIKEY0001', 'TorriRel REST API key (try data)')
-ON CONFLICT DO NOTHING;
+ON CONFLICT (cdataid, co, user_id) DO UPDATE SET cdata = EXCLUDED.cdata;
 INSERT INTO sh2526.dlmast (subcd, nse_alias, descr, pan_no, web_pwd)
 SELECT 'TRY0001', 'TRYUCC01', 'Try Client', 'ABCDE1234F', 'trypwd1'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast WHERE subcd = 'TRY0001');
