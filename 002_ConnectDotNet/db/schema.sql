@@ -814,9 +814,11 @@ CREATE TABLE IF NOT EXISTS sh2526.rekyc_banks (
     acname varchar(100) NOT NULL DEFAULT '', acno varchar(30) NOT NULL DEFAULT '', actype varchar(20) NOT NULL DEFAULT '',
     PRIMARY KEY (requestid, type));
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_nominees (
-    requestid integer NOT NULL, nomineeno varchar(2) NOT NULL, name varchar(100) NOT NULL DEFAULT '',
-    relation varchar(50) NOT NULL DEFAULT '', "percent" numeric(6,2) NOT NULL DEFAULT 0, address varchar(300) NOT NULL DEFAULT '',
-    PRIMARY KEY (requestid, nomineeno));
+    requestid integer NOT NULL, nomineeno varchar(2) NOT NULL, optout tbit NOT NULL DEFAULT 0, prefix varchar(10) NOT NULL DEFAULT '',
+    descr varchar(100) NOT NULL DEFAULT '', relation varchar(50) NOT NULL DEFAULT '', "percent" numeric(6,2) NOT NULL DEFAULT 0,
+    add1 varchar(100) NOT NULL DEFAULT '', add2 varchar(100) NOT NULL DEFAULT '', add3 varchar(100) NOT NULL DEFAULT '',
+    city varchar(50) NOT NULL DEFAULT '', pin varchar(10) NOT NULL DEFAULT '', state varchar(50) NOT NULL DEFAULT '',
+    country varchar(50) NOT NULL DEFAULT '', PRIMARY KEY (requestid, nomineeno));
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_dp (
     requestid integer NOT NULL, type varchar(10) NOT NULL DEFAULT 'Primary', dpid varchar(16) NOT NULL DEFAULT '',
     clientid varchar(16) NOT NULL DEFAULT '', dpname varchar(100) NOT NULL DEFAULT '', dpstatus varchar(20) NOT NULL DEFAULT '',
@@ -2338,7 +2340,5 @@ ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL
     ADD COLUMN IF NOT EXISTS ben3holder varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bosuspdt varchar(20) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS benclosedt varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS activedt varchar(20) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS benstat varchar(20) NOT NULL DEFAULT '';
--- the nominee rows' opt-out flag and name as createEsignCoordinatesFile reads them
-ALTER TABLE sh2526.rekyc_nominees ADD COLUMN IF NOT EXISTS optout tbit NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '';
 
 SELECT admin.ss_refresh_datadict();

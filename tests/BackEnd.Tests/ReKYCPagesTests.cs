@@ -155,7 +155,7 @@ namespace BackEnd.Tests
             Assert.Equal("The nominee's share must be more than 0 and at most 100 %.", Get<HtmlGenericControl>(page, "spanMsg").InnerHtml);
             Get<HtmlInputText>(page, "txtPercent").Value = "100";
             Assert.Equal("IPV.aspx", Run(page, "btnContinueClick_Click"));
-            Assert.Equal("ASHA TIWARI", Sql("SELECT n.name FROM db..REKYC_Nominees n JOIN db..REKYC_REQUESTS r ON r.requestId = n.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+            Assert.Equal("ASHA TIWARI", Sql("SELECT n.descr FROM db..REKYC_Nominees n JOIN db..REKYC_REQUESTS r ON r.requestId = n.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
         }
 
         [Fact]

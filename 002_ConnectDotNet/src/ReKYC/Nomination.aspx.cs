@@ -1,6 +1,6 @@
 /*
  * Re-KYC step "Nomination" (ReKYCFunctions.stepNomination; eSign also sends here a client who has neither
- * nominee nor opt-out): the new nominee (name, relation, share 1-100 %, address) kept in REKYC_Nominees,
+ * nominee nor opt-out): the new nominee (name, relation, share 1-100 %, address) kept in REKYC_Nominees (as descr, relation, percent, add1: the columns eSign reads),
  * then the request goes on to its next step. Written after eKYC/Nomination (which keeps EKYC_Nominees).
  */
 using System;
@@ -30,10 +30,10 @@ namespace Connect_DotNet.ReKYC
             ssDataTable dtNominees = ssFunctions.getDataTable("REKYC_Nominees", "requestId=@id", new Dictionary<string, object> { { "@id", requestId } });
             if (!Page.IsPostBack && !ReKYCFunctions.redirectToLastPage(Response, Convert.ToString(dtReq.Rows[0]["step"]), Request.RawUrl, dtNominees.Rows.Count > 0) && dtNominees.Rows.Count > 0)
             {
-                txtNomineeName.Value = Convert.ToString(dtNominees.Rows[0]["name"]).Trim();
+                txtNomineeName.Value = Convert.ToString(dtNominees.Rows[0]["descr"]).Trim();
                 txtRelation.Value = Convert.ToString(dtNominees.Rows[0]["relation"]).Trim();
                 txtPercent.Value = Convert.ToString(Convert.ToDecimal(dtNominees.Rows[0]["percent"]));
-                txtAddress.Value = Convert.ToString(dtNominees.Rows[0]["address"]).Trim();
+                txtAddress.Value = Convert.ToString(dtNominees.Rows[0]["add1"]).Trim();
             }
         }
 
@@ -57,10 +57,10 @@ namespace Connect_DotNet.ReKYC
                 dtNominees.ssReplace("requestId", requestId);
                 dtNominees.ssReplace("nomineeNo", "1");
             }
-            dtNominees.ssReplace("name", txtNomineeName.Value.Trim().ToUpper());
+            dtNominees.ssReplace("descr", txtNomineeName.Value.Trim().ToUpper());
             dtNominees.ssReplace("relation", txtRelation.Value.Trim());
             dtNominees.ssReplace("percent", percent);
-            dtNominees.ssReplace("address", txtAddress.Value.Trim());
+            dtNominees.ssReplace("add1", txtAddress.Value.Trim());
             dtNominees.ssUpdate();
 
             string step = Convert.ToString(dtReq.Rows[0]["step"]).Trim();
