@@ -248,7 +248,8 @@ END $$;
 -- area: Root
 -- ApiCallsLog: outgoing/incoming API calls (CommonFunctions.SaveApiCallsRequestLog / SaveApiCallsResponseLog / getApiCallsLog)
 CREATE TABLE IF NOT EXISTS admin.apicallslog (
-    logid             varchar(40)  NOT NULL PRIMARY KEY,
+    id                serial       PRIMARY KEY,
+    hittime           timestamp    NOT NULL DEFAULT localtimestamp,
     reference         varchar(200) NOT NULL DEFAULT '',
     apiname           varchar(60)  NOT NULL DEFAULT '',
     direction         varchar(10)  NOT NULL DEFAULT '',
@@ -259,7 +260,6 @@ CREATE TABLE IF NOT EXISTS admin.apicallslog (
     requestdata       text         NOT NULL DEFAULT '',
     reqtype           varchar(60)  NOT NULL DEFAULT '',
     reqid             varchar(60)  NOT NULL DEFAULT '',
-    requesttime       timestamp    NOT NULL DEFAULT localtimestamp,
     responsedata      text,
     encryptedresponse text,
     responsetime      timestamp
@@ -901,13 +901,6 @@ CREATE TABLE IF NOT EXISTS admin.wwrequestlog (
     duration numeric(14,3) DEFAULT 0,
     memused numeric(14,0) DEFAULT 0
 );
--- calls of outside APIs (CommonFunctions.SaveApiCallsLog)
-CREATE TABLE IF NOT EXISTS admin.apicallslog (
-    id serial PRIMARY KEY,
-    apiname varchar(100), inout varchar(10), currenturl text, url text, ipaddress varchar(100),
-    requestdata text, requestjson text, responsejson text, responsedata text, remarks text,
-    reference varchar(200), reqtype varchar(100), reqid varchar(100), hittime timestamp
-);
 -- leads (LeadManagement/LeadStatus): statuses, their log, the users who log, the dropdown master
 CREATE TABLE IF NOT EXISTS admin.bd (descr varchar(60) PRIMARY KEY, status varchar(100) DEFAULT '');
 CREATE TABLE IF NOT EXISTS admin.bd_status_lw (id serial PRIMARY KEY, lwdate timestamp, bd_num varchar(20), status varchar(100), remarks text DEFAULT '', user_id varchar(20) DEFAULT '');
@@ -1380,17 +1373,17 @@ RETURNS TABLE (system varchar, co varchar, segment varchar, realexchange varchar
 $$;
 -- other areas make admin.apicallslog in another layout: the columns used here are added to it (and to sh2526.apicallslog, which
 -- GetDbTableName may find first)
-ALTER TABLE admin.apicallslog ADD COLUMN IF NOT EXISTS logid varchar(40), ADD COLUMN IF NOT EXISTS reference varchar(200),
+ALTER TABLE admin.apicallslog ADD COLUMN IF NOT EXISTS hittime timestamp, ADD COLUMN IF NOT EXISTS reference varchar(200),
     ADD COLUMN IF NOT EXISTS apiname varchar(60), ADD COLUMN IF NOT EXISTS direction varchar(10), ADD COLUMN IF NOT EXISTS sourceurl text,
     ADD COLUMN IF NOT EXISTS apiurl text, ADD COLUMN IF NOT EXISTS hostaddress varchar(60), ADD COLUMN IF NOT EXISTS requestheader text,
     ADD COLUMN IF NOT EXISTS requestdata text, ADD COLUMN IF NOT EXISTS reqtype varchar(60), ADD COLUMN IF NOT EXISTS reqid varchar(60),
-    ADD COLUMN IF NOT EXISTS requesttime timestamp, ADD COLUMN IF NOT EXISTS responsedata text, ADD COLUMN IF NOT EXISTS encryptedresponse text,
+    ADD COLUMN IF NOT EXISTS responsedata text, ADD COLUMN IF NOT EXISTS encryptedresponse text,
     ADD COLUMN IF NOT EXISTS responsetime timestamp;
-ALTER TABLE IF EXISTS sh2526.apicallslog ADD COLUMN IF NOT EXISTS logid varchar(40), ADD COLUMN IF NOT EXISTS reference varchar(200),
+ALTER TABLE IF EXISTS sh2526.apicallslog ADD COLUMN IF NOT EXISTS hittime timestamp, ADD COLUMN IF NOT EXISTS reference varchar(200),
     ADD COLUMN IF NOT EXISTS apiname varchar(60), ADD COLUMN IF NOT EXISTS direction varchar(10), ADD COLUMN IF NOT EXISTS sourceurl text,
     ADD COLUMN IF NOT EXISTS apiurl text, ADD COLUMN IF NOT EXISTS hostaddress varchar(60), ADD COLUMN IF NOT EXISTS requestheader text,
     ADD COLUMN IF NOT EXISTS requestdata text, ADD COLUMN IF NOT EXISTS reqtype varchar(60), ADD COLUMN IF NOT EXISTS reqid varchar(60),
-    ADD COLUMN IF NOT EXISTS requesttime timestamp, ADD COLUMN IF NOT EXISTS responsedata text, ADD COLUMN IF NOT EXISTS encryptedresponse text,
+    ADD COLUMN IF NOT EXISTS responsedata text, ADD COLUMN IF NOT EXISTS encryptedresponse text,
     ADD COLUMN IF NOT EXISTS responsetime timestamp;
 
 -- Client status log (updatestatus.aspx): statuses, the staff tree, clients and the log rows

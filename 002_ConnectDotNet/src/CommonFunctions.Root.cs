@@ -55,13 +55,13 @@ namespace Connect_DotNet
         }
 
         /// <summary>Answered calls of the API under the reference, newest first; an empty argument does not filter.</summary>
-        public static ssDataTable getApiCallsLog(string direction, string apiName, string logId, string reference, string apiUrl, string reqType, string reqId)
+        public static ssDataTable getApiCallsLog(string direction, string apiName, string hitTime, string reference, string apiUrl, string reqType, string reqId)
         {
             return new ssDataTable("ApiCallsLog", "SELECT * FROM " + ssFunctions.GetDbTableName("ApiCallsLog") +
                 " WHERE Direction = @direction AND ApiName = @apiName AND Reference = @reference AND ResponseTime IS NOT NULL" +
-                " AND (@logId = '' OR LogId = @logId) AND (@apiUrl = '' OR ApiUrl = @apiUrl)" +
+                " AND (@hitTime = '' OR CONVERT(varchar(19), HitTime, 120) = @hitTime) AND (@apiUrl = '' OR ApiUrl = @apiUrl)" +
                 " AND (@reqType = '' OR ReqType = @reqType) AND (@reqId = '' OR ReqId = @reqId) ORDER BY ResponseTime DESC", false,
-                new Dictionary<string, object> { { "@direction", direction ?? "" }, { "@apiName", apiName ?? "" }, { "@logId", logId ?? "" },
+                new Dictionary<string, object> { { "@direction", direction ?? "" }, { "@apiName", apiName ?? "" }, { "@hitTime", hitTime ?? "" },
                     { "@reference", reference ?? "" }, { "@apiUrl", apiUrl ?? "" }, { "@reqType", reqType ?? "" }, { "@reqId", reqId ?? "" } });
         }
 

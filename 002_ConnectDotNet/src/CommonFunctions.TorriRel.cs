@@ -52,39 +52,41 @@ namespace Connect_DotNet
             string requestHeader, string requestData, string responseJson, string responseData, string encryptedResponse,
             string reference, string reqType = "", string reqId = "")
         {
-            string logId = SaveApiCallsRequestLog(reference, api, inOut, sourceUrl, apiUrl, hostAddress, requestHeader, requestData, reqType, reqId);
-            SaveApiCallsResponseLog(reference, api, inOut, string.IsNullOrEmpty(responseData) ? responseJson : responseData, logId, encryptedResponse);
-            return logId;
+            string hitTime = SaveApiCallsRequestLog(reference, api, inOut, sourceUrl, apiUrl, hostAddress, requestHeader, requestData, reqType, reqId);
+            SaveApiCallsResponseLog(reference, api, inOut, string.IsNullOrEmpty(responseData) ? responseJson : responseData, hitTime, encryptedResponse);
+            return hitTime;
         }
         /// <summary>
-        /// Logs the request of an API call in APICALLSLOG; gives back the log id that its response is logged under.
+        /// Logs the request of an API call in APICALLSLOG; gives back its hit time (yyyy-MM-dd HH:mm:ss), which its
+        /// response is logged under (callers keep it as hitTime / serverDateTime; pdfEsignSuccess reads it back from the row).
         /// </summary>
         public static string SaveApiCallsRequestLog(string reference, string apiName, string direction, string sourceUrl, string apiUrl,
             string hostAddress, string requestHeader, string requestData = "", string reqType = "", string reqId = "")
         {
-            string logId = Guid.NewGuid().ToString("N");
+            DateTime hitTime = DateTime.Now;
+            hitTime = hitTime.AddTicks(-(hitTime.Ticks % TimeSpan.TicksPerSecond));
             try
             {
                 executeParameterized("insert into " + ssFunctions.GetDbTableName("APICALLSLOG") +
-                    " (LogId, Reference, ApiName, Direction, SourceUrl, ApiUrl, HostAddress, RequestHeader, RequestData, ReqType, ReqId, RequestTime)" +
-                    " values (@logId, @reference, @apiName, @direction, @sourceUrl, @apiUrl, @hostAddress, @requestHeader, @requestData, @reqType, @reqId, getdate())",
-                    new Dictionary<string, object> { { "@logId", logId }, { "@reference", reference }, { "@apiName", apiName }, { "@direction", direction },
+                    " (HitTime, Reference, ApiName, Direction, SourceUrl, ApiUrl, HostAddress, RequestHeader, RequestData, ReqType, ReqId)" +
+                    " values (@hitTime, @reference, @apiName, @direction, @sourceUrl, @apiUrl, @hostAddress, @requestHeader, @requestData, @reqType, @reqId)",
+                    new Dictionary<string, object> { { "@hitTime", hitTime }, { "@reference", reference }, { "@apiName", apiName }, { "@direction", direction },
                         { "@sourceUrl", sourceUrl }, { "@apiUrl", apiUrl }, { "@hostAddress", hostAddress }, { "@requestHeader", requestHeader },
                         { "@requestData", requestData }, { "@reqType", reqType }, { "@reqId", reqId } });
             }
             catch (Exception)
             {
             }
-            return logId;
+            return hitTime.ToString("yyyy-MM-dd HH:mm:ss");
         }
-        public static void SaveApiCallsResponseLog(string reference, string apiName, string direction, string responseData, string logId, string encryptedResponse = "")
+        public static void SaveApiCallsResponseLog(string reference, string apiName, string direction, string responseData, string hitTime, string encryptedResponse = "")
         {
             try
             {
                 executeParameterized("update " + ssFunctions.GetDbTableName("APICALLSLOG") +
                     " set ResponseData = @responseData, EncryptedResponse = @encryptedResponse, ResponseTime = getdate()" +
-                    " where LogId = @logId and Reference = @reference and ApiName = @apiName and Direction = @direction",
-                    new Dictionary<string, object> { { "@responseData", responseData }, { "@encryptedResponse", encryptedResponse }, { "@logId", logId },
+                    " where HitTime = @hitTime and Reference = @reference and ApiName = @apiName and Direction = @direction",
+                    new Dictionary<string, object> { { "@responseData", responseData }, { "@encryptedResponse", encryptedResponse }, { "@hitTime", Convert.ToDateTime(hitTime) },
                         { "@reference", reference }, { "@apiName", apiName }, { "@direction", direction } });
             }
             catch (Exception)
