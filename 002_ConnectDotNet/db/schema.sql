@@ -1372,19 +1372,19 @@ RETURNS TABLE (system varchar, co varchar, segment varchar, realexchange varchar
     SELECT r.system, r.co, r.segment, r.realexchange FROM sh2526.realexchanges r WHERE coalesce(pco, '') = '' OR r.co = pco
 $$;
 -- other areas make admin.apicallslog in another layout: the columns used here are added to it (and to sh2526.apicallslog, which
--- GetDbTableName may find first)
+-- GetDbTableName may find first); a database made before the log was keyed by its hit time loses its LogId / RequestTime
 ALTER TABLE admin.apicallslog ADD COLUMN IF NOT EXISTS hittime timestamp, ADD COLUMN IF NOT EXISTS reference varchar(200),
     ADD COLUMN IF NOT EXISTS apiname varchar(60), ADD COLUMN IF NOT EXISTS direction varchar(10), ADD COLUMN IF NOT EXISTS sourceurl text,
     ADD COLUMN IF NOT EXISTS apiurl text, ADD COLUMN IF NOT EXISTS hostaddress varchar(60), ADD COLUMN IF NOT EXISTS requestheader text,
     ADD COLUMN IF NOT EXISTS requestdata text, ADD COLUMN IF NOT EXISTS reqtype varchar(60), ADD COLUMN IF NOT EXISTS reqid varchar(60),
     ADD COLUMN IF NOT EXISTS responsedata text, ADD COLUMN IF NOT EXISTS encryptedresponse text,
-    ADD COLUMN IF NOT EXISTS responsetime timestamp;
+    ADD COLUMN IF NOT EXISTS responsetime timestamp, DROP COLUMN IF EXISTS logid, DROP COLUMN IF EXISTS requesttime;
 ALTER TABLE IF EXISTS sh2526.apicallslog ADD COLUMN IF NOT EXISTS hittime timestamp, ADD COLUMN IF NOT EXISTS reference varchar(200),
     ADD COLUMN IF NOT EXISTS apiname varchar(60), ADD COLUMN IF NOT EXISTS direction varchar(10), ADD COLUMN IF NOT EXISTS sourceurl text,
     ADD COLUMN IF NOT EXISTS apiurl text, ADD COLUMN IF NOT EXISTS hostaddress varchar(60), ADD COLUMN IF NOT EXISTS requestheader text,
     ADD COLUMN IF NOT EXISTS requestdata text, ADD COLUMN IF NOT EXISTS reqtype varchar(60), ADD COLUMN IF NOT EXISTS reqid varchar(60),
     ADD COLUMN IF NOT EXISTS responsedata text, ADD COLUMN IF NOT EXISTS encryptedresponse text,
-    ADD COLUMN IF NOT EXISTS responsetime timestamp;
+    ADD COLUMN IF NOT EXISTS responsetime timestamp, DROP COLUMN IF EXISTS logid, DROP COLUMN IF EXISTS requesttime;
 
 -- Client status log (updatestatus.aspx): statuses, the staff tree, clients and the log rows
 CREATE TABLE IF NOT EXISTS sh2526.stfstatus (
