@@ -108,11 +108,13 @@ namespace BackEnd.Tests
         [Fact]
         public void NsdlPledgeRequestIsSignedWithTheStoredCertificateOfTheKeyDataSerial()
         {
-            // the broker's signing certificate, made with openssl and put (with its key) where the code looks: Mono's machine trusted roots
+            // the broker's signing certificate, made with openssl and put (with its key) where the code looks: Mono's machine trusted roots;
+            // a fixed key, as Mono cannot sign with some keys openssl makes (a private exponent one byte short: "missing CRT")
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nsdl-mpi-test")).FullName, keys = "/usr/share/.mono/keypairs";
+            string signerKey = Path.GetFullPath("../../pledge-signer-key.pem");
             string[] keysBefore = Directory.Exists(keys) ? Directory.GetFiles(keys) : new string[0];
-            foreach (string cmd in new[] { "openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=TestPledgeSigner -days 2 -set_serial " + (DateTime.Now.Ticks % 1000000000 + 1) + " -keyout key.pem -out cert.pem",
-                "openssl pkcs12 -export -in cert.pem -inkey key.pem -out cert.pfx -passout pass:test -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1",
+            foreach (string cmd in new[] { "openssl req -x509 -key " + signerKey + " -subj /CN=TestPledgeSigner -days 2 -set_serial " + (DateTime.Now.Ticks % 1000000000 + 1) + " -out cert.pem",
+                "openssl pkcs12 -export -in cert.pem -inkey " + signerKey + " -out cert.pfx -passout pass:test -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1",
                 "openssl x509 -in cert.pem -outform der -out cert.cer", "certmgr -add -c -m Trust cert.cer", "certmgr -importKey -c -m -p test Trust cert.pfx" })
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(cmd.Split(' ')[0], cmd.Substring(cmd.IndexOf(' ') + 1)) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true }).WaitForExit();
             var cert = new X509Certificate2(Path.Combine(dir, "cert.cer"));
