@@ -521,7 +521,27 @@ namespace Connect_DotNet
     {
         public void Configuration(IAppBuilder app)
         {
+            // SignalR flushes each reply through FlushAsync, which the OWIN host runs as HttpResponseBase.BeginFlush: Mono's System.Web lacks it
+            app.Use((context, next) => { context.Response.Body = new SyncFlushStream(context.Response.Body); return next(); });
             app.MapSignalR();
         }
+    }
+
+    // The response stream for SignalR under Mono: FlushAsync flushes at once (HttpResponse.Flush).
+    class SyncFlushStream : Stream
+    {
+        readonly Stream inner;
+        public SyncFlushStream(Stream inner) { this.inner = inner; }
+        public override Task FlushAsync(System.Threading.CancellationToken cancellationToken) { inner.Flush(); return Task.FromResult(0); }
+        public override void Flush() { inner.Flush(); }
+        public override void Write(byte[] buffer, int offset, int count) { inner.Write(buffer, offset, count); }
+        public override int Read(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
+        public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+        public override void SetLength(long value) { throw new NotSupportedException(); }
+        public override bool CanRead { get { return false; } }
+        public override bool CanSeek { get { return false; } }
+        public override bool CanWrite { get { return true; } }
+        public override long Length { get { throw new NotSupportedException(); } }
+        public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
     }
 }
