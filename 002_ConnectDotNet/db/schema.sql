@@ -812,23 +812,36 @@ CREATE TABLE IF NOT EXISTS sh2526.rekyc_banks (
     requestid integer NOT NULL, type varchar(10) NOT NULL DEFAULT 'Primary', bankcd varchar(10) NOT NULL DEFAULT '',
     bank varchar(100) NOT NULL DEFAULT '', rtgs varchar(11) NOT NULL DEFAULT '', micr varchar(9) NOT NULL DEFAULT '',
     acname varchar(100) NOT NULL DEFAULT '', acno varchar(30) NOT NULL DEFAULT '', actype varchar(20) NOT NULL DEFAULT '',
-    PRIMARY KEY (requestid, type));
+    verification varchar(50) NOT NULL DEFAULT '', verificationfilename varchar(200) NOT NULL DEFAULT '',
+    verificationfilecontent text NOT NULL DEFAULT '', PRIMARY KEY (requestid, type));
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_nominees (
     requestid integer NOT NULL, nomineeno varchar(2) NOT NULL, optout tbit NOT NULL DEFAULT 0, prefix varchar(10) NOT NULL DEFAULT '',
     descr varchar(100) NOT NULL DEFAULT '', relation varchar(50) NOT NULL DEFAULT '', "percent" numeric(6,2) NOT NULL DEFAULT 0,
     add1 varchar(100) NOT NULL DEFAULT '', add2 varchar(100) NOT NULL DEFAULT '', add3 varchar(100) NOT NULL DEFAULT '',
     city varchar(50) NOT NULL DEFAULT '', pin varchar(10) NOT NULL DEFAULT '', state varchar(50) NOT NULL DEFAULT '',
-    country varchar(50) NOT NULL DEFAULT '', PRIMARY KEY (requestid, nomineeno));
+    country varchar(50) NOT NULL DEFAULT '', mobile varchar(20) NOT NULL DEFAULT '', email varchar(100) NOT NULL DEFAULT '',
+    idproof varchar(2) NOT NULL DEFAULT '', idnumber varchar(20) NOT NULL DEFAULT '', idfilename varchar(200) NOT NULL DEFAULT '',
+    idfilecontent text NOT NULL DEFAULT '', isminor tbit NOT NULL DEFAULT 0, dob timestamp NOT NULL DEFAULT '1900-01-01',
+    gdprefix varchar(10) NOT NULL DEFAULT '', gddescr varchar(100) NOT NULL DEFAULT '', gdrelation varchar(50) NOT NULL DEFAULT '',
+    gdadd1 varchar(100) NOT NULL DEFAULT '', gdadd2 varchar(100) NOT NULL DEFAULT '', gdadd3 varchar(100) NOT NULL DEFAULT '',
+    gdcity varchar(50) NOT NULL DEFAULT '', gdpin varchar(10) NOT NULL DEFAULT '', gdstate varchar(50) NOT NULL DEFAULT '',
+    gdcountry varchar(50) NOT NULL DEFAULT '', gdmobile varchar(20) NOT NULL DEFAULT '', gdemail varchar(100) NOT NULL DEFAULT '',
+    gdidproof varchar(2) NOT NULL DEFAULT '', gdidnumber varchar(20) NOT NULL DEFAULT '', gdidfilename varchar(200) NOT NULL DEFAULT '',
+    gdidfilecontent text NOT NULL DEFAULT '', PRIMARY KEY (requestid, nomineeno));
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_dp (
     requestid integer NOT NULL, type varchar(10) NOT NULL DEFAULT 'Primary', dpid varchar(16) NOT NULL DEFAULT '',
     clientid varchar(16) NOT NULL DEFAULT '', dpname varchar(100) NOT NULL DEFAULT '', dpstatus varchar(20) NOT NULL DEFAULT '',
-    freezecode varchar(10) NOT NULL DEFAULT '', unfreezereq tbit NOT NULL DEFAULT 0, PRIMARY KEY (requestid, type));
+    freezecode varchar(10) NOT NULL DEFAULT '', unfreezereq tbit NOT NULL DEFAULT 0, clientmasterfilename varchar(200) NOT NULL DEFAULT '',
+    clientmasterfilecontent text NOT NULL DEFAULT '', PRIMARY KEY (requestid, type));
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_authrep (
     requestid integer NOT NULL PRIMARY KEY, name varchar(100) NOT NULL DEFAULT '', relation varchar(50) NOT NULL DEFAULT '',
     mobile varchar(20) NOT NULL DEFAULT '', email varchar(100) NOT NULL DEFAULT '', address varchar(300) NOT NULL DEFAULT '',
     kycno varchar(20) NOT NULL DEFAULT '', fatherspousename varchar(100) NOT NULL DEFAULT '', mothername varchar(100) NOT NULL DEFAULT '',
     dob timestamp NULL, gender varchar(1) NOT NULL DEFAULT '', nationality varchar(30) NOT NULL DEFAULT '',
-    pan varchar(10) NOT NULL DEFAULT '', aadhaar varchar(12) NOT NULL DEFAULT '');
+    pan varchar(10) NOT NULL DEFAULT '', aadhaar varchar(12) NOT NULL DEFAULT '', photofilename varchar(200) NOT NULL DEFAULT '',
+    photofilecontent text NOT NULL DEFAULT '', signaturefilename varchar(200) NOT NULL DEFAULT '', signaturefilecontent text NOT NULL DEFAULT '',
+    panfilename varchar(200) NOT NULL DEFAULT '', panfilecontent text NOT NULL DEFAULT '', aadhaarfilename varchar(200) NOT NULL DEFAULT '',
+    aadhaarfilecontent text NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.dpmast (dpcode varchar(10) PRIMARY KEY, dpid varchar(8) NOT NULL DEFAULT '', descr varchar(100) NOT NULL DEFAULT '');
 -- capturePhoto (REKYCMOD flow): the request's KRA flag, its new photo and e-Aadhaar photo, its new address.
 ALTER TABLE sh2526.rekycmod_requests ADD COLUMN IF NOT EXISTS iskra tbit NOT NULL DEFAULT 0;

@@ -231,23 +231,25 @@ namespace BackEnd.Tests
             Assert.Equal("SignaturePad.aspx", Run(page, "Page_Load"));
         }
 
+        /// <summary>A signature as the pad posts it (a data URL of a PNG), blank or drawn.</summary>
+        static string Png(bool drawn)
+        {
+            using (var bitmap = new System.Drawing.Bitmap(40, 20))
+            using (var ms = new MemoryStream())
+            {
+                using (var g = System.Drawing.Graphics.FromImage(bitmap))
+                {
+                    g.Clear(System.Drawing.Color.White);
+                    if (drawn) g.DrawLine(new System.Drawing.Pen(System.Drawing.Color.Black, 3), 2, 2, 38, 18);
+                }
+                bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                return "data:image/png;base64," + Convert.ToBase64String(ms.ToArray());
+            }
+        }
+
         [Fact]
         public void SignaturePadRefusesABlankSignatureAndKeepsADrawnOne()
         {
-            string Png(bool drawn)
-            {
-                using (var bitmap = new System.Drawing.Bitmap(40, 20))
-                using (var ms = new MemoryStream())
-                {
-                    using (var g = System.Drawing.Graphics.FromImage(bitmap))
-                    {
-                        g.Clear(System.Drawing.Color.White);
-                        if (drawn) g.DrawLine(new System.Drawing.Pen(System.Drawing.Color.Black, 3), 2, 2, 38, 18);
-                    }
-                    bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                    return "data:image/png;base64," + Convert.ToBase64String(ms.ToArray());
-                }
-            }
             var page = Open<Connect_DotNet.ReKYC.SignaturePad>("Income", "uploadDocuments");
             Get<System.Web.UI.WebControls.HiddenField>(page, "hfSignatureData").Value = Png(false);
             Assert.Equal("", Run(page, "btnSave_Click"));
@@ -258,11 +260,68 @@ namespace BackEnd.Tests
             Assert.StartsWith("drawsignature_", (string)Sql("SELECT d.signatureFileName FROM db..REKYC_documents d JOIN db..REKYC_REQUESTS r ON r.requestId = d.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
         }
 
-        [Fact]
-        public void ESignSendsTheClientBackToAStepLeftUndone()
+        /// <summary>The posted file (field <paramref name="name"/>) of the page's request, as a browser's multipart form brings it.</summary>
+        static void PostFile(string name, string fileName, byte[] content)
         {
-            var page = Open<Connect_DotNet.ReKYC.eSign>("Income", "eSign");
-            Assert.Equal("IncomeProfile.aspx", Run(page, "Page_Load"));
+            var files = HttpContext.Current.Request.Files;
+            var file = (HttpPostedFile)Activator.CreateInstance(typeof(HttpPostedFile), Members, null, new object[] { fileName, "image/png", new MemoryStream(content), 0L, (long)content.Length }, null);
+            typeof(HttpFileCollection).GetMethod("AddFile", Members).Invoke(files, new object[] { name, file });
+        }
+
+        // A request changing the bank, nominee, demat account and authorised representative: eSign sends the client back to
+        // the first step left undone; the steps keep what their forms post (the nominee's id proof copy too), the drawn
+        // signature is kept, and eSign's Generate builds the kit from the REKYC_* rows.
+        [Fact]
+        public void ESignBuildsTheKitOfTheBankNomineeDpAndRepresentativeTheStepsKept()
+        {
+            var page = Open<Connect_DotNet.ReKYC.eSign>("Bank,Nomination,DP,Authorized Representative", "BankDetails");
+            Assert.Equal("BankDetails.aspx", Run(page, "Page_Load"));
+            var bank = Open<Connect_DotNet.ReKYC.BankDetails>();
+            Run(bank, "Page_Load");
+            Get<HtmlInputText>(bank, "txtBankIFSC").Value = (string)Sql("SELECT TOP 1 RTGS FROM db..BANKMAST WHERE RTGS <> ''", true);
+            Get<HtmlInputText>(bank, "txtBankAccountNumber").Value = Get<HtmlInputText>(bank, "txtConfirmBankAccountNumber").Value = "5550001234";
+            Get<HtmlSelect>(bank, "selectVerification").Items.Add("Cancelled cheque");
+            Assert.Equal("Nomination.aspx", Run(bank, "btnContinueClick_Click"));
+
+            var nominee = Open<Connect_DotNet.ReKYC.Nomination>();
+            Run(nominee, "Page_Load");
+            foreach (var (field, value) in new[] { ("txtNomineeName", "Asha Tiwari"), ("txtRelation", "Daughter"), ("txtPercent", "100"), ("txtAddress", "12 MG Road"), ("txtCity", "Mumbai"),
+                ("txtMobile", "9876500033"), ("txtDOB", "2015-06-01"), ("txtGDName", "Ravi Kumar Tiwari"), ("txtGDRelation", "Father") })
+                Get<HtmlInputText>(nominee, field).Value = value;
+            Get<HtmlSelect>(nominee, "selectIdProof").Items.Add(new System.Web.UI.WebControls.ListItem("UID / AADHAR", "E") { Selected = true });
+            Get<HtmlInputCheckBox>(nominee, "checkMinor").Checked = true;
+            PostFile("fileIdProof", "nominee-aadhaar.png", Convert.FromBase64String(Png(true).Split(',')[1]));
+            Assert.Equal("DematAccount.aspx", Run(nominee, "btnContinueClick_Click"));
+
+            var dp = Open<Connect_DotNet.ReKYC.DematAccount>();
+            Run(dp, "Page_Load");
+            Get<HtmlInputText>(dp, "txtDPID").Value = "IN300999";
+            Get<HtmlInputText>(dp, "txtClientId").Value = "12345678";
+            Assert.Equal("AuthorizedRepresentative.aspx", Run(dp, "btnContinueClick_Click"));
+
+            var rep = Open<Connect_DotNet.ReKYC.AuthorizedRepresentative>();
+            Run(rep, "Page_Load");
+            foreach (var (field, value) in new[] { ("txtName", "Meena Rao"), ("txtPAN", "ABCPR1234K"), ("txtMobile", "9876500044"), ("txtDOB", "1970-01-31"), ("txtAadhaar", "456789012345") })
+                Get<HtmlInputText>(rep, field).Value = value;
+            Assert.Equal("IPV.aspx", Run(rep, "btnContinueClick_Click"));
+
+            Assert.Equal("uploadDocuments.aspx", Run(Open<Connect_DotNet.ReKYC.IPV>(), "Page_Load"));
+            var pad = Open<Connect_DotNet.ReKYC.SignaturePad>();
+            Get<System.Web.UI.WebControls.HiddenField>(pad, "hfSignatureData").Value = Png(true);
+            Assert.Equal("eSign.aspx", Run(pad, "btnSave_Click"));
+
+            page = Open<Connect_DotNet.ReKYC.eSign>();
+            Assert.Equal("", Run(page, "Page_Load"));
+            foreach (var (field, value) in new[] { ("hdnBtnContinueClicked", "0"), ("hdnLatitude", "19.07"), ("hdnLongitude", "72.87"), ("hdnTimestamp", "1766000000000") })
+                Get<HtmlInputHidden>(page, field).Value = value;
+            // the kit's folders come from [KYC] BASE_FOLDER of the INI beside the web root
+            string home = garvaNor.ssApp.oApp.cHomeDir;
+            garvaNor.ssApp.oApp.cHomeDir = Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");
+            try { Run(page, "btnContinueClick_Click"); }
+            finally { garvaNor.ssApp.oApp.cHomeDir = home; }
+            Assert.Equal("", Get<HtmlInputHidden>(page, "hdnMsgModalOpen").Value);
+            Assert.StartsWith("%PDF", File.ReadAllText((string)HttpContext.Current.Session["Pdfpath"]));
+            Assert.Equal("19.07 nominee-aadhaar.png 1", Request("latitude") + " " + Sql("SELECT n.IdFileName + ' ' + CAST(n.isMinor AS varchar) FROM db..REKYC_Nominees n JOIN db..REKYC_REQUESTS r ON r.requestId = n.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
         }
 
         [Fact]
@@ -371,6 +430,8 @@ namespace BackEnd.Tests
             Assert.Equal("capturedPhoto_9001.png", Sql("SELECT LatestPhotoFileName FROM db..REKYCMOD_KRA WHERE requestId = 9001", true));
         }
 
+        // A rejected request shows its reason's button: the status cell's template (divBtnModalInfo / titleModalInfo /
+        // bodyModalInfo, as the view has it) is found for each row as the grid renders.
         [Fact]
         public void ReKYCstatusListsTheClientsClosureRequests()
         {
@@ -379,9 +440,22 @@ namespace BackEnd.Tests
                 "INSERT INTO db..REKYC_CLOSUREDET (closureId, type) SELECT closureId, 'Trading' FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01'");
             var page = Open<Connect_DotNet.ReKYC.ReKYCstatus>(master: false);
             Get<HtmlSelect>(page, "selectReKYCType").Items.Add("Account Closure");
+            var grid = Get<DevExpress.Web.ASPxGridView>(page, "grdReKYCStatus");
+            grid.Columns.Add(new DevExpress.Web.GridViewDataTextColumn { FieldName = "status", DataItemTemplate = new CompiledTemplateBuilder(cell =>
+            {
+                var div = new HtmlGenericControl("div") { ID = "divBtnModalInfo" };
+                div.Style.Add("display", "none");
+                div.Controls.Add(new HtmlGenericControl("strong") { ID = "titleModalInfo" });
+                div.Controls.Add(new HtmlGenericControl("span") { ID = "bodyModalInfo" });
+                cell.Controls.Add(div);
+            }) });
+            grid.HtmlRowCreated += (sender, e) => page.GetType().GetMethod("grdReKYCStatus_HtmlRowCreated", Members).Invoke(page, new object[] { sender, e });
             Run(page, "Page_Load");
-            var row = Assert.Single(((System.Data.DataView)Get<DevExpress.Web.ASPxGridView>(page, "grdReKYCStatus").DataSource).ToTable().Rows.Cast<System.Data.DataRow>());
+            var row = Assert.Single(((System.Data.DataView)grid.DataSource).ToTable().Rows.Cast<System.Data.DataRow>());
             Assert.Equal("Trading - Account Closure Request Rejected Dues pending", row["Service"] + " " + row["status"] + " " + row["rejectReason"]);
+            var html = new StringWriter();
+            grid.RenderControl(new HtmlTextWriter(html));
+            Assert.Matches("id=\"[^\"]*divBtnModalInfo[^\"]*\" style=\"display:block;\"", html.ToString());
         }
 
         // eSign's hand-off and its two returns check the licence first.

@@ -1,8 +1,8 @@
 /*
  * Re-KYC step "BankDetails" (ReKYCFunctions.stepBankDetails): the client's new bank account (IFSC found in
- * BANKMAST, the account number typed twice), kept in REKYC_Banks with the columns eSign puts in the form,
- * then the request goes on to its next step. Written after ReActivation/BankDetails, whose handlers only
- * send back to ConfirmDetails.
+ * BANKMAST, the account number typed twice, its proof and the proof's copy), kept in REKYC_Banks with the
+ * columns eSign puts in the form, then the request goes on to its next step. Written after
+ * ReActivation/BankDetails, whose handlers only send back to ConfirmDetails.
  */
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ namespace Connect_DotNet.ReKYC
     public partial class BankDetails : commonPageClass
     {
         protected System.Web.UI.HtmlControls.HtmlInputText txtBankIFSC, txtBankAccountNumber, txtConfirmBankAccountNumber, txtAccountName;
-        protected System.Web.UI.HtmlControls.HtmlSelect selectAccountType;
+        protected System.Web.UI.HtmlControls.HtmlSelect selectAccountType, selectVerification;
         protected System.Web.UI.HtmlControls.HtmlGenericControl spanMsg;
         protected System.Web.UI.WebControls.Button btnContinueClick;
         private ssDataTable dtReq;
@@ -38,6 +38,7 @@ namespace Connect_DotNet.ReKYC
                 txtBankAccountNumber.Value = txtConfirmBankAccountNumber.Value = Convert.ToString(dtBanks.Rows[0]["acNo"]).Trim();
                 txtAccountName.Value = Convert.ToString(dtBanks.Rows[0]["acName"]).Trim();
                 selectAccountType.Value = Convert.ToString(dtBanks.Rows[0]["acType"]).Trim();
+                selectVerification.Value = Convert.ToString(dtBanks.Rows[0]["verification"]).Trim();
             }
         }
 
@@ -70,6 +71,13 @@ namespace Connect_DotNet.ReKYC
             dtBanks.ssReplace("acName", txtAccountName.Value.Trim());
             dtBanks.ssReplace("acNo", acNo);
             dtBanks.ssReplace("acType", selectAccountType.Value);
+            dtBanks.ssReplace("verification", selectVerification.Value);
+            var proof = CommonFunctions.getHttpPostedFileInfo(Request.Files["fileVerification"]);
+            if (proof.Count > 0)
+            {
+                dtBanks.ssReplace("verificationFileName", proof["fileName"]);
+                dtBanks.ssReplace("verificationFileContent", proof["fileContentEncodingDefault"]);
+            }
             dtBanks.ssUpdate();
 
             string step = Convert.ToString(dtReq.Rows[0]["step"]).Trim();

@@ -5,7 +5,7 @@
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <span id="spanType" runat="server"></span>
 <span id="paraTitle" runat="server"></span>
-<div id="divMain" runat="server"></div>
+<div id="divMain" runat="server">
 <span id="hName" runat="server"></span>
 <span id="spanUCC" runat="server"></span>
 <span id="spanPAN" runat="server"></span>
@@ -37,8 +37,10 @@
 <asp:Button ID="btnRequest" runat="server" Text="btnRequest" OnClick="btnRequest_Click" />
 <input type="hidden" id="hdnBtnRequestClicked" runat="server" />
 <input type="hidden" id="hdnRequestMode" runat="server" />
-<div id="divErrorMsg" runat="server"></div>
+</div>
+<div id="divErrorMsg" runat="server">
 <span id="spanError" runat="server"></span>
+</div>
 <div id="divLinkReKYCStatus" runat="server"></div>
 <a id="linkReKYCStatus" runat="server">linkReKYCStatus</a>
 </form>

@@ -1,8 +1,9 @@
 /*
  * Re-KYC step "DematAccount" (ReKYCFunctions.stepDematAccount, for the changes DP and DDPI): the new demat
- * account (DP id IN + 6 digits or 8 digits, 8-digit client id; DP name from DPMAST) kept in REKYC_DP, and
- * for DDPI the request's DDPI flag with that account, then the request goes on to its next step. Written
- * after ReActivation/dematAccount, whose handlers only send back to ConfirmDetails.
+ * account (DP id IN + 6 digits or 8 digits, 8-digit client id; DP name from DPMAST; a copy of its client
+ * master list) kept in REKYC_DP, and for DDPI the request's DDPI flag with that account, then the request
+ * goes on to its next step. Written after ReActivation/dematAccount, whose handlers only send back to
+ * ConfirmDetails.
  */
 using System;
 using System.Collections.Generic;
@@ -70,6 +71,12 @@ namespace Connect_DotNet.ReKYC
                 dtDP.ssReplace("DPName", ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("DPMAST"), "DESCR", "DPID=@dpid",
                     new Dictionary<string, object> { { "@dpid", dpId } }).Trim());
                 dtDP.ssReplace("dpStatus", "Active");
+                var clientMaster = CommonFunctions.getHttpPostedFileInfo(Request.Files["fileClientMaster"]);
+                if (clientMaster.Count > 0)
+                {
+                    dtDP.ssReplace("clientMasterFileName", clientMaster["fileName"]);
+                    dtDP.ssReplace("clientMasterFileContent", clientMaster["fileContentEncodingDefault"]);
+                }
                 dtDP.ssUpdate();
             }
             if (changes.Contains("DDPI"))

@@ -17,7 +17,7 @@
 <input type="text" id="txtAnnualIncome" runat="server" />
 <asp:DropDownList ID="cmbIncomeRange" runat="server"></asp:DropDownList>
 <input type="text" id="txtTradingExperience" runat="server" />
-<select id="selectOccupation" runat="server"></select>
+<select id="selectOccupation" runat="server"><option value="Private Sector">Private Sector</option><option value="Public Sector">Public Sector</option><option value="Government Service">Government Service</option><option value="Business">Business</option><option value="Professional">Professional</option><option value="Agriculturist">Agriculturist</option><option value="Retired">Retired</option><option value="Housewife">Housewife</option><option value="Student">Student</option><option value="Others">Others</option></select>
 <input type="checkbox" id="checkPoliticallyExposed" runat="server" />
 <button type="button" id="btnContinue" runat="server">btnContinue</button>
 <div id="divAlertMsg" runat="server"></div>

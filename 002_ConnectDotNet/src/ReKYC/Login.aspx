@@ -3,20 +3,23 @@
 <html><head runat="server"><title>Login</title></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
+<div id="divMain" runat="server">
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <asp:Button ID="btnContinueClicked" runat="server" Text="btnContinueClicked" OnClick="btnContinueClicked_Click" />
 <input type="hidden" id="hdnBtnContinueClicked" runat="server" />
 <input type="hidden" id="hdnPassword" runat="server" />
-<div id="divMain" runat="server"></div>
 <input type="text" id="txtUserId" runat="server" />
-<div id="divPassword" runat="server"></div>
+<div id="divPassword" runat="server">
 <input type="password" id="txtPassword" runat="server" />
+</div>
 <span id="spanMobileNumber" runat="server"></span>
 <span id="spanEmailId" runat="server"></span>
 <input type="text" id="txtOTP" runat="server" />
 <span id="spanDebugOTP" runat="server"></span>
-<div id="divErrorMsg" runat="server"></div>
+</div>
+<div id="divErrorMsg" runat="server">
 <span id="spanError" runat="server"></span>
+</div>
 </form>
 <script>function simulateCredentialValidation(a,b){if(a)alert(a+(b?": "+b:""));}</script>
 </body></html>

@@ -37,11 +37,15 @@ namespace DevExpress.Web
 
     public partial class GridViewColumnCollection : Collection<GridViewDataColumn> { }
 
-    /// <summary>The control a data cell's template is instantiated in.</summary>
-    public class GridViewDataItemTemplateContainer : Control
+    /// <summary>The control a data cell's template is instantiated in (its row is the data item of the template's bindings).</summary>
+    public class GridViewDataItemTemplateContainer : Control, INamingContainer, IDataItemContainer
     {
         public string Text { get; set; }
         public object KeyValue { get; set; }
+        public object DataItem { get; set; }
+        public int VisibleIndex { get; set; }
+        int IDataItemContainer.DataItemIndex { get { return VisibleIndex; } }
+        int IDataItemContainer.DisplayIndex { get { return VisibleIndex; } }
     }
 
     public partial class ASPxGridView : WebControl, IPropertiesOwner
@@ -66,6 +70,7 @@ namespace DevExpress.Web
         {
             base.DataBind();
             rows = new List<object>();
+            ClearRowCells();
             object source = DataSource is IListSource ? ((IListSource)DataSource).GetList() : DataSource;
             if (source is IEnumerable)
                 foreach (object row in (IEnumerable)source) rows.Add(row);
@@ -104,7 +109,8 @@ namespace DevExpress.Web
                     PropertyDescriptor field = column.FieldName == null ? null : fields[column.FieldName];
                     object value = field == null ? null : field.GetValue(row);
                     writer.RenderBeginTag(HtmlTextWriterTag.Td);
-                    writer.WriteEncodedText(value == null ? "" : value.ToString());
+                    if (column.DataItemTemplate != null) RowCell(index, column).RenderControl(writer);
+                    else writer.WriteEncodedText(value == null ? "" : value.ToString());
                     writer.RenderEndTag();
                 }
                 writer.RenderEndTag();
