@@ -1,10 +1,11 @@
 #!/usr/bin/env bash
 # Back end: build and test, or start the web app on this machine.
 #   bash run.sh test    builds every project of BackEnd.sln, starts the SQL Server stand-in and runs the tests
-#   bash run.sh start   builds the web app and serves it on http://127.0.0.1:8080/ (Ctrl-C stops it):
+#   bash run.sh start   builds the web app and serves it on http://127.0.0.1:8080/shrdbms/dotnet/ (Ctrl-C stops it):
 #                       the SQL Server stand-in (stubs/SqlServer/start-db.sh), the outside services'
 #                       stand-ins (stubs/Services/services.sh), fastcgi-mono-server4
-#                       on the web root 002_ConnectDotNet/src, and nginx (002_ConnectDotNet/nginx.conf)
+#                       on the web root 002_ConnectDotNet/src, and nginx (002_ConnectDotNet/nginx.conf), which passes
+#                       the back office's paths under /shrdbms/ to their stand-ins
 set -e
 cd "$(dirname "$0")"
 export LANG=en_US.ISO-8859-1 LC_ALL=en_US.ISO-8859-1 MONO_IOMAP=all
@@ -22,7 +23,9 @@ case "${1:-test}" in
     dotnet build 002_ConnectDotNet/ConnectDotNet.csproj
     webroot="$PWD/002_ConnectDotNet/src"
     prefix="$(mktemp -d "${TMPDIR:-/tmp}/backend-nginx.XXXXXX")"
-    ln -s "$webroot" "$prefix/webroot"
+    # the app sits in the back office at /shrdbms/dotnet/, where its code expects it
+    mkdir -p "$prefix/webroot/shrdbms"
+    ln -s "$webroot" "$prefix/webroot/shrdbms/dotnet"
     pids=""
     db=""
     services=""
@@ -47,15 +50,16 @@ case "${1:-test}" in
     # left running on exit if they already ran.
     bash stubs/Services/services.sh status | grep -q running || services=1
     bash stubs/Services/services.sh start
-    # nginx.conf passes requests to this port.
-    fastcgi-mono-server4 /applications=/:"$webroot" /socket=tcp:127.0.0.1:9000 &
+    # nginx.conf passes requests to this port. An application below / gets its assemblies shadow-copied
+    # (Web.config's hostingEnvironment is not read for it), so Mono finds the native stand-ins (stubs/Win32) in bin/ by LD_LIBRARY_PATH.
+    LD_LIBRARY_PATH="$webroot/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" fastcgi-mono-server4 /applications=/shrdbms/dotnet:"$webroot" /socket=tcp:127.0.0.1:9000 &
     pids="$pids $!"
     # Run as root, nginx would hand its workers to "nobody", who can't write the temp prefix.
     nginx_user=""
     [ "$(id -u)" = 0 ] && nginx_user="user root;"
     nginx -c "$PWD/002_ConnectDotNet/nginx.conf" -p "$prefix/" -e "$prefix/error.log" ${nginx_user:+-g "$nginx_user"} &
     pids="$pids $!"
-    echo "Back end: http://127.0.0.1:8080/  (Ctrl-C stops it)"
+    echo "Back end: http://127.0.0.1:8080/shrdbms/dotnet/  (Ctrl-C stops it)"
     wait
     ;;
   *)

@@ -75,9 +75,10 @@ namespace garvaNor
                     _cHomeDir = Directory.GetCurrentDirectory();
                     if (IsWeb)  // web  bin目錄的上兩層
                     {
-                        // MapPath("~") gives the web application's physical root, and the two
-                        // GetParent calls climb two levels above it.
-                        string cTmp = Directory.GetParent(Directory.GetParent(System.Web.Hosting.HostingEnvironment.MapPath("~")).ToString()).ToString();
+                        // MapPath("~") gives the web application's physical root, ending in a slash as IIS
+                        // gives it (Mono leaves it off for an application below /): the two GetParent calls
+                        // give the folder above it.
+                        string cTmp = Directory.GetParent(Directory.GetParent(System.Web.Hosting.HostingEnvironment.MapPath("~").TrimEnd('/', '\\') + Path.DirectorySeparatorChar).ToString()).ToString();
                         _cHomeDir = cTmp;
                     }
                 }

@@ -1116,8 +1116,10 @@ PrrDSaFFd70uFj4vCNwECgD9Gmc0rXlCwVfoN+1iCQvwc76Z7nTVNXLD+fxkLHWf
 0QIDAQAB
 -----END PUBLIC KEY-----', 'BSE UCC API public key (stand-in)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
--- 63 moons ODIN FT (UserCreation SOAP service, silent-login session check) and Symphony's token check (stubs/Services OdinWcf.cs, Symphony.cs).
+-- 63 moons ODIN FT (UserCreation SOAP service, silent-login session check) and Symphony's token check (stubs/Services OdinWcf.cs, Symphony.cs);
+-- the API key of the back office's silent-session register that both then call (stubs/Services BackOffice.cs reads it here too).
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('API_SILENTSESSION_APIKEY', 'silent-try-key', 'back office silent-session register API key'),
     ('FTODIN_USERCREATIONURL', 'http://127.0.0.1:8113/UserCreation.svc', 'ODIN FT UserCreation service (stand-in)'),
     ('API_FTODINID_USERID', 'FTTRYADMIN', 'ODIN FT user id'),
     ('API_FTODINID_PASSWORD', 'odin-try-pass', 'ODIN FT password'),

@@ -86,6 +86,8 @@ SELECT 'TRYRK01', 'TRYRK01', 'ABCPT1234K', 'RAVI KUMAR TIWARI', '12 MG ROAD', 'M
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast WHERE subcd = 'TRYRK01');
 INSERT INTO sh2526.dlagree (subcd, uid) VALUES ('TRYRK01', '234567890123') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.mailmast (id, mobileno, email) VALUES ('CTRYRK01', '9876500011', 'ravi.try@example.com') ON CONFLICT DO NOTHING;
+-- its web login (ReKYC/Login and the back office's autoLogin check the password): UCC TRYRK01 or PAN ABCPT1234K, try-pass
+INSERT INTO admin.logininfo (userid, type, web_pwd) VALUES ('TRYRK01', 'CLIENT', 'try-pass') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.dpmast (dpcode, dpid, descr) VALUES ('TRYDP1', 'IN300999', 'TRY DEPOSITORY PARTICIPANT') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.bankmast (bankcd, descr, rtgs, micrno) VALUES ('TRYBK1', 'TRY BANK LTD', 'TRYB0000123', '400999001') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.rekycmod_requests (requestid, subcd, status, iskra) VALUES (9001, 'TRYRK01', 0, 1) ON CONFLICT DO NOTHING;
@@ -160,6 +162,17 @@ ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
 INSERT INTO sh2526.msgtemplates (tempid, html, sms)
 VALUES ('EKYC_PHOTO_CAPTURE', '<p>Dear <%= Name %>, capture your photo for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
         'Dear <%= Name %>, capture your photo for <%= BrokerName %>: <%= Link %>')
+ON CONFLICT (tempid) DO NOTHING;
+-- the links that the Send buttons of eKYC/IPV and ReKYC/takePhoto, ReKYC/IPV mail and text, to go on with the step on another device
+INSERT INTO sh2526.msgtemplates (tempid, html, sms) VALUES
+    ('EKYC_IPV_LINK', '<p>Dear <%= Name %>, make your in-person verification for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
+     'Dear <%= Name %>, make your in-person verification for <%= BrokerName %>: <%= Link %>'),
+    ('REKYC_PHOTO_CAPTURE', '<p>Dear <%= Name %>, capture your photo for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
+     'Dear <%= Name %>, capture your photo for <%= BrokerName %>: <%= Link %>'),
+    ('REACT_PHOTO_CAPTURE', '<p>Dear <%= Name %>, capture your photo for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
+     'Dear <%= Name %>, capture your photo for <%= BrokerName %>: <%= Link %>'),
+    ('REKYC_IPV_LINK', '<p>Dear <%= Name %>, make your in-person verification for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
+     'Dear <%= Name %>, make your in-person verification for <%= BrokerName %>: <%= Link %>')
 ON CONFLICT (tempid) DO NOTHING;
 -- area: Other — a logged-in client (Subcd TRYCL01) and today's trades of it (Mobile/*, LiveTradesService)
 INSERT INTO admin.wwsession (sessionid, userid, vars)

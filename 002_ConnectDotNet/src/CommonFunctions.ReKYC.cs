@@ -55,15 +55,16 @@ namespace Connect_DotNet
         }
 
         /// <summary>
-        /// Logs the client in to the back office's web login at cBaseUrl (RootUrl of the INI when
-        /// that is set) and gives back the new back-office session id, or "" on failure.
+        /// Logs the client in to the back office's web login (cBaseUrl/shrdbms/, or the back office's
+        /// root RootUrl of the INI when that is set) and gives back the new back-office session id, or
+        /// "" on failure.
         /// </summary>
         public static string getShrdbmsSessionIdByAutoLogin(string cUserId, string cPassword, bool lClient, string cBaseUrl)
         {
             try
             {
                 string cRootUrl = new INIFile("shrdbms_web.ini").Read("Shrdbms", "RootUrl").Trim();
-                if (!string.IsNullOrEmpty(cRootUrl)) cBaseUrl = cRootUrl;
+                if (!string.IsNullOrEmpty(cRootUrl)) cBaseUrl = System.Text.RegularExpressions.Regex.Replace(cRootUrl.TrimEnd('/'), "/shrdbms$", "");
                 using (WebClient client = new WebClient())
                 {
                     NameValueCollection form = new NameValueCollection();

@@ -7,7 +7,14 @@
 //   POST /GenerateEntry.ssnp?apikey=&data=CASHBANK[&gateway=] (form JsonData) → a cash/bank voucher in BCFILE and the
 //        client's LEDGER; "Success:" or the reason
 //   POST /savensdlepresdata.ssnp?apikey= (form epiresponse) → kept in $SERVICES_DIR/backoffice/nsdlepi.txt; "Success:" or the reason
-// The API key is checked against data/backoffice-keys.txt.
+// The API key is checked against data/backoffice-keys.txt. Its web logins (nginx.conf passes them on from /shrdbms/):
+//   POST /shrdbms/autoLogin (form userid = the client's UCC or PAN, password, type CLIENT) → the id of a new back-office
+//        session (a wwSession row, as the app's hand-off loads it) when the password is the client's web password
+//        (LOGININFO), else ""
+//   GET  /shrdbms/SilentSessionRegister.ssnp?LoginType=CLIENT&apikey=&loginid= → a token for the client (UCC or code);
+//        the API key is key data API_SILENTSESSION_APIKEY; 401 / 404 with the reason otherwise
+//   GET  /shrdbms/userlogin.ss?login=silent&token= → takes the token (once) and answers a page naming who is logged in
+using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using System.Net;
 using System.Text.Json;
@@ -27,7 +34,13 @@ static class BackOffice
         var q = req.QueryString;
         NameValueCollection form = req.HttpMethod == "POST"
             ? System.Web.HttpUtility.ParseQueryString(new StreamReader(req.InputStream).ReadToEnd()) : new NameValueCollection();
-        string page = req.Url.AbsolutePath.TrimStart('/').ToLowerInvariant();
+        string page = Path.GetFileName(req.Url.AbsolutePath).ToLowerInvariant();
+        switch (page)
+        {
+            case "autologin": return (200, "text/plain", req.HttpMethod == "POST" ? AutoLogin(form["userid"], form["password"], form["type"]) : "");
+            case "silentsessionregister.ssnp": return SilentSessionRegister(q["LoginType"], q["apikey"], q["loginid"]);
+            case "userlogin.ss": return UserLogin(q["login"], q["token"]);
+        }
         if (!Program.Records("backoffice-keys.txt").Any(r => r[0] == q["apikey"]))
             return page == "getftcellphonedata.ssnp" ? Json(Fail("Invalid API key")) : (200, "text/plain", "Invalid API key");
         switch (page)
@@ -146,6 +159,47 @@ static class BackOffice
             File.AppendAllText(Path.Combine(folder, "nsdlepi.txt"), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss}|{epiResponse.ReplaceLineEndings(" ")}\n");
         }
         return "Success:";
+    }
+
+    /// <summary>The client's web login: a new wwSession row of the client's variables, its id; "" when refused.</summary>
+    static string AutoLogin(string userId, string password, string type)
+    {
+        if ((type ?? "").ToUpperInvariant() != "CLIENT" || string.IsNullOrEmpty(userId) || string.IsNullOrEmpty(password)) return "";
+        using var db = new NpgsqlConnection(ConnString);
+        db.Open();
+        var client = Rows(db, "SELECT d.subcd, d.nse_alias, d.descr, d.branchid, admin.getlastdbname() AS dbname FROM sh2526.dlmast d " +
+            "JOIN admin.logininfo l ON upper(l.userid) = upper(d.nse_alias) AND upper(l.type) = 'CLIENT' " +
+            "WHERE (upper(d.nse_alias) = upper(@u) OR upper(d.pan_no) = upper(@u)) AND d.nse_alias <> '' AND l.web_pwd = @p", ("u", userId.Trim()), ("p", password));
+        if (client.Count != 1) return "";
+        string S(string k) => System.Security.SecurityElement.Escape(client[0][k]?.ToString().Trim() ?? "");
+        string dbName = S("dbname"), sessionId = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(10));
+        string vars = $"<co>{dbName.TrimEnd("0123456789".ToCharArray()).ToUpperInvariant()}</co><accyear>{dbName[^4..]}</accyear><branchid>{S("branchid")}</branchid>" +
+            $"<userfullname>{S("descr")}</userfullname><username>{S("nse_alias")}</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname>" +
+            $"<dbname>{dbName}</dbname><subcd>{S("subcd")}</subcd><user_id>0</user_id>";
+        Exec(db, "INSERT INTO admin.wwsession (sessionid, userid, vars) VALUES (@id, @u, @v)", ("id", sessionId), ("u", S("nse_alias")), ("v", vars));
+        return sessionId;
+    }
+
+    static readonly ConcurrentDictionary<string, string> silentTokens = new();
+
+    static (int, string, string) SilentSessionRegister(string loginType, string apiKey, string loginId)
+    {
+        using var db = new NpgsqlConnection(ConnString);
+        db.Open();
+        string key = Scalar(db, "SELECT admin.getkeydata('API_SILENTSESSION_APIKEY')")?.ToString().Trim() ?? "";
+        if (key == "" || apiKey != key) return (401, "text/plain", "Invalid API key");
+        if ((loginType ?? "").ToUpperInvariant() != "CLIENT") return (404, "text/plain", "Unknown login type " + loginType);
+        object ucc = Scalar(db, "SELECT nse_alias FROM sh2526.dlmast WHERE (upper(nse_alias) = upper(@l) OR upper(subcd) = upper(@l)) AND @l <> ''", ("l", (loginId ?? "").Trim()));
+        if (ucc == null) return (404, "text/plain", "Unknown login id " + loginId);
+        string token = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16));
+        silentTokens[token] = ucc.ToString().Trim();
+        return (200, "text/plain", token);
+    }
+
+    static (int, string, string) UserLogin(string login, string token)
+    {
+        if (login != "silent" || !silentTokens.TryRemove(token ?? "", out string ucc)) return (401, "text/html", "<html><body><p>Invalid or used login token</p></body></html>");
+        return (200, "text/html", "<html><body><p>Logged in to the back office as client " + System.Net.WebUtility.HtmlEncode(ucc) + "</p></body></html>");
     }
 
     static DateTime? Date(string s) => DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var d) ? d.Date : null;

@@ -156,13 +156,21 @@ namespace BackEnd.Tests
             Assert.Contains("Transaction No already exist", (string)Call(page, "updatePgLimit", odin, garvaNor.ssFunctions.GetKeyData("API_FTODINID_USERID"), session, "TRY0001", "HO", "5000"));
         }
 
+        // Behind the licence: a session that 63 moons confirms goes into the back office (at the /shrdbms/ of the page's URL): a
+        // silent session registered for the user and the browser sent to the back office's login with its token.
         [Fact]
-        public void Odin63MoonsSilentLoginAcceptsOnlyASessionThat63MoonsConfirms()
+        public void Odin63MoonsSilentLoginTakesAConfirmedSessionIntoTheBackOffice()
         {
             var page = new Connect_DotNet.Odin63Moons.SilentLogin();
+            string url = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("BACKOFFICE_PORT") ?? "8098") + "/shrdbms/dotnet/Odin63Moons/SilentLogin.aspx";
 
             Assert.Equal("", Call(page, "ValidateBackOffice63URL", "TRY0001", "S63TRY0001SESSION", ""));
             Assert.Contains("<Code>10001</Code>", (string)Call(page, "ValidateBackOffice63URL", "TRY0001", "S63OTHER", ""));
+            InSession(url, "UserId=TRY0001&SessionId63=S63TRY0001SESSION&Link=");
+            Assert.StartsWith("Unable to perform Silent Login to BackOffice : Token Not Available!", CommonFunctions.SilentLoginToBackOffice(HttpContext.Current.Response, url, "NOSUCH"));
+            AsHosted(() => Assert.Equal("", CommonFunctions.SilentLoginToBackOffice(HttpContext.Current.Response, url, "TRY0001")));
+            Assert.Matches("^" + url.Replace("dotnet/Odin63Moons/SilentLogin.aspx", "") + "userlogin.ss\\?login=silent&token=[0-9A-F]{32}$", HttpContext.Current.Response.RedirectLocation);
+            HttpContext.Current = null;
         }
 
         [Fact]

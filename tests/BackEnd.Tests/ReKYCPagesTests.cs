@@ -46,11 +46,14 @@ namespace BackEnd.Tests
             return scalar ? Convert.ToString(cmd.ExecuteScalar()) : (object)cmd.ExecuteNonQuery();
         }
 
+        static HttpSessionStateContainer session;
+
         /// <summary>
         /// The page in a request of TRYRK01's session, its controls in place; with <paramref name="changes"/> the client's open
-        /// request is made anew at <paramref name="step"/>, and the master data is in the session as ConfirmDetails leaves it.
+        /// request is made anew at <paramref name="step"/>, and the master data is in the session as ConfirmDetails leaves it;
+        /// <paramref name="sameSession"/>: the next postback in the session of the page opened before.
         /// </summary>
-        internal static T Open<T>(string changes = null, string step = "", string query = "", bool master = true) where T : Page, new()
+        internal static T Open<T>(string changes = null, string step = "", string query = "", bool master = true, bool sameSession = false) where T : Page, new()
         {
             if (changes != null)
                 Sql("DELETE FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01'; INSERT INTO db..REKYC_REQUESTS (subcd, ucc, status, changes, step) VALUES ('TRYRK01', 'TRYRK01', 0, '"
@@ -66,8 +69,10 @@ namespace BackEnd.Tests
             foreach (string path in new[] { "/", "/ReKYC/" + typeof(T).Name + ".aspx" })
                 configPaths[path] = Activator.CreateInstance(typeof(System.Web.Configuration.WebConfigurationManager).GetNestedType("ConfigPath", BindingFlags.NonPublic), Members, null, new object[] { "/", false }, null);
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/ReKYC/" + typeof(T).Name + ".aspx", query), new HttpResponse(new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-rkp",
-                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            if (!sameSession)
+                session = new HttpSessionStateContainer("aspnet-session-rkp",
+                    new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
             var app = (ssConnectApplication)ssConnApp.oApp;
             Connect_DotNet.ssApp.oApp.SessionVars = app;
             app.cSessionId = "TRYREKYCSESS0001";
@@ -276,11 +281,57 @@ namespace BackEnd.Tests
             Assert.StartsWith("You do not have licence for reKYC!", Get<HtmlGenericControl>(confirm, "spanError").InnerHtml);
         }
 
-        // Behind the licence: the UCC typed at Login gets an OTP by SMS; an unknown one is refused.
+        // Behind the licence: the UCC or PAN typed at Login gets an OTP by SMS (an unknown one is refused); the OTP typed back
+        // logs the client in to the back office (autoLogin of its stand-in at INI RootUrl) and goes on to ConfirmDetails in
+        // the back office's new session. A web password changed since the OTP was sent is refused there.
         [Fact]
-        public void LoginSendsAnOtpForAKnownUcc()
+        public void LoginChecksTheOtpAndLogsTheClientInToTheBackOffice()
         {
             Sql("DELETE FROM admin..logininfo WHERE userid = 'TRYRK01'; INSERT INTO admin..logininfo (userid, type, web_pwd) VALUES ('TRYRK01', 'CLIENT', 'try-pass')");
+            string home = Path.Combine(Path.GetTempPath(), "login-home-" + Guid.NewGuid().ToString("N")), oldHome = garvaNor.ssApp.oApp.cHomeDir;
+            Directory.CreateDirectory(home);
+            File.WriteAllText(Path.Combine(home, "shrdbms_web.ini"), "[Shrdbms]\nServerName=127.0.0.1," + (Environment.GetEnvironmentVariable("SQL_PORT") ?? "14330") +
+                "\nAdminDbName=admin\nRootUrl=http://127.0.0.1:" + (Environment.GetEnvironmentVariable("BACKOFFICE_PORT") ?? "8098") + "/shrdbms\n");
+            garvaNor.ssApp.oApp.cHomeDir = home;
+            try
+            {
+                SendLoginOtp();
+                Sql("UPDATE admin..logininfo SET web_pwd = 'new-pass' WHERE userid = 'TRYRK01'");
+                var page = EnterLoginOtp(((string)HttpContext.Current.Session["log35247762118"]).Split('|')[0]);
+                Assert.Equal("", Run(page, "btnContinueClicked_Click"));
+                Assert.Contains("Unable to create session!", Script(page));
+                Sql("UPDATE admin..logininfo SET web_pwd = 'try-pass' WHERE userid = 'TRYRK01'");
+
+                SendLoginOtp();
+                page = EnterLoginOtp("x");
+                Assert.Equal("", Run(page, "btnContinueClicked_Click"));
+                Assert.Contains("Invalid OTP entered", Script(page));
+                page = EnterLoginOtp(((string)HttpContext.Current.Session["log35247762118"]).Split('|')[0]);
+                Assert.Equal("ConfirmDetails.aspx", Run(page, "btnContinueClicked_Click"));
+                string sessionId = Connect_DotNet.ssApp.oApp.SessionVars.cSessionId;
+                Assert.Equal("TRYRK01 TRYRK01", Connect_DotNet.ssApp.oApp.SessionVars.Subcd + " " + Sql("SELECT userid FROM admin..wwsession WHERE sessionid = '" + sessionId + "'", true));
+                Sql("DELETE FROM admin..wwsession WHERE sessionid = '" + sessionId + "'");
+                Connect_DotNet.ssApp.oApp.DeleteSessionVars(HttpContext.Current.Session.SessionID);
+            }
+            finally
+            {
+                garvaNor.ssApp.oApp.cHomeDir = oldHome;
+                Sql("UPDATE admin..logininfo SET web_pwd = 'try-pass' WHERE userid = 'TRYRK01'");
+            }
+        }
+
+        /// <summary>Login's postback of the OTP typed, in the session that the OTP was sent in.</summary>
+        static Connect_DotNet.ReKYC.Login EnterLoginOtp(string otp)
+        {
+            var page = Open<Connect_DotNet.ReKYC.Login>(master: false, sameSession: true);
+            Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "ValidateOTP";
+            Get<HtmlInputText>(page, "txtOTP").Value = otp;
+            return page;
+        }
+
+        /// <summary>Login's Continue with an unknown UCC, then with TRYRK01's PAN: the OTP sent, the page waiting for it.</summary>
+        static Connect_DotNet.ReKYC.Login SendLoginOtp()
+        {
             var page = Open<Connect_DotNet.ReKYC.Login>(master: false);
             Get<HtmlInputHidden>(page, "hdnBtnContinueClicked").Value = "Validating";
             foreach (string user in new[] { "NOSUCHUCC", "ABCPT1234K" })
@@ -293,6 +344,7 @@ namespace BackEnd.Tests
             }
             Assert.Matches(@"^\d{6}\|.+\|TRYRK01\|try-pass$", (string)HttpContext.Current.Session["log35247762118"]);
             Assert.Equal("XXXXXX0011", Get<HtmlGenericControl>(page, "spanMobileNumber").InnerHtml);
+            return page;
         }
 
         // Behind the licence: the ticked changes open the client's request at the first changed item's step.

@@ -79,6 +79,9 @@ namespace BackEnd.Tests
 
         static string SentFile => System.IO.Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR") ?? "/tmp/backend-services", "whatsapp", "sent.txt");
 
+        /// <summary>The back office's root (RootUrl) as the report server's stand-in answers it (nginx.conf passes /shrdbms/*.api on to it).</summary>
+        static string ReportRoot => "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("REPORTSERVER_PORT") ?? "8112") + "/shrdbms";
+
         /// <summary>The test client (UCC TESTUCC01 of the report server's stand-in, mobile 5550100199) sends a message; the lines WhatsApp was sent.</summary>
         static string[] ChatAsTestClient(string waMsgId, string message = "\"type\":\"text\",\"text\":{\"body\":\"Hi\"}")
         {
@@ -86,7 +89,7 @@ namespace BackEnd.Tests
             Exec("insert into " + ssFunctions.GetDbTableName("MAILMAST") + " (id, mobileno) select 'CTESTWA01', '5550100199' where not exists (select 1 from " + ssFunctions.GetDbTableName("MAILMAST") + " where id = 'CTESTWA01')");
             string rootUrl = ssConnApp.oApp.cRootUrl;
             var meta = Controller(new MetaAPIController(), "http://127.0.0.1/shrdbms/dotnet/api/MetaAPI/whatsappWebhook");
-            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("REPORTSERVER_PORT") ?? "8112");
+            ssConnApp.oApp.cRootUrl = ReportRoot;
             int before = System.IO.File.Exists(SentFile) ? System.IO.File.ReadAllLines(SentFile).Length : 0;
             try { meta.whatsappApiWebhooksCall(InboundText(waMsgId, DateTime.Now, "915550100199", message)); }
             finally { ssConnApp.oApp.cRootUrl = rootUrl; }
@@ -116,6 +119,8 @@ namespace BackEnd.Tests
 
             Assert.Contains(sent, line => line.Contains("|915550100199|document|") && line.Contains("Summary Statement"));
             Assert.Equal("Summary Statement", WhatsappResMessage("action", waMsgId));
+            Assert.Equal(ReportRoot + "/getReport.api", garvaNor.ssApp.oApp.oDbEngine.GetSingleField("SELECT TOP 1 ApiUrl FROM " + ssFunctions.GetDbTableName("APICALLSLOG") +
+                " WHERE ApiName = 'SSReportAPI' AND ApiUrl LIKE '%getReport.api' ORDER BY HitTime DESC").Trim());
         }
 
         [Fact]
@@ -167,7 +172,7 @@ namespace BackEnd.Tests
         public void ChatbotReportComesFromTheReportServerAsPdfAndUploadsToWhatsapp()
         {
             string rootUrl = ssConnApp.oApp.cRootUrl;
-            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("REPORTSERVER_PORT") ?? "8112");
+            ssConnApp.oApp.cRootUrl = ReportRoot;
             var report = new ShareProReportAPI { report = "ledger", ucc = "TRYUCC01", datefrom = "01/04/2026", dateto = "31/03/2027" };
             var unknown = new ShareProReportAPI { report = "ledger", ucc = "NOSUCHUCC" };
             try { report.GetReport(); unknown.GetReport(); }
