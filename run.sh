@@ -50,8 +50,8 @@ case "${1:-test}" in
     # left running on exit if they already ran.
     bash stubs/Services/services.sh status | grep -q running || services=1
     bash stubs/Services/services.sh start
-    # nginx.conf passes requests to this port. An application below / gets its assemblies shadow-copied
-    # (Web.config's hostingEnvironment is not read for it), so Mono finds the native stand-ins (stubs/Win32) in bin/ by LD_LIBRARY_PATH.
+    # nginx.conf passes requests to this port. Served below /, the app's assemblies are shadow-copied (seen),
+    # so Mono finds the native stand-ins (stubs/Win32) in bin/ by LD_LIBRARY_PATH.
     LD_LIBRARY_PATH="$webroot/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" fastcgi-mono-server4 /applications=/shrdbms/dotnet:"$webroot" /socket=tcp:127.0.0.1:9000 &
     pids="$pids $!"
     # Run as root, nginx would hand its workers to "nobody", who can't write the temp prefix.
