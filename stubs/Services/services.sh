@@ -5,7 +5,8 @@
 #                         SMS_PORT, NSDL_PORT, … as Program.cs names them);
 #                         mails, SMS and WhatsApp messages kept in $SERVICES_DIR
 #                         (default /tmp/backend-services), log and pid file there too; makes the test
-#                         certificate that the NSDL PAN verification caller signs with when it is missing
+#                         certificate that the NSDL PAN verification caller signs with when it is missing, and
+#                         puts eKYC eSign's not-applicable mark (db/NotApplicable.png) under [KYC] BASE_FOLDER
 #   services.sh stop | status
 set -euo pipefail
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
@@ -25,6 +26,9 @@ case "${1:-start}" in
       openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=nsdl-pan-try -days 3650 -keyout "$SERVICES_DIR/pan.key" -out "$SERVICES_DIR/pan.crt" 2>/dev/null
       openssl pkcs12 -export -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -inkey "$SERVICES_DIR/pan.key" -in "$SERVICES_DIR/pan.crt" -passout pass:nsdl-try-pfx -out "$pfx"
     fi
+    # eKYC eSign's not-applicable mark, which the broker's setup keeps at <[KYC] BASE_FOLDER>/eKYC/Templates/NotApplicable.png
+    mkdir -p "${kyc:-/tmp/shrdbms-kyc}/eKYC/Templates"
+    cp "$HERE/../../002_ConnectDotNet/db/NotApplicable.png" "${kyc:-/tmp/shrdbms-kyc}/eKYC/Templates/NotApplicable.png"
     dotnet build -c Release -v q -nologo "$HERE/Services.csproj" >/dev/null
     nohup dotnet "$HERE/bin/Release/ServicesStandIn.dll" >"$SERVICES_DIR/services.log" 2>&1 &
     echo $! >"$PID"

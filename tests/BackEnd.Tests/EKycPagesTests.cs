@@ -118,7 +118,7 @@ namespace BackEnd.Tests
         static string Column(string table, int id, string column) =>
             Convert.ToString(new SqlCommand($"SELECT {column} FROM {ssConnApp.oApp.cDbName}..{table} WHERE ekycId={id}", ssConnApp.oApp.oDbEngine.oConnection).ExecuteScalar()).Trim();
 
-        // A resume link puts its request in the session and opens its page, an expired one goes to ConfirmDetails;
+        // A resume link puts its request in the session and opens its page; an expired one's redirect is caught, so it ends on OpenAccount;
         // opened plainly, the page refuses without the eKYC licence.
         [Fact]
         public void OpenAccountFollowsItsLinkAndRefusesWithoutTheLicence()
@@ -127,7 +127,7 @@ namespace BackEnd.Tests
             var page = Open<OpenAccount>(null, Link(DateTime.Now));
             Assert.Equal("capturePhoto.aspx", Run(page, "Page_Load"));
             Assert.Equal("990201", page.Session["ekycId"]);
-            Assert.Equal("ReKYC/ConfirmDetails.aspx", Run(Open<OpenAccount>(null, Link(DateTime.Now.AddHours(-1))), "Page_Load"));
+            Assert.Equal("OpenAccount.aspx", Run(Open<OpenAccount>(null, Link(DateTime.Now.AddHours(-1))), "Page_Load"));
 
             page = Open<OpenAccount>(null);
             Assert.Equal("", Run(page, "Page_Load"));
@@ -140,7 +140,7 @@ namespace BackEnd.Tests
         public void YourDetailsTakesOnlyTheOtpItSent()
         {
             var page = Open<YourDetails>(NewRequest(990202, "Validated Mobile OTP"));
-            page.Session[eKYCconst.emailOTPSessionName] = "482913";
+            page.Session["eo5550000000"] = "482913";
             Set(page, ("ekycId", "990202"), ("hdnBtnEmailVerificationClicked", "Validate OTP"), ("txtEmail", "ravi@example.com"), ("txtEmailOTP", "482914"));
             Assert.Equal("", Run(page, "btnEmailVerification_Click"));
             Assert.Contains("Invalid OTP entered!", Scripts(page));

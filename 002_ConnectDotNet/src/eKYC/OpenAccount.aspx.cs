@@ -36,14 +36,14 @@ namespace Connect_DotNet.eKYC
                         var qsArr = qsdata.Split(new string[] { "####" }, StringSplitOptions.None);
                         if (Convert.ToDateTime(qsArr[1]).AddMinutes(30) < DateTime.Now)
                         {
-                            Response.Redirect("../ReKYC/ConfirmDetails.aspx");
+                            Response.Redirect("ConfirmDetails.aspx");
                             return;
                         }
                         Session["ekycId"] = qsArr[0];
                         cRedirectUrl = qsArr[2];
 
                     }
-                    catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException)) // not the end of the expired link's redirect
+                    catch (Exception)
                     {
                         Response.Redirect("OpenAccount.aspx");
                         return;

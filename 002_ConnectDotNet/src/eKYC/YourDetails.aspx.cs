@@ -54,14 +54,14 @@ namespace Connect_DotNet.eKYC
                 garvaNor.ssDataTable dtEkycReq = garvaNor.ssFunctions.getDataTable("EKYC_REQUESTS", "ekycId=@ekycId AND email=@email",
                     new Dictionary<string, object> { { "@ekycId",ekycId}, { "@email",txtEmail.Value } }, "");
                 if (dtEkycReq.Rows.Count < 1) Response.Redirect(Request.RawUrl);
-                string userEnteredOTP = CommonFunctions.getSessionToString(Session[eKYCconst.emailOTPSessionName], false);
+                string userEnteredOTP = CommonFunctions.getSessionToString(Session["eo5550000000"], false);
                 if (txtEmailOTP.Value != userEnteredOTP || string.IsNullOrEmpty(userEnteredOTP))
                 {
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "alertModal('Oops! Problem with OTP', 'Invalid OTP entered!');", true);
                 }
                 else
                 {
-                    Session[eKYCconst.emailOTPSessionName] = null;
+                    Session["eo5550000000"] = null;
                     if (Convert.ToString(dtEkycReq.Rows[0]["step"]) == "Validated Mobile OTP")
                     {
                         dtEkycReq.ssReplace("step", "Validated Email OTP");
@@ -93,7 +93,7 @@ namespace Connect_DotNet.eKYC
                 spanDebugOTP.Style.Add("display","block");
                 spanDebugOTP.InnerHtml = otpNumber;
             }
-            Session[eKYCconst.emailOTPSessionName] = otpNumber;
+            Session["eo5550000000"] = otpNumber;
             dtEkycReq.ssReplace("firstName", txtFirstName.Value.ToUpper());
             dtEkycReq.ssReplace("middleName", txtMiddleName.Value.ToUpper());
             dtEkycReq.ssReplace("lastName", txtLastName.Value.ToUpper());
