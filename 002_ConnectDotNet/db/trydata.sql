@@ -105,7 +105,7 @@ VALUES (900002, '9876500002', 'Self', 'Profile', '0', 'Asha', 'Rao', 'asha.rao@e
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
 DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
 -- area: EKyc — a request whose e-mail OTP is validated (next page PANVerification.aspx; NSDL's stand-in knows
--- ABCPT1234K as RAVI KUMAR TIWARI, born 15/08/1985)
+-- AKLPT4321Q as RAVI KUMAR TIWARI, born 10/02/1991; ABCPT1234K, the PAN of TRYAM01 / TRYRK01, is refused as registered)
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, middlename, lastname, email)
 VALUES (900004, '9876500004', 'Self', 'Validated Email OTP', '0', 'Ravi', 'Kumar', 'Tiwari', 'ravi.k.tiwari@example.com')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
@@ -196,6 +196,9 @@ INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type) SELECT 'TRY0001', '1234567
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRY0001' AND acno = '123456789');
 UPDATE sh2526.bankmast SET rtgs = 'UTIB0000034', micrno = '700211009' WHERE bankcd = 'UTIB' AND rtgs = '';
 UPDATE sh2526.bankmast SET branch = 'Kolkata Main' WHERE bankcd = 'UTIB' AND branch = ''; -- area: EKyc (addBank finds it by IFSC)
+-- the branches of request 900005's bank account and of the Cashfree stand-in's accounts (data/bank-accounts.txt)
+INSERT INTO sh2526.bankmast (bankcd, descr, rtgs, micrno, branch) VALUES ('UTIB1', 'Axis Bank', 'UTIB0000001', '400211002', 'Mumbai Main'),
+    ('HDFC', 'HDFC BANK', 'HDFC0000123', '400240002', 'FORT'), ('SBIN', 'STATE BANK OF INDIA', 'SBIN0001234', '411002003', 'SHIVAJI NAGAR') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
 SELECT 'SH', 'TRY0001', '2025-04-10', 'BR', '1', 'Funds received', 0, 5000 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE subcd = 'TRY0001');
 INSERT INTO sh2526.dlagree (subcd) SELECT 'TRY0001' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlagree WHERE subcd = 'TRY0001');
@@ -236,6 +239,7 @@ VALUES ('TRYSESSIONROOT01', 'TRYCL01',
      || '<admindbname>admin</admindbname><dbname>sh2526</dbname><subcd>TRYCL01</subcd>')
 ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
 INSERT INTO sh2526.msgtemplates (tempid, html) VALUES ('CL_MTF_AGREEMENT', '<p>MTF agreement text</p>') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlmast (subcd, nse_alias, descr) VALUES ('TRYCL01', 'TRYCL01', 'Try Web Client') ON CONFLICT DO NOTHING;
 -- a product and suppliers for InventoryStockAddEdit.aspx?ProductCd=TRYPR01
 INSERT INTO sh2526.invproduct (productcd, descr) VALUES ('TRYPR01', 'Try Product') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.invsupplier (suppliercd, descr) VALUES ('OP', 'Opening'), ('SUP01', 'Try Supplier') ON CONFLICT DO NOTHING;

@@ -281,7 +281,7 @@ namespace BackEnd.Tests
         public void ANewBankAccountVerifiedByCashfreeFindsItsBankByIfscAndMicr()
         {
             Sql("DELETE FROM db..BANKMAST WHERE BANKCD IN ('TAM1', 'TAM2');" +
-                "INSERT INTO db..BANKMAST (BANKCD, DESCR, RTGS, MICRNO) VALUES ('TAM1', 'HDFC BANK', 'HDFC0000123', '400240001'), ('TAM2', 'HDFC BANK', 'HDFC0000123', '400240002')");
+                "INSERT INTO db..BANKMAST (BANKCD, DESCR, RTGS, MICRNO) VALUES ('TAM1', 'HDFC BANK', 'HDFC0000123', '400240001')"); // beside the try data's HDFC branch (MICR 400240002)
             var page = new Connect_DotNet.ReKYC.accountModification();
             HandOff("TESTAMBANK1", ClientVars);
             var banks = new System.Web.UI.WebControls.DropDownList();
@@ -292,8 +292,8 @@ namespace BackEnd.Tests
 
             Call(page, "btnFindBank_Click", page, EventArgs.Empty);
 
-            Assert.Equal("TAM2", Assert.Single(banks.Items.Cast<System.Web.UI.WebControls.ListItem>()).Value);
-            Assert.StartsWith("TAM2|HDFC BANK|HDFC0000123|400240002|50100123456789|RAVI KUMAR TIWARI|", (string)HttpContext.Current.Session["BankVerificationAPIdata"]);
+            Assert.Equal("HDFC", Assert.Single(banks.Items.Cast<System.Web.UI.WebControls.ListItem>()).Value);
+            Assert.StartsWith("HDFC|HDFC BANK|HDFC0000123|400240002|50100123456789|RAVI KUMAR TIWARI|", (string)HttpContext.Current.Session["BankVerificationAPIdata"]);
         }
         [Fact]
         public void PastTheLicenceThePageShowsTheClientsMasterData()
