@@ -411,7 +411,7 @@ namespace garvaNor
                 {
                     // Building the Attachment opens the file, so a missing or locked file fails
                     // here and is reported through the return value and cErrorMsg.
-                    oAttachment = new Attachment(cAttachmentPath, cMediaType);
+                    oAttachment = cMediaType == null ? new Attachment(cAttachmentPath) : new Attachment(cAttachmentPath, cMediaType); // Mono refuses a null media type
                     lstAttachments.Add(oAttachment);
                 }
                 else if (_nMailSendingMethod == 1)//OutLook attachment

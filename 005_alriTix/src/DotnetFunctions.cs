@@ -14,7 +14,7 @@ public class DotnetFunctions
         public string[] splitAtextfile(string inputFileFullPath)
         {
             string inputFileName = Path.GetFileName(inputFileFullPath);
-            string inputFilePath = Path.GetFullPath(inputFileFullPath).Replace("\\" + inputFileName, "");
+            string inputFilePath = Path.GetDirectoryName(Path.GetFullPath(inputFileFullPath));
             string outputFilesName = Path.GetFileNameWithoutExtension(inputFileFullPath);
             string outputFilesExtension = Path.GetExtension(inputFileFullPath);
             

@@ -18,5 +18,17 @@ namespace BackEnd.Tests
             Assert.Equal(new[] { "1", "2" }, File.ReadAllLines(Path.Combine(dir, "part1.txt")));
             Assert.Equal(new[] { "5" }, File.ReadAllLines(Path.Combine(dir, "part3.txt")));
         }
+
+        // The one-argument form splits beside the file, into <name>1<extension>, ...
+        [Fact]
+        public void SplitAtextfileOfAFullPathWritesBesideTheFile()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(Path.Combine(dir, "six.txt"), new[] { "1", "2" });
+
+            Assert.Equal(dir + "\\six1.txt", Assert.Single(new alriTix.DotnetFunctions().splitAtextfile(Path.Combine(dir, "six.txt"))));
+            Assert.Equal(new[] { "1", "2" }, File.ReadAllLines(Path.Combine(dir, "six1.txt")));
+        }
     }
 }

@@ -56,6 +56,38 @@ namespace BackEnd.Tests
             Assert.Contains("X-Envelope-User: mailer@example.com", kept);
         }
 
+        // GenerateInstantMail keeps the mail (status 05) with its file and sends both at once, as ReKYC/pdfEsignSuccess mails the signed PDF.
+        [Fact]
+        public void AnInstantMailLeavesWithItsFile()
+        {
+            string id = Guid.NewGuid().ToString("N"), pdf = Path.Combine(TempDir(), "signed.pdf");
+            File.WriteAllText(pdf, "%PDF-1.4 signed kit " + id);
+            var mail = new ssGenerateMail { cTo = "client@example.com", cSubject = "Your signed kit " + id, cBodyText = "<p>attached</p>", cIdType = "Client" };
+            mail.AddAttachment("signed.pdf", pdf, "", false);
+
+            Assert.True(mail.GenerateInstantMail(), mail.cErrorMsg);
+
+            string kept = Directory.GetFiles(Path.Combine(Kept, "mail")).Select(File.ReadAllText).Single(m => m.Contains(id));
+            Assert.Contains("signed.pdf", kept);
+            Assert.Contains(Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 signed kit " + id)).Substring(0, 40), kept.Replace("\r\n", ""));
+            Assert.Equal("05", Convert.ToString(ssApp.oApp.oDbEngine.GetSingleField("SELECT statuscode FROM " + ssFunctions.GetDbTableName("ssMail2") + " WHERE subject = 'Your signed kit " + id + "'")));
+        }
+
+        // GenerateMail only queues the mail and its file for the mailer (ssMail2 and its attachments), sending nothing.
+        [Fact]
+        public void AQueuedMailKeepsItsFileForTheMailer()
+        {
+            string id = Guid.NewGuid().ToString("N");
+            var mail = new ssGenerateMail { cTo = "client@example.com", cSubject = "Closure " + id, cBodyText = "<p>closure</p>", cStatusCode = "00" };
+            mail.AddAttachment("closure.pdf", "", "%PDF-1.4 closure", false);
+
+            Assert.True(mail.GenerateMail(), mail.cErrorMsg);
+
+            Assert.Equal("closure.pdf|%PDF-1.4 closure", Convert.ToString(ssApp.oApp.oDbEngine.GetSingleField("SELECT a.filename + '|' + a.contents FROM " + ssFunctions.GetDbTableName("ssMail2")
+                + " m JOIN " + ssFunctions.GetDbTableName("ssMail2_Attachment") + " a ON a.slno = m.slno WHERE m.subject = 'Closure " + id + "'")).Trim());
+            Assert.DoesNotContain(Directory.GetFiles(Path.Combine(Kept, "mail")).Select(File.ReadAllText), m => m.Contains(id));
+        }
+
         [Fact]
         public void SmsGoesToTheGatewayOfTheUrlTemplate()
         {
