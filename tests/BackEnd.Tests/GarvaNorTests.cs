@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
@@ -97,12 +98,22 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void CaptchaIsAPngImage()
+        public void CaptchaIsAPngImageOfItsSizeWithItsTextDrawn()
         {
-            var captcha = new ssCaptcha();
-            byte[] png = Convert.FromBase64String(captcha.GetCaptcha());
+            var captcha = new ssCaptcha { nTotalWidth = 120, nTotalHeight = 40 };
+            string first = captcha.GetCaptcha();
+            byte[] png = Convert.FromBase64String(first);
 
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { png[0], png[1], png[2], png[3] });
+            using (var image = new System.Drawing.Bitmap(new MemoryStream(png)))
+            {
+                Assert.Equal("120x40", image.Width + "x" + image.Height);
+                Assert.Equal(System.Drawing.Color.Red.ToArgb(), image.GetPixel(1, 20).ToArgb());
+                int inked = 0; // the text's pixels inside the frame
+                for (int x = 3; x < 117; x++) for (int y = 3; y < 37; y++) if (image.GetPixel(x, y).ToArgb() != System.Drawing.Color.White.ToArgb()) inked++;
+                Assert.True(inked > 50, inked + " pixels of text");
+            }
+            Assert.NotEqual(first, captcha.GetCaptcha()); // a new text each time
             Assert.Equal(6, captcha.GenerateCaptcha(6).Length);
         }
 
@@ -136,8 +147,18 @@ namespace BackEnd.Tests
             signer.cCertificatePassword = "pw";
             Assert.True(signer.Sign(), signer.cErrorMsg);
             string signedPdf = File.ReadAllText(Path.Combine(dir, "signed.pdf"));
-            Assert.Contains("/ByteRange", signedPdf);
             Assert.Contains("/Encrypt", signedPdf);
+            // the signature (CMS in /Contents) verifies over the byte ranges it names, with the certificate's key
+            byte[] file = File.ReadAllBytes(Path.Combine(dir, "signed.pdf"));
+            var range = System.Text.RegularExpressions.Regex.Match(signedPdf, @"/ByteRange\s*\[\s*(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s*\]").Groups;
+            int a = int.Parse(range[1].Value), b = int.Parse(range[2].Value), c = int.Parse(range[3].Value), d = int.Parse(range[4].Value);
+            byte[] signedBytes = new byte[b + d];
+            Array.Copy(file, a, signedBytes, 0, b);
+            Array.Copy(file, c, signedBytes, b, d);
+            var cms = new Org.BouncyCastle.Cms.CmsSignedData(new Org.BouncyCastle.Cms.CmsProcessableByteArray(signedBytes),
+                Org.BouncyCastle.Utilities.Encoders.Hex.Decode(System.Text.Encoding.ASCII.GetString(file, a + b + 1, c - a - b - 2))); // its hex between < and >, zero-padded
+            var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(File.ReadAllBytes(Path.Combine(dir, "c.pem")));
+            Assert.Contains(cms.GetSignerInfos().GetSigners().Cast<Org.BouncyCastle.Cms.SignerInformation>(), signer => signer.Verify(certificate));
         }
 
         internal static string MakePfx(string dir)
