@@ -65,7 +65,7 @@ namespace BackEnd.Tests
         {
             var cmd = new System.Data.SqlClient.SqlCommand((@"DELETE FROM db..EKYC_REQUESTS WHERE ekycId=990010; DELETE FROM db..EKYC_Address WHERE ekycId=990010;
                 DELETE FROM db..EKYC_Banks WHERE ekycId=990010; DELETE FROM db..EKYC_AUTHREP WHERE ekycId=990010;
-                INSERT INTO db..EKYC_REQUESTS (ekycId, mobile, firstName, middleName, lastName, pan, birthdate, annualIncome) VALUES (990010, '9876500010', 'Ravi', 'Kumar', 'Tiwari', 'ABCPT1234K', '1985-08-15', '500000');
+                INSERT INTO db..EKYC_REQUESTS (ekycId, mobile, firstName, middleName, lastName, pan, birthdate, annualIncome) VALUES (990010, '9876500010', 'Ravi', 'Kumar', 'Tiwari', 'AAAPT0010Q', '1985-08-15', '500000');
                 INSERT INTO db..EKYC_Address (ekycId, Add1, City, Pin) VALUES (990010, '12 MG Road', 'Pune', '411001');
                 INSERT INTO db..EKYC_Banks (ekycId, bank, RTGS, acNo) VALUES (990010, 'Test Bank', 'TSTB0000001', '1234567890');
                 INSERT INTO db..EKYC_AUTHREP (ekycId, NAME) VALUES (990010, 'Skip')").Replace("db..", ssConnApp.oApp.cDbName + ".."), ssConnApp.oApp.oDbEngine.oConnection);
@@ -89,7 +89,7 @@ namespace BackEnd.Tests
             {
                 string text = doc.MainDocumentPart.Document.Body.InnerText;
                 Assert.Contains("Name: RAVI KUMAR TIWARI", text);
-                Assert.Contains("PAN: ABCPT1234K", text);
+                Assert.Contains("PAN: AAAPT0010Q", text);
                 Assert.DoesNotContain("##", text);
             }
             Assert.StartsWith("%PDF", System.IO.File.ReadAllText(pdf));
@@ -122,6 +122,8 @@ namespace BackEnd.Tests
 
             Assert.True(alert.InnerHtml.Contains("successfully verified by NSDL"), alert.InnerHtml);
             Assert.Equal("ABCPT1234K", Convert.ToString(eKYCfunctions.getEkycRequestDt("990011").Rows[0]["pan"]));
+            // the try data's PAN goes with the request, so that PANVerification takes it again
+            new System.Data.SqlClient.SqlCommand("DELETE FROM " + ssConnApp.oApp.cDbName + "..EKYC_REQUESTS WHERE ekycId=990011", ssConnApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
         }
 
         [Fact]

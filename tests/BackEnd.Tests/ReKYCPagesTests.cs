@@ -23,6 +23,13 @@ namespace BackEnd.Tests
     {
         const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
 
+        static readonly string TryRequestId;
+        static ReKYCPagesTests()
+        {
+            string id = (string)Sql("SELECT requestId FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01' AND status <> 2", true);
+            TryRequestId = id == "" ? "DEFAULT" : id;
+        }
+
         public ReKYCPagesTests()
         {
             // read before a context is set (see AccountModificationTests)
@@ -36,8 +43,9 @@ namespace BackEnd.Tests
         public void Dispose()
         {
             HttpContext.Current = null;
-            // the client's open request as db/trydata.sql leaves it for trying
-            Sql("DELETE FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01'; INSERT INTO db..REKYC_REQUESTS (subcd, ucc, status, changes, step) VALUES ('TRYRK01', 'TRYRK01', 0, 'Income,Segments', 'IncomeProfile')");
+            // the client's open request as db/trydata.sql leaves it for trying, under its id
+            Sql("DELETE FROM db..REKYC_REQUESTS WHERE subcd = 'TRYRK01'; INSERT INTO db..REKYC_REQUESTS (requestId, subcd, ucc, status, changes, step) VALUES (" + TryRequestId
+                + ", 'TRYRK01', 'TRYRK01', 0, 'Income,Segments', 'IncomeProfile')");
         }
 
         static object Sql(string cSql, bool scalar = false)

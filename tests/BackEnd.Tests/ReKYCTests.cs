@@ -105,6 +105,7 @@ namespace BackEnd.Tests
             ((HtmlInputText)fields["txtBankIFSC"]).Value = "NONE0000000";
             Handler("btnContinueClick_Click").Invoke(page, args);
             Assert.Equal("No bank has the IFSC NONE0000000.", ((HtmlGenericControl)fields["spanMsg"]).InnerHtml);
+            new SqlCommand("DELETE FROM sh2526..rekyc_requests WHERE subcd = 'TESTRKBANK'", db).ExecuteNonQuery();
         }
 
         // eSignKRA fills the KRA form template from the client's master data and turns it into a PDF
@@ -140,6 +141,8 @@ namespace BackEnd.Tests
             using (var doc = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(Path.Combine(dir, "kra.docx"), false))
                 Assert.Contains("PAN: AAAPK1234E", doc.MainDocumentPart.Document.Body.InnerText);
             Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(dir, "kra-out.pdf")));
+            new SqlCommand(@"DELETE FROM sh2526..rekyc_requests WHERE subcd = 'TESTRKKRA'; DELETE FROM sh2526..dlmast WHERE subcd = 'TESTRKKRA';
+                DELETE FROM sh2526..dlagree WHERE subcd = 'TESTRKKRA'; DELETE FROM sh2526..mailmast WHERE id = 'CTESTRKKRA'", db).ExecuteNonQuery();
         }
     }
 }

@@ -45,10 +45,9 @@ namespace BackEnd.Tests
         [Fact]
         public void WebhookSubscriptionEchoesTheChallengeOnlyForTheVerifyToken()
         {
-            Assert.True(ssFunctions.SetKeyData("WHATSAPP_CALLBACK_VERIFICATION_TOKEN", "test-verify-token"));
             string url = "http://127.0.0.1/api/MetaAPI/whatsappWebhook?hub.mode=subscribe&hub.challenge=1158201444&hub.verify_token=";
 
-            var good = Controller(new MetaAPIController(), url + "test-verify-token");
+            var good = Controller(new MetaAPIController(), url + "try-verify-token"); // the try data's token
             HttpResponseMessage echoed = good.whatsappWebhooksConnect("", "127.0.0.1", new { });
             var bad = Controller(new MetaAPIController(), url + "other-token");
             HttpResponseMessage refused = bad.whatsappWebhooksConnect("", "127.0.0.1", new { });
@@ -301,7 +300,6 @@ namespace BackEnd.Tests
 
         static T FromRegisteredIp<T>(T controller) where T : ApiController
         {
-            Assert.True(ssFunctions.SetKeyData("ODINFT_IPRESTRICTION", "127.0.0.1"));
             controller.Request.Properties["MS_HttpContext"] = new System.Web.HttpContextWrapper(new System.Web.HttpContext(new PostRequest("api", "", "", new System.IO.StringWriter())));
             return controller;
         }

@@ -18,11 +18,10 @@ namespace BackEnd.Tests
     [Collection("database")]
     public class TorriRelTests
     {
-        const string Key = "TESTTORRIRELKEY";
+        const string Key = "TRYAPIKEY0001"; // the try data's API key
 
         static HttpResponseMessage Post(string prog, string body)
         {
-            ssFunctions.SetKeyData("API_TORRIRELRESTAPI_APIKEY", Key);
             var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/torrirel/" + prog)
             {
                 Content = new StringContent(body, Encoding.UTF8, "application/json")
