@@ -21,7 +21,7 @@ public partial class NewClientRequest : commonPageClass
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (Convert.ToString(Session["sscServerDB"]) != "CCa") { Response.Redirect("NewClientRequest_Coffee.aspx"); }
+        if (Session["sscServerDB"].ToString() != "CCa") { Response.Redirect("NewClientRequest_Coffee.aspx"); }
 
         if (!IsPostBack)
         {
