@@ -29,6 +29,7 @@ static class Program
             [Port("CIRCLE_PORT", 8096)] = MobileApis.Circle,
             [Port("WHATSAPP_PORT", 8097)] = WhatsApp.Handle,
             [Port("CVLKRA_PORT", 8100)] = CvlKra.Handle,
+            [Port("CKYC_PORT", 8101)] = Ckyc.Handle,
             [Port("DIGILOCKER_PORT", 8104)] = DigiLocker.Handle,
             [Port("UCC_PORT", 8102)] = Ucc.Handle,
             [Port("ODIN_PORT", 8103)] = Odin.Handle,

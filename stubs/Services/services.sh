@@ -5,7 +5,8 @@
 #                         SMS_PORT, NSDL_PORT, … as Program.cs names them);
 #                         mails, SMS and WhatsApp messages kept in $SERVICES_DIR
 #                         (default /tmp/backend-services), log and pid file there too; makes the test
-#                         certificate that the NSDL PAN verification caller signs with when it is missing, and
+#                         certificate that the NSDL PAN verification caller signs with and CERSAI's test key
+#                         (CKYC search) when they are missing, and
 #                         puts eKYC eSign's not-applicable mark (db/NotApplicable.png) under [KYC] BASE_FOLDER
 #   services.sh stop | status
 set -euo pipefail
@@ -25,6 +26,11 @@ case "${1:-start}" in
       mkdir -p "$(dirname "$pfx")"
       openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=nsdl-pan-try -days 3650 -keyout "$SERVICES_DIR/pan.key" -out "$SERVICES_DIR/pan.crt" 2>/dev/null
       openssl pkcs12 -export -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -inkey "$SERVICES_DIR/pan.key" -in "$SERVICES_DIR/pan.crt" -passout pass:nsdl-try-pfx -out "$pfx"
+    fi
+    # CERSAI's test key for the CKYC search stand-in (Ckyc.cs); callers verify its replies with cersai.crt
+    if [ ! -f "$SERVICES_DIR/cersai.pfx" ]; then
+      openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=cersai-ckyc-try -days 3650 -keyout "$SERVICES_DIR/cersai.key" -out "$SERVICES_DIR/cersai.crt" 2>/dev/null
+      openssl pkcs12 -export -inkey "$SERVICES_DIR/cersai.key" -in "$SERVICES_DIR/cersai.crt" -passout pass:cersai-try-pfx -out "$SERVICES_DIR/cersai.pfx"
     fi
     # eKYC eSign's not-applicable mark, which the broker's setup keeps at <[KYC] BASE_FOLDER>/eKYC/Templates/NotApplicable.png
     mkdir -p "${kyc:-/tmp/shrdbms-kyc}/eKYC/Templates"

@@ -56,6 +56,18 @@ namespace BackEnd.Tests
             Assert.Contains("X-Envelope-User: mailer@example.com", kept);
         }
 
+        // A CKYC search by PAN, signed with the institution's certificate, gives the person CERSAI holds.
+        [Fact]
+        public void CkycSearchFindsThePersonOfAPan()
+        {
+            var search = new shCkycSecuredSearch { URL = "http://127.0.0.1:8101/Search/ckycverificationservice/verify", FI_Code = "IN1234", Request_Id = "CKYC0001",
+                cCersaiCertificateFilePath = Path.Combine(Kept, "cersai.crt"), cSignCertificateFilePath = GarvaNorTests.MakePfx(TempDir()), cSignCertificatePassword = "pw",
+                Id_Type = shCkycSecured.IdType.PAN, Id_No = "ABCPT1234K" };
+
+            Assert.True(search.Search());
+            Assert.Equal("IN1234|CKYC0001|30012345678901|RAVI KUMAR TIWARI|SURESH TIWARI|41", string.Join("|", search.FI_Code, search.Request_Id, search.CKYC_No_Ret, search.Name, search.Fathers_Name, search.Age));
+        }
+
         // GenerateInstantMail keeps the mail (status 05) with its file and sends both at once, as ReKYC/pdfEsignSuccess mails the signed PDF.
         [Fact]
         public void AnInstantMailLeavesWithItsFile()
