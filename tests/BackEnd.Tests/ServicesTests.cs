@@ -56,6 +56,50 @@ namespace BackEnd.Tests
             Assert.Contains("X-Envelope-User: mailer@example.com", kept);
         }
 
+        // A CKYC search by PAN, signed with the institution's certificate, gives the person CERSAI holds.
+        [Fact]
+        public void CkycSearchFindsThePersonOfAPan()
+        {
+            var search = new shCkycSecuredSearch { URL = "http://127.0.0.1:8101/Search/ckycverificationservice/verify", FI_Code = "IN1234", Request_Id = "CKYC0001",
+                cCersaiCertificateFilePath = Path.Combine(Kept, "cersai.crt"), cSignCertificateFilePath = GarvaNorTests.MakePfx(TempDir()), cSignCertificatePassword = "pw",
+                Id_Type = shCkycSecured.IdType.PAN, Id_No = "ABCPT1234K" };
+
+            Assert.True(search.Search());
+            Assert.Equal("IN1234|CKYC0001|30012345678901|RAVI KUMAR TIWARI|SURESH TIWARI|41", string.Join("|", search.FI_Code, search.Request_Id, search.CKYC_No_Ret, search.Name, search.Fathers_Name, search.Age));
+        }
+
+        // GenerateInstantMail keeps the mail (status 05) with its file and sends both at once, as ReKYC/pdfEsignSuccess mails the signed PDF.
+        [Fact]
+        public void AnInstantMailLeavesWithItsFile()
+        {
+            string id = Guid.NewGuid().ToString("N"), pdf = Path.Combine(TempDir(), "signed.pdf");
+            File.WriteAllText(pdf, "%PDF-1.4 signed kit " + id);
+            var mail = new ssGenerateMail { cTo = "client@example.com", cSubject = "Your signed kit " + id, cBodyText = "<p>attached</p>", cIdType = "Client" };
+            mail.AddAttachment("signed.pdf", pdf, "", false);
+
+            Assert.True(mail.GenerateInstantMail(), mail.cErrorMsg);
+
+            string kept = Directory.GetFiles(Path.Combine(Kept, "mail")).Select(File.ReadAllText).Single(m => m.Contains(id));
+            Assert.Contains("signed.pdf", kept);
+            Assert.Contains(Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 signed kit " + id)).Substring(0, 40), kept.Replace("\r\n", ""));
+            Assert.Equal("05", Convert.ToString(ssApp.oApp.oDbEngine.GetSingleField("SELECT statuscode FROM " + ssFunctions.GetDbTableName("ssMail2") + " WHERE subject = 'Your signed kit " + id + "'")));
+        }
+
+        // GenerateMail only queues the mail and its file for the mailer (ssMail2 and its attachments), sending nothing.
+        [Fact]
+        public void AQueuedMailKeepsItsFileForTheMailer()
+        {
+            string id = Guid.NewGuid().ToString("N");
+            var mail = new ssGenerateMail { cTo = "client@example.com", cSubject = "Closure " + id, cBodyText = "<p>closure</p>", cStatusCode = "00" };
+            mail.AddAttachment("closure.pdf", "", "%PDF-1.4 closure", false);
+
+            Assert.True(mail.GenerateMail(), mail.cErrorMsg);
+
+            Assert.Equal("closure.pdf|%PDF-1.4 closure", Convert.ToString(ssApp.oApp.oDbEngine.GetSingleField("SELECT a.filename + '|' + a.contents FROM " + ssFunctions.GetDbTableName("ssMail2")
+                + " m JOIN " + ssFunctions.GetDbTableName("ssMail2_Attachment") + " a ON a.slno = m.slno WHERE m.subject = 'Closure " + id + "'")).Trim());
+            Assert.DoesNotContain(Directory.GetFiles(Path.Combine(Kept, "mail")).Select(File.ReadAllText), m => m.Contains(id));
+        }
+
         [Fact]
         public void SmsGoesToTheGatewayOfTheUrlTemplate()
         {
