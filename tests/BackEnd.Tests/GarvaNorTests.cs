@@ -157,5 +157,15 @@ namespace BackEnd.Tests
                 Assert.Equal(0, process.ExitCode);
             }
         }
+
+        [Fact]
+        public void OutlookRouteFailsWithItsErrorWhereOutlookIsMissing()
+        {
+            // Mono aborted the whole process in the COM activation of Outlook's class id
+            var mail = new ssMail { nMailSendingMethod = 1, cTo = "client@example.com", cSubject = "Statement", cBodyText = "<b>Statement</b>" };
+
+            Assert.False(mail.SendMail());
+            Assert.Contains("Outlook", mail.cErrorMsg);
+        }
     }
 }

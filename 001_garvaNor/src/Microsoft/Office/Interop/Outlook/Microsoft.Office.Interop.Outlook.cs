@@ -181,8 +181,38 @@ namespace Microsoft.Office.Interop.Outlook
     // no Outlook under Mono, so these are plain interfaces that only let the callers compile:
     // ssMail.SendMailViaOutlook, ssDigitMail and ssFunctions.GetOutlook. They carry only the
     // members those callers use. At run time the COM activation of Outlook in those callers
-    // fails (no class is registered for the CLSID), and ssMail reports that as a send error.
+    // fails as on a machine without Outlook (no class is registered for the CLSID: a COMException
+    // that they catch), and ssMail reports that as a send error.
     // ---------------------------------------------------------------------------------------
+
+    #region OutlookNotInstalled
+    /// <summary>
+    /// Outlook's class id as Type.GetTypeFromCLSID gives it where Outlook is missing: creating it fails with
+    /// REGDB_E_CLASSNOTREG. Mono makes a COM type for any class id and aborts the whole process when its
+    /// activation fails, so this module's start hands Mono this type for Outlook's class id instead (on
+    /// .NET Framework the field is missing and real COM runs).
+    /// </summary>
+    sealed class OutlookNotInstalled : System.Reflection.TypeDelegator
+    {
+        const string Clsid = "0006F03A-0000-0000-C000-000000000046";
+
+        OutlookNotInstalled() : base(typeof(Application)) { }
+
+        public override System.Type UnderlyingSystemType => throw new System.Runtime.InteropServices.COMException(
+            "Retrieving the COM class factory for component with CLSID {" + Clsid + "} failed due to the following error: 80040154 Class not registered (Microsoft Outlook is not installed on this machine).",
+            unchecked((int)0x80040154));
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Register()
+        {
+            var field = System.Type.GetType("System.RuntimeType").GetField("clsid_types", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            if (field == null) return;
+            var types = (System.Collections.Generic.Dictionary<System.Guid, System.Type>)field.GetValue(null) ?? new System.Collections.Generic.Dictionary<System.Guid, System.Type>();
+            types[new System.Guid(Clsid)] = new OutlookNotInstalled();
+            field.SetValue(null, types);
+        }
+    }
+    #endregion
 
     #region OlAttachmentType
     /// <summary>How an attachment is added to an item (olByValue embeds a copy of the file).</summary>
@@ -251,5 +281,12 @@ namespace Microsoft.Office.Interop.Outlook
         Attachment Add(object Source, object Type = null, object Position = null, object DisplayName = null);
     }
     #endregion
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>Marks a method that runs when the module is loaded (C# 9; .NET Framework 4.8 lacks the attribute).</summary>
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    sealed class ModuleInitializerAttribute : Attribute { }
 }
 #pragma warning restore 1591
