@@ -54,13 +54,17 @@ static class Program
                 catch (Exception e) { (status, type, body) = (500, "text/plain", e.Message); }
                 Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url} -> {status}");
                 var bytes = System.Text.Encoding.UTF8.GetBytes(body);
-                ctx.Response.StatusCode = status;
-                if (status == 401) ctx.Response.AddHeader("WWW-Authenticate", "Basic realm=\"stand-in\"");
-                if (status == 302) ctx.Response.RedirectLocation = body;
-                ctx.Response.ContentType = type + "; charset=utf-8";
-                ctx.Response.ContentLength64 = bytes.Length;
-                ctx.Response.OutputStream.Write(bytes);
-                ctx.Response.Close();
+                try
+                {
+                    ctx.Response.StatusCode = status;
+                    if (status == 401) ctx.Response.AddHeader("WWW-Authenticate", "Basic realm=\"stand-in\"");
+                    if (status == 302) ctx.Response.RedirectLocation = body;
+                    ctx.Response.ContentType = type + "; charset=utf-8";
+                    ctx.Response.ContentLength64 = bytes.Length;
+                    ctx.Response.OutputStream.Write(bytes);
+                    ctx.Response.Close();
+                }
+                catch (Exception e) { Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url}: answer dropped, the caller is gone ({e.GetType().Name})"); }
             });
         }
     }
