@@ -66,7 +66,7 @@ namespace SqlServerStandIn
         void SetSearchPath(string db)
         {
             using var cmd = new NpgsqlCommand("SELECT set_config('search_path', $1, false)", pg);
-            cmd.Parameters.Add(new NpgsqlParameter { Value = Rewriter.PgIdent(db) + ", public" });
+            cmd.Parameters.Add(new NpgsqlParameter { Value = Rewriter.PgIdent(db) + ", public, pg_catalog" });
             cmd.ExecuteNonQuery();
         }
 
@@ -156,7 +156,9 @@ namespace SqlServerStandIn
                 failed = true;
                 WriteError(w, e);
             }
-            if (rpc) (noCount, fmtOnly, noBrowseTable) = saved;
+            // an error ends the batch; SQL Server compiles a batch before it runs, so a batch that fails on a missing
+            // column or table never ran its SETs either (FillSchema's SET FMTONLY ON … OFF)
+            if (rpc || failed) (noCount, fmtOnly, noBrowseTable) = saved;
             if (rpc)
             {
                 if (!failed) afterRpc?.Invoke();
@@ -561,7 +563,7 @@ namespace SqlServerStandIn
             if (verb == "WITH") verb = s.FirstOrDefault(x => x.IsAny("SELECT", "INSERT", "UPDATE", "DELETE"))?.Up ?? "SELECT";
             bool isDdl = verb == "CREATE" || verb == "ALTER" || verb == "DROP" || verb == "TRUNCATE";
 
-            // SELECT @v = expr, … FROM …: assignment, no result set (@v += expr appends every row's value)
+            // SELECT @v = expr, … FROM …: assignment, no result set (@v += expr and @v = @v + expr append every row's value)
             List<Variable> targets = null;
             var appends = new List<bool>();
             if (verb == "SELECT" && rw.Count > 2 && rw[1].K == K.Var && rw[2].K == K.Op && (rw[2].T == "=" || rw[2].T == "+="))
@@ -576,9 +578,13 @@ namespace SqlServerStandIn
                     bool itemStart = rw[i - 1].Is("SELECT") || rw[i - 1].K == K.Comma;
                     if (itemStart && rw[i].K == K.Var && i + 1 < rw.Count && rw[i + 1].K == K.Op && (rw[i + 1].T == "=" || rw[i + 1].T == "+="))
                     {
-                        targets.Add(GetVar(vars, rw[i].V));
-                        appends.Add(rw[i + 1].T == "+=");
-                        rw.RemoveRange(i, 2);
+                        var v = GetVar(vars, rw[i].V);
+                        // @s = @s + expr on a string variable appends too (SQL Server assigns once per row)
+                        bool self = rw[i + 1].T == "=" && i + 3 < rw.Count && rw[i + 2].K == K.Var && string.Equals(rw[i + 2].V, rw[i].V, StringComparison.OrdinalIgnoreCase)
+                            && rw[i + 3].K == K.Op && rw[i + 3].T == "+" && (v.PgType == "text" || (v.PgType ?? "").Contains("char"));
+                        targets.Add(v);
+                        appends.Add(rw[i + 1].T == "+=" || self);
+                        rw.RemoveRange(i, self ? 4 : 2);
                     }
                 }
             }

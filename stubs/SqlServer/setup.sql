@@ -214,6 +214,24 @@ DO $$ BEGIN
     END IF;
 END $$;
 
+-- text compares as under SQL Server's default collation: = and <> without regard to case or trailing
+-- spaces, LIKE without regard to case. The stand-in's search_path names pg_catalog after public, so
+-- these stand before PostgreSQL's own text operators (their bodies name pg_catalog's).
+CREATE OR REPLACE FUNCTION public.tsql_texteq(a text, b text) RETURNS boolean LANGUAGE sql IMMUTABLE AS
+    'SELECT pg_catalog.lower(pg_catalog.rtrim(a)) OPERATOR(pg_catalog.=) pg_catalog.lower(pg_catalog.rtrim(b))';
+CREATE OR REPLACE FUNCTION public.tsql_textne(a text, b text) RETURNS boolean LANGUAGE sql IMMUTABLE AS
+    'SELECT pg_catalog.lower(pg_catalog.rtrim(a)) OPERATOR(pg_catalog.<>) pg_catalog.lower(pg_catalog.rtrim(b))';
+CREATE OR REPLACE FUNCTION public.tsql_textlike(a text, b text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT a OPERATOR(pg_catalog.~~*) b';
+CREATE OR REPLACE FUNCTION public.tsql_textnotlike(a text, b text) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT a OPERATOR(pg_catalog.!~~*) b';
+DO $$ BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '~~' AND oprnamespace = 'public'::regnamespace) THEN
+        CREATE OPERATOR public.= (LEFTARG = text, RIGHTARG = text, FUNCTION = public.tsql_texteq, NEGATOR = OPERATOR(public.<>));
+        CREATE OPERATOR public.<> (LEFTARG = text, RIGHTARG = text, FUNCTION = public.tsql_textne, NEGATOR = OPERATOR(public.=));
+        CREATE OPERATOR public.~~ (LEFTARG = text, RIGHTARG = text, FUNCTION = public.tsql_textlike, NEGATOR = OPERATOR(public.!~~));
+        CREATE OPERATOR public.!~~ (LEFTARG = text, RIGHTARG = text, FUNCTION = public.tsql_textnotlike, NEGATOR = OPERATOR(public.~~));
+    END IF;
+END $$;
+
 -- FORMAT(datetime, '.NET format'): the usual date/time patterns in to_char's words
 CREATE OR REPLACE FUNCTION public.tsql_format(d timestamp, f text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
     SELECT to_char(d, replace(replace(replace(replace(replace(replace(f, 'mm', 'MI'), 'yyyy', 'YYYY'), 'dd', 'DD'), 'HH', 'HH24'), 'ss', 'SS'), 'tt', 'AM'))

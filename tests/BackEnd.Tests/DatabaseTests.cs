@@ -123,5 +123,17 @@ namespace BackEnd.Tests
             Assert.Equal("TESTSESSION1", Connect_DotNet.ssApp.oApp.SessionVars.cSessionId);
             Assert.Equal("TRYUSER", Connect_DotNet.ssApp.oApp.SessionVars.Username);
         }
+
+        [Fact]
+        public void FailedQueryLeavesLaterReadsOnTheConnection()
+        {
+            // FillSchema sends SET FMTONLY ON, the query, SET FMTONLY OFF as one batch: the stand-in kept FMTONLY on when the query failed
+            var filter = new ssDataFilter("sysprop");
+            filter.AddWhere("no_such_column = 1");
+            Assert.Throws<SqlException>(() => filter.getDataTable());
+
+            Assert.True(ssFunctions.SetKeyData("TEST_KEY", "value-2"));
+            Assert.Equal("value-2", ssFunctions.GetKeyData("TEST_KEY"));
+        }
     }
 }

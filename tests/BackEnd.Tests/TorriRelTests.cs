@@ -70,7 +70,8 @@ namespace BackEnd.Tests
             CommonFunctions.executeParameterized("insert into " + ssFunctions.GetDbTableName("STATES") + " (STATECD, DESCR, GSTSTATECD, GSTSTATENO) values (@cd, 'Zedquest', 'ZQ', '99')",
                 new Dictionary<string, object> { { "@cd", "ZQ" } });
 
-            var response = Post("getStateCodeList", "{\"key\":\"" + Key + "\",\"cSearch\":\"edques\"}");
+            // text compares as under SQL Server's default collation (the stand-in once compared case and trailing spaces)
+            var response = Post("getStateCodeList", "{\"key\":\"" + Key + "\",\"cSearch\":\"EDQUES\",\"cStateCd\":\"zq \"}");
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             var rows = JArray.Parse(Text(response));
@@ -385,6 +386,22 @@ namespace BackEnd.Tests
             Assert.Equal(9m, (decimal)Assert.Single(Ok("GetDpHoldingData", "\"ucc\":\"ZTHLD1\",\"segments\":\"ZN\",\"date\":\"2025-06-01\"")["rows"])["qty"]);
             Assert.Equal(5000m, (decimal)Ok("clientFOpl", "\"ucc\":\"TRYUCC01\"")["rows"][0]["bookedpl"]);
             Assert.Equal(30m, (decimal)Assert.Single(Ok("BrokerageAnalysis", "\"type\":\"DATE\",\"datefrom\":\"2019-03-05\",\"dateto\":\"2019-03-05\"")["rows"])["brokerage"]);
+        }
+
+        [Fact]
+        public void DpHoldingOfSeveralDepositoriesTakesEachOnesCompanies()
+        {
+            // SELECT @tmp = @tmp + co + ', ' gathers the companies of every system named (the stand-in kept only the last row's)
+            Sql("delete from {DLMAST} where SUBCD = 'ZTDP2'", "delete from {CDMAST} where SUBCD = 'ZTDP2'", "delete from {DPTXN} where BENACNUM = 'ZT00000000000002'",
+                "delete from {COLIST} where CO in ('Z1', 'Z2')",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS) values ('ZTDP2', 'ZTDP2')", "insert into {CDMAST} (SUBCD, CLIENTID) values ('ZTDP2', 'ZT00000000000002')",
+                "insert into {COLIST} (CO, SYSTEM) values ('Z1', 'ZTDEP1'), ('Z2', 'ZTDEP2')",
+                "insert into {DPTXN} (CO, BENACNUM, DATE, ISIN, TXNTYPE, QTY) values ('Z1', 'ZT00000000000002', '2025-05-02', 'INE000Z01010', 'CREDIT', 10), " +
+                "('Z2', 'ZT00000000000002', '2025-05-02', 'INE000Z01010', 'CREDIT', 4)");
+
+            var rows = JArray.Parse(Text(Post("genDpHoldingData", Body("\"ucc\":\"ZTDP2\",\"co\":\"ZTDEP1,ZTDEP2\""))));
+
+            Assert.Equal(new[] { "Z1", "Z2" }, rows.Select(r => (string)r["co"]).OrderBy(c => c));
         }
     }
 
