@@ -1129,6 +1129,13 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('NSDL_ESIGN_URL', 'http://127.0.0.1:8105/nsdl-esp/authenticate/esign-doc/', 'Protean eSign (stand-in)'),
     ('NSDL_ESIGN_ASPID', 'TRYASP001', 'Protean eSign ASP id')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- NSE's NMF II mutual-fund services (the dalteLio clients of 001; stubs/Services NmfII.cs, broker of data/nmfii-brokers.txt).
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('NMFII_URL', 'http://127.0.0.1:8106/', 'NMF II services (stand-in)'),
+    ('NMFII_BROKERCD', 'ARN-TRY01', 'NMF II broker code'),
+    ('NMFII_APPID', 'NMFTRYAPP01', 'NMF II application id'),
+    ('NMFII_PWD', 'nmf-try-pass', 'NMF II password')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (

@@ -39,6 +39,7 @@ static class Program
             [Port("ODINWCF_PORT", 8113)] = OdinWcf.Handle,
             [Port("SYMPHONY_PORT", 8114)] = Symphony.Handle,
             [Port("ESIGN_PORT", 8105)] = ProteanEsign.Handle,
+            [Port("NMFII_PORT", 8106)] = NmfII.Handle,
         };
         var listener = new HttpListener();
         foreach (int port in http.Keys) listener.Prefixes.Add($"http://127.0.0.1:{port}/");

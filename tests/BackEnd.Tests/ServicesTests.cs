@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using garvaNor;
@@ -165,6 +166,55 @@ namespace BackEnd.Tests
             string sent = File.ReadAllLines(Path.Combine(Kept, "whatsapp", "sent.txt")).Single(l => l.Contains(id));
             Assert.StartsWith(msg.messageId + "|", sent);
             Assert.Contains("|100200300400500|919876543210|text|", sent);
+        }
+
+        [Fact]
+        public void NmfIIMasterListIsReadForTheStateAsked()
+        {
+            var cities = new garvaNor.dalteLio.MasterServices.City { StateCode = "MH" }.GetDataSet();
+
+            Assert.Equal("0", cities.Tables["service_status"].Rows[0]["service_return_code"]);
+            Assert.Equal(new[] { "Mumbai", "Pune" }, cities.Tables["service_response"].Rows.Cast<DataRow>().Select(r => (string)r["city_name"]));
+        }
+
+        [Fact]
+        public void NmfIICustomerIsCreatedAndFoundByItsIin()
+        {
+            string name = "Try Investor " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var create = new garvaNor.dalteLio.TransactionServices.CreateCustomer();
+            DataSet customer = create.CustomerData;
+            DataRow row = customer.Tables["service_request"].NewRow();
+            row["inv_name"] = name;
+            row["pan"] = "ABCDE1234F";
+            customer.Tables["service_request"].Rows.Add(row);
+            create.CustomerData = customer;
+
+            string iin = (string)create.GetDataSet().Tables["service_response"].Rows[0]["iin"];
+            var found = new garvaNor.dalteLio.TransactionServices.IIN_Details { IIN = iin }.GetDataSet().Tables["service_response"];
+
+            Assert.Equal(name, Assert.Single(found.Rows.Cast<DataRow>())["inv_name"]);
+        }
+
+        [Fact]
+        public void NmfIIRedemptionExceptionIsKeptAndNumbered()
+        {
+            string folio = new Random().Next(10000000, 99999999).ToString();
+            var redeem = new garvaNor.dalteLio.ExceptionTrxnServices.RedeemTrxnException();
+            DataSet data = redeem.RedeemData;
+            data.Tables["service_request"].Rows.Add(data.Tables["service_request"].NewRow());
+            DataRow line = data.Tables["childtrans"].NewRow();
+            line["amc"] = "TRYAMC";
+            line["folio"] = folio;
+            line["product_code"] = "TRYEQG";
+            line["amt_unit"] = "2500";
+            data.Tables["childtrans"].Rows.Add(line);
+            redeem.RedeemData = data;
+
+            DataRow reply = redeem.GetDataSet().Tables["service_response"].Rows[0];
+
+            Assert.Equal(folio, reply["folio"]);
+            Assert.Equal("Accepted", reply["trxn_status"]);
+            Assert.Contains("folio=" + folio + "|", File.ReadAllText(Path.Combine(Kept, "nmfii", "REDEEMTRXNEXCEPTION.txt")));
         }
     }
 }
