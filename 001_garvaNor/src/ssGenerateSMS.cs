@@ -50,7 +50,7 @@ namespace garvaNor
             {
                 if (string.IsNullOrEmpty(_cConnectString))
                 {
-                    _cConnectString = ssFunctions.GetConnectionString(ssEnums.ConnectionType.SqlConnection, cServerName, ssEnums.AuthenticationType.ServerAuthentication,"", "sh_users", "<DB_PASSWORD>",  _cDatabaseName);
+                    _cConnectString = ssFunctions.GetConnectionString(ssEnums.ConnectionType.SqlConnection, cServerName, ssEnums.AuthenticationType.ServerAuthentication,"", "sh_users", ssConstants.SH_PASSWD,  _cDatabaseName);
                 }
                 return _cConnectString;
             }

@@ -2341,4 +2341,37 @@ ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL
     ADD COLUMN IF NOT EXISTS benclosedt varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS activedt varchar(20) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS benstat varchar(20) NOT NULL DEFAULT '';
 
+-- area: library jobs of 001 / 003
+-- ssGenerateSMS.GenerateSms: the SMS queue of the year's database (<db>.dbo.SMS), one row per message
+CREATE TABLE IF NOT EXISTS sh2526.sms (
+    slno        serial        PRIMARY KEY,
+    id          varchar(30)   NOT NULL DEFAULT '',
+    idtype      varchar(20)   NOT NULL DEFAULT '',
+    idname      varchar(100)  NOT NULL DEFAULT '',
+    date        timestamp,
+    mobileno    varchar(20)   NOT NULL DEFAULT '',
+    contents    text          NOT NULL DEFAULT '',
+    status      integer       NOT NULL DEFAULT 0,
+    sentdate    timestamp,
+    senttime    timestamp,
+    statuscode  varchar(50)   NOT NULL DEFAULT '',
+    message     varchar(250)  NOT NULL DEFAULT ''
+);
+-- shEntityBanks of a DP segment (NSDL / CDSL): the beneficiary's bank account and its MICR / branch number in CLLIST,
+-- named by the DP's bank master (DPBANKMAST: MICR + MICR id → bank code and name)
+ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS benbnkac varchar(30) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS micrcode varchar(9) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS divbrnum varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.dpbankmast (
+    micr      varchar(9)   NOT NULL,
+    micridnt  varchar(10)  NOT NULL DEFAULT '',
+    bankcd    varchar(10)  NOT NULL DEFAULT '',
+    name      varchar(100) NOT NULL DEFAULT '',
+    PRIMARY KEY (micr, micridnt)
+);
+-- dbo.GetMFSubcdLinkedWithSubcd(subcd) (shFunctions): the mutual-fund client code of a trading client, '' when it has
+-- none; an MF client is linked to the trading client of the same code (as MfAgentDashboard joins MFCLLIST to it)
+CREATE OR REPLACE FUNCTION sh2526.getmfsubcdlinkedwithsubcd(csubcd text) RETURNS varchar LANGUAGE sql STABLE AS $$
+    SELECT coalesce((SELECT m.mfsubcd FROM sh2526.mfcllist m WHERE upper(trim(m.mfsubcd)) = upper(trim(csubcd)) LIMIT 1), '')::varchar
+$$;
+
 SELECT admin.ss_refresh_datadict();

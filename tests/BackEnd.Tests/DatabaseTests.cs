@@ -135,5 +135,30 @@ namespace BackEnd.Tests
             Assert.True(ssFunctions.SetKeyData("TEST_KEY", "value-2"));
             Assert.Equal("value-2", ssFunctions.GetKeyData("TEST_KEY"));
         }
+
+        [Fact]
+        public void GeneratedSmsIsQueuedInTheYearsSmsTable()
+        {
+            string id = "TSMS" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var sms = new ssGenerateSMS { cServerName = garvaNor.ssApp.oApp.oDbEngine.cServerName, cDatabaseName = garvaNor.ssApp.oApp.cDbName, cId = id, cIdType = "CLIENT" };
+
+            Assert.True(sms.GenerateSms("Your OTP is 123456", "9876543210"), sms.cErrorMsg);
+
+            Assert.Equal("9876543210", garvaNor.ssApp.oApp.oDbEngine.GetSingleField("SELECT mobileno FROM " + garvaNor.ssApp.oApp.cDbName + "..sms WHERE id = '" + id + "'"));
+        }
+
+        [Fact]
+        public void DpAccountsBankIsNamedByTheDpBankMaster()
+        {
+            // shEntityBanks of a DP segment (try row NS: NSDL) reads CLLIST's bank account and DPBANKMAST's bank
+            new SqlCommand("DELETE FROM " + ssFunctions.GetDbTableName("CLLIST") + " WHERE benacnum = 'ZT00000000000061'; DELETE FROM " + ssFunctions.GetDbTableName("DPBANKMAST") + " WHERE micr = '999240001';" +
+                "INSERT INTO " + ssFunctions.GetDbTableName("CLLIST") + " (benacnum, co, benbnkac, micrcode, divbrnum) VALUES ('ZT00000000000061', 'NS', '50100012345678', '999240001', '01');" +
+                "INSERT INTO " + ssFunctions.GetDbTableName("DPBANKMAST") + " (micr, micridnt, bankcd, name) VALUES ('999240001', '01', 'ZTB', 'Zed Test Bank')", Connection).ExecuteNonQuery();
+
+            var bank = new TalmeDex.shEntityBanks("ZT00000000000061", "NS").GetBank("ZTB", "50100012345678");
+
+            Assert.Equal("Zed Test Bank", bank.Descr);
+            Assert.Equal("Primary", bank.Type);
+        }
     }
 }
