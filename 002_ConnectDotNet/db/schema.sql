@@ -1144,6 +1144,13 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('NSDL_ESIGN_URL', 'http://127.0.0.1:8105/nsdl-esp/authenticate/esign-doc/', 'Protean eSign (stand-in)'),
     ('NSDL_ESIGN_ASPID', 'TRYASP001', 'Protean eSign ASP id')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- NSE's NMF II mutual-fund services (the dalteLio clients of 001; stubs/Services NmfII.cs, broker of data/nmfii-brokers.txt).
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
+    ('NMFII_URL', 'http://127.0.0.1:8106/', 'NMF II services (stand-in)'),
+    ('NMFII_BROKERCD', 'ARN-TRY01', 'NMF II broker code'),
+    ('NMFII_APPID', 'NMFTRYAPP01', 'NMF II application id'),
+    ('NMFII_PWD', 'nmf-try-pass', 'NMF II password')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
 -- ssGenerateMail (GenerateMail / GenerateInstantMail) and ssDigitMail: the mail queue and its attachments.
 CREATE TABLE IF NOT EXISTS mail.ssmail2 (
@@ -2348,5 +2355,38 @@ ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL
     ADD COLUMN IF NOT EXISTS ben3holder varchar(100) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bosuspdt varchar(20) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS benclosedt varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS activedt varchar(20) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS benstat varchar(20) NOT NULL DEFAULT '';
+
+-- area: library jobs of 001 / 003
+-- ssGenerateSMS.GenerateSms: the SMS queue of the year's database (<db>.dbo.SMS), one row per message
+CREATE TABLE IF NOT EXISTS sh2526.sms (
+    slno        serial        PRIMARY KEY,
+    id          varchar(30)   NOT NULL DEFAULT '',
+    idtype      varchar(20)   NOT NULL DEFAULT '',
+    idname      varchar(100)  NOT NULL DEFAULT '',
+    date        timestamp,
+    mobileno    varchar(20)   NOT NULL DEFAULT '',
+    contents    text          NOT NULL DEFAULT '',
+    status      integer       NOT NULL DEFAULT 0,
+    sentdate    timestamp,
+    senttime    timestamp,
+    statuscode  varchar(50)   NOT NULL DEFAULT '',
+    message     varchar(250)  NOT NULL DEFAULT ''
+);
+-- shEntityBanks of a DP segment (NSDL / CDSL): the beneficiary's bank account and its MICR / branch number in CLLIST,
+-- named by the DP's bank master (DPBANKMAST: MICR + MICR id → bank code and name)
+ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS benbnkac varchar(30) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS micrcode varchar(9) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS divbrnum varchar(10) NOT NULL DEFAULT '';
+CREATE TABLE IF NOT EXISTS sh2526.dpbankmast (
+    micr      varchar(9)   NOT NULL,
+    micridnt  varchar(10)  NOT NULL DEFAULT '',
+    bankcd    varchar(10)  NOT NULL DEFAULT '',
+    name      varchar(100) NOT NULL DEFAULT '',
+    PRIMARY KEY (micr, micridnt)
+);
+-- dbo.GetMFSubcdLinkedWithSubcd(subcd) (shFunctions): the mutual-fund client code of a trading client, '' when it has
+-- none; an MF client is linked to the trading client of the same code (as MfAgentDashboard joins MFCLLIST to it)
+CREATE OR REPLACE FUNCTION sh2526.getmfsubcdlinkedwithsubcd(csubcd text) RETURNS varchar LANGUAGE sql STABLE AS $$
+    SELECT coalesce((SELECT m.mfsubcd FROM sh2526.mfcllist m WHERE upper(trim(m.mfsubcd)) = upper(trim(csubcd)) LIMIT 1), '')::varchar
+$$;
 
 SELECT admin.ss_refresh_datadict();
