@@ -37,6 +37,17 @@
 <span id="spanMobile" runat="server"></span>
 <span id="spanPAN" runat="server"></span>
 <span id="spanUCC" runat="server"></span>
+<p><video id="videoCamera" width="320" autoplay playsinline muted></video> or a photo <input type="file" id="filePhoto" accept="image/*" /></p>
+<p><button type="button" id="btnCapture">Capture</button> <button type="button" id="btnReCapture">Capture again</button> <button type="button" id="btnSaveOnlyClick">Save only</button> <button type="button" id="btnSaveClick">Save and continue</button> <button type="button" id="btnSendLink">Send the link to my mobile</button> <button type="button" id="btnDone">Continue</button></p>
 </form>
-<script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}function alertModalLinkSend(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script src="../Scripts/views.js"></script>
+<script>
+startCamera('videoCamera').catch(function () { });
+onClick('btnCapture', function () { takePicture('videoCamera', 'filePhoto', function () { postFlag('hdnBtnContinueClicked', 'Capture', 'btnContinueClick'); }); });
+onClick('btnReCapture', function () { postFlag('hdnBtnContinueClicked', 'ReCapture', 'btnContinueClick'); });
+onClick('btnSaveOnlyClick', function () { postFlag('hdnBtnContinueClicked', 'SaveOnly', 'btnContinueClick'); });
+onClick('btnSaveClick', function () { postFlag('hdnBtnContinueClicked', 'Save', 'btnContinueClick'); });
+onClick('btnSendLink', function () { postFlag('hdnBtnContinueClicked', 'Send', 'btnContinueClick'); });
+onClick('btnDone', function () { postFlag('hdnBtnContinueClicked', 'Done', 'btnContinueClick'); });
+</script>
 </body></html>

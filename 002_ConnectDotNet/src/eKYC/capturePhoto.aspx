@@ -36,6 +36,18 @@
             </ContentTemplate>
         </asp:UpdatePanel>
 
-    </form>
+    <p><video id="videoCamera" width="320" autoplay playsinline muted></video> or a photo <input type="file" id="filePhoto" accept="image/*" /></p>
+<p><button type="button" id="btnCapture">Capture</button> <button type="button" id="btnReCapture">Capture again</button> <button type="button" id="btnSendLink">Send the link to my mobile</button> <button type="button" id="btnDone">Continue</button></p>
+</form>
+<script src="../Scripts/views.js"></script>
+<script>
+startCamera('videoCamera').catch(function () { });
+onClick('btnCapture', function () { takePicture('videoCamera', 'filePhoto', function () { postFlag('hdnBtnContinueClicked', 'Capture', 'btnContinueClick'); }); });
+onClick('btnReCapture', function () { postFlag('hdnBtnContinueClicked', 'ReCapture', 'btnContinueClick'); });
+onClick('btnSendLink', function () { postFlag('hdnBtnContinueClicked', 'Send', 'btnContinueClick'); });
+onClick('btnDone', function () { postFlag('hdnBtnContinueClicked', 'Done', 'btnContinueClick'); });
+onClick('btnSaveOnly', function () { postFlag('hdnBtnContinueClicked', 'SaveOnly', 'btnContinueClick'); });
+onClick('btnSaveContinue', function () { postFlag('hdnBtnContinueClicked', 'Save', 'btnContinueClick'); });
+</script>
 </body>
 </html>
