@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="ConfirmDetails.aspx.cs" Inherits="Connect_DotNet.ReKYC.ConfirmDetails" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>ConfirmDetails</title></head><body>
+<html><head runat="server"><title>ConfirmDetails</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <span id="spanType" runat="server"></span>
@@ -43,4 +43,12 @@
 <a id="linkReKYCStatus" runat="server">linkReKYCStatus</a>
 </form>
 <script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script>
+// the ticked changes, as the request's list of changes
+var changeOf = { optionMobile: 'Mobile', optionEmail: 'Email', optionDateofBirth: 'DOB', optionIncome: 'Income', optionAddress: 'Address', optionSegments: 'Segments',
+    optionBankDetails: 'Bank', optionNomination: 'Nomination', optionDPDetails: 'DP', optionDDPI: 'DDPI', optionAuthorizedRepresentative: 'Authorized Representative' };
+byId('form1').addEventListener('submit', function () {
+    byId('hdnBtnRequestClicked').value = Object.keys(changeOf).filter(function (id) { return byId(id) && byId(id).checked; }).map(function (id) { return changeOf[id]; }).join(',');
+});
+</script>
 </body></html>

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="DigiLockerKYC.aspx.cs" Inherits="Connect_DotNet.ReKYC.DigiLockerKYC" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>DigiLockerKYC</title></head><body>
+<html><head runat="server"><title>DigiLockerKYC</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <input type="hidden" id="hdnMsgModalOpen" runat="server" />
@@ -39,5 +39,7 @@
 <span id="panDOB" runat="server"></span>
 <span id="panGender" runat="server"></span>
 </form>
-<script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}function confirmDetailsShowErrorAlert(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script>
+onClick('btnContinue', function () { postFlag('hdnBtnContinueClicked', byId('hdnDetailsModalOpen').value === 'Show' ? 'ConfirmDetails' : 'DigiLocker', 'btnContinueClick'); });
+</script>
 </body></html>

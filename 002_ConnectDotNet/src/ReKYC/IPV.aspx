@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="IPV.aspx.cs" Inherits="Connect_DotNet.ReKYC.IPV" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>IPV</title></head><body>
+<html><head runat="server"><title>IPV</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
@@ -24,6 +24,13 @@
 <a id="hlinkDematAccount" runat="server">hlinkDematAccount</a>
 <a id="hlinkAuthorizedRepresentative" runat="server">hlinkAuthorizedRepresentative</a>
 <a id="hlinkUploadDocuments" runat="server">hlinkUploadDocuments</a>
+<p>Say the number above in the video. <video id="videoIPV" width="320" autoplay playsinline muted></video> or a video <input type="file" id="fileIPV" accept="video/*" /></p>
+<p><button type="button" id="btnRecordIPV">Record</button> <button type="button" id="btnUploadIPV">Stop and upload</button> <button type="button" id="btnSendLink">Send the link to my mobile</button> <span id="spanIPVResult"></span></p>
 </form>
-<script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}function alertModalLinkSend(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script>
+onClick('btnRecordIPV', function () { ipvRecord('videoIPV'); byId('spanIPVResult').textContent = 'Recording…'; });
+onClick('btnUploadIPV', function () { byId('spanIPVResult').textContent = 'Uploading…'; ipvUpload('fileIPV', function (t) { byId('spanIPVResult').textContent = t; }); });
+onClick('btnSendLink', function () { postFlag('hdnBtnContinueClicked', 'Send', 'btnContinueClick'); });
+fillLocation();
+</script>
 </body></html>

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="incomeProfile.aspx.cs" Inherits="Connect_DotNet.ReKYC.incomeProfile" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>incomeProfile</title></head><body>
+<html><head runat="server"><title>incomeProfile</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <span id="hFullName" runat="server"></span>
@@ -39,4 +39,7 @@
 <a id="hlinkUploadDocuments" runat="server">hlinkUploadDocuments</a>
 </form>
 <script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script>
+onClick('btnContinue', function () { postFlag('hdnBtnContinueClicked', '', 'btnContinueClick'); });
+</script>
 </body></html>

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="SignaturePad.aspx.cs" Inherits="Connect_DotNet.ReKYC.SignaturePad" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>SignaturePad</title></head><body>
+<html><head runat="server"><title>SignaturePad</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <asp:Button ID="btnSave" runat="server" Text="btnSave" OnClick="btnSave_Click" />
@@ -8,5 +8,10 @@
 <asp:Label ID="lblMessage" runat="server" />
 <asp:Panel ID="pnlSaved" runat="server"></asp:Panel>
 <asp:Image ID="imgSaved" runat="server" />
+<p>Sign here: <canvas id="canvasSignature" width="400" height="150" style="border:1px solid #000;touch-action:none"></canvas> <button type="button" id="btnClearSignature">Clear</button></p>
 </form>
+<script>
+var clearSignature = signaturePad('canvasSignature', 'hfSignatureData');
+onClick('btnClearSignature', function () { clearSignature(); });
+</script>
 </body></html>

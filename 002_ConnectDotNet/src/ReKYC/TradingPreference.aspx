@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="TradingPreference.aspx.cs" Inherits="Connect_DotNet.ReKYC.TradingPreference" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>TradingPreference</title></head><body>
+<html><head runat="server"><title>TradingPreference</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
@@ -46,5 +46,7 @@
 <a id="hlinkAuthorizedRepresentative" runat="server">hlinkAuthorizedRepresentative</a>
 <a id="hlinkUploadDocuments" runat="server">hlinkUploadDocuments</a>
 </form>
-<script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script>
+onClick('btnContinue', function () { postFlag('hdnBtnContinueClicked', '', 'btnContinueClick'); });
+</script>
 </body></html>

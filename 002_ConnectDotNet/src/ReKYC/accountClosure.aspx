@@ -6,6 +6,7 @@
 function showFinal() { document.getElementById('divOTP').style.display = 'block'; }
 function setErrorMsg(msg) { document.getElementById('spanOTPErrorMsg').innerHTML = msg; }
 </script>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
 <form id="msform" runat="server">
@@ -46,8 +47,15 @@ function setErrorMsg(msg) { document.getElementById('spanOTPErrorMsg').innerHTML
       <input type="hidden" id="hdnBtnOTPClicked" runat="server" />
       <asp:Button ID="btnOTP" runat="server" Text="OTP" OnClick="btnOTP_Click" />
     </ContentTemplate></asp:UpdatePanel>
+    <button type="button" id="btnPreview">Preview</button> <button type="button" id="btnSendOTP">Send OTP</button> <button type="button" id="btnValidateOTP">Validate OTP</button>
   </div>
 </div>
 </form>
+<script>
+fillLocation();
+onClick('btnPreview', function () { postFlag('hdnBtnSubmiClicked', '2', 'btnSubmit'); });
+onClick('btnSendOTP', function () { postFlag('hdnBtnOTPClicked', '1', 'btnOTP'); });
+onClick('btnValidateOTP', function () { postFlag('hdnBtnOTPClicked', '2', 'btnOTP'); });
+</script>
 </body>
 </html>

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="contact.aspx.cs" Inherits="Connect_DotNet.ReKYC.contact" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>contact</title></head><body>
+<html><head runat="server"><title>contact</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <span id="hFullName" runat="server"></span>
@@ -30,6 +30,7 @@
 <span id="msgOTPSentSuccessfully" runat="server"></span>
 <input type="text" id="txtMobileOTP" runat="server" />
 <input type="text" id="txtEmailOTP" runat="server" />
+<button type="button" id="btnValidateOTP">Validate OTP</button>
 <span id="spanDebugOTP" runat="server"></span>
 <div id="divPreviousSteps" runat="server"></div>
 <a id="hlinkChooseParameters" runat="server">hlinkChooseParameters</a>
@@ -45,5 +46,8 @@
 <a id="hlinkAuthorizedRepresentative" runat="server">hlinkAuthorizedRepresentative</a>
 <a id="hlinkUploadDocuments" runat="server">hlinkUploadDocuments</a>
 </form>
-<script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}function startCountdown(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script>
+onClick('btnSendOTP', function () { postFlag('hdnBtnRequestClicked', 'Sent OTP', 'btnRequest'); });
+onClick('btnValidateOTP', function () { postFlag('hdnBtnRequestClicked', 'Validate OTP', 'btnRequest'); });
+</script>
 </body></html>

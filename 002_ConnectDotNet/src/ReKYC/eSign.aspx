@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="eSign.aspx.cs" Inherits="Connect_DotNet.ReKYC.eSign" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>eSign</title></head><body>
+<html><head runat="server"><title>eSign</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <asp:Button ID="btnContinueClick" runat="server" Text="btnContinueClick" OnClick="btnContinueClick_Click" />
@@ -27,6 +27,12 @@
 <a id="hlinkDematAccount" runat="server">hlinkDematAccount</a>
 <a id="hlinkAuthorizedRepresentative" runat="server">hlinkAuthorizedRepresentative</a>
 <a id="hlinkUploadDocuments" runat="server">hlinkUploadDocuments</a>
+<p><button type="button" id="btnGenerate">Generate the application</button> <button type="button" id="btnPreview">Preview</button> <button type="button" id="btnESign">Continue to eSign</button></p>
 </form>
-<script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script>
+fillLocation();
+onClick('btnGenerate', function () { fillLocation(function () { postFlag('hdnBtnContinueClicked', '0', 'btnContinueClick'); }); });
+onClick('btnPreview', function () { postFlag('hdnBtnContinueClicked', '1', 'btnContinueClick'); });
+onClick('btnESign', function () { postFlag('hdnBtnContinueClicked', '2', 'btnContinueClick'); });
+</script>
 </body></html>

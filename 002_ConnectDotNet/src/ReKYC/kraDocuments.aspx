@@ -1,7 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="kraDocuments.aspx.cs" Inherits="Connect_DotNet.ReKYC.kraDocuments" %>
 <!DOCTYPE html>
 <html>
-<head><title>KRA documents</title></head>
+<head><title>KRA documents</title><script src="../Scripts/views.js"></script></head>
 <body>
 <form id="form1" runat="server" enctype="multipart/form-data">
   Name <input type="text" id="txtName" runat="server" />

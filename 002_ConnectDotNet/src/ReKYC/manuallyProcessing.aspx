@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="manuallyProcessing.aspx.cs" Inherits="Connect_DotNet.ReKYC.manuallyProcessing" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>manuallyProcessing</title></head><body>
+<html><head runat="server"><title>manuallyProcessing</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <span id="hFullName" runat="server"></span>
@@ -44,5 +44,7 @@
 <a id="hlinkAuthorizedRepresentative" runat="server">hlinkAuthorizedRepresentative</a>
 <a id="hlinkUploadDocuments" runat="server">hlinkUploadDocuments</a>
 </form>
-<script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}</script>
+<script>
+onClick('btnSaveContinue', function () { postFlag('hdnBtnContinueClicked', '', 'btnContinueClick'); });
+</script>
 </body></html>

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="takePhoto.aspx.cs" Inherits="Connect_DotNet.ReKYC.takePhoto" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>takePhoto</title></head><body>
+<html><head runat="server"><title>takePhoto</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
@@ -40,7 +40,6 @@
 <p><video id="videoCamera" width="320" autoplay playsinline muted></video> or a photo <input type="file" id="filePhoto" accept="image/*" /></p>
 <p><button type="button" id="btnCapture">Capture</button> <button type="button" id="btnReCapture">Capture again</button> <button type="button" id="btnSaveOnlyClick">Save only</button> <button type="button" id="btnSaveClick">Save and continue</button> <button type="button" id="btnSendLink">Send the link to my mobile</button> <button type="button" id="btnDone">Continue</button></p>
 </form>
-<script src="../Scripts/views.js"></script>
 <script>
 startCamera('videoCamera').catch(function () { });
 onClick('btnCapture', function () { takePicture('videoCamera', 'filePhoto', function () { postFlag('hdnBtnContinueClicked', 'Capture', 'btnContinueClick'); }); });

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="uploadDocuments.aspx.cs" Inherits="Connect_DotNet.ReKYC.uploadDocuments" %>
 <!DOCTYPE html>
-<html><head runat="server"><title>uploadDocuments</title></head><body>
+<html><head runat="server"><title>uploadDocuments</title><script src="../Scripts/views.js"></script></head><body>
 <form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <input type="hidden" id="hdnMsgModalOpen" runat="server" />

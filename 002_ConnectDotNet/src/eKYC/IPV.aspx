@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>IPV</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">
@@ -19,6 +20,14 @@
             </ContentTemplate>
         </asp:UpdatePanel>
 
-    </form>
+    <p>Say the number above in the video. <video id="videoIPV" width="320" autoplay playsinline muted></video> or a video <input type="file" id="fileIPV" accept="video/*" /></p>
+<p><button type="button" id="btnRecordIPV">Record</button> <button type="button" id="btnUploadIPV">Stop and upload</button> <button type="button" id="btnSendLink">Send the link to my mobile</button> <span id="spanIPVResult"></span></p>
+</form>
+<script>
+onClick('btnRecordIPV', function () { ipvRecord('videoIPV'); byId('spanIPVResult').textContent = 'Recording…'; });
+onClick('btnUploadIPV', function () { byId('spanIPVResult').textContent = 'Uploading…'; ipvUpload('fileIPV', function (t) { byId('spanIPVResult').textContent = t; }); });
+onClick('btnSendLink', function () { postFlag('hdnBtnContinueClicked', 'Send', 'btnContinueClick'); });
+fillLocation();
+</script>
 </body>
 </html>

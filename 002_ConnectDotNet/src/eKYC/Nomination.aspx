@@ -5,6 +5,7 @@
 <html>
 <head runat="server">
     <title>Nomination</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">
@@ -150,5 +151,14 @@
         </asp:UpdatePanel>
 
     </form>
+<script>
+// the shares typed and what is left of 100 %, or the opt-out, as the code-behind reads them
+onClick('btnContinue', function () {
+    var left = 100;
+    [1, 2, 3].forEach(function (n) { var v = Number(byId('txtNom' + n + 'Percent').value) || 0; byId('hdnNominee' + n + 'Share').value = v; left -= v; });
+    byId('hdnNomResidualPercent').value = left;
+    postFlag('hdnBtnContinueClicked', byId('selectMakeNominees').value === 'No' ? 'Opt Out' : '', 'btnContinueClick');
+});
+</script>
 </body>
 </html>

@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>Signature</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -13,6 +14,11 @@
             <asp:Panel ID="pnlSaved" runat="server"></asp:Panel>
             <asp:Image ID="imgSaved" runat="server" />
 
-    </form>
+    <p>Sign here: <canvas id="canvasSignature" width="400" height="150" style="border:1px solid #000;touch-action:none"></canvas> <button type="button" id="btnClearSignature">Clear</button></p>
+</form>
+<script>
+var clearSignature = signaturePad('canvasSignature', 'hfSignatureData');
+onClick('btnClearSignature', function () { clearSignature(); });
+</script>
 </body>
 </html>

@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>Your Details</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">

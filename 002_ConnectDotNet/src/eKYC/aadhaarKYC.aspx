@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>Aadhaar</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -37,5 +38,8 @@
         </asp:UpdatePanel>
 
     </form>
+<script>
+onClick('btnContinue', function () { postFlag('hdnBtnContinueClicked', byId('hdnDetailsModalOpen').value === 'Show' ? 'ConfirmDetails' : 'DigiLocker', 'btnContinueClick'); });
+</script>
 </body>
 </html>

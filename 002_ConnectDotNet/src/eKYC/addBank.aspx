@@ -5,6 +5,7 @@
 <html>
 <head runat="server">
     <title>Bank</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">
@@ -40,5 +41,8 @@
             </ContentTemplate>
         </asp:UpdatePanel>
     </form>
+<script>
+onClick('btnContinue', function () { postFlag('hdnBtnContinueClicked', '', 'btnContinueClick'); });
+</script>
 </body>
 </html>

@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>Brokerage</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="schemeForm" runat="server">
@@ -13,5 +14,8 @@
             <asp:Button ID="btnContinueClick" runat="server" Text="btnContinueClick" OnClick="btnContinueClick_Click" />
 
     </form>
+<script>
+document.addEventListener('change', function (e) { if (e.target.name === 'scheme') { byId('hdnSelectedScheme').value = e.target.value; byId('selectedSchemeName').textContent = e.target.value; } });
+</script>
 </body>
 </html>

@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>Photo</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -39,7 +40,6 @@
     <p><video id="videoCamera" width="320" autoplay playsinline muted></video> or a photo <input type="file" id="filePhoto" accept="image/*" /></p>
 <p><button type="button" id="btnCapture">Capture</button> <button type="button" id="btnReCapture">Capture again</button> <button type="button" id="btnSendLink">Send the link to my mobile</button> <button type="button" id="btnDone">Continue</button></p>
 </form>
-<script src="../Scripts/views.js"></script>
 <script>
 startCamera('videoCamera').catch(function () { });
 onClick('btnCapture', function () { takePicture('videoCamera', 'filePhoto', function () { postFlag('hdnBtnContinueClicked', 'Capture', 'btnContinueClick'); }); });

@@ -5,6 +5,7 @@
 <html>
 <head runat="server">
     <title>Demat</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">
@@ -45,5 +46,12 @@
         </asp:UpdatePanel>
 
     </form>
+<script>
+onClick('btnContinue', function () {
+    var r = document.querySelector('#divDPTariffCharges input[type=radio]:checked');
+    byId('hdnDPTariffRadioValue').value = r ? r.value : '';
+    postFlag('hdnBtnContinueClicked', '', 'btnContinueClick');
+});
+</script>
 </body>
 </html>

@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>eSign</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -19,6 +20,13 @@
             <input type="hidden" id="hdnLongitude" runat="server" />
             <input type="hidden" id="hdnTimestamp" runat="server" />
 
-    </form>
+    <p><button type="button" id="btnGenerate">Generate the application</button> <button type="button" id="btnPreview">Preview</button> <button type="button" id="btnESign">Continue to eSign</button></p>
+</form>
+<script>
+fillLocation();
+onClick('btnGenerate', function () { fillLocation(function () { postFlag('hdnBtnContinueClicked', '0', 'btnContinueClick'); }); });
+onClick('btnPreview', function () { postFlag('hdnBtnContinueClicked', '1', 'btnContinueClick'); });
+onClick('btnESign', function () { postFlag('hdnBtnContinueClicked', '2', 'btnContinueClick'); });
+</script>
 </body>
 </html>

@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>Address</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -33,5 +34,8 @@
         </asp:UpdatePanel>
 
     </form>
+<script>
+onClick('btnSaveContinue', function () { postFlag('hdnBtnContinueClicked', '', 'btnContinueClick'); });
+</script>
 </body>
 </html>

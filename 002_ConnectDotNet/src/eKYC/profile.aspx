@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>Profile</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -63,5 +64,8 @@
         </asp:UpdatePanel>
 
     </form>
+<script>
+onClick('btnContinue', function () { postFlag('hdnBtnContinueClicked', '', 'btnContinueClick'); });
+</script>
 </body>
 </html>

@@ -4,6 +4,7 @@
 <html>
 <head runat="server">
     <title>Documents</title>
+    <script src="../Scripts/views.js"></script>
 </head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">
