@@ -69,6 +69,12 @@ INSERT INTO sh2526.msgtemplates (tempid, html, sms) VALUES
     ('CLOSURE_TR_FORM', '<p>Trading account <%= UCC %> (<%= Name %>), ledger balance <%= LedgerBalance %>, reason: <%= ClosureReason %></p>', ''),
     ('CLOSURE_DP_FORM', '<p>DP account <%= DPID %> <%= ClientId %> (<%= FirstHolder %>), holdings <%= TotalHoldings %>, to <%= TargetDPID %> <%= TargetClientId %>, reason: <%= ClosureReason %></p>', '')
 ON CONFLICT (tempid) DO NOTHING;
+-- … its bank account (TRY BANK LTD), DP account (TRY DEPOSITORY PARTICIPANT) and nominee, which the page's changes start from
+INSERT INTO sh2526.bkmast (subcd, bankcd, acno, type, clientname) SELECT 'TRYAM01', 'TRYBK1', '50100000000101', 'Primary', 'Try Client'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRYAM01');
+INSERT INTO sh2526.cdmast (subcd, clientid, dpcode, dpid, type) VALUES ('TRYAM01', '10000101', 'TRYDP1', 'IN300999', 'Primary') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlmast_nominee (subcd, nomineeno, date, "percent", descr, relation, city) SELECT 'TRYAM01', '1', '2025-04-01', 100, 'Try AM Nominee', 'Spouse', 'Pune'
+WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast_nominee WHERE subcd = 'TRYAM01');
 -- area: ReKYC: a client's web session and an open re-KYC request (step IncomeProfile) for it
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYREKYCSESS0001', 'TRYRK01',
@@ -132,6 +138,11 @@ ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
 INSERT INTO sh2526.externalfiles (id, filename, size, contents)
 SELECT 'REACT_KRA_FORM_TEMPLATE', 'REACT_KRA_FORM_TEMPLATE.docx', length(f), pg_temp.win1252(f)
 FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/REACT_KRA_FORM_TEMPLATE.docx') AS f) x
+ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
+-- the account modification form (ReKYC/accountModification) the same way
+INSERT INTO sh2526.externalfiles (id, filename, size, contents)
+SELECT 'REKYC_MODIFICATION_KIT_TEMPLATE', 'REKYC_MODIFICATION_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
+FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/REKYC_MODIFICATION_KIT_TEMPLATE.docx') AS f) x
 ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
 INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, apivalidation, apisuccess)

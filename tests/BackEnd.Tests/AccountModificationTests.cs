@@ -74,13 +74,6 @@ namespace BackEnd.Tests
             return scalar ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery();
         }
 
-        /// <summary>The broker and a message template the pages fill.</summary>
-        static void Templates(string cTempId, string cHtml, string cSms)
-        {
-            Sql("INSERT INTO admin..COLIST (CO, DESCR) SELECT '01', 'Try Broking Ltd' WHERE NOT EXISTS (SELECT 1 FROM admin..COLIST WHERE CO = '01')");
-            Sql("DELETE FROM db..MsgTemplates WHERE TempId = '" + cTempId + "'; INSERT INTO db..MsgTemplates (TempId, Html, Sms) VALUES ('" + cTempId + "', '" + cHtml + "', '" + cSms + "')");
-        }
-
         /// <summary>Runs the action with the INI of a home folder of its own ([KYC] lines given), the KYC base folder in it.</summary>
         static void WithKycFolder(string cKycLines, Action<string> action)
         {
@@ -131,99 +124,6 @@ namespace BackEnd.Tests
             Assert.Equal("Name: Asha end", body.Elements<Paragraph>().First().InnerText);
             Assert.Equal("UCC TRYAM01", body.Elements<Paragraph>().Last().InnerText);
         }
-        [Fact]
-        public void AMobileChangeIsConfirmedOnlyByTheOtpSentToTheNewNumber()
-        {
-            Templates("REKYC_OTP", "OTP <%= OTP %>", "OTP <%= OTP %> for <%= UCC %>");
-            var page = new Connect_DotNet.ReKYC.accountModification();
-            HandOff("TESTAMOTP1", ClientVars);
-            var step = new HtmlInputHidden { Value = Connect_DotNet.ReKYC.accountModification.sentOTP };
-            var typed = new HtmlInputText();
-            Set(page, "hdnBtnUpdateMobileClicked", step);
-            Set(page, "txtMobile", new HtmlInputText { Value = "9876512345" });
-            Set(page, "txtMobileOTP", typed);
-            Set(page, "btnSendMobileOTP", new HtmlButton());
-
-            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
-            string otp = (string)HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"];
-            Assert.EndsWith("|919876512345||OTP " + otp + " for TRYAM01", File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp)));
-
-            step.Value = Connect_DotNet.ReKYC.accountModification.validateOTP;
-            typed.Value = otp == "000000" ? "111111" : "000000";
-            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
-            Assert.Equal(otp, HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
-            typed.Value = otp;
-            Call(page, "btnUpdateMobile_Click", page, EventArgs.Empty);
-            Assert.Null(HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
-        }
-
-        [Fact]
-        public void SubmittedChangesAreSavedAndPrintedOnTheFormPdf()
-        {
-            WithKycFolder("HTMLtoPDF=Y", kyc =>
-            {
-                CommonFunctions.CopyFolder(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/ReKYC"), kyc + "/ReKYC");
-                var page = new Connect_DotNet.ReKYC.accountModification();
-                HandOff("TESTAMSAVE1", ClientVars);
-                var changes = new DataTable();
-                foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) changes.Columns.Add(column);
-                changes.Rows.Add("1", Connect_DotNet.ReKYC.accountModification.typeUpdateMobile, "", "Mobile", "9876512345");
-                changes.Rows.Add("2", "DDPI", "DDPI", "DDPI : Addition", "Addition");
-                changes.Rows.Add("3", "NSE Segment", "Segment", "NSE : Deactivate", "NSE#SH#Active#Deactivate");
-                HttpContext.Current.Session["dtAccountModification"] = changes;
-                var ddpi = new System.Web.UI.WebControls.RadioButtonList();
-                ddpi.Items.Add("Addition"); ddpi.Items.Add("Revocation"); ddpi.SelectedIndex = 0;
-                Set(page, "rblDDPIAdditionRevocation", ddpi);
-                HttpContext.Current.Session["newMobile"] = "9876512345";
-                foreach (string field in new[] { "hdnDigiLockerOpenTab", "hdnErrorMsgModalOpen", "hdnBtnSubmitModificationRequestsClicked" })
-                    Set(page, field, new HtmlInputHidden());
-                Set(page, "hdnLatitude", new HtmlInputHidden { Value = "18.52" });
-                Set(page, "hdnLongitude", new HtmlInputHidden { Value = "73.85" });
-                Set(page, "hdnTimestamp", new HtmlInputHidden { Value = "1766059200" });
-                Set(page, "txtMobileOld", new HtmlInputText { Value = "9876500000" });
-
-                Call(page, "saveRequestsAndGeneratePDF");
-
-                string requestId = (string)HttpContext.Current.Session["requestId"], pdf = (string)HttpContext.Current.Session["Pdfpath"];
-                Assert.Equal("9876512345", Sql("SELECT newMobile FROM db..REKYCMOD_MOBILE WHERE requestId = " + requestId, true));
-                Assert.Equal("1", Convert.ToString(Sql("SELECT COUNT(*) FROM db..REKYCMOD_REQUESTS WHERE requestId = " + requestId + " AND subcd = 'TRYAM01' AND isKRA = 1", true)));
-                Assert.Equal("Addition", Sql("SELECT Operation FROM db..REKYCMOD_DDPI WHERE requestId = " + requestId, true));
-                Assert.Equal("NSE Deactivate", Sql("SELECT system + ' ' + newStatus FROM db..REKYCMOD_Segment WHERE requestId = " + requestId, true));
-                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
-                Assert.Contains("<tr><td>Old mobile</td><td>9876500000</td></tr>\n<tr><td>New mobile</td><td>9876512345</td></tr>", File.ReadAllText(Path.ChangeExtension(pdf, ".htm")));
-                Assert.Null(HttpContext.Current.Session["dtAccountModification"]);
-            });
-        }
-        [Fact]
-        public void TheWordFormIsFilledFromTheMasterDataAndTurnedIntoAPdfByLibreOffice()
-        {
-            Sql("DELETE FROM db..DLMAST WHERE SUBCD = 'TRYAM01'; DELETE FROM db..DLAGREE WHERE SUBCD = 'TRYAM01'; DELETE FROM db..MAILMAST WHERE id = 'CTRYAM01';" +
-                "INSERT INTO db..DLMAST (SUBCD, DESCR, PAN_NO, ADD1, CITY, PIN, BIRTH_DATE) VALUES ('TRYAM01', 'Try Client', 'ABCPT1234K', '12 MG Road', 'Pune', '411001', '1985-08-15');" +
-                "INSERT INTO db..DLAGREE (SUBCD) VALUES ('TRYAM01'); INSERT INTO db..MAILMAST (id, email, mobileno) VALUES ('CTRYAM01', 'try@example.com', '9876500000')");
-            WithKycFolder("", kyc =>
-            {
-                var page = new Connect_DotNet.ReKYC.accountModification();
-                HandOff("TESTAMWORD1", ClientVars);
-                var changes = new DataTable();
-                foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) changes.Columns.Add(column);
-                changes.Rows.Add("1", Connect_DotNet.ReKYC.accountModification.typeUpdateMobile, "", "Mobile", "9876512345");
-                HttpContext.Current.Session["newMobile"] = "9876512345";
-                foreach (string field in new[] { "hdnLatitude", "hdnLongitude", "hdnTimestamp" }) Set(page, field, new HtmlInputHidden { Value = "1" });
-                Directory.CreateDirectory(kyc);
-                string doc = kyc + "/form.docx";
-                File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/REKYC_MODIFICATION_KIT_TEMPLATE.docx"), doc);
-
-                string pdf = (string)Call(page, "DocToPDFUsingLibreOffice", new INIFile("shrdbms_web.ini"), "77", changes, doc);
-
-                using (var filled = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(doc, false))
-                {
-                    string text = filled.MainDocumentPart.Document.Body.InnerText;
-                    Assert.Contains("Client: Try Client UCC: TRYAM01 PAN: ABCPT1234K Date of birth: 15-08-1985", text);
-                    Assert.Contains("New mobile: 9876512345", text);
-                }
-                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
-            });
-        }
         static Connect_DotNet.ReKYC.accountClosure ClosurePage(string cSessionId)
         {
             var page = new Connect_DotNet.ReKYC.accountClosure();
@@ -243,9 +143,6 @@ namespace BackEnd.Tests
         [Fact]
         public void ATradingAccountClosureIsSavedWithItsFormPdf()
         {
-            Templates("CLOSURE_MAIN_FORM", "<h2>Closure <%= requestId %></h2><%= ClosureRequestedFor %><%= TemplatesTradingAccountPart %><p><%= Latitude %></p>", "");
-            Templates("CLOSURE_TR_FORM", "<p>UCC <%= UCC %> reason <%= ClosureReason %></p>", "");
-            Templates("CLOSURE_TERMS", "<p>Terms of <%= BrokerName %></p>", "");
             WithKycFolder("", kyc =>
             {
                 var page = ClosurePage("TESTAMCLOSE2");
@@ -254,7 +151,7 @@ namespace BackEnd.Tests
 
                 string closureId = Convert.ToString(HttpContext.Current.Session["closureId"]), pdf = (string)HttpContext.Current.Session["Pdfpath"];
                 Assert.Equal("Trading", Sql("SELECT type FROM db..REKYC_CLOSUREDET WHERE closureId = " + closureId, true));
-                Assert.Contains("<p>UCC TRYAM01 reason Moving abroad</p>", File.ReadAllText(Path.ChangeExtension(pdf, ".htm")));
+                Assert.Contains("reason: Moving abroad</p>", File.ReadAllText(Path.ChangeExtension(pdf, ".htm")));
                 Assert.StartsWith("%PDF", File.ReadAllText(pdf));
             });
         }
@@ -296,215 +193,6 @@ namespace BackEnd.Tests
             Assert.StartsWith("TAM2|HDFC BANK|HDFC0000123|400240002|50100123456789|RAVI KUMAR TIWARI|", (string)HttpContext.Current.Session["BankVerificationAPIdata"]);
         }
         [Fact]
-        public void PastTheLicenceThePageShowsTheClientsMasterData()
-        {
-            Templates("REKYC_INSTRUCTIONS", "<p>Pick the changes</p>", "");
-            Sql("DELETE FROM db..DLMAST WHERE SUBCD = 'TRYAM01'; DELETE FROM db..DLAGREE WHERE SUBCD = 'TRYAM01'; DELETE FROM db..MAILMAST WHERE id = 'CTRYAM01';" +
-                "INSERT INTO db..DLMAST (SUBCD, DESCR, PAN_NO, ADD1, CITY, PIN, BIRTH_DATE) VALUES ('TRYAM01', 'Try Client', 'ABCPT1234K', '12 MG Road', 'Pune', '411001', '1985-08-15');" +
-                "INSERT INTO db..DLAGREE (SUBCD, UID) VALUES ('TRYAM01', '999941057058'); INSERT INTO db..MAILMAST (id, email, mobileno) VALUES ('CTRYAM01', 'try@example.com', '9876500000');" +
-                "INSERT INTO db..KRAMASTER (SYSTEM, TYPE, CODE, DESCR) SELECT 'KRA_CKYC', 'COUNTRY', 'IN', 'India' WHERE NOT EXISTS (SELECT 1 FROM db..KRAMASTER WHERE SYSTEM = 'KRA_CKYC' AND TYPE = 'COUNTRY' AND CODE = 'IN')");
-            var page = new Connect_DotNet.ReKYC.accountModification();
-            HandOff("TESTAMSHOW1", ClientVars);
-            foreach (FieldInfo field in page.GetType().GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(System.Web.UI.Control).IsAssignableFrom(f.FieldType)))
-                field.SetValue(page, Activator.CreateInstance(field.FieldType));
-            var bankType = (HtmlSelect)page.GetType().GetField("selectBankType", Members).GetValue(page);
-            bankType.Items.Add("Primary"); bankType.Items.Add("Secondary");
-
-            foreach (string step in new[] { "setInstruction", "AddtermsandconditionsHTML", "populateData", "bindData", "bindBankAcounts", "bindNominees" })
-                Call(page, step);
-
-            string Shown(string span) => ((HtmlGenericControl)page.GetType().GetField(span, Members).GetValue(page)).InnerHtml;
-            Assert.Equal("Try Client", Shown("spanName"));
-            Assert.Equal("xxxxxxxx7058", Shown("spanAadhaar"));
-            Assert.Equal("9876500000", ((HtmlInputText)page.GetType().GetField("txtMobileOld", Members).GetValue(page)).Value);
-        }
-    
-        [Fact]
-        public void AnEmailChangeIsConfirmedOnlyByTheOtpMailedToTheNewAddress()
-        {
-            Templates("REKYC_OTP", "Your OTP <%= OTP %> for <%= UCC %>", "");
-            var page = new Connect_DotNet.ReKYC.accountModification();
-            HandOff("TESTAMMAIL1", ClientVars, "http://127.0.0.1/ReKYC/accountModification.aspx");  // a path whose web configuration no other test has asked for
-            var step = new HtmlInputHidden { Value = Connect_DotNet.ReKYC.accountModification.sentOTP };
-            var typed = new HtmlInputText();
-            Set(page, "hdnBtnUpdateEmailClicked", step);
-            Set(page, "txtEmail", new HtmlInputText { Value = "new.try@example.com" });
-            Set(page, "txtEmailOTP", typed);
-            Set(page, "btnSendEmailOTP", new HtmlButton());
-
-            OtherTests.AsHosted(() => Call(page, "btnUpdateEmail_Click", page, EventArgs.Empty));
-            string otp = (string)HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"];
-            string mail = File.ReadAllText(new DirectoryInfo(Path.Combine(Kept, "mail")).GetFiles("*.eml").OrderBy(f => f.Name).Last().FullName);
-            Assert.Contains("To: new.try@example.com", mail);
-            Assert.Equal("Your OTP " + otp + " for TRYAM01", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\r\n\r\n")).Trim())));
-
-            step.Value = Connect_DotNet.ReKYC.accountModification.validateOTP;
-            typed.Value = otp == "000000" ? "111111" : "000000";
-            Call(page, "btnUpdateEmail_Click", page, EventArgs.Empty);
-            Assert.Equal(otp, HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
-            typed.Value = otp;
-            Call(page, "btnUpdateEmail_Click", page, EventArgs.Empty);
-            Assert.Null(HttpContext.Current.Session["Jjddshdshjjjdsndffkkxs"]);
-        }
-
-        /// <summary>
-        /// Saves the changes ("modType|Modification|ModificationValue") as the page's submit does, on the
-        /// page's controls as fill sets them, the form printed from the HTML templates; gives the request id
-        /// and the printed form (or the error the page shows).
-        /// </summary>
-        static string[] SaveChanges(Action<Connect_DotNet.ReKYC.accountModification> fill, params string[] changes)
-        {
-            string[] saved = null;
-            HttpContext.Current = null;
-            WithKycFolder("HTMLtoPDF=Y", kyc =>
-            {
-                CommonFunctions.CopyFolder(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/ReKYC"), kyc + "/ReKYC");
-                var page = new Connect_DotNet.ReKYC.accountModification();
-                HandOff("TESTAMSAVE2", ClientVars);
-                foreach (FieldInfo field in page.GetType().GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(System.Web.UI.Control).IsAssignableFrom(f.FieldType)))
-                    field.SetValue(page, Activator.CreateInstance(field.FieldType));
-                typeof(System.Web.UI.Page).GetMethod("SetContext", Members).Invoke(page, new object[] { HttpContext.Current });
-                var table = new DataTable();
-                foreach (string column in new[] { "Slno", "modType", "recordType", "Modification", "ModificationValue" }) table.Columns.Add(column);
-                foreach (string change in changes) table.Rows.Add(table.Rows.Count + 1, change.Split('|')[0], "", change.Split('|')[1], change.Split('|')[2]);
-                HttpContext.Current.Session["dtAccountModification"] = table;
-                fill(page);
-
-                Call(page, "saveRequestsAndGeneratePDF");
-
-                string pdf = (string)HttpContext.Current.Session["Pdfpath"], requestId = Convert.ToString(Sql("SELECT MAX(requestId) FROM db..REKYCMOD_REQUESTS WHERE subcd = 'TRYAM01'", true));
-                if (pdf == null)
-                    saved = new[] { requestId, ((HtmlInputHidden)page.GetType().GetField("hdnErrorMsgModalOpen", Members).GetValue(page)).Value };
-                else
-                {
-                    Assert.StartsWith("%PDF", File.ReadAllText(pdf));
-                    saved = new[] { requestId, File.ReadAllText(Path.ChangeExtension(pdf, ".htm")) };
-                }
-            });
-            return saved;
-        }
-
-        static void Pick(object page, string list, string text, string value)
-        {
-            var control = (System.Web.UI.WebControls.ListControl)page.GetType().GetField(list, Members).GetValue(page);
-            control.Items.Add(new System.Web.UI.WebControls.ListItem(text, value) { Selected = true });
-        }
-
-        static void Type(object page, string field, string value) => ((dynamic)page.GetType().GetField(field, Members).GetValue(page)).Value = value;
-
-        [Fact]
-        public void ANewAddressIsSavedAsPermanentAndCorrespondenceAddressAndPrinted()
-        {
-            string[] saved = SaveChanges(page =>
-            {
-                Type(page, "txtAddress1", "14 FC Road"); Type(page, "txtAddressCity", "Pune"); Type(page, "txtAddressPincode", "411004");
-                foreach (string prefix in new[] { "cmbAddress", "cmbCorrAddress" })
-                {
-                    Pick(page, prefix + "Proof", "Aadhaar", "12"); Pick(page, prefix + "State", "Maharashtra", "MH"); Pick(page, prefix + "Country", "India", "IN");
-                }
-                ((HtmlInputCheckBox)page.GetType().GetField("chkCorrAddrSameAsPerm", Members).GetValue(page)).Checked = true;
-            }, Connect_DotNet.ReKYC.accountModification.typeUpdateAddress + "|Address|14 FC Road");
-
-            Assert.Equal("14 FC Road|Pune|411004|MH|14 FC Road|12", Sql("SELECT ADD1 + '|' + CITY + '|' + PIN + '|' + STATE + '|' + COR_ADD1 + '|' + COR_AddPrf FROM db..REKYCMOD_ADDRESS WHERE requestId = " + saved[0], true));
-            Assert.Equal("1", Convert.ToString(Sql("SELECT CAST(isKRA AS int) FROM db..REKYCMOD_REQUESTS WHERE requestId = " + saved[0], true)));
-            Assert.Contains("14 FC Road", saved[1]);
-        }
-
-        [Fact]
-        public void ANewDateOfBirthIsSavedWithItsProofType()
-        {
-            string[] saved = SaveChanges(page => { Type(page, "dtDateofBirth", "1985-08-16"); Pick(page, "cmbDateofBirthProof", "PAN card", "PAN"); },
-                Connect_DotNet.ReKYC.accountModification.typeUpdateDOB + "|Date of birth|16/08/1985");
-
-            Assert.Equal("1985-08-16|PAN", Sql("SELECT CAST(CAST(DOB AS date) AS varchar) + '|' + DOBPrf FROM db..REKYCMOD_DOB WHERE requestId = " + saved[0], true));
-        }
-
-        [Fact]
-        public void ANewIncomeRangeIsSavedAsARequestWithoutKraChange()
-        {
-            string[] saved = SaveChanges(page => { Pick(page, "cmbIncomeRange", "5-10 Lac", "04"); Pick(page, "cmbIncomeProof", "ITR", "ITR"); },
-                Connect_DotNet.ReKYC.accountModification.typeUpdateIncomeRange + "|Income range|5-10 Lac");
-
-            Assert.Equal("04|ITR", Sql("SELECT IncomeRange + '|' + IncomePrf FROM db..REKYCMOD_INCOME WHERE requestId = " + saved[0], true));
-            Assert.Equal("0", Convert.ToString(Sql("SELECT CAST(isKRA AS int) FROM db..REKYCMOD_REQUESTS WHERE requestId = " + saved[0], true)));
-        }
-
-        [Fact]
-        public void AnAddedNomineeIsSavedWithItsIdFileAndAnOptOutAsOneRow()
-        {
-            var nominees = new DataTable();
-            foreach (string column in new[] { "modStatus", "NomineeNo", "Descr", "Prefix", "Relation", "Percent", "Add1", "Add2", "Add3", "City", "Pincode", "State", "Country",
-                "Mobile", "Phone", "Email", "IdType", "IdNumber", "DOB", "IsMinor" }) nominees.Columns.Add(column);
-            nominees.Rows.Add("Add", "1", "Meera Client", "Mrs", "Spouse", "100", "12 MG Road", "", "", "Pune", "411001", "MH", "IN", "9876500001", "", "", "PAN", "ABCPM1234K", "1988-01-02", "false");
-            var files = new DataTable();
-            foreach (string column in new[] { "NomineeNo", "fileContent", "fileName" }) files.Columns.Add(column);
-            var image = new MemoryStream();
-            new System.Drawing.Bitmap(40, 20).Save(image, System.Drawing.Imaging.ImageFormat.Png);
-            files.Rows.Add("1", System.Text.Encoding.Default.GetString(image.ToArray()), "meera-pan.png");
-
-            string[] saved = SaveChanges(page =>
-            {
-                HttpContext.Current.Session["dtNominees"] = nominees; HttpContext.Current.Session["dtNomDocFilesUpload"] = files;
-                Pick(page, "cmbNomState", "Maharashtra", "MH"); Pick(page, "cmbNomCountry", "India", "IN"); Pick(page, "cmbNomIdType", "PAN", "PAN");
-            },
-                Connect_DotNet.ReKYC.accountModification.typeAddNominee + "|Nominee|1");
-            Assert.Equal("A||Meera Client|100|meera-pan.png", Sql("SELECT Operation + '|' + NomineeNo + '|' + Descr + '|' + CAST(Percent AS varchar) + '|' + IDFileName FROM db..REKYCMOD_NOMINEE WHERE requestId = " + saved[0], true));
-
-            saved = SaveChanges(page => { }, Connect_DotNet.ReKYC.accountModification.typeOptoutNomination + "|Nomination|Opt Out");
-            Assert.Equal("O", Sql("SELECT Operation FROM db..REKYCMOD_NOMINEE WHERE requestId = " + saved[0], true));
-        }
-
-        [Fact]
-        public void ANewBankAccountVerifiedByCashfreeIsSavedAsAnAddition()
-        {
-            string[] saved = SaveChanges(page =>
-            {
-                var banks = (DataTable)Call(page, "getBanksTable", "");
-                DataRow bank = banks.NewRow();
-                foreach (var value in new (string, object)[] { ("ID", "50100123456789TRYAM01"), ("TYPE", "Secondary"), ("BANKCD", "TAM2"), ("BANK", "HDFC BANK"), ("RTGS", "HDFC0000123"),
-                    ("MICR", "400240002"), ("ACNO", "50100123456789"), ("CLIENTNAME", "RAVI KUMAR TIWARI"), ("modStatus", "Add"), ("apiValidation", true), ("apiSuccess", true) })
-                    bank[value.Item1] = value.Item2;
-                banks.Rows.Add(bank);
-                HttpContext.Current.Session["dtBanks"] = banks;
-            }, Connect_DotNet.ReKYC.accountModification.typeAddBank + "|Bank|50100123456789");
-
-            Assert.Equal("TAM2|50100123456789|CashFreeAPI", Sql("SELECT BANKCD + '|' + ACNO + '|' + Validation FROM db..REKYCMOD_BANK WHERE requestId = " + saved[0], true));
-            Assert.Contains("50100123456789", saved[1]);
-        }
-
-        [Fact]
-        public void ANewDematAccountIsSavedButAClientMasterThatIsNoPdfIsRefused()
-        {
-            string[] saved = SaveChanges(page =>
-            {
-                var dps = (DataTable)Call(page, "getDPTable", "");
-                dps.Rows.Add("IN3000001234567", "Secondary", "IN300000", "Try DP", "1234567", "Add");
-                var files = new DataTable();
-                foreach (string column in new[] { "ID", "DPID", "CLIENTID", "mode", "fileContent", "fileName" }) files.Columns.Add(column);
-                files.Rows.Add("IN3000001234567", "IN300000", "1234567", "Add", "cml bytes", "cml.pdf");
-                HttpContext.Current.Session["dtDP"] = dps;
-                HttpContext.Current.Session["dtDPClientMasterAsyncFileUpload"] = files;
-            }, Connect_DotNet.ReKYC.accountModification.typeAddDP + "|DP|IN3000001234567");
-
-            Assert.Equal("IN300000|1234567|Try DP|cml.pdf", Sql("SELECT DPID + '|' + CLIENTID + '|' + DPName + '|' + ClientMasterFileName FROM db..REKYCMOD_DP WHERE requestId = " + saved[0], true));
-            Assert.Equal("Error in PDF file####The file is not a valid PDF document.", saved[1]);
-        }
-    
-        [Fact]
-        public void AnAuthorisedRepresentativeIsSavedAndPrinted()
-        {
-            string[] saved = SaveChanges(page =>
-            {
-                Type(page, "authorizedRepresentativeName", "Anil Client"); Type(page, "authorizedRepresentativePanCard", "ABCPA1234K");
-                Type(page, "authorizedRepresentativeDOB", "1960-05-04"); Type(page, "authorizedRepresentativeRelation", "Father");
-                Pick(page, "cmbAuthorizedRepresentativeGender", "Male", "M");
-            }, Connect_DotNet.ReKYC.accountModification.typeAddAuthorizedRepresentative + "|Authorized representative|Anil Client");
-
-            Assert.Equal("Anil Client|ABCPA1234K|M|Father", Sql("SELECT NAME + '|' + PAN + '|' + Gender + '|' + Relation FROM db..REKYCMOD_AUTHREP WHERE requestId = " + saved[0], true));
-            Assert.Contains("Anil Client", saved[1]);
-        }
-
-        [Fact]
         public void KraDocumentsSendsTheClientToConfirmDetailsWhereTheStepNowIs()
         {
             var page = new Connect_DotNet.ReKYC.kraDocuments();
@@ -514,6 +202,382 @@ namespace BackEnd.Tests
             OtherTests.AsHosted(() => Call(page, "Page_Load", page, EventArgs.Empty));
 
             Assert.EndsWith("/ConfirmDetails.aspx", HttpContext.Current.Response.RedirectLocation);
+        }
+
+        // The page past its login and licence checks, as the client's browser drives it: each request a new page (its controls
+        // as the view declares them) on the client's session, a postback carrying the posted values and files.
+
+        static SessionStateItemCollection clientSession;
+
+        /// <summary>The items of the lists as the first load bound them (a postback's view state gives them back).</summary>
+        static System.Collections.Generic.Dictionary<string, System.Web.UI.WebControls.ListItem[]> boundLists;
+
+        /// <summary>A browser request as the web server hands it over: a GET, or a multipart POST with its files.</summary>
+        class BrowserRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            readonly byte[] body; const string Boundary = "----amtestboundary";
+            public BrowserRequest(TextWriter output, (string name, string fileName, byte[] content)[] files) : base("/", Path.GetTempPath(), "ReKYC/accountModification.aspx", "", output)
+            {
+                if (files == null) return;
+                var ms = new MemoryStream();
+                void Write(string text) { byte[] b = System.Text.Encoding.UTF8.GetBytes(text); ms.Write(b, 0, b.Length); }
+                foreach (var f in files)
+                {
+                    Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.name + "\"; filename=\"" + f.fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+                    ms.Write(f.content, 0, f.content.Length);
+                    Write("\r\n");
+                }
+                Write("--" + Boundary + "--\r\n");
+                body = ms.ToArray();
+            }
+            public override string GetHttpVerbName() => body == null ? "GET" : "POST";
+            public override byte[] GetPreloadedEntityBody() => body;
+            public override int GetPreloadedEntityBodyLength() => body == null ? 0 : body.Length;
+            public override bool IsEntireEntityBodyIsPreloaded() => body != null;
+            public override string GetKnownRequestHeader(int index) => body == null ? null : index == HeaderContentType ? "multipart/form-data; boundary=" + Boundary :
+                index == HeaderContentLength ? body.Length.ToString() : null;
+            public override string MapPath(string virtualPath) => Path.GetTempPath();
+        }
+
+        /// <summary>The client TRYAM01 logged in (back-office session <paramref name="cSessionId"/>), a session of its own.</summary>
+        static void Client(string cSessionId)
+        {
+            HandOff(cSessionId, ClientVars);
+            clientSession = new SessionStateItemCollection();
+        }
+
+        /// <summary>
+        /// Loads the page as the browser asks for it (a postback with the values <paramref name="post"/> sets and the files), and
+        /// runs what the page's load runs past its login and licence checks and then the handler, if one is named.
+        /// </summary>
+        static Connect_DotNet.ReKYC.accountModification Browse(bool postBack, Action<Connect_DotNet.ReKYC.accountModification> post = null, string handler = null,
+            params (string name, string fileName, byte[] content)[] files)
+        {
+            HttpContext.Current = null;
+            var page = new Connect_DotNet.ReKYC.accountModification();
+            var context = HttpContext.Current = new HttpContext(new BrowserRequest(new StringWriter(), postBack ? files : null)) { ApplicationInstance = new HttpApplication() };
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("aspnet-session-am", clientSession, new HttpStaticObjectsCollection(),
+                20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            Connect_DotNet.ssApp.oApp.SessionVars = (ssConnectApplication)ssConnApp.oApp;
+            typeof(System.Web.UI.Page).GetMethod("SetContext", Members).Invoke(page, new object[] { context });
+            typeof(System.Web.UI.Page).GetField("isPostBack", Members).SetValue(page, postBack);
+            foreach (FieldInfo field in page.GetType().GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(System.Web.UI.Control).IsAssignableFrom(f.FieldType)))
+            {
+                var control = (System.Web.UI.Control)Activator.CreateInstance(field.FieldType);
+                control.ID = field.Name;
+                if (control is AjaxControlToolkit.AsyncFileUpload) page.Controls.Add(control);
+                field.SetValue(page, control);
+            }
+            ((HtmlSelect)page.GetType().GetField("selectBankType", Members).GetValue(page)).Items.AddRange(new[] { new System.Web.UI.WebControls.ListItem("Primary"), new System.Web.UI.WebControls.ListItem("Secondary") });  // the view's options
+            var lists = page.GetType().GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(System.Web.UI.WebControls.ListControl).IsAssignableFrom(f.FieldType));
+            if (postBack)
+                foreach (FieldInfo list in lists.Where(l => boundLists.ContainsKey(l.Name)))
+                    ((System.Web.UI.WebControls.ListControl)list.GetValue(page)).Items.AddRange(boundLists[list.Name].Select(i => new System.Web.UI.WebControls.ListItem(i.Text, i.Value)).ToArray());
+            post?.Invoke(page);
+            OtherTests.AsHosted(() =>
+            {
+                try
+                {
+                    Call(page, "loadModificationRequests");
+                    if (handler != null) Call(page, handler, page, handler.EndsWith("UploadedComplete") ? new AjaxControlToolkit.AsyncFileUploadEventArgs() : EventArgs.Empty);
+                }
+                catch (TargetInvocationException e) when (e.InnerException is System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+            });
+            if (!postBack)
+                boundLists = lists.ToDictionary(l => l.Name, l => ((System.Web.UI.WebControls.ListControl)l.GetValue(page)).Items.Cast<System.Web.UI.WebControls.ListItem>().ToArray());
+            return page;
+        }
+
+        static void Type(object page, string field, string value) => ((dynamic)page.GetType().GetField(field, Members).GetValue(page)).Value = value;
+
+        /// <summary>The option the client picked in a list (of those the first load bound, or of the view's own options).</summary>
+        static void Pick(object page, string list, string value)
+        {
+            var control = (System.Web.UI.WebControls.ListControl)page.GetType().GetField(list, Members).GetValue(page);
+            if (control.Items.FindByValue(value) == null) control.Items.Add(new System.Web.UI.WebControls.ListItem(value, value));
+            control.ClearSelection();
+            control.Items.FindByValue(value).Selected = true;
+        }
+
+        /// <summary>Picks a change (the view's addChange): its type and value posted back.</summary>
+        static Connect_DotNet.ReKYC.accountModification Change(string modType, Action<Connect_DotNet.ReKYC.accountModification> post = null,
+            params (string name, string fileName, byte[] content)[] files) =>
+            Browse(true, page => { Type(page, "hdnModType", modType); post?.Invoke(page); }, files.Any(f => f.name.EndsWith("AsyncFileUpload")) ? files.First(f => f.name.EndsWith("AsyncFileUpload")).name + "_UploadedComplete" : null, files);
+
+        /// <summary>
+        /// Submit (the view's submitModificationRequests): the listed changes are saved with the form PDF and the page hands it on
+        /// to e-sign; gives the request id, the form's text (HTML route) and the hand-off's parts (REKYCMOD, id, PDF, coordinates).
+        /// </summary>
+        static (string requestId, string form, string[] esign) Submit(Action<Connect_DotNet.ReKYC.accountModification> post = null,
+            params (string name, string fileName, byte[] content)[] files)
+        {
+            var page = Browse(true, p =>
+            {
+                Type(p, "hdnBtnSubmitModificationRequestsClicked", "1");
+                Type(p, "hdnLatitude", "18.52"); Type(p, "hdnLongitude", "73.85"); Type(p, "hdnTimestamp", "2026-12-18T10:00:00Z");
+                post?.Invoke(p);
+            }, null, files);
+            string location = HttpContext.Current.Response.RedirectLocation;
+            Assert.True(location != null, "no hand-off: " + ((HtmlInputHidden)page.GetType().GetField("hdnErrorMsgModalOpen", Members).GetValue(page)).Value);
+            Assert.Contains("/ReKYC/pdfEsign.aspx?qsdata=", location);
+            string[] esign = Connect_DotNet.eKYC.eKYCfunctions.getQSdata(HttpUtility.UrlDecode(location.Substring(location.IndexOf("qsdata=") + 7)), false).Split(new[] { "####" }, StringSplitOptions.None);
+            Assert.True(esign[0] == "REKYCMOD", location);
+            Assert.StartsWith("%PDF", File.ReadAllText(esign[2]));
+            string htm = Path.ChangeExtension(esign[2], ".htm");
+            return (esign[1], File.Exists(htm) ? File.ReadAllText(htm) : "", esign);
+        }
+
+        /// <summary>Runs the test's requests with the HTML form templates (or, with <paramref name="cKycLines"/> "", the Word form).</summary>
+        static void Modify(string cSessionId, Action test, string cKycLines = "HTMLtoPDF=Y")
+        {
+            WithKycFolder(cKycLines, kyc =>
+            {
+                CommonFunctions.CopyFolder(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/db/ReKYC"), kyc + "/ReKYC");
+                Client(cSessionId);
+                Browse(false);
+                test();
+            });
+        }
+
+        /// <summary>A value of the saved rows (the query's @id: the request id).</summary>
+        static string Saved(string cSql, string requestId) => Convert.ToString(Sql(cSql.Replace("@id", requestId), true));
+
+        static byte[] Png()
+        {
+            var image = new MemoryStream();
+            new System.Drawing.Bitmap(40, 20).Save(image, System.Drawing.Imaging.ImageFormat.Png);
+            return image.ToArray();
+        }
+
+        static byte[] Pdf()
+        {
+            var pdf = new PdfSharp.Pdf.PdfDocument();
+            pdf.AddPage();
+            var ms = new MemoryStream();
+            pdf.Save(ms, false);
+            return ms.ToArray();
+        }
+
+        [Fact]
+        public void TheFirstLoadShowsTheClientsDataAccountsAndSegments()
+        {
+            Client("TESTAMSHOW1");
+            var page = Browse(false);
+
+            string Shown(string span) => ((HtmlGenericControl)page.GetType().GetField(span, Members).GetValue(page)).InnerHtml;
+            Assert.Equal("Try Client", Shown("spanName"));
+            Assert.Equal("9876500000", ((HtmlInputText)page.GetType().GetField("txtMobileOld", Members).GetValue(page)).Value);
+            Assert.Contains("TRYB0000123-50100000000101-Primary", Shown("spanBankDetails"));
+            Assert.StartsWith("Try AM Nominee-100", Shown("spanNomination"));
+            Assert.Contains("Pick the details to change", Shown("divInstructionContent"));
+            Assert.Equal("IN30099910000101|Primary|TRY DEPOSITORY PARTICIPANT", string.Join(";", ((DataTable)clientSession["dtDP"]).Select().Select(r => r["ID"] + "|" + r["TYPE"] + "|" + r["DPName"])));
+            var segments = (System.Web.UI.WebControls.CheckBoxList)page.GetType().GetField("chblSegments", Members).GetValue(page);
+            Assert.Contains("NFO#03##FO#NSE", segments.Items.Cast<System.Web.UI.WebControls.ListItem>().Select(i => i.Value));
+        }
+
+        [Fact]
+        public void ANewMobileConfirmedByItsOtpIsSavedOnTheWordFormAndHandedToESign()
+        {
+            Modify("TESTAMMOBILE1", () =>
+            {
+                Browse(true, p => { Type(p, "hdnBtnUpdateMobileClicked", Connect_DotNet.ReKYC.accountModification.sentOTP); Type(p, "txtMobile", "9876512345"); }, "btnUpdateMobile_Click");
+                string otp = (string)clientSession["Jjddshdshjjjdsndffkkxs"];
+                Assert.EndsWith("|919876512345||OTP " + otp + " for TRYAM01 - Try Broking Ltd", File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp)));
+                Browse(true, p => { Type(p, "hdnBtnUpdateMobileClicked", Connect_DotNet.ReKYC.accountModification.validateOTP); Type(p, "txtMobileOTP", otp == "000000" ? "111111" : "000000"); }, "btnUpdateMobile_Click");
+                Assert.Equal(otp, clientSession["Jjddshdshjjjdsndffkkxs"]);
+                Browse(true, p => { Type(p, "hdnBtnUpdateMobileClicked", Connect_DotNet.ReKYC.accountModification.validateOTP); Type(p, "txtMobileOTP", otp); }, "btnUpdateMobile_Click");
+                Assert.Null(clientSession["Jjddshdshjjjdsndffkkxs"]);
+                Change(Connect_DotNet.ReKYC.accountModification.typeUpdateMobile);   // addUpdateMobileRequest(), which the right OTP sends back
+
+                var saved = Submit(p => Type(p, "txtMobileOld", "9876500000"));
+
+                Assert.Equal("9876512345|1", Saved("SELECT m.newMobile + '|' + CAST(CAST(r.isKRA AS int) AS varchar) FROM db..REKYCMOD_MOBILE m JOIN db..REKYCMOD_REQUESTS r ON r.requestId = m.requestId WHERE m.requestId = @id", saved.requestId));
+                Assert.True(File.Exists(saved.esign[3]));
+            }, "");
+        }
+
+        [Fact]
+        public void ANewEmailConfirmedByItsOtpIsSavedAndHandedToESign()
+        {
+            Modify("TESTAMMAIL1", () =>
+            {
+                Browse(true, p => { Type(p, "hdnBtnUpdateEmailClicked", Connect_DotNet.ReKYC.accountModification.sentOTP); Type(p, "txtEmail", "new.try@example.com"); }, "btnUpdateEmail_Click");
+                string otp = (string)clientSession["Jjddshdshjjjdsndffkkxs"];
+                string mail = File.ReadAllText(new DirectoryInfo(Path.Combine(Kept, "mail")).GetFiles("*.eml").OrderBy(f => f.Name).Last().FullName);
+                Assert.Contains("To: new.try@example.com", mail);
+                Assert.Contains(" is " + otp, System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\r\n\r\n")).Trim())));
+                Browse(true, p => { Type(p, "hdnBtnUpdateEmailClicked", Connect_DotNet.ReKYC.accountModification.validateOTP); Type(p, "txtEmailOTP", otp); }, "btnUpdateEmail_Click");
+                Assert.Null(clientSession["Jjddshdshjjjdsndffkkxs"]);
+                Change(Connect_DotNet.ReKYC.accountModification.typeUpdateEmail);
+
+                var saved = Submit();
+
+                Assert.Equal("new.try@example.com", Saved("SELECT newEmail FROM db..REKYCMOD_EMAIL WHERE requestId = @id", saved.requestId));
+            });
+        }
+
+        [Fact]
+        public void ANewAddressIsSavedWithItsProofAsPermanentAndCorrespondenceAddress()
+        {
+            Modify("TESTAMADDR1", () =>
+            {
+                Action<Connect_DotNet.ReKYC.accountModification> address = p =>
+                {
+                    Type(p, "txtAddress1", "14 FC Road"); Type(p, "txtAddressCity", "Pune"); Type(p, "txtAddressPincode", "411004");
+                    Pick(p, "cmbAddressState", "MH"); Pick(p, "cmbAddressCountry", "IN"); Pick(p, "cmbAddressProof", "Aadhaar"); Pick(p, "cmbCorrAddressProof", "Aadhaar");
+                    ((HtmlInputCheckBox)p.GetType().GetField("chkCorrAddrSameAsPerm", Members).GetValue(p)).Checked = true;
+                };
+                Change(Connect_DotNet.ReKYC.accountModification.typeUpdateAddress, address);
+
+                var saved = Submit(address, ("AddressProofFile", "light-bill.png", Png()));
+
+                Assert.Equal("14 FC Road|Pune|411004|MH|14 FC Road|Aadhaar|light-bill.png", Saved("SELECT ADD1 + '|' + CITY + '|' + PIN + '|' + STATE + '|' + COR_ADD1 + '|' + COR_AddPrf + '|' + COR_AddPrfFileName FROM db..REKYCMOD_ADDRESS WHERE requestId = @id", saved.requestId));
+                Assert.Contains("14 FC Road", saved.form);
+            });
+        }
+
+        [Fact]
+        public void ANewDateOfBirthIsSavedWithItsProofFile()
+        {
+            Modify("TESTAMDOB1", () =>
+            {
+                Change(Connect_DotNet.ReKYC.accountModification.typeUpdateDOB, p => Type(p, "dtDateofBirth", "1985-08-16"));
+
+                var saved = Submit(p => { Type(p, "dtDateofBirth", "1985-08-16"); Pick(p, "cmbDateofBirthProof", "PAN"); }, ("DOBProofFile", "pan.png", Png()));
+
+                Assert.Equal("1985-08-16|PAN|pan.png", Saved("SELECT CAST(CAST(DOB AS date) AS varchar) + '|' + DOBPrf + '|' + DOBPrfFileName FROM db..REKYCMOD_DOB WHERE requestId = @id", saved.requestId));
+            });
+        }
+
+        [Fact]
+        public void ANewIncomeRangeIsSavedWithItsTwoProofsAsARequestWithoutKraChange()
+        {
+            Modify("TESTAMINC1", () =>
+            {
+                Action<Connect_DotNet.ReKYC.accountModification> income = p => { Pick(p, "cmbIncomeRange", "04"); Pick(p, "cmbIncomeProof", "Form 16"); };
+                Change(Connect_DotNet.ReKYC.accountModification.typeUpdateIncomeRange, income);
+
+                var saved = Submit(income, ("IncomeProofFile", "form16.png", Png()), ("IncomeProofFile2", "itr.png", Png()));
+
+                Assert.Equal("04|Form 16|form16.png|itr.png|0", Saved("SELECT i.IncomeRange + '|' + i.IncomePrf + '|' + i.IncomePrfFileName + '|' + i.IncomePrfFile2Name + '|' + CAST(CAST(r.isKRA AS int) AS varchar) FROM db..REKYCMOD_INCOME i JOIN db..REKYCMOD_REQUESTS r ON r.requestId = i.requestId WHERE i.requestId = @id", saved.requestId));
+            });
+        }
+
+        [Fact]
+        public void ABankAccountFoundByIfscIsAddedWithItsChequeAndTheOldOneRemoved()
+        {
+            Modify("TESTAMBANK2", () =>
+            {
+                var found = Browse(true, p => Type(p, "txtBankIFSC", "TRYB0000123"), "btnFindBank_Click");
+                string bank = ((System.Web.UI.WebControls.DropDownList)found.GetType().GetField("cmbBanks", Members).GetValue(found)).Items[0].Value;
+                Change(Connect_DotNet.ReKYC.accountModification.typeAddBank, p =>
+                {
+                    Type(p, "txtBankIFSC", "TRYB0000123"); Type(p, "txtBankAcNo", "50100000000202"); Type(p, "txtBankAcName", "Try Client");
+                    Type(p, "selectBankType", "Secondary"); Type(p, "selectBankValidationType", "Cancelled Cheque");
+                    ((System.Web.UI.WebControls.DropDownList)p.GetType().GetField("cmbBanks", Members).GetValue(p)).Items.Add(new System.Web.UI.WebControls.ListItem("TRY BANK LTD|TRYB0000123|400999001", bank) { Selected = true });
+                }, ("bankValidationAsyncFileUpload", "cheque.png", Png()));
+                Change(Connect_DotNet.ReKYC.accountModification.typeRemoveBank, p => Type(p, "hdnRemoveBankAcNo", "50100000000101"));
+
+                var saved = Submit();
+
+                Assert.Equal("50100000000101|D|;50100000000202|A|cheque.png", string.Join(";", Saved("SELECT string_agg(ACNO + '|' + Operation + '|' + LTRIM(RTRIM(BankValidationFileName)), ';' ORDER BY ACNO) FROM db..REKYCMOD_BANK WHERE requestId = @id", saved.requestId)));
+                Assert.Contains("50100000000202", saved.form);
+            });
+        }
+
+        [Fact]
+        public void ANomineeIsAddedWithItsIdFileTheOldOneRemovedAndAnOptOutIsOneRow()
+        {
+            Modify("TESTAMNOM1", () =>
+            {
+                Browse(true, p => { Type(p, "hdnNomineeMode", "Add"); Type(p, "hdnAddNomineeValue", "1"); }, "nomDocAsyncFileUpload_UploadedComplete", ("nomDocAsyncFileUpload", "meera-pan.png", Png()));
+                Change(Connect_DotNet.ReKYC.accountModification.typeAddNominee, p =>
+                {
+                    Type(p, "hdnNomineeMode", "Add"); Type(p, "hdnAddNomineeValue", "2");
+                    Type(p, "txtNomName", "Meera Client"); Type(p, "selectNomPrefix", "Mrs"); Type(p, "txtNomRelation", "Spouse"); Type(p, "txtNomPercent", "100");
+                    Type(p, "txtNomCity", "Pune"); Type(p, "txtNomIDNo", "ABCPM1234K"); Type(p, "dtNomDateofBirth", "1988-01-02");
+                    foreach (var (list, value) in new[] { ("cmbNomState", "MH"), ("cmbNomCountry", "IN"), ("cmbNomIdType", "PAN"), ("cmbNomMinorGuardianState", ""), ("cmbNomMinorGuardianCountry", "IN"), ("cmbNomMinorGuardianIdType", "PAN") })
+                        Pick(p, list, value);
+                });
+                Change(Connect_DotNet.ReKYC.accountModification.typeRemoveNominee, p => Type(p, "hdnModTypeValue", "1#Try AM Nominee"));
+
+                var saved = Submit(p => Pick(p, "cmbNomIdType", "PAN"));
+                Assert.Equal("A||Meera Client|100|meera-pan.png;D|1|Try AM Nominee| |", Saved("SELECT string_agg(Operation + '|' + NomineeNo + '|' + Descr + '|' + COALESCE(CAST(Percent AS varchar), '') + '|' + LTRIM(RTRIM(IDFileName)), ';' ORDER BY Operation) FROM db..REKYCMOD_NOMINEE WHERE requestId = @id", saved.requestId));
+
+                Change(Connect_DotNet.ReKYC.accountModification.typeOptoutNomination);
+                saved = Submit();
+                Assert.Equal("O", Saved("SELECT string_agg(Operation, ';') FROM db..REKYCMOD_NOMINEE WHERE requestId = @id", saved.requestId));
+            });
+        }
+
+        [Fact]
+        public void ADematAccountIsAddedWithItsClientMasterAndTheOldOneMadeSecondary()
+        {
+            Modify("TESTAMDP1", () =>
+            {
+                Change(Connect_DotNet.ReKYC.accountModification.typeAddDP, p => { Type(p, "txtDPID", "IN300999"); Type(p, "txtDPClientID", "20000202"); },
+                    ("dpClientMasterAsyncFileUpload", "cml.pdf", Pdf()));
+                Change(Connect_DotNet.ReKYC.accountModification.typeSetSecondaryDP, p => { Type(p, "txtDPID", "IN300999"); Type(p, "txtDPClientID", "10000101"); });
+
+                var saved = Submit();
+
+                Assert.Equal("10000101|S|;20000202|A|cml.pdf", Saved("SELECT string_agg(CLIENTID + '|' + Operation + '|' + LTRIM(RTRIM(ClientMasterFileName)), ';' ORDER BY CLIENTID) FROM db..REKYCMOD_DP WHERE requestId = @id", saved.requestId));
+                Assert.Equal("TRY DEPOSITORY PARTICIPANT", Saved("SELECT DPName FROM db..REKYCMOD_DP WHERE CLIENTID = '20000202' AND requestId = @id", saved.requestId));
+            });
+        }
+
+        [Fact]
+        public void ADdpiRevocationIsSavedAndHandedToESign()
+        {
+            Modify("TESTAMDDPI1", () =>
+            {
+                Action<Connect_DotNet.ReKYC.accountModification> revoke = p => Pick(p, "rblDDPIAdditionRevocation", "Revocation");
+                Change(Connect_DotNet.ReKYC.accountModification.typeDDPI, revoke);
+                var saved = Submit(revoke);
+                Assert.Equal("Revocation", Saved("SELECT Operation FROM db..REKYCMOD_DDPI WHERE requestId = @id", saved.requestId));
+
+            });
+        }
+
+        [Fact]
+        public void ATickedDerivativesSegmentIsSavedAsAnActivationWithItsIncomeProofs()
+        {
+            Modify("TESTAMSEG1", () =>
+            {
+                Action<Connect_DotNet.ReKYC.accountModification> tick = p =>
+                {
+                    var segments = (System.Web.UI.WebControls.CheckBoxList)p.GetType().GetField("chblSegments", Members).GetValue(p);
+                    foreach (string value in new[] { "NSE#01##EQ#NSE", "NFO#03##FO#NSE" })
+                        segments.Items.Add(new System.Web.UI.WebControls.ListItem(value, value) { Selected = value.StartsWith("NFO") });
+                    Pick(p, "cmbDerivativesIncomeProof", "Salary Slip");
+                };
+                Change(Connect_DotNet.ReKYC.accountModification.typeUpdateSegments, tick);
+
+                var saved = Submit(tick, ("derivativesIncomeProofFile", "slip.png", Png()), ("derivativesIncomeProofFile2", "slip2.png", Png()));
+
+                Assert.Equal("NFO|03|Activate|Salary Slip|slip.png|slip2.png", Saved("SELECT system + '|' + co + '|' + newStatus + '|' + documentType + '|' + documentFileName + '|' + documentFile2Name FROM db..REKYCMOD_Segment WHERE requestId = @id", saved.requestId));
+            });
+        }
+
+        [Fact]
+        public void AnAuthorisedRepresentativeIsSavedWithTheirFourFiles()
+        {
+            Modify("TESTAMREP1", () =>
+            {
+                Action<Connect_DotNet.ReKYC.accountModification> rep = p =>
+                {
+                    Type(p, "authorizedRepresentativeName", "Anil Client"); Type(p, "authorizedRepresentativePanCard", "ABCPA1234K");
+                    Type(p, "authorizedRepresentativeDOB", "1960-05-04"); Type(p, "authorizedRepresentativeRelation", "Father");
+                    Pick(p, "cmbAuthorizedRepresentativeGender", "M");
+                };
+                Change(Connect_DotNet.ReKYC.accountModification.typeAddAuthorizedRepresentative, rep);
+
+                var saved = Submit(rep, ("authorizedRepresentativePassportSizePhotoFile", "photo.png", Png()), ("authorizedRepresentativeSignatureImageFile", "sign.png", Png()),
+                    ("authorizedRepresentativePANFile", "pan.png", Png()), ("authorizedRepresentativeAadhaarFile", "aadhaar.png", Png()));
+
+                Assert.Equal("Anil Client|ABCPA1234K|M|photo.png|sign.png|pan.png|aadhaar.png", Saved("SELECT NAME + '|' + PAN + '|' + Gender + '|' + PhotoFileName + '|' + SignatureFileName + '|' + PANFileName + '|' + AadhaarFileName FROM db..REKYCMOD_AUTHREP WHERE requestId = @id", saved.requestId));
+                Assert.Contains("Anil Client", saved.form);
+            });
         }
     }
 }

@@ -1,13 +1,15 @@
 /*
  * The parts of the account modification page that no file of it holds, written from what its
- * methods need: the load wiring (login and licence check, instructions and terms, the pending
- * change from hdnModType, the current data, and the save on submit), the tables of existing bank
- * and DP accounts and of segments, the session clean-up after a saved request, the constants read
- * under names that stand nowhere else, and the controls that the code uses without declaring.
+ * methods need: the load wiring (login and licence check, instructions and terms, the current data,
+ * the pending change from hdnModType, and the save on submit with its hand-off to e-sign), the tables
+ * of existing bank and DP accounts (the DP change applied) and of segments (the ticks), the session
+ * clean-up after a saved request, the constants read under names that stand nowhere else, and the
+ * controls that the code uses without declaring.
  */
 using System;
 using System.Data;
 using System.Diagnostics;
+using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using AjaxControlToolkit;
@@ -52,18 +54,35 @@ namespace Connect_DotNet.ReKYC
             {
                 showErrorMsg("You do not have licence for ReKYC! Please contact Contoso Systems for support. !!!"); return;
             }
+            loadModificationRequests();
+        }
+
+        /// <summary>
+        /// What the page runs past the login and licence checks: on the first load the instructions, the
+        /// client's data and the segment ticks; on each load the bank, nominee and DP tables take the change
+        /// in hdnModType before populateData lists it (and clears the type); a submit saves the list with its
+        /// form PDF and hands the form on to e-sign (its KRA part follows the signing, see pdfEsignSuccess).
+        /// </summary>
+        private void loadModificationRequests()
+        {
             if (!IsPostBack)
             {
                 setInstruction();
+                bindData();
+                bindSegments();
             }
             AddtermsandconditionsHTML();
-            populateData();
-            bindData();
             bindBankAcounts();
             bindNominees();
+            bindDPAccounts();
+            populateData();
             if (hdnBtnSubmitModificationRequestsClicked.Value == "1")
             {
                 saveRequestsAndGeneratePDF();
+                string requestId = getSessionToString("requestId", true), Pdfpath = getSessionToString("Pdfpath", true), esignCoordinatesPath = getSessionToString("coordinatesPath", true);
+                // encoded: Mono's Redirect makes one slash of two, which the cipher text may hold
+                if (!string.IsNullOrEmpty(Pdfpath) && addStamptoPDF(Pdfpath, requestId))
+                    Response.Redirect("~/ReKYC/pdfEsign.aspx?qsdata=" + HttpUtility.UrlEncode(Connect_DotNet.eKYC.eKYCfunctions.getQSdata(reqTypeREKYCMOD + "####" + requestId + "####" + Pdfpath + "####" + esignCoordinatesPath, true)));
             }
         }
 
@@ -105,6 +124,50 @@ namespace Connect_DotNet.ReKYC
                             JOIN " + ssApp.oApp.SessionVars.cDbName + @"..DPMAST on DPMAST.DPCODE=CDMAST.DPCODE
                             WHERE CDMAST.Closed=0 AND CDMAST.RegPending=0 AND CDMAST.SUBCD=@subcd AND (@acno='' OR CDMAST.CLIENTID=@acno)";
             return fillTable(cSQL, cClientId);
+        }
+
+        /// <summary>
+        /// The client's DP accounts (Session["dtDP"]) with the DP change in hdnModType applied, as bindBankAcounts
+        /// does for banks: Add DP adds the account txtDPID + txtDPClientID (its name from DPMAST; the primary when
+        /// it is the first), Set Primary DP / Set Secondary DP mark that account so (a new primary makes the
+        /// current one secondary).
+        /// </summary>
+        private void bindDPAccounts()
+        {
+            DataTable dt = Session["dtDP"] as DataTable ?? getDPTable("");
+            foreach (DataColumn dc in dt.Columns) dc.ReadOnly = false;
+            string ID = txtDPID.Value + txtDPClientID.Value;
+            DataRow[] drs = dt.Select("ID = '" + ID.Replace("'", "''") + "'");
+            if (hdnModType.Value.Contains(typeAddDP) && !string.IsNullOrEmpty(txtDPID.Value) && !string.IsNullOrEmpty(txtDPClientID.Value) && drs.Length == 0)
+            {
+                string DPName = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("DPMAST"), "DESCR", "DPID=@dpid",
+                    new System.Collections.Generic.Dictionary<string, object> { { "@dpid", txtDPID.Value } }).Trim();
+                dt.Rows.Add(ID, dt.Rows.Count == 0 ? selectPrimary : "Secondary", txtDPID.Value, DPName, txtDPClientID.Value, statusAdd);
+            }
+            else if (hdnModType.Value.Contains(typeSetPrimaryDP) && drs.Length > 0)
+            {
+                foreach (DataRow dr in dt.Select("TYPE = '" + selectPrimary + "'"))
+                {
+                    dr["TYPE"] = "Secondary"; dr["modStatus"] = statusSetSecondary;
+                }
+                drs[0]["TYPE"] = selectPrimary; drs[0]["modStatus"] = statusSetPrimary;
+            }
+            else if (hdnModType.Value.Contains(typeSetSecondaryDP) && drs.Length > 0)
+            {
+                drs[0]["TYPE"] = "Secondary"; drs[0]["modStatus"] = statusSetSecondary;
+            }
+            Session["dtDP"] = dt;
+        }
+
+        /// <summary>
+        /// The segment ticks from getAvailableSegments: value system#co#status#segment#exchange, as populateData
+        /// and saveSegment read it, ticked where the client is active.
+        /// </summary>
+        private void bindSegments()
+        {
+            foreach (DataRow dr in getAvailableSegments().Rows)
+                chblSegments.Items.Add(new ListItem(Convert.ToString(dr["RealExchange"]) + " " + Convert.ToString(dr["segment"]),
+                    dr["system"] + "#" + dr["co"] + "#" + dr["status"] + "#" + dr["segment"] + "#" + dr["RealExchange"]) { Selected = Convert.ToString(dr["status"]) == Active });
         }
 
         /// <summary>
