@@ -615,6 +615,13 @@ CREATE TABLE IF NOT EXISTS sh2526.rekycmod_kra (npk serial PRIMARY KEY, requesti
 CREATE TABLE IF NOT EXISTS sh2526.rekycmod_mobile (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, newmobile varchar(20) NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.rekycmod_nominee (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, operation char(1) NOT NULL DEFAULT '', descr varchar(100) NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.rekycmod_segment (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, newstatus varchar(50) NOT NULL DEFAULT '');
+-- STAMPSTOCK: the stamp-paper pages (a PDF each, text as the code keeps files) of which a DDPI addition's form takes
+-- one (addStamptoPDF of accountModification and of the eKYC / ReKYC / ReActivation eSign pages): LUsed, UsedFor
+-- (REKYCMOD, EKYC, REKYC, REACTIVATION) and UserDocId (the request id) reserve it; corrupted marks one that failed.
+CREATE TABLE IF NOT EXISTS sh2526.stampstock (
+    serialno varchar(30) NOT NULL PRIMARY KEY, pdf text NOT NULL DEFAULT '', lused tbit NOT NULL DEFAULT 0,
+    usedfor varchar(20) NOT NULL DEFAULT '', userdocid varchar(20) NOT NULL DEFAULT '', corrupted tbit NOT NULL DEFAULT 0,
+    corruptexmsg text NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_closure (
     closureid serial PRIMARY KEY, date timestamp NOT NULL DEFAULT localtimestamp, subcd varchar(20) NOT NULL DEFAULT '',
     status integer NOT NULL DEFAULT 0, checkedon timestamp NULL, rejectreason varchar(500) NOT NULL DEFAULT '', signedpdf text NULL);

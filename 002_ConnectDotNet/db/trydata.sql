@@ -146,6 +146,11 @@ INSERT INTO sh2526.externalfiles (id, filename, size, contents)
 SELECT 'REKYC_MODIFICATION_KIT_TEMPLATE', 'REKYC_MODIFICATION_KIT_TEMPLATE.docx', length(f), pg_temp.win1252(f)
 FROM (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/REKYC_MODIFICATION_KIT_TEMPLATE.docx') AS f) x
 ON CONFLICT (id) DO UPDATE SET contents = EXCLUDED.contents;
+-- stamp papers for DDPI additions (db/STAMP_PAPER.pdf, one page) the same way, free again on each load
+INSERT INTO sh2526.stampstock (serialno, pdf)
+SELECT 'TRYSTAMP000' || n, pg_temp.win1252(f)
+FROM generate_series(1, 3) n, (SELECT pg_read_binary_file(:'root' || '/002_ConnectDotNet/db/STAMP_PAPER.pdf') AS f) x
+ON CONFLICT (serialno) DO UPDATE SET pdf = EXCLUDED.pdf, lused = 0, usedfor = '', userdocid = '', corrupted = 0, corruptexmsg = '';
 INSERT INTO sh2526.ekyc_ipv (ekycid, videofilename, videofilecontent) VALUES (900005, 'ipv_900005.webm', 'webm') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.ekyc_banks (ekycid, bank, acno, rtgs, apivalidation, apisuccess)
 SELECT 900005, 'Test Bank', '1234567890', 'UTIB0000001', 1, 1 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ekyc_banks WHERE ekycid = 900005);

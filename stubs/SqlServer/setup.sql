@@ -232,6 +232,14 @@ DO $$ BEGIN
     END IF;
 END $$;
 
+-- a string compares with an integer as a number, as in T-SQL (the string converts, '' to 0): UserDocId IN (SELECT requestId ...)
+CREATE OR REPLACE FUNCTION public.tsql_texteqint(a text, b integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT public.tsql_num(a) = b';
+DO $$ BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '=' AND oprleft = 'text'::regtype AND oprright = 'integer'::regtype) THEN
+        CREATE OPERATOR public.= (LEFTARG = text, RIGHTARG = integer, FUNCTION = public.tsql_texteqint);
+    END IF;
+END $$;
+
 -- FORMAT(datetime, '.NET format'): the usual date/time patterns in to_char's words
 CREATE OR REPLACE FUNCTION public.tsql_format(d timestamp, f text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
     SELECT to_char(d, replace(replace(replace(replace(replace(replace(f, 'mm', 'MI'), 'yyyy', 'YYYY'), 'dd', 'DD'), 'HH', 'HH24'), 'ss', 'SS'), 'tt', 'AM'))

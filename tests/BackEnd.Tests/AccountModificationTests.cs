@@ -527,15 +527,27 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void ADdpiRevocationIsSavedAndHandedToESign()
+        public void ADdpiAdditionTakesAStampPaperAndIsHandedToESign()
         {
             Modify("TESTAMDDPI1", () =>
             {
-                Action<Connect_DotNet.ReKYC.accountModification> revoke = p => Pick(p, "rblDDPIAdditionRevocation", "Revocation");
-                Change(Connect_DotNet.ReKYC.accountModification.typeDDPI, revoke);
-                var saved = Submit(revoke);
-                Assert.Equal("Revocation", Saved("SELECT Operation FROM db..REKYCMOD_DDPI WHERE requestId = @id", saved.requestId));
-
+                Action<Connect_DotNet.ReKYC.accountModification> add = p => Pick(p, "rblDDPIAdditionRevocation", "Addition");
+                Change(Connect_DotNet.ReKYC.accountModification.typeDDPI, add);
+                string requestId = "";
+                Sql("INSERT INTO db..sysprop (idtype, optionkey, cvalue) VALUES ('EKYC', 'REKYC_DDPI_STAMP_PAGENO', '1')");   // the form's page that the stamp paper takes
+                try
+                {
+                    var saved = Submit(add);
+                    requestId = saved.requestId;
+                    Assert.Equal("Addition", Saved("SELECT Operation FROM db..REKYCMOD_DDPI WHERE requestId = @id", saved.requestId));
+                    Assert.StartsWith("TRYSTAMP", Saved("SELECT SerialNo FROM db..StampStock WHERE LUsed = 1 AND UsedFor = 'REKYCMOD' AND UserDocId = '@id'", saved.requestId));
+                    Assert.Contains("STAMP PAPER", File.ReadAllText(saved.esign[2]));
+                }
+                finally
+                {
+                    Sql("DELETE FROM db..sysprop WHERE idtype = 'EKYC' AND optionkey = 'REKYC_DDPI_STAMP_PAGENO'; " +
+                        "UPDATE db..StampStock SET LUsed = 0, UsedFor = '', UserDocId = '' WHERE UsedFor = 'REKYCMOD' AND UserDocId = '" + requestId + "'");
+                }
             });
         }
 

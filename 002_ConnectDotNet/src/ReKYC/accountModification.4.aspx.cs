@@ -477,7 +477,7 @@ namespace Connect_DotNet.ReKYC
             // then written to a temp file named after its serial number.
             string pdfTempData = Convert.ToString(dcStampstock.Rows[0]["PDF"]).Trim();
             var serialNo = Convert.ToString(dcStampstock.Rows[0]["SerialNo"]).Trim();
-            string sourceDocumentPath = CommonFunctions.getWebIniValue("KYC", "BASE_FOLDER") + @"\reKYC\temp" + @"\" + serialNo + ".PDF";
+            string sourceDocumentPath = CommonFunctions.getFolder(CommonFunctions.getWebIniValue("KYC", "BASE_FOLDER") + @"\reKYC\temp") + @"\" + serialNo + ".PDF";
             File.WriteAllBytes(sourceDocumentPath, Encoding.Default.GetBytes(pdfTempData));
 
             var cvar = "EKYC";

@@ -292,7 +292,7 @@ namespace Connect_DotNet.ReKYC
                 if (!addStamptoPDF(Pdfpath))
                     return;
 
-                string redirectUrl = "~/ReKYC/pdfEsign.aspx?qsdata=" + eKYCfunctions.getQSdata("REKYC"+"####"+ requestId + "####" + Pdfpath + "####" + esignCoordinatesPath,true);
+                string redirectUrl = "~/ReKYC/pdfEsign.aspx?qsdata=" + HttpUtility.UrlEncode(eKYCfunctions.getQSdata("REKYC"+"####"+ requestId + "####" + Pdfpath + "####" + esignCoordinatesPath,true));
                 Response.Redirect(redirectUrl);
             }
         }
