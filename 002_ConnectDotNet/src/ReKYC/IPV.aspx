@@ -28,8 +28,8 @@
 <p><button type="button" id="btnRecordIPV">Record</button> <button type="button" id="btnUploadIPV">Stop and upload</button> <button type="button" id="btnSendLink">Send the link to my mobile</button> <span id="spanIPVResult"></span></p>
 </form>
 <script>
-onClick('btnRecordIPV', function () { ipvRecord('videoIPV'); byId('spanIPVResult').textContent = 'Recording…'; });
-onClick('btnUploadIPV', function () { byId('spanIPVResult').textContent = 'Uploading…'; ipvUpload('fileIPV', function (t) { byId('spanIPVResult').textContent = t; }); });
+onClick('btnRecordIPV', function () { ipvRecord('videoIPV'); byId('spanIPVResult').textContent = 'Recording...'; });
+onClick('btnUploadIPV', function () { byId('spanIPVResult').textContent = 'Uploading...'; ipvUpload('fileIPV', function (t) { byId('spanIPVResult').textContent = t; }); });
 onClick('btnSendLink', function () { postFlag('hdnBtnContinueClicked', 'Send', 'btnContinueClick'); });
 fillLocation();
 </script>
