@@ -274,6 +274,7 @@ namespace SqlServerStandIn
         public static List<Tok> Rewrite(List<Tok> src)
         {
             var t = new List<Tok>(src);
+            if (t.Count > 1 && t[0].Is("INSERT") && !t[1].Is("INTO")) t.Insert(1, Tok.Kw("INTO"));   // INSERT T (…) → INSERT INTO T
             Names(t);
             DropHints(t);
             TempTables(t);
