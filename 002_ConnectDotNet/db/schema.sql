@@ -352,6 +352,9 @@ CREATE TABLE IF NOT EXISTS sh2526.livedrcr (
     apirequest   text          NOT NULL DEFAULT '',
     rsigmatch    tbit          NOT NULL DEFAULT 0
 );
+-- the bank's receipts (HDFCBankAPIController): why one has no client, posted to the books (odinFT), entered from the front end
+ALTER TABLE sh2526.livedrcr ADD COLUMN IF NOT EXISTS response text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS laccounts tbit NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS lfrontend tbit NOT NULL DEFAULT 0;
 -- payout (withdrawal) requests (IntegratedAPIController odinFW)
 CREATE TABLE IF NOT EXISTS sh2526.chqrequest (
     id                serial        PRIMARY KEY,

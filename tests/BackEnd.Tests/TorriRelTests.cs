@@ -388,7 +388,9 @@ namespace BackEnd.Tests
         }
     }
 
-    /// <summary>HDFCBankAPIController as POST api/HDFCBankAPI/{prog} reaches it.</summary>
+    /// <summary>HDFCBankAPIController as POST api/HDFCBankAPI/{prog} reaches it. No licence rows: over the route each operation
+    /// is refused; behind the licence each runs as Get(prog) calls it after the check, on a client, its bank account and a
+    /// broker account of the test's own.</summary>
     [Collection("database")]
     public class HdfcBankApiTests
     {
@@ -400,16 +402,122 @@ namespace BackEnd.Tests
         [InlineData("odinFT", "{\"ClientId\":\"ZT\"}")]
         public void BankOperationWithoutLicenceIsRefused(string prog, string body)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/HDFCBankAPI/" + prog)
-            {
-                Content = new StringContent(body, Encoding.UTF8, "application/json")
-            };
-            request.SetConfiguration(new HttpConfiguration());
-
-            var response = new Connect_DotNet.HDFC.HDFCBankAPIController { Request = request }.Post(prog);
+            var response = Controller(prog, body).Post(prog);
 
             Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
             Assert.Contains("licence", response.Content.ReadAsStringAsync().Result);
+        }
+
+        static Connect_DotNet.HDFC.HDFCBankAPIController Controller(string prog, string body)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/HDFCBankAPI/" + prog) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
+            request.SetConfiguration(new HttpConfiguration());
+            return new Connect_DotNet.HDFC.HDFCBankAPIController { Request = request };
+        }
+
+        /// <summary>The operation's method as Get(prog) calls it behind the licence check; its answer as JSON.</summary>
+        static JObject Behind(string prog, string method, string body)
+        {
+            CommonFunctions.createUXliveDrCr();
+            var args = method == "getICICIeCollectionEncryptedFormat" ? new object[] { Newtonsoft.Json.JsonConvert.DeserializeObject(body) }
+                : new object[] { Newtonsoft.Json.JsonConvert.DeserializeObject(body), "127.0.0.1" };
+            var response = (HttpResponseMessage)typeof(Connect_DotNet.HDFC.HDFCBankAPIController).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(Controller(prog, body), args);
+            return JObject.Parse(response.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>Client ZTHD1 paying from its account ZT5550001 into the broker's account ZTBRK0001 (virtual ZTVAC0001) of segment ZTHSEG.</summary>
+        static void Accounts(string bankTxnId)
+        {
+            CommonFunctions.executeParameterized("delete from " + ssFunctions.GetDbTableName("LIVEDRCR") + " where BANK_TXNID = @id", new Dictionary<string, object> { { "@id", bankTxnId } });
+            foreach (string sql in new[] { "delete from {DLMAST} where SUBCD = 'ZTHD1'", "delete from {BKMAST} where SUBCD = 'ZTHD1'", "delete from {MASTMSFILE} where ACNO = 'ZTBRK0001'",
+                "delete from {COLIST} where CO = 'ZH'", "delete from {BCFILE} where SUBCD = 'ZTHD1'", "delete from {LEDGER} where SUBCD = 'ZTHD1'", "insert into {DLMAST} (SUBCD, NSE_ALIAS) values ('ZTHD1', 'ZTHDUCC1')",
+                "insert into {BKMAST} (SUBCD, BANKCD, ACNO) values ('ZTHD1', 'ZTB1', 'ZT5550001')", "insert into {COLIST} (CO, SYSTEM) values ('ZH', 'ZTHSEG')",
+                "insert into {MASTMSFILE} (TT, ACNO, VACNO, EXCHANGE) values ('ZTT', 'ZTBRK0001', 'ZTVAC0001', 'ZTHSEG')" })
+                CommonFunctions.executeParameterized(Regex.Replace(sql, @"\{(\w+)\}", m => ssFunctions.GetDbTableName(m.Groups[1].Value)), new Dictionary<string, object>());
+        }
+
+        /// <summary>The LIVEDRCR row of the bank's transaction: co|segment|subcd|clientcode|acno|amount|lsuccess, and its apiRequest.</summary>
+        static string[] Receipt(string bankTxnId, string gateway) => ((string)ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select CO + '|' + SEGMENT + '|' + SUBCD + '|' + CLIENTCODE + '|' + ACNO + '|' + CAST(AMOUNT AS varchar) + '|' + CAST(LSUCCESS AS varchar) + '####' + APIREQUEST from " +
+            ssFunctions.GetDbTableName("LIVEDRCR") + " where BANK_TXNID = @id and GATEWAY = @gateway", new Dictionary<string, object> { { "@id", bankTxnId }, { "@gateway", gateway } })).Split(new[] { "####" }, StringSplitOptions.None);
+
+        [Fact]
+        public void ECmsAlertOfACreditKeepsTheReceiptOnce()
+        {
+            Accounts("ZTURN1");
+            string alert = "{\"GenericCorporateAlertRequest\":[{\"Alert Sequence No\":\"ZTSEQ1\",\"Remitter Account\":\"ZT5550001\",\"Remitter Bank\":\"ZT Bank\",\"Account number\":\"ZTBRK0001\"," +
+                "\"Debit Credit\":\"Credit\",\"Amount\":\"1500\",\"Transaction Date\":\"2026-04-02\",\"User Reference Number\":\"ZTURN1\",\"Mnemonic Code\":\"NEFT\",\"Transaction Description\":\"Fund\"}]}";
+
+            Assert.Equal("0 Success", string.Join(" ", Behind("eCMSAlert", "updateECMSAlert", alert).Properties().Take(2).Select(p => (string)p.Value)));
+            string[] row = Receipt("ZTURN1", "HDFCeCMS");
+            Assert.Equal("ZH|ZTHSEG|ZTHD1|ZTHDUCC1|ZT5550001|1500.00|1", row[0]);
+            Assert.Contains("\"UCC\":\"ZTHDUCC1\"", row[1]);
+            Assert.Equal("0 Success", string.Join(" ", Behind("eCMSAlert", "updateECMSAlert", alert).Properties().Take(2).Select(p => (string)p.Value)));
+            Assert.Equal("1", ssConnApp.oApp.oDbEngine.GetSingleField("select CAST(COUNT(*) AS varchar) from " + ssFunctions.GetDbTableName("LIVEDRCR") + " where BANK_TXNID = 'ZTURN1'"));
+        }
+
+        [Fact]
+        public void IciciECollectionKeepsTheReceipt()
+        {
+            Accounts("ZTUTR3");
+            var answer = Behind("eCollection", "updateICICI_ECollection", "{\"utrn\":\"ZTUTR3\",\"remitterAccNo\":\"ZT5550001\",\"creditAccNo\":\"ZTBRK0001\",\"txnAmount\":\"900\",\"payMode\":\"N\",\"txnDate\":\"02/04/2026\"}");
+
+            Assert.Equal("Accept 11", answer["status"] + " " + answer["statusCode"]);
+            Assert.Equal("ZH|ZTHSEG|ZTHD1|ZTHDUCC1|ZT5550001|900.00|1", Receipt("ZTUTR3", "ICICIeColl")[0]);
+        }
+
+        // The body as ICICI's encrypted format: a random key RSA-encrypted with the PFX of INI [API] ICICIeColPFX (a test certificate of its own,
+        // from the fixed key of OtherTests' pledge signer), the key and body AES-encrypted with it.
+        [Fact]
+        public void IciciECollectionGetEncryptedGivesTheBodyEncryptedForTheBank()
+        {
+            string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hdfc-icici-" + Guid.NewGuid().ToString("N"))).FullName, oldHome = garvaNor.ssApp.oApp.cHomeDir;
+            foreach (string cmd in new[] { "req -x509 -key " + Path.GetFullPath("../../pledge-signer-key.pem") + " -subj /CN=TestIcici -days 2 -out cert.pem",
+                "pkcs12 -export -in cert.pem -inkey " + Path.GetFullPath("../../pledge-signer-key.pem") + " -out icici.pfx -passout pass:test -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1" })
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("openssl", cmd) { WorkingDirectory = home, UseShellExecute = false }).WaitForExit();
+            File.WriteAllText(Path.Combine(home, "shrdbms_web.ini"), "[API]\nICICIeColPFX=" + Path.Combine(home, "icici.pfx") + "\nICICIeColPFXPWD=test\n");
+            garvaNor.ssApp.oApp.cHomeDir = home;
+            JObject answer;
+            try { answer = Behind("eCollectionGetEncrypted", "getICICIeCollectionEncryptedFormat", "{\"utrn\":\"ZTUTR4\",\"txnAmount\":\"900\"}"); }
+            finally { garvaNor.ssApp.oApp.cHomeDir = oldHome; }
+
+            byte[] key = ((System.Security.Cryptography.RSA)new System.Security.Cryptography.X509Certificates.X509Certificate2(Path.Combine(home, "icici.pfx"), "test").PrivateKey)
+                .Decrypt(Convert.FromBase64String((string)answer["key"]), System.Security.Cryptography.RSAEncryptionPadding.Pkcs1);
+            using (var aes = System.Security.Cryptography.Aes.Create())
+            {
+                byte[] data = Convert.FromBase64String((string)answer["encData"]);
+                string plain = Encoding.UTF8.GetString(aes.CreateDecryptor(key, key).TransformFinalBlock(data, 0, data.Length));
+                Assert.Equal(Encoding.UTF8.GetString(key), plain.Substring(0, 16));
+                Assert.Equal("ZTUTR4 900", JObject.Parse(plain.Substring(16))["utrn"] + " " + JObject.Parse(plain.Substring(16))["txnAmount"]);
+            }
+            Assert.Equal("ECollection", (string)answer["operation"]);
+        }
+
+        [Fact]
+        public void AxisECollectionKeepsTheReceiptOfItsVirtualAccount()
+        {
+            Accounts("ZTUTR2");
+            var answer = Behind("eCollAxis", "updateAxis_eColl", "{\"UTR\":\"ZTUTR2\",\"Bene_acc_no\":\"ZTVAC0001\",\"Sndr_acnt\":\"ZT5550001\",\"Txn_amnt\":\"2500.50\",\"Req_dt_time\":\"2026-04-02 10:00:00\",\"Pmode\":\"NEFT\"}");
+
+            Assert.Equal("S Success", answer["Stts_flg"] + " " + answer["Message"]);
+            Assert.Equal("ZH|ZTHSEG|ZTHD1|ZTHDUCC1|ZT5550001|2500.50|1", Receipt("ZTUTR2", "eCollAxis")[0]);
+        }
+
+        [Fact]
+        public void OdinFundsTransferKeepsTheReceiptAndPostsItToTheBackOffice()
+        {
+            Accounts("ZTBNK1");
+            string rootUrl = ssConnApp.oApp.cRootUrl;
+            ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("BACKOFFICE_PORT") ?? "8098");  // GenerateEntry.ssnp: the back office's stand-in
+            try
+            {
+                var answer = Behind("odinFT", "updateOdinFT", "{\"TransactionRefNo\":\"ZTODIN1\",\"FromAccNo\":\"ZT5550001\",\"ToAccNo\":\"ZTBRK0001\",\"BankRefNo\":\"ZTBNK1\",\"DateTime\":\"02/04/2026 10:00:00\",\"Amount\":\"1200\",\"TransactionType\":\"NEFT\"}");
+
+                Assert.Equal("Accept Success", answer["resStatus"] + " " + answer["resMsg"]);
+            }
+            finally { ssConnApp.oApp.cRootUrl = rootUrl; }
+            Assert.Equal("ZH|ZTHSEG|ZTHD1|ZTHDUCC1|ZT5550001|1200.00|1", Receipt("ZTBNK1", "odinFT")[0]);
+            Assert.Equal("1", ssConnApp.oApp.oDbEngine.GetSingleField("select CAST(LACCOUNTS AS varchar) from " + ssFunctions.GetDbTableName("LIVEDRCR") + " where BANK_TXNID = 'ZTBNK1'"));
         }
     }
 }
