@@ -290,8 +290,9 @@ namespace BackEnd.Tests
             HttpContext.Current = null;
         }
 
+        // GO finds the client by its code (not an unregistered one); PAY makes the order (the Razorpay stand-in's, unpaid) and saves its deposit.
         [Fact]
-        public void RazorpayOrderNewFindsTheClientByItsCodeButNotAnUnregisteredOne()
+        public void RazorpayOrderNewFindsTheClientAndSavesTheDepositOfItsOrder()
         {
             Sql(Client);
             var page = new Connect_DotNet.RazorPay.OrderNew();
@@ -309,18 +310,33 @@ namespace BackEnd.Tests
             Call(page, "btnPay_Click", page, EventArgs.Empty);
             Assert.Equal(Connect_DotNet.RazorPay.OrderNew.MakePayment + "|Razor Client [ RPUCC1 ]|NSE Cash|[**789] Test Bank - ", button.Text + "|" + ((System.Web.UI.HtmlControls.HtmlInputText)Field(page, "txtName")).Value + "|" +
                 ((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment")).Items[0].Text + "|" + ((System.Web.UI.WebControls.DropDownList)Field(page, "cboBank")).Items[0].Text);
+
+            ((System.Web.UI.HtmlControls.HtmlInputText)Field(page, "txtAmount")).Value = "1500";
+            ((System.Web.UI.HtmlControls.HtmlInputRadioButton)Field(page, "flexRadioNetBanking")).Checked = true;
+            Call(page, "btnPay_Click", page, EventArgs.Empty);
+            Assert.Equal("1 created 150000", ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnRazorpayPaymentClick")).Value + " " + page.orderStatus + " " + page.orderAmount_due);
+            Assert.Equal(page.orderId + "|" + ((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment")).SelectedValue + "|NSE Cash|1500.00|netbanking|RazorPay|Test Bank|0", Convert.ToString(Scalar("SELECT mer_txnid + '|' + co + '|' + segment + '|' + CAST(amount AS varchar) + '|' + paymode + '|' + gateway + '|' + bank_name + '|' + CAST(lsuccess AS varchar) FROM sh2526..livedrcr WHERE subcd = 'TESTRP1'")));
             HttpContext.Current = null;
         }
 
+        /// <summary>Razorpay's call as the web server hands it to the page: Page_Load reads the posted event and stops at the licence;
+        /// behind it, the event's handler as Page_Load picks it, on the posted body.</summary>
         static string Webhook(string json)
         {
-            var output = new StringWriter();
             HttpContext.Current = null;
+            var output = new StringWriter();
             var page = new Connect_DotNet.RazorPay.webhooks();
-            InSession("http://127.0.0.1/RazorPay/webhooks.aspx", "");
-            typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { new HttpContext(HttpContext.Current.Request, new HttpResponse(output)) });
+            HttpContext.Current = new HttpContext(new Posted("RazorPay/webhooks.aspx", json, output, "x-razorpay-signature: 0"));
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-webhook",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            Hosted(page);
+            AsHosted(() => Call(page, "Page_Load", page, EventArgs.Empty));
+            page.Response.Flush();
+            Assert.Equal("RazorPay Llicence not available !!!", output.ToString());
+
+            output.GetStringBuilder().Clear();
             dynamic data = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(json);
-            Call(page, (string)data["event"] == Connect_DotNet.RazorPay.webhooks.eventPaymentCaptured ? "PaymentCaptured" : "VirtualAccountCredited", data);
+            Call(page, (string)data["event"] == Connect_DotNet.RazorPay.webhooks.eventVirtualAccountCredited ? "VirtualAccountCredited" : "PaymentCaptured", data);
             page.Response.Flush();
             return output.ToString();
         }
