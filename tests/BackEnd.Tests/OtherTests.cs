@@ -140,11 +140,21 @@ namespace BackEnd.Tests
             }
         }
 
+        // Page_Load's CallWCFService answers and logs the licence refusal; behind the licence it logs in to ODIN and updates the limit.
         [Fact]
         public void OdinPGLimitLogsInToOdinAndUpdatesTheLimitOncePerTransaction()
         {
             var page = new Connect_DotNet.Odin.UpdatePGLimit();
             string transRef = "T" + DateTime.Now.Ticks;
+            var output = new StringWriter();
+            InSession("http://localhost/Odin/UpdatePGLimit.aspx", "clientcode=TRY0001&amount=5000&transref=" + transRef, output);
+            Hosted(page);
+            Call(page, "Page_Load", page, EventArgs.Empty);
+            page.Response.Flush();
+            Assert.Equal("You do not have licence to access this API! Please contact Fabrikam Systems for support.", output.ToString());
+            Assert.Equal(output.ToString(), Convert.ToString(Scalar("SELECT TOP 1 ResponseData FROM " + garvaNor.ssFunctions.GetDbTableName("APICALLSLOG") + " WHERE ApiName = 'ODINPGLIMIT' AND SourceUrl = 'http://localhost/Odin/UpdatePGLimit.aspx' ORDER BY HitTime DESC")));
+            HttpContext.Current = null;
+
             typeof(Connect_DotNet.Odin.UpdatePGLimit).GetField("cTransReff", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, transRef);
             var odin = new Connect_DotNet.OdinServiceReference.UserCreationClient(new System.ServiceModel.BasicHttpBinding(),
                 new System.ServiceModel.EndpointAddress(garvaNor.ssFunctions.GetKeyData("FTODIN_USERCREATIONURL")));
