@@ -85,31 +85,11 @@ namespace BackEnd.Tests
 
         static void Sql(string sql) => new SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
 
-        [Fact]
-        public void NsdlPledgeOffersTheHoldingLessTodaysPendingPledges()
+        /// <summary>Runs the action with the broker's signing certificate (made with openssl) and its key where DSCSigner looks: Mono's machine
+        /// trusted roots, key data PldgServerCertSerialKEY at its serial; a fixed key, as Mono cannot sign with some keys openssl makes
+        /// (a private exponent one byte short: "missing CRT"). The certificate and key go again after.</summary>
+        static void WithPledgeSigner(Action action)
         {
-            Sql("DELETE FROM admin..colist WHERE co = 'TNS'; DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO01'; DELETE FROM sh2526..pledgebatch WHERE clientid = 'TESTBO01';" +
-                "INSERT INTO admin..colist (co, system, dpid) VALUES ('TNS', 'NSDL', 'INTEST01');" +
-                "INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000001', 100), ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000002', 50);" +
-                "INSERT INTO sh2526..pledgebatch (typeofpldg, type, pldgstatus, slipdt, clientid, isincd, qty) VALUES ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000001', 30)," +
-                " ('PLEDGE', 'OT', 'PENDING', getdate() - 1, 'TESTBO01', 'INTEST000001', 20), ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000002', 50)");
-            var page = new Connect_DotNet.NSDL_MPI.pledgeSetup();
-            InSession("http://127.0.0.1/NSDL_MPI/pledgeSetup.aspx", "");
-            var pledgor = new System.Web.UI.WebControls.DropDownList();
-            pledgor.Items.Add("INTEST01#TESTBO01#TN01");
-            typeof(Connect_DotNet.NSDL_MPI.pledgeSetup).GetField("cboPledgor", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, pledgor);
-
-            DataTable securities = (DataTable)Call(page, "getSecDtlsDataTable");
-
-            Assert.Equal("INTEST000001|70000", string.Join(";", securities.Select().Select(r => r["isin"] + "|" + r["quantity"])));
-            HttpContext.Current = null;
-        }
-
-        [Fact]
-        public void NsdlPledgeRequestIsSignedWithTheStoredCertificateOfTheKeyDataSerial()
-        {
-            // the broker's signing certificate, made with openssl and put (with its key) where the code looks: Mono's machine trusted roots;
-            // a fixed key, as Mono cannot sign with some keys openssl makes (a private exponent one byte short: "missing CRT")
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nsdl-mpi-test")).FullName, keys = "/usr/share/.mono/keypairs";
             string signerKey = Path.GetFullPath("../../pledge-signer-key.pem");
             string[] keysBefore = Directory.Exists(keys) ? Directory.GetFiles(keys) : new string[0];
@@ -122,13 +102,7 @@ namespace BackEnd.Tests
             string homeDir = garvaNor.ssApp.oApp.cHomeDir;
             garvaNor.ssApp.oApp.cHomeDir = Path.GetFullPath("../../../../002_ConnectDotNet");  // shrdbms_web.ini: [NSDLMPI] logPath
             Directory.CreateDirectory(new Connect_DotNet.INIFile("shrdbms_web.ini").Read("NSDLMPI", "logPath"));
-            try
-            {
-                string signature = Connect_DotNet.NSDL_MPI.DSCSigner.Encrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=TEST");
-
-                Assert.True(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=TEST", signature));
-                Assert.False(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=OTHER", signature));
-            }
+            try { action(); }
             finally
             {
                 var store = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
@@ -137,6 +111,64 @@ namespace BackEnd.Tests
                 store.Close();
                 foreach (string key in Directory.GetFiles(keys).Except(keysBefore)) File.Delete(key);
                 garvaNor.ssApp.oApp.cHomeDir = homeDir;
+            }
+        }
+
+        /// <summary>The last order saved for the pledgor's account, its signature checked against the data it signed (as NSDL does); gives its securities.</summary>
+        static string SignedOrder(string pledgorClientId)
+        {
+            var table = new DataTable();
+            new SqlDataAdapter(new SqlCommand("SELECT TOP 1 signdata, digitalsignature, secdtls FROM sh2526..mpiapiorders WHERE pledgorclientid = '" + pledgorClientId + "' ORDER BY id DESC", garvaNor.ssApp.oApp.oDbEngine.oConnection)).Fill(table);
+            Assert.True(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt((string)table.Rows[0]["signdata"], (string)table.Rows[0]["digitalsignature"]));
+            Assert.False(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt((string)table.Rows[0]["signdata"] + "&other", (string)table.Rows[0]["digitalsignature"]));
+            return (string)table.Rows[0]["secdtls"];
+        }
+
+        // SecDtls offers the holding less today's pending pledges; Confirm signs the request, saves it and posts it to NSDL.
+        [Fact]
+        public void NsdlPledgeOffersTheHoldingLessTodaysPendingPledgesAndSignsTheRequest()
+        {
+            Sql("DELETE FROM admin..colist WHERE co = 'TNS'; DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO01'; DELETE FROM sh2526..pledgebatch WHERE clientid = 'TESTBO01'; DELETE FROM sh2526..mpiapiorders WHERE pledgorclientid = 'TESTBO01';" +
+                "INSERT INTO admin..colist (co, system, dpid, descr) VALUES ('TNS', 'NSDL', 'INTEST01', 'Test NSDL DP');" +
+                "INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000001', 100), ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000002', 50);" +
+                "INSERT INTO sh2526..pledgebatch (typeofpldg, type, pldgstatus, slipdt, clientid, isincd, qty) VALUES ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000001', 30)," +
+                " ('PLEDGE', 'OT', 'PENDING', getdate() - 1, 'TESTBO01', 'INTEST000001', 20), ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000002', 50)");
+            string[] keys = { "BrokerIdKEY", "CmIdKEY", "TmIdKEY" }, before = keys.Select(k => garvaNor.ssFunctions.GetKeyData(k)).ToArray();
+            foreach (string key in keys) garvaNor.ssFunctions.SetKeyData(key, "TEST" + key);
+            var page = new Connect_DotNet.NSDL_MPI.pledgeSetup();
+            var output = new StringWriter();
+            InSession("http://127.0.0.1/NSDL_MPI/pledgeSetup.aspx", "", output);
+            HttpContext.Current.Session["connectSessionid"] = "TRYCLIENTSESSION1";
+            CommonFunctions.NewSessionVars("TRYCLIENTSESSION1");
+            Hosted(page, WebControls);
+            page.Controls.Add((System.Web.UI.Control)Field(page, "phSecurities"));
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor"), "Own", "INTEST01#TESTBO01#TN01");
+            ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnBtnRequestClicked")).Value = "SecDtls";
+            Call(page, "btnPledgeRequest_Click", page, EventArgs.Empty);
+            var offered = (DataTable)((System.Web.UI.StateBag)typeof(System.Web.UI.Control).GetProperty("ViewState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page))["Securities"];
+            Assert.Equal("INTEST000001|70", string.Join(";", offered.Select().Select(r => r["ISIN"] + "|" + r["Quantity"])));
+
+            ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnBtnRequestClicked")).Value = "Confirm";
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "Pool", "IN300999#POOL0001#Test Pool#TN02");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE", "NSE");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM", "CM");
+            ((System.Web.UI.WebControls.CheckBox)page.FindControl("chk_INTEST000001")).Checked = true;
+            ((System.Web.UI.WebControls.TextBox)page.FindControl("txtQty_INTEST000001")).Text = "25";
+            try
+            {
+                WithPledgeSigner(() =>
+                {
+                    AsHosted(() => Call(page, "btnPledgeRequest_Click", page, EventArgs.Empty));
+                    page.Response.Flush();
+                    Assert.Contains("\"isin\":\"INTEST000001\",\"isinNm\":\"", SignedOrder("TESTBO01"));
+                });
+                Assert.Contains("<input type='hidden' name='requestor' value='Test NSDL DP' />", output.ToString());
+                Assert.Contains("&quot;quantity&quot;:&quot;25000&quot;", output.ToString());
+            }
+            finally
+            {
+                for (int i = 0; i < keys.Length; i++) garvaNor.ssFunctions.SetKeyData(keys[i], before[i]);
+                HttpContext.Current = null;
             }
         }
 
@@ -475,10 +507,12 @@ namespace BackEnd.Tests
             finally { garvaNor.ssApp.oApp.cHomeDir = homeDir; HttpContext.Current = null; }
         }
 
+        // Another client's demat and one without free holdings are refused; with a holding the order is signed and saved for posting.
         [Fact]
-        public void NsdlMpiOrderRefusesAnotherClientsDematAndOneWithoutFreeHoldings()
+        public void NsdlMpiOrderRefusesAnotherClientsDematAndOneWithoutFreeHoldingsAndSignsTheOrder()
         {
             Sql("DELETE FROM admin..colist WHERE co = 'TNO'; DELETE FROM sh2526..dpmast WHERE dpcode = 'TNO1'; DELETE FROM sh2526..cdmast WHERE subcd = 'TESTNO1';" +
+                "DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO09'; DELETE FROM sh2526..mpiapiorders WHERE pledgorclientid = 'TESTBO09';" +
                 "INSERT INTO admin..colist (co, system, dpid, dpcode) VALUES ('TNO', 'NSDL', 'INTEST09', 'TNO1'); INSERT INTO sh2526..dpmast (dpcode, dpid, descr) VALUES ('TNO1', 'INTEST09', 'Test NSDL DP');" +
                 "INSERT INTO sh2526..cdmast (subcd, clientid, dpid, type, dpcode) VALUES ('TESTNO1', 'TESTBO09', 'INTEST09', 'Primary', 'TNO1')");
             var page = new Connect_DotNet.NSDL_MPI.Order();
@@ -496,6 +530,17 @@ namespace BackEnd.Tests
             Pick(pledgor, "Own", "INTEST09#TESTBO09#TNO1");
             Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
             Assert.Equal("You are trying to make pledge request without having Securities quantity!!!", message.Text);
+
+            Sql("INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNO', '2026-04-01', 'TESTBO09', 'INTEST000009', 12)");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboMethod"), "Web", "WEB");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE", "NSE");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM", "CM");
+            WithPledgeSigner(() =>
+            {
+                Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
+                Assert.Contains("\"isin\":\"INTEST000009\",\"isinNm\":\"\",\"quantity\":\"12000\"", SignedOrder("TESTBO09"));
+            });
+            Assert.Equal("1", ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnOrderClick")).Value);
             HttpContext.Current = null;
         }
 
