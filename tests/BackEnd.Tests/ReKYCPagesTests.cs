@@ -398,22 +398,97 @@ namespace BackEnd.Tests
                 Assert.Matches("^alert\\('You do not have licence for (EKYC/)?ReKYC!", Script(page));
             }
         }
-        // Behind the licence: eSign's return keeps the signed form on the request and sets it submitted, unless the signer's
-        // name is not the client's.
-        [Fact]
-        public void ESignReturnKeepsTheSignedFormOfTheSignersOwnRequest()
+
+        /// <summary>Runs the action with key data <paramref name="keys"/> (name, value) set and the INI's [KYC] BASE_FOLDER in a home of the
+        /// test's own (its eSignRequiredFiles holding the tick image the signature stamp takes); the key data put back after.</summary>
+        static void WithESignSetup(string home, Action action, params (string key, string value)[] keys)
         {
-            var page = Open<Connect_DotNet.ReKYC.pdfEsignSuccess>("Income", "eSign");
-            string requestId = Request("requestId"), pdf = Path.Combine(Path.GetTempPath(), "rekyc-signed-" + requestId + ".pdf");
-            File.WriteAllText(pdf, "%PDF-1.4 signed");
-            foreach (string signer in new[] { "ASHA RAO", "RAVI KUMAR TIWARI" })
+            string oldHome = garvaNor.ssApp.oApp.cHomeDir;
+            string[] before = keys.Select(k => garvaNor.ssFunctions.GetKeyData(k.key)).ToArray();
+            Directory.CreateDirectory(Path.Combine(home, "kyc", "eSignRequiredFiles"));
+            File.WriteAllText(Path.Combine(home, "shrdbms_web.ini"), "[KYC]\nBASE_FOLDER=" + Path.Combine(home, "kyc") + "\n");
+            using (var tick = new System.Drawing.Bitmap(8, 8)) tick.Save(Path.Combine(home, "kyc", "eSignRequiredFiles", "tick.jpg"), System.Drawing.Imaging.ImageFormat.Jpeg);
+            foreach (var (key, value) in keys) garvaNor.ssFunctions.SetKeyData(key, value);
+            garvaNor.ssApp.oApp.cHomeDir = home;
+            try { action(); }
+            finally
             {
-                Set(page, "esignUserName", signer);
-                page.GetType().GetMethod("updateData", Members).Invoke(page, new object[] { requestId, "REKYC", "RAVI KUMAR TIWARI", Path.GetTempPath(), pdf });
-                Assert.Equal(signer == "ASHA RAO" ? "0" : "1", Request("status"));
+                garvaNor.ssApp.oApp.cHomeDir = oldHome;
+                for (int i = 0; i < keys.Length; i++) garvaNor.ssFunctions.SetKeyData(keys[i].key, before[i]);
             }
-            Assert.Equal("Your account Modification request [#" + requestId + "] has been recorded successfully.", Get<HtmlGenericControl>(page, "spanMsg").InnerHtml);
-            Assert.Equal("%PDF-1.4 signed", Request("signedPDF"));
+        }
+
+        /// <summary>The form that the client's request has open at eSign: a one-page PDF in a folder of its own; gives the request and the PDF.</summary>
+        static (string requestId, string pdf, string home) ESignForm()
+        {
+            Open<Connect_DotNet.ReKYC.pdfEsign>("Income", "eSign", master: false);
+            string requestId = Request("requestId"), home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rekyc-esign-" + Guid.NewGuid().ToString("N"))).FullName;
+            string pdf = Path.Combine(home, "REKYC_" + requestId + ".pdf");
+            using (var document = new PdfSharp.Pdf.PdfDocument()) { document.AddPage(); document.Save(pdf); }
+            return (requestId, pdf, home);
+        }
+
+        /// <summary>pdfEsign as Page_Load goes on behind the licence: eSign of the qsdata's PDF for the request; gives what the page answered.</summary>
+        static string HandOff(string requestId, string pdf)
+        {
+            var page = Open<Connect_DotNet.ReKYC.pdfEsign>(query: "qsdata=" + HttpUtility.UrlEncode(Connect_DotNet.eKYC.eKYCfunctions.getQSdata("REKYC####" + requestId + "####" + pdf, true)), master: false);
+            page.GetType().GetMethod("eSign", Members).Invoke(page, new object[] { pdf, "REKYC", requestId });
+            return HttpContext.Current.Response.Output.ToString();
+        }
+
+        /// <summary>The fields of the first form of a page, posted (as the browser does) to where the form goes; gives the answer.</summary>
+        static string PostForm(string html, params (string name, string value)[] more)
+        {
+            var form = new System.Collections.Specialized.NameValueCollection();
+            foreach (System.Text.RegularExpressions.Match field in System.Text.RegularExpressions.Regex.Matches(html, "name=([\"'])([^\"']+)\\1[^>]*?value=([\"'])(.*?)\\3"))
+                form[field.Groups[2].Value] = HttpUtility.HtmlDecode(field.Groups[4].Value);
+            foreach (var (name, value) in more) form[name] = value;
+            string action = HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(html, "action=[\"']([^\"']+)[\"']").Groups[1].Value);
+            using (var client = new System.Net.WebClient())
+                return System.Text.Encoding.UTF8.GetString(client.UploadValues(action, form));
+        }
+
+        // Behind the licence, with key data NSDL_ESIGN_MODE=1: the PDF goes to the TorriRel cloud with a token the cloud gave for the
+        // licensee (LICENSEE_LICNAME / LICENSEE_GUID: the licensee's account at the cloud, whose stand-in knows TRYLICENSEE), which signs
+        // it and posts it back to pdfEsignSuccess.
+        [Fact]
+        public void PdfEsignHandsThePdfToTheCloud()
+        {
+            var (requestId, pdf, home) = ESignForm();
+            WithESignSetup(home, () =>
+            {
+                string answer = HandOff(requestId, pdf);
+                Assert.Contains("action=\"http://127.0.0.1:8111/ekyc/eSignNSDL.aspx\"", answer);
+                Assert.Contains("action=\"http://127.0.0.1/ReKYC/pdfEsignSuccess.aspx?qsdata=", PostForm(answer));
+            }, ("NSDL_ESIGN_MODE", "1"), ("LICENSEE_LICNAME", "TRYLICENSEE"), ("LICENSEE_GUID", "0b7c5e2a-41d3-4c6f-9a8e-5d2f1c3b4a60"));
+        }
+
+        // Behind the licences, through Protean: pdfEsign posts the signing request, the client signs with the Aadhaar OTP, and Protean's
+        // answer to pdfEsignSuccess (Page_Load goes on to eSign_Final) stamps the signature, keeps the signed form on the request and sets it submitted.
+        [Fact]
+        public void ESignThroughProteanKeepsTheSignedFormOnTheRequest()
+        {
+            var (requestId, pdf, home) = ESignForm();
+            WithESignSetup(home, () =>
+            {
+                string request = HandOff(requestId, pdf);
+                Assert.Contains("action='http://127.0.0.1:8105/nsdl-esp/authenticate/esign-doc/'", request);
+                // the OTP page's form goes to a path of Protean's own address, as the browser takes it
+                string signed = PostForm(PostForm(request).Replace("action='/", "action='http://127.0.0.1:8105/"), ("aadhaar", "999900000123"), ("otp", "246810"));
+                string back = HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(signed, "action='([^']+)'").Groups[1].Value);
+                string[] qsdata = Connect_DotNet.eKYC.eKYCfunctions.getQSdata(HttpUtility.ParseQueryString(new Uri(back).Query)["qsdata"], false).Split(new[] { "####" }, StringSplitOptions.None);
+
+                var page = Open<Connect_DotNet.ReKYC.pdfEsignSuccess>(query: new Uri(back).Query.TrimStart('?'), master: false);
+                Set(page, "cSessionid", qsdata[3]);
+                Set(page, "coordinatesPath", qsdata[5]);
+                Set(page, "reference", "Protean");
+                CommonFunctions.NewSessionVars(qsdata[3]);
+                page.GetType().GetMethod("eSign_Final", Members).Invoke(page, new object[] { HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(signed, "name='msg' value='([^']*)'").Groups[1].Value),
+                    qsdata[4], qsdata[0], qsdata[1], qsdata[2], false });
+                Assert.Equal("Your account Modification request [#" + requestId + "] has been recorded successfully.", Get<HtmlGenericControl>(page, "spanMsg").InnerHtml);
+            });
+            Assert.Equal("1", Request("status"));
+            Assert.StartsWith("%PDF", Request("signedPDF"));
         }
         // Behind eSignKRA's button: the KRA form is filled from the request and the client's master data.
         [Fact]

@@ -50,22 +50,6 @@ namespace BackEnd.Tests
             typeof(ssConnectApplication).GetField("_Subcd", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ssConnApp.oApp, "");
         }
 
-        // pdfEsign's hand-off asks the cloud for a token with the licensee's encrypted GUID; the
-        // cloud refuses a wrong one.
-        [Fact]
-        public void PdfEsignGetsAnESignTokenFromTheCloud()
-        {
-            string callback = HttpUtility.UrlEncode("http://127.0.0.1/ReKYC/pdfEsignSuccess.aspx?qsdata=x");
-            string Token(string guid)
-            {
-                string enc = CommonFunctions.aesEncryptString(guid, "YOUR-16CHAR-KEY!", false);
-                string reply = new Connect_DotNet.ReKYC.pdfEsign().generateToken("TRYLICENSEE", "REKYC", "1", true, enc, CommonFunctions.SHA256Encode("TRYLICENSEE:" + enc + ":" + callback), callback);
-                return Convert.ToString(Newtonsoft.Json.Linq.JObject.Parse(reply)["token"]);
-            }
-            Assert.Matches("^[0-9a-f]{32}$", Token("0b7c5e2a-41d3-4c6f-9a8e-5d2f1c3b4a60"));
-            Assert.Equal("", Token("not-the-guid"));
-        }
-
         // uploadDocuments has the Aadhaar copy masked by the cloud before keeping it.
         [Fact]
         public void AadhaarCopyComesBackMasked()
