@@ -490,6 +490,23 @@ namespace BackEnd.Tests
             Assert.Equal("1", Request("status"));
             Assert.StartsWith("%PDF", Request("signedPDF"));
         }
+        // success.aspx (Protean's older return for a closure) runs all but its last step inline behind the licence: behind it, the client
+        // gets the closure mail from the INI folder's template, the signed PDF attached.
+        [Fact]
+        public void SuccessMailsTheClientTheSignedClosure()
+        {
+            string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rekyc-closure-" + Guid.NewGuid().ToString("N"))).FullName;
+            Directory.CreateDirectory(Path.Combine(home, "kyc", "ReKYC", "Closure", "Templates"));
+            File.WriteAllText(Path.Combine(home, "kyc", "ReKYC", "Closure", "Templates", "closureEmailContentTemplate.Htm"), "<p>Dear ##ClientName##, ##BrokerName## has your closure request ##closureID##.</p>");
+            var page = Open<Connect_DotNet.ReKYC.success>(master: false);
+            string closureId = "TEST" + DateTime.Now.Ticks % 100000000;
+            WithESignSetup(home, () => page.GetType().GetMethod("generateMail", Members).Invoke(page, new object[] { closureId, Path.Combine(home, "kyc"), "%PDF-1.4 signed closure", "closure_signedFinal.pdf" }));
+            Assert.Equal("<p>Dear RAVI KUMAR TIWARI, " + Sql("SELECT descr FROM admin..colist WHERE co = '" + Connect_DotNet.ssApp.oApp.SessionVars.Co + "'", true) + " has your closure request " + closureId + ".</p>",
+                Sql("SELECT bodytext FROM " + garvaNor.ssFunctions.GetDbTableName("ssMail2") + " WHERE subject = 'Request for Account Closure - #" + closureId + "'", true));
+            Assert.Equal("closure_signedFinal.pdf %PDF-1.4 signed closure", Sql("SELECT a.filename + ' ' + a.contents FROM " + garvaNor.ssFunctions.GetDbTableName("ssMail2_Attachment") + " a JOIN " +
+                garvaNor.ssFunctions.GetDbTableName("ssMail2") + " m ON m.slno = a.slno WHERE m.subject = 'Request for Account Closure - #" + closureId + "'", true));
+        }
+
         // Behind eSignKRA's button: the KRA form is filled from the request and the client's master data.
         [Fact]
         public void ESignKraFillsTheKraFormOfTheRequest()
