@@ -186,7 +186,7 @@ namespace BackEnd.Tests
             Assert.Equal("Pune|MH|Pune", Column("EKYC_Address", 990205, "CONCAT(City, '|', State, '|', cor_City)"));
         }
 
-        // Save without a captured photo is refused; with one it is kept and the request goes on to the profile.
+        // Save without a captured photo is refused; Capture crops the camera's picture to a square, which Save keeps, and the request goes on to the profile.
         [Fact]
         public void CapturePhotoSavesTheCapturedPhoto()
         {
@@ -195,7 +195,17 @@ namespace BackEnd.Tests
             Assert.Equal("", Run(page, "btnContinueClick_Click"));
             Assert.Contains("Unable to capture photo", Scripts(page));
 
-            page.Session["capturedPhotoBase64String"] = Convert.ToBase64String(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' });
+            using (var camera = new System.Drawing.Bitmap(60, 40))
+            using (var png = new MemoryStream())
+            {
+                camera.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                Set(page, ("hdnBtnContinueClicked", "Capture"), ("hdnImage", "data:image/png;base64," + Convert.ToBase64String(png.ToArray())), ("hdnActualWidth", "60"),
+                    ("hdnActualHeight", "40"), ("hdnActualAspectRatio", "1.5"));
+            }
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            using (var photo = new System.Drawing.Bitmap(new MemoryStream(Convert.FromBase64String((string)page.Session["capturedPhotoBase64String"]))))
+                Assert.Equal("32x32", photo.Width + "x" + photo.Height);
+            Set(page, ("hdnBtnContinueClicked", "Save"));
             Assert.Equal("profile.aspx", Run(page, "btnContinueClick_Click"));
             Assert.Equal("capturedPhoto_990206.png", Column("EKYC_documents", 990206, "capturePhotoFileName"));
             Assert.Equal("Photo Captured", Column("EKYC_REQUESTS", 990206, "step"));
@@ -211,6 +221,20 @@ namespace BackEnd.Tests
             // no introducer type: the code typed is dropped; no FATCA: no other tax residence
             Assert.Equal("M|RAMESH||500000|", Column("EKYC_REQUESTS", 990207, "CONCAT(maritalStatus, '|', fatherFirstName, '|', introducerCode, '|', annualIncome, '|', TaxResCountry)"));
             Assert.Equal("Profile", Column("EKYC_REQUESTS", 990207, "step"));
+        }
+
+        // Continue with the account checked by the bank API (Cashfree's stand-in): the bank's name and MICR from its answer, the bank code
+        // of that branch in BANKMAST, kept on the request, which goes on to the nomination.
+        [Fact]
+        public void AddBankKeepsTheAccountTheBankApiVerified()
+        {
+            Sql("DELETE FROM db..EKYC_Banks WHERE ekycId=990215; DELETE FROM db..BANKMAST WHERE bankcd='TSTC'; INSERT INTO db..BANKMAST (bankcd, descr, rtgs, micrno, branch) VALUES ('TSTC', 'AAA TEST HDFC', 'HDFC0000123', '400240002', 'Fort')");
+            var page = Open<addBank>(NewRequest(990215, "Profile"));
+            Get<HtmlGenericControl>(page, "hFullName").InnerHtml = "RAVI KUMAR TIWARI";
+            Set(page, ("ekycId", "990215"), ("hdnBankValidation", "API"), ("txtBankIFSC", "HDFC0000123"), ("txtConfirmBankAccountNumber", "50100123456789"));
+            Assert.Equal("Nomination.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("TSTC|HDFC BANK|400240002|50100123456789|CashFreeAPI|1", Column("EKYC_Banks", 990215, "CONCAT(bankcd, '|', bank, '|', MICR, '|', acNo, '|', verification, '|', apiSuccess)"));
+            Assert.Equal("Added Bank", Column("EKYC_REQUESTS", 990215, "step"));
         }
 
         // Shares must add up to 100% (a residue is refused); opting out keeps three blank nominees marked opted out.

@@ -144,27 +144,6 @@ namespace BackEnd.Tests
             Assert.False(CommonFunctions.isPanBanned("PQRST6789K").Item1);
         }
 
-        [Fact]
-        public void AddBankFindsTheBranchesOfAnIfscAndNarrowsThemByMicr()
-        {
-            var bank = ssFunctions.getDataTable("BANKMAST", "bankcd=@cd", new Dictionary<string, object> { { "@cd", "TSTB" } });
-            if (bank.Rows.Count < 1) { bank.ssAppendBlank(); bank.ssReplace("bankcd", "TSTB"); }
-            bank.ssReplace("descr", "Test Bank");
-            bank.ssReplace("rtgs", "TSTB0000001");
-            bank.ssReplace("micrno", "999999001");
-            bank.ssReplace("branch", "Fort");
-            bank.ssUpdate();
-
-            var page = new addBank();
-            WebRequestContext("addBank.aspx");
-            var getBanksDt = typeof(addBank).GetMethod("getBanksDt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            var found = (System.Data.DataTable)getBanksDt.Invoke(page, new object[] { "TSTB0000001", "" });
-            Assert.Equal("Test Bank | MICR:999999001 | Fort", found.Rows[0]["dataText"]);
-            Assert.Equal("TSTB#TSTB0000001#999999001", found.Rows[0]["dataValue"]);
-            Assert.Equal(0, ((System.Data.DataTable)getBanksDt.Invoke(page, new object[] { "TSTB0000001", "999999002" })).Rows.Count);
-            System.Web.HttpContext.Current = null;
-        }
-
         /// <summary>The pages read the database name from the session's vars, as a web request has them.</summary>
         static void WebRequestContext(string page)
         {
