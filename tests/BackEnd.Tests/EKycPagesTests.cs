@@ -34,11 +34,39 @@ namespace BackEnd.Tests
             AppDomain.CurrentDomain.SetData(".appPath", null);
         }
 
-        /// <summary>The page as a request to eKYC/ (or <paramref name="folder"/>) sets it up: context, session with <c>ekycId</c>, and each control it declares.</summary>
-        static T Open<T>(string ekycId, string query = "", string folder = "eKYC") where T : Page, new()
+        /// <summary>A POST of a form with files as the browser sends it (multipart/form-data); a field without a file name is a plain field.</summary>
+        class Upload : System.Web.Hosting.SimpleWorkerRequest
+        {
+            const string Boundary = "----ekyc-upload";
+            readonly byte[] body;
+            public Upload(string page, string query, (string field, string fileName, byte[] content)[] fields) : base("/", Path.GetTempPath(), page, query, new StringWriter())
+            {
+                var ms = new MemoryStream();
+                void Text(string text) { byte[] b = System.Text.Encoding.UTF8.GetBytes(text); ms.Write(b, 0, b.Length); }
+                foreach (var (field, fileName, content) in fields)
+                {
+                    Text("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + field + "\"" + (fileName == null ? "" : "; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream") + "\r\n\r\n");
+                    ms.Write(content, 0, content.Length);
+                    Text("\r\n");
+                }
+                Text("--" + Boundary + "--\r\n");
+                body = ms.ToArray();
+            }
+            public override string GetHttpVerbName() => "POST";
+            public override byte[] GetPreloadedEntityBody() => body;
+            public override int GetPreloadedEntityBodyLength() => body.Length;
+            public override bool IsEntireEntityBodyIsPreloaded() => true;
+            public override string GetKnownRequestHeader(int index) => index == HeaderContentType ? "multipart/form-data; boundary=" + Boundary : index == HeaderContentLength ? body.Length.ToString() : null;
+            public override string MapPath(string virtualPath) => Path.GetTempPath();
+        }
+
+        /// <summary>The page as a request to eKYC/ (or <paramref name="folder"/>) sets it up: context, session with <c>ekycId</c>, and each control it declares;
+        /// with <paramref name="posted"/>, the request is a POST of those fields and files.</summary>
+        static T Open<T>(string ekycId, string query = "", string folder = "eKYC", params (string field, string fileName, byte[] content)[] posted) where T : Page, new()
         {
             var page = new T();
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/" + folder + "/" + typeof(T).Name + ".aspx", query), new HttpResponse(new StringWriter()));
+            var context = posted.Length == 0 ? new HttpContext(new HttpRequest("", "http://127.0.0.1/" + folder + "/" + typeof(T).Name + ".aspx", query), new HttpResponse(new StringWriter()))
+                : new HttpContext(new Upload(folder + "/" + typeof(T).Name + ".aspx", query, posted));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("aspnet-session-pages", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
@@ -291,15 +319,39 @@ namespace BackEnd.Tests
             Assert.Equal("uploadDocuments.aspx", Run(Open<IPV>("990211", "res=1"), "Page_Load"));
         }
 
-        // Without a signature the page asks for one first; Continue without the income proof is refused.
+        // The selfie video posted from the IPV page is kept with where and when it was recorded, and the request is at IPV.
         [Fact]
-        public void UploadDocumentsWantsASignatureAndTheIncomeProof()
+        public void IpvKeepsTheRecordedVideo()
+        {
+            Sql("DELETE FROM db..EKYC_IPV WHERE ekycId=990216");
+            Assert.Equal("", Run(Open<IPV>(NewRequest(990216, "Authorized Representative")), "Page_Load"));
+            var page = Open<IPV>("990216", "", "eKYC", ("video", "ipv.webm", new byte[] { 0x1A, 0x45, 0xDF, 0xA3, 0x42, 0x86 }),
+                ("locationandtime", null, System.Text.Encoding.UTF8.GetBytes("18.52####73.85####2026-04-02 10:00:00")));
+            Run(page, "Page_Load");
+            Assert.Equal("990216_RAVITIWARI.webm|6|18.52|73.85", Column("EKYC_IPV", 990216, "CONCAT(videoFileName, '|', LENGTH(videoFileContent), '|', Latitude, '|', Longitude)"));
+            Assert.Equal("IPV", Column("EKYC_REQUESTS", 990216, "step"));
+        }
+
+        // Without a signature the page asks for one first; Continue without the income proof is refused; with the documents posted they are
+        // kept (the Aadhaar copy masked by the TorriRel cloud, key data AADHAARMASK_MODE=1) and the request goes on to eSign.
+        [Fact]
+        public void UploadDocumentsKeepsThePostedDocuments()
         {
             Assert.Equal("SignaturePad.aspx", Run(Open<uploadDocuments>(NewRequest(990212, "IPV")), "Page_Load"));
             var page = Open<uploadDocuments>("990212");
             Set(page, ("ekycId", "990212"), ("hdnIncomeProofFile", "Yes"));
             Assert.Equal("", Run(page, "btnContinueClick_Click"));
             Assert.Contains("Please upload Income proof", Get<HtmlInputHidden>(page, "hdnMsgModalOpen").Value);
+
+            byte[] pdf, signature;
+            using (var document = new PdfSharp.Pdf.PdfDocument()) using (var ms = new MemoryStream()) { document.AddPage(); document.Save(ms); pdf = ms.ToArray(); }
+            using (var image = new System.Drawing.Bitmap(40, 20)) using (var ms = new MemoryStream()) { image.Save(ms, System.Drawing.Imaging.ImageFormat.Png); signature = ms.ToArray(); }
+            page = Open<uploadDocuments>("990212", "", "eKYC", ("IncomeProofFile", "itr.pdf", pdf), ("fileSignature", "sign.png", signature), ("filePAN", "pan.pdf", pdf),
+                ("fileAadhaar", "aadhaar.txt", System.Text.Encoding.ASCII.GetBytes("Aadhaar 2345 6789 0123")));
+            Set(page, ("ekycId", "990212"), ("hdnIncomeProofFile", "Yes"), ("cmbIncomeProof", "ITR"));
+            Assert.Equal("eSign.aspx", Run(page, "btnContinueClick_Click"));
+            Assert.Equal("ITR|itr.pdf|sign.png|pan.pdf|Aadhaar XXXX XXXX 0123", Column("EKYC_documents", 990212, "CONCAT(IncomePrf, '|', IncomePrfFileName, '|', signatureFileName, '|', panFileName, '|', AadhaarFileContent)"));
+            Assert.Equal("Upload documents", Column("EKYC_REQUESTS", 990212, "step"));
         }
 
         // A drawn signature is kept (an empty pad is refused) and the request goes on to eSign.
