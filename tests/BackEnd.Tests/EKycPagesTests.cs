@@ -349,7 +349,10 @@ namespace BackEnd.Tests
             page = Open<uploadDocuments>("990212", "", "eKYC", ("IncomeProofFile", "itr.pdf", pdf), ("fileSignature", "sign.png", signature), ("filePAN", "pan.pdf", pdf),
                 ("fileAadhaar", "aadhaar.txt", System.Text.Encoding.ASCII.GetBytes("Aadhaar 2345 6789 0123")));
             Set(page, ("ekycId", "990212"), ("hdnIncomeProofFile", "Yes"), ("cmbIncomeProof", "ITR"));
-            Assert.Equal("eSign.aspx", Run(page, "btnContinueClick_Click"));
+            string home = garvaNor.ssApp.oApp.cHomeDir;
+            garvaNor.ssApp.oApp.cHomeDir = Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");  // the INI's [KYC] BASE_FOLDER, where PDFs are checked
+            try { Assert.Equal("eSign.aspx", Run(page, "btnContinueClick_Click")); }
+            finally { garvaNor.ssApp.oApp.cHomeDir = home; }
             Assert.Equal("ITR|itr.pdf|sign.png|pan.pdf|Aadhaar XXXX XXXX 0123", Column("EKYC_documents", 990212, "CONCAT(IncomePrf, '|', IncomePrfFileName, '|', signatureFileName, '|', panFileName, '|', AadhaarFileContent)"));
             Assert.Equal("Upload documents", Column("EKYC_REQUESTS", 990212, "step"));
         }
