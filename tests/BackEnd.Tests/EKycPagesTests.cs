@@ -178,6 +178,32 @@ namespace BackEnd.Tests
             Assert.Equal("Validated Email OTP", Column("EKYC_REQUESTS", 990202, "step"));
         }
 
+        // A malformed PAN and one of an existing client are refused; one that NSDL (its stand-in) verifies for the applicant's name and birth date
+        // is kept, and Continue moves the request on to the segments.
+        [Fact]
+        public void PanVerificationKeepsThePanNsdlVerifiedAndGoesOn()
+        {
+            NewRequest(990218, "Validated Email OTP");
+            Sql("UPDATE db..EKYC_REQUESTS SET firstName='PRIYA', lastName='SHARMA' WHERE ekycId=990218");
+            var page = Open<PANVerification>("990218");
+            foreach (var (pan, refusal) in new[] { ("ABC123", "Invalid PAN Card Number."), ("ABCPT1234K", "This PAN [ABCPT1234K] has already been registered by another client") })
+            {
+                Set(page, ("ekycId", "990218"), ("hdnBtnPANVerificationClicked", "panVerification"), ("txtPAN", pan), ("dtBirthdate", "1990-01-02"));
+                Run(page, "btnPANVerification_Click");
+                Assert.Contains(refusal, Get<HtmlGenericControl>(page, "divAlertMsg").InnerHtml);
+            }
+
+            Set(page, ("txtPAN", "bcdps2345l"));
+            string home = garvaNor.ssApp.oApp.cHomeDir;
+            garvaNor.ssApp.oApp.cHomeDir = Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");  // the INI's [KYC] BASE_FOLDER, where services.sh made the NSDL certificate
+            try { Assert.Equal("", Run(page, "btnPANVerification_Click")); }
+            finally { garvaNor.ssApp.oApp.cHomeDir = home; }
+            Assert.Contains("this PAN [BCDPS2345L] successfully verified by NSDL", Get<HtmlGenericControl>(page, "divAlertMsg").InnerHtml);
+            Set(page, ("hdnBtnPANVerificationClicked", "panVerificationNext"));
+            Assert.Equal("selectSegments.aspx", Run(page, "btnPANVerification_Click"));
+            Assert.Equal("BCDPS2345L|PAN verified", Column("EKYC_REQUESTS", 990218, "CONCAT(pan, '|', step)"));
+        }
+
         [Fact]
         public void SelectSegmentsKeepsTheTickedSegments()
         {

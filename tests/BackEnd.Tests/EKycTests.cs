@@ -97,34 +97,6 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void PanVerifiedByNsdlWithTheTestCertificateIsSavedOnTheRequest()
-        {
-            new System.Data.SqlClient.SqlCommand(("DELETE FROM db..EKYC_REQUESTS WHERE ekycId=990011; INSERT INTO db..EKYC_REQUESTS (ekycId, mobile, firstName, middleName, lastName, step) "
-                + "VALUES (990011, '9876500011', 'Ravi', 'Kumar', 'Tiwari', 'Validated Email OTP')").Replace("db..", ssConnApp.oApp.cDbName + ".."), ssConnApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
-            var request = eKYCfunctions.getEkycRequestDt("990011");
-            var page = new PANVerification();
-            // System.Net reads its settings once, from the app's config (under a web context: Web.config, absent here)
-            _ = System.Net.ServicePointManager.SecurityProtocol;
-            WebRequestContext("PANVerification.aspx");
-            var fields = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            typeof(PANVerification).GetField("ekycId", fields).SetValue(page, "990011");
-            typeof(PANVerification).GetField("txtPAN", fields).SetValue(page, new System.Web.UI.HtmlControls.HtmlInputText { Value = "ABCPT1234K" });
-            typeof(PANVerification).GetField("dtBirthdate", fields).SetValue(page, new System.Web.UI.HtmlControls.HtmlInputText { Value = "1985-08-15" });
-            var alert = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
-            typeof(PANVerification).GetField("divAlertMsg", fields).SetValue(page, alert);
-            foreach (string button in new[] { "btnVerification", "btnContinue" })
-                typeof(PANVerification).GetField(button, fields).SetValue(page, new System.Web.UI.HtmlControls.HtmlButton());
-            // the certificate comes from [KYC] BASE_FOLDER of the INI beside the web root, where services.sh made it
-            string home = garvaNor.ssApp.oApp.cHomeDir;
-            garvaNor.ssApp.oApp.cHomeDir = System.IO.Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");
-            try { typeof(PANVerification).GetMethod("panVerificationUsingNSDL", fields).Invoke(page, new object[] { request }); }
-            finally { garvaNor.ssApp.oApp.cHomeDir = home; System.Web.HttpContext.Current = null; }
-
-            Assert.True(alert.InnerHtml.Contains("successfully verified by NSDL"), alert.InnerHtml);
-            Assert.Equal("ABCPT1234K", Convert.ToString(eKYCfunctions.getEkycRequestDt("990011").Rows[0]["pan"]));
-        }
-
-        [Fact]
         public void ADebarredPanIsReportedWithItsOrder()
         {
             var ban = ssFunctions.getDataTable("SEBI_DEBARRED", "pan=@pan", new Dictionary<string, object> { { "@pan", "ZZZZZ9999Z" } });
