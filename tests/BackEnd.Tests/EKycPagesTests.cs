@@ -286,7 +286,8 @@ namespace BackEnd.Tests
             var page = Open<addBank>(NewRequest(990215, "Profile"));
             Get<HtmlGenericControl>(page, "hFullName").InnerHtml = "RAVI KUMAR TIWARI";
             Set(page, ("ekycId", "990215"), ("hdnBankValidation", "API"), ("txtBankIFSC", "HDFC0000123"), ("txtConfirmBankAccountNumber", "50100123456789"));
-            Assert.Equal("Nomination.aspx", Run(page, "btnContinueClick_Click"));
+            try { Assert.Equal("Nomination.aspx", Run(page, "btnContinueClick_Click")); }
+            finally { Sql("DELETE FROM db..BANKMAST WHERE bankcd='TSTC'"); }
             Assert.Equal("TSTC|HDFC BANK|400240002|50100123456789|CashFreeAPI|1", Column("EKYC_Banks", 990215, "CONCAT(bankcd, '|', bank, '|', MICR, '|', acNo, '|', verification, '|', apiSuccess)"));
             Assert.Equal("Added Bank", Column("EKYC_REQUESTS", 990215, "step"));
         }
