@@ -34,11 +34,39 @@ namespace BackEnd.Tests
             AppDomain.CurrentDomain.SetData(".appPath", null);
         }
 
-        /// <summary>The page as a request to eKYC/ (or <paramref name="folder"/>) sets it up: context, session with <c>ekycId</c>, and each control it declares.</summary>
-        static T Open<T>(string ekycId, string query = "", string folder = "eKYC") where T : Page, new()
+        /// <summary>A POST of a form with files as the browser sends it (multipart/form-data); a field without a file name is a plain field.</summary>
+        class Upload : System.Web.Hosting.SimpleWorkerRequest
+        {
+            const string Boundary = "----ekyc-upload";
+            readonly byte[] body;
+            public Upload(string page, string query, (string field, string fileName, byte[] content)[] fields) : base("/", Path.GetTempPath(), page, query, new StringWriter())
+            {
+                var ms = new MemoryStream();
+                void Text(string text) { byte[] b = System.Text.Encoding.UTF8.GetBytes(text); ms.Write(b, 0, b.Length); }
+                foreach (var (field, fileName, content) in fields)
+                {
+                    Text("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + field + "\"" + (fileName == null ? "" : "; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream") + "\r\n\r\n");
+                    ms.Write(content, 0, content.Length);
+                    Text("\r\n");
+                }
+                Text("--" + Boundary + "--\r\n");
+                body = ms.ToArray();
+            }
+            public override string GetHttpVerbName() => "POST";
+            public override byte[] GetPreloadedEntityBody() => body;
+            public override int GetPreloadedEntityBodyLength() => body.Length;
+            public override bool IsEntireEntityBodyIsPreloaded() => true;
+            public override string GetKnownRequestHeader(int index) => index == HeaderContentType ? "multipart/form-data; boundary=" + Boundary : index == HeaderContentLength ? body.Length.ToString() : null;
+            public override string MapPath(string virtualPath) => Path.GetTempPath();
+        }
+
+        /// <summary>The page as a request to eKYC/ (or <paramref name="folder"/>) sets it up: context, session with <c>ekycId</c>, and each control it declares;
+        /// with <paramref name="posted"/>, the request is a POST of those fields and files.</summary>
+        static T Open<T>(string ekycId, string query = "", string folder = "eKYC", params (string field, string fileName, byte[] content)[] posted) where T : Page, new()
         {
             var page = new T();
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/" + folder + "/" + typeof(T).Name + ".aspx", query), new HttpResponse(new StringWriter()));
+            var context = posted.Length == 0 ? new HttpContext(new HttpRequest("", "http://127.0.0.1/" + folder + "/" + typeof(T).Name + ".aspx", query), new HttpResponse(new StringWriter()))
+                : new HttpContext(new Upload(folder + "/" + typeof(T).Name + ".aspx", query, posted));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("aspnet-session-pages", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
@@ -150,6 +178,32 @@ namespace BackEnd.Tests
             Assert.Equal("Validated Email OTP", Column("EKYC_REQUESTS", 990202, "step"));
         }
 
+        // A malformed PAN and one of an existing client are refused; one that NSDL (its stand-in) verifies for the applicant's name and birth date
+        // is kept, and Continue moves the request on to the segments.
+        [Fact]
+        public void PanVerificationKeepsThePanNsdlVerifiedAndGoesOn()
+        {
+            NewRequest(990218, "Validated Email OTP");
+            Sql("UPDATE db..EKYC_REQUESTS SET firstName='PRIYA', lastName='SHARMA' WHERE ekycId=990218");
+            var page = Open<PANVerification>("990218");
+            foreach (var (pan, refusal) in new[] { ("ABC123", "Invalid PAN Card Number."), ("ABCPT1234K", "This PAN [ABCPT1234K] has already been registered by another client") })
+            {
+                Set(page, ("ekycId", "990218"), ("hdnBtnPANVerificationClicked", "panVerification"), ("txtPAN", pan), ("dtBirthdate", "1990-01-02"));
+                Run(page, "btnPANVerification_Click");
+                Assert.Contains(refusal, Get<HtmlGenericControl>(page, "divAlertMsg").InnerHtml);
+            }
+
+            Set(page, ("txtPAN", "bcdps2345l"));
+            string home = garvaNor.ssApp.oApp.cHomeDir;
+            garvaNor.ssApp.oApp.cHomeDir = Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");  // the INI's [KYC] BASE_FOLDER, where services.sh made the NSDL certificate
+            try { Assert.Equal("", Run(page, "btnPANVerification_Click")); }
+            finally { garvaNor.ssApp.oApp.cHomeDir = home; }
+            Assert.Contains("this PAN [BCDPS2345L] successfully verified by NSDL", Get<HtmlGenericControl>(page, "divAlertMsg").InnerHtml);
+            Set(page, ("hdnBtnPANVerificationClicked", "panVerificationNext"));
+            Assert.Equal("selectSegments.aspx", Run(page, "btnPANVerification_Click"));
+            Assert.Equal("BCDPS2345L|PAN verified", Column("EKYC_REQUESTS", 990218, "CONCAT(pan, '|', step)"));
+        }
+
         [Fact]
         public void SelectSegmentsKeepsTheTickedSegments()
         {
@@ -186,7 +240,7 @@ namespace BackEnd.Tests
             Assert.Equal("Pune|MH|Pune", Column("EKYC_Address", 990205, "CONCAT(City, '|', State, '|', cor_City)"));
         }
 
-        // Save without a captured photo is refused; with one it is kept and the request goes on to the profile.
+        // Save without a captured photo is refused; Capture crops the camera's picture to a square, which Save keeps, and the request goes on to the profile.
         [Fact]
         public void CapturePhotoSavesTheCapturedPhoto()
         {
@@ -195,7 +249,17 @@ namespace BackEnd.Tests
             Assert.Equal("", Run(page, "btnContinueClick_Click"));
             Assert.Contains("Unable to capture photo", Scripts(page));
 
-            page.Session["capturedPhotoBase64String"] = Convert.ToBase64String(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' });
+            using (var camera = new System.Drawing.Bitmap(60, 40))
+            using (var png = new MemoryStream())
+            {
+                camera.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                Set(page, ("hdnBtnContinueClicked", "Capture"), ("hdnImage", "data:image/png;base64," + Convert.ToBase64String(png.ToArray())), ("hdnActualWidth", "60"),
+                    ("hdnActualHeight", "40"), ("hdnActualAspectRatio", "1.5"));
+            }
+            Assert.Equal("", Run(page, "btnContinueClick_Click"));
+            using (var photo = new System.Drawing.Bitmap(new MemoryStream(Convert.FromBase64String((string)page.Session["capturedPhotoBase64String"]))))
+                Assert.Equal("32x32", photo.Width + "x" + photo.Height);
+            Set(page, ("hdnBtnContinueClicked", "Save"));
             Assert.Equal("profile.aspx", Run(page, "btnContinueClick_Click"));
             Assert.Equal("capturedPhoto_990206.png", Column("EKYC_documents", 990206, "capturePhotoFileName"));
             Assert.Equal("Photo Captured", Column("EKYC_REQUESTS", 990206, "step"));
@@ -211,6 +275,21 @@ namespace BackEnd.Tests
             // no introducer type: the code typed is dropped; no FATCA: no other tax residence
             Assert.Equal("M|RAMESH||500000|", Column("EKYC_REQUESTS", 990207, "CONCAT(maritalStatus, '|', fatherFirstName, '|', introducerCode, '|', annualIncome, '|', TaxResCountry)"));
             Assert.Equal("Profile", Column("EKYC_REQUESTS", 990207, "step"));
+        }
+
+        // Continue with the account checked by the bank API (Cashfree's stand-in): the bank's name and MICR from its answer, the bank code
+        // of that branch in BANKMAST, kept on the request, which goes on to the nomination.
+        [Fact]
+        public void AddBankKeepsTheAccountTheBankApiVerified()
+        {
+            Sql("DELETE FROM db..EKYC_Banks WHERE ekycId=990215; DELETE FROM db..BANKMAST WHERE bankcd='TSTC'; INSERT INTO db..BANKMAST (bankcd, descr, rtgs, micrno, branch) VALUES ('TSTC', 'AAA TEST HDFC', 'HDFC0000123', '400240002', 'Fort')");
+            var page = Open<addBank>(NewRequest(990215, "Profile"));
+            Get<HtmlGenericControl>(page, "hFullName").InnerHtml = "RAVI KUMAR TIWARI";
+            Set(page, ("ekycId", "990215"), ("hdnBankValidation", "API"), ("txtBankIFSC", "HDFC0000123"), ("txtConfirmBankAccountNumber", "50100123456789"));
+            try { Assert.Equal("Nomination.aspx", Run(page, "btnContinueClick_Click")); }
+            finally { Sql("DELETE FROM db..BANKMAST WHERE bankcd='TSTC'"); }
+            Assert.Equal("TSTC|HDFC BANK|400240002|50100123456789|CashFreeAPI|1", Column("EKYC_Banks", 990215, "CONCAT(bankcd, '|', bank, '|', MICR, '|', acNo, '|', verification, '|', apiSuccess)"));
+            Assert.Equal("Added Bank", Column("EKYC_REQUESTS", 990215, "step"));
         }
 
         // Shares must add up to 100% (a residue is refused); opting out keeps three blank nominees marked opted out.
@@ -267,15 +346,42 @@ namespace BackEnd.Tests
             Assert.Equal("uploadDocuments.aspx", Run(Open<IPV>("990211", "res=1"), "Page_Load"));
         }
 
-        // Without a signature the page asks for one first; Continue without the income proof is refused.
+        // The selfie video posted from the IPV page is kept with where and when it was recorded, and the request is at IPV.
         [Fact]
-        public void UploadDocumentsWantsASignatureAndTheIncomeProof()
+        public void IpvKeepsTheRecordedVideo()
+        {
+            Sql("DELETE FROM db..EKYC_IPV WHERE ekycId=990216");
+            Assert.Equal("", Run(Open<IPV>(NewRequest(990216, "Authorized Representative")), "Page_Load"));
+            var page = Open<IPV>("990216", "", "eKYC", ("video", "ipv.webm", new byte[] { 0x1A, 0x45, 0xDF, 0xA3, 0x42, 0x86 }),
+                ("locationandtime", null, System.Text.Encoding.UTF8.GetBytes("18.52####73.85####2026-04-02 10:00:00")));
+            Run(page, "Page_Load");
+            Assert.Equal("990216_RAVITIWARI.webm|6|18.52|73.85", Column("EKYC_IPV", 990216, "CONCAT(videoFileName, '|', LENGTH(videoFileContent), '|', Latitude, '|', Longitude)"));
+            Assert.Equal("IPV", Column("EKYC_REQUESTS", 990216, "step"));
+        }
+
+        // Without a signature the page asks for one first; Continue without the income proof is refused; with the documents posted they are
+        // kept (the Aadhaar copy masked by the TorriRel cloud, key data AADHAARMASK_MODE=1) and the request goes on to eSign.
+        [Fact]
+        public void UploadDocumentsKeepsThePostedDocuments()
         {
             Assert.Equal("SignaturePad.aspx", Run(Open<uploadDocuments>(NewRequest(990212, "IPV")), "Page_Load"));
             var page = Open<uploadDocuments>("990212");
             Set(page, ("ekycId", "990212"), ("hdnIncomeProofFile", "Yes"));
             Assert.Equal("", Run(page, "btnContinueClick_Click"));
             Assert.Contains("Please upload Income proof", Get<HtmlInputHidden>(page, "hdnMsgModalOpen").Value);
+
+            byte[] pdf, signature;
+            using (var document = new PdfSharp.Pdf.PdfDocument()) using (var ms = new MemoryStream()) { document.AddPage(); document.Save(ms); pdf = ms.ToArray(); }
+            using (var image = new System.Drawing.Bitmap(40, 20)) using (var ms = new MemoryStream()) { image.Save(ms, System.Drawing.Imaging.ImageFormat.Png); signature = ms.ToArray(); }
+            page = Open<uploadDocuments>("990212", "", "eKYC", ("IncomeProofFile", "itr.pdf", pdf), ("fileSignature", "sign.png", signature), ("filePAN", "pan.pdf", pdf),
+                ("fileAadhaar", "aadhaar.txt", System.Text.Encoding.ASCII.GetBytes("Aadhaar 2345 6789 0123")));
+            Set(page, ("ekycId", "990212"), ("hdnIncomeProofFile", "Yes"), ("cmbIncomeProof", "ITR"));
+            string home = garvaNor.ssApp.oApp.cHomeDir;
+            garvaNor.ssApp.oApp.cHomeDir = Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");  // the INI's [KYC] BASE_FOLDER, where PDFs are checked
+            try { Assert.Equal("eSign.aspx", Run(page, "btnContinueClick_Click")); }
+            finally { garvaNor.ssApp.oApp.cHomeDir = home; }
+            Assert.Equal("ITR|itr.pdf|sign.png|pan.pdf|Aadhaar XXXX XXXX 0123", Column("EKYC_documents", 990212, "CONCAT(IncomePrf, '|', IncomePrfFileName, '|', signatureFileName, '|', panFileName, '|', AadhaarFileContent)"));
+            Assert.Equal("Upload documents", Column("EKYC_REQUESTS", 990212, "step"));
         }
 
         // A drawn signature is kept (an empty pad is refused) and the request goes on to eSign.

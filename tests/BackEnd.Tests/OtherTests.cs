@@ -85,31 +85,11 @@ namespace BackEnd.Tests
 
         static void Sql(string sql) => new SqlCommand(sql, garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteNonQuery();
 
-        [Fact]
-        public void NsdlPledgeOffersTheHoldingLessTodaysPendingPledges()
+        /// <summary>Runs the action with the broker's signing certificate (made with openssl) and its key where DSCSigner looks: Mono's machine
+        /// trusted roots, key data PldgServerCertSerialKEY at its serial; a fixed key, as Mono cannot sign with some keys openssl makes
+        /// (a private exponent one byte short: "missing CRT"). The certificate and key go again after.</summary>
+        static void WithPledgeSigner(Action action)
         {
-            Sql("DELETE FROM admin..colist WHERE co = 'TNS'; DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO01'; DELETE FROM sh2526..pledgebatch WHERE clientid = 'TESTBO01';" +
-                "INSERT INTO admin..colist (co, system, dpid) VALUES ('TNS', 'NSDL', 'INTEST01');" +
-                "INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000001', 100), ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000002', 50);" +
-                "INSERT INTO sh2526..pledgebatch (typeofpldg, type, pldgstatus, slipdt, clientid, isincd, qty) VALUES ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000001', 30)," +
-                " ('PLEDGE', 'OT', 'PENDING', getdate() - 1, 'TESTBO01', 'INTEST000001', 20), ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000002', 50)");
-            var page = new Connect_DotNet.NSDL_MPI.pledgeSetup();
-            InSession("http://127.0.0.1/NSDL_MPI/pledgeSetup.aspx", "");
-            var pledgor = new System.Web.UI.WebControls.DropDownList();
-            pledgor.Items.Add("INTEST01#TESTBO01#TN01");
-            typeof(Connect_DotNet.NSDL_MPI.pledgeSetup).GetField("cboPledgor", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, pledgor);
-
-            DataTable securities = (DataTable)Call(page, "getSecDtlsDataTable");
-
-            Assert.Equal("INTEST000001|70000", string.Join(";", securities.Select().Select(r => r["isin"] + "|" + r["quantity"])));
-            HttpContext.Current = null;
-        }
-
-        [Fact]
-        public void NsdlPledgeRequestIsSignedWithTheStoredCertificateOfTheKeyDataSerial()
-        {
-            // the broker's signing certificate, made with openssl and put (with its key) where the code looks: Mono's machine trusted roots;
-            // a fixed key, as Mono cannot sign with some keys openssl makes (a private exponent one byte short: "missing CRT")
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nsdl-mpi-test")).FullName, keys = "/usr/share/.mono/keypairs";
             string signerKey = Path.GetFullPath("../../pledge-signer-key.pem");
             string[] keysBefore = Directory.Exists(keys) ? Directory.GetFiles(keys) : new string[0];
@@ -122,13 +102,7 @@ namespace BackEnd.Tests
             string homeDir = garvaNor.ssApp.oApp.cHomeDir;
             garvaNor.ssApp.oApp.cHomeDir = Path.GetFullPath("../../../../002_ConnectDotNet");  // shrdbms_web.ini: [NSDLMPI] logPath
             Directory.CreateDirectory(new Connect_DotNet.INIFile("shrdbms_web.ini").Read("NSDLMPI", "logPath"));
-            try
-            {
-                string signature = Connect_DotNet.NSDL_MPI.DSCSigner.Encrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=TEST");
-
-                Assert.True(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=TEST", signature));
-                Assert.False(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt("https://127.0.0.1/mpi?transactionType=PLEDGE&requestor=OTHER", signature));
-            }
+            try { action(); }
             finally
             {
                 var store = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
@@ -140,11 +114,79 @@ namespace BackEnd.Tests
             }
         }
 
+        /// <summary>The last order saved for the pledgor's account, its signature checked against the data it signed (as NSDL does); gives its securities.</summary>
+        static string SignedOrder(string pledgorClientId)
+        {
+            var table = new DataTable();
+            new SqlDataAdapter(new SqlCommand("SELECT TOP 1 signdata, digitalsignature, secdtls FROM sh2526..mpiapiorders WHERE pledgorclientid = '" + pledgorClientId + "' ORDER BY id DESC", garvaNor.ssApp.oApp.oDbEngine.oConnection)).Fill(table);
+            Assert.True(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt((string)table.Rows[0]["signdata"], (string)table.Rows[0]["digitalsignature"]));
+            Assert.False(Connect_DotNet.NSDL_MPI.DSCSigner.isDecrypt((string)table.Rows[0]["signdata"] + "&other", (string)table.Rows[0]["digitalsignature"]));
+            return (string)table.Rows[0]["secdtls"];
+        }
+
+        // SecDtls offers the holding less today's pending pledges; Confirm signs the request, saves it and posts it to NSDL.
+        [Fact]
+        public void NsdlPledgeOffersTheHoldingLessTodaysPendingPledgesAndSignsTheRequest()
+        {
+            Sql("DELETE FROM admin..colist WHERE co = 'TNS'; DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO01'; DELETE FROM sh2526..pledgebatch WHERE clientid = 'TESTBO01'; DELETE FROM sh2526..mpiapiorders WHERE pledgorclientid = 'TESTBO01';" +
+                "INSERT INTO admin..colist (co, system, dpid, descr) VALUES ('TNS', 'NSDL', 'INTEST01', 'Test NSDL DP');" +
+                "INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000001', 100), ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000002', 50);" +
+                "INSERT INTO sh2526..pledgebatch (typeofpldg, type, pldgstatus, slipdt, clientid, isincd, qty) VALUES ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000001', 30)," +
+                " ('PLEDGE', 'OT', 'PENDING', getdate() - 1, 'TESTBO01', 'INTEST000001', 20), ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000002', 50)");
+            string[] keys = { "BrokerIdKEY", "CmIdKEY", "TmIdKEY" }, before = keys.Select(k => garvaNor.ssFunctions.GetKeyData(k)).ToArray();
+            foreach (string key in keys) garvaNor.ssFunctions.SetKeyData(key, "TEST" + key);
+            var page = new Connect_DotNet.NSDL_MPI.pledgeSetup();
+            var output = new StringWriter();
+            InSession("http://127.0.0.1/NSDL_MPI/pledgeSetup.aspx", "", output);
+            HttpContext.Current.Session["connectSessionid"] = "TRYCLIENTSESSION1";
+            CommonFunctions.NewSessionVars("TRYCLIENTSESSION1");
+            Hosted(page, WebControls);
+            page.Controls.Add((System.Web.UI.Control)Field(page, "phSecurities"));
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor"), "Own", "INTEST01#TESTBO01#TN01");
+            ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnBtnRequestClicked")).Value = "SecDtls";
+            Call(page, "btnPledgeRequest_Click", page, EventArgs.Empty);
+            var offered = (DataTable)((System.Web.UI.StateBag)typeof(System.Web.UI.Control).GetProperty("ViewState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page))["Securities"];
+            Assert.Equal("INTEST000001|70", string.Join(";", offered.Select().Select(r => r["ISIN"] + "|" + r["Quantity"])));
+
+            ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnBtnRequestClicked")).Value = "Confirm";
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "Pool", "IN300999#POOL0001#Test Pool#TN02");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE", "NSE");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM", "CM");
+            ((System.Web.UI.WebControls.CheckBox)page.FindControl("chk_INTEST000001")).Checked = true;
+            ((System.Web.UI.WebControls.TextBox)page.FindControl("txtQty_INTEST000001")).Text = "25";
+            try
+            {
+                WithPledgeSigner(() =>
+                {
+                    AsHosted(() => Call(page, "btnPledgeRequest_Click", page, EventArgs.Empty));
+                    page.Response.Flush();
+                    Assert.Contains("\"isin\":\"INTEST000001\",\"isinNm\":\"", SignedOrder("TESTBO01"));
+                });
+                Assert.Contains("<input type='hidden' name='requestor' value='Test NSDL DP' />", output.ToString());
+                Assert.Contains("&quot;quantity&quot;:&quot;25000&quot;", output.ToString());
+            }
+            finally
+            {
+                for (int i = 0; i < keys.Length; i++) garvaNor.ssFunctions.SetKeyData(keys[i], before[i]);
+                HttpContext.Current = null;
+            }
+        }
+
+        // Page_Load's CallWCFService answers and logs the licence refusal; behind the licence it logs in to ODIN and updates the limit.
         [Fact]
         public void OdinPGLimitLogsInToOdinAndUpdatesTheLimitOncePerTransaction()
         {
             var page = new Connect_DotNet.Odin.UpdatePGLimit();
             string transRef = "T" + DateTime.Now.Ticks;
+            var output = new StringWriter();
+            InSession("http://localhost/Odin/UpdatePGLimit.aspx", "clientcode=TRY0001&amount=5000&transref=" + transRef, output);
+            Hosted(page);
+            Call(page, "Page_Load", page, EventArgs.Empty);
+            page.Response.Flush();
+            Assert.Equal("You do not have licence to access this API! Please contact Fabrikam Systems for support.", output.ToString());
+            Assert.Equal(output.ToString(), Convert.ToString(Scalar("SELECT TOP 1 ResponseData FROM " + garvaNor.ssFunctions.GetDbTableName("APICALLSLOG") + " WHERE ApiName = 'ODINPGLIMIT' AND SourceUrl = 'http://localhost/Odin/UpdatePGLimit.aspx' ORDER BY HitTime DESC")));
+            HttpContext.Current = null;
+
             typeof(Connect_DotNet.Odin.UpdatePGLimit).GetField("cTransReff", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, transRef);
             var odin = new Connect_DotNet.OdinServiceReference.UserCreationClient(new System.ServiceModel.BasicHttpBinding(),
                 new System.ServiceModel.EndpointAddress(garvaNor.ssFunctions.GetKeyData("FTODIN_USERCREATIONURL")));
@@ -298,8 +340,9 @@ namespace BackEnd.Tests
             HttpContext.Current = null;
         }
 
+        // GO finds the client by its code (not an unregistered one); PAY makes the order (the Razorpay stand-in's, unpaid) and saves its deposit.
         [Fact]
-        public void RazorpayOrderNewFindsTheClientByItsCodeButNotAnUnregisteredOne()
+        public void RazorpayOrderNewFindsTheClientAndSavesTheDepositOfItsOrder()
         {
             Sql(Client);
             var page = new Connect_DotNet.RazorPay.OrderNew();
@@ -317,18 +360,33 @@ namespace BackEnd.Tests
             Call(page, "btnPay_Click", page, EventArgs.Empty);
             Assert.Equal(Connect_DotNet.RazorPay.OrderNew.MakePayment + "|Razor Client [ RPUCC1 ]|NSE Cash|[**789] Test Bank - ", button.Text + "|" + ((System.Web.UI.HtmlControls.HtmlInputText)Field(page, "txtName")).Value + "|" +
                 ((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment")).Items[0].Text + "|" + ((System.Web.UI.WebControls.DropDownList)Field(page, "cboBank")).Items[0].Text);
+
+            ((System.Web.UI.HtmlControls.HtmlInputText)Field(page, "txtAmount")).Value = "1500";
+            ((System.Web.UI.HtmlControls.HtmlInputRadioButton)Field(page, "flexRadioNetBanking")).Checked = true;
+            Call(page, "btnPay_Click", page, EventArgs.Empty);
+            Assert.Equal("1 created 150000", ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnRazorpayPaymentClick")).Value + " " + page.orderStatus + " " + page.orderAmount_due);
+            Assert.Equal(page.orderId + "|" + ((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment")).SelectedValue + "|NSE Cash|1500.00|netbanking|RazorPay|Test Bank|0", Convert.ToString(Scalar("SELECT mer_txnid + '|' + co + '|' + segment + '|' + CAST(amount AS varchar) + '|' + paymode + '|' + gateway + '|' + bank_name + '|' + CAST(lsuccess AS varchar) FROM sh2526..livedrcr WHERE subcd = 'TESTRP1'")));
             HttpContext.Current = null;
         }
 
+        /// <summary>Razorpay's call as the web server hands it to the page: Page_Load reads the posted event and stops at the licence;
+        /// behind it, the event's handler as Page_Load picks it, on the posted body.</summary>
         static string Webhook(string json)
         {
-            var output = new StringWriter();
             HttpContext.Current = null;
+            var output = new StringWriter();
             var page = new Connect_DotNet.RazorPay.webhooks();
-            InSession("http://127.0.0.1/RazorPay/webhooks.aspx", "");
-            typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { new HttpContext(HttpContext.Current.Request, new HttpResponse(output)) });
+            HttpContext.Current = new HttpContext(new Posted("RazorPay/webhooks.aspx", json, output, "x-razorpay-signature: 0"));
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("aspnet-session-webhook",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            Hosted(page);
+            AsHosted(() => Call(page, "Page_Load", page, EventArgs.Empty));
+            page.Response.Flush();
+            Assert.Equal("RazorPay Llicence not available !!!", output.ToString());
+
+            output.GetStringBuilder().Clear();
             dynamic data = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(json);
-            Call(page, (string)data["event"] == Connect_DotNet.RazorPay.webhooks.eventPaymentCaptured ? "PaymentCaptured" : "VirtualAccountCredited", data);
+            Call(page, (string)data["event"] == Connect_DotNet.RazorPay.webhooks.eventVirtualAccountCredited ? "VirtualAccountCredited" : "PaymentCaptured", data);
             page.Response.Flush();
             return output.ToString();
         }
@@ -457,10 +515,12 @@ namespace BackEnd.Tests
             finally { garvaNor.ssApp.oApp.cHomeDir = homeDir; HttpContext.Current = null; }
         }
 
+        // Another client's demat and one without free holdings are refused; with a holding the order is signed and saved for posting.
         [Fact]
-        public void NsdlMpiOrderRefusesAnotherClientsDematAndOneWithoutFreeHoldings()
+        public void NsdlMpiOrderRefusesAnotherClientsDematAndOneWithoutFreeHoldingsAndSignsTheOrder()
         {
             Sql("DELETE FROM admin..colist WHERE co = 'TNO'; DELETE FROM sh2526..dpmast WHERE dpcode = 'TNO1'; DELETE FROM sh2526..cdmast WHERE subcd = 'TESTNO1';" +
+                "DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO09'; DELETE FROM sh2526..mpiapiorders WHERE pledgorclientid = 'TESTBO09';" +
                 "INSERT INTO admin..colist (co, system, dpid, dpcode) VALUES ('TNO', 'NSDL', 'INTEST09', 'TNO1'); INSERT INTO sh2526..dpmast (dpcode, dpid, descr) VALUES ('TNO1', 'INTEST09', 'Test NSDL DP');" +
                 "INSERT INTO sh2526..cdmast (subcd, clientid, dpid, type, dpcode) VALUES ('TESTNO1', 'TESTBO09', 'INTEST09', 'Primary', 'TNO1')");
             var page = new Connect_DotNet.NSDL_MPI.Order();
@@ -478,6 +538,17 @@ namespace BackEnd.Tests
             Pick(pledgor, "Own", "INTEST09#TESTBO09#TNO1");
             Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
             Assert.Equal("You are trying to make pledge request without having Securities quantity!!!", message.Text);
+
+            Sql("INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNO', '2026-04-01', 'TESTBO09', 'INTEST000009', 12)");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboMethod"), "Web", "WEB");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE", "NSE");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM", "CM");
+            WithPledgeSigner(() =>
+            {
+                Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
+                Assert.Contains("\"isin\":\"INTEST000009\",\"isinNm\":\"\",\"quantity\":\"12000\"", SignedOrder("TESTBO09"));
+            });
+            Assert.Equal("1", ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnOrderClick")).Value);
             HttpContext.Current = null;
         }
 
