@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
@@ -404,6 +405,52 @@ namespace BackEnd.Tests
             Assert.Equal("eSign.aspx", Run(page, "btnSave_Click"));
             Assert.StartsWith("drawsignature_", Column("EKYC_documents", 990213, "signatureFileName"));
             Assert.Equal("Upload documents", Column("EKYC_REQUESTS", 990213, "step"));
+        }
+
+        // Generate with the location posted fills the opening kit (LibreOffice), puts the photo, signature and documents in it and shows the
+        // preview; Continue hands the PDF and its eSign boxes on to ReKYC/pdfEsign. Try request 900005 has the earlier steps' rows but the
+        // documents, which are kept here as uploadDocuments and capturePhoto keep them (text of the bytes); they and the request are put back.
+        [Fact]
+        public void ESignGeneratesTheKitWithTheDocumentsAndHandsItOnToESign()
+        {
+            byte[] pdf, png;
+            using (var document = new PdfSharp.Pdf.PdfDocument()) using (var ms = new MemoryStream()) { document.AddPage(); document.Save(ms); pdf = ms.ToArray(); }
+            using (var image = new System.Drawing.Bitmap(40, 20)) using (var ms = new MemoryStream()) { image.Save(ms, System.Drawing.Imaging.ImageFormat.Png); png = ms.ToArray(); }
+            Sql("DELETE FROM db..EKYC_documents WHERE ekycId=900005; INSERT INTO db..EKYC_documents (ekycId) VALUES (900005)");
+            var docs = garvaNor.ssFunctions.getDataTable("EKYC_documents", "ekycId=@id", new Dictionary<string, object> { { "@id", 900005 } });
+            foreach (var (column, name, content) in new[] { ("capturePhoto", "capturedPhoto_900005.png", png), ("signature", "sign.png", png), ("pan", "pan.pdf", pdf),
+                ("Aadhaar", "aadhaar.pdf", pdf), ("IncomePrf", "itr.pdf", pdf) })
+            {
+                docs.ssReplace(column + "FileName", name);
+                docs.ssReplace(column + "FileContent", System.Text.Encoding.Default.GetString(content));
+            }
+            docs.ssUpdate();
+            string home = garvaNor.ssApp.oApp.cHomeDir;
+            garvaNor.ssApp.oApp.cHomeDir = Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");  // the INI's [KYC] BASE_FOLDER, where services.sh put the NotApplicable mark
+            try
+            {
+                var page = Open<eSign>("900005");
+                Assert.Equal("", Run(page, "Page_Load"));
+                Set(page, ("hdnBtnContinueClicked", "0"), ("hdnLatitude", "13.00"), ("hdnLongitude", "80.25"), ("hdnTimestamp", "1766059200"));
+                Assert.Equal("", Run(page, "btnContinueClick_Click"));
+                Assert.Equal("", Get<HtmlInputHidden>(page, "hdnMsgModalOpen").Value);
+                string kit = (string)page.Session["Pdfpath"];
+                using (var generated = PdfSharp.Pdf.IO.PdfReader.Open(kit, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+                    Assert.True(generated.PageCount > 3, "the kit and its PAN, Aadhaar and income proof pages: " + generated.PageCount);
+                Assert.Equal("13.00|80.25|0", Column("EKYC_REQUESTS", 900005, "CONCAT(Latitude, '|', Longitude, '|', status)"));
+
+                Set(page, ("hdnBtnContinueClicked", "2"));
+                string handOff = Run(page, "btnContinueClick_Click");
+                Assert.StartsWith("ReKYC/pdfEsign.aspx?qsdata=", handOff);
+                string[] esign = eKYCfunctions.getQSdata(HttpUtility.UrlDecode(handOff.Substring(handOff.IndexOf("qsdata=") + 7)), false).Split(new[] { "####" }, StringSplitOptions.None);
+                Assert.Equal(new[] { "EKYC", "900005", kit }, esign.Take(3));
+                Assert.Contains("400,60,50,150;", File.ReadAllText(esign[3]));
+            }
+            finally
+            {
+                garvaNor.ssApp.oApp.cHomeDir = home;
+                Sql("DELETE FROM db..EKYC_documents WHERE ekycId=900005; UPDATE db..EKYC_REQUESTS SET Latitude='', Longitude='', Timestamp='' WHERE ekycId=900005");
+            }
         }
 
         // The plans of EKYCBRKG are offered; Continue without one picked stays, with one keeps it and goes to eSign.

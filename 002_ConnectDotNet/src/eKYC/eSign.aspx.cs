@@ -139,7 +139,7 @@ namespace Connect_DotNet.eKYC
                 if (!addStamptoPDF(Pdfpath))
                     return;
 
-                string destinationUrl = "~/ReKYC/pdfEsign.aspx?qsdata=" + eKYCfunctions.getQSdata("EKYC####" + ekycId + "####" + Pdfpath + "####" + coordinatesPath, true);
+                string destinationUrl = "~/ReKYC/pdfEsign.aspx?qsdata=" + System.Web.HttpUtility.UrlEncode(eKYCfunctions.getQSdata("EKYC####" + ekycId + "####" + Pdfpath + "####" + coordinatesPath, true));
                 Response.Redirect(destinationUrl);
             }
         }
