@@ -434,6 +434,7 @@ namespace BackEnd.Tests
                 Set(page, ("hdnBtnContinueClicked", "0"), ("hdnLatitude", "13.00"), ("hdnLongitude", "80.25"), ("hdnTimestamp", "1766059200"));
                 Assert.Equal("", Run(page, "btnContinueClick_Click"));
                 Assert.Equal("", Get<HtmlInputHidden>(page, "hdnMsgModalOpen").Value);
+                Assert.Equal("block", Get<HtmlGenericControl>(page, "divPreviewPDF").Style["display"]);
                 string kit = (string)page.Session["Pdfpath"];
                 using (var generated = PdfSharp.Pdf.IO.PdfReader.Open(kit, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
                     Assert.True(generated.PageCount > 3, "the kit and its PAN, Aadhaar and income proof pages: " + generated.PageCount);
