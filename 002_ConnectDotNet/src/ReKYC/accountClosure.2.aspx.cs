@@ -916,8 +916,8 @@ namespace Connect_DotNet.ReKYC
                     divOTPValidate.Style.Add("display", "none"); divLoading.Style.Add("display", "block");
 
                     if (string.IsNullOrEmpty(CommonFunctions.getSessionToString(Session["Pdfpath"], false))) return;
-                    string URL = "pdfEsign.aspx?qsdata=" + eKYCfunctions.getQSdata("CLOSURE####" + CommonFunctions.getSessionToString(Session["closureId"], false) + "####" +
-                        CommonFunctions.getSessionToString(Session["Pdfpath"], false), true);
+                    string URL = "pdfEsign.aspx?qsdata=" + HttpUtility.UrlEncode(eKYCfunctions.getQSdata("CLOSURE####" + CommonFunctions.getSessionToString(Session["closureId"], false) + "####" +
+                        CommonFunctions.getSessionToString(Session["Pdfpath"], false), true));
                     Session["closureId"] = null; Session["Pdfpath"] = null;
                     Response.Redirect(URL);                    
                 }

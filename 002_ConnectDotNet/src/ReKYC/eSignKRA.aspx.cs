@@ -419,7 +419,7 @@ namespace Connect_DotNet.ReKYC
 
             updateCoordinatesFile(lastPageNo, kycBaseFolder);
 
-            string url = "~/ReKYC/pdfEsign.aspx?qsdata=" + eKYCfunctions.getQSdata("REKYCKRA" + "####" + requestId + "####" + pdfEKYCKRA + "####" + coordinatesPath, true);
+            string url = "~/ReKYC/pdfEsign.aspx?qsdata=" + HttpUtility.UrlEncode(eKYCfunctions.getQSdata("REKYCKRA" + "####" + requestId + "####" + pdfEKYCKRA + "####" + coordinatesPath, true));
 
             Response.Redirect(url);
         }

@@ -164,7 +164,7 @@ namespace Connect_DotNet.ReKYC
 
             // qsdata carries four fields joined by "####": request type, request id, KRA PDF path
             // and coordinates file path, encoded by getQSdata.
-            string nextPageUrl = "~/ReKYC/pdfEsign.aspx?qsdata=" + eKYCfunctions.getQSdata(reqTypeREKYCMODKRA + "####" + requestId + "####" + Pdfpath + "####" + coordinatesPath);
+            string nextPageUrl = "~/ReKYC/pdfEsign.aspx?qsdata=" + HttpUtility.UrlEncode(eKYCfunctions.getQSdata(reqTypeREKYCMODKRA + "####" + requestId + "####" + Pdfpath + "####" + coordinatesPath));
             // Control passes to pdfEsign.aspx, which needs the session id stored just above.
             Response.Redirect(nextPageUrl);
         }
