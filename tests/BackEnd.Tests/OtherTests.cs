@@ -590,6 +590,7 @@ namespace BackEnd.Tests
             Assert.Contains("\"isin\":\"INE000A01011\",\"quantity\":\"40\",\"value\":\"10020.0000\"", sent);
             Assert.Equal(sent, Scalar("SELECT secdtls FROM sh2526..mpiapiorders WHERE requestreference = '" + reqid + "' AND channel = 'CDSL' AND pledgeeclientid = '1200000000009999'"));
             HttpContext.Current = null;
+            Sql("DELETE FROM sh2526..mpiapiorders WHERE pledgorclientid = '1200000000000001' AND requestreference NOT LIKE 'TRY%'");
         }
 
         [Fact]
@@ -619,6 +620,7 @@ namespace BackEnd.Tests
             Assert.Equal("INE000A01011|40.000|2526_9|CDSLRES1", Convert.ToString(Scalar("SELECT isincd + '|' + CAST(qty AS varchar) + '|' + intrefno + '|' + ref FROM sh2526..pledgebatch WHERE bo_batch = 'TESTCDSL1'")));
             Assert.Equal("1|CDSLRES1", Convert.ToString(Scalar("SELECT CAST(status AS varchar) + '|' + transactionrefno FROM sh2526..mpiapiorders WHERE requestreference = 'TESTCDSL1'")));
             HttpContext.Current = null;
+            Sql("DELETE FROM sh2526..mpiapiorders WHERE requestreference = 'TESTCDSL1'; DELETE FROM sh2526..pledgebatch WHERE bo_batch = 'TESTCDSL1';");
         }
     }
 }
