@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.UI.HtmlControls;
@@ -209,7 +210,7 @@ namespace BackEnd.Tests
 
         static SessionStateItemCollection clientSession;
 
-        /// <summary>The items of the lists as the first load bound them (a postback's view state gives them back).</summary>
+        /// <summary>The items of the lists as the last request left them (a postback's view state gives them back).</summary>
         static System.Collections.Generic.Dictionary<string, System.Web.UI.WebControls.ListItem[]> boundLists;
 
         /// <summary>A browser request as the web server hands it over: a GET, or a multipart POST with its files.</summary>
@@ -268,11 +269,14 @@ namespace BackEnd.Tests
                 if (control is AjaxControlToolkit.AsyncFileUpload) page.Controls.Add(control);
                 field.SetValue(page, control);
             }
-            ((HtmlSelect)page.GetType().GetField("selectBankType", Members).GetValue(page)).Items.AddRange(new[] { new System.Web.UI.WebControls.ListItem("Primary"), new System.Web.UI.WebControls.ListItem("Secondary") });  // the view's options
+            ViewOptions(page, "ReKYC/accountModification.aspx");
             var lists = page.GetType().GetFields(Members | BindingFlags.DeclaredOnly).Where(f => typeof(System.Web.UI.WebControls.ListControl).IsAssignableFrom(f.FieldType));
             if (postBack)
                 foreach (FieldInfo list in lists.Where(l => boundLists.ContainsKey(l.Name)))
+                {
+                    ((System.Web.UI.WebControls.ListControl)list.GetValue(page)).Items.Clear();
                     ((System.Web.UI.WebControls.ListControl)list.GetValue(page)).Items.AddRange(boundLists[list.Name].Select(i => new System.Web.UI.WebControls.ListItem(i.Text, i.Value)).ToArray());
+                }
             post?.Invoke(page);
             OtherTests.AsHosted(() =>
             {
@@ -283,20 +287,33 @@ namespace BackEnd.Tests
                 }
                 catch (TargetInvocationException e) when (e.InnerException is System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
             });
-            if (!postBack)
-                boundLists = lists.ToDictionary(l => l.Name, l => ((System.Web.UI.WebControls.ListControl)l.GetValue(page)).Items.Cast<System.Web.UI.WebControls.ListItem>().ToArray());
+            boundLists = lists.ToDictionary(l => l.Name, l => ((System.Web.UI.WebControls.ListControl)l.GetValue(page)).Items.Cast<System.Web.UI.WebControls.ListItem>().ToArray());
             return page;
         }
 
         static void Type(object page, string field, string value) => ((dynamic)page.GetType().GetField(field, Members).GetValue(page)).Value = value;
 
-        /// <summary>The option the client picked in a list (of those the first load bound, or of the view's own options).</summary>
+        /// <summary>The option the client picked in a list: one the page bound or its view declares (none else can be posted).</summary>
         static void Pick(object page, string list, string value)
         {
             var control = (System.Web.UI.WebControls.ListControl)page.GetType().GetField(list, Members).GetValue(page);
-            if (control.Items.FindByValue(value) == null) control.Items.Add(new System.Web.UI.WebControls.ListItem(value, value));
+            Assert.True(control.Items.FindByValue(value) != null, list + " does not offer " + value);
             control.ClearSelection();
             control.Items.FindByValue(value).Selected = true;
+        }
+
+        /// <summary>Gives the page's lists the options that its view (<paramref name="aspx"/>, below the web root) declares.</summary>
+        internal static void ViewOptions(object page, string aspx)
+        {
+            string view = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/src", aspx));
+            foreach (Match list in Regex.Matches(view, "<(asp:DropDownList|asp:RadioButtonList|asp:CheckBoxList|dx:ASPxComboBox|select) [^>]*?id=\"(\\w+)\"[^>]*(?<!/)>(.*?)</\\1>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                foreach (Match option in Regex.Matches(list.Groups[3].Value, "<(asp:ListItem|option)([^>]*?)(/>|>([^<]*)</\\1>)", RegexOptions.IgnoreCase))
+                {
+                    string Attribute(string name) { Match m = Regex.Match(option.Groups[2].Value, name + "=\"([^\"]*)\"", RegexOptions.IgnoreCase); return m.Success ? m.Groups[1].Value : null; }
+                    string text = option.Groups[4].Success ? option.Groups[4].Value.Trim() : Attribute("Text") ?? "";
+                    object control = page.GetType().GetField(list.Groups[2].Value, Members).GetValue(page);
+                    (control is System.Web.UI.WebControls.ListControl c ? c.Items : ((HtmlSelect)control).Items).Add(new System.Web.UI.WebControls.ListItem(text, Attribute("Value") ?? text));
+                }
         }
 
         /// <summary>Picks a change (the view's addChange): its type and value posted back.</summary>
@@ -424,14 +441,14 @@ namespace BackEnd.Tests
                 Action<Connect_DotNet.ReKYC.accountModification> address = p =>
                 {
                     Type(p, "txtAddress1", "14 FC Road"); Type(p, "txtAddressCity", "Pune"); Type(p, "txtAddressPincode", "411004");
-                    Pick(p, "cmbAddressState", "MH"); Pick(p, "cmbAddressCountry", "IN"); Pick(p, "cmbAddressProof", "Aadhaar"); Pick(p, "cmbCorrAddressProof", "Aadhaar");
+                    Pick(p, "cmbAddressState", "27"); Pick(p, "cmbAddressCountry", "IN"); Pick(p, "cmbAddressProof", "Aadhaar"); Pick(p, "cmbCorrAddressProof", "Aadhaar");
                     ((HtmlInputCheckBox)p.GetType().GetField("chkCorrAddrSameAsPerm", Members).GetValue(p)).Checked = true;
                 };
                 Change(Connect_DotNet.ReKYC.accountModification.typeUpdateAddress, address);
 
                 var saved = Submit(address, ("AddressProofFile", "light-bill.png", Png()));
 
-                Assert.Equal("14 FC Road|Pune|411004|MH|14 FC Road|Aadhaar|light-bill.png", Saved("SELECT ADD1 + '|' + CITY + '|' + PIN + '|' + STATE + '|' + COR_ADD1 + '|' + COR_AddPrf + '|' + COR_AddPrfFileName FROM db..REKYCMOD_ADDRESS WHERE requestId = @id", saved.requestId));
+                Assert.Equal("14 FC Road|Pune|411004|27|14 FC Road|Aadhaar|light-bill.png", Saved("SELECT ADD1 + '|' + CITY + '|' + PIN + '|' + STATE + '|' + COR_ADD1 + '|' + COR_AddPrf + '|' + COR_AddPrfFileName FROM db..REKYCMOD_ADDRESS WHERE requestId = @id", saved.requestId));
                 Assert.Contains("14 FC Road", saved.form);
             });
         }
@@ -468,13 +485,12 @@ namespace BackEnd.Tests
         {
             Modify("TESTAMBANK2", () =>
             {
-                var found = Browse(true, p => Type(p, "txtBankIFSC", "TRYB0000123"), "btnFindBank_Click");
-                string bank = ((System.Web.UI.WebControls.DropDownList)found.GetType().GetField("cmbBanks", Members).GetValue(found)).Items[0].Value;
+                Browse(true, p => Type(p, "txtBankIFSC", "TRYB0000123"), "btnFindBank_Click");
                 Change(Connect_DotNet.ReKYC.accountModification.typeAddBank, p =>
                 {
                     Type(p, "txtBankIFSC", "TRYB0000123"); Type(p, "txtBankAcNo", "50100000000202"); Type(p, "txtBankAcName", "Try Client");
                     Type(p, "selectBankType", "Secondary"); Type(p, "selectBankValidationType", "Cancelled Cheque");
-                    ((System.Web.UI.WebControls.DropDownList)p.GetType().GetField("cmbBanks", Members).GetValue(p)).Items.Add(new System.Web.UI.WebControls.ListItem("TRY BANK LTD|TRYB0000123|400999001", bank) { Selected = true });
+                    Pick(p, "cmbBanks", "TRYBK1");   // of those Find bank listed
                 }, ("bankValidationAsyncFileUpload", "cheque.png", Png()));
                 Change(Connect_DotNet.ReKYC.accountModification.typeRemoveBank, p => Type(p, "hdnRemoveBankAcNo", "50100000000101"));
 
@@ -496,7 +512,7 @@ namespace BackEnd.Tests
                     Type(p, "hdnNomineeMode", "Add"); Type(p, "hdnAddNomineeValue", "2");
                     Type(p, "txtNomName", "Meera Client"); Type(p, "selectNomPrefix", "Mrs"); Type(p, "txtNomRelation", "Spouse"); Type(p, "txtNomPercent", "100");
                     Type(p, "txtNomCity", "Pune"); Type(p, "txtNomIDNo", "ABCPM1234K"); Type(p, "dtNomDateofBirth", "1988-01-02");
-                    foreach (var (list, value) in new[] { ("cmbNomState", "MH"), ("cmbNomCountry", "IN"), ("cmbNomIdType", "PAN"), ("cmbNomMinorGuardianState", ""), ("cmbNomMinorGuardianCountry", "IN"), ("cmbNomMinorGuardianIdType", "PAN") })
+                    foreach (var (list, value) in new[] { ("cmbNomState", "27"), ("cmbNomCountry", "IN"), ("cmbNomIdType", "PAN"), ("cmbNomMinorGuardianState", ""), ("cmbNomMinorGuardianCountry", "IN"), ("cmbNomMinorGuardianIdType", "PAN") })
                         Pick(p, list, value);
                 });
                 Change(Connect_DotNet.ReKYC.accountModification.typeRemoveNominee, p => Type(p, "hdnModTypeValue", "1#Try AM Nominee"));
@@ -558,9 +574,7 @@ namespace BackEnd.Tests
             {
                 Action<Connect_DotNet.ReKYC.accountModification> tick = p =>
                 {
-                    var segments = (System.Web.UI.WebControls.CheckBoxList)p.GetType().GetField("chblSegments", Members).GetValue(p);
-                    foreach (string value in new[] { "NSE#01##EQ#NSE", "NFO#03##FO#NSE" })
-                        segments.Items.Add(new System.Web.UI.WebControls.ListItem(value, value) { Selected = value.StartsWith("NFO") });
+                    Pick(p, "chblSegments", "NFO#03##FO#NSE");
                     Pick(p, "cmbDerivativesIncomeProof", "Salary Slip");
                 };
                 Change(Connect_DotNet.ReKYC.accountModification.typeUpdateSegments, tick);

@@ -129,7 +129,11 @@ namespace BackEnd.Tests
         public void NsdlPledgeOffersTheHoldingLessTodaysPendingPledgesAndSignsTheRequest()
         {
             Sql("DELETE FROM admin..colist WHERE co = 'TNS'; DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO01'; DELETE FROM sh2526..pledgebatch WHERE clientid = 'TESTBO01'; DELETE FROM sh2526..mpiapiorders WHERE pledgorclientid = 'TESTBO01';" +
+                "DELETE FROM sh2526..dpmast WHERE dpcode = 'TN01'; DELETE FROM sh2526..dpacmast WHERE dpcode = 'TN01'; DELETE FROM sh2526..cdmast WHERE clientid = 'TESTBO01';" +
                 "INSERT INTO admin..colist (co, system, dpid, descr) VALUES ('TNS', 'NSDL', 'INTEST01', 'Test NSDL DP');" +
+                // an NSDL demat of the try client TRY0001 (taken out again below) and the broker's pool account at its DP
+                "INSERT INTO sh2526..dpmast (dpcode, dpid, descr) VALUES ('TN01', 'INTEST01', 'Test NSDL DP'); INSERT INTO sh2526..dpacmast (dpcode, clientid, clientname, type) VALUES ('TN01', 'POOL0001', 'Test Pool', 'TM-CMPA');" +
+                "INSERT INTO sh2526..cdmast (subcd, clientid, dpcode, type) VALUES ('TRY0001', 'TESTBO01', 'TN01', 'Primary');" +
                 "INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000001', 100), ('TNS', '2026-04-01', 'TESTBO01', 'INTEST000002', 50);" +
                 "INSERT INTO sh2526..pledgebatch (typeofpldg, type, pldgstatus, slipdt, clientid, isincd, qty) VALUES ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000001', 30)," +
                 " ('PLEDGE', 'OT', 'PENDING', getdate() - 1, 'TESTBO01', 'INTEST000001', 20), ('PLEDGE', 'OT', 'PENDING', getdate(), 'TESTBO01', 'INTEST000002', 50)");
@@ -142,16 +146,18 @@ namespace BackEnd.Tests
             CommonFunctions.NewSessionVars("TRYCLIENTSESSION1");
             Hosted(page, WebControls);
             page.Controls.Add((System.Web.UI.Control)Field(page, "phSecurities"));
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor"), "Own", "INTEST01#TESTBO01#TN01");
+            AccountModificationTests.ViewOptions(page, "NSDL_MPI/pledgeSetup.aspx");
+            Call(page, "getPledgorDetails"); Call(page, "getPledgeeDetails");   // the lists as Page_Load binds them behind the MPIAPI licence
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor"), "INTEST01#TESTBO01#TN01");
             ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnBtnRequestClicked")).Value = "SecDtls";
             Call(page, "btnPledgeRequest_Click", page, EventArgs.Empty);
             var offered = (DataTable)((System.Web.UI.StateBag)typeof(System.Web.UI.Control).GetProperty("ViewState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page))["Securities"];
             Assert.Equal("INTEST000001|70", string.Join(";", offered.Select().Select(r => r["ISIN"] + "|" + r["Quantity"])));
 
             ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnBtnRequestClicked")).Value = "Confirm";
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "Pool", "IN300999#POOL0001#Test Pool#TN02");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE", "NSE");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM", "CM");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "INTEST01#POOL0001#Test Pool#TN01");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "1");   // NSE
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "1");   // CM
             ((System.Web.UI.WebControls.CheckBox)page.FindControl("chk_INTEST000001")).Checked = true;
             ((System.Web.UI.WebControls.TextBox)page.FindControl("txtQty_INTEST000001")).Text = "25";
             try
@@ -168,6 +174,7 @@ namespace BackEnd.Tests
             finally
             {
                 for (int i = 0; i < keys.Length; i++) garvaNor.ssFunctions.SetKeyData(keys[i], before[i]);
+                Sql("DELETE FROM sh2526..cdmast WHERE clientid = 'TESTBO01'");
                 HttpContext.Current = null;
             }
         }
@@ -198,20 +205,25 @@ namespace BackEnd.Tests
             Assert.Contains("Transaction No already exist", (string)Call(page, "updatePgLimit", odin, garvaNor.ssFunctions.GetKeyData("API_FTODINID_USERID"), session, "TRY0001", "HO", "5000"));
         }
 
-        // Behind the licence: a session that 63 moons confirms goes into the back office (at the /shrdbms/ of the page's URL): a
-        // silent session registered for the user and the browser sent to the back office's login with its token.
+        // Login (the page's own click) stops at the licence refusal; behind the licence, with the values of the page's URL: a session
+        // that 63 moons confirms goes into the back office (at the /shrdbms/ of the page's URL): a silent session registered for the
+        // user and the browser sent to the back office's login with its token.
         [Fact]
         public void Odin63MoonsSilentLoginTakesAConfirmedSessionIntoTheBackOffice()
         {
             var page = new Connect_DotNet.Odin63Moons.SilentLogin();
             string url = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("BACKOFFICE_PORT") ?? "8098") + "/shrdbms/dotnet/Odin63Moons/SilentLogin.aspx";
-
-            Assert.Equal("", Call(page, "ValidateBackOffice63URL", "TRY0001", "S63TRY0001SESSION", ""));
-            Assert.Contains("<Code>10001</Code>", (string)Call(page, "ValidateBackOffice63URL", "TRY0001", "S63OTHER", ""));
             InSession(url, "UserId=TRY0001&SessionId63=S63TRY0001SESSION&Link=");
-            Assert.StartsWith("Unable to perform Silent Login to BackOffice : Token Not Available!", CommonFunctions.SilentLoginToBackOffice(HttpContext.Current.Response, url, "NOSUCH"));
-            AsHosted(() => Assert.Equal("", CommonFunctions.SilentLoginToBackOffice(HttpContext.Current.Response, url, "TRY0001")));
-            Assert.Matches("^" + url.Replace("dotnet/Odin63Moons/SilentLogin.aspx", "") + "userlogin.ss\\?login=silent&token=[0-9A-F]{32}$", HttpContext.Current.Response.RedirectLocation);
+            Hosted(page, typeof(System.Web.UI.HtmlControls.HtmlGenericControl), typeof(System.Web.UI.HtmlControls.HtmlInputHidden));
+
+            Call(page, "btnRedirectToLogin_Click", page, EventArgs.Empty);
+            Assert.StartsWith("You do not have licence for ODIN BO Silent Login!", ((System.Web.UI.HtmlControls.HtmlGenericControl)Field(page, "divErrorMsg")).InnerHtml);
+
+            var query = page.Request.QueryString;
+            Assert.Contains("<Code>10001</Code>", (string)Call(page, "ValidateBackOffice63URL", query["UserId"], "S63OTHER", query["Link"]));
+            Assert.Equal("", Call(page, "ValidateBackOffice63URL", query["UserId"], query["SessionId63"], query["Link"]));
+            AsHosted(() => Assert.Equal("", CommonFunctions.SilentLoginToBackOffice(page.Response, page.Request.Url.AbsoluteUri, query["UserId"])));
+            Assert.Matches("^" + url.Replace("dotnet/Odin63Moons/SilentLogin.aspx", "") + "userlogin.ss\\?login=silent&token=[0-9A-F]{32}$", page.Response.RedirectLocation);
             HttpContext.Current = null;
         }
 
@@ -305,16 +317,18 @@ namespace BackEnd.Tests
             typeof(System.Web.UI.HtmlControls.HtmlImage), typeof(System.Web.UI.HtmlControls.HtmlAnchor), typeof(System.Web.UI.WebControls.DropDownList),
             typeof(DevExpress.Web.ASPxComboBox), typeof(System.Web.UI.HtmlControls.HtmlInputRadioButton), typeof(System.Web.UI.WebControls.PlaceHolder) };
 
-        static void Pick(System.Web.UI.WebControls.DropDownList list, string text, string value)
+        /// <summary>The option picked in a list: one the page bound or its view declares (none else can be posted).</summary>
+        static void Pick(System.Web.UI.WebControls.DropDownList list, string value)
         {
-            list.Items.Clear();
-            list.Items.Add(new System.Web.UI.WebControls.ListItem(text, value) { Selected = true });
+            Assert.True(list.Items.FindByValue(value) != null, list.ID + " does not offer " + value);
+            list.ClearSelection();
+            list.Items.FindByValue(value).Selected = true;
         }
 
         const string Client = "DELETE FROM sh2526..dlmast WHERE subcd IN ('TESTRP1', 'TESTRP2'); DELETE FROM sh2526..bankmast WHERE bankcd = 'TRP1'; DELETE FROM sh2526..bkmast WHERE subcd = 'TESTRP1';" +
             "DELETE FROM sh2526..livedrcr WHERE subcd = 'TESTRP1'; DELETE FROM sh2526..m_atomsetup WHERE co = 'TRP';" +
             "INSERT INTO sh2526..dlmast (subcd, nse_alias, descr, regpending) VALUES ('TESTRP1', 'RPUCC1', 'Razor Client', 0), ('TESTRP2', 'RPUCC2', 'New Client', 1);" +
-            "INSERT INTO sh2526..bankmast (bankcd, descr) VALUES ('TRP1', 'Test Bank'); INSERT INTO sh2526..m_atomsetup (co, segment) VALUES ('TRP', 'NSE Cash');" +
+            "INSERT INTO sh2526..bankmast (bankcd, descr, rtgs) VALUES ('TRP1', 'Test Bank', 'TRPB0000001'); INSERT INTO sh2526..m_atomsetup (co, segment) VALUES ('TRP', 'NSE Cash');" +
             "INSERT INTO sh2526..bkmast (subcd, bankcd, acno, type) VALUES ('TESTRP1', 'TRP1', '123456789', 'Primary')";
 
         [Fact]
@@ -329,9 +343,11 @@ namespace BackEnd.Tests
             ((System.Web.UI.WebControls.TextBox)Field(page, "txtClientCode")).Text = "RPUCC1";
             ((System.Web.UI.WebControls.TextBox)Field(page, "txtAmount")).Text = "2500";
             ((System.Web.UI.WebControls.Button)Field(page, "btnPayment")).Text = Connect_DotNet.RazorPay.Order.MakePayment;
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "NSE Cash", "TRP");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboMethod"), "Net banking", "netbanking");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboBank"), "Test Bank", "TRP1#123456789#TRPB0000001");
+            AccountModificationTests.ViewOptions(page, "RazorPay/Order.aspx");
+            Call(page, "DataLoad", false);   // the lists as Page_Load binds them behind the PAYMENT_RAZORPAY licence
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "TRP");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboMethod"), "netbanking");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboBank"), "TRP1#123456789#TRPB0000001");
 
             Call(page, "btnPayment_Click", page, EventArgs.Empty);
 
@@ -515,34 +531,44 @@ namespace BackEnd.Tests
             finally { garvaNor.ssApp.oApp.cHomeDir = homeDir; HttpContext.Current = null; }
         }
 
-        // Another client's demat and one without free holdings are refused; with a holding the order is signed and saved for posting.
+        // Another client's demat (listed on the page of a session that was TESTNO2's, posted back in TESTNO1's) and one without free
+        // holdings are refused; with a holding the order is signed and saved for posting.
         [Fact]
         public void NsdlMpiOrderRefusesAnotherClientsDematAndOneWithoutFreeHoldingsAndSignsTheOrder()
         {
-            Sql("DELETE FROM admin..colist WHERE co = 'TNO'; DELETE FROM sh2526..dpmast WHERE dpcode = 'TNO1'; DELETE FROM sh2526..cdmast WHERE subcd = 'TESTNO1';" +
+            Sql("DELETE FROM admin..colist WHERE co = 'TNO'; DELETE FROM sh2526..dpmast WHERE dpcode = 'TNO1'; DELETE FROM sh2526..cdmast WHERE subcd IN ('TESTNO1', 'TESTNO2');" +
+                "DELETE FROM sh2526..dlmast WHERE subcd IN ('TESTNO1', 'TESTNO2'); DELETE FROM sh2526..dpacmast WHERE dpcode = 'TNO1';" +
+                "INSERT INTO sh2526..dlmast (subcd, descr) VALUES ('TESTNO1', 'Test NSDL Client'), ('TESTNO2', 'Other NSDL Client');" +
+                "INSERT INTO sh2526..cdmast (subcd, clientid, dpid, type, dpcode) VALUES ('TESTNO2', 'TESTBO99', 'INTEST09', 'Primary', 'TNO1');" +
+                "INSERT INTO sh2526..dpacmast (dpcode, clientid, clientname, type) VALUES ('TNO1', 'POOL0001', 'Test Pool', 'TM-CMPA');" +
                 "DELETE FROM sh2526..hold WHERE benacnum = 'TESTBO09'; DELETE FROM sh2526..mpiapiorders WHERE pledgorclientid = 'TESTBO09';" +
                 "INSERT INTO admin..colist (co, system, dpid, dpcode) VALUES ('TNO', 'NSDL', 'INTEST09', 'TNO1'); INSERT INTO sh2526..dpmast (dpcode, dpid, descr) VALUES ('TNO1', 'INTEST09', 'Test NSDL DP');" +
                 "INSERT INTO sh2526..cdmast (subcd, clientid, dpid, type, dpcode) VALUES ('TESTNO1', 'TESTBO09', 'INTEST09', 'Primary', 'TNO1')");
             var page = new Connect_DotNet.NSDL_MPI.Order();
             InSession("http://127.0.0.1/NSDL_MPI/Order.aspx", "");
             Hosted(page, WebControls);
-            ((System.Web.UI.WebControls.HiddenField)Field(page, "hdnSubcd")).Value = "TESTNO1";
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "Pool", "IN300999#POOL0001#Test Pool#TNO1");
+            var subcd = (System.Web.UI.WebControls.HiddenField)Field(page, "hdnSubcd");   // as Page_Load sets it from the session's client
+            AccountModificationTests.ViewOptions(page, "NSDL_MPI/Order.aspx");
             var pledgor = (System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor");
             var message = (System.Web.UI.WebControls.Label)Field(page, "lblmsg");
 
-            Pick(pledgor, "Other", "INTEST09#TESTBO99#TNO1");
+            subcd.Value = "TESTNO2";
+            Call(page, "getPledgorDetails");   // the lists as Page_Load binds them behind the MPIAPI licence
+            Pick(pledgor, "INTEST09#TESTBO99#TNO1");
+            subcd.Value = "TESTNO1";
             Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
             Assert.Equal("Selected pledgor account does not belong to the logged-in client!!!", message.Text);
 
-            Pick(pledgor, "Own", "INTEST09#TESTBO09#TNO1");
+            Call(page, "getPledgorDetails"); Call(page, "getPledgeeDetails", "NSDL");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "INTEST09#POOL0001#Test Pool#TNO1");
+            Pick(pledgor, "INTEST09#TESTBO09#TNO1");
             Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
             Assert.Equal("You are trying to make pledge request without having Securities quantity!!!", message.Text);
 
             Sql("INSERT INTO sh2526..hold (co, holddate, benacnum, isincd, balance) VALUES ('TNO', '2026-04-01', 'TESTBO09', 'INTEST000009', 12)");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboMethod"), "Web", "WEB");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE", "NSE");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM", "CM");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboMethod"), "MP");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM");
             WithPledgeSigner(() =>
             {
                 Call(page, "btnMPIOrder_Click", page, EventArgs.Empty);
@@ -566,10 +592,12 @@ namespace BackEnd.Tests
             Hosted(page, WebControls);
             page.Controls.Add((System.Web.UI.Control)Field(page, "phSecurities"));
             ((System.Web.UI.HtmlControls.HtmlInputHidden)Field(page, "hdnBtnRequestClicked")).Value = "Confirm";
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor"), "Own", "12000000#1200000000000001#CD01");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "Pool", "12000000#1200000000009999#Try Broking Pool#CD01");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "NSE", "NSE");
-            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "CM", "CM");
+            AccountModificationTests.ViewOptions(page, "CDSLMPI/pledgeSetup.aspx");
+            Call(page, "getPledgorDetails"); Call(page, "getPledgeeDetails");   // the lists as Page_Load binds them behind the CDSLMPIAPI licence
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgor"), "12000000#1200000000000001#CD01");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboPledgee"), "12000000#1200000000009999#Try Broking Pool#CD01");
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboExchange"), "1");   // NSE
+            Pick((System.Web.UI.WebControls.DropDownList)Field(page, "cboSegment"), "1");   // CM
             var securities = new DataTable();
             securities.Columns.Add("ISIN"); securities.Columns.Add("ISINName"); securities.Columns.Add("Quantity", typeof(int));
             securities.Rows.Add("INE000A01011", "Try Industries EQ", 100);

@@ -258,7 +258,7 @@ namespace BackEnd.Tests
 
             Assert.Equal(folio, reply["folio"]);
             Assert.Equal("Accepted", reply["trxn_status"]);
-            Assert.Contains("folio=" + folio + "|", File.ReadAllText(Path.Combine(Kept, "nmfii", "REDEEMTRXNEXCEPTION.txt")));
+            Assert.Matches("^[0-9]+$", (string)reply["trxn_no"]);
         }
     }
 }
