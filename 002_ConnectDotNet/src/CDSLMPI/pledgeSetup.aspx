@@ -4,6 +4,7 @@
 <head runat="server"><title>pledgeSetup</title></head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <asp:Label ID="lblmsg" runat="server" Visible="false" />
         <div id="divMain" runat="server">
             <h3 id="hNameUCC" runat="server"></h3>

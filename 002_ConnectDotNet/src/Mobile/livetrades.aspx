@@ -4,6 +4,7 @@
 <head runat="server"><title>livetrades</title><script src="../Scripts/views.js"></script></head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <div id="hTradeRecordsStatus" runat="server"></div>
 
         <script>var token = '<%= token %>';</script>

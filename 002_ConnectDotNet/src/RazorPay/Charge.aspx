@@ -4,6 +4,7 @@
 <head runat="server"><title>Charge</title></head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <div id="divMsg" runat="server">
             <div id="divMainMsg" runat="server">
                 <div id="divSuccessMsg" runat="server" style="display:none">Payment successful.</div>

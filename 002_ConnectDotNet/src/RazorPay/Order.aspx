@@ -5,6 +5,7 @@
 <head runat="server"><title>Order</title></head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <h3 id="companyName" runat="server"></h3>
         <img id="imgpleasewait" runat="server" alt="Please wait" />
         <asp:Label ID="lblmsg" runat="server" Visible="false" />

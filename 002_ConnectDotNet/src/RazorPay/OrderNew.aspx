@@ -4,6 +4,7 @@
 <head runat="server"><title>OrderNew</title></head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <h3 id="companyName" runat="server"></h3>
         <asp:Label ID="lblmsg" runat="server" Visible="false" />
         <div id="divClientCode" runat="server">Client Code <input type="text" id="txtClientCode" runat="server" /></div>

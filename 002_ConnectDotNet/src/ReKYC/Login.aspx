@@ -21,7 +21,6 @@
 <span id="spanError" runat="server"></span>
 </div>
 </form>
-<script>function simulateCredentialValidation(a,b){if(a)alert(a+(b?": "+b:""));}</script>
 <script>
 // the UCC/PAN (and password) first, then the OTP sent: the flag and the password ciphered as CryptoJsAes reads it
 if (otpSent) {   // simulateCredentialValidation() ran: the OTP was sent

@@ -8,6 +8,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <div id="divErrorMsg" runat="server" style="display:none"><span id="spanError" runat="server"></span></div>
         <div id="divMain" runat="server">
             <div><%= termsandconditionsHTML %></div>
