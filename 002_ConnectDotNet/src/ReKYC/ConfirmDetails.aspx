@@ -42,7 +42,7 @@
 <span id="spanError" runat="server"></span>
 </div>
 <div id="divLinkReKYCStatus" runat="server"></div>
-<a id="linkReKYCStatus" runat="server">linkReKYCStatus</a>
+<a id="linkReKYCStatus" runat="server"></a>
 </form>
 <script>function alertModal(a,b){if(a)alert(a+(b?": "+b:""));}</script>
 <script>
