@@ -605,7 +605,7 @@ CREATE TABLE IF NOT EXISTS sh2526.mailmast (
 -- the columns it reads.
 CREATE TABLE IF NOT EXISTS sh2526.rekycmod_requests (
     requestid serial PRIMARY KEY, date timestamp NOT NULL DEFAULT localtimestamp, subcd varchar(20) NOT NULL DEFAULT '',
-    status integer NOT NULL DEFAULT 0, checkedon timestamp NULL, rejectreason varchar(500) NOT NULL DEFAULT '');
+    status integer NOT NULL DEFAULT 0, checkedon timestamp NOT NULL DEFAULT '1900-01-01', rejectreason varchar(500) NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.rekycmod_address (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0);
 CREATE TABLE IF NOT EXISTS sh2526.rekycmod_authrep (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, name varchar(100) NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.rekycmod_bank (npk serial PRIMARY KEY, requestid integer NOT NULL DEFAULT 0, operation char(1) NOT NULL DEFAULT '', bank varchar(100) NOT NULL DEFAULT '');
@@ -627,7 +627,7 @@ CREATE TABLE IF NOT EXISTS sh2526.stampstock (
     corruptexmsg text NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_closure (
     closureid serial PRIMARY KEY, date timestamp NOT NULL DEFAULT localtimestamp, subcd varchar(20) NOT NULL DEFAULT '',
-    status integer NOT NULL DEFAULT 0, checkedon timestamp NULL, rejectreason varchar(500) NOT NULL DEFAULT '', signedpdf text NULL);
+    status integer NOT NULL DEFAULT 0, checkedon timestamp NOT NULL DEFAULT '1900-01-01', rejectreason varchar(500) NOT NULL DEFAULT '', signedpdf text NULL);
 CREATE TABLE IF NOT EXISTS sh2526.rekyc_closuredet (npk serial PRIMARY KEY, closureid integer NOT NULL DEFAULT 0,
     type varchar(20) NOT NULL DEFAULT '', dpid varchar(16) NOT NULL DEFAULT '', clientid varchar(16) NOT NULL DEFAULT '');
 
@@ -1752,7 +1752,7 @@ CREATE TABLE IF NOT EXISTS sh2526.dlmast_nominee (
     date       timestamp,
     "percent"  numeric(6,2) NOT NULL DEFAULT 0,
     isminor    tbit         NOT NULL DEFAULT 0,
-    minordob   timestamp,
+    minordob   timestamp    NOT NULL DEFAULT '1900-01-01',
     add1       varchar(100) NOT NULL DEFAULT '',
     add2       varchar(100) NOT NULL DEFAULT '',
     add3       varchar(100) NOT NULL DEFAULT '',

@@ -73,7 +73,7 @@ ON CONFLICT (tempid) DO NOTHING;
 INSERT INTO sh2526.bkmast (subcd, bankcd, acno, type, clientname) SELECT 'TRYAM01', 'TRYBK1', '50100000000101', 'Primary', 'Try Client'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRYAM01');
 INSERT INTO sh2526.cdmast (subcd, clientid, dpcode, dpid, type) VALUES ('TRYAM01', '10000101', 'TRYDP1', 'IN300999', 'Primary') ON CONFLICT DO NOTHING;
-INSERT INTO sh2526.dlmast_nominee (subcd, nomineeno, date, "percent", descr, relation, city) SELECT 'TRYAM01', '1', '2025-04-01', 100, 'Try AM Nominee', 'Spouse', 'Pune'
+INSERT INTO sh2526.dlmast_nominee (subcd, nomineeno, date, "percent", descr, relation, city, minordob) SELECT 'TRYAM01', '1', '2025-04-01', 100, 'Try AM Nominee', 'Spouse', 'Pune', '1900-01-01'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast_nominee WHERE subcd = 'TRYAM01');
 -- area: ReKYC: a client's web session and an open re-KYC request (step IncomeProfile) for it
 INSERT INTO admin.wwsession (sessionid, userid, vars)

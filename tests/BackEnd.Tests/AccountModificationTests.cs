@@ -396,6 +396,42 @@ namespace BackEnd.Tests
             }, "");
         }
 
+        // The Word route (the app's INI has no HTMLtoPDF=Y): the kept adult nominee's DOB is the back office's 1900-01-01.
+        [Fact]
+        public void AWordFormKeepingTheAdultNomineeHoldsTheAddedBankAndDematAccount()
+        {
+            Modify("TESTAMWORD1", () =>
+            {
+                var found = Browse(true, p => Type(p, "txtBankIFSC", "TRYB0000123"), "btnFindBank_Click");
+                var bound = ((System.Web.UI.WebControls.DropDownList)found.GetType().GetField("cmbBanks", Members).GetValue(found)).Items.Cast<System.Web.UI.WebControls.ListItem>().ToArray();
+                Change(Connect_DotNet.ReKYC.accountModification.typeAddBank, p =>
+                {
+                    Type(p, "txtBankIFSC", "TRYB0000123"); Type(p, "txtBankAcNo", "50100000000303"); Type(p, "txtBankAcName", "Try Client");
+                    Type(p, "selectBankType", "Secondary"); Type(p, "selectBankValidationType", "Cancelled Cheque");
+                    var banks = (System.Web.UI.WebControls.DropDownList)p.GetType().GetField("cmbBanks", Members).GetValue(p);
+                    banks.Items.AddRange(bound.Select(i => new System.Web.UI.WebControls.ListItem(i.Text, i.Value)).ToArray());   // the find's list, as the view state gives it back
+                    banks.SelectedIndex = 0;
+                }, ("bankValidationAsyncFileUpload", "cheque.png", Png()));
+                Change(Connect_DotNet.ReKYC.accountModification.typeAddDP, p => { Type(p, "txtDPID", "IN300999"); Type(p, "txtDPClientID", "20000303"); },
+                    ("dpClientMasterAsyncFileUpload", "cml.pdf", Pdf()));
+                Browse(true, p => { Type(p, "hdnNomineeMode", "Add"); Type(p, "hdnAddNomineeValue", "1"); }, "nomDocAsyncFileUpload_UploadedComplete", ("nomDocAsyncFileUpload", "meera-pan.png", Png()));
+                Change(Connect_DotNet.ReKYC.accountModification.typeAddNominee, p =>
+                {
+                    Type(p, "hdnAddNomineeValue", "2"); Type(p, "txtNomName", "Meera Client"); Type(p, "txtNomRelation", "Spouse"); Type(p, "txtNomPercent", "50");
+                    Type(p, "txtNomIDNo", "ABCPM1234K"); Type(p, "dtNomDateofBirth", "1988-01-02");
+                    Pick(p, "cmbNomIdType", "PAN"); Pick(p, "cmbNomMinorGuardianIdType", "PAN");   // the view's options
+                });
+
+                var saved = Submit(p => Pick(p, "cmbNomIdType", "PAN"));
+
+                string form;   // the PDF's text: the filled Word form, then the pages of the files added to it
+                using (var pdf = UglyToad.PdfPig.PdfDocument.Open(saved.esign[2])) form = string.Join("\n", pdf.GetPages().Select(page => page.Text));
+                Assert.Contains("Nominee 1 new: Try AM Nominee", form);
+                Assert.Contains("Secondary bank 1 new: TRY BANK LTD 50100000000303", form);
+                Assert.Contains("Secondary DP 1 new: TRY DEPOSITORY PARTICIPANT IN300999 20000303", form);
+            }, "");
+        }
+
         [Fact]
         public void ANewEmailConfirmedByItsOtpIsSavedAndHandedToESign()
         {
