@@ -217,7 +217,7 @@ namespace garvaNor
             {
                 if (string.IsNullOrEmpty(_cConnectString))
                 {
-                    _cConnectString = ssFunctions.GetConnectionString(ssEnums.ConnectionType.SqlConnection, this._cServerName, ssEnums.AuthenticationType.ServerAuthentication, "ssSchedulerMail", "sh_users", "<db-password>", this._cMailDatabaseName);
+                    _cConnectString = ssFunctions.GetConnectionString(ssEnums.ConnectionType.SqlConnection, this._cServerName, ssEnums.AuthenticationType.ServerAuthentication, "ssSchedulerMail", "sh_users", ssConstants.SH_PASSWD, this._cMailDatabaseName);
                 }
                 return _cConnectString;
             }

@@ -1184,7 +1184,9 @@ CREATE TABLE IF NOT EXISTS mail.ssmail2 (
     statuscode  varchar(10)   NOT NULL DEFAULT '',
     sender      varchar(100)  NOT NULL DEFAULT '',
     sendermail  varchar(100)  NOT NULL DEFAULT '',
-    priority    integer       NOT NULL DEFAULT 0
+    priority    integer       NOT NULL DEFAULT 0,
+    verifyby    varchar(30)   NOT NULL DEFAULT '',
+    message     text          NOT NULL DEFAULT ''
 );
 CREATE TABLE IF NOT EXISTS mail.ssmail2_attachment (
     attachid    serial        PRIMARY KEY,
@@ -2367,7 +2369,7 @@ ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL
     ADD COLUMN IF NOT EXISTS benstat varchar(20) NOT NULL DEFAULT '';
 
 -- area: library jobs of 001 / 003
--- ssGenerateSMS.GenerateSms: the SMS queue of the year's database (<db>.dbo.SMS), one row per message
+-- ssGenerateSMS.GenerateSms queues and ssDigitSMS.SendSMS sends: the SMS queue of the year's database (<db>.dbo.SMS), one row per message
 CREATE TABLE IF NOT EXISTS sh2526.sms (
     slno        serial        PRIMARY KEY,
     id          varchar(30)   NOT NULL DEFAULT '',
@@ -2380,7 +2382,9 @@ CREATE TABLE IF NOT EXISTS sh2526.sms (
     sentdate    timestamp,
     senttime    timestamp,
     statuscode  varchar(50)   NOT NULL DEFAULT '',
-    message     varchar(250)  NOT NULL DEFAULT ''
+    message     varchar(250)  NOT NULL DEFAULT '',
+    priority    integer       NOT NULL DEFAULT 0,
+    dltcontid   varchar(30)   NOT NULL DEFAULT ''
 );
 -- shEntityBanks of a DP segment (NSDL / CDSL): the beneficiary's bank account and its MICR / branch number in CLLIST,
 -- named by the DP's bank master (DPBANKMAST: MICR + MICR id → bank code and name)

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using garvaNor;
 using TalmeDex;
 using Xunit;
@@ -117,6 +120,96 @@ namespace BackEnd.Tests
             Assert.StartsWith("SUCCESS|", sms.cSuccessMsg);
             string sent = File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp));
             Assert.EndsWith("|919876543210|1107160000000000001|Your OTP is " + otp + ".  Do not share it.", sent);
+        }
+
+        // the desktop window the batch senders report to (they call its public ReceiveNotify)
+        public class MainWindow
+        {
+            public readonly ConcurrentQueue<string> Notes = new ConcurrentQueue<string>();
+            public void ReceiveNotify(ssScheduleStatusEventArgs e) { Notes.Enqueue(e.cStatus); }
+        }
+
+        static async Task RunToEnd(Action<EventHandler> whenDone, Action run)
+        {
+            var done = new TaskCompletionSource<bool>();
+            whenDone((s, e) => done.TrySetResult(true));
+            run();
+            await Task.WhenAny(done.Task, Task.Delay(60000));
+        }
+
+        static int Sql(string sql, string id)
+        {
+            var command = new SqlCommand(sql, ssApp.oApp.oDbEngine.oConnection);
+            command.Parameters.AddWithValue("@id", id);
+            return Convert.ToInt32(command.ExecuteScalar());
+        }
+
+        // ssDigitMail, the batch mailer: the two queued mails (a .txt, and an .html that goes as PDF) leave through SMTP and their rows are marked sent
+        // (queued above any other mail, e.g. the MTF intimation's priority 10, so that the run takes just these two).
+        [Fact]
+        public async Task QueuedMailsAreSentByTheMailerAndMarked()
+        {
+            string id = Guid.NewGuid().ToString("N");
+            try
+            {
+                foreach (string file in new[] { "note.txt", "statement.html" })
+                {
+                    var queued = new ssGenerateMail { cTo = "client@example.com", cSubject = file + " " + id, cBodyText = "<p>attached</p>", cStatusCode = "00", nPriority = 99 };
+                    queued.AddAttachment(file, "", "<p>" + file + " " + id + "</p>");
+                    Assert.True(queued.GenerateMail(), queued.cErrorMsg);
+                }
+                var window = new MainWindow();
+                var mailer = new ssDigitMail { MainWindow = window, nMailSendingMethod = 0, nMailsToSend = 2, cServerName = ssApp.oApp.oDbEngine.cServerName,
+                    cMailDatabaseName = ssApp.oApp.cMailDbName, cAdminDatabaseName = ssApp.oApp.cAdminDbName,
+                    cSenderName = ssFunctions.GetKeyData("SCH_MAIL_SenderName"), cSenderEmail = ssFunctions.GetKeyData("SCH_MAIL_SenderEmail"),
+                    cUserName = ssFunctions.GetKeyData("SCH_MAIL_UserName"), cPassword = ssFunctions.GetKeyData("SCH_MAIL_Password"), cMailHost = ssFunctions.GetKeyData("SCH_MAIL_MailHost"),
+                    nMailPort = Convert.ToInt32(ssFunctions.GetKeyData("SCH_MAIL_MailPort")), EnableSsl = Convert.ToBoolean(ssFunctions.GetKeyData("SCH_MAIL_EnableSsl")) };
+
+                await RunToEnd(h => mailer.AfterTaskCompleted += h, mailer.SendMail);
+
+                Assert.True(2 == Sql("SELECT COUNT(*) FROM " + ssFunctions.GetDbTableName("ssMail2") + " WHERE subject LIKE '%' + @id AND statuscode = '05' AND sentdate <> ''" +
+                    " AND message = 'Email sent successfully to client@example.com'", id), string.Join("\n", window.Notes));
+                string[] kept = Directory.GetFiles(Path.Combine(Kept, "mail")).Select(File.ReadAllText).Where(m => m.Contains(id)).ToArray();
+                Assert.Equal(2, kept.Length);
+                Assert.Contains(kept, m => m.Contains("note.txt"));
+                Assert.Contains(kept, m => m.Contains("statement.pdf") && m.Contains("JVBERi0")); // %PDF-
+            }
+            finally
+            {
+                Sql("DELETE FROM " + ssFunctions.GetDbTableName("ssMail2_Attachment") + " WHERE slno IN (SELECT slno FROM " + ssFunctions.GetDbTableName("ssMail2") + " WHERE subject LIKE '%' + @id);" +
+                    "DELETE FROM " + ssFunctions.GetDbTableName("ssMail2") + " WHERE subject LIKE '%' + @id", id);
+            }
+        }
+
+        // ssDigitSMS, the batch SMS sender: the two SMS that ssGenerateSMS queued (dated 1900-01-01, its default) reach the gateway and their rows are marked sent.
+        [Fact]
+        public async Task QueuedSmsAreSentBySenderAndMarked()
+        {
+            string id = "TSMS" + Guid.NewGuid().ToString("N").Substring(0, 8), otp = new Random().Next(100000, 999999).ToString();
+            try
+            {
+                foreach (string mobile in new[] { "9876543210", "9876543211" })
+                {
+                    var queued = new ssGenerateSMS { cServerName = ssApp.oApp.oDbEngine.cServerName, cDatabaseName = ssApp.oApp.cDbName, cId = id, cIdType = "CLIENT" };
+                    Assert.True(queued.GenerateSms("Your OTP is " + otp, mobile), queued.cErrorMsg);
+                }
+                var window = new MainWindow();
+                var sender = new ssDigitSMS { MainWindow = window, nSmsToSend = 100, cServerName = ssApp.oApp.oDbEngine.cServerName, cDatabaseName = ssApp.oApp.cDbName,
+                    dSmsFetchDate = ssConstants.SqlNullDateTime, cSmsUrl = ssFunctions.GetKeyData("SCH_SMS_SmsUrl"), cUserID = ssFunctions.GetKeyData("SCH_SMS_UserID"),
+                    cPassword = ssFunctions.GetKeyData("SCH_SMS_Password"), cSuccessMsg = "SUCCESS", cFailMsg = "ERROR" };
+
+                await RunToEnd(h => sender.AfterTaskCompleted += h, sender.SendSMS);
+
+                Assert.True(2 == Sql("SELECT COUNT(*) FROM " + ssApp.oApp.cDbName + "..sms WHERE id = @id AND statuscode = '05' AND sentdate <> '' AND message LIKE 'SUCCESS|%'", id),
+                    string.Join("\n", window.Notes));
+                string[] sent = File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Where(l => l.EndsWith("|Your OTP is " + otp)).ToArray();
+                Assert.Equal(2, sent.Length);
+                Assert.Contains(sent, l => l.Contains("|919876543211|"));
+            }
+            finally
+            {
+                Sql("DELETE FROM " + ssApp.oApp.cDbName + "..sms WHERE id = @id", id);
+            }
         }
 
         [Fact]
