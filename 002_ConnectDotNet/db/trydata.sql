@@ -54,7 +54,8 @@ VALUES ('TRYAMCLIENT00001', 'TRYAM01',
      || '<username>TRYAM01</username><clogintype>CLIENT</clogintype><admindbname>admin</admindbname><dbname>sh2526</dbname>'
      || '<subcd>TRYAM01</subcd><user_id>0</user_id>')
 ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
--- … its master data, the OTP / closure message templates and the instructions the pages show
+-- … its master data, the message templates the re-KYC, re-activation and closure pages read (OTPs, terms, submit mails)
+-- and the instructions the pages show
 INSERT INTO sh2526.dlmast (subcd, descr, pan_no, add1, city, pin, birth_date) SELECT 'TRYAM01', 'Try Client', 'ABCPT1234K', '12 MG Road', 'Pune', '411001', '1985-08-15'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast WHERE subcd = 'TRYAM01');
 INSERT INTO sh2526.dlagree (subcd) SELECT 'TRYAM01' WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlagree WHERE subcd = 'TRYAM01');
@@ -67,7 +68,14 @@ INSERT INTO sh2526.msgtemplates (tempid, html, sms) VALUES
     ('CLOSURE_TERMS', '<p>I request <%= BrokerName %> to close the accounts below.</p>', ''),
     ('CLOSURE_MAIN_FORM', '<h2>Account closure request <%= requestId %></h2><%= ClosureRequestedFor %><%= TemplatesTradingAccountPart %><%= TemplateDepositoryAccountPart %><p><%= Date %> <%= Latitude %>, <%= Longitude %></p>', ''),
     ('CLOSURE_TR_FORM', '<p>Trading account <%= UCC %> (<%= Name %>), ledger balance <%= LedgerBalance %>, reason: <%= ClosureReason %></p>', ''),
-    ('CLOSURE_DP_FORM', '<p>DP account <%= DPID %> <%= ClientId %> (<%= FirstHolder %>), holdings <%= TotalHoldings %>, to <%= TargetDPID %> <%= TargetClientId %>, reason: <%= ClosureReason %></p>', '')
+    ('CLOSURE_DP_FORM', '<p>DP account <%= DPID %> <%= ClientId %> (<%= FirstHolder %>), holdings <%= TotalHoldings %>, to <%= TargetDPID %> <%= TargetClientId %>, reason: <%= ClosureReason %></p>', ''),
+    ('CLOSURE_FORM_SUBMIT', '<p>Dear <%= Name %>, your account closure request <%= requestId %> with <%= BrokerName %> is submitted.</p>', ''),
+    ('REKYC_FORM_SUBMIT_RE', '<p>Dear <%= Name %>, your account change request <%= requestId %> with <%= BrokerName %> is submitted.</p>', ''),
+    ('REKYC_TERMS_KRA', '<p>I confirm the KRA details changed with <%= BrokerName %>.</p>', ''),
+    ('TWO_FACTOR_AUT', 'Your OTP to log in to <%= BrokerName %> is <%= OTP %>', 'OTP <%= OTP %> - <%= BrokerName %>'),
+    ('REACT_OTP', 'Dear <%= Name %>, your OTP for the reactivation of your account with <%= BrokerName %> is <%= OTP %>', 'OTP <%= OTP %> for <%= UCC %> - <%= BrokerName %>'),
+    ('REACT_TERMS', '<p>I, <%= Name %>, ask <%= BrokerName %> to reactivate my account (request <%= requestId %>).</p>', ''),
+    ('REACT_FORM_SUBMIT_RE', '<p>Dear <%= Name %>, your reactivation request <%= requestId %> with <%= BrokerName %> is submitted.</p>', '')
 ON CONFLICT (tempid) DO NOTHING;
 -- … its bank account (TRY BANK LTD), DP account (TRY DEPOSITORY PARTICIPANT) and nominee, which the page's changes start from
 INSERT INTO sh2526.bkmast (subcd, bankcd, acno, type, clientname) SELECT 'TRYAM01', 'TRYBK1', '50100000000101', 'Primary', 'Try Client'
@@ -97,11 +105,18 @@ INSERT INTO admin.logininfo (userid, type, web_pwd) VALUES ('TRYRK01', 'CLIENT',
 INSERT INTO sh2526.dpmast (dpcode, dpid, descr) VALUES ('TRYDP1', 'IN300999', 'TRY DEPOSITORY PARTICIPANT') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.bankmast (bankcd, descr, rtgs, micrno) VALUES ('TRYBK1', 'TRY BANK LTD', 'TRYB0000123', '400999001') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.rekycmod_requests (requestid, subcd, status, iskra) VALUES (9001, 'TRYRK01', 0, 1) ON CONFLICT DO NOTHING;
--- area: EKyc — the broker, the OTP template and an account-opening request whose mobile OTP is
+-- area: EKyc — the broker, the OTP, terms, DDPI, DP tariff and submit templates and an account-opening request whose mobile OTP is
 -- validated (reach it through OpenAccount.aspx?qsdata=…, see the README)
 INSERT INTO admin.colist (co, descr) VALUES ('01', 'Try Broking Ltd') ON CONFLICT (co) DO NOTHING;
 INSERT INTO sh2526.msgtemplates (tempid, html, sms)
-VALUES ('EKYC_OTP', 'Dear <%= Name %>, your OTP for <%= BrokerName %> is <%= OTP %>', 'OTP <%= OTP %> - <%= BrokerName %>')
+VALUES ('EKYC_OTP', 'Dear <%= Name %>, your OTP for <%= BrokerName %> is <%= OTP %>', 'OTP <%= OTP %> - <%= BrokerName %>'),
+       ('EKYC_TERMS_FRONTPAGE', '<p>I agree to open my account with <%= BrokerName %> online.</p>', ''),
+       ('EKYC_AADHAARCONSENT', '<p>I consent to <%= BrokerName %> using my Aadhaar for my KYC.</p>', ''),
+       ('EKYC_BANKTERMS', '<p>I confirm that the bank account I give <%= BrokerName %> is my own.</p>', ''),
+       ('EKYC_DDPI', '<p>I authorise <%= BrokerName %> to sell my stocks without a TPIN (DDPI).</p>', ''),
+       ('EKYC_DPTARIFF', '<p>DP tariff: account opening free, annual maintenance Rs. 300.</p>', ''),
+       ('EKYC_TERMS', '<p>I, <%= Name %>, agree to the terms of <%= BrokerName %> for application <%= eKycId %>.</p>', ''),
+       ('EKYC_FORM_SUBMIT_RES', '<p>Dear <%= Name %>, your account opening application <%= requestId %> with <%= BrokerName %> is submitted.</p>', '')
 ON CONFLICT (tempid) DO NOTHING;
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status)
 VALUES (900001, '9876500001', 'Self', 'Validated Mobile OTP', '0')

@@ -473,11 +473,11 @@ namespace BackEnd.Tests
         [Fact]
         public void TermsShowsThePickedTermsWithTheBrokersName()
         {
-            Sql("DELETE FROM db..MsgTemplates WHERE TempId='EKYC_DDPI'; INSERT INTO db..MsgTemplates (TempId, Html) VALUES ('EKYC_DDPI', '<html><body>DDPI of <%= BrokerName %></body></html>')");
             var page = Open<terms>(null, "type=DDPI");
             Run(page, "Page_Load");
             Assert.Equal("Sell Stocks Without TPIN", Get<HtmlGenericControl>(page, "spanTopHeader").InnerHtml);
-            Assert.Contains("DDPI of " + new SqlCommand($"SELECT descr FROM {ssConnApp.oApp.cAdminDbName}..colist WHERE co='01'", ssConnApp.oApp.oDbEngine.oConnection).ExecuteScalar(), page.termsandconditionsHTML);
+            // the try data's DDPI template
+            Assert.Contains("I authorise " + new SqlCommand($"SELECT descr FROM {ssConnApp.oApp.cAdminDbName}..colist WHERE co='01'", ssConnApp.oApp.oDbEngine.oConnection).ExecuteScalar(), page.termsandconditionsHTML);
         }
 
         // ReActivation's pages all send the client back to its ConfirmDetails, which sends on to re-KYC's.
