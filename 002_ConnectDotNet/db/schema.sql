@@ -1149,6 +1149,10 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('API_FT_SILENT_VALIDATION_URL', 'http://127.0.0.1:8113/SilentLoginValidation', '63 moons silent-login session check (stand-in)'),
     ('API_SYMPHONY_SILENT_VERIFY_URL', 'http://127.0.0.1:8114/auth/verifytoken', 'Symphony silent-login token check (stand-in)')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
+-- the back office's domain, where ResponseHandler sends the CCAvenue reply (/shrdbms/html/WebFundTransferResponse.swcx,
+-- which nginx.conf passes to stubs/Services BackOffice.cs)
+INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('HDFC_REGISTERED_DOMAIN', 'http://127.0.0.1:8080', 'back office domain (CCAvenue reply)')
+ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 -- Protean (NSDL) eSign: where ReKYC/pdfEsign posts the request XML, and the ASP id the stand-in knows.
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('NSDL_ESIGN_URL', 'http://127.0.0.1:8105/nsdl-esp/authenticate/esign-doc/', 'Protean eSign (stand-in)'),

@@ -1,6 +1,6 @@
 // Stand-in for the CCAvenue kit's CCA.Util.CCACrypto (the request/response cipher of the CCAvenue
 // payment gateway). No gateway is reached from here: Encrypt only hex-encodes the request, and
-// Decrypt answers every response as a payment that was not made (order_status=Failure).
+// Decrypt undoes it, so a reply ciphered the same way (as the gateway would post it) gives its fields.
 using System;
 using System.Text;
 
@@ -15,7 +15,9 @@ namespace CCA.Util
 
         public string Decrypt(string encText, string workingKey)
         {
-            return "order_status=Failure&failure_message=" + Uri.EscapeDataString("payment stand-in: not paid");
+            byte[] bytes = new byte[(encText ?? "").Length / 2];
+            for (int i = 0; i < bytes.Length; i++) bytes[i] = Convert.ToByte(encText.Substring(2 * i, 2), 16);
+            return Encoding.UTF8.GetString(bytes);
         }
     }
 }

@@ -14,6 +14,9 @@
 //   GET  /shrdbms/SilentSessionRegister.ssnp?LoginType=CLIENT&apikey=&loginid= → a token for the client (UCC or code);
 //        the API key is key data API_SILENTSESSION_APIKEY; 401 / 404 with the reason otherwise
 //   GET  /shrdbms/userlogin.ss?login=silent&token= → takes the token (once) and answers a page naming who is logged in
+// Its fund-transfer response page (nginx.conf passes /shrdbms/html/ on), where ResponseHandler sends the CCAvenue reply:
+//   GET  /shrdbms/html/WebFundTransferResponse.swcx?<reply fields> → kept in $SERVICES_DIR/backoffice/fundtransfer.txt,
+//        answered as a page of the fields received (order_id, order_status, amount …)
 using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using System.Net;
@@ -40,6 +43,7 @@ static class BackOffice
             case "autologin": return (200, "text/plain", req.HttpMethod == "POST" ? AutoLogin(form["userid"], form["password"], form["type"]) : "");
             case "silentsessionregister.ssnp": return SilentSessionRegister(q["LoginType"], q["apikey"], q["loginid"]);
             case "userlogin.ss": return UserLogin(q["login"], q["token"]);
+            case "webfundtransferresponse.swcx": return FundTransferResponse(q, req.Url.Query);
         }
         if (!Program.Records("backoffice-keys.txt").Any(r => r[0] == q["apikey"]))
             return page == "getftcellphonedata.ssnp" ? Json(Fail("Invalid API key")) : (200, "text/plain", "Invalid API key");
@@ -200,6 +204,18 @@ static class BackOffice
     {
         if (login != "silent" || !silentTokens.TryRemove(token ?? "", out string ucc)) return (401, "text/html", "<html><body><p>Invalid or used login token</p></body></html>");
         return (200, "text/html", "<html><body><p>Logged in to the back office as client " + System.Net.WebUtility.HtmlEncode(ucc) + "</p></body></html>");
+    }
+
+    static (int, string, string) FundTransferResponse(NameValueCollection q, string query)
+    {
+        string folder = Path.Combine(Program.KeepDir, "backoffice");
+        lock (gate)
+        {
+            Directory.CreateDirectory(folder);
+            File.AppendAllText(Path.Combine(folder, "fundtransfer.txt"), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss}|{query.TrimStart('?')}\n");
+        }
+        string rows = string.Concat(q.AllKeys.Where(k => k != null).Select(k => $"<tr><th>{WebUtility.HtmlEncode(k)}</th><td>{WebUtility.HtmlEncode(q[k])}</td></tr>"));
+        return (200, "text/html", $"<html><body><h1>Fund transfer response</h1><table>{rows}</table></body></html>");
     }
 
     static DateTime? Date(string s) => DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var d) ? d.Date : null;

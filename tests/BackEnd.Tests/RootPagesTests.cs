@@ -376,9 +376,10 @@ namespace BackEnd.Tests
         [Fact]
         public void ResponseHandlerPassesTheDecodedReplyToTheBackOffice()
         {
-            garvaNor.ssFunctions.SetKeyData("HDFC_REGISTERED_DOMAIN", "https://backoffice.test");
-            InHost(() => Run(Open<ResponseHandler>("", form: "encResp=0a1b2c"), "Page_Load"));
-            Assert.Equal("https://backoffice.test/shrdbms/html/WebFundTransferResponse.swcx?order_status=Failure&failure_message=payment%20stand-in%3A%20not%20paid", HttpContext.Current.Response.RedirectLocation);
+            string reply = "order_id=TRYORD01&order_status=Success&amount=100.00";
+            InHost(() => Run(Open<ResponseHandler>("", form: "encResp=" + new CCA.Util.CCACrypto().Encrypt(reply, "")), "Page_Load"));
+            // the back office of the try setup (key data HDFC_REGISTERED_DOMAIN), whose page nginx passes to its stand-in
+            Assert.Equal("http://127.0.0.1:8080/shrdbms/html/WebFundTransferResponse.swcx?" + reply, HttpContext.Current.Response.RedirectLocation);
         }
 
         [Fact]
