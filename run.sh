@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Back end: build and test, or start the web app on this machine.
 #   bash run.sh test    builds every project of BackEnd.sln, starts the SQL Server stand-in and runs the tests
-#   bash run.sh start   builds the web app and serves it on http://127.0.0.1:8080/shrdbms/dotnet/ (Ctrl-C stops it):
+#   bash run.sh start   builds the web app, serves it at http://127.0.0.1:8080/shrdbms/dotnet/ and prints a page's URL (Ctrl-C stops it):
 #                       the SQL Server stand-in (stubs/SqlServer/start-db.sh), the outside services'
 #                       stand-ins (stubs/Services/services.sh), fastcgi-mono-server4
 #                       on the web root 002_ConnectDotNet/src, and nginx (002_ConnectDotNet/nginx.conf), which passes
@@ -59,7 +59,10 @@ case "${1:-test}" in
     [ "$(id -u)" = 0 ] && nginx_user="user root;"
     nginx -c "$PWD/002_ConnectDotNet/nginx.conf" -p "$prefix/" -e "$prefix/error.log" ${nginx_user:+-g "$nginx_user"} &
     pids="$pids $!"
-    echo "Back end: http://127.0.0.1:8080/shrdbms/dotnet/  (Ctrl-C stops it)"
+    # the back office's hand-off of the try session (with the try data), else the re-KYC login: both answer
+    page="ReKYC/Login.aspx"
+    [ "${TRYDATA:-0}" != 1 ] || page="dotnetConnect.aspx?sesmithuntest=TRYSESSION0000001"
+    echo "Back end: http://127.0.0.1:8080/shrdbms/dotnet/$page  (Ctrl-C stops it)"
     wait
     ;;
   *)
