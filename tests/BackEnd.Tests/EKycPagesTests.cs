@@ -164,17 +164,24 @@ namespace BackEnd.Tests
             Assert.False(Get<Control>(page, "divMain").Visible);
         }
 
-        // The e-mail OTP: a wrong one is refused, the one sent moves the request on to PAN verification.
+        // The e-mail OTP: Send OTP mails one (kept on the request); a wrong one is refused, the one sent moves the request on to PAN verification.
         [Fact]
         public void YourDetailsTakesOnlyTheOtpItSent()
         {
             var page = Open<YourDetails>(NewRequest(990202, "Validated Mobile OTP"));
-            page.Session["eo5550000000"] = "482913";
-            Set(page, ("ekycId", "990202"), ("hdnBtnEmailVerificationClicked", "Validate OTP"), ("txtEmail", "ravi@example.com"), ("txtEmailOTP", "482914"));
+            Set(page, ("ekycId", "990202"), ("hdnBtnEmailVerificationClicked", "Sent OTP"), ("txtEmail", "ravi@example.com"), ("txtFirstName", "Ravi"), ("txtLastName", "Tiwari"));
+            Assert.Equal("", Run(page, "btnEmailVerification_Click"));
+            string otp = Column("EKYC_REQUESTS", 990202, "emailOTP");
+            // the next postback, in the session the OTP was sent in
+            var session = SessionStateUtility.GetHttpSessionStateFromContext(HttpContext.Current);
+            page = Open<YourDetails>("990202");
+            SessionStateUtility.RemoveHttpSessionStateFromContext(HttpContext.Current);
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
+            Set(page, ("ekycId", "990202"), ("hdnBtnEmailVerificationClicked", "Validate OTP"), ("txtEmail", "ravi@example.com"), ("txtEmailOTP", "x"));
             Assert.Equal("", Run(page, "btnEmailVerification_Click"));
             Assert.Contains("Invalid OTP entered!", Scripts(page));
 
-            Set(page, ("txtEmailOTP", "482913"));
+            Set(page, ("txtEmailOTP", otp));
             Assert.Equal("PANVerification.aspx", Run(page, "btnEmailVerification_Click"));
             Assert.Equal("Validated Email OTP", Column("EKYC_REQUESTS", 990202, "step"));
         }
@@ -279,17 +286,17 @@ namespace BackEnd.Tests
         }
 
         // Continue with the account checked by the bank API (Cashfree's stand-in): the bank's name and MICR from its answer, the bank code
-        // of that branch in BANKMAST, kept on the request, which goes on to the nomination.
+        // of that branch in BANKMAST and the applicant's name the page shows, kept on the request, which goes on to the nomination.
         [Fact]
         public void AddBankKeepsTheAccountTheBankApiVerified()
         {
             Sql("DELETE FROM db..EKYC_Banks WHERE ekycId=990215; DELETE FROM db..BANKMAST WHERE bankcd='TSTC'; INSERT INTO db..BANKMAST (bankcd, descr, rtgs, micrno, branch) VALUES ('TSTC', 'AAA TEST HDFC', 'HDFC0000123', '400240002', 'Fort')");
             var page = Open<addBank>(NewRequest(990215, "Profile"));
-            Get<HtmlGenericControl>(page, "hFullName").InnerHtml = "RAVI KUMAR TIWARI";
+            Assert.Equal("", Run(page, "Page_Load"));
             Set(page, ("ekycId", "990215"), ("hdnBankValidation", "API"), ("txtBankIFSC", "HDFC0000123"), ("txtConfirmBankAccountNumber", "50100123456789"));
             try { Assert.Equal("Nomination.aspx", Run(page, "btnContinueClick_Click")); }
             finally { Sql("DELETE FROM db..BANKMAST WHERE bankcd='TSTC'"); }
-            Assert.Equal("TSTC|HDFC BANK|400240002|50100123456789|CashFreeAPI|1", Column("EKYC_Banks", 990215, "CONCAT(bankcd, '|', bank, '|', MICR, '|', acNo, '|', verification, '|', apiSuccess)"));
+            Assert.Equal("TSTC|HDFC BANK|400240002|RAVI TIWARI|50100123456789|CashFreeAPI|1", Column("EKYC_Banks", 990215, "CONCAT(bankcd, '|', bank, '|', MICR, '|', acName, '|', acNo, '|', verification, '|', apiSuccess)"));
             Assert.Equal("Added Bank", Column("EKYC_REQUESTS", 990215, "step"));
         }
 
@@ -409,26 +416,30 @@ namespace BackEnd.Tests
 
         // Generate with the location posted fills the opening kit (LibreOffice), puts the photo, signature and documents in it and shows the
         // preview; Continue hands the PDF and its eSign boxes on to ReKYC/pdfEsign. Try request 900005 has the earlier steps' rows but the
-        // documents, which are kept here as uploadDocuments and capturePhoto keep them (text of the bytes); they and the request are put back.
+        // documents, which capturePhoto (a camera picture captured and saved) and uploadDocuments (the files posted) keep first; they and
+        // the request are put back.
         [Fact]
         public void ESignGeneratesTheKitWithTheDocumentsAndHandsItOnToESign()
         {
             byte[] pdf, png;
             using (var document = new PdfSharp.Pdf.PdfDocument()) using (var ms = new MemoryStream()) { document.AddPage(); document.Save(ms); pdf = ms.ToArray(); }
             using (var image = new System.Drawing.Bitmap(40, 20)) using (var ms = new MemoryStream()) { image.Save(ms, System.Drawing.Imaging.ImageFormat.Png); png = ms.ToArray(); }
-            Sql("DELETE FROM db..EKYC_documents WHERE ekycId=900005; INSERT INTO db..EKYC_documents (ekycId) VALUES (900005)");
-            var docs = garvaNor.ssFunctions.getDataTable("EKYC_documents", "ekycId=@id", new Dictionary<string, object> { { "@id", 900005 } });
-            foreach (var (column, name, content) in new[] { ("capturePhoto", "capturedPhoto_900005.png", png), ("signature", "sign.png", png), ("pan", "pan.pdf", pdf),
-                ("Aadhaar", "aadhaar.pdf", pdf), ("IncomePrf", "itr.pdf", pdf) })
-            {
-                docs.ssReplace(column + "FileName", name);
-                docs.ssReplace(column + "FileContent", System.Text.Encoding.Default.GetString(content));
-            }
-            docs.ssUpdate();
             string home = garvaNor.ssApp.oApp.cHomeDir;
             garvaNor.ssApp.oApp.cHomeDir = Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");  // the INI's [KYC] BASE_FOLDER, where services.sh put the NotApplicable mark
             try
             {
+                var photo = Open<capturePhoto>("900005");
+                Set(photo, ("ekycId", "900005"), ("hdnBtnContinueClicked", "Capture"), ("hdnImage", "data:image/png;base64," + Convert.ToBase64String(png)), ("hdnActualWidth", "40"),
+                    ("hdnActualHeight", "20"), ("hdnActualAspectRatio", "2"));
+                Run(photo, "btnContinueClick_Click");
+                Set(photo, ("hdnBtnContinueClicked", "Save"));
+                Run(photo, "btnContinueClick_Click");
+                // the Aadhaar copy as a picture: the cloud's masking leaves its bytes as they are
+                var upload = Open<uploadDocuments>("900005", "", "eKYC", ("IncomeProofFile", "itr.pdf", pdf), ("fileSignature", "sign.png", png), ("filePAN", "pan.pdf", pdf),
+                    ("fileAadhaar", "aadhaar.png", png));
+                Set(upload, ("ekycId", "900005"), ("hdnIncomeProofFile", "Yes"), ("cmbIncomeProof", "ITR"));
+                Run(upload, "btnContinueClick_Click");
+
                 var page = Open<eSign>("900005");
                 Assert.Equal("", Run(page, "Page_Load"));
                 Set(page, ("hdnBtnContinueClicked", "0"), ("hdnLatitude", "13.00"), ("hdnLongitude", "80.25"), ("hdnTimestamp", "1766059200"));
