@@ -490,32 +490,94 @@ namespace BackEnd.Tests
             Assert.Equal("capturedPhoto_9001.png", Sql("SELECT LatestPhotoFileName FROM db..REKYCMOD_KRA WHERE requestId = 9001", true));
         }
 
-        // A rejected request shows its reason's button: the status cell's template (divBtnModalInfo / titleModalInfo /
-        // bodyModalInfo, as the view has it) is found for each row as the grid renders.
+        // A rejected request shows its reason's button: the page as its markup builds it (the grid's columns, the status cell's template,
+        // the row event wired), served in the client's session after the back office's hand-off, Account Closure picked and posted back.
         [Fact]
         public void ReKYCstatusListsTheClientsClosureRequests()
         {
-            Sql("DELETE FROM db..REKYC_CLOSUREDET WHERE closureId IN (SELECT closureId FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01'); DELETE FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01';" +
-                "INSERT INTO db..REKYC_CLOSURE (subcd, status, rejectReason) VALUES ('TRYRK01', 3, 'Dues pending');" +
+            const string clear = "DELETE FROM db..REKYC_CLOSUREDET WHERE closureId IN (SELECT closureId FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01'); DELETE FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01';";
+            Sql(clear + "INSERT INTO db..REKYC_CLOSURE (subcd, status, rejectReason) VALUES ('TRYRK01', 3, 'Dues pending');" +
                 "INSERT INTO db..REKYC_CLOSUREDET (closureId, type) SELECT closureId, 'Trading' FROM db..REKYC_CLOSURE WHERE subcd = 'TRYRK01'");
-            var page = Open<Connect_DotNet.ReKYC.ReKYCstatus>(master: false);
-            Get<HtmlSelect>(page, "selectReKYCType").Items.Add("Account Closure");
-            var grid = Get<DevExpress.Web.ASPxGridView>(page, "grdReKYCStatus");
-            grid.Columns.Add(new DevExpress.Web.GridViewDataTextColumn { FieldName = "status", DataItemTemplate = new CompiledTemplateBuilder(cell =>
+            string closures;
+            try
             {
-                var div = new HtmlGenericControl("div") { ID = "divBtnModalInfo" };
-                div.Style.Add("display", "none");
-                div.Controls.Add(new HtmlGenericControl("strong") { ID = "titleModalInfo" });
-                div.Controls.Add(new HtmlGenericControl("span") { ID = "bodyModalInfo" });
-                cell.Controls.Add(div);
-            }) });
-            grid.HtmlRowCreated += (sender, e) => page.GetType().GetMethod("grdReKYCStatus_HtmlRowCreated", Members).Invoke(page, new object[] { sender, e });
-            Run(page, "Page_Load");
-            var row = Assert.Single(((System.Data.DataView)grid.DataSource).ToTable().Rows.Cast<System.Data.DataRow>());
-            Assert.Equal("Trading - Account Closure Request Rejected Dues pending", row["Service"] + " " + row["status"] + " " + row["rejectReason"]);
-            var html = new StringWriter();
-            grid.RenderControl(new HtmlTextWriter(html));
-            Assert.Matches("id=\"[^\"]*divBtnModalInfo[^\"]*\" style=\"display:block;\"", html.ToString());
+                var host = WebHost.Start();
+                Assert.StartsWith("302 /shrdbms/dotnet/ReKYC/ReKYCstatus.aspx", host.Request("dotnetConnect.aspx", "sesmithuntest=TRYREKYCSESS0001&redirect=ReKYC/ReKYCstatus.aspx"));
+                string page = host.Request("ReKYC/ReKYCstatus.aspx", "");
+                string form = string.Join("&", System.Text.RegularExpressions.Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<System.Text.RegularExpressions.Match>()
+                    .Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value))));
+                closures = host.Request("ReKYC/ReKYCstatus.aspx", "", form + "&selectReKYCType=Account+Closure");
+            }
+            finally { Sql(clear); }
+            Assert.Contains("Trading - Account Closure Request", closures);
+            Assert.Matches("Rejected\\s*<div id=\"[^\"]*divBtnModalInfo[^\"]*\" style=\"display:block;\">(.|\\n)*Dues pending", closures);
+        }
+
+        /// <summary>The web app as the web server runs it (the views' markup compiled, Global.asax, the session cookie), in an application domain
+        /// of its own on the web root 002_ConnectDotNet/src at /shrdbms/dotnet, set up as Mono's ApplicationHost sets one up for its host.</summary>
+        public class WebHost : MarshalByRefObject
+        {
+            string cookie = "";
+
+            public static WebHost Start()
+            {
+                string root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet/src")) + "/";
+                var domain = AppDomain.CreateDomain("webhost", null, new AppDomainSetup { ApplicationBase = root, ConfigurationFile = root + "Web.config", PrivateBinPath = root + "bin",
+                    PrivateBinPathProbe = "*", ApplicationName = "webhost", DynamicBase = Path.Combine(Path.GetTempPath(), "webhost-aspnet") });
+                foreach (var (key, value) in new[] { (".appDomain", "*"), (".appPath", root), (".appVPath", "/shrdbms/dotnet"), (".appId", "webhost"), (".domainId", "webhost"),
+                    (".hostingVirtualPath", "/shrdbms/dotnet"), (".hostingInstallDir", Path.GetDirectoryName(typeof(object).Assembly.Location)), (".:!MonoAspNetHostedApp!:.", "yes") })
+                    domain.SetData(key, value);
+                Directory.CreateDirectory(domain.DynamicDirectory);
+                domain.DoCallBack((CrossAppDomainDelegate)Delegate.CreateDelegate(typeof(CrossAppDomainDelegate),
+                    typeof(System.Web.Hosting.ApplicationHost).GetMethod("SetHostingEnvironment", BindingFlags.NonPublic | BindingFlags.Static)));
+                return (WebHost)domain.CreateInstanceFromAndUnwrap(typeof(WebHost).Assembly.Location, typeof(WebHost).FullName);
+            }
+
+            /// <summary>A browser's request for the page (a POST of the form's fields when given) in its session; gives the answer's status, Location and body.</summary>
+            public string Request(string page, string query, string form = null)
+            {
+                var output = new StringWriter();
+                var request = new BrowserRequest(page, query, form, output, cookie);
+                HttpRuntime.ProcessRequest(request);
+                request.Done.WaitOne(60000);
+                cookie = request.SetCookie ?? cookie;
+                return request.Status + " " + request.Location + "\n" + output;
+            }
+
+            class BrowserRequest : System.Web.Hosting.SimpleWorkerRequest
+            {
+                readonly byte[] body; readonly string cookie, path;
+                public readonly System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
+                public int Status; public string Location, SetCookie;
+                public BrowserRequest(string page, string query, string form, TextWriter output, string cookie) : base(page, query, output)
+                {
+                    body = form == null ? null : System.Text.Encoding.UTF8.GetBytes(form);
+                    this.cookie = cookie;
+                    path = HttpRuntime.AppDomainAppVirtualPath + "/" + page;
+                }
+                // the page's path as a whole (the base class takes what follows its first folder for path info)
+                public override string GetUriPath() => path;
+                public override string GetFilePath() => path;
+                public override string GetPathInfo() => "";
+                public override string GetFilePathTranslated() => MapPath(path);
+                public override string GetHttpVerbName() => body == null ? "GET" : "POST";
+                public override byte[] GetPreloadedEntityBody() => body;
+                public override int GetPreloadedEntityBodyLength() => body == null ? 0 : body.Length;
+                public override bool IsEntireEntityBodyIsPreloaded() => body != null;
+                public override string GetKnownRequestHeader(int index) => index == HeaderCookie ? cookie : body == null ? null :
+                    index == HeaderContentType ? "application/x-www-form-urlencoded" : index == HeaderContentLength ? body.Length.ToString() : null;
+                public override void SendStatus(int statusCode, string statusDescription) => Status = statusCode;
+                public override void SendKnownResponseHeader(int index, string value)
+                {
+                    if (index == HeaderLocation) Location = value;
+                    if (index == HeaderSetCookie) SetCookie = value.Split(';')[0];
+                }
+                public override void SendUnknownResponseHeader(string name, string value)
+                {
+                    if (name == "Set-Cookie") SetCookie = value.Split(';')[0];
+                }
+                public override void EndOfRequest() => Done.Set();
+            }
         }
 
         // eSign's hand-off and its two returns check the licence first.
