@@ -675,6 +675,8 @@ namespace BackEnd.Tests
                 string[] qsdata = Connect_DotNet.eKYC.eKYCfunctions.getQSdata(HttpUtility.ParseQueryString(new Uri(back).Query)["qsdata"], false).Split(new[] { "####" }, StringSplitOptions.None);
 
                 var page = Open<Connect_DotNet.ReKYC.pdfEsignSuccess>(query: new Uri(back).Query.TrimStart('?'), master: false);
+                Run(page, "Page_Load");   // Protean's answer reaches the licence check; behind it, Page_Load's values from the qsdata
+                Assert.StartsWith("alert('You do not have licence for ReKYC!", Script(page));
                 Set(page, "cSessionid", qsdata[3]);
                 Set(page, "coordinatesPath", qsdata[5]);
                 Set(page, "reference", "Protean");
@@ -694,9 +696,12 @@ namespace BackEnd.Tests
             string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rekyc-closure-" + Guid.NewGuid().ToString("N"))).FullName;
             Directory.CreateDirectory(Path.Combine(home, "kyc", "ReKYC", "Closure", "Templates"));
             File.WriteAllText(Path.Combine(home, "kyc", "ReKYC", "Closure", "Templates", "closureEmailContentTemplate.Htm"), "<p>Dear ##ClientName##, ##BrokerName## has your closure request ##closureID##.</p>");
-            var page = Open<Connect_DotNet.ReKYC.success>(master: false);
             string closureId = "TEST" + DateTime.Now.Ticks % 100000000;
-            WithESignSetup(home, () => page.GetType().GetMethod("generateMail", Members).Invoke(page, new object[] { closureId, Path.Combine(home, "kyc"), "%PDF-1.4 signed closure", "closure_signedFinal.pdf" }));
+            var page = Open<Connect_DotNet.ReKYC.success>(query: "qsdata=" + HttpUtility.UrlEncode(Connect_DotNet.eKYC.eKYCfunctions.getQSdata(Path.Combine(home, "closure.pdf") + "####" + closureId + "####TRYRK01", true)), master: false);
+            Run(page, "Page_Load");   // Protean's return reaches the licence check; behind it, the closure of the qsdata is mailed
+            Assert.StartsWith("alert('You do not have licence for ReKYC!", Script(page));
+            string[] qsdata = Connect_DotNet.eKYC.eKYCfunctions.getQSdata(page.Request.QueryString["qsdata"], false).Split(new[] { "####" }, StringSplitOptions.None);
+            WithESignSetup(home, () => page.GetType().GetMethod("generateMail", Members).Invoke(page, new object[] { qsdata[1], Path.Combine(home, "kyc"), "%PDF-1.4 signed closure", "closure_signedFinal.pdf" }));
             Assert.Equal("<p>Dear RAVI KUMAR TIWARI, " + Sql("SELECT descr FROM admin..colist WHERE co = '" + Connect_DotNet.ssApp.oApp.SessionVars.Co + "'", true) + " has your closure request " + closureId + ".</p>",
                 Sql("SELECT bodytext FROM " + garvaNor.ssFunctions.GetDbTableName("ssMail2") + " WHERE subject = 'Request for Account Closure - #" + closureId + "'", true));
             Assert.Equal("closure_signedFinal.pdf %PDF-1.4 signed closure", Sql("SELECT a.filename + ' ' + a.contents FROM " + garvaNor.ssFunctions.GetDbTableName("ssMail2_Attachment") + " a JOIN " +
