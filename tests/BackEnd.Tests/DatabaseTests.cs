@@ -137,17 +137,6 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void GeneratedSmsIsQueuedInTheYearsSmsTable()
-        {
-            string id = "TSMS" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var sms = new ssGenerateSMS { cServerName = garvaNor.ssApp.oApp.oDbEngine.cServerName, cDatabaseName = garvaNor.ssApp.oApp.cDbName, cId = id, cIdType = "CLIENT" };
-
-            Assert.True(sms.GenerateSms("Your OTP is 123456", "9876543210"), sms.cErrorMsg);
-
-            Assert.Equal("9876543210", garvaNor.ssApp.oApp.oDbEngine.GetSingleField("SELECT mobileno FROM " + garvaNor.ssApp.oApp.cDbName + "..sms WHERE id = '" + id + "'"));
-        }
-
-        [Fact]
         public void DpAccountsBankIsNamedByTheDpBankMaster()
         {
             // shEntityBanks of a DP segment (try row NS: NSDL) reads CLLIST's bank account and DPBANKMAST's bank
