@@ -33,6 +33,9 @@ namespace BackEnd.Tests
             page = Open<Client_MtfRequest>(client);
             Run(page, "Page_Load");
             Assert.True(Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divAlreadyRequested").Visible && !Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divGrid").Visible);
+            // the intimation mails the request queued are taken out again (the mailer would send them)
+            string mails = garvaNor.ssFunctions.GetDbTableName("ssMail2");
+            Exec("DELETE FROM " + garvaNor.ssFunctions.GetDbTableName("ssMail2_Attachment") + " WHERE slno IN (SELECT slno FROM " + mails + " WHERE subject = 'MTF Request Intimation'); DELETE FROM " + mails + " WHERE subject = 'MTF Request Intimation'");
         }
     }
 }
