@@ -59,9 +59,9 @@ case "${1:-test}" in
     [ "$(id -u)" = 0 ] && nginx_user="user root;"
     nginx -c "$PWD/002_ConnectDotNet/nginx.conf" -p "$prefix/" -e "$prefix/error.log" ${nginx_user:+-g "$nginx_user"} &
     pids="$pids $!"
-    # the back office's hand-off of the try session (with the try data), else the re-KYC login: both answer
+    # the back office's hand-off of the try session on to its new clients (with the try data), else the re-KYC login: both answer
     page="ReKYC/Login.aspx"
-    [ "${TRYDATA:-0}" != 1 ] || page="dotnetConnect.aspx?sesmithuntest=TRYSESSION0000001"
+    [ "${TRYDATA:-0}" != 1 ] || page="dotnetConnect.aspx?sesmithuntest=TRYSESSION0000001&redirect=NewClientStatus.aspx"
     echo "Back end: http://127.0.0.1:8080/shrdbms/dotnet/$page  (Ctrl-C stops it)"
     wait
     ;;

@@ -415,7 +415,7 @@ namespace BackEnd.Tests
 
         // The Word route (the app's INI has no HTMLtoPDF=Y): the kept adult nominee's DOB is the back office's 1900-01-01.
         [Fact]
-        public void AWordFormKeepingTheAdultNomineeHoldsTheAddedBankAndDematAccount()
+        public void AWordFormKeepingTheAdultNomineeHoldsTheAddedBankDematAccountAndMinorsGuardian()
         {
             Modify("TESTAMWORD1", () =>
             {
@@ -432,10 +432,13 @@ namespace BackEnd.Tests
                 Change(Connect_DotNet.ReKYC.accountModification.typeAddDP, p => { Type(p, "txtDPID", "IN300999"); Type(p, "txtDPClientID", "20000303"); },
                     ("dpClientMasterAsyncFileUpload", "cml.pdf", Pdf()));
                 Browse(true, p => { Type(p, "hdnNomineeMode", "Add"); Type(p, "hdnAddNomineeValue", "1"); }, "nomDocAsyncFileUpload_UploadedComplete", ("nomDocAsyncFileUpload", "meera-pan.png", Png()));
+                Browse(true, p => { Type(p, "hdnNomineeMode", "Add"); Type(p, "hdnAddNomineeValue", "1"); }, "nomMinorGuardianDocAsyncFileUpload_UploadedComplete", ("nomMinorGuardianDocAsyncFileUpload", "guardian-pan.png", Png()));
                 Change(Connect_DotNet.ReKYC.accountModification.typeAddNominee, p =>
                 {
-                    Type(p, "hdnAddNomineeValue", "2"); Type(p, "txtNomName", "Meera Client"); Type(p, "txtNomRelation", "Spouse"); Type(p, "txtNomPercent", "50");
-                    Type(p, "txtNomIDNo", "ABCPM1234K"); Type(p, "dtNomDateofBirth", "1988-01-02");
+                    Type(p, "hdnAddNomineeValue", "2"); Type(p, "txtNomName", "Meera Client"); Type(p, "txtNomRelation", "Daughter"); Type(p, "txtNomPercent", "50");
+                    Type(p, "txtNomIDNo", "ABCPM1234K"); Type(p, "dtNomDateofBirth", "2015-06-01");
+                    ((HtmlInputCheckBox)p.GetType().GetField("chkNomIsMinor", Members).GetValue(p)).Checked = true;
+                    Type(p, "txtNomMinorGuardianName", "Try Guardian"); Type(p, "txtNomMinorGuardianRelation", "Father"); Type(p, "txtNomMinorGuardianIDNo", "ABCPG1234K");
                     Pick(p, "cmbNomIdType", "PAN"); Pick(p, "cmbNomMinorGuardianIdType", "PAN");   // the view's options
                 });
 
@@ -446,6 +449,7 @@ namespace BackEnd.Tests
                 Assert.Contains("Nominee 1 new: Try AM Nominee", form);
                 Assert.Contains("Secondary bank 1 new: TRY BANK LTD 50100000000303", form);
                 Assert.Contains("Secondary DP 1 new: TRY DEPOSITORY PARTICIPANT IN300999 20000303", form);
+                Assert.Contains("Nominee 2 a minor born 01-06-2015, guardian: Try Guardian (Father)", form);
             }, "");
         }
 

@@ -21,13 +21,13 @@
                 </dx:ASPxComboBox></td></tr>
             <tr id="trBank" runat="server"><td><dx:ASPxLabel ID="ShLabel5" runat="server" Text="Bank" /></td><td><dx:ASPxComboBox ID="cboBank" runat="server" /></td></tr>
             <tr id="trAmount" runat="server"><td><dx:ASPxLabel ID="ShLabel12" runat="server" Text="Amount" /></td><td><asp:TextBox ID="txtAmount" runat="server" /></td></tr>
+            <tr><td></td><td><asp:Button ID="btnPayment" runat="server" Text="Go to Payment" OnClick="btnPayment_Click" /></td></tr>
         </table>
         <asp:HiddenField ID="hdnEmail" runat="server" />
         <asp:HiddenField ID="hdnMobile" runat="server" />
         <asp:HiddenField ID="hdnSubcd" runat="server" />
         <asp:HiddenField ID="hdnName" runat="server" />
         <input type="hidden" id="hdnRazorpayPaymentClick" runat="server" />
-        <asp:Button ID="btnPayment" runat="server" Text="Go to Payment" OnClick="btnPayment_Click" />
         <a id="btnNEFTRTGS" runat="server" href="#">NEFT / RTGS</a>
         <script>
             var razorpay = { key: '<%= key %>', order_id: '<%= orderId %>', amount: '<%= orderAmount %>',

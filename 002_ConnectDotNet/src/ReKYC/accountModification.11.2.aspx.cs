@@ -133,7 +133,7 @@ namespace Connect_DotNet.ReKYC
                         NewIdProof1 = cmbNomIdType.SelectedItem.Text;
                         NewDOB1 = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                         //minor
-                        if (Convert.ToString(row["ISMINOR"]) == "1")
+                        if (Convert.ToBoolean(row["ISMINOR"]))
                         {
                             NewDOBMinor1 = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                             NewGrdName1 = Convert.ToString(row["GdDescr"]);
@@ -160,7 +160,7 @@ namespace Connect_DotNet.ReKYC
                         NewIdProof2 = cmbNomIdType.SelectedItem.Text;
                         NewDOB2 = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                         //minor
-                        if (Convert.ToString(row["ISMINOR"]) == "1")
+                        if (Convert.ToBoolean(row["ISMINOR"]))
                         {
                             NewDOBMinor2 = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                             NewGrdName2 = Convert.ToString(row["GdDescr"]);
@@ -186,7 +186,7 @@ namespace Connect_DotNet.ReKYC
                         NewIdProof3 = cmbNomIdType.SelectedItem.Text;
                         NewDOB3 = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                         //minor
-                        if (Convert.ToString(row["ISMINOR"]) == "1")
+                        if (Convert.ToBoolean(row["ISMINOR"]))
                         {
                             NewDOBMinor3 = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                             NewGrdName3 = Convert.ToString(row["GdDescr"]);

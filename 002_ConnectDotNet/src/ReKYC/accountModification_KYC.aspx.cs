@@ -336,9 +336,9 @@ namespace Connect_DotNet.ReKYC
                             strNewNominee1IdNumber = Regex.Replace(strNewNominee1IdNumber, "^.+(....$)", "xxxxxxxx$1");
                         }
                         // Guardian fields and the separate minor-DOB token are filled only when
-                        // ISMINOR reads "1". For adult nominees they stay empty, which blanks the
+                        // ISMINOR is set. For adult nominees they stay empty, which blanks the
                         // guardian section.
-                        if (Convert.ToString(row["ISMINOR"]) == "1")
+                        if (Convert.ToBoolean(row["ISMINOR"]))
                         {
                             strNewNomineeMinor1DOB = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                             strNewNominee1GdDescr = Convert.ToString(row["GdDescr"]);
@@ -381,7 +381,7 @@ namespace Connect_DotNet.ReKYC
                         {
                             strNewNominee2IdNumber = Regex.Replace(strNewNominee2IdNumber, "^.+(....$)", "xxxxxxxx$1");
                         }
-                        if (Convert.ToString(row["ISMINOR"]) == "1")
+                        if (Convert.ToBoolean(row["ISMINOR"]))
                         {
                             strNewNomineeMinor2DOB = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                             strNewNominee2GdDescr = Convert.ToString(row["GdDescr"]);
@@ -418,7 +418,7 @@ namespace Connect_DotNet.ReKYC
                         {
                             strNewNominee3IdNumber = Regex.Replace(strNewNominee3IdNumber, "^.+(....$)", "xxxxxxxx$1");
                         }
-                        if (Convert.ToString(row["ISMINOR"]) == "1")
+                        if (Convert.ToBoolean(row["ISMINOR"]))
                         {
                             strNewNomineeMinor3DOB = Convert.ToDateTime(row["DOB"]).ToString("dd-MM-yyyy");
                             strNewNominee3GdDescr = Convert.ToString(row["GdDescr"]);
