@@ -144,7 +144,7 @@ namespace garvaNor.Controls.BrowserControls.ASPxGridView
                     ssFunctions.GetAssemblyFileName(torrirel.AssemblyFileName));
                     object obj = assembly?.CreateInstance(assembly.GetName(true).Name + "." + DataTemplateEditorType);
 
-                    gridViewDataColumn = (GridViewDataTextColumn)obj;
+                    gridViewDataColumn = obj as GridViewDataColumn ?? textColumn;
                     gridViewDataColumn.Name = dRow["ColumnName"].ToString();
                     gridViewDataColumn.Caption = dRow["ColumnHeader"].ToString();
                     gridViewDataColumn.FieldName = dRow["ColumnName"].ToString();
