@@ -73,6 +73,7 @@ namespace garvaNor.Controls.BrowserControls
                 {
                     this.TorrirelID = src.TorrirelID;
                     this.ssCommonBaseClass = src.ssCommonBaseClass;
+                    this.ControlSource = src.ControlSource;
                 }
             }
             finally
