@@ -10,7 +10,7 @@ using System.Web.UI;
 
 namespace garvaNor.Controls.BrowserControls {
     [DefaultProperty("Torrirel")]
-    [ToolboxData("<{0}:ASPxGridView runat=\"server\" ID=\"ASPxGridView\"></{0}:ASPxGridView>")]
+    [ToolboxData("<{0}:ASPxPanel runat=\"server\" ID=\"ASPxPanel\"></{0}:ASPxPanel>")]
     [AspNetHostingPermission(SecurityAction.Demand, Level = AspNetHostingPermissionLevel.Minimal)]
     [AspNetHostingPermission(SecurityAction.InheritanceDemand, Level = AspNetHostingPermissionLevel.Minimal)]
     public class ASPxPanel : DevExpress.Web.ASPxPanel {
