@@ -90,6 +90,7 @@ namespace garvaNor.Controls.DesktopControls
                 }
                 if (fileFound) break;
             }
+            if (!fileFound) return (bretVal);
             Assembly codeAssembly = Assembly.LoadFrom(TestDLL);
             string namespaceName = columnIf.Substring(0, columnIf.LastIndexOf('.'));
             string methodName = columnIf.Substring(columnIf.LastIndexOf('.') + 1);
