@@ -159,7 +159,7 @@ namespace garvaNor
             recComparison.DataType = System.Type.GetType("System.String");
             recComparison.MaxLength = 10;
             recComparison.ColumnName = "Comparison";
-            recComparison.Expression = "''";
+            recComparison.DefaultValue = "";
             dataTable.Columns.Add(recComparison);
             return dataTable;
         }
@@ -280,7 +280,12 @@ namespace garvaNor
             // Picks the dictionary rows for tables of this type, and ToTable with distinct set to
             // true leaves one row per oName, so each table is handled once.
             string cFilterCondition = string.Format("Type = '{0}' and oType = 'TABLE'", cType);
-            var tableDetails = this.OpenDatadict(cFilterCondition).DefaultView.ToTable(true, new[] {"oName"});
+            var recTypeTables = this.OpenDatadict(cFilterCondition);
+            if (recTypeTables.Columns.Count == 0)
+            {
+                return true;
+            }
+            var tableDetails = recTypeTables.DefaultView.ToTable(true, new[] {"oName"});
             
             foreach (DataRow dataRow in tableDetails.Rows)
             {
@@ -451,7 +456,7 @@ namespace garvaNor
                     else
                     {
                         var ServerField_defa = dataRow["Field_defa"].ToString().ToUpper().Trim();
-                        if (!ssFunctions.InCommaList(LocalField_type, "TIMESTAMP, IDENTITY, INT IDENTITY") && !(LocalField_null) && ServerField_defa == null)
+                        if (!ssFunctions.InCommaList(LocalField_type, "TIMESTAMP, IDENTITY, INT IDENTITY") && !(LocalField_null) && string.IsNullOrEmpty(ServerField_defa))
                         {
                             recLocalRow["Comparison"] = "Change2";
                         }
@@ -501,7 +506,7 @@ namespace garvaNor
         /// </summary>
         internal virtual DataRow AddColumn(DataTable dataTable, string cTableName, string cColumnName, string cColumnType, int nFieldLen = 0, int nFieldDec = 0)
         {
-            DataRow dataRow = dataTable.Rows.Find(new[] { cTableName, cColumnName });
+            DataRow dataRow = dataTable.Rows.Find(new[] { "TABLE", cColumnName });
             if (dataRow != null)
             {
                 return dataRow;
