@@ -171,11 +171,7 @@ namespace garvaNor
         public override bool DatabaseExists(string cDatabaseName)
         {
 
-            string cSql;
-
-
-            cSql = "sp_helpdb @dbname = " + "'" + SqlLiteral(cDatabaseName) + "'";
-            if (SqlHelper.ExecuteNonQuery(_oConnection, CommandType.Text, cSql) == 0)
+            if (!ObjectExists(cDatabaseName, "DATABASE"))
                 return false;
 
             return true;
@@ -261,7 +257,7 @@ namespace garvaNor
             }
 
             int nSize = 10; //Data base initial size 10 mb
-            if (cDatabaseName.IndexOf("ADMIN") <= 0)
+            if (cDatabaseName.IndexOf("ADMIN") < 0)
             {
                 nSize = nInitialDatabaseSize;
 
@@ -289,7 +285,7 @@ namespace garvaNor
         /// </summary>
         public override bool GrantLoginPermissions(string cLoginName, string cDatabaseName)
         {
-            if (OpenDatabase(cDatabaseName)) return false;
+            if (!OpenDatabase(cDatabaseName)) return false;
 
             string cSql = "sp_revokedbaccess " + "'" + SqlLiteral(cLoginName) + "'";
             SqlHelper.ExecuteNonQuery(_oConnection, CommandType.Text, cSql);
@@ -318,7 +314,7 @@ namespace garvaNor
         public override bool ObjectExists(string cObjectName, string cObjectType, string cDatabaseName = "")
         {
 
-            string x = "DATABASE,TABLE,VIEW,STORED PROC,TRIGGER,DEFAULT,UNIQUE,PRIMARY KEY,FOREIGN KEY,CHECK";
+            string x = "DATABASE,TABLE,VIEW,STORED PROC,TRIGGER,DEFAULT,UNIQUE,PRIMARY KEY,FOREIGN KEY,CHECK,INDEX";
             cObjectType = cObjectType.ToUpper();
             if (x.IndexOf(cObjectType) == -1) return false;
 
@@ -1192,15 +1188,16 @@ namespace garvaNor
         public int ExecuteSql3(string cSql)
         {
 
-            using (oConnection)
+            using (SqlCommand sqlCommand = new SqlCommand(cSql, oConnection) { CommandTimeout = 0 })
             { 
-                return new SqlCommand(cSql) { CommandTimeout = 0 }.ExecuteNonQuery();  
+                return sqlCommand.ExecuteNonQuery();  
             }
         }
         public int ExecuteSql1(string cSql)
         {
 
-            SqlConnection sqlConnection = new SqlConnection(this.cConnectString);
+            using (SqlConnection sqlConnection = new SqlConnection(this.cConnectString))
+            {
 
             SqlCommand sqlCommand = new SqlCommand(cSql);
             if (sqlConnection.State != ConnectionState.Open) sqlConnection.Open();
@@ -1211,6 +1208,7 @@ namespace garvaNor
             sqlConnection.Close();
 
             return result;
+            }
         }
 
         /// <summary>
@@ -1332,7 +1330,7 @@ namespace garvaNor
             connection.ConnectionString = cConnectString;
             connection.Open();
 
-            return oConnection;
+            return connection;
         }
 
         /// <summary>
