@@ -75,6 +75,7 @@ namespace garvaNor
                 // The CMS message is encoded with the content attached, so the signed bytes travel
                 // inside the signature as well as in the data field.
                 byte[] bytearray = Sign(objUTF8.GetBytes(strData), signerCert);
+                signerCert.Dispose();
                 string signatureData = Convert.ToBase64String(bytearray);
 
                 try
@@ -101,15 +102,20 @@ namespace garvaNor
                     // request only.
                     objHWRequest.ServerCertificateValidationCallback = AcceptAllCertifications;
                     ServicePointManager.Expect100Continue = true;
-                    Stream objStream = objHWRequest.GetRequestStream();
-                    objStream.Write(sbuffer, 0, sbuffer.Length);
-                    Console.WriteLine("Send");
-                    HttpWebResponse objHWResponse = (HttpWebResponse)objHWRequest.GetResponse();
-                    Stream strm = objHWResponse.GetResponseStream();
-                    StreamReader objreader = new StreamReader(strm);
-                    Console.WriteLine("Received");
-                    string respMsg = objreader.ReadToEnd();
-                    objStream.Close();
+                    string respMsg;
+                    using (Stream objStream = objHWRequest.GetRequestStream())
+                    {
+                        objStream.Write(sbuffer, 0, sbuffer.Length);
+                        Console.WriteLine("Send");
+                        using (HttpWebResponse objHWResponse = (HttpWebResponse)objHWRequest.GetResponse())
+                        using (Stream strm = objHWResponse.GetResponseStream())
+                        using (StreamReader objreader = new StreamReader(strm))
+                        {
+                            Console.WriteLine("Received");
+                            respMsg = objreader.ReadToEnd();
+                            objStream.Close();
+                        }
+                    }
                     WriteTextFileLog("Application Ended");
 
                     // If the reply has between two and ten '^' fields, the constructor's indexing
