@@ -104,7 +104,7 @@ namespace garvaNor
                 using (HttpClient client = new HttpClient())
                 {
                     System.Net.ServicePointManager.Expect100Continue = true;
-                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                    System.Net.ServicePointManager.SecurityProtocol |= System.Net.SecurityProtocolType.Tls12;
                     System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
 
                     DateTime cd = DateTime.Now;
@@ -122,10 +122,13 @@ namespace garvaNor
                     _requestHeaders = "{\"User_ID\":\"" + _userID + "\", \"Records_count\":\"" + _recordsCount + "\", \"Request_time\":\"" + _timeStamp + "\", \"Transaction_ID\":\"" + _transactionID + "\", \"Version\":\"" + _version + "\"}";
 
                     //NSDL Request body parameters:
-                    var cData = "[{\"pan\":\"" + PAN + "\",\"name\":\"" + fullName + "\",\"fathername\":\"" + fatherName + "\",\"dob\":\"" + dob + "\"}]";
+                    var cData = "[{\"pan\":\"" + PAN + "\",\"name\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(fullName) + "\",\"fathername\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(fatherName) + "\",\"dob\":\"" + dob + "\"}]";
                     
-                    X509Certificate2 cert = new X509Certificate2(_certificatePath, _PFXPassword);
-                    string signature = Convert.ToBase64String(Sign(System.Text.Encoding.UTF8.GetBytes(cData), cert));
+                    string signature;
+                    using (X509Certificate2 cert = new X509Certificate2(_certificatePath, _PFXPassword))
+                    {
+                        signature = Convert.ToBase64String(Sign(System.Text.Encoding.UTF8.GetBytes(cData), cert));
+                    }
 
                     _cData = "{\"inputData\":" + cData + ",\"signature\":\"" + signature + "\"}";
 
