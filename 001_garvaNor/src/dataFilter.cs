@@ -262,8 +262,11 @@ namespace garvaNor
                     cJoins += " AS " + oJoinTable.cAlias;
                 }
                 cJoins += " ON ";
+                var cOnPrefix = "";
                 foreach (var cJoinField in oJoinTable.cJoinedFields.Split(','))
                 {
+                    cJoins += cOnPrefix;
+                    cOnPrefix = " AND ";
 					var cJoinFieldFinal = cJoinField.Replace(dataFilter.comma, ",");
                     // A piece with "=" after its first character is used as a full condition. Any
                     // other piece is treated as a column name shared by both tables.
@@ -281,7 +284,7 @@ namespace garvaNor
                 }
                 if (oJoinTable.cWhere != "")
                 {
-                    cJoins += " WHERE " + oJoinTable.cWhere;
+                    cJoins += " AND (" + oJoinTable.cWhere + ")";
                 }
             }
             return cJoins;
