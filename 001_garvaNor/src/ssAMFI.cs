@@ -100,7 +100,8 @@ namespace garvaNor
             // last node, which has no next sibling.
             foreach (HtmlNode child in nodeAmcNameList.ChildNodes)
             {
-                if (child.NextSibling != null && child.GetAttributeValue("value", "").Trim() != "")
+                if (child.NextSibling != null && child.GetAttributeValue("value", "").Trim() != ""
+                    && dtAmfiCom.Rows.Find(child.GetAttributeValue("value", "").Trim()) == null)
                 {
                     dtAmfiCom.Rows.Add(new object[] { child.Attributes["value"].Value.Trim(), child.NextSibling.InnerText.Trim(), "", "" });
                 }
