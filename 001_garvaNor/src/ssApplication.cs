@@ -278,7 +278,7 @@ namespace garvaNor
             }
 
             /// common infomation 
-            StringBuilder oStringTemp = new StringBuilder();
+            StringBuilder oStringTemp = new StringBuilder(255);
             if (ssApplication.GetPrivateProfileString(cRootSection, "AdminDbName", "", oStringTemp, oStringTemp.Capacity, cIniFile) > 0)
             {
                 cAdminDbName = oStringTemp.ToString();
@@ -286,7 +286,7 @@ namespace garvaNor
 
             if (IsWeb)  // web  current dbname 
             {
-                StringBuilder cTmp = new StringBuilder();
+                StringBuilder cTmp = new StringBuilder(255);
                 if (ssApplication.GetPrivateProfileString(cRootSection, "CurrentDbName", "", cTmp, cTmp.Capacity, cIniFile) > 0)
                 {
   
@@ -364,7 +364,7 @@ namespace garvaNor
             {
                 // The last five characters are dropped whatever they are and MAIL is appended. For
                 // example, ABADMIN gives ABMAIL.
-                cDatabaseName = cAdminDbName.Substring(0, cAdminDbName.Length - "ADMIN".Length) + "MAIL";
+                cDatabaseName = cAdminDbName.Substring(0, Math.Max(0, cAdminDbName.Length - "ADMIN".Length)) + "MAIL";
             }
             /// header
             cMailTable = cDatabaseName;
