@@ -47,7 +47,7 @@ namespace garvaNor
             {
                 imageFormat = System.Drawing.Imaging.ImageFormat.Png;
             }
-            string cFileName = System.IO.Path.Combine(cCaptchaFolderPath, DateTime.Now.Ticks.ToString() + ".jpg");
+            string cFileName = System.IO.Path.Combine(cCaptchaFolderPath, DateTime.Now.Ticks.ToString() + "." + imageFormat.ToString().ToLowerInvariant());
             using (Bitmap captchaImage = CreateCaptchaBitmap())
             {
                 captchaImage.Save(cFileName, imageFormat);
@@ -96,11 +96,20 @@ namespace garvaNor
                 RectangleF oRectangleF1 = new RectangleF(2.0F, 2.0F, nWidth, _nTotalHeight - 4);
                 // Integer division splits the text: length 6 gives 3 and 3, and length 7 gives 3
                 // then 4.
-                g.DrawString(cCaption.Substring(0, _nCaptchaLength / 2), new System.Drawing.Font("Segoe Script", 12F, FontStyle.Italic), Brushes.DarkGreen, oRectangleF1);
+                using (var oFont1 = new System.Drawing.Font("Segoe Script", 12F, FontStyle.Italic))
+                {
+                    g.DrawString(cCaption.Substring(0, _nCaptchaLength / 2), oFont1, Brushes.DarkGreen, oRectangleF1);
+                }
                 RectangleF oRectangleF2 = new RectangleF(nWidth, 2.0F, nWidth, _nTotalHeight - 4);
-                g.DrawString(cCaption.Substring(_nCaptchaLength / 2), new System.Drawing.Font("Segoe Print", 12F, FontStyle.Strikeout), Brushes.MediumBlue, oRectangleF2);
+                using (var oFont2 = new System.Drawing.Font("Segoe Print", 12F, FontStyle.Strikeout))
+                {
+                    g.DrawString(cCaption.Substring(_nCaptchaLength / 2), oFont2, Brushes.MediumBlue, oRectangleF2);
+                }
                 // A 2-pixel red frame inset by one pixel from the image edge.
-                g.DrawRectangle(new Pen(Color.Red, 2.0F), 1, 1, _nTotalWidth - 2, _nTotalHeight - 2);
+                using (var oPen = new Pen(Color.Red, 2.0F))
+                {
+                    g.DrawRectangle(oPen, 1, 1, _nTotalWidth - 2, _nTotalHeight - 2);
+                }
                 g.Flush();
             }
             return captchaImage;
