@@ -11,6 +11,7 @@ namespace garvaNor.dalteLio.ExceptionTrxnServices
     #region
 
     using System.Collections.Generic;
+    using System.Linq;
     using System.Data;
 
     #endregion
@@ -208,7 +209,7 @@ namespace garvaNor.dalteLio.ExceptionTrxnServices
 
             // Columns are added in list order, which fixes the element order GetXml uses for every
             // header row.
-            foreach (var col in lstMainCols)
+            foreach (var col in lstMainCols.Distinct())
             {
                 // Adding a column by name alone creates a string column, so every value, including
                 // dates and amounts, must be formatted as text by the caller before it is stored.
