@@ -37,7 +37,7 @@ namespace garvaNor.dalteLio.TransactionServices
         public SwitchTrxn()
             : base(dalteLio.Services.TransactionServices)
         {
-            Url += "REDEEMTRXN";
+            Url += "SWITCHTRXN";
             String[] query_request_column = { "appln_id",
                              "password",
                              "broker_code",
