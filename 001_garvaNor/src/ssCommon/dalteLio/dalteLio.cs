@@ -48,7 +48,7 @@ namespace garvaNor.dalteLio
             {
                 case Services.MasterServices:
                     cServiceUrl = @"NMFIIService/NMFService/";
-                    UrlParameters = "BrokerCode=" + BrokerCode + "&Appln_id=" + ApplicationId + "&Password=" + Password;
+                    UrlParameters = "BrokerCode=" + Uri.EscapeDataString(BrokerCode) + "&Appln_id=" + Uri.EscapeDataString(ApplicationId) + "&Password=" + Uri.EscapeDataString(Password);
                     break;
                 case Services.TransactionServices:
                     cServiceUrl = @"NMFIITrxnService/NMFTrxnService/";
