@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 
 namespace garvaNor
 {
@@ -267,9 +268,10 @@ namespace garvaNor
         /// </summary>
         private string GetColumns()
         {
+            String cColumns = _columns;
             if (ssExtensions.ssEmpty(_columns))
             {
-                _columns = ssFunctions.GetTableColumns(TableName);
+                cColumns = ssFunctions.GetTableColumns(TableName);
             }
             else
             {
@@ -288,15 +290,15 @@ namespace garvaNor
                 {
                     if (!ColumnsPrssent.Contains(column, StringComparer.CurrentCultureIgnoreCase))
                     {
-                        var p = ssExtensions.ssEmpty(_columns) ? "" : ", ";
-                        _columns += (p + "[" + TableName + "].[" + column + "]");
+                        var p = ssExtensions.ssEmpty(cColumns) ? "" : ", ";
+                        cColumns += (p + "[" + TableName + "].[" + column + "]");
                     }
                 }
                 
             }
-            _columns = _columns.Replace(TableName, TableAlias);
+            cColumns = Regex.Replace(cColumns, @"(?<!\w)" + Regex.Escape(TableName) + @"(?=\]?\.)", m => TableAlias);
 
-            return _columns;
+            return cColumns;
         }
 
         public ssDataFilter AddWhere(String cWhereClause)
@@ -402,11 +404,11 @@ namespace garvaNor
                 }
                 else if (oJoin.ComparisonOperator == ComparisonOperator.GreaterThan)
                 {
-                    lcComparisonOperator = ">=";
+                    lcComparisonOperator = ">";
                 }
                 else if (oJoin.ComparisonOperator == ComparisonOperator.LessThan)
                 {
-                    lcComparisonOperator = "<=";
+                    lcComparisonOperator = "<";
                 }
                 else if (oJoin.ComparisonOperator == ComparisonOperator.NotEquals)
                 {
@@ -515,7 +517,7 @@ namespace garvaNor
                 sqlParameters.Add(new SqlParameter()
                 {
                     ParameterName = key,
-                    Value = value
+                    Value = value ?? DBNull.Value
                 });
             }
         }
