@@ -93,7 +93,7 @@ namespace garvaNor
                 String cQuery = cssDataFilter.Sql();
                 cssDataFilter.DataAdapter = new SqlDataAdapter(cQuery, oConnection);
                 
-                cssDataFilter.DataAdapter.FillSchema(this, SchemaType.Source);
+                cssDataFilter.DataAdapter.FillSchema(this, SchemaType.Source, cssDataFilter.TableAlias);
                 cssDataFilter.DataAdapter.Fill(this, cssDataFilter.TableAlias);
                
                 ssExtensions.SqlBuildCommands(cssDataFilter.DataAdapter);
