@@ -139,7 +139,7 @@ namespace garvaNor
                         }
                         else
                         {
-                            oSqlCommand.Parameters.AddWithValue(parameter.Key, parameter.Value);
+                            oSqlCommand.Parameters.AddWithValue(parameter.Key, parameter.Value ?? System.DBNull.Value);
                         }
                     }
                 }
@@ -169,7 +169,10 @@ namespace garvaNor
             if (nextRowIndex >= 0 && nextRowIndex < Rows.Count)
             {
                 _rowIndex = nextRowIndex;
-                _ssDataRow = Rows[_rowIndex];
+                if (!_isAppendBlank)
+                {
+                    _ssDataRow = Rows[_rowIndex];
+                }
             }
         }
 
@@ -204,6 +207,7 @@ namespace garvaNor
         public bool ssReplaceAll(string columnName, object value)
         {
             bool ReplaceResult = true;
+            DataRow pendingRow = ssDataRow;
             foreach (var row in Select(_whereClause))
             {
                 _rowIndex = Rows.IndexOf(row);
@@ -213,6 +217,10 @@ namespace garvaNor
                 {
                     break;
                 }
+            }
+            if (_isAppendBlank)
+            {
+                ssDataRow = pendingRow;
             }
             return ReplaceResult;
         }
@@ -270,7 +278,7 @@ namespace garvaNor
             }
             try
             {
-                if (_isAppendBlank)
+                if (_isAppendBlank && ssDataRow.RowState == DataRowState.Detached)
                 {
                     // Only the appended row needs adding, since loaded rows already belong to the
                     // table.
