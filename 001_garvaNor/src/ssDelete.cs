@@ -17,7 +17,8 @@ namespace garvaNor
 			ForeColor=Color.Crimson;
          // The Icon constructor picks the resource image closest to 16×16, and ToBitmap turns it
          // into the Image the button draws.
-         Image = new System.Drawing.Icon(Properties.Resources.RecycleBin, 16, 16).ToBitmap();
+         using (System.Drawing.Icon icon = new System.Drawing.Icon(Properties.Resources.RecycleBin, 16, 16))
+            Image = icon.ToBitmap();
 		}
       //======================================================
       [System.ComponentModel.DesignerSerializationVisibility(
