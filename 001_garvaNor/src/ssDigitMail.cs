@@ -11,6 +11,7 @@ using System.IO;
 using System.Security;
 using Microsoft.CSharp;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 
 namespace garvaNor
 {
@@ -338,12 +339,15 @@ namespace garvaNor
             DataTable tblAttachment = (DataTable)arguments[1];
             DataTable tblCertificateSerialNo = (DataTable)arguments[2];
 
+            SqlConnection oWorkerConnection = new SqlConnection(cConnectString);
+            oWorkerConnection.Open();
+
             SqlDataAdapter adpMail = new SqlDataAdapter();
-            adpMail.SelectCommand = new SqlCommand("SELECT * FROM " + ssMailFullName + " WHERE 1=2", oConnection);
+            adpMail.SelectCommand = new SqlCommand("SELECT * FROM " + ssMailFullName + " WHERE 1=2", oWorkerConnection);
             ssExtensions.SqlBuildCommands(adpMail);
 
             SqlDataAdapter adpAtt = new SqlDataAdapter();
-            adpAtt.SelectCommand = new SqlCommand("SELECT * FROM " + ssAttachmentFullName + " WHERE 1=2", oConnection);
+            adpAtt.SelectCommand = new SqlCommand("SELECT * FROM " + ssAttachmentFullName + " WHERE 1=2", oWorkerConnection);
             ssExtensions.SqlBuildCommands(adpAtt);
 
             Microsoft.Office.Interop.Outlook.Application Outlook = (Microsoft.Office.Interop.Outlook.Application)arguments[3];
@@ -362,6 +366,7 @@ namespace garvaNor
             ssHtmlToPdf oHtm2Pdf = new ssHtmlToPdf();
             oHtm2Pdf.nHtml2PdfConvMethod = _nHtml2PdfConvMethod;
 
+            using (oWorkerConnection)
             using (ssTempFiles oTempFiles = new ssTempFiles())
             {
                 foreach (DataRow drwSsMail in tblMail.Rows)
@@ -378,7 +383,11 @@ namespace garvaNor
                     //Get Certifiate Serial No
                     string cCertificateSerialNo = "";
 
-                    if (lSigned && cSentBy != "") { cCertificateSerialNo = tblCertificateSerialNo.Rows.Find(cSentBy)["dcertsrlno"].ToString().Trim(); }
+                    if (lSigned && cSentBy != "")
+                    {
+                        DataRow drwUser = tblCertificateSerialNo.Rows.Find(cSentBy);
+                        if (drwUser != null) { cCertificateSerialNo = drwUser["dcertsrlno"].ToString().Trim(); }
+                    }
 
                     //Create temporary folder per mail to store attachments in disk for processing
                     string cTempFolder = oTempFiles.GetTempFolder(drwSsMail["SlNo"].ToString().Trim());
@@ -402,7 +411,7 @@ namespace garvaNor
                         //Duplicate File Exists. So Renaming.
                         if (File.Exists(cAttachmentFile))
                         {
-                            cAttachmentFile = cAttachmentFile.Replace(".", "_" + (++i).ToString() + ".");
+                            cAttachmentFile = Path.Combine(Path.GetDirectoryName(cAttachmentFile), Path.GetFileNameWithoutExtension(cAttachmentFile) + "_" + (++i).ToString() + Path.GetExtension(cAttachmentFile));
                         }
 
                         //Write the contents in table to attachment dir
@@ -554,7 +563,7 @@ namespace garvaNor
 
                                 eStatus.cStatus = "ZIP creation failed &nbsp;:&nbsp; <b>SlNo = " + drwSsMail["slno"].ToString().Trim() + "</b> &nbsp;[ " + _cErrorMsg + " ]";
                                 Notify(eStatus);
-                                return;
+                                continue;
                             }
                         }
 
@@ -605,7 +614,7 @@ namespace garvaNor
                                 drwSsMail["senttime"] = cSentTime;
                                 drwSsMail["statuscode"] = "05";
 
-                                successCount++;
+                                Interlocked.Increment(ref successCount);
                                 intSentDone = 1;
 
                                 eStatus.cStatus = "Mail sent to &nbsp;:&nbsp; <b>" + drwSsMail["to"].ToString().Trim() + "</b> &nbsp;[" + drwSsMail["SlNo"]?.ToString() + "] [ " + ssExtensions.ToSchTime(cSentTime) + " ]";
@@ -626,7 +635,7 @@ namespace garvaNor
 
                                 _cErrorMsg = oMail.cErrorMsg;
 
-                                failCount++;
+                                Interlocked.Increment(ref failCount);
                                 intSentFail = 1;
 
                                 drwSsMail["message"] = _cErrorMsg;
@@ -704,6 +713,8 @@ namespace garvaNor
 										WHERE " + cMailRecords + @" 
 										ORDER BY " + cSortExpression;
 
+                cLine = "Mail Fetch SQL : " + cMailHeaderSQL;
+
                 adpSsMail.SelectCommand = new SqlCommand(cMailHeaderSQL, oConnection);
                 ssExtensions.SqlBuildCommands(adpSsMail);
 
@@ -721,12 +732,12 @@ namespace garvaNor
                 string cMailAttachmentSQL = @"SELECT ATTACHMENT.* FROM " + ssAttachmentFullName + @" ATTACHMENT 
 							JOIN ( " + cMailHeaderSQL + " ) xSSMAIL ON ATTACHMENT.SlNo = xSSMAIL.SlNo";
 
+                cLine = "Mail Fetch SQL : " + cMailHeaderSQL + "</br></br>Attachment Fetch SQL : " + cMailAttachmentSQL;
+
                 adpSsAttachment.SelectCommand = new SqlCommand(cMailAttachmentSQL, oConnection);
                 adpSsAttachment.Fill(dstSsMail, "Attachment");
 
                 CreateRelations();
-
-                cLine = "Mail Fetch SQL : " + cMailHeaderSQL + "</br></br>Attachment Fetch SQL : " + cMailAttachmentSQL;
             }
             catch (Exception exc)
             {
