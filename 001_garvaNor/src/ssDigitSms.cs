@@ -86,6 +86,7 @@ namespace garvaNor
         private int FailCount = 0;
         private int TotalCount = 0;
         private int nCountBgwCompleted = 0;
+        private readonly Object _oCountLock = new Object();
 
         public int nSmsToSend
         {
@@ -227,7 +228,7 @@ namespace garvaNor
 
             SqlDataAdapter _adpSsSMS = new SqlDataAdapter()
             {
-                SelectCommand = new SqlCommand("SELECT * FROM " + ssSmsFullName + " WHERE 1=2", oConnection)
+                SelectCommand = new SqlCommand("SELECT * FROM " + ssSmsFullName + " WHERE 1=2", new SqlConnection(cConnectString))
             };
             ssExtensions.SqlBuildCommands(_adpSsSMS);
 
@@ -268,9 +269,9 @@ namespace garvaNor
                     row["senttime"] = sentTime;
                     row["statuscode"] = "05";
                     row["message"] = oDigitSMS.cSuccessMsg;
-                    SuccessCount++;
+                    lock (_oCountLock) { SuccessCount++; }
                     cSentFail = 1;
-                    cssScheduleStatusEventArgs.cStatus = "SMS sent to &nbsp;:&nbsp; <b>" + row["mobileno"].ToString().Trim() + "<b/> &nbsp;[ " + ssExtensions.ToSchTime(sentTime) + " ]";
+                    cssScheduleStatusEventArgs.cStatus = "SMS sent to &nbsp;:&nbsp; <b>" + row["mobileno"].ToString().Trim() + "</b> &nbsp;[ " + ssExtensions.ToSchTime(sentTime) + " ]";
 
                 }
                 else
@@ -279,10 +280,9 @@ namespace garvaNor
                     row["senttime"] = "1900-01-01";
                     row["statuscode"] = "06";
                     row["message"] = oDigitSMS.cFailMsg;
-                    _cErrorMsg = oDigitSMS.cErrorMsg;
-                    FailCount++;
+                    lock (_oCountLock) { _cErrorMsg = oDigitSMS.cErrorMsg; FailCount++; }
                     cFailFail = 1;
-                    cssScheduleStatusEventArgs.cStatus = "SMS not sent to &nbsp;:&nbsp; <b>" + row["mobileno"].ToString().Trim() + @"</b> &nbsp;<i>[ Error &nbsp;:&nbsp; " + _cErrorMsg + @" ]</i>";
+                    cssScheduleStatusEventArgs.cStatus = "SMS not sent to &nbsp;:&nbsp; <b>" + row["mobileno"].ToString().Trim() + @"</b> &nbsp;<i>[ Error &nbsp;:&nbsp; " + oDigitSMS.cErrorMsg + @" ]</i>";
 
                 }
 
@@ -292,7 +292,7 @@ namespace garvaNor
                 }
                 catch (Exception exc)
                 {
-                    _cErrorMsg = exc.Message;
+                    lock (_oCountLock) { _cErrorMsg = exc.Message; }
                     if (!ssApp.oApp.IsRuntime)
                     {
                         MessageBox.Show("Class : ssDigitSMS" + "\r\nFunction : " + "BgwSender_DoWork" + @exc.Message + "\r\n slno = " + row["slno"], "TorriRel SMS Service", MessageBoxButtons.OK, MessageBoxIcon.Error);
