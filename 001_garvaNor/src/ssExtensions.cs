@@ -24,8 +24,8 @@ namespace garvaNor
 
         public static bool IsValidEmail(this string cMailId)
         {
-            var strRegex = @"^[0-9a-z]+(\.[0-9a-z]+|_[0-9a-z]+)*@([0-9a-z]|[0-9a-z]+(\.[0-9a-z]+|_[0-9a-z]+)*)+\.(([a-z]{2}\.[a-z]{2})|[a-z]{2,3})$";
-            return Regex.IsMatch(cMailId, strRegex);
+            var strRegex = @"^[0-9a-z]+(\.[0-9a-z]+|_[0-9a-z]+)*@([0-9a-z]|[0-9a-z]+(\.[0-9a-z]+|_[0-9a-z]+|-[0-9a-z]+)*)+\.(([a-z]{2}\.[a-z]{2})|[a-z]{2,3})$";
+            return Regex.IsMatch(cMailId, strRegex, RegexOptions.IgnoreCase);
         }
 
         public static bool IsValidMobile(this string cMobile)
@@ -152,9 +152,9 @@ namespace garvaNor
         {
             byte[] bEncryptedData = null;
 
-            using (RSACryptoServiceProvider rsa = oCertificate.PublicKey.Key as RSACryptoServiceProvider)
+            using (RSA rsa = oCertificate.GetRSAPublicKey())
             {
-                bEncryptedData = rsa.Encrypt(bSessionKey, false);
+                bEncryptedData = rsa.Encrypt(bSessionKey, RSAEncryptionPadding.Pkcs1);
             }
 
             return Convert.ToBase64String(bEncryptedData);
@@ -215,7 +215,7 @@ namespace garvaNor
             // Load the first <signature> node.  
             oSignedXml.LoadXml((XmlElement)nodeList[0]);
 
-            using (RSACryptoServiceProvider rsa = oCertificate.PublicKey.Key as RSACryptoServiceProvider)
+            using (RSA rsa = oCertificate.GetRSAPublicKey())
             {
                 return oSignedXml.CheckSignature(rsa);
             }
@@ -242,9 +242,9 @@ namespace garvaNor
                     throw new Exception("Certificate not installed.");
             }
 
-            using (RSACryptoServiceProvider rsa = oCertificate.PrivateKey as RSACryptoServiceProvider)
+            using (RSA rsa = oCertificate.GetRSAPrivateKey())
             {
-                bDecryptedSessionKeyEnc = rsa.Decrypt(bEncryptedSessionKey, false);
+                bDecryptedSessionKeyEnc = rsa.Decrypt(bEncryptedSessionKey, RSAEncryptionPadding.Pkcs1);
             }
 
             return bDecryptedSessionKeyEnc;
@@ -282,7 +282,7 @@ namespace garvaNor
 
         public static string ssToSqlDate(this DateTime value)
         {
-            return "'" + value.ToString("yyyy-MM-dd HH:mm:ss") + "'";
+            return "'" + value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
         }
     }
 }
