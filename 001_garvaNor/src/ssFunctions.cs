@@ -31,8 +31,8 @@ namespace garvaNor
 		#region pInvokes
 		/// <summary>
 		/// Native download entry point, called only by the bool URLDownloadToFile wrapper below
-		/// with zero for caller, reserved and callback. The wrapper ignores the returned code and
-		/// judges success by whether the file exists.
+		/// with zero for caller, reserved and callback. The wrapper treats a non-zero returned code
+		/// as failure and otherwise judges success by whether the file exists.
 		/// </summary>
 		[System.Runtime.InteropServices.DllImport("Urlmon.dll", EntryPoint = "URLDownloadToFile")]
 		public static extern int URLDownloadToFile(
@@ -241,10 +241,10 @@ namespace garvaNor
 		//Check whether search expr exists in comma separated list,char list or sql in ( ,, )
 		public static bool InCommaList(this string cSearchExpression, string cExpressionSearched, char cDelimiter = ',')
 		{
-			// Only the searched list is upper-cased. The search value is just trimmed, so it
-			// matches only when written in upper case. For example, InCommaList("AB", "x, ab") is
-			// true and InCommaList("ab", "ab") is false.
-			return Array.Exists(cExpressionSearched.ToUpper().Split(cDelimiter), element => element.Trim() == cSearchExpression.Trim());
+			// Both the searched list and the search value are upper-cased and trimmed, so matching
+			// ignores case. For example, InCommaList("AB", "x, ab") and InCommaList("ab", "ab")
+			// are both true.
+			return Array.Exists(cExpressionSearched.ToUpper().Split(cDelimiter), element => element.Trim() == cSearchExpression.Trim().ToUpper());
 		}
 
 		public static bool YesNo(string cMessage, string cCaption)
@@ -646,6 +646,8 @@ namespace garvaNor
 				{
 					if (topMiddle == false)
 						txtTopRight.Location = new System.Drawing.Point(txtTopLeft.Right, 0);
+					else
+						txtTopRight.Location = new System.Drawing.Point(txtTopMiddle.Right, 0);
 					txtTopRight.Width = txtTopRight.Parent.Width / 2;
 				}
 				else
@@ -1082,7 +1084,7 @@ namespace garvaNor
 				store.Close();
 			}
 
-			signedXml.SigningKey = signingCert.PrivateKey as System.Security.Cryptography.RSACryptoServiceProvider;
+			signedXml.SigningKey = System.Security.Cryptography.X509Certificates.RSACertificateExtensions.GetRSAPrivateKey(signingCert);
 			var signature = signedXml.Signature;
 			System.Security.Cryptography.Xml.Reference reference = new System.Security.Cryptography.Xml.Reference();
 			// An empty reference URI with the enveloped-signature transform signs the whole
@@ -1319,9 +1321,8 @@ namespace garvaNor
 			if (!Directory.Exists(cFileDir))
 				Directory.CreateDirectory(cFileDir);
 
-			ssFunctions.URLDownloadToFile(0, cUrl, cFilePath, 0, 0);
-			// Success is judged only by the file existing afterwards, so a file already at that
-			// path before the call also yields true.
+			if (ssFunctions.URLDownloadToFile(0, cUrl, cFilePath, 0, 0) != 0) return false;
+			// After a successful return code, success is judged by the file existing afterwards.
 			if (!File.Exists(cFilePath)) return false;
 			return true;
 		}
@@ -1397,9 +1398,9 @@ namespace garvaNor
 		{
 			//Filter as per Type and System
 			var tblSystemSpecificKra = tblKra.Clone();
-			// The type is matched by prefix and the system exactly, so STATE also picks up
-			// STATECITY rows. The table needs columns named type and system.
-			var drFiltered = tblKra.Select("type LIKE '" + type.ToString() + "%' AND system='" + system.ToString() + "'");
+			// The type and the system are both matched exactly. The table needs columns named
+			// type and system.
+			var drFiltered = tblKra.Select("type='" + type.ToString() + "' AND system='" + system.ToString() + "'");
 			foreach (DataRow dataRow in drFiltered)
 			{
 				tblSystemSpecificKra.Rows.Add(dataRow.ItemArray);
