@@ -114,7 +114,7 @@ namespace garvaNor
                             if (item.cFilePath != "")
                             {
                                 drAttach["filename"] = Path.GetFileName(item.cFilePath);
-                                using (StreamReader sr = new StreamReader(item.cFilePath))
+                                using (StreamReader sr = new StreamReader(item.cFilePath, Encoding.Default))
                                 {
                                     drAttach["contents"] = sr.ReadToEnd();
                                 }
@@ -163,8 +163,16 @@ namespace garvaNor
             sMail.cUserName = ssFunctions.GetKeyData("SCH_MAIL_UserName", "", 0).Trim();
             sMail.cPassword = ssFunctions.GetKeyData("SCH_MAIL_Password", "", 0).Trim();
             sMail.cMailHost = ssFunctions.GetKeyData("SCH_MAIL_MailHost", "", 0).Trim();
-            sMail.nMailPort = Convert.ToInt32(ssFunctions.GetKeyData("SCH_MAIL_MailPort", "", 0).Trim());
-            sMail.EnableSsl = Convert.ToBoolean(ssFunctions.GetKeyData("SCH_MAIL_EnableSsl", "", 0).Trim());
+            try
+            {
+                sMail.nMailPort = Convert.ToInt32(ssFunctions.GetKeyData("SCH_MAIL_MailPort", "", 0).Trim());
+                sMail.EnableSsl = Convert.ToBoolean(ssFunctions.GetKeyData("SCH_MAIL_EnableSsl", "", 0).Trim());
+            }
+            catch (Exception ex)
+            {
+                _cErrorMsg = ex.Message;
+                return false;
+            }
             sMail.cSubject = _cSubject;
             sMail.cBodyText = _cBodyText;
             sMail.IsBodyHtml = true;
@@ -219,7 +227,7 @@ namespace garvaNor
                             if (item.cFilePath != "")
                             {
                                 drAttach["filename"] = Path.GetFileName(item.cFilePath);
-                                using (StreamReader sr = new StreamReader(item.cFilePath))
+                                using (StreamReader sr = new StreamReader(item.cFilePath, Encoding.Default))
                                 {
                                     drAttach["contents"] = sr.ReadToEnd();
                                 }
