@@ -2,7 +2,8 @@
  * Converts an HTML file into a PDF file, either in-process through the WkHtmlToXSharp converter or
  * by running wkhtmltopdf.exe from the Windows system directory. The route is chosen by
  * nHtml2PdfConvMethod, which must be set before ConvertHtmlToPdf is called. Both routes return
- * true on success and false when an exception occurs. cErrorMsg is only written on failure and is
+ * true on success and false when an exception occurs or the executable exits with a non-zero
+ * code without writing the PDF. cErrorMsg is only written on failure and is
  * never cleared, so read it only after a false result.
  */
 #region
@@ -92,9 +93,18 @@ namespace garvaNor
                 Process proc = Process.Start(oProc);
                 // Blocks the calling thread until the converter process exits.
                 proc.WaitForExit();
+                int nExitCode = proc.ExitCode;
 
                 proc.Close();
                 proc.Dispose();
+
+                // wkhtmltopdf also exits with 1 when only a linked resource failed to load, and
+                // still writes the PDF.
+                if (nExitCode != 0 && !File.Exists(cTargetPDFFile))
+                {
+                    _cErrorMsg = "wkhtmltopdf.exe exited with code " + nExitCode;
+                    return false;
+                }
             }
             catch (Exception ex)
             {
