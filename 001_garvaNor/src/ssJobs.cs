@@ -29,6 +29,7 @@ namespace garvaNor
             set
             {
                 _cServerJobTable = value;
+                lObjectExist = false;
                 // Assigning any non-empty name switches jobs on and loads the local table at once;
                 // assigning null or an empty string switches jobs off, and nothing is loaded.
                 lApplicationUsesJobs = !string.IsNullOrEmpty(_cServerJobTable);
@@ -42,17 +43,19 @@ namespace garvaNor
             if (lApplicationUsesJobs)
             {
                 //Open Job-Table in LocalExeDir 
-                var oConJobs = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + ssApp.oApp.cHomeDir + @";Password="""";Collating Sequence=MACHINE");
+                using (var oConJobs = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + ssApp.oApp.cHomeDir + @";Password="""";Collating Sequence=MACHINE"))
+                {
+                    // The Visual FoxPro OLE DB provider treats the home directory as the data source,
+                    // so JOBS is read from the table found in that folder.
+                    oConJobs.Open();
 
-                // The Visual FoxPro OLE DB provider treats the home directory as the data source,
-                // so JOBS is read from the table found in that folder.
-                oConJobs.Open();
-
-                var cmdJobs = new OleDbCommand {Connection = oConJobs, CommandText = "SELECT * FROM JOBS"};
-
-                DbDataReader readerJobs = cmdJobs.ExecuteReader();
-
-                oLocalJobs.Load(readerJobs);
+                    using (var cmdJobs = new OleDbCommand {Connection = oConJobs, CommandText = "SELECT * FROM JOBS"})
+                    using (DbDataReader readerJobs = cmdJobs.ExecuteReader())
+                    {
+                        oLocalJobs.Clear();
+                        oLocalJobs.Load(readerJobs);
+                    }
+                }
             }
         }
 
