@@ -234,7 +234,7 @@ namespace garvaNor
             // joined by a line break.
             _cErrorMsg = "";
 
-            if (_cUserName == "")
+            if (_cSenderEmail == "")
             {
                 _cErrorMsg = "Sender eMail ID not provided.\r\n";
             }
@@ -293,9 +293,9 @@ namespace garvaNor
                 if (string.IsNullOrWhiteSpace(t))
                     continue;
 
-                if (!oMailMessage.To.Contains(new MailAddress(t.Trim())))
+                if (ssExtensions.IsValidEmail(t))
                 {
-                    if (ssExtensions.IsValidEmail(t))
+                    if (!oMailMessage.To.Contains(new MailAddress(t.Trim())))
                         oMailMessage.To.Add(t);
                 }
             }
@@ -350,9 +350,10 @@ namespace garvaNor
             }
             catch (SmtpFailedRecipientsException fe)
             {
-                // For each failed recipient whose mailbox is busy or unavailable, the code waits
-                // two seconds and resends the whole message. Any other status stops at that
-                // recipient, names it in cErrorMsg and returns false.
+                // Failed recipients whose mailbox is busy or unavailable are collected; after two
+                // seconds the message is resent once, to those recipients only. Any other status
+                // stops at that recipient, names it in cErrorMsg and returns false.
+                var busyRecipients = new List<string>();
                 for (int i = 0; i < fe.InnerExceptions.Length; i++)
                 {
                     SmtpStatusCode status = fe.InnerExceptions[i].StatusCode;
@@ -360,13 +361,29 @@ namespace garvaNor
                         ||
                         status == SmtpStatusCode.MailboxUnavailable)
                     {
-                        Thread.Sleep(2000);
-                        smtp.Send(oMailMessage);
+                        busyRecipients.Add(fe.InnerExceptions[i].FailedRecipient);
                     }
                     else
                     {
                         _cErrorMsg = "Failed to deliver message to " +
                                fe.InnerExceptions[i].FailedRecipient;
+                        return false;
+                    }
+                }
+                if (busyRecipients.Count > 0)
+                {
+                    try
+                    {
+                        oMailMessage.To.Clear();
+                        oMailMessage.CC.Clear();
+                        foreach (var r in busyRecipients)
+                            oMailMessage.To.Add(r);
+                        Thread.Sleep(2000);
+                        smtp.Send(oMailMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        _cErrorMsg = ssFunctions.getErrorWithInnerException(ex);
                         return false;
                     }
                 }
