@@ -157,15 +157,16 @@ namespace garvaNor
          if (this._cHeading != "")
          {
 				// The default heading font and colour trace to "font:12pt Calibri;
-				// font-weight:Bold; color:rgb(128,128,128)" plus an underline; Font.Size is
+				// font-weight:bold; color:rgb(128,128,128)" plus an underline; Font.Size is
 				// written as points, which matches fonts created in points.
-				string cHeadingStyle = String.Format(@"
+				string cHeadingStyle = String.Format(System.Globalization.CultureInfo.InvariantCulture, @"
 						font:{0}pt {1};
 						font-weight:{2};
+						font-style:{6};
 						color:rgb({3},{4},{5});
 						text-decoration:underline;",
-            _cHeadingFont.Size, _cHeadingFont.Name, _cHeadingFont.Style,
-            _cHeadingColor.R, _cHeadingColor.G, _cHeadingColor.B
+            _cHeadingFont.Size, _cHeadingFont.Name, _cHeadingFont.Bold ? "bold" : "normal",
+            _cHeadingColor.R, _cHeadingColor.G, _cHeadingColor.B, _cHeadingFont.Italic ? "italic" : "normal"
             );
          
 				cHeadingTd = String.Format(@"
@@ -176,12 +177,13 @@ namespace garvaNor
 					</tr>", cColSpan, cHeadingStyle, this._cHeading);
          }
          //-----------------------------------------
-			string cMessageStyle = string.Format(@"
+			string cMessageStyle = string.Format(System.Globalization.CultureInfo.InvariantCulture, @"
 						font:{0}pt {1};
 						font-weight:{2};
+						font-style:{6};
 						color:rgb({3},{4},{5})",
-         _cMessageFont.Size, _cMessageFont.Name, _cMessageFont.Style,
-         _cMessageColor.R, _cMessageColor.G, _cMessageColor.B
+         _cMessageFont.Size, _cMessageFont.Name, _cMessageFont.Bold ? "bold" : "normal",
+         _cMessageColor.R, _cMessageColor.G, _cMessageColor.B, _cMessageFont.Italic ? "italic" : "normal"
          );
 
          // Page layout is an optional heading row, then one row with the optional top-aligned icon
