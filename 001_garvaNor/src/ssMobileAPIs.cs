@@ -45,7 +45,7 @@ namespace garvaNor
 
             public Dictionary<string, object> SingleScrubDNC(string phoneNumber, Category[] categories = null, bool useSecureConnection = false)
             {
-                string[] arrCategories = ssFunctions.EnumArrayToStringArray(typeof(Category));
+                string[] arrCategories = categories != null ? Array.ConvertAll(categories, c => c.ToString()) : ssFunctions.EnumArrayToStringArray(typeof(Category));
                 var data = new Dictionary<string, object>();
                 data.Add(NumberField, phoneNumber);
                 data.Add(CategoryField, arrCategories);
@@ -55,7 +55,7 @@ namespace garvaNor
 
             public Dictionary<string, object> MultiScrubDNC(string[] phoneNumber, Category[] categories = null, bool useSecureConnection = false)
             {
-                string[] arrCategories = ssFunctions.EnumArrayToStringArray(typeof(Category));
+                string[] arrCategories = categories != null ? Array.ConvertAll(categories, c => c.ToString()) : ssFunctions.EnumArrayToStringArray(typeof(Category));
                 var data = new Dictionary<string, object>();
                 data.Add(NumberField, phoneNumber);
                 data.Add(CategoryField, arrCategories);
@@ -82,7 +82,7 @@ namespace garvaNor
                 }
 
                 var queryString = ParameterCommand + "=" + api;
-                queryString += "&" + ParameterData + "=" + serializer.Serialize(data);
+                queryString += "&" + ParameterData + "=" + Uri.EscapeDataString(serializer.Serialize(data));
 
                 var respone = ssFunctions.GetUrlResponse(serviceUrl + "?" + queryString, "", "", -1, ssEnums.WebResponseType.ResponseStream);
                 MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(respone));
@@ -127,6 +127,10 @@ namespace garvaNor
                     return circleData;
                 }
                 DataSet ds = ssFunctions.Xml2DataSet(ssFunctions.GetUrlResponse(URL + phoneNumber, SID, Token, -1, ssEnums.WebResponseType.ResponseStream), 2);
+                if (ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
+                {
+                    return circleData;
+                }
                 foreach (DataColumn column in ds.Tables[0].Columns)
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
