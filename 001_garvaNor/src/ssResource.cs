@@ -19,7 +19,7 @@ namespace garvaNor
         }
         public static string GetControlFile(string resourceNameName, string dllName = "")
         {
-            return GetString(resourceNameName);
+            return GetString(resourceNameName, dllName);
         }
         public static ResourceManager GetResourceManager(string resourceFileName = "")
         {
