@@ -11,6 +11,7 @@ namespace garvaNor
         private string _cUserID = "";
         private string _cPassword = "";
         private string _cSuccessMsg = "";
+        private string _cSuccessMark = "";
         private string _cFailMsg = "";
         private string _cErrorMsg = "";
 
@@ -19,7 +20,7 @@ namespace garvaNor
         public string cUserID { get { return System.Net.WebUtility.UrlDecode(_cUserID); } set { _cUserID = System.Net.WebUtility.UrlEncode(value); } }
         //Must be url-encoded     
         public string cPassword { get { return System.Net.WebUtility.UrlDecode(_cPassword); } set { _cPassword = System.Net.WebUtility.UrlEncode(value); } }
-        public string cSuccessMsg { get => _cSuccessMsg;set => _cSuccessMsg = value; }
+        public string cSuccessMsg { get => _cSuccessMsg;set => _cSuccessMsg = _cSuccessMark = value; }
         public string cFailMsg { get => _cFailMsg; set => _cFailMsg = value; }
         public string cErrorMsg { get => _cErrorMsg; }
 
@@ -52,16 +53,16 @@ namespace garvaNor
                 cMobileNumber = cMobileNumber.Substring(2);
             }
 
-            _cSmsUrl = _cSmsUrl.Replace("<<cUserID>>", _cUserID);
-            _cSmsUrl = _cSmsUrl.Replace("<<cPassword>>", _cPassword);
-            _cSmsUrl = _cSmsUrl.Replace("<<cMessage>>", cMessage);
-            _cSmsUrl = _cSmsUrl.Replace("<<cPhoneNumber>>", cMobileNumber); //91 is the default country code for India
-            _cSmsUrl = _cSmsUrl.Replace("<<cDltContentId>>", cDltContentId);
+            string cUrl = _cSmsUrl.Replace("<<cUserID>>", _cUserID);
+            cUrl = cUrl.Replace("<<cPassword>>", _cPassword);
+            cUrl = cUrl.Replace("<<cMessage>>", cMessage);
+            cUrl = cUrl.Replace("<<cPhoneNumber>>", cMobileNumber); //91 is the default country code for India
+            cUrl = cUrl.Replace("<<cDltContentId>>", cDltContentId);
 
             string cResponse = "";
             try
             {
-                cResponse = ssFunctions.GetUrlResponse(_cSmsUrl, "", "", 100000, ssEnums.WebResponseType.ResponseStream);
+                cResponse = ssFunctions.GetUrlResponse(cUrl, "", "", 100000, ssEnums.WebResponseType.ResponseStream);
             }
             catch (Exception err)
             {
@@ -69,7 +70,7 @@ namespace garvaNor
                 return false;
             }
 
-            if (cResponse.ToLower().Contains(_cSuccessMsg.ToLower()))
+            if (cResponse.ToLower().Contains(_cSuccessMark.ToLower()))
             {
                 _cSuccessMsg = cResponse;
                 return true;
