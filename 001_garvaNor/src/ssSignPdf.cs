@@ -149,6 +149,8 @@ namespace garvaNor
             // from cCertificateFile.
             if (string.IsNullOrEmpty(_cCertificateFile) && _cCertificateSerialNo != _cLastCertificateSerialNo)
             {
+                oCertificate = null;
+                oX509Store.Open(OpenFlags.ReadOnly);
                 X509Certificate2Enumerator enm = oX509Store.Certificates.GetEnumerator();
                 while (enm.MoveNext())
                 {
@@ -187,9 +189,16 @@ namespace garvaNor
             }
             else
             {
-                byte[] certificateRawData = File.ReadAllBytes(_cCertificateFile);
-                oCertificate = oPDFSign.LoadCertificate(certificateRawData, _cCertificatePassword);
-                // The error text is prepared in advance and is used only if LoadCertificate left
+                try
+                {
+                    byte[] certificateRawData = File.ReadAllBytes(_cCertificateFile);
+                    oCertificate = oPDFSign.LoadCertificate(certificateRawData, _cCertificatePassword);
+                }
+                catch (Exception)
+                {
+                    oCertificate = null;
+                }
+                // The error text is prepared in advance and is used only if loading left
                 // oCertificate null.
                 cError = "Certificate " + _cCertificateFile + @" not found or could not be loaded!";
             }
