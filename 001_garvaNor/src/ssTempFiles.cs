@@ -80,6 +80,7 @@ namespace garvaNor
                 // With no name given, the system creates a unique empty file in the temp folder,
                 // and that path is used.
                 fileName = Path.GetTempFileName();
+                tempFiles.Add(fileName);
             }
 
             if (!string.IsNullOrEmpty(fileExtension))
