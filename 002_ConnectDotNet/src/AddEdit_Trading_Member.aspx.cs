@@ -33,6 +33,8 @@ namespace Connect_DotNet
             SqlDataAdapter oAdapter = new SqlDataAdapter(query, ConfigurationSettings.AppSettings.Get("MINI_TICKER_SQL_CONNECT"));
             oAdapter.SelectCommand.Parameters.AddWithValue("@BranchCode", Session["Login_Name"].ToString());
             oAdapter.Fill(oDataTable);
+            if (oDataTable.Rows.Count == 0)
+                return;
 
             string strDBDPID = oDataTable.Rows[0]["DPID"].ToString();
             string strDBCLTDPID = oDataTable.Rows[0]["CLTDPID"].ToString();
@@ -61,6 +63,8 @@ namespace Connect_DotNet
             SqlDataAdapter oAdapter = new SqlDataAdapter(query, ConfigurationSettings.AppSettings.Get("MINI_TICKER_SQL_CONNECT"));
             oAdapter.SelectCommand.Parameters.AddWithValue("@BranchCode", Session["Login_Name"].ToString());
             oAdapter.Fill(oDataTable);
+            if (oDataTable.Rows.Count == 0)
+                return;
 
             string strDBDPID = oDataTable.Rows[0]["DPID"].ToString();
             string strDBCLTDPID = oDataTable.Rows[0]["CLTDPID"].ToString();
