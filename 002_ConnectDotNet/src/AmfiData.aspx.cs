@@ -147,10 +147,10 @@ namespace Connect_DotNet
 						{
 							if (strSchName.Contains("DIV") &&
 									(
-										!(strSchName.Contains("GWORTH") && strSchName.Contains("GRWOTH") && 
-										strSchName.Contains("GROWTH") && strSchName.Contains("GRWORTH") && 
-										strSchName.Contains("CUMULATIVE") && strSchName.Contains("APPRECIATION") && 
-										strSchName.Contains("GRO") && strSchName.Contains("G") && strSchName.Contains("GR")) ||
+										!(strSchName.Contains("GWORTH") || strSchName.Contains("GRWOTH") || 
+										strSchName.Contains("GROWTH") || strSchName.Contains("GRWORTH") || 
+										strSchName.Contains("CUMULATIVE") || strSchName.Contains("APPRECIATION") || 
+										strSchName.Contains("GRO")) &&
 										!strSchName.Contains("GRW")
 									)
 								)
