@@ -190,7 +190,7 @@ namespace Connect_DotNet
 						// leaves plantype untouched.
 						if(iCount == 0 && sIsins.Length > 12)
 						{
-							if(sSchemeNavName.Contains("DIV") && (!(sSchemeNavName.Contains("GWORTH") && sSchemeNavName.Contains("GRWOTH") && sSchemeNavName.Contains("GROWTH") && sSchemeNavName.Contains("GRWORTH") && sSchemeNavName.Contains("CUMULATIVE") && sSchemeNavName.Contains("APPRECIATION") && sSchemeNavName.Contains("GRO") && sSchemeNavName.Contains("G") && sSchemeNavName.Contains("GR")) || !sSchemeNavName.Contains("GRW")))
+							if(sSchemeNavName.Contains("DIV") && (!(sSchemeNavName.Contains("GWORTH") || sSchemeNavName.Contains("GRWOTH") || sSchemeNavName.Contains("GROWTH") || sSchemeNavName.Contains("GRWORTH") || sSchemeNavName.Contains("CUMULATIVE") || sSchemeNavName.Contains("APPRECIATION") || sSchemeNavName.Contains("GRO")) && !sSchemeNavName.Contains("GRW")))
 							{
 								drPlans["plantype"] = "P";
 							}
@@ -376,7 +376,7 @@ namespace Connect_DotNet
 			{
 				if (permittedOrgs.Contains(item.Trim()))
 				{
-					orgAry.Add(item);
+					orgAry.Add(item.Trim());
 				}
 			}
 			if (orgAry.Count == 0)
@@ -402,7 +402,7 @@ namespace Connect_DotNet
 								JOIN " + CommonFunctions.getCurrentDbTableName("DLMAST") + @" AS CL ON CC.TargetId = CL.SUBCD
 								WHERE CC.SourceId IN (" + string.Join(", ", orgParams) + @") AND
 										" + typeFilter + @" AND CC.TargetType = 'CLIENT' AND CC.Success = @Success
-										AND CC.CallTime BETWEEN @dtFrom AND @dtTo
+										AND CC.CallTime >= @dtFrom AND CC.CallTime < @dtTo
 								UNION
 								SELECT CC.SourceId,OT.Descr AS CalledBy,
 										CC.TargetId,SB.Descr AS CalledTo,CC.CallTime,
@@ -412,7 +412,7 @@ namespace Connect_DotNet
 								JOIN " + CommonFunctions.getCurrentDbTableName("SBMAST") + @" AS SB ON CC.TargetId = SB.SBCODE
 								WHERE CC.SourceId IN (" + string.Join(", ", orgParams) + @") AND
 										" + typeFilter + @" AND CC.TargetType = 'SUBBR' AND CC.Success = @Success
-										AND CC.CallTime BETWEEN @dtFrom AND @dtTo
+										AND CC.CallTime >= @dtFrom AND CC.CallTime < @dtTo
 								UNION
 								SELECT CC.SourceId,OT.Descr AS CalledBy,
 										CC.TargetId,LM.Descr AS CalledTo,CC.CallTime,
@@ -422,7 +422,7 @@ namespace Connect_DotNet
 								JOIN " + CommonFunctions.getCurrentDbTableName("STFLEADMAST") + @" AS LM ON CC.TargetId = LM.LeadCd
 								WHERE CC.SourceId IN (" + string.Join(", ", orgParams) + @") AND
 										" + typeFilter + @" AND CC.TargetType = 'LEAD' AND CC.Success = @Success
-										AND CC.CallTime BETWEEN @dtFrom AND @dtTo
+										AND CC.CallTime >= @dtFrom AND CC.CallTime < @dtTo
 							)
 							SELECT * FROM Cte_Data ORDER BY CalledBy,CalledTo,Type,CallTime DESC";
 
@@ -438,9 +438,9 @@ namespace Connect_DotNet
 				{
 					sqlCom.Parameters.AddWithValue(string.Format("@orgParam{0}", i), orgAry[i]);
 				}
-				// BETWEEN includes both ends of the range.
+				// The range covers the whole of both the from-date and the to-date.
 				sqlCom.Parameters.AddWithValue("@dtFrom", dtFrom.Date.ssToSqlDate());
-				sqlCom.Parameters.AddWithValue("@dtTo", dtTo.Date.ssToSqlDate());
+				sqlCom.Parameters.AddWithValue("@dtTo", dtTo.Date.AddDays(1).ssToSqlDate());
 				// The checkbox state becomes an integer that is compared with the Success column.
 				sqlCom.Parameters.AddWithValue("@Success", Convert.ToInt32(chkSuccess.Value));
 
