@@ -245,11 +245,17 @@ namespace Connect_DotNet
             apiUrl += "?bankAccount=" + bankAccount + "&ifsc=" + ifsc;
             string inRefKeyID = (bankAccount + ifsc);
             // Looks for an earlier logged call with the same key and full URL; when one exists,
-            // its stored responseData is returned without a new request, whatever that reply says.
+            // its stored responseData is returned without a new request.
             ssDataTable oLogObj = CommonFunctions.getApiCallsLog("OUT", BankVerificationAPI.CashFreeAPI, "", inRefKeyID, apiUrl, "", "");
             if (oLogObj.Rows.Count > 0)
             {
-                return Convert.ToString(oLogObj.Rows[0]["responseData"]);
+                string cachedResponse = Convert.ToString(oLogObj.Rows[0]["responseData"]);
+                // A stored reply is reused only when it is JSON with a status; logged error text
+                // falls through to a fresh request.
+                if (!string.IsNullOrEmpty(getBankVerificationValue(cachedResponse, "status")))
+                {
+                    return cachedResponse;
+                }
             }
             // Token masked in the logged header text.
             string headerString = "Authorization: Bearer ****";
