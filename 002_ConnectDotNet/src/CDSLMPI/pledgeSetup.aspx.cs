@@ -192,7 +192,7 @@ namespace Connect_DotNet.CDSLMPI
             List<DataRow> filteredRows = new List<DataRow>();
             foreach (DataRow secRow in dt.Rows)
             {
-                if (Convert.ToString(secRow["quantity"]) == "0") filteredRows.Add(secRow);
+                if (!string.IsNullOrEmpty(Convert.ToString(secRow["quantity"])) && Convert.ToInt64(secRow["quantity"]) <= 0) filteredRows.Add(secRow);
             }
 
             filteredRows.ForEach(x => dt.Rows.Remove(x));
