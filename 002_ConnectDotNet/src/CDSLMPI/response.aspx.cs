@@ -32,6 +32,11 @@ namespace Connect_DotNet.CDSLMPI
                 divResponse.InnerHtml = "<h3>Error: Something went to wrong, Data not match with SharePro!</h3>";
                 return;
             }
+            if (!string.IsNullOrEmpty(Convert.ToString(dt.Rows[0]["jTransResp"]).Trim()))
+            {
+                divResponse.InnerHtml = "<h3>Error: This request has already been processed!</h3>";
+                return;
+            }
 
             var sessionid = Convert.ToString(dt.Rows[0]["sessionid"]).Trim();
             CommonFunctions.NewSessionVars(sessionid);
