@@ -189,9 +189,11 @@ namespace Connect_DotNet
                         using (WebClient wc = new WebClient())
                         {
                             string UrlToReadFrom = downloadFileUrl + result.FileName;
-                            Stream stream = wc.OpenRead(UrlToReadFrom);
-                            StreamReader sr = new StreamReader(stream);
-                            response = sr.ReadToEnd();
+                            using (Stream stream = wc.OpenRead(UrlToReadFrom))
+                            using (StreamReader sr = new StreamReader(stream))
+                            {
+                                response = sr.ReadToEnd();
+                            }
                         }
                         return HttpStatusCode.OK;
                     }
@@ -599,7 +601,7 @@ namespace Connect_DotNet
                             if (!String.IsNullOrEmpty(child.SelectSingleNode("NETWORTH_DT").InnerText))
                             {
                                 DateTime dt11 = DateTime.ParseExact(child.SelectSingleNode("NETWORTH_DT").InnerText, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
-                                Int32 YearNum = dt11.Month <= 3 ? dt11.Year - 1 : dt11.Year + 1;
+                                Int32 YearNum = dt11.Month <= 3 ? dt11.Year : dt11.Year + 1;
                                 String nextFinYear = (YearNum - 1) + "-" + YearNum;
                                 sqlCmdTrd.Parameters.AddWithValue("@cACC_DateDESCR", nextFinYear);
                                 sqlCmdTrd.Parameters.AddWithValue("@nGROSSINCOME", 0d);
@@ -1073,7 +1075,7 @@ namespace Connect_DotNet
                     cOutErrorMsg = "";
                     if (isTrading)
                     {
-                        SqlParameter success = new SqlParameter("@lSuccess", DbType.Boolean) { Direction = ParameterDirection.Output };
+                        SqlParameter success = new SqlParameter("@lSuccess", SqlDbType.Bit) { Direction = ParameterDirection.Output };
                         sqlCmdTrd.Parameters.Add(success);
                         SqlParameter outError = new SqlParameter("@cErrorMsg", SqlDbType.VarChar, -1) { Direction = ParameterDirection.Output };
                         sqlCmdTrd.Parameters.Add(outError);
@@ -1090,7 +1092,7 @@ namespace Connect_DotNet
 
                     if (isCDSL)
                     {
-                        SqlParameter success = new SqlParameter("@Success", DbType.Boolean) { Direction = ParameterDirection.Output };
+                        SqlParameter success = new SqlParameter("@Success", SqlDbType.Bit) { Direction = ParameterDirection.Output };
                         sqlCmdCdsl.Parameters.Add(success);
                         SqlParameter outError = new SqlParameter("@ErrorMsg", SqlDbType.VarChar, -1) { Direction = ParameterDirection.Output };
                         sqlCmdCdsl.Parameters.Add(outError);
@@ -1186,7 +1188,7 @@ namespace Connect_DotNet
                 {
                     if (isTrading)
                     {
-                        SqlParameter success = new SqlParameter("@lSuccess", DbType.Boolean) { Direction = ParameterDirection.Output };
+                        SqlParameter success = new SqlParameter("@lSuccess", SqlDbType.Bit) { Direction = ParameterDirection.Output };
                         sqlCmd.Parameters.Add(success);
                         SqlParameter outError = new SqlParameter("@cErrorMsg", SqlDbType.VarChar, -1) { Direction = ParameterDirection.Output };
                         sqlCmd.Parameters.Add(outError);
