@@ -175,9 +175,11 @@ namespace Connect_DotNet
                     {
                         using (WebClient wc = new WebClient())
                         {
-                            System.IO.Stream stream = wc.OpenRead(cEKycDownloadURL + responseData.FileName);
-                            var reader = new StreamReader(stream);
-                            response = reader.ReadToEnd();
+                            using (System.IO.Stream stream = wc.OpenRead(cEKycDownloadURL + responseData.FileName))
+                            using (var reader = new StreamReader(stream))
+                            {
+                                response = reader.ReadToEnd();
+                            }
                         }
                         return HttpStatusCode.OK;
                     }
@@ -596,7 +598,7 @@ namespace Connect_DotNet
                             if (!string.IsNullOrEmpty(oXMLKYC.SelectSingleNode("NETWORTH_DT").InnerText))
                             {
                                 var cDt = DateTime.ParseExact(oXMLKYC.SelectSingleNode("NETWORTH_DT").InnerText, "dd/MM/yyyy", CultureInfo.InvariantCulture);
-                                var nCurYear = (cDt.Month <= 3) ? cDt.Year - 1 : cDt.Year + 1;
+                                var nCurYear = (cDt.Month <= 3) ? cDt.Year : cDt.Year + 1;
                                 var cNetworthFY = (nCurYear - 1).ToString() + "-" + nCurYear.ToString();
 
                                 cmd.Parameters.AddWithValue("@cACC_DateDESCR", cNetworthFY);
@@ -1046,7 +1048,7 @@ namespace Connect_DotNet
                     cOutErrorMsg = "";
                     if (isTrading)
                     {
-                        SqlParameter oSuccess = new SqlParameter("@lSuccess", DbType.Boolean) { Direction = ParameterDirection.Output };
+                        SqlParameter oSuccess = new SqlParameter("@lSuccess", SqlDbType.Bit) { Direction = ParameterDirection.Output };
                         cmd.Parameters.Add(oSuccess);
                         SqlParameter oErrMsg = new SqlParameter("@cErrorMsg", SqlDbType.VarChar, -1) { Direction = ParameterDirection.Output };
                         cmd.Parameters.Add(oErrMsg);
@@ -1062,7 +1064,7 @@ namespace Connect_DotNet
 
                     if (isCDSL)
                     {
-                        SqlParameter oSuccess = new SqlParameter("@Success", DbType.Boolean) { Direction = ParameterDirection.Output };
+                        SqlParameter oSuccess = new SqlParameter("@Success", SqlDbType.Bit) { Direction = ParameterDirection.Output };
                         cmd2.Parameters.Add(oSuccess);
                         SqlParameter oErrMsg = new SqlParameter("@ErrorMsg", SqlDbType.VarChar, -1) { Direction = ParameterDirection.Output };
                         cmd2.Parameters.Add(oErrMsg);
@@ -1155,7 +1157,7 @@ namespace Connect_DotNet
                 {
                     if (isTrading)
                     {
-                        SqlParameter oSuccess = new SqlParameter("@lSuccess", DbType.Boolean) { Direction = ParameterDirection.Output };
+                        SqlParameter oSuccess = new SqlParameter("@lSuccess", SqlDbType.Bit) { Direction = ParameterDirection.Output };
                         cmd.Parameters.Add(oSuccess);
                         SqlParameter oErrMsg = new SqlParameter("@cErrorMsg", SqlDbType.VarChar, -1) { Direction = ParameterDirection.Output };
                         cmd.Parameters.Add(oErrMsg);
