@@ -158,6 +158,7 @@ namespace Connect_DotNet
             {
                 cFilterIds = ssApp.oApp.SessionVars.DlrCode;
             }
+            Session["ChequeEntryAddEdit_Segment"] = new string[] { cTableName, cDescrField, cSubCdField, cCo, cFilterIds };
 
             shSegmentBanks segmentBanks = null;
             List<shSegmentBanks.shBank> banks = null;
@@ -192,9 +193,13 @@ namespace Connect_DotNet
         }
 
         [System.Web.Script.Services.ScriptMethod()]
-        [System.Web.Services.WebMethod]
+        [System.Web.Services.WebMethod(EnableSession = true)]
         public static List<string> GetCompletionList(string prefixText, int count)
         {
+            string[] segState = HttpContext.Current.Session?["ChequeEntryAddEdit_Segment"] as string[] ?? new string[] { "DLMAST", "descr", "subcd", "", "" };
+            string cTableName = segState[0], cDescrField = segState[1], cSubCdField = segState[2], cCo = segState[3], cFilterIds = segState[4];
+            string cLoginType = ssApp.oApp.SessionVars.cLoginType.ToLower();
+            string cUserName = ssApp.oApp.SessionVars.UserName.ToLower();
             String sqlString = "";
             String sWhere1 = "";
             String sWhere2 = "";
@@ -252,7 +257,7 @@ namespace Connect_DotNet
                         sWhere1 += row["SubCd"].ToString().Trim().Replace("'", "''") + "','";
                     }
                 }
-                sWhere1 = sWhere1.Substring(0, sWhere1.Length - 2) + ")";
+                sWhere1 = sWhere1.EndsWith("('") ? sWhere1 + "')" : sWhere1.Substring(0, sWhere1.Length - 2) + ")";
             }
             else if (cLoginType == "sub-broker")
             {
@@ -375,8 +380,10 @@ namespace Connect_DotNet
                     break;
                 }
             }
-            string sCompletion = GetCompletionList(drBranChq["subcode"].ToString().Trim(), 1)[0];
-            txtClient.Text = sCompletion.Substring(sCompletion.IndexOf(':') + 2, sCompletion.IndexOf(',') - sCompletion.IndexOf(':') - 3);
+            string sSubCode = drBranChq["subcode"].ToString().Trim();
+            string sCompletion = GetCompletionList(sSubCode, int.MaxValue).FirstOrDefault(s => s.Contains(" [" + sSubCode + "] [")) ?? "";
+            if (sCompletion != "")
+                txtClient.Text = sCompletion.Substring(sCompletion.IndexOf(':') + 2, sCompletion.IndexOf(',') - sCompletion.IndexOf(':') - 3);
             hdnSubCd.Value = drBranChq["subcode"].ToString();
             txtClient_TextChanged(null, null);
 
@@ -528,7 +535,7 @@ namespace Connect_DotNet
                 drBranChq["weblogin"] = ssApp.oApp.SessionVars.cLoginType;
                 drBranChq["webuser"] = ssApp.oApp.SessionVars.UserName;
                 //HandleImageUpload
-                if (lblUploadStatus.Text == "Successfully Uploaded")
+                if (lblUploadStatus.Text == "Successfully Uploaded" && hdnFileName.Value != "")
                 {
                     string sSourceFilePath = GetTempImagePath(hdnFileName.Value);
                     drBranChq["img"] = File.ReadAllText(sSourceFilePath, System.Text.Encoding.Default);
@@ -590,7 +597,7 @@ namespace Connect_DotNet
                         lblUploadStatus.Text = sMsg;
                         return;
                     }
-                    hdnFileName.Value = "TempChequeEntry_" + hdnSubCd.Value + Path.GetExtension(uldChequeImage.FileName).ToLower();
+                    hdnFileName.Value = "TempChequeEntry_" + hdnSubCd.Value + "_" + Guid.NewGuid().ToString("N") + Path.GetExtension(uldChequeImage.FileName).ToLower();
                     string sDestFilePath = GetTempImagePath(hdnFileName.Value);
                     if (!Directory.Exists(Page.MapPath("TempImages")))
                     {
