@@ -204,7 +204,7 @@ namespace Connect_DotNet
 
 			if(lvoDap.Update(lvoTblData) <= 0)
 			{
-				ClientScript.RegisterStartupScript(this.GetType(), "Alert", "alert('Could not save request due to technical error.\nPlease try again.');", true);
+				ClientScript.RegisterStartupScript(this.GetType(), "Alert", "alert('Could not save request due to technical error.\\nPlease try again.');", true);
 				return;
 			}
 
