@@ -323,7 +323,7 @@ namespace Connect_DotNet
                     {
                         v = CVLKRACrypto.getEncryptDecryptString(cvlKraNewEncKey, v, true);
                     }
-                    reqHeaders.Add(k as string, v);
+                    reqHeaders[k as string] = v;
                     try
                     {
                         client.DefaultRequestHeaders.Add(k as string, v);
@@ -572,7 +572,7 @@ namespace Connect_DotNet
                 }
                 //<<<<Encrypt & Decrypt Ways<<<<<<<<<<
 
-                content = new StringContent(cData, Encoding.UTF8, ContentType);
+                content = new StringContent(cData, Encoding.UTF8);
                 content.Headers.Remove("Content-Type");
                 content.Headers.Add("Content-Type", ContentType);
             }
@@ -620,7 +620,7 @@ namespace Connect_DotNet
                 if (TimeOut > 0) client.Timeout = System.TimeSpan.FromSeconds(TimeOut);
                 if (!string.IsNullOrEmpty(fileSaveToPath))
                 {
-                    httpGetForLargeFile(uri.AbsoluteUri, headerCollection, fileSaveToPath);
+                    Task.Run(() => httpGetForLargeFile(uri.AbsoluteUri, headerCollection, fileSaveToPath)).Wait();
                     resultStatus = HttpStatusCode.OK;
                     return "File will be download and save in " + fileSaveToPath;
                 }
