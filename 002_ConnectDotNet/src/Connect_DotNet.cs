@@ -47,10 +47,21 @@ namespace Connect_DotNet
             CommonFunctions.NewSessionVars(sessionId);
 
             Session["connectSessionid"] = sessionId;
-            if (!String.IsNullOrEmpty(Request.QueryString["redirect"]))
+            if (!String.IsNullOrEmpty(Request.QueryString["redirect"]) && IsLocalUrl(Request.QueryString["redirect"]))
             {
                 Response.Redirect(Request.QueryString["redirect"]);
             }
+        }
+
+        private bool IsLocalUrl(String url)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.RelativeOrAbsolute, out uri))
+                return false;
+            String path = url.TrimStart();
+            if (uri.IsAbsoluteUri && !path.StartsWith("/"))
+                return (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps) && String.Equals(uri.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase);
+            return !path.StartsWith("//") && !path.StartsWith("/\\") && !path.StartsWith("\\");
         }
     }
 
@@ -76,7 +87,8 @@ namespace Connect_DotNet
                 case "CRM": { tableName = garvaNor.ssFunctions.GetDbTableName("ORGTREE"); entityIdCol = "OrgCode"; break; }
             }
 
-            if (tblChatGroupDetail.Select("Type='ALL" + entityType + "' AND Side='" + side + "' AND Except=0 AND EntityId=''").Count() > 0)
+            bool includeAll = tblChatGroupDetail.Select("Type='ALL" + entityType + "' AND Side='" + side + "' AND Except=0 AND EntityId=''").Count() > 0;
+            if (includeAll)
             {
                 filterQry += "SELECT " + entityIdCol + " AS EntityId, '' AS Id, '" + entityType + "' AS EntityType " +
                                   "FROM " + tableName +
@@ -113,7 +125,7 @@ namespace Connect_DotNet
                 if (filterQry != "")
                     filterQry += " EXCEPT ";
 
-                filterQry += "SELECT " + entityIdCol + " AS EntityId, " + entityIdCol + " AS Id, '" + entityType + "' AS EntityType " +
+                filterQry += "SELECT " + entityIdCol + " AS EntityId, " + (includeAll ? "''" : entityIdCol) + " AS Id, '" + entityType + "' AS EntityType " +
                                  "FROM " + tableName + " " +
                                  "WHERE " + entityIdCol + " IN (" + strQry + ")";
             }
@@ -128,6 +140,7 @@ namespace Connect_DotNet
 
             String filterQry = "";
             String strQry = "";
+            String exceptQry = "";
 
             if (tblChatGroupDetail.Select("Type='ALLCL' AND Side='" + side + "' AND Except=0 AND EntityId=''").Count() > 0)
             {
@@ -185,10 +198,10 @@ namespace Connect_DotNet
 
                 if (strQry != "")
                 {
-                    if (filterQry != "")
-                        filterQry += " EXCEPT ";
+                    if (exceptQry != "")
+                        exceptQry += " UNION ";
 
-                    filterQry += "SELECT SubCd AS EntityId, " + fieldMap.Value + " AS Id, 'CL' AS EntityType " +
+                    exceptQry += "SELECT SubCd " +
                                      "FROM " + garvaNor.ssFunctions.GetDbTableName("DLMAST") + " WHERE " + fieldMap.Value + " IN (" + strQry + ")";
                 }
             }
@@ -202,12 +215,15 @@ namespace Connect_DotNet
 
             if (strQry != "")
             {
-                if (filterQry != "")
-                    filterQry += " EXCEPT ";
+                if (exceptQry != "")
+                    exceptQry += " UNION ";
 
-                filterQry += "SELECT SubCd AS EntityId, SubCd AS Id, 'CL' AS EntityType FROM " + garvaNor.ssFunctions.GetDbTableName("DLMAST") +
+                exceptQry += "SELECT SubCd FROM " + garvaNor.ssFunctions.GetDbTableName("DLMAST") +
                              " WHERE SubCd IN (" + strQry + ")";
             }
+
+            if (filterQry != "" && exceptQry != "")
+                filterQry = "SELECT * FROM (" + filterQry + ") AS F WHERE F.EntityId NOT IN (" + exceptQry + ")";
 
             return filterQry;
         }
@@ -232,7 +248,7 @@ namespace Connect_DotNet
 
             strQry = @"SELECT * FROM MCADMIN..ChatGroupDetail
 					   WHERE GroupCode IN (SELECT DISTINCT GroupCode FROM MCADMIN..ChatGroupDetail 
-					   WHERE EntityId = (SELECT X.Id FROM (" + filter + @") AS X
+					   WHERE EntityId IN (SELECT X.Id FROM (" + filter + @") AS X
 					   WHERE X.EntityId = @EntityId) 
 					   AND [Type] LIKE '%' + @EntityType + '%' AND Side = 'L') " +
                         "AND Side = 'R'";
@@ -257,7 +273,7 @@ namespace Connect_DotNet
 
             strQry = @"SELECT * FROM MCADMIN..ChatGroupDetail
 					   WHERE GroupCode IN (SELECT DISTINCT GroupCode FROM MCADMIN..ChatGroupDetail 
-					   WHERE EntityId = (SELECT X.Id FROM (" + filter + @") AS X
+					   WHERE EntityId IN (SELECT X.Id FROM (" + filter + @") AS X
 					   WHERE X.EntityId = @EntityId) 
 					   AND [Type] LIKE '%' + @EntityType + '%' AND Side = 'R') " +
                         "AND Side = 'L'";
@@ -371,7 +387,10 @@ namespace Connect_DotNet
 
             if (Context.QueryString["userType"] == "CRM")
             {
-                lstCRM.Add(user);
+                lock (lstCRM)
+                {
+                    lstCRM.Add(user);
+                }
             }
             else
             {
@@ -387,10 +406,13 @@ namespace Connect_DotNet
 
             if (Context.QueryString["userType"] == "CRM")
             {
-                users = NotifyHub.lstCRM.Where(u => u.ConnectionId == Context.ConnectionId);
-                if (users.Any())
+                lock (NotifyHub.lstCRM)
                 {
-                    NotifyHub.lstCRM.Remove(users.First());
+                    users = NotifyHub.lstCRM.Where(u => u.ConnectionId == Context.ConnectionId);
+                    if (users.Any())
+                    {
+                        NotifyHub.lstCRM.Remove(users.First());
+                    }
                 }
             }
             else
@@ -414,10 +436,13 @@ namespace Connect_DotNet
 
             if (Context.QueryString["userType"] == "CRM")
             {
-                users = NotifyHub.lstCRM.Where(u => u.ConnectionId == Context.ConnectionId);
-                if (!users.Any())
+                lock (NotifyHub.lstCRM)
                 {
-                    NotifyHub.lstCRM.Add(user);
+                    users = NotifyHub.lstCRM.Where(u => u.ConnectionId == Context.ConnectionId);
+                    if (!users.Any())
+                    {
+                        NotifyHub.lstCRM.Add(user);
+                    }
                 }
             }
             else
@@ -448,10 +473,18 @@ namespace Connect_DotNet
                 user.UserName = Context.QueryString["userName"];
                 user.UserType = Context.QueryString["userType"];
                 user.ConnectionId = Context.ConnectionId;
-                var x = ChatHub.lstUsers.Where(u => u.UserId == Context.QueryString["userId"]);
-                if (!x.Any())
+                lock (ChatHub.lstUsers)
                 {
-                    ChatHub.lstUsers.Add(user);
+                    var x = ChatHub.lstUsers.Where(u => u.UserId == Context.QueryString["userId"]);
+                    if (!x.Any())
+                    {
+                        ChatHub.lstUsers.Add(user);
+                    }
+                    else
+                    {
+                        ChatHub.lstUsers.Remove(x.First());
+                        ChatHub.lstUsers.Add(user);
+                    }
                 }
             }
 
@@ -461,11 +494,14 @@ namespace Connect_DotNet
         public override Task OnDisconnected(bool stopCalled)
         {
             IEnumerable<User> users = null;
-            users = ChatHub.lstUsers.Where(u => u.ConnectionId == Context.ConnectionId);
-
-            if (users.Any())
+            lock (ChatHub.lstUsers)
             {
-                ChatHub.lstUsers.Remove(users.First());
+                users = ChatHub.lstUsers.Where(u => u.ConnectionId == Context.ConnectionId);
+
+                if (users.Any())
+                {
+                    ChatHub.lstUsers.Remove(users.First());
+                }
             }
 
             return base.OnDisconnected(stopCalled);
@@ -479,11 +515,14 @@ namespace Connect_DotNet
             user.UserType = Context.QueryString["userType"];
             user.ConnectionId = Context.ConnectionId;
 
-            var x = ChatHub.lstUsers.Where(u => u.ConnectionId == Context.ConnectionId);
-
-            if (!x.Any())
+            lock (ChatHub.lstUsers)
             {
-                ChatHub.lstUsers.Add(user);
+                var x = ChatHub.lstUsers.Where(u => u.ConnectionId == Context.ConnectionId);
+
+                if (!x.Any())
+                {
+                    ChatHub.lstUsers.Add(user);
+                }
             }
 
             return base.OnReconnected();
@@ -493,8 +532,11 @@ namespace Connect_DotNet
         {
             IEnumerable<User> matchingUser = null;
             IEnumerable<User> matchingUser1 = null;
-            matchingUser = ChatHub.lstUsers.Where(u => u.UserId == fromId);
-            matchingUser1 = ChatHub.lstUsers.Where(u => u.UserId == toId);
+            lock (ChatHub.lstUsers)
+            {
+                matchingUser = ChatHub.lstUsers.Where(u => u.UserId == fromId).ToList();
+                matchingUser1 = ChatHub.lstUsers.Where(u => u.UserId == toId).ToList();
+            }
 
             if (matchingUser1.Any())
             {
@@ -507,12 +549,12 @@ namespace Connect_DotNet
                 // A hub has no ASP.NET session, so it writes through the app-wide context.
                 SqlCommand cmd = new SqlCommand(strQry, ssConnApp.oApp.oDbEngine.oConnection);
                 cmd.Parameters.AddWithValue("@FromId", fromId ?? "");
-                cmd.Parameters.AddWithValue("@FromName", matchingUser.First().UserName ?? "");
+                cmd.Parameters.AddWithValue("@FromName", (matchingUser.Any() ? matchingUser.First().UserName : null) ?? "");
                 cmd.Parameters.AddWithValue("@ToId", toId ?? "");
                 cmd.Parameters.AddWithValue("@ToName", matchingUser1.First().UserName ?? "");
                 cmd.Parameters.AddWithValue("@DtTm", sendTime);
                 cmd.Parameters.AddWithValue("@Msg", msg ?? "");
-                cmd.ExecuteNonQueryAsync();
+                cmd.ExecuteNonQuery();
             }
         }
     }
