@@ -145,6 +145,7 @@ namespace Connect_DotNet.HDFC
                             (@Co,@Segment,@TransactionDate,@subCd,@UCC,@bankCd,@AcNo,@gateway,@AlertSequenceNo, @AlertSequenceNo,@UserReferenceNumber,@RemitterBank,@Amount,@MnemonicCode,1,GETDATE())
                     END;";
 
+                        decimal parsedAmount = Convert.ToDecimal(Amount, CultureInfo.InvariantCulture);
                         SqlCommand sqlCmd = new SqlCommand(query, ssConnApp.oApp.oDbEngine.oConnection);
                         try
                         {
@@ -169,6 +170,10 @@ namespace Connect_DotNet.HDFC
                         {
                             return createECMSAlertResponse("1", "Exception when inserting data..", AlertSequenceNo, jsonResponseData, System.Net.HttpStatusCode.OK);
                         }
+                        finally
+                        {
+                            sqlCmd.Dispose();
+                        }
                         string narr = ispayment ? "Being Payment Received" : "Being Payment Made";
                         if (!string.IsNullOrEmpty(MnemonicCode))
                             narr += " - (" + MnemonicCode + ")";
@@ -185,7 +190,7 @@ namespace Connect_DotNet.HDFC
                             Narr = narr,
                             LineNarr = lineNarr ?? "",
                             UCC = ucc ?? "",
-                            Amount = Convert.ToDecimal(Amount, CultureInfo.InvariantCulture),
+                            Amount = parsedAmount,
                             AcNo = Remitter_AccNo ?? "",
                             CheqNo = ChequeNo ?? "",
                             CheqDt = chqDt,
@@ -215,6 +220,12 @@ namespace Connect_DotNet.HDFC
                         }
                         catch (Exception exp)
                         {
+                            using (SqlCommand delCmd = new SqlCommand("delete from " + ssFunctions.GetDbTableName("LIVEDRCR") + " where bank_txnid = @UserReferenceNumber AND gateway = @gateway", ssConnApp.oApp.oDbEngine.oConnection))
+                            {
+                                delCmd.Parameters.AddWithValue("@UserReferenceNumber", UserReferenceNumber);
+                                delCmd.Parameters.AddWithValue("@gateway", serviceName);
+                                delCmd.ExecuteNonQuery();
+                            }
                             return createECMSAlertResponse("1", "Technical Reject", AlertSequenceNo, jsonResponseData, System.Net.HttpStatusCode.OK);
                         }
                     }
