@@ -220,6 +220,16 @@ namespace Connect_DotNet.HDFC
                 }
                 catch (Exception ex)
                 {
+                    try
+                    {
+                        var delCmd = new SqlCommand("delete from " + ssFunctions.GetDbTableName("LIVEDRCR") + " where bank_txnid = @UTR AND gateway = @gateway", ssConnApp.oApp.oDbEngine.oConnection);
+                        delCmd.Parameters.AddWithValue("@UTR", UTR);
+                        delCmd.Parameters.AddWithValue("@gateway", gateway);
+                        delCmd.ExecuteNonQuery();
+                    }
+                    catch (Exception)
+                    {
+                    }
                     return createAxisECollResponse(response, "Technical Reject", "F", "001", HttpStatusCode.OK);
                 }
             }
