@@ -212,6 +212,12 @@ namespace Connect_DotNet.HDFC {
                     dt.ssUpdate();
                     return createICICIeCollectionResponse(jContent, "Accept", "Success", isEncrypted, requestString, apiLogId);
                 } catch (Exception) {
+                    // remove the incomplete row so that a retry of the same UTR is processed again
+                    System.Data.SqlClient.SqlCommand delCmd = new System.Data.SqlClient.SqlCommand("DELETE FROM " + ssConnApp.oApp.cDbName + "..LIVEDRCR WHERE bank_txnid = @utrn AND gateway = @gateway AND mer_txnid = @UniqueSequenceId", ssConnApp.oApp.oDbEngine.oConnection);
+                    delCmd.Parameters.AddWithValue("@utrn", utrn);
+                    delCmd.Parameters.AddWithValue("@gateway", gateway);
+                    delCmd.Parameters.AddWithValue("@UniqueSequenceId", uniqueSequenceId);
+                    delCmd.ExecuteNonQuery();
                     return createICICIeCollectionResponse(jContent, "Reject", "Technical Reject", isEncrypted, requestString, apiLogId);
                 }
             } catch (Exception) {
