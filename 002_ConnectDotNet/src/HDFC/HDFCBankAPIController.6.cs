@@ -44,7 +44,7 @@ namespace Connect_DotNet.HDFC
                 {
                     sJson = SecurityCryptoController.ignoreBytes(sJson, 16);
                 }
-                sJson = Regex.Replace(sJson, "^.+\\{", "{");
+                sJson = Regex.Replace(sJson, "^[^{]+\\{", "{");
             }
 
             return sJson;
