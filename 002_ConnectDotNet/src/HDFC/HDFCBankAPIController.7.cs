@@ -92,7 +92,7 @@ namespace Connect_DotNet.HDFC
                 string strCo;
                 string ucc, strSegment, exchangeSegment, tradeTerminal, bankCode, bankName;
                
-                string requestResponse = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select mer_txnid from " + garvaNor.ssFunctions.GetDbTableName("LIVEDRCR") + " where bank_txnid = @transactionRefNo AND gateway = @gateway", new Dictionary<string, object>()
+                string requestResponse = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select mer_txnid from " + garvaNor.ssFunctions.GetDbTableName("LIVEDRCR") + " where mer_txnid = @transactionRefNo AND gateway = @gateway", new Dictionary<string, object>()
                 {
                     { "@transactionRefNo", TransactionRefNo },
                     {"@gateway",gateway }
