@@ -78,7 +78,6 @@ namespace Connect_DotNet.HDFC
         }
 
         [System.Web.Http.HttpPut]
-        [System.Web.Http.HttpDelete]
         public HttpResponseMessage Put(int id, [FromBody]string value)
         {
             return Request.CreateResponse(HttpStatusCode.NotImplemented, "This feature temporarily unavailable.");
