@@ -48,8 +48,8 @@ namespace Connect_DotNet.HDFC
                     authorizedIPs = "::1,127.0.0.1,172.21.16.73,172.21.16.74,172.21.16.75,172.21.16.76,172.21.16.77,172.21.16.78,172.21.16.79,172.21.16.80,172.21.16.81,172.21.16.84";
                 }
                 string additionalIP = ini.Read("API", "ECMS_Testing_IP");
-                additionalIP += ini.Read("API", "ICICIeCol_Testing_IP");
-                additionalIP += ini.Read("API", "AXSISECol_Testing_IP");
+                additionalIP += "," + ini.Read("API", "ICICIeCol_Testing_IP");
+                additionalIP += "," + ini.Read("API", "AXSISECol_Testing_IP");
                 if (!String.IsNullOrEmpty(additionalIP) && additionalIP != "0") authorizedIPs = authorizedIPs + "," + additionalIP;
                 if (prog.ToLower() == HDFCBankAPIController.eCMSAlert.ToLower()) authorizedIPs += ",175.100.161.31,175.100.161.48,175.100.161.41,175.100.161.32,175.100.161.42,175.100.161.43,175.100.161.44,175.100.161.45,103.120.107.41,103.120.107.48,103.120.107.31,103.120.107.42,175.100.160.57,175.100.160.70,175.100.161.32,175.100.161.31,175.100.161.32,175.100.160.57,175.100.160.58,175.100.162.154,175.100.162.155,175.100.162.200,175.100.162.162,175.100.162.162,175.100.162.154,175.100.162.155,175.100.161.32,175.100.161.41,175.100.161.48,175.100.161.42,175.100.161.43,103.120.107.48,103.120.107.31,103.120.107.41,103.120.107.42,103.120.107.43,103.120.107.43";
                 if (prog.ToLower() == eCollAxis.ToLower())
