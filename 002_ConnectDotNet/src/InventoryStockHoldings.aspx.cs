@@ -207,7 +207,7 @@ namespace Connect_DotNet
 							SELECT TR.ProductCd,P.Descr,E.Descr AS Holder,-SUM(TR.Qty) AS Quantity
 							FROM {CommonFunctions.getCurrentDbTableName("INVTRFILE")} AS TR
 							JOIN {CommonFunctions.getCurrentDbTableName("INVPRODUCT")} AS P ON P.ProductCd=TR.ProductCd
-							JOIN {CommonFunctions.getCurrentDbTableName("ORGTREE")} AS E ON E.OrgCode=TR.[To]
+							JOIN {CommonFunctions.getCurrentDbTableName("ORGTREE")} AS E ON E.OrgCode=TR.[From]
 							WHERE P.[Parent]=@InventoryHeadCd AND TR.FromType='CRM' AND TR.ToType<>'CRM' AND 
 							(E.MapType='' OR E.MapType='NONE') {filterClause}
 							GROUP BY TR.ProductCd,P.Descr,E.Descr
@@ -250,7 +250,7 @@ namespace Connect_DotNet
 							SELECT TR.ProductCd,P.Descr,AP.Descr AS Holder,-SUM(TR.Qty) AS Quantity
 							FROM {CommonFunctions.getCurrentDbTableName("INVTRFILE")} AS TR
 							JOIN {CommonFunctions.getCurrentDbTableName("INVPRODUCT")} AS P ON P.ProductCd=TR.ProductCd
-							JOIN {CommonFunctions.getCurrentDbTableName("SBMAST")} AS AP ON AP.SbCode=TR.[To]
+							JOIN {CommonFunctions.getCurrentDbTableName("SBMAST")} AS AP ON AP.SbCode=TR.[From]
 							WHERE P.[Parent]=@InventoryHeadCd AND TR.FromType='SUB-BROKER' AND TR.ToType<>'SUB-BROKER' {filterClause}
 							GROUP BY TR.ProductCd,P.Descr,AP.Descr
 							)
