@@ -165,7 +165,7 @@ namespace Connect_DotNet
 
             using (SqlCommand cmd = new SqlCommand(cmdText, ssApp.oApp.SessionVars.oDbEngine.oConnection))
             {
-                cmd.Parameters.AddWithValue("@UserCode", UserCode);
+                cmd.Parameters.AddWithValue("@UserCode", ssApp.oApp.SessionVars.UserCode ?? "");
 
                 cmd.Parameters.AddWithValue("@prefixText", prefixText);
 
@@ -283,7 +283,8 @@ namespace Connect_DotNet
 
         private void SaveData()
         {
-            double Available = Convert.ToDouble(lblStockInHand.Text);
+            double Available;
+            double.TryParse(lblStockInHand.Text, out Available);
 
             CommonFunctions oJSON = new CommonFunctions();
 
@@ -299,12 +300,13 @@ namespace Connect_DotNet
                 strerr += "Please select a receiver . . . !<br/>";
             }
 
-            if (Convert.ToDouble(txtQuantity.Text) == 0)
+            double Quantity;
+            if (!double.TryParse(txtQuantity.Text, out Quantity) || Quantity <= 0)
             {
                 strerr += "Please enter quantity . . . !<br/>";
             }
 
-            if (Convert.ToDouble(txtQuantity.Text) > Available)
+            if (Quantity > Available)
             {
                 strerr += "Requested quantity cannot be greater than stock in hand . . . !<br/>";
             }
