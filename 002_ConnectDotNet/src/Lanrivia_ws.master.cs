@@ -160,7 +160,7 @@ namespace Connect_DotNet
                 using (var client = new HttpClient())
                 {
                     ServicePointManager.Expect100Continue = true;
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
 
                     var postContent = "{\"clientId\":\"" + clientId + "\", \"reqFor\":\"" + reqFor + "\", \"reqId\":\"" + reqId + "\",\"UAT\":\"" + (IsUAT ? 1 : 0).ToString() + "\", \"encPassword\":\"" + encPassword + "\", \"callbackURL\":\"" + callbackUrl + "\"}";
                     var content = new StringContent(postContent, Encoding.UTF8, "application/json");
@@ -173,8 +173,9 @@ namespace Connect_DotNet
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                results = JsonConvert.SerializeObject(new { success = false, msg = ex.Message });
             }
 
             return results;
@@ -262,7 +263,7 @@ namespace Connect_DotNet
                     {
                         panBase64 = dl.getFileBase64(uriPAN);
                     }
-                    if (!string.IsNullOrEmpty(eAadhaar))
+                    if (!string.IsNullOrEmpty(uriADHAR))
                     {
                         aadhaarBase64 = dl.getFileBase64(uriADHAR);
                     }
