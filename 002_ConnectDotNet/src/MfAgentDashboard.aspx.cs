@@ -190,7 +190,7 @@ namespace Connect_DotNet
                              JOIN " + garvaNor.ssFunctions.GetDbTableName("MfSchPlans") + @"   AS SP  ON SP.MfsPlanCd = BAL.MfsPlanCd
                              JOIN " + garvaNor.ssFunctions.GetDbTableName("MfSchemes") + @"    AS SS  ON SS.AmfSchCode = SP.AmfSchCode 
                              JOIN " + garvaNor.ssFunctions.GetDbTableName("MfSchemeMast") + @" AS SM  ON SM.MfSchMstCd = SS.MfSchMstCd
-                             JOIN " + garvaNor.ssFunctions.GetDbTableName("MfTran") + @"       AS MT  ON SP.MfsPlanCd  = MT.MfsPlanCd 
+                             JOIN " + garvaNor.ssFunctions.GetDbTableName("MfTran") + @"       AS MT  ON SP.MfsPlanCd  = MT.MfsPlanCd AND MT.FolioCd = BAL.FolioCd 
                              " + WhereClause;
 
             SqlCommand sqlquery = new SqlCommand(sqlString, ssApp.oApp.SessionVars.oDbEngine.oConnection);
