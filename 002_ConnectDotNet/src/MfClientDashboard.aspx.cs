@@ -37,7 +37,7 @@ namespace Connect_DotNet
             }
             lnkNetWorth.Text = dNetWorth.ToString("#.00");
             lnkNetWorthChange.Text = dNetWorthChange.ToString("+#.00;-#.00;0.00");
-            lnkNetWorthChangePercentage.Text = "(" + (dNetWorthChange / dNetWorth * 100).ToString("+#.00;-#.00;0.00") + "%)";
+            lnkNetWorthChangePercentage.Text = "(" + (dNetWorth == 0 ? 0 : dNetWorthChange / dNetWorth * 100).ToString("+#.00;-#.00;0.00") + "%)";
 
             //Get Gaining and Losing MF & Values - Rate & Rate Change
             DataRow dRow;
@@ -58,10 +58,10 @@ namespace Connect_DotNet
             if (dRow != null)
             {
                 double dCurrRate = Double.Parse(dRow["CurrentRate"].ToString());
-                if (dCurrRate < 0)
+                double dGLChange = Double.Parse(CalculateGainerLoser("L", "GLC")["CurrentRate"].ToString());
+                if (dGLChange < 0)
                 {
                     lnkMaxLoser.Text = dRow["Descr"].ToString();
-                    double dGLChange = Double.Parse(CalculateGainerLoser("L", "GLC")["CurrentRate"].ToString());
                     lnkMaxLoserRate.Text = dCurrRate.ToString("#.00");
                     lnkMaxLoserRateChange.Text = dGLChange.ToString("+#.00;-#.00;0.00");
                     lnkMaxLoserRatePercentage.Text = "(" + (dGLChange / dCurrRate * 100).ToString("+#.00;-#.00;0.00") + "%)";
@@ -192,13 +192,14 @@ namespace Connect_DotNet
             string cSql = "(GB_MF.[dbo].[GetMfNavCloseRate] (SP.AMFSCHCODE,default)";
             if (CalcType == "GLC") { cSql += " - GB_MF.[dbo].[GetPrevMfNavCloseRate] (SP.AMFSCHCODE,default)"; }
             cSql += ")";
-            string cSql1 = "ORDER BY CurrentRate DESC";
-            if (RateType == "L") { cSql1 = "ORDER BY CurrentRate ASC"; }
+            string cSql1 = "ORDER BY RateChange DESC, Descr";
+            if (RateType == "L") { cSql1 = "ORDER BY RateChange ASC, Descr"; }
 
             cSql = @";WITH
 							CTE_CurrentRate AS
 							(
-								SELECT SM.DESCR AS Descr, " + cSql + @" AS CurrentRate
+								SELECT SM.DESCR AS Descr, " + cSql + @" AS CurrentRate,
+									(GB_MF.[dbo].[GetMfNavCloseRate] (SP.AMFSCHCODE,default) - GB_MF.[dbo].[GetPrevMfNavCloseRate] (SP.AMFSCHCODE,default)) AS RateChange
 									FROM " + garvaNor.ssFunctions.GetDbTableName("MFTRAN") + @" AS TR
 									JOIN " + garvaNor.ssFunctions.GetDbTableName("MFFOLIOMAST") + @" AS FM ON TR.FOLIOCD = FM.FOLIOCD
 									JOIN " + garvaNor.ssFunctions.GetDbTableName("MFSCHPLANS") + @" AS SP  ON SP.MFSPLANCD = TR.MFSPLANCD
@@ -222,7 +223,7 @@ namespace Connect_DotNet
 							SUM(TR.QTY) AS Units,
 							'0.00' AS PurchaseValue,
 							FORMAT(SUM(TR.QTY * (
-								GB_MF.[dbo].[GetMfNavCloseRate] (SP.AMFSCHCODE,'2017-02-03') - GB_MF.[dbo].[GetPrevMfNavCloseRate] (SP.AMFSCHCODE,'2017-02-02')
+								GB_MF.[dbo].[GetMfNavCloseRate] (SP.AMFSCHCODE,default) - GB_MF.[dbo].[GetPrevMfNavCloseRate] (SP.AMFSCHCODE,default)
 							)),'N') AS DayGainValue,
 							'0.00%' AS DayGainPercent,
 							'0.00' AS TotalGainValue,
