@@ -51,8 +51,8 @@ namespace Connect_DotNet.NSDL_MPI
             }
             catch (ArgumentNullException)
             {
-                //Catch this exception in case the encryption did
-                //not succeed.
+                //Catch this exception in case the input data
+                //was null.
                 return "Encryption failed";
             }
         }
@@ -81,7 +81,7 @@ namespace Connect_DotNet.NSDL_MPI
             catch (CryptographicException e)
             {
                 Console.WriteLine(e.Message);
-                return null;
+                throw;
             }
         }
 
