@@ -13,6 +13,7 @@ namespace Connect_DotNet.NSDL_MPI
     public partial class failure : System.Web.UI.Page
     {
         string cFolderPath = @"C:\MPI_Log";
+        private static readonly object logLock = new object();
         public const string TypeString = "String";
         public const string TypeInt = "Int";
         public const string TypeDouble = "Double";
@@ -35,6 +36,8 @@ namespace Connect_DotNet.NSDL_MPI
             {
                 inputData = inputStreamReader.ReadToEnd();
             }
+            lock (logLock)
+            {
             File.AppendAllText(cFolderPath + "\\resdata.txt", "Error: Date Time: " + garvaNor.ssFunctions.GetServerDateTime(false) + Environment.NewLine);
             File.AppendAllText(cFolderPath + "\\resdata.txt", inputData + Environment.NewLine);
             string transactionType = Request.Headers["transactionType"];
@@ -52,6 +55,7 @@ namespace Connect_DotNet.NSDL_MPI
             File.AppendAllText(cFolderPath + "\\resdata.txt", "requestReference: " + requestReference + Environment.NewLine);
             File.AppendAllText(cFolderPath + "\\resdata.txt", "digitalSignature: " + digitalSignature + Environment.NewLine);
             File.AppendAllText(cFolderPath + "\\resdata.txt", "requestTime: " + requestTime + Environment.NewLine);
+            }
         }
     }
 }
