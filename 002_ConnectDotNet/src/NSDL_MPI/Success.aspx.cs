@@ -19,6 +19,7 @@ namespace Connect_DotNet.NSDL_MPI
         protected System.Web.UI.HtmlControls.HtmlForm form1;
 
         private string cFolderPath = @"C:\MPI_Log";
+        private static readonly object oUpdateLock = new object();
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -104,9 +105,9 @@ namespace Connect_DotNet.NSDL_MPI
                     // there was an error...
                     setMsg("Error: Uanble to Decryptd Signature! Signature not Match!");
 
-                    blnMatchedsgn = isDataMatched(requestReference.Trim(), requestorId.Trim(), brokerOrdrNo.Trim());
+                    bool blnDataMatched = isDataMatched(requestReference.Trim(), requestorId.Trim(), brokerOrdrNo.Trim());
 
-                    if (blnMatchedsgn) File.AppendAllText(cFolderPath + @"\resdata.txt", "Data Match successfuly" + Environment.NewLine);
+                    if (blnDataMatched) File.AppendAllText(cFolderPath + @"\resdata.txt", "Data Match successfuly" + Environment.NewLine);
                 }
                 else
                 {
@@ -193,14 +194,20 @@ namespace Connect_DotNet.NSDL_MPI
         {
             btnhBack.Visible = true;
             divLoading.Visible = false;
-            divMsg.InnerHtml = cMsg;
+            divMsg.InnerHtml = System.Web.HttpUtility.HtmlEncode(cMsg);
             File.AppendAllText(cFolderPath + @"\resdata.txt", cMsg + Environment.NewLine);
         }
 
         private bool UpdateData(string requestReference, string transactionRefNo, string jTransResp)
         {
+            lock (oUpdateLock)
             try
             {                
+                if (ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(
+                        "select status from " + ssApp.oApp.SessionVars.cDbName + "..MPIAPIOrders where requestReference=@requestReference"
+                        , new System.Collections.Generic.Dictionary<string, object> { { "@requestReference", requestReference } }
+                        ) == "True") return false;
+
                 // "requestTime": "2023-12-07T11:03:12",
 
                 var requestTime = System.Text.RegularExpressions.Regex.Replace(
@@ -322,6 +329,7 @@ namespace Connect_DotNet.NSDL_MPI
             }
             catch (Exception e)
             {
+                File.AppendAllText(cFolderPath + @"\resdata.txt", "UpdateData error: " + e.ToString() + Environment.NewLine);
                 return false;
             }
         }
