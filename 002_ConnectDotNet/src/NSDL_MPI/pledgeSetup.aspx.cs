@@ -155,7 +155,7 @@ namespace Connect_DotNet.NSDL_MPI
             List<DataRow> rowsToDelete = new List<DataRow>();
             foreach (DataRow dr in dt.Rows)
             {
-                if (Convert.ToString(dr["quantity"]) == "0")
+                if (Convert.ToString(dr["quantity"]) == "0" || Convert.ToString(dr["quantity"]).StartsWith("-"))
                     rowsToDelete.Add(dr);
             }
 
@@ -297,7 +297,7 @@ namespace Connect_DotNet.NSDL_MPI
                                     cSecDtls += "{" +
                                         "\"seqNo\":\"" + serialNoCounter.ToString() + "\"," +
                                         "\"isin\":\"" + isin + "\"," +
-                                        "\"isinNm\":\"" + isinName + "\"," +
+                                        "\"isinNm\":\"" + HttpUtility.JavaScriptStringEncode(isinName) + "\"," +
                                         "\"quantity\":\"" + convertNSDLQuantityValue(Convert.ToString(enteredQty)) + "\"," +
                                         "\"lockInReasonCode\":\"\"," +
                                         "\"lockInReleaseDate\":\"\"" +
@@ -364,7 +364,7 @@ namespace Connect_DotNet.NSDL_MPI
                 string cFormHtml = "" +
                     "<form id='frmpledge' name='frmpledge' method='post' action='" + cMpiURL + "'>" +
                     "<input type='hidden' name='transactionType' value='" + cTransactionType + "' />" +
-                    "<input type='hidden' name='requestor' value='" + cRequestor + "' />" +
+                    "<input type='hidden' name='requestor' value='" + HttpUtility.HtmlEncode(cRequestor) + "' />" +
                     "<input type='hidden' name='requestorId' value='" + cRequestorId + "' />" +
                     "<input type='hidden' name='requestReference' value='" + cRequestReference + "' />" +
                     "<input type='hidden' name='channel' value='" + cChannel + "' />" +
