@@ -22,6 +22,7 @@ namespace Connect_DotNet
         protected void Page_Load(object sender, EventArgs e)
         {
             string strsql;
+            divsuccess.Visible = false;
             if (!IsPostBack)
             {
                 var ClientCode = Request.QueryString["ID"].ToString().Replace("'", "''");
@@ -65,8 +66,8 @@ namespace Connect_DotNet
                     strsql = "update onlinefororderconf set NEWCLIEMAILACT='Y'  where  orgcode='" + ClientCode + "'";
                     ssFunctions.UpdateData(strsql);
 
-                    diverror.Visible = true;
-                    msgError.InnerText += "The Link is Expired.";
+                    divsuccess.Visible = true;
+                    msgsuccess.InnerText = "Your Email has been activated successfully.";
                 }
                 else
                 {
@@ -79,7 +80,6 @@ namespace Connect_DotNet
                 }
 
             }
-            divsuccess.Visible = false;
         }
     }
 }
