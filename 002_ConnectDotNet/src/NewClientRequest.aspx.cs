@@ -30,7 +30,8 @@ public partial class NewClientRequest : commonPageClass
 
             hdnSubcd.Value = Request.QueryString["Subcd"];
             _bindStateCombobox(null); _bindCountryCombobox(null); _setMaxLengthOfTextBox();
-            obzKycSource srcKyc = (obzKycSource)Enum.Parse(typeof(obzKycSource), Request.QueryString["Src"]);
+            obzKycSource srcKyc;
+            if (!Enum.TryParse(Request.QueryString["Src"], out srcKyc)) { srcKyc = obzKycSource.manual; }
             hdnKycSource.Value = Request.QueryString["Src"];
 
             btnIncomplete.Visible = btnFromLead.Visible = true;
