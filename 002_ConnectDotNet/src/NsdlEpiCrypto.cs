@@ -106,7 +106,8 @@ namespace Connect_DotNet
         public static string CreateSignature(string dataToSign, string pfxPath, string pfxPassword)
         {
             // 1. Load the certificate from the PFX file
-            var cert = new X509Certificate2(pfxPath, pfxPassword, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable);
+            using (var cert = new X509Certificate2(pfxPath, pfxPassword, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable))
+            {
 
             // 2. Convert the input string to raw bytes (UTF-8 encoding)
             byte[] byteArrayToSign = System.Text.Encoding.UTF8.GetBytes(dataToSign);
@@ -138,6 +139,7 @@ namespace Connect_DotNet
             string base64Signature = Convert.ToBase64String(signatureBinaryBytes).TrimEnd('=');
 
             return base64Signature;
+            }
         }
         
         /// <summary>
@@ -169,7 +171,14 @@ namespace Connect_DotNet
             try
             {
                 // Returns true if the digest matches AND the signature is cryptographically valid
-                signedCms.CheckSignature(true); 
+                signedCms.CheckSignature(new X509Certificate2Collection(cert), true);
+                foreach (SignerInfo signerInfo in signedCms.SignerInfos)
+                {
+                    if (signerInfo.Certificate != null && signerInfo.Certificate.Thumbprint != cert.Thumbprint)
+                    {
+                        return false;
+                    }
+                }
                 return true;
             }
             catch
