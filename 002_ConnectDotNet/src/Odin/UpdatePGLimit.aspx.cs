@@ -52,11 +52,11 @@ namespace Connect_DotNet.Odin
         private string LoginCreateSession(OdinServiceReference.UserCreationClient userCreationClient, string cftodinId, string cftodinPassword)
         {
 
-            string dNow = DateTime.Now.ToString("ddMMyyhhmmss");
+            string dNow = DateTime.Now.ToString("ddMMyyHHmmss");
             string cMix = cftodinId + "-" + dNow;
             string odinbox1String = "63=FT1.0|64=101|67=" + cftodinId + "|68=" + cftodinPassword + "|51=4" + "|391=" + cMix + "|395=127.0.0.1";
 
-            strRequestOdinString += "\nLogin Request: " + odinbox1String;
+            strRequestOdinString += "\nLogin Request: " + odinbox1String.Replace("|68=" + cftodinPassword, "|68=****");
 
             string loginString = userCreationClient.Login(odinbox1String);
 
@@ -89,7 +89,7 @@ namespace Connect_DotNet.Odin
         {
             currentUrl = System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
             string domain = System.Web.HttpContext.Current.Request.Url.Host;
-            if (domain != "localhost")
+            if (domain != "localhost" || !System.Net.IPAddress.IsLoopback(System.Net.IPAddress.Parse(System.Web.HttpContext.Current.Request.UserHostAddress ?? "127.0.0.1")))
             {
                 return "Error: Unauthorized !!!";
             }
@@ -134,7 +134,7 @@ namespace Connect_DotNet.Odin
             #region Login SOAP
 
             System.Net.ServicePointManager.Expect100Continue = true;
-            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;//Was facing issue - The request was aborted: Could not create SSL/TLS secure channel, so added security protocols
+            System.Net.ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;//Was facing issue - The request was aborted: Could not create SSL/TLS secure channel, so added security protocols
 
             OdinServiceReference.UserCreationClient userCreationClient = new OdinServiceReference.UserCreationClient();
 
