@@ -130,8 +130,8 @@ namespace Connect_DotNet
                 _religion = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("IssuedTo/Person").Attributes["religion"]?.InnerText, "");
                 _phone = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("IssuedTo/Person").Attributes["phone"]?.InnerText, "");
                 _email = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("IssuedTo/Person").Attributes["email"]?.InnerText, "");
-                _Photo = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("IssuedTo/Person/Photo").Attributes["format"]?.InnerText, "");
-                _verifiedOn = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/PAN").Attributes["verifiedOn"]?.InnerText, "");
+                _Photo = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("IssuedTo/Person/Photo")?.Attributes["format"]?.InnerText, "");
+                _verifiedOn = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/PAN")?.Attributes["verifiedOn"]?.InnerText, "");
             }
             catch (Exception ex)
             {
