@@ -79,13 +79,22 @@ namespace Connect_DotNet.RazorPay
                 try
                 {
                     Utils.verifyPaymentSignature(attributes);
-                    Update_Data(orderId, paymentId);
                 }
                 catch (System.Exception)
                 {
                     // Payment failed
                     this.setErrorMsg();
                     ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "alertMessage", "alert('Something went wrong, Payment failed !!!')", true);
+                    return;
+                }
+                try
+                {
+                    Update_Data(orderId, paymentId);
+                }
+                catch (System.Exception exc)
+                {
+                    // Payment verified but the record could not be updated
+                    ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "alertMessage", "alert('Payment received (Payment Id : " + HttpUtility.JavaScriptStringEncode(paymentId) + ") but could not be recorded: " + HttpUtility.JavaScriptStringEncode(exc.Message) + "')", true);
                 }
             }
         }
