@@ -181,6 +181,10 @@ namespace Connect_DotNet.RazorPay
         private void CreateVirtualAccount()
         {
             String receiver_id = getRazorCusomerId();
+            if (String.IsNullOrEmpty(receiver_id))
+            {
+                return;
+            }
             String project_name = ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("COList"), "DESCR", "co = '01' ");
 
             Dictionary<string, object> options = new Dictionary<string, object>();
@@ -289,8 +293,9 @@ namespace Connect_DotNet.RazorPay
                             virtual_account_no = AccountNumber;
                             virtual_account_ifsc = IFSC;
                         }
-                        catch (Exception)
-                        {                            
+                        catch (Exception exUpdate)
+                        {
+                            ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('" + HttpUtility.JavaScriptStringEncode(exUpdate.Message.ToString()) + "')", true);
                         }
                         break;
                     }
@@ -423,6 +428,19 @@ namespace Connect_DotNet.RazorPay
                 return;
             }
 
+            if (this.cboBank.Value == null)
+            {
+                ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('Please select a bank account !!!')", true);
+                return;
+            }
+
+            decimal nAmount;
+            if (!Decimal.TryParse(this.txtAmount.Text, out nAmount) || (nAmount * 100) != Decimal.Truncate(nAmount * 100))
+            {
+                ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('Please enter a valid amount !!!')", true);
+                return;
+            }
+
             cReceiptid = ssFunctions.GetSerial("RazorPay_TXNID", true, null).ToString();
             //Amount and other TXN data
             String[] activecri =  this.cboBank.Value.ToString().Split((char)'#');
@@ -430,7 +448,7 @@ namespace Connect_DotNet.RazorPay
             cifsc = activecri[2];           
 
             Dictionary<string, object> options = new Dictionary<string, object>();
-            options.Add("amount", (Convert.ToDouble(this.txtAmount.Text) * 100));
+            options.Add("amount", (long)(nAmount * 100));
             options.Add("method", this.cboMethod.Value);
             options.Add("currency", "INR");
             options.Add("receipt", cReceiptid);
@@ -482,7 +500,7 @@ namespace Connect_DotNet.RazorPay
             }
             catch (Exception ex)
             {
-                ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('" + ex.Message.ToString() + "')", true);
+                ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('" + HttpUtility.JavaScriptStringEncode(ex.Message.ToString()) + "')", true);
             }
         }
 
