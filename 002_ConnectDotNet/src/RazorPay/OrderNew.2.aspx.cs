@@ -330,7 +330,7 @@ namespace Connect_DotNet.RazorPay
                             virtual_account_ifsc = va_ifsc;
                         }
                         catch (Exception)
-                        { }
+                        { throw; }
 
                         break;
                     }
@@ -418,6 +418,17 @@ namespace Connect_DotNet.RazorPay
 			{
 				return;
 			}
+			if (cboBank.SelectedItem == null)
+			{
+				ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('Bank Account not found !!!')", true);
+				return;
+			}
+			decimal nAmount;
+			if (!decimal.TryParse(txtAmount.Value, out nAmount))
+			{
+				ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('Invalid Amount !!!')", true);
+				return;
+			}
 			cReceiptid = garvaNor.ssFunctions.GetSerial("RazorPay_TXNID").ToString();
 			
 			string[] arr = cboBank.SelectedItem.Value.ToString().Split('#');
@@ -433,7 +444,7 @@ namespace Connect_DotNet.RazorPay
 			}
 
 			Dictionary<string, object> options = new Dictionary<string, object>();
-			options.Add("amount", Convert.ToDouble(txtAmount.Value) * 100); // amount in the smallest currency unit
+			options.Add("amount", Convert.ToInt64(Math.Round(nAmount * 100))); // amount in the smallest currency unit
 			options.Add("method", orderMethod);
 			options.Add("currency", "INR");
 			options.Add("receipt", cReceiptid);
@@ -485,7 +496,7 @@ namespace Connect_DotNet.RazorPay
 				}
 				catch (Exception ex)
 				{
-					ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('" + ex.Message.ToString() + "')", true);
+					ScriptManager.RegisterClientScriptBlock(this, GetType(), "alertMessage", "alert('" + HttpUtility.JavaScriptStringEncode(ex.Message.ToString()) + "')", true);
 				}
 			}
 		}
