@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Web;
 using System.Web.UI;
 using System.Net;
 using Razorpay.Api;
@@ -218,6 +219,8 @@ namespace Connect_DotNet.RazorPay
         private void CreateVirtualAccount()
         {
             string customerId = getRazorCusomerId();
+            if (string.IsNullOrEmpty(customerId))
+                return;
             string cOrgname = ssApp.oApp.SessionVars.oDbEngine.GetSingleField(garvaNor.ssFunctions.GetDbTableName("COList"), "DESCR", "co = '01' ");
             Dictionary<string, object> options = new Dictionary<string, object>();
 
@@ -307,7 +310,7 @@ namespace Connect_DotNet.RazorPay
                         }
                         catch (Exception ex)
                         {
-
+                            ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "alertMessage", "alert('Unable to save virtual account details !!!')", true);
                         }
                         break;
                     }
@@ -397,6 +400,18 @@ namespace Connect_DotNet.RazorPay
                     return;
                 }
 
+                if (this.cboBank.SelectedItem == null)
+                {
+                    ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "alertMessage", "alert('Please select a bank account !!!')", true);
+                    return;
+                }
+                double dAmount;
+                if (!double.TryParse(this.txtAmount.Value, out dAmount))
+                {
+                    ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "alertMessage", "alert('Please enter a valid amount !!!')", true);
+                    return;
+                }
+
                 cReceiptid = Convert.ToString(garvaNor.ssFunctions.GetSerial("RazorPay_TXNID"));
                 string[] arrBankData = this.cboBank.SelectedItem.Value.ToString().Split('#');
                 cAccountNumber = arrBankData[1];
@@ -412,7 +427,7 @@ namespace Connect_DotNet.RazorPay
                 }
 
                 Dictionary<string, object> input = new Dictionary<string, object>();
-                input.Add("amount", Convert.ToInt64(Math.Round(Convert.ToDouble(this.txtAmount.Value) * 100))); // this amount should be same as transaction amount
+                input.Add("amount", Convert.ToInt64(Math.Round(dAmount * 100))); // this amount should be same as transaction amount
                 input.Add("method", orderMethod);
                 input.Add("currency", "INR");
                 input.Add("receipt", cReceiptid);
@@ -464,7 +479,7 @@ namespace Connect_DotNet.RazorPay
                     }
                     catch (Exception ex)
                     {
-                        ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "alertMessage", "alert('" + ex.Message.ToString() + "')", true);
+                        ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "alertMessage", "alert('" + HttpUtility.JavaScriptStringEncode(ex.Message.ToString()) + "')", true);
                     }
                 }
             }
