@@ -62,6 +62,11 @@ namespace Connect_DotNet.RazorPay
                 {
                     Utils.verifyWebhookSignature(cRawContent, webhookSignature, webhookSecret);
                 }
+                else
+                {
+                    Response.Write("Webhook secret is not configured !!!");
+                    return;
+                }
             }
             catch (Exception error) {
                 Response.Write(error.Message);
