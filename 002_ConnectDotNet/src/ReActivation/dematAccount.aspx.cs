@@ -119,7 +119,7 @@ namespace Connect_DotNet.ReActivation
                     ssDataTable dtAdd = ssFunctions.getDataTable("REACT_Address", $"requestId='{sqlEscape(requestId)}'", "");
                     if (dtAdd.Rows.Count > 0)
                     {
-                        spanAddress.InnerHtml = $"{Convert.ToString(dtAdd.Rows[0]["Add1"])}, {Convert.ToString(dtAdd.Rows[0]["Add2"])}, {Convert.ToString(dtAdd.Rows[0]["Add3"])}, {Convert.ToString(dtAdd.Rows[0]["City"])}, {Convert.ToString(dtAdd.Rows[0]["Pin"])}, {Convert.ToString(dtAdd.Rows[0]["State"])}, {Convert.ToString(dtAdd.Rows[0]["Country"])}";
+                        spanAddress.InnerHtml = Server.HtmlEncode($"{Convert.ToString(dtAdd.Rows[0]["Add1"])}, {Convert.ToString(dtAdd.Rows[0]["Add2"])}, {Convert.ToString(dtAdd.Rows[0]["Add3"])}, {Convert.ToString(dtAdd.Rows[0]["City"])}, {Convert.ToString(dtAdd.Rows[0]["Pin"])}, {Convert.ToString(dtAdd.Rows[0]["State"])}, {Convert.ToString(dtAdd.Rows[0]["Country"])}");
                     }
                     else
                     {
@@ -318,7 +318,7 @@ namespace Connect_DotNet.ReActivation
                                             <div class='form-group col-md-12'>
                                                 <label for='txtdepositoryDPName{dpId + clientId}' class='control-label col-sm-2'>DP Name:</label>
                                                 <div class='col-sm-10'>
-                                                    <input type='text' class='form-control' name='txtdepositoryFirstHolder{dpId + clientId}' readonly='readonly' value='{depositoryName}' placeholder='First Holder'/>
+                                                    <input type='text' class='form-control' name='txtdepositoryDPName{dpId + clientId}' readonly='readonly' value='{depositoryName}' placeholder='DP Name'/>
                                                 </div>
                                             </div>
                                         </div>
