@@ -54,7 +54,7 @@ namespace Connect_DotNet.ReActivation
             oSqlCmd.Parameters.AddWithValue("@requestId", requestId ?? "");
             oSqlCmd.ExecuteNonQuery();
 
-            var dtStamp = ssFunctions.getDataTable("stampstock", "UsedFor='EKYC' AND UserDocId='" + requestId + "' AND corrupted=0", "");
+            var dtStamp = ssFunctions.getDataTable("stampstock", "UsedFor='REACTIVATION' AND UserDocId='" + requestId + "' AND corrupted=0", "");
             if (dtStamp.Rows.Count < 1)
                 dtStamp = ssFunctions.getDataTable("stampstock", "LUsed=0 AND corrupted=0", "Top 1 *");
 
@@ -68,6 +68,12 @@ namespace Connect_DotNet.ReActivation
             //If Stamp is available then
             string stampPDFContent = Convert.ToString(dtStamp.Rows[0]["PDF"]).Trim();
             string stampSerial = Convert.ToString(dtStamp.Rows[0]["SerialNo"]).Trim();
+            SqlCommand claimCmd = new SqlCommand("UPDATE " + ssConnApp.oApp.cDbName + "..StampStock SET LUsed=1, UsedFor='REACTIVATION', UserDocId=@requestId " +
+                "WHERE SerialNo=@serialNo AND corrupted=0 AND (LUsed=0 OR (UsedFor='REACTIVATION' AND UserDocId=@requestId))", ssConnApp.oApp.oDbEngine.oConnection);
+            claimCmd.Parameters.AddWithValue("@requestId", requestId);
+            claimCmd.Parameters.AddWithValue("@serialNo", stampSerial);
+            if (claimCmd.ExecuteNonQuery() < 1)
+                return addStamptoPDF(Pdfpath);
 
             string tempStampFile = CommonFunctions.getWebIniValue("KYC", "BASE_FOLDER") + "\\ReActivation\\temp\\" + stampSerial + ".PDF";
             File.WriteAllBytes(tempStampFile, System.Text.Encoding.Default.GetBytes(stampPDFContent)); // for using text we use this
@@ -83,6 +89,8 @@ namespace Connect_DotNet.ReActivation
             }
             catch (Exception ex)
             {
+                try { PdfSharp.Pdf.IO.PdfReader.Open(Pdfpath, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).Dispose(); }
+                catch { hdnMsgModalOpen.Value = "Error in stamping####PDF document could not be stamped! " + ex.Message; return false; }
                 dtStamp.ssReplace("corrupted", true);
                 dtStamp.ssReplace("corruptExMsg", CommonFunctions.getErrorWithInnerException(ex));
                 dtStamp.ssUpdate();
@@ -237,6 +245,10 @@ namespace Connect_DotNet.ReActivation
             {
                 File.Copy(pdfFileName, Pdfpath, true);
                 CommonFunctions.deleteFile(pdfFileName);
+            }
+            else
+            {
+                throw new Exception(status);
             }
         }
 
