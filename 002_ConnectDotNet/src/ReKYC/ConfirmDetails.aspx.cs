@@ -425,7 +425,7 @@ namespace Connect_DotNet.ReKYC
             }
 
             string cOptOutDT = ssCon.Db().GetSingleField(ssCon.vars().cDbName + "..DLAGREE2", "NomOptOutDt", "SUBCD='" + ssApp.oApp.SessionVars.Subcd + "'").Trim();
-            if (string.IsNullOrEmpty(cNomineesHTML) && CommonFunctions.isDateTimeEmpty(cOptOutDT))
+            if (string.IsNullOrEmpty(cNomineesHTML) && !CommonFunctions.isDateTimeEmpty(cOptOutDT))
             {
                 cNomineesHTML = "<tr colspan='4'>  \r\n" +
                 "<td>Nominee Opted Out</td>\r\n" +
@@ -632,7 +632,7 @@ namespace Connect_DotNet.ReKYC
             DataTable oDataTableColFixer = new System.Data.DataTable();
             adapter.Fill(oDataTableColFixer);
             oDataTableColFixer.DefaultView.Sort = "TYPE ASC";
-            return oDataTableColFixer;
+            return oDataTableColFixer.DefaultView.ToTable();
         }
 
         private void bindDDPI(int activeOwnDpCount)
@@ -1140,7 +1140,8 @@ namespace Connect_DotNet.ReKYC
             if ((reactivateAccount || optionSegments.Checked) && !cBtnRequestClicked.Split(',').Contains("Income"))
                     cBtnRequestClicked = cBtnRequestClicked + ",Income";
 
-            if (reKycDT.Rows.Count == 0)
+            bool lNewRequest = reKycDT.Rows.Count == 0;
+            if (lNewRequest)
             {
                 string date = ssFunctions.GetServerDateTime();
                 reKycDT.ssAppendBlank();
@@ -1155,7 +1156,7 @@ namespace Connect_DotNet.ReKYC
             reKycDT.ssReplace("changes", cBtnRequestClicked);
             var x = cBtnRequestClicked.Split(',');
             string cStep = "";
-            if (reKycDT.Rows.Count == 0)
+            if (lNewRequest)
             {
                 cStep = reactivateAccount ? "contact" : ReKYCFunctions.getStepByChangeItem(x[0]);
             }
