@@ -46,7 +46,7 @@ namespace Connect_DotNet.ReKYC
                     Response.Redirect("ConfirmDetails.aspx");
                     return;
                 }
-                bool anyStepsShown = true;
+                bool anyStepsShown = (status == "0" || status == "3");
                 bool isKRAChanges = reactivationReq || ReKYCFunctions.isKRAChanges(changes);
                 if (status == "0" || status == "3")
                     hlinkChooseParameters.Style.Add("display", "block");
@@ -391,7 +391,7 @@ namespace Connect_DotNet.ReKYC
                 {
                     digiDOB = DateTime.ParseExact(PAN_DOB, "dd-MM-yyyy", CultureInfo.InvariantCulture);
 
-                    if (!changes.Split(',').Contains("DOB"))
+                    if (!changes.Split(',').Contains("DOB") && !DOB.Equals("NA"))
                     {
                         if (digiDOB != Convert.ToDateTime(dbDOB))
                         {
