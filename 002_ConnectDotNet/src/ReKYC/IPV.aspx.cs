@@ -275,7 +275,7 @@ namespace Connect_DotNet.ReKYC
                 string apptype = Convert.ToBoolean(loReq.Rows[0]["reactivationReq"]) ? "Account Reactivation" : "Account Modification";
                 CommonFunctions.sendLinkInWhatsApp("wap_rekyc_ipv", mobileNew, IPVLink, Name, apptype);
 
-                ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModalLinkSend('Link send successfully', 'IPV link send successfully to your mobile <b>" + mobileNew + "</b> and email <b>" + emailNew + "</b>, Now you can make IPV from your mobile or other device');", true);
+                ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModalLinkSend('Link send successfully', 'IPV link send successfully to your mobile <b>" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(mobileNew)) + "</b> and email <b>" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(emailNew)) + "</b>, Now you can make IPV from your mobile or other device');", true);
             }
             else
                 Response.Redirect(eKYC.ReKYCFunctions.getRedirectPage(Convert.ToString(loReq.Rows[0]["step"]).Trim()));
