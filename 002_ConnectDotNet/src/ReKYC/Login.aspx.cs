@@ -13,6 +13,7 @@ namespace Connect_DotNet.ReKYC
     public partial class Login : System.Web.UI.Page
     {
         public string termsandconditionsHTML;
+        private static readonly object autoLoginLock = new object();
         protected void Page_Load(object sender, EventArgs e)
         {
             if (!Page.IsPostBack)
@@ -138,7 +139,7 @@ namespace Connect_DotNet.ReKYC
                 string password = "";
                 if (!string.IsNullOrEmpty(Convert.ToString(Session["log35247762118"])))
                 {
-                    var sOTP_Date = Convert.ToString(Session["log35247762118"]).Split('|');
+                    var sOTP_Date = Convert.ToString(Session["log35247762118"]).Split(new char[] { '|' }, 4);
                     otp = sOTP_Date[0];
                     otp_date = sOTP_Date[1];
                     ucc = sOTP_Date[2];
@@ -161,7 +162,7 @@ namespace Connect_DotNet.ReKYC
                 string password = "";
                 if (!string.IsNullOrEmpty(Convert.ToString(Session["log35247762118"])))
                 {
-                    var sOTP_Date = Convert.ToString(Session["log35247762118"]).Split('|');
+                    var sOTP_Date = Convert.ToString(Session["log35247762118"]).Split(new char[] { '|' }, 4);
                     otp = sOTP_Date[0];
                     otp_date = sOTP_Date[1];
                     ucc = sOTP_Date[2];
@@ -169,6 +170,9 @@ namespace Connect_DotNet.ReKYC
                 }
                 if(string.IsNullOrEmpty(otp) || string.IsNullOrEmpty(otp_date) || string.IsNullOrEmpty(ucc) || string.IsNullOrEmpty(password) || otp != txtOTP.Value)
                 {
+                    Session["rekcotptries"] = Convert.ToInt32(Session["rekcotptries"]) + 1;
+                    if (Convert.ToInt32(Session["rekcotptries"]) >= 3)
+                        Session["log35247762118"] = null;
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alert('Oops! Problem with OTP, Invalid OTP entered!');", true);
                     return;
                 }
@@ -180,6 +184,7 @@ namespace Connect_DotNet.ReKYC
                 }
 
                 // Call login api
+                Session["log35247762118"] = null;
                 autoLoginCreateSession(ucc, password);
 
             }
@@ -207,23 +212,32 @@ namespace Connect_DotNet.ReKYC
 
         void autoLoginCreateSession(string ucc, string password)
         {
+            string shrdbmsSessionId;
+            lock (autoLoginLock)
+            {
             string SKeyTwoFactorAuthetication = ssFunctions.GetKeyData("TWO_FACTOR_AUTHENTICATION");
-            if (SKeyTwoFactorAuthetication.ToLower() == "true".ToLower())
-                updateTwoFactorAuthSetting("false");
             string SECRETKEY = ssFunctions.GetKeyData("RECAPTCHA2_SECRETKEY");
             string SITEKEY = ssFunctions.GetKeyData("RECAPTCHA2_SITEKEY");
             bool requireReCAPTCHAUpdate = !string.IsNullOrEmpty(SECRETKEY) || !string.IsNullOrEmpty(SITEKEY);
+            try
+            {
+            if (SKeyTwoFactorAuthetication.ToLower() == "true".ToLower())
+                updateTwoFactorAuthSetting("false");
             if (requireReCAPTCHAUpdate)
             {
                 updateRECAPTCHA2Setting("", "");
             }
 
-            string shrdbmsSessionId = CommonFunctions.getShrdbmsSessionIdByAutoLogin(ucc, password, true, "http://localhost");
-
+            shrdbmsSessionId = CommonFunctions.getShrdbmsSessionIdByAutoLogin(ucc, password, true, "http://localhost");
+            }
+            finally
+            {
             if (SKeyTwoFactorAuthetication.ToLower() == "true".ToLower())
                 updateTwoFactorAuthSetting("true");
             if (requireReCAPTCHAUpdate)
                 updateRECAPTCHA2Setting(SECRETKEY, SITEKEY);
+            }
+            }
 
             if (string.IsNullOrEmpty(shrdbmsSessionId))
             {
@@ -247,6 +261,7 @@ namespace Connect_DotNet.ReKYC
             var OTP_Date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             string OTP = CommonFunctions.GenerateOTP(6);
             Session["log35247762118"] = OTP + "|" + OTP_Date + "|" + ucc + "|" + password;
+            Session["rekcotptries"] = 0;
             Session["rekcmobileemaildetails"] = mobile + "|" + email;
 
 
