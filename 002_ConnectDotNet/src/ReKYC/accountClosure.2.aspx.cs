@@ -104,7 +104,7 @@ namespace Connect_DotNet.ReKYC
                     //if oldclosureId Trading closed then disable trading request
                     if (oldclosureStatus == "2" && !string.IsNullOrEmpty(oldclosureId))
                     {
-                        chblAccountType.Items.FindByValue(typeTrading).Enabled = typeTrading != ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(
+                        chblAccountType.Items.FindByValue(typeTrading).Enabled = chblAccountType.Items.FindByValue(typeTrading).Enabled && typeTrading != ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(
                             ssFunctions.GetDbTableName("REKYC_CLOSUREDET"), "type", "closureID = @closureId AND type='Trading'",
                             new Dictionary<string, object> { { "@closureId", oldclosureId } }).Trim();
                     }
@@ -391,16 +391,17 @@ namespace Connect_DotNet.ReKYC
         {
             if (hdnBtnSubmiClicked.Value == "1")
             {
-                string closureId = saveCloserRequest();
                 if (string.IsNullOrEmpty(hdnLatitude.Value) || string.IsNullOrEmpty(hdnLongitude.Value) || string.IsNullOrEmpty(hdnTimestamp.Value))
                 {
                     showErrorMsg("Error: Location permission denied! Please allow location permission to access your current location."); return;
                 }
+                string closureId = saveCloserRequest();
 
-                if (!string.IsNullOrEmpty(closureId))
+                if (string.IsNullOrEmpty(closureId))
                 {
-                    generatePDF(closureId);
+                    showErrorMsg("Error: Unable to save closure request! Please try again."); return;
                 }
+                generatePDF(closureId);
                 AddtermsandconditionsHTML();
                 ScriptManager.RegisterStartupScript(Page, this.GetType(), "Message", "showFinal();", true);
             }
@@ -471,6 +472,7 @@ namespace Connect_DotNet.ReKYC
             }
             catch (Exception)
             {
+                closureId = string.Empty;
             }
             return closureId;
         }
@@ -717,7 +719,7 @@ namespace Connect_DotNet.ReKYC
 
             string logFilesFolderPath = CommonFunctions.getFolder(baseFolderPath + @"\ReKYC\Closure\log");
             if (!Directory.Exists(logFilesFolderPath)) Directory.CreateDirectory(logFilesFolderPath);
-            string tempfilenamehtmlpath = logFilesFolderPath + "\\" + tradingname.Value + "_" + ssApp.oApp.SessionVars.UserName + "_" +
+            string tempfilenamehtmlpath = logFilesFolderPath + "\\" + Path.GetFileName(tradingname.Value) + "_" + ssApp.oApp.SessionVars.UserName + "_" +
                 ssFunctions.GetServerDateTime(false).Replace(":", "");
 
             string tempfilenamehtml = tempfilenamehtmlpath + ".htm";
@@ -775,7 +777,7 @@ namespace Connect_DotNet.ReKYC
             string title = tradingname.Value;
             string sample_city = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("DLMAST"), "CITY",
                 "SUBCD = @subcd ", new Dictionary<string, object> { { "@subcd", ssApp.oApp.SessionVars.Subcd } });
-            string sample_reason = "Account closure in " + ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("COLIST"), "DESCR", "01");
+            string sample_reason = "Account closure in " + ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("COLIST"), "DESCR", "CO='01'");
 
             string responseUrl_LSP = ""; //responseUrl for LSP
             string lspTransactionId = ""; //Transaction ID    UAT->   txnOrderId  Example  ESMF2120181001162349986  ON
@@ -867,7 +869,7 @@ namespace Connect_DotNet.ReKYC
 
                 string[] cUserEmailMobileSplits = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("MAILMAST"), "email+'#'+mobileno",
                     "MAILMAST.id = @id", new Dictionary<string, object> { { "@id", "C" + ssApp.oApp.SessionVars.Subcd } }).Split('#');
-                string userEmail = cUserEmailMobileSplits[0].Trim(); string userMobile = cUserEmailMobileSplits[1].Trim();
+                string userEmail = cUserEmailMobileSplits[0].Trim(); string userMobile = cUserEmailMobileSplits.Length > 1 ? cUserEmailMobileSplits[1].Trim() : string.Empty;
 
                 string brokerName = ssCon.Db().GetSingleField(ssCon.vars().cAdminDbName + "..colist", "descr", "co='01'").Trim();
 
