@@ -73,7 +73,7 @@ namespace Connect_DotNet.ReKYC
                 }
                 else if(oldclosureStatus == "2" && !String.IsNullOrEmpty(oldclosureId))
                 {
-                    chblAccountType.Items.FindByValue(typeTrading).Enabled = !(typeTrading == ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("REKYC_CLOSUREDET"), "type", "closureID = '" + oldclosureId + "' AND type='Trading'").Trim());
+                    chblAccountType.Items.FindByValue(typeTrading).Enabled = chblAccountType.Items.FindByValue(typeTrading).Enabled && !(typeTrading == ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("REKYC_CLOSUREDET"), "type", "closureID = '" + oldclosureId + "' AND type='Trading'").Trim());
                 }
 
                 DataTable dtDpDetails = getDPDetailsDataTable(ssApp.oApp.SessionVars.Subcd, oldclosureId, oldclosureStatus);
@@ -351,17 +351,19 @@ namespace Connect_DotNet.ReKYC
         {
             if (hdnBtnSubmiClicked.Value == "1")
             {
-                string closureId = saveCloserRequest();
                 if (String.IsNullOrEmpty(hdnLatitude.Value) || String.IsNullOrEmpty(hdnLongitude.Value) || String.IsNullOrEmpty(hdnTimestamp.Value) )
                 {
                     showErrorMsg("Error: Location permission denied! Please allow location permission to access your current location.");
                     return;
                 }
+                string closureId = saveCloserRequest();
 
-                if (!String.IsNullOrEmpty(closureId))
+                if (String.IsNullOrEmpty(closureId))
                 {
-                    generatePDF(closureId);
+                    showErrorMsg("Error: Unable to save closure request! Please try again.");
+                    return;
                 }
+                generatePDF(closureId);
                 AddtermsandconditionsHTML();
                 ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "showFinal();", true);
 
@@ -468,6 +470,7 @@ namespace Connect_DotNet.ReKYC
             }
             catch (Exception inEx)
             {
+                closureId = String.Empty;
             }
 
             return closureId;
@@ -588,7 +591,7 @@ namespace Connect_DotNet.ReKYC
                             string cTargetDPmasterFilebase64myString = getTargetDPmasterFileFromDatabase(closureId, cDPID, cCLIENTID, cTargetDPmasterFileName);
 
                             if (String.IsNullOrEmpty(cTargetDPmasterFileName))
-                                continue;
+                                fileExtension = String.Empty;
 
                             if (fileExtension.ToLower() == "jpg".ToLower() || fileExtension.ToLower() == "png".ToLower())
                             {
@@ -604,7 +607,7 @@ namespace Connect_DotNet.ReKYC
                             string fileExtension = Path.GetExtension(dpClientSignatureImageFileName).Replace(".", string.Empty);
 
                             if (String.IsNullOrEmpty(dpClientSignatureImageFileName))
-                                continue;
+                                fileExtension = String.Empty;
                             
                             NameValueCollection DPClientSignatureimageCollection = getHttpPostedFileInfo("DPClientSignatureimage" + cDPID + cCLIENTID);
                             string cDPClientSignatureimagebase64myString = setEmptyDefaultValue(DPClientSignatureimageCollection["fileContentBase64"], string.Empty);
@@ -707,7 +710,7 @@ namespace Connect_DotNet.ReKYC
                 DirectoryInfo di = Directory.CreateDirectory(closureBaseFolder);
             }
 
-            String logPath = closureBaseFolder + "\\" + tradingname.Value + "_" + ssApp.oApp.SessionVars.UserName + "_" + ssFunctions.GetServerDateTime().Replace(":", "");
+            String logPath = closureBaseFolder + "\\" + String.Join("_", (tradingname.Value ?? String.Empty).Split(Path.GetInvalidFileNameChars())) + "_" + ssApp.oApp.SessionVars.UserName + "_" + ssFunctions.GetServerDateTime().Replace(":", "");
             String htmlfilepath = logPath + ".htm"; //html file
             File.AppendAllText(htmlfilepath, htmlString);
             string targetPDFfilepath = logPath + ".pdf"; // generated pdf path
@@ -761,7 +764,7 @@ namespace Connect_DotNet.ReKYC
             String cname = tradingname.Value;
             String ccity = ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("DLMAST"), "CITY", "SUBCD = '" + ssApp.oApp.SessionVars.Subcd + "' "); // Client city name
 
-            string cReasonForSigning = "Account closure in " + ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("COLIST"), "DESCR", "01");
+            string cReasonForSigning = "Account closure in " + ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("COLIST"), "DESCR", "CO='01'");
             String cGender = "";
             String cDOB = "";
 
@@ -858,8 +861,9 @@ namespace Connect_DotNet.ReKYC
                 String cOTP = CommonFunctions.GenerateOTP(6);
 
                 String cEmailAndNumber = ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("MAILMAST"), "email+'#'+mobileno", "MAILMAST.id = 'C" + ssApp.oApp.SessionVars.Subcd + "'");
-                string cEmailId = cEmailAndNumber.Split('#')[0].Trim();
-                string cMobileNo = cEmailAndNumber.Split('#')[1].Trim();
+                string[] cEmailAndNumberArr = (cEmailAndNumber ?? String.Empty).Split('#');
+                string cEmailId = cEmailAndNumberArr[0].Trim();
+                string cMobileNo = cEmailAndNumberArr.Length > 1 ? cEmailAndNumberArr[1].Trim() : String.Empty;
 
                 String cBrokerName = ssCon.Db().GetSingleField(ssCon.vars().cAdminDbName + "..colist", "descr", "co='01'").Trim();
                 string cOTPTemplate = eKYCfunctions.getMsgTemplate("CLOSURE_OTP", true);
