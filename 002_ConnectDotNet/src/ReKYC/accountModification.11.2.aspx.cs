@@ -176,7 +176,7 @@ namespace Connect_DotNet.ReKYC
                     else if (iii == 3)
                     {
                         NewName3 = Convert.ToString(row["Descr"]);
-                        NewAdd3 = removingExtraCharacters((Convert.ToString(row["Add1"]) + ", " + Convert.ToString(row["Add2"]) + "," + Convert.ToString(row["Add3"]) + ", " + Convert.ToString(row["City"]) + "," + Convert.ToString(row["Pincode"]) + ", " + Convert.ToString(row["State"]) + ", " + Convert.ToString(row["Country"])).Replace("  ", ""), 255);
+                        NewAdd3 = removingExtraCharacters((Convert.ToString(row["Add1"]) + ", " + Convert.ToString(row["Add2"]) + ", " + Convert.ToString(row["Add3"]) + ", " + Convert.ToString(row["City"]) + ", " + Convert.ToString(row["Pincode"]) + ", " + Convert.ToString(row["State"]) + ", " + Convert.ToString(row["Country"])).Replace("  ", ""), 255);
                         NewRel3 = Convert.ToString(row["Relation"]);
                         NewPer3 = Convert.ToString(row["Percent"]);
                         NewMob3 = Convert.ToString(row["Mobile"]);
