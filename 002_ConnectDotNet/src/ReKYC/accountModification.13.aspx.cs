@@ -227,7 +227,7 @@ namespace Connect_DotNet.ReKYC
                     else if (nwRowCount == 3)
                     {
                         NnomineeName3 = Convert.ToString(nomocrow["Descr"]);
-                        NnomineeAddress3 = Convert.ToString(nomocrow["Add1"]) + ", " + Convert.ToString(nomocrow["Add2"]) + "," + Convert.ToString(nomocrow["Add3"]) + ", " + Convert.ToString(nomocrow["City"]) + "," + Convert.ToString(nomocrow["Pincode"]) + ", " + Convert.ToString(nomocrow["State"]) + ", " + Convert.ToString(nomocrow["Country"]);
+                        NnomineeAddress3 = Convert.ToString(nomocrow["Add1"]) + ", " + Convert.ToString(nomocrow["Add2"]) + ", " + Convert.ToString(nomocrow["Add3"]) + ", " + Convert.ToString(nomocrow["City"]) + ", " + Convert.ToString(nomocrow["Pincode"]) + ", " + Convert.ToString(nomocrow["State"]) + ", " + Convert.ToString(nomocrow["Country"]);
                         NnomineeRelationship3 = Convert.ToString(nomocrow["Relation"]);
                         NnomineePercentage3 = Convert.ToString(nomocrow["Percent"]);
                         NnomineeMobile3 = Convert.ToString(nomocrow["Mobile"]);
@@ -412,11 +412,11 @@ namespace Connect_DotNet.ReKYC
                 MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepAddress##", Convert.ToString(ssDT1.Rows[0]["Address"]));
                 MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepPAN##", Convert.ToString(ssDT1.Rows[0]["PAN"]));
                 MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepAADHAAR##", Convert.ToString(ssDT1.Rows[0]["AADHAAR"]));
-                // Uses the whole AadhaarFileName value when it has four or fewer characters;
+                // Uses the whole AADHAAR value when it has four or fewer characters;
                 // otherwise Substring(Length - 4) keeps its final four. For example, a
                 // 12-character value yields characters 9 to 12 (index 8 onward), and an empty
                 // value gives "".
-                MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepAADHAARLast4digits##", 4 >= (Convert.ToString(ssDT1.Rows[0]["AadhaarFileName"])).Length ? Convert.ToString(ssDT1.Rows[0]["AadhaarFileName"]) : (Convert.ToString(ssDT1.Rows[0]["AadhaarFileName"])).Substring((Convert.ToString(ssDT1.Rows[0]["AadhaarFileName"])).Length - 4));
+                MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepAADHAARLast4digits##", 4 >= (Convert.ToString(ssDT1.Rows[0]["AADHAAR"])).Length ? Convert.ToString(ssDT1.Rows[0]["AADHAAR"]) : (Convert.ToString(ssDT1.Rows[0]["AADHAAR"])).Substring((Convert.ToString(ssDT1.Rows[0]["AADHAAR"])).Length - 4));
 
                 // HttpSessionState.Add overwrites an existing key, so each call replaces what an
                 // earlier call left. The file contents are stored as the result of
