@@ -260,8 +260,8 @@ namespace Connect_DotNet.ReKYC
                     {
                         // Aim: Get new nominee 3 detail 
                         NewNominee3Name = Convert.ToString(objDr["Descr"]);                                        //nominee name
-                        NewNominee3Address = Convert.ToString(objDr["Add1"]) + ", " + Convert.ToString(objDr["Add2"]) + "," +
-                                               Convert.ToString(objDr["Add3"]) + ", " + Convert.ToString(objDr["City"]) + "," +
+                        NewNominee3Address = Convert.ToString(objDr["Add1"]) + ", " + Convert.ToString(objDr["Add2"]) + ", " +
+                                               Convert.ToString(objDr["Add3"]) + ", " + Convert.ToString(objDr["City"]) + ", " +
                                                Convert.ToString(objDr["Pincode"]) + ", " + Convert.ToString(objDr["State"]) + ", " +
                                                Convert.ToString(objDr["Country"]);                                           //nominee address
                         NewNominee3Relationship = Convert.ToString(objDr["Relation"]);                                        //nominee ralationship
@@ -484,7 +484,7 @@ namespace Connect_DotNet.ReKYC
                 MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepAddress##", Convert.ToString(dtAuthorizedRepresentative.Rows[0]["Address"]));
                 MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepPAN##", Convert.ToString(dtAuthorizedRepresentative.Rows[0]["PAN"]));
                 MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepAADHAAR##", Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AADHAAR"]));
-                MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepAADHAARLast4digits##", 4 >= Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AadhaarFileName"]).Length ? Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AadhaarFileName"]) : Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AadhaarFileName"]).Substring(Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AadhaarFileName"]).Length - 4));
+                MSoffice.WordAppServices.FindAndReplace(newDocument, "##AuthRepAADHAARLast4digits##", 4 >= Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AADHAAR"]).Length ? Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AADHAAR"]) : Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AADHAAR"]).Substring(Convert.ToString(dtAuthorizedRepresentative.Rows[0]["AADHAAR"]).Length - 4));
 
 
                 Session.Add("AuthRepPhotoFileName", Convert.ToString(dtAuthorizedRepresentative.Rows[0]["PhotoFileName"]));
