@@ -186,6 +186,7 @@ namespace Connect_DotNet.ReKYC
                 txtMobileOTP.Style.Add("display", displayBlock);
                 string otp = GenerateOTP();
                 Session["Jjddshdshjjjdsndffkkxs"] = otp;
+                Session["mobileOTPTries"] = 0;
 
                 Session["newMobile"] = txtMobile.Value;
 
@@ -207,6 +208,8 @@ namespace Connect_DotNet.ReKYC
             {
                 if (txtMobileOTP.Value != Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"]) || String.IsNullOrEmpty(Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"])))
                 {
+                    Session["mobileOTPTries"] = Convert.ToInt32(Session["mobileOTPTries"]) + 1;
+                    if (Convert.ToInt32(Session["mobileOTPTries"]) >= 3) Session["Jjddshdshjjjdsndffkkxs"] = null;
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "alertModal('Error: Update Mobile', 'Invalid OTP entered!');", true);
                 }
                 else
@@ -303,7 +306,8 @@ namespace Connect_DotNet.ReKYC
                 txtEmailOTP.Style.Add("display", displayBlock);
                 string otp = GenerateOTP();
 
-                Session["Jjddshdshjjjdsndffkkxs"] = otp;
+                Session["emailOTP"] = otp;
+                Session["emailOTPTries"] = 0;
 
                 string BROKER_NAME = ssCon.Db().GetSingleField(ssCon.vars().cAdminDbName + "..colist", "descr", "co='01'").Trim();
                 string emailTem = eKYCfunctions.getMsgTemplate("REKYC_OTP", false);
@@ -319,13 +323,15 @@ namespace Connect_DotNet.ReKYC
             }
             else if (hdnBtnUpdateEmailClicked.Value == validateOTP)
             {
-                if (txtEmailOTP.Value != Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"]) || String.IsNullOrEmpty(Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"])))
+                if (txtEmailOTP.Value != Convert.ToString(Session["emailOTP"]) || String.IsNullOrEmpty(Convert.ToString(Session["emailOTP"])))
                 {
+                    Session["emailOTPTries"] = Convert.ToInt32(Session["emailOTPTries"]) + 1;
+                    if (Convert.ToInt32(Session["emailOTPTries"]) >= 3) Session["emailOTP"] = null;
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "alertModal('Error: Update Email', 'Invalid OTP entered!');", true);
                 }
                 else
                 {
-                    Session["Jjddshdshjjjdsndffkkxs"] = null;
+                    Session["emailOTP"] = null;
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "addUpdatEmailRequest();", true);
                 }
             }
