@@ -202,7 +202,8 @@ namespace Connect_DotNet.ReKYC
             {
                 string ID = txtPrimaryBankAcNo.Value + ssApp.oApp.SessionVars.Subcd;
                 DataRow[] drs = dt.Select("ID = '" + ID.Replace("'", "''") + "'");
-                setSecondaryBankAuto(dt);
+                if (drs.Count() > 0)
+                    setSecondaryBankAuto(dt);
                 foreach (DataRow dr in drs)
                 {
                     dr["TYPE"] = selectPrimary;
