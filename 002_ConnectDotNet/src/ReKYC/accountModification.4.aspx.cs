@@ -44,9 +44,8 @@ namespace Connect_DotNet.ReKYC
     {
         /// <summary>
         /// Fills placeholders by editing the .docx directly with OpenXml, converts it with
-        /// LibreOffice and moves the output to a fresh KYC log path. The returned path is built
-        /// before the wait for conversion, so it is returned whether or not a PDF was actually
-        /// copied there.
+        /// LibreOffice and moves the output to a fresh KYC log path, which it returns; a conversion
+        /// that leaves no PDF raises an error.
         /// </summary>
         private string DocToPDFUsingLibreOffice(INIFile inif, string requestId, DataTable dtAccountModification, string docFile)
         {
@@ -111,7 +110,7 @@ namespace Connect_DotNet.ReKYC
 
             string workingDirectory;
             string exePath;
-            string returnvalue;
+            string returnvalue = string.Empty;
 
             // LibreOffice writes its output beside the source document, which is why the expected
             // PDF path below is docFile with its extension changed.
@@ -128,7 +127,7 @@ namespace Connect_DotNet.ReKYC
 
             int pdfPathCount = 0;
             // Polls once a second for the converted file and gives up after 30 checks, about 30
-            // seconds, without raising an error; the method then returns the log path anyway.
+            // seconds; a PDF that is still missing then raises the error.
             while (!File.Exists(pdfpath))
             {
                 System.Threading.Thread.Sleep(1000);
@@ -148,6 +147,10 @@ namespace Connect_DotNet.ReKYC
                 File.Copy(pdfpath, pdfFile, true);
                 CommonFunctions.deleteFile(pdfpath);
             }
+            else
+            {
+                throw new Exception(returnvalue);
+            }
 
             return pdfFile;
         }
@@ -164,12 +167,15 @@ namespace Connect_DotNet.ReKYC
 
             string basePath = inif.Read("KYC", "BASE_FOLDER");
             var wordApp = new Microsoft.Office.Interop.Word.Application();
+            Microsoft.Office.Interop.Word.Document wordDoc = null;
+            try
+            {
             // Word is shown only when the WordAppVisible INI value equals "yes" in any letter
             // case; any other value keeps it hidden.
             wordApp.Visible = (inif.Read("KYC", "WordAppVisible").ToLower() == "Yes".ToLower()) ? true : false;
             var wordDocs = wordApp.Documents;
             // Open file 
-            var wordDoc = wordDocs.Open(docFile);
+            wordDoc = wordDocs.Open(docFile);
 
             replaceMastTableVariables(wordApp);
             replaceAccountModificationVariables(wordApp, requestId, dtAccountModification);
@@ -191,14 +197,18 @@ namespace Connect_DotNet.ReKYC
                                         DocStructureTags: true,
                                         BitmapMissingFonts: true,
                                         UseISO19005_1: false);
+            }
+            finally
+            {
             // The document is closed without saving, so the template on disk keeps its
             // placeholders. Word is then quit and the COM references are released, followed by a
             // forced collection to let the Word process end.
-            wordDoc.Close(false);
+            if (wordDoc != null) wordDoc.Close(false);
             wordApp.Quit();
             if (wordDoc != null) Marshal.ReleaseComObject(wordDoc);
             if (wordApp != null) Marshal.ReleaseComObject(wordApp);
             GC.Collect();
+            }
 
             return pdfFile;
         }
@@ -459,11 +469,23 @@ namespace Connect_DotNet.ReKYC
 
             // A stamp already reserved for this request is reused first, so repeating the call for
             // the same request does not use up a second stamp. Otherwise the first unused,
-            // uncorrupted stamp is taken.
+            // uncorrupted stamp is claimed for this request, only while still unused, and read back;
+            // a stamp that another request claimed first makes the method pick again.
             var dcStampstock = garvaNor.ssFunctions.getDataTable("stampstock", "UsedFor='REKYCMOD' AND UserDocId='" + sqlValue(requestId) + "' AND corrupted=0");
 
             if (dcStampstock.Rows.Count < 1)
+            {
                 dcStampstock = ssFunctions.getDataTable("stampstock", "LUsed=0 AND corrupted=0", "Top 1 *");
+                if (dcStampstock.Rows.Count > 0)
+                {
+                    comm = new SqlCommand("UPDATE " + ssConnApp.oApp.cDbName + "..StampStock SET LUsed=1, UsedFor=@usedFor, UserDocId=@requestId WHERE SerialNo=@serialNo AND LUsed=0", ssConnApp.oApp.oDbEngine.oConnection);
+                    comm.Parameters.AddWithValue("@usedFor", reqTypeREKYCMOD);
+                    comm.Parameters.AddWithValue("@requestId", requestId ?? "");
+                    comm.Parameters.AddWithValue("@serialNo", Convert.ToString(dcStampstock.Rows[0]["SerialNo"]));
+                    if (comm.ExecuteNonQuery() < 1) return addStamptoPDF(Pdfpath, requestId);
+                    dcStampstock = garvaNor.ssFunctions.getDataTable("stampstock", "UsedFor='REKYCMOD' AND UserDocId='" + sqlValue(requestId) + "' AND corrupted=0");
+                }
+            }
 
             // The message goes into a hidden field for the page's error dialog, and the PDF is
             // left unstamped.
@@ -494,6 +516,11 @@ namespace Connect_DotNet.ReKYC
             }
             catch (Exception e)
             {
+                if (!requestPdfHasPage(Pdfpath, cpage))
+                {
+                    hdnErrorMsgModalOpen.Value = "Error in stamping####PDF document could not be stamped! " + e.Message;
+                    return false;
+                }
                 // A stamp that fails is marked corrupted along with its error text, and the method
                 // calls itself again. The corrupted=0 filter keeps that stamp from being chosen
                 // again, so the retries end either with a working stamp or with no stamps left.
@@ -719,6 +746,19 @@ namespace Connect_DotNet.ReKYC
         private static string sqlValue(object value)
         {
             return Convert.ToString(value).Replace("'", "''");
+        }
+
+        private static bool requestPdfHasPage(string pdfPath, int pageNo)
+        {
+            try
+            {
+                using (var doc = PdfReader.Open(pdfPath, PdfDocumentOpenMode.Import))
+                    return doc.PageCount >= pageNo;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }
