@@ -86,6 +86,10 @@ namespace Connect_DotNet.ReKYC
                 File.Copy(generatedPdfPath, convertedPDFPath, true);
                 CommonFunctions.deleteFile(generatedPdfPath);
             }
+            else
+            {
+                throw new Exception(result);
+            }
 
             return convertedPDFPath;
         }
@@ -99,17 +103,24 @@ namespace Connect_DotNet.ReKYC
             appWord.Visible = inif.Read("KYC", "WordAppVisible").ToLower() == "Yes".ToLower();
             Microsoft.Office.Interop.Word.Documents wordDocs = appWord.Documents;
             object fileName = docFile;
-            Microsoft.Office.Interop.Word.Document aDoc = wordDocs.Open(ref fileName);
-            replaceMastTableVariables(appWord);
-            replaceAccountModificationVariables(appWord, requestId, dtAccountModification);
-            convertedPDFPath = CommonFunctions.getKYCLogFilepath(cBaseFolder, reqTypeREKYCMOD, ".pdf", "", "");
-            aDoc.ExportAsFixedFormat(convertedPDFPath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF);
-            aDoc.Close(false);
-            appWord.Quit();
+            Microsoft.Office.Interop.Word.Document aDoc = null;
+            try
+            {
+                aDoc = wordDocs.Open(ref fileName);
+                replaceMastTableVariables(appWord);
+                replaceAccountModificationVariables(appWord, requestId, dtAccountModification);
+                convertedPDFPath = CommonFunctions.getKYCLogFilepath(cBaseFolder, reqTypeREKYCMOD, ".pdf", "", "");
+                aDoc.ExportAsFixedFormat(convertedPDFPath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF);
+            }
+            finally
+            {
+                if (aDoc != null) aDoc.Close(false);
+                appWord.Quit();
 
-            if (aDoc != null) Marshal.ReleaseComObject(aDoc);
-            if (appWord != null) Marshal.ReleaseComObject(appWord);
-            GC.Collect();
+                if (aDoc != null) Marshal.ReleaseComObject(aDoc);
+                if (appWord != null) Marshal.ReleaseComObject(appWord);
+                GC.Collect();
+            }
 
             return convertedPDFPath;
         }
@@ -281,7 +292,18 @@ namespace Connect_DotNet.ReKYC
 
             ssDataTable dtStamp = ssFunctions.getDataTable("stampstock", @"UsedFor='REKYCMOD' AND UserDocId='" + sqlText(requestId) + "' AND corrupted=0");
             if (dtStamp.Rows.Count < 1)
+            {
                 dtStamp = ssFunctions.getDataTable("stampstock", "LUsed=0 AND corrupted=0", "Top 1 *");
+                if (dtStamp.Rows.Count > 0)
+                {
+                    cmd = new SqlCommand("UPDATE " + ssConnApp.oApp.cDbName + "..StampStock SET LUsed=1, UsedFor=@usedFor, UserDocId=@requestId WHERE SerialNo=@serialNo AND LUsed=0", ssConnApp.oApp.oDbEngine.oConnection);
+                    cmd.Parameters.AddWithValue("@usedFor", reqTypeREKYCMOD);
+                    cmd.Parameters.AddWithValue("@requestId", requestId ?? "");
+                    cmd.Parameters.AddWithValue("@serialNo", Convert.ToString(dtStamp.Rows[0]["SerialNo"]));
+                    if (cmd.ExecuteNonQuery() < 1) return addStamptoPDF(Pdfpath, requestId);
+                    dtStamp = ssFunctions.getDataTable("stampstock", @"UsedFor='REKYCMOD' AND UserDocId='" + sqlText(requestId) + "' AND corrupted=0");
+                }
+            }
 
             if (dtStamp.Rows.Count < 1)
             {
@@ -305,6 +327,8 @@ namespace Connect_DotNet.ReKYC
             }
             catch (Exception ex)
             {
+                try { PdfSharp.Pdf.IO.PdfReader.Open(Pdfpath, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).Dispose(); }
+                catch { hdnErrorMsgModalOpen.Value = "Error in stamping####PDF document could not be stamped! " + ex.Message; return false; }
                 dtStamp.ssReplace("corrupted", true);
                 dtStamp.ssReplace("corruptExMsg", CommonFunctions.getErrorWithInnerException(ex));
                 dtStamp.ssUpdate();
