@@ -312,7 +312,7 @@ namespace Connect_DotNet.ReKYC
                     else if (ia == 3)
                     {
                         newNominee3Name = Convert.ToString(dr["Descr"]);
-                        newNominee3Address = removingExtraCharacters((Convert.ToString(dr["Add1"]) + ", " + Convert.ToString(dr["Add2"]) + "," + Convert.ToString(dr["Add3"]) + ", " + Convert.ToString(dr["City"]) + "," + Convert.ToString(dr["Pincode"]) + ", " + Convert.ToString(dr["State"]) + ", " + Convert.ToString(dr["Country"])).Replace("  ", ""), 255);
+                        newNominee3Address = removingExtraCharacters((Convert.ToString(dr["Add1"]) + ", " + Convert.ToString(dr["Add2"]) + ", " + Convert.ToString(dr["Add3"]) + ", " + Convert.ToString(dr["City"]) + ", " + Convert.ToString(dr["Pincode"]) + ", " + Convert.ToString(dr["State"]) + ", " + Convert.ToString(dr["Country"])).Replace("  ", ""), 255);
                         newNominee3Relation = Convert.ToString(dr["Relation"]);
                         newNominee3Percent = Convert.ToString(dr["Percent"]);
                         newNominee3Mobile = Convert.ToString(dr["Mobile"]);
