@@ -105,7 +105,8 @@ namespace Connect_DotNet.ReKYC
             {
                 string id = txtPrimaryBankAcNo.Value + ssApp.oApp.SessionVars.Subcd;
                 var rows = dt.Select("ID = '" + id + "'");
-                setSecondaryBankAuto(dt);
+                if (rows.Length > 0)
+                    setSecondaryBankAuto(dt);
                 foreach (DataRow row in rows)
                 {
                     row["TYPE"] = selectPrimary;
@@ -200,6 +201,10 @@ namespace Connect_DotNet.ReKYC
             dt.Columns["modStatus"].ReadOnly = false;
             if (hdnModType.Value.Contains(typeAddNominee) || hdnModType.Value.Contains(typeUpdateNominee))
             {
+                if (!dt.Columns.Contains("date1"))
+                    dt.Columns.Add("date1", typeof(DateTime));
+                if (!dt.Columns.Contains("subcd"))
+                    dt.Columns.Add("subcd", typeof(string));
                 DataRow dataRow = dt.NewRow();
                 int nomineeNo = 0;
                 if (hdnModType.Value.Contains(typeUpdateNominee) && !string.IsNullOrEmpty(hdnModTypeValue.Value))
