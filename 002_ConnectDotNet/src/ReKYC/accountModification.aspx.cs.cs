@@ -283,6 +283,9 @@ namespace Connect_DotNet.ReKYC
             if (blnAddBank == true)
                 strAddBank = getTemplatesBanks(baseReKYCTemplatesFolderPath, requestId, accountModification.typeAddBank);
 
+            if (blnUpdateBank == true)
+                strAddBank += getTemplatesBanks(baseReKYCTemplatesFolderPath, requestId, accountModification.typeUpdateBank);
+
             if (blnSetPrimaryBank == true)
                 strSetPrimaryBank = getTemplatesBanks(baseReKYCTemplatesFolderPath, requestId, accountModification.typeSetPrimaryBank);
 
