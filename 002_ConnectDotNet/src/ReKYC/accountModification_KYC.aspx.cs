@@ -404,7 +404,7 @@ namespace Connect_DotNet.ReKYC
                         // Slot 3 repeats the same logic. Its address is built from the same seven
                         // columns.
                         strNewNominee3 = Convert.ToString(row["Descr"]);
-                        strNewNominee3Addr = removingExtraCharacters((Convert.ToString(row["Add1"]) + ", " + Convert.ToString(row["Add2"]) + "," + Convert.ToString(row["Add3"]) + ", " + Convert.ToString(row["City"]) + "," + Convert.ToString(row["Pincode"]) + ", " + Convert.ToString(row["State"]) + ", " + Convert.ToString(row["Country"])).Replace("  ", ""), 255);
+                        strNewNominee3Addr = removingExtraCharacters((Convert.ToString(row["Add1"]) + ", " + Convert.ToString(row["Add2"]) + ", " + Convert.ToString(row["Add3"]) + ", " + Convert.ToString(row["City"]) + ", " + Convert.ToString(row["Pincode"]) + ", " + Convert.ToString(row["State"]) + ", " + Convert.ToString(row["Country"])).Replace("  ", ""), 255);
                         strNewNominee3Relation = Convert.ToString(row["Relation"]);
                         strNewNominee3Percent = Convert.ToString(row["Percent"]);
                         strNewNominee3Mobile = Convert.ToString(row["Mobile"]);
