@@ -50,14 +50,14 @@ namespace Connect_DotNet.ReKYC
             DataTable dtMast = getMastData();
             if (!Page.IsPostBack)
             {
-                hFullName.InnerText = Convert.ToString(dtMast.Rows[0]["DESCR"]).Trim();
+                hFullName.InnerText = dtMast.Rows.Count > 0 ? Convert.ToString(dtMast.Rows[0]["DESCR"]).Trim() : "";
                 string mobile = ssCon.Db().GetSingleField(ssCon.vars().cDbName + "..REKYCMOD_MOBILE", "newMobile", "requestId='" + sqlEscape(requestId) + "'").Trim();
                 string email = ssCon.Db().GetSingleField(ssCon.vars().cDbName + "..REKYCMOD_EMAIL", "newEmail", "requestId='" + sqlEscape(requestId) + "'").Trim();
                 string dob = ssCon.Db().GetSingleField(ssCon.vars().cDbName + "..REKYCMOD_DOB", "DOB", "requestId='" + sqlEscape(requestId) + "'").Trim();
                 dob = !string.IsNullOrEmpty(dob) ? Convert.ToDateTime(dob).ToString("dd-MM-yyyy") : "";
-                spanMobile.InnerText = !string.IsNullOrEmpty(mobile) ? mobile : Convert.ToString(dtMast.Rows[0]["mobileno"]).Trim();
-                spanEmail.InnerText = !string.IsNullOrEmpty(email) ? email: Convert.ToString(dtMast.Rows[0]["email"]).Trim();
-                spanDOB.InnerText = !string.IsNullOrEmpty(dob) && dob != "01-01-1900" ? dob : Convert.ToDateTime(dtMast.Rows[0]["BIRTH_DATE"]).ToString("dd-MM-yyyy");
+                spanMobile.InnerText = !string.IsNullOrEmpty(mobile) ? mobile : (dtMast.Rows.Count > 0 ? Convert.ToString(dtMast.Rows[0]["mobileno"]).Trim() : "");
+                spanEmail.InnerText = !string.IsNullOrEmpty(email) ? email: (dtMast.Rows.Count > 0 ? Convert.ToString(dtMast.Rows[0]["email"]).Trim() : "");
+                spanDOB.InnerText = !string.IsNullOrEmpty(dob) && dob != "01-01-1900" ? dob : (dtMast.Rows.Count > 0 ? Convert.ToDateTime(dtMast.Rows[0]["BIRTH_DATE"]).ToString("dd-MM-yyyy") : "");
                 ImgAadhaar.Src = "../ekyc/images/photo-not-available.png";
                 ImgLivePhotoCaptured.Src = "../ekyc/images/photo-not-available.png";
                 ssDataFilter dfMod = new ssDataFilter();
@@ -604,6 +604,9 @@ namespace Connect_DotNet.ReKYC
                     divCapturedPhoto.Style.Add("display", "block");
                     capturedImage.Src = "data:image/png;base64;base64," + Convert.ToBase64String(ImageToByteArray(customImg));
                     Session.Add("capturedPhotoBase64String", Convert.ToBase64String(ImageToByteArray(customImg)));
+                    customImg.Dispose();
+                    image.Dispose();
+                    ms.Dispose();
                 }
             }
             else if (hdnBtnContinueClicked.Value == "Save")
