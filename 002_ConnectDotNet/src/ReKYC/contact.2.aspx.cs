@@ -76,7 +76,7 @@ namespace Connect_DotNet.ReKYC
                         }
 
                         #region Links
-                        bool processingDone = true;
+                        bool processingDone = (status == "0" || status == "3");
                         bool krachanges = reactivationReq || eKYC.ReKYCFunctions.isKRAChanges(changes);
                         string fetchDataFrom = Convert.ToString(dt.Rows[0]["fetchDataFrom"]).Trim();
                         if (status == "0" || status == "3") hlinkChooseParameters.Style.Add("display", "block");
@@ -189,7 +189,7 @@ namespace Connect_DotNet.ReKYC
                 else
                 {
                     //Send OTP
-                    sendOTP(Convert.ToString(dtMast.Rows[0]["DESCR"]), mobile, email, reactivationReq);
+                    sendOTP(Convert.ToString(dtMast.Rows[0]["DESCR"]), mobile, email, reactivationReq, Convert.ToString(dt.Rows[0]["requestId"]));
                     msgOTPSentSuccessfully.InnerHtml = "OTP has been sent successfully to your Mobile number [" + HttpUtility.HtmlEncode(mobile) + "] and Email id [" + HttpUtility.HtmlEncode(email) + "].";
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "startCountdown();", true);
                 }
@@ -202,12 +202,20 @@ namespace Connect_DotNet.ReKYC
                 string sessionMobOTP = arrSessionValOTP[0];
                 string sessionEmailOTP = arrInputValOTP[0];
 
-                if (txtMobileOTP.Value != sessionMobOTP || string.IsNullOrEmpty(sessionMobOTP))
+                if (mobile != Convert.ToString(Session["otpMobileNo"]) || email != Convert.ToString(Session["otpEmailId"]))
                 {
+                    ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModal('Oops! Problem with the OTP', 'Mobile number or Email Id changed after the OTP was sent. Please request a new OTP');", true);
+                }
+                else if (txtMobileOTP.Value != sessionMobOTP || string.IsNullOrEmpty(sessionMobOTP))
+                {
+                    Session["contactOTPTries"] = Convert.ToInt32(Session["contactOTPTries"]) + 1;
+                    if (Convert.ToInt32(Session["contactOTPTries"]) >= 3) { Session["mo2558544425"] = null; Session["eo7008512281"] = null; }
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModal('Oops! Problem with the OTP', 'Invalid Mobile OTP entered');", true);
                 }
                 else if (txtEmailOTP.Value != sessionEmailOTP || string.IsNullOrEmpty(sessionEmailOTP))
                 {
+                    Session["contactOTPTries"] = Convert.ToInt32(Session["contactOTPTries"]) + 1;
+                    if (Convert.ToInt32(Session["contactOTPTries"]) >= 3) { Session["mo2558544425"] = null; Session["eo7008512281"] = null; }
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModal('Oops! Problem with the OTP', 'Invalid Email OTP entered');", true);
                 }
                 else
@@ -254,10 +262,9 @@ namespace Connect_DotNet.ReKYC
             }
         }
 
-        void sendOTP(string name, string mobile, string email, bool reactivationReq)
+        void sendOTP(string name, string mobile, string email, bool reactivationReq, string requestId)
         {
             name = name.Trim().ToUpper();
-            string requestId = string.Empty;
 
             string strNow = garvaNor.ssFunctions.GetServerDateTime(false);
             string valOTP = CommonFunctions.GenerateOTP(6);
@@ -325,6 +332,8 @@ namespace Connect_DotNet.ReKYC
 
             string strDT = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             Session["mo2558544425"] = valOTP + "#" + strDT; Session["eo7008512281"] = valEmailOTP + "#" + strDT;
+            Session["contactOTPTries"] = 0;
+            Session["otpMobileNo"] = mobile; Session["otpEmailId"] = email;
 
             txtMobileOTP.Value = ""; txtEmailOTP.Value = "";
         }
