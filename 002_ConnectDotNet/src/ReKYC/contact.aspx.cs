@@ -71,7 +71,7 @@ namespace Connect_DotNet.ReKYC
                     txtEmail.Value = Convert.ToString(dtMast.Rows[0]["email"]);
                 }
 
-                Boolean mbVisibility = true;
+                Boolean mbVisibility = (stStatus == "0" || stStatus == "3");
 
                 Boolean mbKRAChanges = mbReactivationReq || eKYC.ReKYCFunctions.isKRAChanges(stChanges);
 
@@ -225,7 +225,7 @@ namespace Connect_DotNet.ReKYC
                     return;
                 }
 
-                sendOTP(Convert.ToString(dtMast.Rows[0]["DESCR"]), stMobile, stEmail, mbReactivationReq);
+                sendOTP(Convert.ToString(dtMast.Rows[0]["DESCR"]), stMobile, stEmail, mbReactivationReq, Convert.ToString(dtReKYC.Rows[0]["requestId"]));
 
                 msgOTPSentSuccessfully.InnerHtml = "OTP has been sent successfully to your Mobile number [" + HttpUtility.HtmlEncode(stMobile) + "] and Email id ["+ HttpUtility.HtmlEncode(stEmail) +
                     "].";
@@ -234,17 +234,21 @@ namespace Connect_DotNet.ReKYC
             }
             else if (hdnBtnRequestClicked.Value == "Validate OTP")
             {
-                string[] SMSData = CommonFunctions.getSessionToString(Session["mo2558544425"], false).Split('#');
-                string[] EmailData = CommonFunctions.getSessionToString(Session["eo7008512281"], false).Split('#');
+                string[] SMSData = CommonFunctions.getSessionToString(Session["mo2558544425"], false).Split(new[] { '#' }, 3);
+                string[] EmailData = CommonFunctions.getSessionToString(Session["eo7008512281"], false).Split(new[] { '#' }, 3);
                 string stMobileOTP = SMSData[0];
                 string stEmailOTP = EmailData[0];
-                if (txtMobileOTP.Value != stMobileOTP || string.IsNullOrEmpty(stMobileOTP))
+                if (txtMobileOTP.Value != stMobileOTP || string.IsNullOrEmpty(stMobileOTP) || SMSData.Length < 3 || SMSData[2] != stMobile)
                 {
+                    Session["contactOTPTries"] = Convert.ToInt32(Session["contactOTPTries"]) + 1;
+                    if (Convert.ToInt32(Session["contactOTPTries"]) >= 3) { Session["mo2558544425"] = null; Session["eo7008512281"] = null; }
                     ScriptManager.RegisterStartupScript(Page, GetType(), "Message", "alertModal('Oops! Problem with the OTP', 'Invalid Mobile OTP entered');", true);
                     return;
                 }
-                else if (txtEmailOTP.Value != stEmailOTP || string.IsNullOrEmpty(stEmailOTP))
+                else if (txtEmailOTP.Value != stEmailOTP || string.IsNullOrEmpty(stEmailOTP) || EmailData.Length < 3 || EmailData[2] != stEmail)
                 {
+                    Session["contactOTPTries"] = Convert.ToInt32(Session["contactOTPTries"]) + 1;
+                    if (Convert.ToInt32(Session["contactOTPTries"]) >= 3) { Session["mo2558544425"] = null; Session["eo7008512281"] = null; }
                     ScriptManager.RegisterStartupScript(Page, GetType(), "Message", "alertModal('Oops! Problem with the OTP', 'Invalid Email OTP entered');", true);
                     return;
                 }
@@ -286,10 +290,9 @@ namespace Connect_DotNet.ReKYC
             }
         }
 
-        private void sendOTP(string name, string mobile, string email, Boolean reactivationReq)
+        private void sendOTP(string name, string mobile, string email, Boolean reactivationReq, string stRequestId)
         {
             name = name.Trim().ToUpper();
-            string stRequestId = string.Empty;
             string curDate = ssFunctions.GetServerDateTime(false);
 
             string mobileOTP = CommonFunctions.GenerateOTP(6);
@@ -351,8 +354,9 @@ namespace Connect_DotNet.ReKYC
                 spanDebugOTP.InnerHtml = "Mobile OTP: " + mobileOTP + " Email OTP: " + emailOTP;
             }
             string ot_Timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            Session["mo2558544425"] = mobileOTP + "#" + ot_Timestamp;
-            Session["eo7008512281"] = emailOTP + "#" + ot_Timestamp;
+            Session["mo2558544425"] = mobileOTP + "#" + ot_Timestamp + "#" + mobile;
+            Session["eo7008512281"] = emailOTP + "#" + ot_Timestamp + "#" + email;
+            Session["contactOTPTries"] = 0;
             txtMobileOTP.Value = "";
             txtEmailOTP.Value = "";
         }
