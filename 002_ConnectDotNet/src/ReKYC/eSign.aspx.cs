@@ -333,6 +333,12 @@ namespace Connect_DotNet.ReKYC
             }
             string stampPDF = Convert.ToString(dtStamp.Rows[0]["PDF"]).Trim();
             string serialNo = Convert.ToString(dtStamp.Rows[0]["SerialNo"]).Trim();
+            SqlCommand claimCmd = new SqlCommand("UPDATE " + ssConnApp.oApp.cDbName + "..StampStock SET LUsed=1, UsedFor='REKYC', UserDocId=@requestId " +
+                "WHERE SerialNo=@serialNo AND corrupted=0 AND (LUsed=0 OR (UsedFor='REKYC' AND UserDocId=@requestId))", ssConnApp.oApp.oDbEngine.oConnection);
+            claimCmd.Parameters.AddWithValue("@requestId", requestId);
+            claimCmd.Parameters.AddWithValue("@serialNo", serialNo);
+            if (claimCmd.ExecuteNonQuery() < 1)
+                return addStamptoPDF(Pdfpath);
             #endregion
             string eKYCbasePath = CommonFunctions.getWebIniValue("KYC", "BASE_FOLDER");
             string baseffPath = eKYCbasePath + @"\ReActivation\temp";
@@ -362,6 +368,11 @@ namespace Connect_DotNet.ReKYC
             }
             catch (Exception ex)
             {
+                if (!isPdfUsable(Pdfpath))
+                {
+                    hdnMsgModalOpen.Value = "Error in stamping" + "####" + "PDF document could not be stamped! " + ex.Message;
+                    return false;
+                }
                 dtStamp.ssReplace("corrupted", true);
                 dtStamp.ssReplace("corruptExMsg", CommonFunctions.getErrorWithInnerException(ex));
                 dtStamp.ssUpdate();
@@ -373,6 +384,19 @@ namespace Connect_DotNet.ReKYC
             dtStamp.ssReplace("LUsed", true);
             dtStamp.ssUpdate();
             return true;
+        }
+        private static bool isPdfUsable(string path)
+        {
+            try
+            {
+                using (FileStream fs = File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    PdfReader.Open(fs, PdfDocumentOpenMode.Import);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
         private void generatePDF()
         {
@@ -501,6 +525,10 @@ namespace Connect_DotNet.ReKYC
             {
                 File.Copy(tempPDF, Pdfpath, true);
                 CommonFunctions.deleteFile(tempPDF);
+            }
+            else
+            {
+                throw new Exception(result);
             }
         }
 
@@ -1734,7 +1762,7 @@ namespace Connect_DotNet.ReKYC
             dynamic jsonCoordinates = JsonConvert.DeserializeObject<dynamic>(SampleJson);
             ssDataTable dtREKYC_Nominees = ssFunctions.getDataTable("REKYC_Nominees", "requestId='" + sqlValue(requestId) + "'");
             bool optOutNominee = dtREKYC_Nominees.Rows.Count > 0 ? Convert.ToBoolean(dtREKYC_Nominees.Rows[0]["optOut"]) : false;
-            bool isDDPIChanged = Convert.ToBoolean(dtREKYC_REQUESTS.Rows[0]["DDPI"]);
+            bool isDDPIChanged = Convert.ToBoolean(dtREKYC_REQUESTS.Rows[0]["DDPI"]) && Convert.ToString(dtREKYC_REQUESTS.Rows[0]["changes"]).Split(',').Contains("DDPI");
 
             string commonStr = jsonCoordinates["CommonPages"];
             if (isDDPIChanged)
