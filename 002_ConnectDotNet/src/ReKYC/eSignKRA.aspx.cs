@@ -400,6 +400,11 @@ namespace Connect_DotNet.ReKYC
                 DocToPDFUsingLibreOffice(dtREKYC_REQUESTS, newTemplateFilePath, pdfEKYCKRA);
             
             CommonFunctions.deleteFile(newTemplateFilePath);
+            if (!File.Exists(pdfEKYCKRA))
+            {
+                hdnMsgModalOpen.Value = "Error in PDF generation####Unable to create the KRA PDF file. Please try again.";
+                return;
+            }
 
 
             // ........Append PDF files in a single PDF
