@@ -71,7 +71,7 @@ namespace Connect_DotNet.ReKYC
             }
             else
             {
-                bool isvisibleDivPreviousSteps = true;
+                bool isvisibleDivPreviousSteps = (status == "0" || status == "3");
 
                 bool RekycDone = (reactivationReq || eKYC.ReKYCFunctions.isKRAChanges(changes));
 
