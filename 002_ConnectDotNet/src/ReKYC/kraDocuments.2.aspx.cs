@@ -114,7 +114,7 @@ namespace Connect_DotNet.ReKYC
                 if (count == 30)
                 {
                     result = "Something is wrong unable to convert or create PDF file";
-                    break;
+                    throw new TimeoutException(result);
                 }
             }
             if (File.Exists(ChangeFileName))
@@ -127,20 +127,27 @@ namespace Connect_DotNet.ReKYC
         private void DocToPDFUsingMicrosoftOfficeInterop(string docFile, string Pdfpath)
         {
             Microsoft.Office.Interop.Word.Application wordApp = new Microsoft.Office.Interop.Word.Application();
-            wordApp.Visible = getKycSetup("WordAppVisible").ToLower() == "Yes".ToLower();
+            Microsoft.Office.Interop.Word.Document doc = null;
+            try
+            {
+                wordApp.Visible = getKycSetup("WordAppVisible").ToLower() == "Yes".ToLower();
 
-            Microsoft.Office.Interop.Word.Documents docs = wordApp.Documents;
-            Microsoft.Office.Interop.Word.Document doc = docs.Open(docFile);
-            replaceVariables(wordApp);
-            doc.ExportAsFixedFormat(Pdfpath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF);
-
-            doc.Close(false);
-            wordApp.Quit();
-            if (doc != null)
-                Marshal.ReleaseComObject(doc);
-            if (wordApp != null)
-                Marshal.ReleaseComObject(wordApp);
-            GC.Collect();
+                Microsoft.Office.Interop.Word.Documents docs = wordApp.Documents;
+                doc = docs.Open(docFile);
+                replaceVariables(wordApp);
+                doc.ExportAsFixedFormat(Pdfpath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF);
+            }
+            finally
+            {
+                if (doc != null)
+                    doc.Close(false);
+                wordApp.Quit();
+                if (doc != null)
+                    Marshal.ReleaseComObject(doc);
+                if (wordApp != null)
+                    Marshal.ReleaseComObject(wordApp);
+                GC.Collect();
+            }
         }
 
         private void replaceVariables(DocumentFormat.OpenXml.Wordprocessing.Body body)
@@ -658,7 +665,7 @@ namespace Connect_DotNet.ReKYC
         private string saveTempFile(string baseFolderPath, string requestId, string pdfPath, string fileName, byte[] fileBytes)
         {
             string tempFolder = CommonFunctions.getFolder(baseFolderPath + "\\ReKYC\\Modification\\temp");
-            string tempFileName = "temp_" + requestId + "_" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + "_" + fileName;
+            string tempFileName = "temp_" + requestId + "_" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + "_" + Path.GetFileName(fileName);
             string tempFilePath = tempFolder + "\\" + tempFileName;
             System.IO.File.WriteAllBytes(tempFilePath, fileBytes);
             return tempFilePath;
