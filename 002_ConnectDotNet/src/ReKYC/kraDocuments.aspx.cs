@@ -208,17 +208,14 @@ namespace Connect_DotNet.ReKYC
             {
                 System.Threading.Thread.Sleep(1000);
                 i++;
-                // On the 30th miss the loop stops with a failure message in returnMsg; no
-                // exception is raised.
+                // On the 30th miss the conversion fails with a timeout carrying the message.
                 if (i == 30)
                 {
                     returnMsg = "Something is wrong unable to convert or create PDF file";
-                    break;
+                    throw new TimeoutException(returnMsg);
                 }
             }
 
-            // If the PDF never appeared, nothing is copied and Pdfpath keeps whatever it held
-            // before.
             if (File.Exists(pdfFileName))
             {
                 // Overwrite is allowed so a repeated submit replaces an older KRA PDF; the
@@ -239,6 +236,9 @@ namespace Connect_DotNet.ReKYC
             // interface; every Word call below goes through this instance.
             Microsoft.Office.Interop.Word.Application wordApp =  System.Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID
                                                                       (new Guid("000209FF-0000-0000-C000-000000000046"))) as Microsoft.Office.Interop.Word.Application; 
+            Microsoft.Office.Interop.Word.Document wordDocument = null;
+            try
+            {
             // Word is shown only when WordAppVisible is "yes" in any letter case; any other value
             // keeps it hidden.
             wordApp.Visible = getKycSetup("WordAppVisible").ToLower() == "Yes".ToLower();
@@ -247,7 +247,7 @@ namespace Connect_DotNet.ReKYC
             Microsoft.Office.Interop.Word.Documents wordDocuments = wordApp.Documents;
             // The placeholders are replaced in this open document, and those changes reach the PDF
             // only through the export below.
-            Microsoft.Office.Interop.Word.Document wordDocument = wordDocuments.Open(docFile);
+            wordDocument = wordDocuments.Open(docFile);
 
             //Include hard coded varibales if any!
             replaceVariables(wordApp);
@@ -266,9 +266,12 @@ namespace Connect_DotNet.ReKYC
             // Closes without saving, so the .docx on disk keeps its placeholders; it is deleted by
             // the caller anyway.
             wordDocument.Close(ref SaveChanges);
-
-            // Exit Word using Quit.
-            ((Microsoft.Office.Interop.Word._Application)wordApp).Quit();
+            }
+            finally
+            {
+            // Exit Word using Quit, without saving any document still open.
+            object QuitSaveChanges = false, missing = Type.Missing;
+            ((Microsoft.Office.Interop.Word._Application)wordApp).Quit(ref QuitSaveChanges, ref missing, ref missing);
             // The document and application COM references are released after Quit so that no
             // runtime wrapper keeps Word alive.
             if (wordDocument != null)
@@ -280,6 +283,7 @@ namespace Connect_DotNet.ReKYC
             // Forces a collection so any remaining COM wrappers are finalized now, not at some
             // later collection.
             GC.Collect();
+            }
         }
 
         /// <summary>
