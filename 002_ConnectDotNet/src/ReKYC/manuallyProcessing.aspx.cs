@@ -78,7 +78,7 @@ namespace Connect_DotNet.ReKYC
                         divDOB.Style.Add("display", "block");
                     else
                         divDOB.Style.Add("display", "none");
-                    Boolean isDataAvailable = true;
+                    Boolean isDataAvailable = (kycStatus == "0" || kycStatus == "3");
                     Boolean isRenewalKyc = (reqForReactivationOnly || ReKYCFunctions.isKRAChanges(changedParameters));
 
                     if ((kycStatus == "0" || kycStatus == "3"))
@@ -282,7 +282,7 @@ namespace Connect_DotNet.ReKYC
                     dt.ssReplace("DOB", dtDateofBirth.Value);
                 }
                 ssDataTable dtDocs = ssFunctions.getDataTable("REKYC_documents", "requestId='" + escapeSql(this.requestId) + "'", "");
-                if (dtDocs.Rows.Count > 0)
+                if (dtDocs.Rows.Count > 0 && (changedParameters.Split(',').Contains("Address") || changedParameters.Split(',').Contains("DOB")))
                 {//if documents were already saved and the user changed address or dob, the saved documents are no longer valid
                     dtDocs.ssReplace("panFileName", "");
                     dtDocs.ssReplace("panFileContent", "");
