@@ -280,9 +280,9 @@ namespace Connect_DotNet.ReKYC
             string signedData = CommonFunctions.SHA256Encode(Auth_SP_User_ID + ":" + encPassword + ":" + callbackUrl);
 
             string response = generateToken(Auth_SP_User_ID, reqType, reqId, IsUAT, encPassword, signedData, callbackUrl);
-            dynamic tokenResponse = JsonConvert.DeserializeObject(response);
             try
             {
+                dynamic tokenResponse = JsonConvert.DeserializeObject(response);
                 string tokenResponseToken = CommonFunctions.JsonToString(tokenResponse["token"]);
                 if (!string.IsNullOrEmpty(tokenResponseToken))
                 {
@@ -354,7 +354,7 @@ namespace Connect_DotNet.ReKYC
                 using (var httpClient = new HttpClient())
                 {
                     ServicePointManager.Expect100Continue = true;
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
 
                     var json = "{\"clientId\":\"" + clientId + "\", \"reqFor\":\"" + reqFor + "\", \"reqId\":\"" + reqId + "\",\"UAT\":\"" + (IsUAT ? 1 : 0) + "\", \"encPassword\":\"" + encPassword + "\", \"callbackURL\":\"" + callbackUrl + "\"}";
                     var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
@@ -369,6 +369,7 @@ namespace Connect_DotNet.ReKYC
             }
             catch (Exception ex)
             {
+                resp = resp + " #### Error: " + CommonFunctions.getErrorWithInnerException(ex);
             }
 
             return resp;
@@ -462,6 +463,10 @@ namespace Connect_DotNet.ReKYC
                 postNSDLeSignRequest(IsUAT, pdfPath);
                 return true;
             }
+            catch (ThreadAbortException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 string exception = ex.Message.ToString();
@@ -512,6 +517,10 @@ namespace Connect_DotNet.ReKYC
                 postNSDLeSignRequest(IsUAT, pdfFullPath);
                 return true;
             }
+            catch (ThreadAbortException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 string exception = ex.Message.ToString();
@@ -536,7 +545,8 @@ namespace Connect_DotNet.ReKYC
                     string msg1 = "Something is wrong unable to create eSignRequestXml file";
                     CommonFunctions.SaveApiCallsResponseLog(reference, "eSign", "OUT", "{\"status\":\"3\",\"msg\":\"" + msg1 + "\"}", serverDateTime);
                     Response.Write(msg1);
-                    break;
+                    Response.End();
+                    return;
                 }
             }
 
