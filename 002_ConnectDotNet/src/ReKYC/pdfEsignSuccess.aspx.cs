@@ -93,7 +93,7 @@ namespace Connect_DotNet.ReKYC
                             {
                                 var msg_bytes = Convert.FromBase64String(msg);
                                 string decodedMSG = Encoding.UTF8.GetString(msg_bytes);
-                                var rtnResp = ", \"status\":\"5\", \"msg\":\"" + decodedMSG + "\", \"pdfPath\":\"" + serverDestinationFilePath.Replace("\\", "\\\\") + "\", \"esignCerSubject\":\"" + this.esignCerSubject + "\", \"esignUserName\":\"" + this.esignUserName + "\", \"esignAadhaar\":\"" + this.esignAadhaar + "\"}";
+                                var rtnResp = ", \"status\":\"5\", \"msg\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(decodedMSG) + "\", \"pdfPath\":\"" + serverDestinationFilePath.Replace("\\", "\\\\") + "\", \"esignCerSubject\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(this.esignCerSubject) + "\", \"esignUserName\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(this.esignUserName) + "\", \"esignAadhaar\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(this.esignAadhaar) + "\"}";
                                 string responseData = "{\"previousResponse\":" + previousResponse + rtnResp;
                                 CommonFunctions.SaveApiCallsResponseLog(reference, "eSign", "OUT", responseData, serverHitTime);
 
@@ -116,6 +116,10 @@ namespace Connect_DotNet.ReKYC
                     {
                         CommonFunctions.NewSessionVars(cSessionid);
                         this.eSign_Final(log_err, eSignType, serverDestinationFilePath, reqType, reqId, IsTorriRelCloud);
+                    }
+                    catch (System.Threading.ThreadAbortException)
+                    {
+                        throw;
                     }
                     catch (Exception)
                     {
@@ -303,11 +307,11 @@ namespace Connect_DotNet.ReKYC
             if (root.Attributes != null && root.Attributes["status"].Value != "1")
             {
                 string respStr = nameToShowOnSignatureStamp + " [" + ssApp.oApp.SessionVars.UserName + "] : errCode: " + root.Attributes["errCode"].Value + " & Error Message: " + root.Attributes["errMsg"].Value;
-                var rtnResp = ", \"status\":\"5\", \"msg\":\"" + respStr + "\", \"pdfPath\":\"" + pdfPath.Replace("\\", "\\\\") + "\", \"esignCerSubject\":\"" + esignCerSubject + "\", \"esignUserName\":\"" + esignUserName + "\", \"esignAadhaar\":\"" + esignAadhaar + "\"}";
+                var rtnResp = ", \"status\":\"5\", \"msg\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(respStr) + "\", \"pdfPath\":\"" + pdfPath.Replace("\\", "\\\\") + "\", \"esignCerSubject\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(esignCerSubject) + "\", \"esignUserName\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(esignUserName) + "\", \"esignAadhaar\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(esignAadhaar) + "\"}";
                 string responseData = "{\"previousResponse\":" + previousResponse + rtnResp;
                 CommonFunctions.SaveApiCallsResponseLog(reference, "eSign", "OUT", responseData, serverHitTime);
                 p.WriteTextFileLog("errCode: " + root.Attributes["errCode"].Value + " & Error Message: " + root.Attributes["errMsg"].Value, "log", dirName);
-                Response.Write(respStr);
+                Response.Write(Server.HtmlEncode(respStr));
                 return false;
             }
             else
@@ -390,10 +394,10 @@ namespace Connect_DotNet.ReKYC
             {
                 e.WriteLog("errCode: " + root.Attributes["errCode"].Value + " & Error Message: " + root.Attributes["errMsg"].Value, 1, dirName);
                 string respStr = nameToShowOnSignatureStamp + " [" + ssApp.oApp.SessionVars.UserName + "] : errCode: " + root.Attributes["errCode"].Value + " & Error Message: " + root.Attributes["errMsg"].Value;
-                var rtnResp = ", \"status\":\"5\", \"msg\":\"" + respStr + "\", \"pdfPath\":\"" + pdfPath.Replace("\\", "\\\\") + "\", \"esignCerSubject\":\"" + esignCerSubject + "\", \"esignUserName\":\"" + esignUserName + "\", \"esignAadhaar\":\"" + esignAadhaar + "\"}";
+                var rtnResp = ", \"status\":\"5\", \"msg\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(respStr) + "\", \"pdfPath\":\"" + pdfPath.Replace("\\", "\\\\") + "\", \"esignCerSubject\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(esignCerSubject) + "\", \"esignUserName\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(esignUserName) + "\", \"esignAadhaar\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(esignAadhaar) + "\"}";
                 string responseData = "{\"previousResponse\":" + previousResponse + rtnResp;
                 CommonFunctions.SaveApiCallsResponseLog(reference, "eSign", "OUT", responseData, serverHitTime);
-                Response.Write(respStr);
+                Response.Write(Server.HtmlEncode(respStr));
                 return false;
             }
             else
@@ -470,7 +474,7 @@ namespace Connect_DotNet.ReKYC
                 mainStatus = "2";
             }
 
-            string responseData = "{\"status\":\"" + mainStatus + "\", \"msg\":\"" + eSignSuccessMsg + "\", \"pdfPath\":\"" + pdfFilePath.Replace("\\", "\\\\") + "\", \"esignCerSubject\":\"" + this.esignCerSubject + "\", \"esignUserName\":\"" + this.esignUserName + "\", \"esignAadhaar\":\"" + this.esignAadhaar + "\"}";
+            string responseData = "{\"status\":\"" + mainStatus + "\", \"msg\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(eSignSuccessMsg) + "\", \"pdfPath\":\"" + pdfFilePath.Replace("\\", "\\\\") + "\", \"esignCerSubject\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(this.esignCerSubject) + "\", \"esignUserName\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(this.esignUserName) + "\", \"esignAadhaar\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(this.esignAadhaar) + "\"}";
             CommonFunctions.SaveApiCallsResponseLog(reference, "eSign", "OUT", responseData, serverHitTime);
 
             if (mainStatus != "1")
@@ -761,7 +765,7 @@ namespace Connect_DotNet.ReKYC
                     mail.cSubject = "Account reactivation request - #" + reqId;
                 else
                     mail.cSubject = "Request for Account Modification - #" + reqId;
-                mail.cBodyText = getReactivationContent(reqId, baseFolderPath, cName);
+                mail.cBodyText = reactivation ? getReactivationContent(reqId, baseFolderPath, cName) : getReKycModificationContent(reqId, baseFolderPath, cName);
             }
 
             mail.cTo = cEMail;
@@ -840,9 +844,15 @@ namespace Connect_DotNet.ReKYC
                 Response.Clear();
                 Response.ContentType = "application/octet-stream";
                 Response.AddHeader("Content-Disposition", "attachment; filename=\"" + filename + "\"");
-                Response.WriteFile(outputPdfPath);
-                Response.End();
-                File.Delete(outputPdfPath);
+                try
+                {
+                    Response.WriteFile(outputPdfPath, true);
+                    Response.End();
+                }
+                finally
+                {
+                    File.Delete(outputPdfPath);
+                }
             }
         }
 
