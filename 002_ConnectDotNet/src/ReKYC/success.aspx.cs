@@ -77,13 +77,14 @@ namespace Connect_DotNet.ReKYC
                 if (root.Attributes != null && root.Attributes["status"].Value != "1")
                 {
                     eSign.WriteTextFileLog("errCode: " + root.Attributes["errCode"].Value + " & Error Message: " + root.Attributes["errMsg"].Value, "log", signedpath);
-                    Response.Write(cName + " [" + ssApp.oApp.SessionVars.UserName + "] : errCode: " + root.Attributes["errCode"].Value + " & Error Message: " + root.Attributes["errMsg"].Value);
+                    Response.Write(cName + " [" + ssApp.oApp.SessionVars.UserName + "] : errCode: " + HttpUtility.HtmlEncode(root.Attributes["errCode"].Value) + " & Error Message: " + HttpUtility.HtmlEncode(root.Attributes["errMsg"].Value));
                     return;
                 }
                 string xmlpath = signedpath + @"\" + unsignpdfname + "_responseXML.txt";
                 File.WriteAllText(xmlpath, xmlResp);
                 string stampsignpath = eSign.stampSignOnDocument(filePath, jarfile, tickImage, x, y, signedpath + @"\" + unsignpdfname + "_responseXML.txt", m, n, pdfHeader, pdfHeader1, pdfHeader2, w, h, pdfHeader3, copyfilenamepath, jrebinfolderpath, logoflagbyte);
-                while (!File.Exists(copyfilenamepath + @"\" + unsignpdfname + "_signedFinal.pdf"))
+                int waitedSeconds = 0;
+                while (!File.Exists(copyfilenamepath + @"\" + unsignpdfname + "_signedFinal.pdf") && waitedSeconds++ < Server.ScriptTimeout)
                 {
                     System.Threading.Thread.Sleep(1000);
                 }
