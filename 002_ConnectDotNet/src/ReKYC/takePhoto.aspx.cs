@@ -98,7 +98,7 @@ namespace Connect_DotNet.ReKYC
                 if (!Page.IsPostBack)
                 {
                     spanPAN.InnerHtml = HttpUtility.HtmlEncode(sPan);
-                    spanAadhaar.InnerHtml = HttpUtility.HtmlEncode(sAadhaarFull);
+                    spanAadhaar.InnerHtml = HttpUtility.HtmlEncode(sAadhaar);
                     hFullName.InnerHtml = HttpUtility.HtmlEncode(sDescr);
                     spanUCC.InnerHtml = HttpUtility.HtmlEncode(ssApp.oApp.SessionVars.UserName);
                     spanDOB.InnerHtml = Convert.ToDateTime(sDOB).ToString("dd-MM-yyyy");
@@ -239,6 +239,9 @@ namespace Connect_DotNet.ReKYC
                         divCapturedPhoto.Style.Add("display", "block");
                         capturedImage.Src = "data:image/png;base64;base64," + Convert.ToBase64String(ImageToByteArray(cropedBitmap));
                         Session.Add("capturedPhotoBase64String", Convert.ToBase64String(ImageToByteArray(cropedBitmap)));
+                        cropedBitmap.Dispose();
+                        sourceBitmap.Dispose();
+                        mStream.Dispose();
 
                     }
                     divContinueNext.Style.Add("display", "none");
