@@ -216,7 +216,7 @@ namespace Connect_DotNet.ReKYC
                 }
 
                 #region "PAN File Upload"
-                if ((!fetchFromDL || string.IsNullOrEmpty(Convert.ToString(dtDoc.Rows[0]["panFileContent"]).Trim())) && isKRAChanges)
+                if ((!fetchFromDL || !isDocsExist || string.IsNullOrEmpty(Convert.ToString(dtDoc.Rows[0]["panFileContent"]).Trim())) && isKRAChanges)
                     divPANfile.Style["display"] = "block";
                 else
                     divPANfile.Style["display"] = "none";
@@ -234,7 +234,7 @@ namespace Connect_DotNet.ReKYC
                     Response.Redirect(ReKYCFunctions.getRedirectPage("DigiLockerKYC"));
                     return;
                 }
-                else if ((!fetchFromDL || string.IsNullOrEmpty(Convert.ToString(dtDoc.Rows[0]["AadhaarFileContent"]).Trim())) && isKRAChanges)
+                else if ((!fetchFromDL || !isDocsExist || string.IsNullOrEmpty(Convert.ToString(dtDoc.Rows[0]["AadhaarFileContent"]).Trim())) && isKRAChanges)
                 {
                     divAadhaarFile.Style["display"] = "block";
                     aadhaarNumber = (!string.IsNullOrEmpty(aadhaarNumber)) ? aadhaarNumber : maskedAadhaarNo;
