@@ -44,7 +44,7 @@ namespace Connect_DotNet
                 }
 
                 strEncRequest = ccaCrypto.Encrypt(ccaRequest, workingKey);
-                strMerchantId = Request.Form["merchant_id"].ToString();
+                strMerchantId = Request.Form["merchant_id"] ?? strMerchantId;
             }
 
 
