@@ -65,7 +65,7 @@ namespace Connect_DotNet.Symphony
           
             //Ensure support for TLS 1.2
             System.Net.ServicePointManager.Expect100Continue = true;
-            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+            System.Net.ServicePointManager.SecurityProtocol |= System.Net.SecurityProtocolType.Tls12;
 
             if (!VerifyTokenSymphony(userID, token))
             {
@@ -90,7 +90,8 @@ namespace Connect_DotNet.Symphony
             string verifyTokenURL = ssFunctions.GetKeyData("API_SYMPHONY_SILENT_VERIFY_URL");
             try
             {
-                System.Net.Http.HttpClient httpClient = new System.Net.Http.HttpClient();
+                using (System.Net.Http.HttpClient httpClient = new System.Net.Http.HttpClient())
+                {
                 string jsonReq = "{" +
                     "\"UserId\" : \"" + userID + "\"," +
                     "\"Token\":\"" + token + "\"" +
@@ -99,11 +100,12 @@ namespace Connect_DotNet.Symphony
                 httpClient.DefaultRequestHeaders.Add("Authorization", token);
                 System.Net.Http.StringContent httpContent = new System.Net.Http.StringContent(jsonReq, System.Text.Encoding.UTF8, "application/json");
 
-                System.Net.Http.HttpResponseMessage httpResponse = httpClient.PostAsync(verifyTokenURL, httpContent).Result;
+                using (System.Net.Http.HttpResponseMessage httpResponse = httpClient.PostAsync(verifyTokenURL, httpContent).Result)
+                {
                 string response = httpResponse.Content.ReadAsStringAsync().Result;
 
                 //for debug purpose only - Save the API response for verification purpose
-                if (!string.IsNullOrEmpty(Request.QueryString["saveResponse"]))
+                if (System.Diagnostics.Debugger.IsAttached && !string.IsNullOrEmpty(Request.QueryString["saveResponse"]))
                 {
                     string finalSaveResponseLocation = Request.QueryString["saveResponse"];
                     finalSaveResponseLocation = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(finalSaveResponseLocation));
@@ -115,6 +117,8 @@ namespace Connect_DotNet.Symphony
                     ///parse response
                     var jsonResponse= JsonConvert.DeserializeObject<dynamic>(response);
                     retVal = Convert.ToString(jsonResponse["type"]) == "success" || Convert.ToString(jsonResponse["description"]) == "Valid Token Provided";
+                }
+                }
                 }
             }
             catch (Exception ex)
