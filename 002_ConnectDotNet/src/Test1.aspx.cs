@@ -80,6 +80,8 @@ namespace Connect_DotNet
             ).Result;
 
             string responseStr = response.Content.ReadAsStringAsync().Result;
+            response.Dispose();
+            client.Dispose();
             var result = JsonConvert.DeserializeObject<dynamic>(responseStr);
 
             string encryptedData = result.data;
@@ -187,9 +189,9 @@ namespace Connect_DotNet
         // SIGN (.p12)
         public static string CreateSignature(string data, string pfxPath, string pfxPassword)
         {
-            var certificate = new X509Certificate2(pfxPath,
+            using (var certificate = new X509Certificate2(pfxPath,
                 pfxPassword,
-                X509KeyStorageFlags.Exportable);
+                X509KeyStorageFlags.Exportable))
 
             using (RSA rsa = certificate.GetRSAPrivateKey())
             {
@@ -244,7 +246,8 @@ namespace Connect_DotNet
         public string SignData(string data, string pfxPath, string password)
         {
             // Load the .p12 / .pfx certificate with private key
-            X509Certificate2 cert = new X509Certificate2(pfxPath, password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable);
+            using (X509Certificate2 cert = new X509Certificate2(pfxPath, password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable))
+            {
 
             // Convert your data string to bytes
             byte[] dataBytes = Encoding.UTF8.GetBytes(data);
@@ -267,6 +270,7 @@ namespace Connect_DotNet
             // Encode the PKCS#7 signature as Base64
             byte[] encodedSignedCms = signedCms.Encode();
             return Convert.ToBase64String(encodedSignedCms);
+            }
         }
 
         public bool VerifySignData(string data, string signatureBase64)
