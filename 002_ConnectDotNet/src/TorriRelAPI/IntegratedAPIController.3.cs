@@ -107,8 +107,9 @@ namespace Connect_DotNet.TorriRelAPI
                     return createRupeeseedBrokerageResponse(json, "Success", HttpStatusCode.OK);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError("RupeeseedBrk: " + ex.ToString());
                 return createRupeeseedBrokerageResponse("Exception", "Error", HttpStatusCode.OK);
             }
         }
