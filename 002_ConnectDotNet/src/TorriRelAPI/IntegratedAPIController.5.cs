@@ -46,7 +46,6 @@ namespace Connect_DotNet.TorriRelAPI
         }
 
         [HttpPut]
-        [HttpDelete]
         public HttpResponseMessage Put(int id, [FromBody]string value)
         {
             return Request.CreateResponse(HttpStatusCode.NotImplemented, "This feature temporarily unavailable.");
