@@ -148,7 +148,8 @@ namespace Connect_DotNet.TorriRelAPI
         private string sendHappyBirthdayMsg(string from, DataTable dtUserData) {
             foreach (DataRow dr in dtUserData.Rows)
             {
-                if (DateTime.Now.ToString("dd-MM") == Convert.ToDateTime(dr["BIRTH_DATE"]).ToString("dd-MM"))
+                DateTime birthDate;
+                if (DateTime.TryParse(Convert.ToString(dr["BIRTH_DATE"]), out birthDate) && DateTime.Now.ToString("dd-MM") == birthDate.ToString("dd-MM"))
                 {
                     WhatsappMessage msgBD = new WhatsappMessage();
                     msgBD.type = "image";
@@ -342,6 +343,7 @@ namespace Connect_DotNet.TorriRelAPI
             }
             catch (Exception)
             {
+                throw;
             }
             return dtRow;
         }
