@@ -52,6 +52,7 @@ namespace Connect_DotNet.TorriRelAPI
             catch (HttpRequestException ex)
             {
                 hrm = Request.CreateResponse(HttpStatusCode.ExpectationFailed, ex.Message);
+                return hrm;
             }
 
             hrm = Request.CreateResponse(HttpStatusCode.BadRequest,
