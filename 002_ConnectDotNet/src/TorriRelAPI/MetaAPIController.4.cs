@@ -26,7 +26,7 @@ namespace Connect_DotNet.TorriRelAPI
                 if (Regex.Match(messageValue, @"^\d\d/\d\d/\d\d\d\d").Success)
                 {
                     DataRow[] dr = dtTodaysWhatsappResMessages.Select("text = 'Custom Date Range' OR text = 'Custom Date'");
-                    TodayRangeItemId = Convert.ToString(dr[0]["itemId"]);
+                    if (dr.Count() > 0) TodayRangeItemId = Convert.ToString(dr[0]["itemId"]);
                 }
             }
 
