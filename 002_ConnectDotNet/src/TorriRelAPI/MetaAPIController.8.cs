@@ -321,8 +321,8 @@ namespace Connect_DotNet.TorriRelAPI
             {
 
                 (DateTime start, DateTime end) = GetPreviousQuarterStartAndEndDate(currentDate);
-                fromdate = start.ToString("dd/MM/yyyy");
-                todate = end.ToString("dd/MM/yyyy");
+                fromdate = start.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                todate = end.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == "DPLedg2")
             {
@@ -330,8 +330,8 @@ namespace Connect_DotNet.TorriRelAPI
                 // Get current quarter start and end date
 
                 (DateTime start, DateTime end) = GetQuarterStartAndEndDate(currentDate);
-                fromdate = start.ToString("dd/MM/yyyy");
-                todate = end.ToString("dd/MM/yyyy");
+                fromdate = start.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                todate = end.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == "DPLedg3")
             {
@@ -488,8 +488,8 @@ namespace Connect_DotNet.TorriRelAPI
             {
 
                 (DateTime start, DateTime end) = GetPreviousQuarterStartAndEndDate(currentDate);
-                fromdate = start.ToString("dd/MM/yyyy");
-                todate = end.ToString("dd/MM/yyyy");
+                fromdate = start.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                todate = end.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == "DPTran2")
             {
@@ -497,8 +497,8 @@ namespace Connect_DotNet.TorriRelAPI
                 // Get current quarter start and end date
 
                 (DateTime start, DateTime end) = GetQuarterStartAndEndDate(currentDate);
-                fromdate = start.ToString("dd/MM/yyyy");
-                todate = end.ToString("dd/MM/yyyy");
+                fromdate = start.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                todate = end.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == "DPTran3")
             {
