@@ -317,7 +317,6 @@ namespace Connect_DotNet.TorriRelAPI
 
         // PUT api/<controller>/5
         [HttpPut]
-        [HttpDelete]
         public HttpResponseMessage Put(int id, [FromBody] string value)
         {
             return Request.CreateResponse(HttpStatusCode.NotImplemented, "This feature temporarily unavailable.");
