@@ -122,8 +122,10 @@ namespace Connect_DotNet.TorriRelAPI
                 this.result = result;
                 resultStatus = result.StatusCode;
                 string resContent = result.Content.ReadAsStringAsync().Result;
+                httpClient.Dispose();
                 if (resultStatus != HttpStatusCode.OK)
                 {
+                    sendingError = true;
                     return resContent;
                 }
                 sendingError = false;
@@ -163,7 +165,7 @@ namespace Connect_DotNet.TorriRelAPI
 
         public static string getDateAsReportFormat(DateTime date)
         {
-            string dateStr = date.ToString("dd/MM/yyyy").Replace("-", "/");
+            string dateStr = date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).Replace("-", "/");
             return dateStr;
         }
 
@@ -173,7 +175,7 @@ namespace Connect_DotNet.TorriRelAPI
             {
                 report = report ?? "",
                 ucc = ucc ?? "",
-                segment = segment.ToLower(),
+                segment = (segment ?? "").ToLower(),
                 date = date ?? "",
                 datefrom = datefrom ?? "",
                 dateto = dateto ?? "",
@@ -213,9 +215,12 @@ namespace Connect_DotNet.TorriRelAPI
                 this.result = result;
                 resultStatus = result.StatusCode;
                 jsonBody = result.Content.ReadAsStringAsync().Result;
+                httpClient.Dispose();
                     
                 if (resultStatus != HttpStatusCode.OK)
                 {
+                    sendingError = true;
+                    success = false;
                     return jsonBody;
                 }
 
