@@ -467,6 +467,10 @@ namespace Connect_DotNet.TorriRelAPI
                                                         <th>Buy Amount</th>
                                                         <th>Buy Avgrt</th>
                                                         <th>Buy Quantity</th>
+                                                        <th>Close Rate</th>
+                                                        <th>Cost Value</th>
+                                                        <th>DF Amount</th>
+                                                        <th>DF Quantity</th>
                                                         <th>FMC_310118</th>
 										                <th>LTPL</th>
                                                         <th>LTPL N Tax</th>
