@@ -144,11 +144,11 @@ namespace Connect_DotNet.TorriRelAPI
             }
             else if (this.ddlAPIList.SelectedItem.Value == "SetPrimaryBank")
             {
-                this.txtJson.Text = "{\r\n    \"key\": \"YOUR_API_KEY\",\r\n    \"UCC\": \"34400\",\r\n    \"Acno\": \"000000003\",\r\n}";
+                this.txtJson.Text = "{\r\n    \"key\": \"YOUR_API_KEY\",\r\n    \"UCC\": \"34400\",\r\n    \"Acno\": \"000000003\"\r\n}";
             }
             else if (this.ddlAPIList.SelectedItem.Value == "SetPrimaryDP")
             {
-                this.txtJson.Text = "{\r\n    \"key\": \"YOUR_API_KEY\",\r\n    \"UCC\": \"34400\",\r\n    \"ClientID\": \"10246201\",\r\n}";
+                this.txtJson.Text = "{\r\n    \"key\": \"YOUR_API_KEY\",\r\n    \"UCC\": \"34400\",\r\n    \"ClientID\": \"10246201\"\r\n}";
             }
             else if (this.ddlAPIList.SelectedItem.Value == "GetFirstLastTradedDateSegmentWise")
             {
