@@ -16,6 +16,8 @@ namespace Connect_DotNet.TorriRelAPI
         public const string TypeDouble = "Double";
         public const string TypeBoolean = "Boolean";
 
+        private static readonly HttpClient httpClient = new HttpClient();
+
         protected HtmlForm form1;
         protected TextBox txtURL;
         protected DropDownList ddlAPIList;
@@ -43,12 +45,13 @@ namespace Connect_DotNet.TorriRelAPI
 
         protected void btnPost_Click(object sender, EventArgs e)
         {
-            var httpClient = new HttpClient();
             HttpContent httpContentCloud = new StringContent(txtJson.Text, Encoding.UTF8, "application/json");
             var response = httpClient.PostAsync(lblFullURL.Text, httpContentCloud).Result;
 
             HttpStatusCode ResultStatus = response.StatusCode;
             string resultContent = response.Content.ReadAsStringAsync().Result;
+            response.Dispose();
+            httpContentCloud.Dispose();
             divResult.Visible = true;
             if (ResultStatus == HttpStatusCode.OK)
             {
