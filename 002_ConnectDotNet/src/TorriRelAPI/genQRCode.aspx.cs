@@ -75,13 +75,17 @@ namespace Connect_DotNet.TorriRelAPI
             WebRequest wrGETURL = WebRequest.Create(URL);
 
             response = wrGETURL.GetResponse();
+            try
+            {
             stream = response.GetResponseStream();
             sr = new StreamReader(stream);
 
             using (var output = new MemoryStream())
             {
-                System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
-                img.Save(output, img.RawFormat);
+                using (System.Drawing.Image img = System.Drawing.Image.FromStream(stream))
+                {
+                    img.Save(output, img.RawFormat);
+                }
 
                 byte[] qrCodeImage = output.ToArray();
 
@@ -97,9 +101,13 @@ namespace Connect_DotNet.TorriRelAPI
 
             }
 
-            response.Close();
-            stream.Close();
-            sr.Close();
+            }
+            finally
+            {
+                response.Close();
+                if (stream != null) stream.Close();
+                if (sr != null) sr.Close();
+            }
 
         }
         private void QRCodeUsingSharePro(string width, string data, bool bResponseAsBase64String = false)
@@ -117,7 +125,7 @@ namespace Connect_DotNet.TorriRelAPI
                             w = (int)Math.Round((Convert.ToDecimal(width)) / 150);
                             if (w == 0) w = 1;
                         }
-                        Bitmap qrCodeImage = qrCode.GetGraphic(w);
+                        using (Bitmap qrCodeImage = qrCode.GetGraphic(w))
 
                         using (var output = new MemoryStream())
                         {
