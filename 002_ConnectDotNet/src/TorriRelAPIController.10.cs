@@ -95,7 +95,7 @@ namespace Connect_DotNet
                 cmd.Parameters.AddWithValue("@cUCC", JsonToString(jContent["cUCC"]));
                 cmd.Parameters.AddWithValue("@cOldPwd", JsonToString(jContent["cOldPwd"]));
                 cmd.Parameters.AddWithValue("@cNewPwd", JsonToString(jContent["cNewPwd"]));
-                SqlParameter opSuccess = new ("@lSuccess", DbType.Boolean);
+                SqlParameter opSuccess = new ("@lSuccess", SqlDbType.Bit);
                 opSuccess.Direction = ParameterDirection.Output;
                 cmd.Parameters.Add(opSuccess);
                 cmd.ExecuteNonQuery();
