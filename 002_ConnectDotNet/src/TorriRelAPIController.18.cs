@@ -90,24 +90,28 @@ namespace Connect_DotNet
                 {
                     string updateQuery = "Update " + ssConnApp.oApp.cDbName + "..BKMAST set [TYPE]='Secondary' where  subcd = @SUBCD and BANKCD=@BANKCD";
 
-                    SqlCommand TestCmd = new SqlCommand(updateQuery, ssConnApp.oApp.oDbEngine.oConnection);
+                    using (SqlCommand TestCmd = new SqlCommand(updateQuery, ssConnApp.oApp.oDbEngine.oConnection))
+                    {
 
                     TestCmd.Parameters.AddWithValue("@SUBCD", subcd);
 
                     TestCmd.Parameters.AddWithValue("@BANKCD", bankcd);
 
                     TestCmd.ExecuteNonQuery();
+                    }
                 }
 
                 string updateprimaryquery =  "Update " + ssConnApp.oApp.cDbName + "..BKMAST set [TYPE]='Primary' where  subcd = @SUBCD and ACNO=@Acno";
 
-                SqlCommand newTestCmd = new SqlCommand(updateprimaryquery, ssConnApp.oApp.oDbEngine.oConnection);
+                using (SqlCommand newTestCmd = new SqlCommand(updateprimaryquery, ssConnApp.oApp.oDbEngine.oConnection))
+                {
 
                 newTestCmd.Parameters.AddWithValue("@SUBCD", subcd);
 
                 newTestCmd.Parameters.AddWithValue("@Acno", acno);
 
                 newTestCmd.ExecuteNonQuery();
+                }
 
                 return Request.CreateResponse(HttpStatusCode.OK, new 
                 {
