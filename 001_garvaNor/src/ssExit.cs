@@ -19,7 +19,8 @@ namespace garvaNor
    	public ssExit()
 		{
          ForeColor = Color.Crimson;
-         Image = new System.Drawing.Icon(Properties.Resources.Exit, 16, 16).ToBitmap();
+         using (System.Drawing.Icon icon = new System.Drawing.Icon(Properties.Resources.Exit, 16, 16))
+            Image = icon.ToBitmap();
       }
       //=======================================================
       [System.ComponentModel.DesignerSerializationVisibility(

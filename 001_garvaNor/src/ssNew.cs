@@ -15,7 +15,8 @@ namespace garvaNor
    	public ssNew()
 		{
 			ForeColor=Color.MediumBlue;
-         Image = new System.Drawing.Icon(Properties.Resources.New, 16, 16).ToBitmap();
+         using (System.Drawing.Icon icon = new System.Drawing.Icon(Properties.Resources.New, 16, 16))
+            Image = icon.ToBitmap();
       }
       //======================================================
       [System.ComponentModel.DesignerSerializationVisibility(

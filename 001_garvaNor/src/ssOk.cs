@@ -19,7 +19,8 @@ namespace garvaNor
    	public ssOk()
 		{
 			ForeColor=Color.Green;
-         Image = new System.Drawing.Icon(Properties.Resources.Ok, 16, 16).ToBitmap();
+         using (System.Drawing.Icon icon = new System.Drawing.Icon(Properties.Resources.Ok, 16, 16))
+            Image = icon.ToBitmap();
       }
       //======================================================
       [System.ComponentModel.DesignerSerializationVisibility(

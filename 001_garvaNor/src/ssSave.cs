@@ -17,7 +17,8 @@ namespace garvaNor
 			ForeColor=Color.Green;
          // Icon(..., 16, 16) selects the closest-sized image in the icon resource before ToBitmap
          // turns it into the button Image.
-         Image = new System.Drawing.Icon(Properties.Resources.Save, 16, 16).ToBitmap();
+         using (System.Drawing.Icon icon = new System.Drawing.Icon(Properties.Resources.Save, 16, 16))
+            Image = icon.ToBitmap();
       }
       //======================================================
       [System.ComponentModel.DesignerSerializationVisibility(
