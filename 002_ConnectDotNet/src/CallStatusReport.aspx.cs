@@ -134,7 +134,7 @@ namespace Connect_DotNet
 			List<string> orgCodeList = new List<string>();
 			foreach (var orgCode in OrgList.Split(','))
 			{
-				if (permittedOrgs.Contains(orgCode.Trim())) orgCodeList.Add(orgCode);
+				if (permittedOrgs.Contains(orgCode.Trim())) orgCodeList.Add(orgCode.Trim());
 			}
 			if (orgCodeList.Count == 0) orgCodeList.Add("");
 
@@ -151,7 +151,7 @@ namespace Connect_DotNet
 								JOIN " + CommonFunctions.getCurrentDbTableName("DLMAST") + @" AS CL ON CC.TargetId = CL.SUBCD
 								WHERE CC.SourceId IN ("+ string.Join(", ", parameterPlaceholders) + @") AND
 										"+ TypeCondition + @" AND CC.TargetType = 'CLIENT' AND CC.Success = @Success
-										AND CC.CallTime BETWEEN @dtFrom AND @dtTo
+										AND CC.CallTime >= @dtFrom AND CC.CallTime < @dtTo
 								UNION
 								SELECT CC.SourceId,OT.Descr AS CalledBy,
 										CC.TargetId,SB.Descr AS CalledTo,CC.CallTime,
@@ -161,7 +161,7 @@ namespace Connect_DotNet
 								JOIN " + CommonFunctions.getCurrentDbTableName("SBMAST") + @" AS SB ON CC.TargetId = SB.SBCODE
 								WHERE CC.SourceId IN (" + string.Join(", ", parameterPlaceholders) + @") AND
 										" + TypeCondition + @" AND CC.TargetType = 'SUBBR' AND CC.Success = @Success
-										AND CC.CallTime BETWEEN @dtFrom AND @dtTo
+										AND CC.CallTime >= @dtFrom AND CC.CallTime < @dtTo
 								UNION
 								SELECT CC.SourceId,OT.Descr AS CalledBy,
 										CC.TargetId,LM.Descr AS CalledTo,CC.CallTime,
@@ -171,7 +171,7 @@ namespace Connect_DotNet
 								JOIN " + CommonFunctions.getCurrentDbTableName("STFLEADMAST") + @" AS LM ON CC.TargetId = LM.LeadCd
 								WHERE CC.SourceId IN (" + string.Join(", ", parameterPlaceholders) + @") AND
 										" + TypeCondition + @" AND CC.TargetType = 'LEAD' AND CC.Success = @Success
-										AND CC.CallTime BETWEEN @dtFrom AND @dtTo
+										AND CC.CallTime >= @dtFrom AND CC.CallTime < @dtTo
 							)
 							SELECT * FROM Cte_Data ORDER BY CalledBy,CalledTo,Type,CallTime DESC";
 
@@ -191,7 +191,7 @@ namespace Connect_DotNet
 				}
 
 				command.Parameters.AddWithValue("@dtFrom", dtFrom.Date);
-				command.Parameters.AddWithValue("@dtTo", dtTo.Date);
+				command.Parameters.AddWithValue("@dtTo", dtTo.Date.AddDays(1));
 				command.Parameters.AddWithValue("@Success", Convert.ToInt32(chkSuccess.Value));
 
 				SqlDataAdapter da = new SqlDataAdapter(command);
