@@ -251,7 +251,7 @@ namespace Connect_DotNet.NSDL_MPI
 
             foreach (DataRow rProduct in tbl.Rows)
             {
-                if (Convert.ToString(rProduct["quantity"]) == "0")
+                if (Convert.ToString(rProduct["quantity"]) == "0" || Convert.ToString(rProduct["quantity"]).StartsWith("-"))
                     rowsToRemove.Add(rProduct);
             }
 
@@ -305,7 +305,7 @@ namespace Connect_DotNet.NSDL_MPI
                 }
                 secDtls += "{\"seqNo\":" + "\"" + this.nSeqNo + "\","
                                 + "\"isin\":" + "\"" + row["isin"] + "\","
-                                + "\"isinNm\":" + "\"" + isinName + "\","
+                                + "\"isinNm\":" + "\"" + System.Web.HttpUtility.JavaScriptStringEncode(isinName) + "\","
                                 + "\"quantity\":" + "\"" + row["quantity"] + "\","
                                 + "\"lockInReasonCode\":" + "\"" + "" + "\","
                                 + "\"lockInReleaseDate\":" + "\"" + "" + "\"}";
@@ -334,7 +334,7 @@ namespace Connect_DotNet.NSDL_MPI
                 }
                 secDtls += "{\"seqNo\":" + "\"" + this.nSeqNo + "\","
                                 + "\"isin\":" + "\"" + valSpl[0] + "\","
-                                + "\"isinNm\":" + "\"" + isinName + "\","
+                                + "\"isinNm\":" + "\"" + System.Web.HttpUtility.JavaScriptStringEncode(isinName) + "\","
                                 + "\"quantity\":" + "\"" + valSpl[2] + "\","
                                 + "\"lockInReasonCode\":" + "\"" + "" + "\","
                                 + "\"lockInReleaseDate\":" + "\"" + "" + "\"}";
@@ -385,7 +385,7 @@ namespace Connect_DotNet.NSDL_MPI
             }
             foreach (DataRow rProduct in tbl.Rows)
             {
-                if (Convert.ToString(rProduct["quantity"]) == "0")
+                if (Convert.ToString(rProduct["quantity"]) == "0" || Convert.ToString(rProduct["quantity"]).StartsWith("-"))
                 {
                     continue;
                 }
@@ -406,7 +406,7 @@ namespace Connect_DotNet.NSDL_MPI
                 }
                 secDtls += "{\"seqNo\":" + "\"" + this.nSeqNo + "\","
                                 + "\"isin\":" + "\"" + rProduct["isin"] + "\","
-                                + "\"isinNm\":" + "\"" + isinName + "\","
+                                + "\"isinNm\":" + "\"" + System.Web.HttpUtility.JavaScriptStringEncode(isinName) + "\","
                                 + "\"quantity\":" + "\"" + rProduct["quantity"] + "\","
                                 + "\"lockInReasonCode\":" + "\"" + "" + "\","
                                 + "\"lockInReleaseDate\":" + "\"" + "" + "\"}";
