@@ -34,8 +34,9 @@ namespace Connect_DotNet.Odin63Moons
             string cReturn = "";
             try
             {
-                System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
-                var result = client.GetAsync(cValidationURLwithParam).Result;
+                using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+                using (var result = client.GetAsync(cValidationURLwithParam).Result)
+                {
                 var statusCode = result.StatusCode;
                 var responseContent = result.Content.ReadAsStringAsync();
 
@@ -49,6 +50,7 @@ namespace Connect_DotNet.Odin63Moons
                         // Backoffice did't return success code
                         cMessage = cReturn;
                     }
+                }
                 }
             }
             catch (Exception ex)
