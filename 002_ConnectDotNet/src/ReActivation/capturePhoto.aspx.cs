@@ -62,7 +62,7 @@ namespace Connect_DotNet.ReActivation
                 if (!Page.IsPostBack)
                 {
                     spanPAN.InnerHtml = PAN;
-                    spanAadhaar.InnerHtml = Aadhaar;
+                    spanAadhaar.InnerHtml = MaskedAadhaar;
                     hFullName.InnerHtml = NAME;
                     spanDOB.InnerHtml = Convert.ToDateTime(BIRTH_DATE).ToString("dd-MM-yyyy");
 
@@ -91,14 +91,14 @@ namespace Connect_DotNet.ReActivation
                     ssDataTable dt3 = ssFunctions.getDataTable("REACT_Address", "requestId='" + requestId.Replace("'", "''") + "'", "");
                     if (dt3.Rows.Count > 0)
                     {
-                        spanAddress.InnerHtml =
+                        spanAddress.InnerHtml = Server.HtmlEncode(
                             Convert.ToString(dt3.Rows[0]["Add1"]) + ", " +
                             Convert.ToString(dt3.Rows[0]["Add2"]) + ", " +
                             Convert.ToString(dt3.Rows[0]["Add3"]) + ", " +
                             Convert.ToString(dt3.Rows[0]["City"]) + ", " +
                             Convert.ToString(dt3.Rows[0]["Pin"]) + ", " +
                             Convert.ToString(dt3.Rows[0]["State"]) + ", " +
-                            Convert.ToString(dt3.Rows[0]["Country"]);
+                            Convert.ToString(dt3.Rows[0]["Country"]));
 
                     }
                     else

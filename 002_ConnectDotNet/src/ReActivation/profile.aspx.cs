@@ -88,7 +88,7 @@ namespace Connect_DotNet.ReActivation
                 ssDataTable dtAddress = ssFunctions.getDataTable("REACT_Address", "requestId='" + requestId.Replace("'", "''") + "'", "");
                 if (dtAddress.Rows.Count > 0)
                 {
-                    spanAddress.InnerHtml = Convert.ToString(dtAddress.Rows[0]["Add1"]) + ", " + Convert.ToString(dtAddress.Rows[0]["Add2"]) + ", " + Convert.ToString(dtAddress.Rows[0]["Add3"]) + ", " + Convert.ToString(dtAddress.Rows[0]["City"]) + ", " + Convert.ToString(dtAddress.Rows[0]["Pin"]) + ", " + Convert.ToString(dtAddress.Rows[0]["State"]) + ", " + Convert.ToString(dtAddress.Rows[0]["Country"]);
+                    spanAddress.InnerHtml = Server.HtmlEncode(Convert.ToString(dtAddress.Rows[0]["Add1"]) + ", " + Convert.ToString(dtAddress.Rows[0]["Add2"]) + ", " + Convert.ToString(dtAddress.Rows[0]["Add3"]) + ", " + Convert.ToString(dtAddress.Rows[0]["City"]) + ", " + Convert.ToString(dtAddress.Rows[0]["Pin"]) + ", " + Convert.ToString(dtAddress.Rows[0]["State"]) + ", " + Convert.ToString(dtAddress.Rows[0]["Country"]));
                 }
                 else
                 {
