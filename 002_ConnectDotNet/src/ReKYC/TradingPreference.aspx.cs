@@ -43,7 +43,7 @@ namespace Connect_DotNet.ReKYC
             INIFile objINIParser = new INIFile("shrdbms_web.ini");
             excludeSystems = objINIParser.Read("KYC", "excludeSystems");
 
-            bool showPreviousSteps = true;
+            bool showPreviousSteps = (status == "0" || status == "3");
             bool isKRAChanges = (reactivationReq || ReKYCFunctions.isKRAChanges(changes));
 
             if (status == "0" || status == "3")
