@@ -239,9 +239,10 @@ namespace Connect_DotNet.ReKYC
                 btnSendMobileOTP.Style.Add("display", displayNone);
                 txtMobileOTP.Style.Add("display", displayBlock);
 
-                // The mobile and e-mail handlers store their codes under the same session key.
+                // The mobile and e-mail handlers store their codes under session keys of their own.
                 string OTP = CommonFunctions.GenerateOTP(6);
                 Session["Jjddshdshjjjdsndffkkxs"] = OTP;
+                Session["mobileOTPTries"] = 0;
                 Session["newMobile"] = txtMobile.Value;
 
                 // The broker name is the trimmed descr of company '01' in the admin database's
@@ -268,6 +269,8 @@ namespace Connect_DotNet.ReKYC
                 // expired session value.
                 if (txtMobileOTP.Value != Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"]) || string.IsNullOrEmpty(Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"])))
                 {
+                    Session["mobileOTPTries"] = Convert.ToInt32(Session["mobileOTPTries"]) + 1;
+                    if (Convert.ToInt32(Session["mobileOTPTries"]) >= 3) Session["Jjddshdshjjjdsndffkkxs"] = null;
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModal('Error: Update Mobile', 'Invalid OTP entered!');", true);
                 }
                 else
@@ -387,10 +390,9 @@ namespace Connect_DotNet.ReKYC
                 btnSendEmailOTP.Style.Add("display", displayNone);
                 txtEmailOTP.Style.Add("display", displayBlock);
 
-                // Overwrites any code issued by the mobile flow, because both flows use one
-                // session key.
                 string OTP = CommonFunctions.GenerateOTP(6);
-                Session["Jjddshdshjjjdsndffkkxs"] = OTP;
+                Session["emailOTP"] = OTP;
+                Session["emailOTPTries"] = 0;
 
                 string BrokerName = ssCon.Db().GetSingleField(ssCon.vars().cAdminDbName + @"..colist", "descr", "co='01'").Trim();
 
@@ -410,13 +412,15 @@ namespace Connect_DotNet.ReKYC
             {
                 // Rejects when no code is stored or the typed code differs. On a match the code is
                 // cleared and the client adds the e-mail request.
-                if (txtEmailOTP.Value != Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"]) || string.IsNullOrEmpty(Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"])))
+                if (txtEmailOTP.Value != Convert.ToString(Session["emailOTP"]) || string.IsNullOrEmpty(Convert.ToString(Session["emailOTP"])))
                 {
+                    Session["emailOTPTries"] = Convert.ToInt32(Session["emailOTPTries"]) + 1;
+                    if (Convert.ToInt32(Session["emailOTPTries"]) >= 3) Session["emailOTP"] = null;
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModal('Error: Update Email', 'Invalid OTP entered!');", true);
                 }
                 else
                 {
-                    Session["Jjddshdshjjjdsndffkkxs"] = null;
+                    Session["emailOTP"] = null;
 
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "addUpdatEmailRequest();", true);
                 }
