@@ -446,14 +446,14 @@ namespace Connect_DotNet.TorriRelAPI
             if (messageValue == prefix + 1) //last quarter
             {
                 (DateTime firstDateOfPreviousQuarter, DateTime endDateOfPreviousQuarter) = GetPreviousQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 2) //current quarter
             {
                 (DateTime firstDateOfCurrentQuarter, DateTime endDateOfCurrentQuarter) = GetQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 3) //current fy dates
             {
@@ -527,14 +527,14 @@ namespace Connect_DotNet.TorriRelAPI
             if (messageValue == prefix + 1) //last quarter
             {
                 (DateTime firstDateOfPreviousQuarter, DateTime endDateOfPreviousQuarter) = GetPreviousQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 2) //current quarter
             {
                 (DateTime firstDateOfCurrentQuarter, DateTime endDateOfCurrentQuarter) = GetQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 3) //current fy dates
             {
@@ -608,14 +608,14 @@ namespace Connect_DotNet.TorriRelAPI
             if (messageValue == prefix + 1) //last quarter
             {
                 (DateTime firstDateOfPreviousQuarter, DateTime endDateOfPreviousQuarter) = GetPreviousQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 2) //current quarter
             {
                 (DateTime firstDateOfCurrentQuarter, DateTime endDateOfCurrentQuarter) = GetQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 3) //current fy dates
             {
@@ -690,14 +690,14 @@ namespace Connect_DotNet.TorriRelAPI
             if (messageValue == prefix + 1) //last quarter
             {
                 (DateTime firstDateOfPreviousQuarter, DateTime endDateOfPreviousQuarter) = GetPreviousQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 2) //current quarter
             {
                 (DateTime firstDateOfCurrentQuarter, DateTime endDateOfCurrentQuarter) = GetQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 3) //current fy dates
             {
@@ -772,14 +772,14 @@ namespace Connect_DotNet.TorriRelAPI
             if (messageValue == prefix + 1) //last quarter
             {
                 (DateTime firstDateOfPreviousQuarter, DateTime endDateOfPreviousQuarter) = GetPreviousQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfPreviousQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 2) //current quarter
             {
                 (DateTime firstDateOfCurrentQuarter, DateTime endDateOfCurrentQuarter) = GetQuarterStartAndEndDate(dtNow);
-                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy");
-                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy");
+                datefrom = firstDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                dateto = endDateOfCurrentQuarter.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (messageValue == prefix + 3) //current fy dates
             {
