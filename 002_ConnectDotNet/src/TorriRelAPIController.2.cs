@@ -66,7 +66,7 @@ namespace Connect_DotNet
 				}
 
 				cmd.Parameters.AddWithValue("@cImg", cImgBase64);
-				SqlParameter lSuccessInDB = new SqlParameter("@lSuccess", DbType.Boolean) { Direction = ParameterDirection.Output };
+				SqlParameter lSuccessInDB = new SqlParameter("@lSuccess", SqlDbType.Bit) { Direction = ParameterDirection.Output };
 				cmd.Parameters.Add(lSuccessInDB);
 
 				SqlParameter errorMessage = new SqlParameter("@cErrorMsg", SqlDbType.VarChar, -1) { Direction = ParameterDirection.Output };

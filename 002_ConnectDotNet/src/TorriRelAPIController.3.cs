@@ -50,7 +50,7 @@ namespace Connect_DotNet
                 command.Parameters.AddWithValue("@amount", JsonToString(jContent["amount"], TypeDouble));
                 command.Parameters.AddWithValue("@narrcr", JsonToString(jContent["narrcr"]));
                 command.Parameters.AddWithValue("@narrdr", JsonToString(jContent["narrdr"]));
-                SqlParameter successParameter = new SqlParameter("@lSuccess", DbType.Boolean);
+                SqlParameter successParameter = new SqlParameter("@lSuccess", SqlDbType.Bit);
                 successParameter.Direction = ParameterDirection.Output;
                 command.Parameters.Add(successParameter);
                 SqlParameter msg = new SqlParameter("@cErrorMsg", SqlDbType.VarChar, -1);
