@@ -133,6 +133,9 @@ namespace Connect_DotNet.eKYC
                     divCapturedPhoto.Style.Add("display", "block");
                     capturedImage.Src = "data:image/png;base64;base64," + Convert.ToBase64String(ImageToByteArray(croppedImage));
                     Session.Add("capturedPhotoBase64String", Convert.ToBase64String(ImageToByteArray(croppedImage)));
+                    croppedImage.Dispose();
+                    image.Dispose();
+                    SourceStream.Dispose();
                 }
 
                 divContinueNext.Style.Add("display", "none");
