@@ -171,7 +171,17 @@ namespace Connect_DotNet.eKYC
             cmd1.ExecuteNonQuery();
             ssDataTable dtStampstock = ssFunctions.getDataTable("stampstock", "UsedFor='EKYC' AND UserDocId=@ekycId AND corrupted=0 ", new Dictionary<string, object>() { { "@ekycId", ekycId } });
             if (dtStampstock.Rows.Count < 1)
+            {
                 dtStampstock = ssFunctions.getDataTable("stampstock", "LUsed=0 AND corrupted=0", "Top 1 *");
+                if (dtStampstock.Rows.Count > 0)
+                {
+                    var cmd2 = new SqlCommand("UPDATE " + ssConnApp.oApp.cDbName + "..StampStock SET LUsed=1, UsedFor='EKYC', UserDocId=@ekycId WHERE SerialNo=@serialNo AND LUsed=0", ssConnApp.oApp.oDbEngine.oConnection);
+                    cmd2.Parameters.AddWithValue("@ekycId", ekycId);
+                    cmd2.Parameters.AddWithValue("@serialNo", Convert.ToString(dtStampstock.Rows[0]["SerialNo"]));
+                    if (cmd2.ExecuteNonQuery() < 1) return addStamptoPDF(Pdfpath);
+                    dtStampstock = ssFunctions.getDataTable("stampstock", "UsedFor='EKYC' AND UserDocId=@ekycId AND corrupted=0 ", new Dictionary<string, object>() { { "@ekycId", ekycId } });
+                }
+            }
             if (dtStampstock.Rows.Count < 1)
             {
                 hdnMsgModalOpen.Value = "Error in stamping####Stamp not available in stamps stock! PDF document without stamping not accepted.";
@@ -201,6 +211,8 @@ namespace Connect_DotNet.eKYC
             }
             catch (Exception stex)
             {
+                try { PdfSharp.Pdf.IO.PdfReader.Open(Pdfpath, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).Dispose(); }
+                catch { hdnMsgModalOpen.Value = "Error in stamping####PDF document could not be stamped! " + stex.Message; return false; }
                 dtStampstock.ssReplace("corrupted", true);
                 dtStampstock.ssReplace("corruptExMsg", CommonFunctions.getErrorWithInnerException(stex));
                 dtStampstock.ssUpdate();
@@ -336,6 +348,10 @@ namespace Connect_DotNet.eKYC
             {
                 System.IO.File.Copy(convertedPdf, Pdfpath, true);
                 CommonFunctions.deleteFile(convertedPdf);
+            }
+            else
+            {
+                throw new Exception(conversionResult);
             }
         }
 
