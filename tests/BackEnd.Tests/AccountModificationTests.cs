@@ -158,6 +158,16 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void AClosureWithoutTheLocationSavesNoRequest()
+        {
+            var page = ClosurePage("TESTAMCLOSE4");
+            Set(page, "hdnLatitude", new HtmlInputHidden());
+            object last = Sql("SELECT MAX(closureId) FROM db..REKYC_CLOSURE", true);
+            Call(page, "btnSubmit_Click", page, EventArgs.Empty);
+            Assert.Equal(last, Sql("SELECT MAX(closureId) FROM db..REKYC_CLOSURE", true));
+        }
+
+        [Fact]
         public void OnlyTheRightClosureOtpLeadsToTheESign()
         {
             var page = ClosurePage("TESTAMCLOSE3");
@@ -459,12 +469,12 @@ namespace BackEnd.Tests
             Modify("TESTAMMAIL1", () =>
             {
                 Browse(true, p => { Type(p, "hdnBtnUpdateEmailClicked", Connect_DotNet.ReKYC.accountModification.sentOTP); Type(p, "txtEmail", "new.try@example.com"); }, "btnUpdateEmail_Click");
-                string otp = (string)clientSession["Jjddshdshjjjdsndffkkxs"];
+                string otp = (string)clientSession["emailOTP"];
                 string mail = File.ReadAllText(new DirectoryInfo(Path.Combine(Kept, "mail")).GetFiles("*.eml").OrderBy(f => f.Name).Last().FullName);
                 Assert.Contains("To: new.try@example.com", mail);
                 Assert.Contains(" is " + otp, System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\r\n\r\n")).Trim())));
                 Browse(true, p => { Type(p, "hdnBtnUpdateEmailClicked", Connect_DotNet.ReKYC.accountModification.validateOTP); Type(p, "txtEmailOTP", otp); }, "btnUpdateEmail_Click");
-                Assert.Null(clientSession["Jjddshdshjjjdsndffkkxs"]);
+                Assert.Null(clientSession["emailOTP"]);
                 Change(Connect_DotNet.ReKYC.accountModification.typeUpdateEmail);
 
                 var saved = Submit();
@@ -579,6 +589,19 @@ namespace BackEnd.Tests
 
                 Assert.Equal("10000101|S|;20000202|A|cml.pdf", Saved("SELECT string_agg(CLIENTID + '|' + Operation + '|' + LTRIM(RTRIM(ClientMasterFileName)), ';' ORDER BY CLIENTID) FROM db..REKYCMOD_DP WHERE requestId = @id", saved.requestId));
                 Assert.Equal("TRY DEPOSITORY PARTICIPANT", Saved("SELECT DPName FROM db..REKYCMOD_DP WHERE CLIENTID = '20000202' AND requestId = @id", saved.requestId));
+            });
+        }
+
+        [Fact]
+        public void TheMobileOtpConfirmsNoNewEmail()
+        {
+            Modify("TESTAMMAIL2", () =>
+            {
+                Browse(true, p => { Type(p, "hdnBtnUpdateEmailClicked", Connect_DotNet.ReKYC.accountModification.sentOTP); Type(p, "txtEmail", "new.try@example.com"); }, "btnUpdateEmail_Click");
+                Browse(true, p => { Type(p, "hdnBtnUpdateMobileClicked", Connect_DotNet.ReKYC.accountModification.sentOTP); Type(p, "txtMobile", "9876512345"); }, "btnUpdateMobile_Click");
+                string otp = (string)clientSession["Jjddshdshjjjdsndffkkxs"];
+                Browse(true, p => { Type(p, "hdnBtnUpdateEmailClicked", Connect_DotNet.ReKYC.accountModification.validateOTP); Type(p, "txtEmailOTP", otp); }, "btnUpdateEmail_Click");
+                Assert.Equal(otp, clientSession["Jjddshdshjjjdsndffkkxs"]);   // not taken as the e-mail's
             });
         }
 

@@ -36,6 +36,16 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void DataFilterJoinsOnEachSharedColumn()
+        {
+            var filter = new dataFilter("orders");
+            filter.addJoin("custs", "custid,branch", "custs.active = 1");
+            filter.addFilter("orders.amount > 10");
+
+            Assert.Contains(" ON orders.custid=custs.custid AND orders.branch=custs.branch AND (custs.active = 1) WHERE orders.amount > 10", filter.sql());
+        }
+
+        [Fact]
         public void SqlDateHelpersQuoteAndFallBack()
         {
             Assert.Equal("'2024-03-05'", ssFunctions.sqlDate("05/03/2024"));

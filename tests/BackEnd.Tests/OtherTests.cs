@@ -647,6 +647,8 @@ namespace BackEnd.Tests
             Assert.Contains("<td>INE000A01011</td>", Respond("TESTCDSL1"));
             Assert.Equal("INE000A01011|40.000|2526_9|CDSLRES1", Convert.ToString(Scalar("SELECT isincd + '|' + CAST(qty AS varchar) + '|' + intrefno + '|' + ref FROM sh2526..pledgebatch WHERE bo_batch = 'TESTCDSL1'")));
             Assert.Equal("1|CDSLRES1", Convert.ToString(Scalar("SELECT CAST(status AS varchar) + '|' + transactionrefno FROM sh2526..mpiapiorders WHERE requestreference = 'TESTCDSL1'")));
+            Respond("TESTCDSL1"); // the same form posted again adds no pledge
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM sh2526..pledgebatch WHERE bo_batch = 'TESTCDSL1'")));
             HttpContext.Current = null;
             Sql("DELETE FROM sh2526..mpiapiorders WHERE requestreference = 'TESTCDSL1'; DELETE FROM sh2526..pledgebatch WHERE bo_batch = 'TESTCDSL1';");
         }

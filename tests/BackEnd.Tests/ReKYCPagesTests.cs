@@ -230,6 +230,26 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void ContactRefusesTheOtpOfAnotherMobile()
+        {
+            var page = Open<Connect_DotNet.ReKYC.contact>("Mobile", "contact");
+            Get<HtmlInputHidden>(page, "hdnBtnRequestClicked").Value = "Sent OTP";
+            Get<HtmlInputText>(page, "txtMobileNew").Value = "9876512345";
+            Get<HtmlInputText>(page, "txtEmail").Value = "ravi.try@example.com";
+            Run(page, "btnRequest_Click");
+            string[] otps = { (string)HttpContext.Current.Session["mo2558544425"], (string)HttpContext.Current.Session["eo7008512281"] };
+            page = Open<Connect_DotNet.ReKYC.contact>(sameSession: true);
+            Get<HtmlInputHidden>(page, "hdnBtnRequestClicked").Value = "Validate OTP";
+            Get<HtmlInputText>(page, "txtMobileNew").Value = "9876500000";
+            Get<HtmlInputText>(page, "txtEmail").Value = "ravi.try@example.com";
+            Get<System.Web.UI.WebControls.DropDownList>(page, "cmbMobileDependancy").Items.Add("Self");
+            Get<HtmlInputText>(page, "txtMobileOTP").Value = otps[0].Split('#')[0];
+            Get<HtmlInputText>(page, "txtEmailOTP").Value = otps[1].Split('#')[0];
+            Assert.Equal("", Run(page, "btnRequest_Click"));
+            Assert.Equal("", Request("mobile"));
+        }
+
+        [Fact]
         public void IpvIsSkippedWithoutAReactivation()
         {
             var page = Open<Connect_DotNet.ReKYC.IPV>("Income", "IPV");
@@ -379,6 +399,12 @@ namespace BackEnd.Tests
                 Assert.Equal("TRYRK01 TRYRK01", Connect_DotNet.ssApp.oApp.SessionVars.Subcd + " " + Sql("SELECT userid FROM admin..wwsession WHERE sessionid = '" + sessionId + "'", true));
                 Sql("DELETE FROM admin..wwsession WHERE sessionid = '" + sessionId + "'");
                 Connect_DotNet.ssApp.oApp.DeleteSessionVars(HttpContext.Current.Session.SessionID);
+                // a web password with a bar in it
+                Sql("UPDATE admin..logininfo SET web_pwd = 'try|pass' WHERE userid = 'TRYRK01'");
+                HttpContext.Current.Session["log35247762118"] = "123456|" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "|TRYRK01|try|pass";
+                Assert.Equal("ConfirmDetails.aspx", Run(EnterLoginOtp("123456"), "btnContinueClicked_Click"));
+                Sql("DELETE FROM admin..wwsession WHERE sessionid = '" + Connect_DotNet.ssApp.oApp.SessionVars.cSessionId + "'");
+                Connect_DotNet.ssApp.oApp.DeleteSessionVars(HttpContext.Current.Session.SessionID);
             }
             finally
             {
@@ -426,6 +452,16 @@ namespace BackEnd.Tests
             Assert.Equal("contact.aspx", Run(page, "btnRequest_Click"));
             Assert.Equal("contact Nomination,Income", Request("step") + " " + Request("changes"));
         }
+        // A client without nominees and without an opt-out date has no nomination: the change is ticked for him.
+        [Fact]
+        public void ConfirmDetailsAsksANominationWithoutNomineesOrOptOut()
+        {
+            var page = Open<Connect_DotNet.ReKYC.ConfirmDetails>();
+            page.GetType().GetMethod("BindNominees", Members).Invoke(page, null);
+            Assert.Contains("Not available", Get<HtmlGenericControl>(page, "tbodyNominees").InnerHtml);
+            Assert.True(Get<HtmlInputCheckBox>(page, "optionNomination").Checked);
+        }
+
         [Fact]
         public void DematAccountKeepsAWellFormedDpAccountWithItsDpName()
         {
@@ -469,6 +505,14 @@ namespace BackEnd.Tests
             Assert.Equal("IncomeProfile.aspx", Run(page, "btnContinueClick_Click"));
             Assert.Equal("IncomeProfile Manually", Request("step") + " " + Request("fetchDataFrom"));
             Assert.StartsWith("capturedPhoto_", (string)Sql("SELECT d.capturePhotoFileName FROM db..REKYC_documents d JOIN db..REKYC_REQUESTS r ON r.requestId = d.requestId WHERE r.subcd = 'TRYRK01' AND r.status <> 2", true));
+        }
+
+        [Fact]
+        public void TakePhotoShowsTheAadhaarMasked()
+        {
+            var page = Open<Connect_DotNet.ReKYC.takePhoto>("Address", "takePhoto");
+            Run(page, "Page_Load");
+            Assert.Equal("xxxxxxxx0123", Get<HtmlGenericControl>(page, "spanAadhaar").InnerHtml);
         }
 
         // The account-modification request's photo (REKYCMOD flow): only a request with KRA changes at status 0 takes one.

@@ -224,6 +224,9 @@ namespace BackEnd.Tests
             Assert.Equal("M100", page.strMerchantId);
             Assert.Equal("merchant_id=M100&order_id=TESTORD1&amount=250.00&", Encoding.UTF8.GetString(Enumerable.Range(0, page.strEncRequest.Length / 2)
                 .Select(i => Convert.ToByte(page.strEncRequest.Substring(i * 2, 2), 16)).ToArray()));
+            page = Open<SubmitData>(""); // a plain GET: no merchant_id posted
+            Run(page, "Page_Load");
+            Assert.Equal("", page.strMerchantId);
         }
 
         [Fact]
@@ -253,6 +256,9 @@ namespace BackEnd.Tests
                 Run(page, "grdChild_PageIndexChanged", child, EventArgs.Empty);
                 Assert.Equal(source == "TESTCS1" ? new[] { "TESTCSC1|Called Client" } : new string[0], Rows(child.DataSource, "TargetId,CalledTo"));
             }
+            Exec("INSERT INTO sh2526..clickcalllogs (sourceid, targetid, targettype, type, success, calltime) VALUES ('TESTCS1', 'TESTCSC1', 'CLIENT', 'CLIENT', 1, '" + DateTime.Today.ToString("yyyy-MM-dd") + " 12:00:00')"); // later in the day
+            Run(page, "btnView_Click");
+            Assert.Equal(new[] { "TESTCS1|Caller One|2" }, Rows(Get<DevExpress.Web.ASPxGridView>(page, "grdParent").DataSource, "SourceId,CalledBy,Client"));
         }
 
         [Fact]
@@ -285,18 +291,18 @@ namespace BackEnd.Tests
             Run(page, "Page_Load");
             Assert.Equal("Staff:CRM|5", string.Join(",", Get<DevExpress.Web.ASPxComboBox>(page, "cboEntities").Items.Select(i => i.Text + ":" + i.Value)) + "|" + Get<DevExpress.Web.ASPxLabel>(page, "lblStockInHand").Text);
 
-            foreach (string quantity in new[] { "9", "2" }) // more than in hand without a receiver, then 2 to TESTIT2
+            foreach (string quantity in new[] { "9", "-2", "2" }) // more than in hand without a receiver, a negative quantity, then 2 to TESTIT2
             {
                 page = Open<InventoryTransfer>(staff, "ProductCd=TESTIT&buttonclicked=1", true);
                 Get<DevExpress.Web.ASPxComboBox>(page, "cboEntities").Items.Add("Staff", "CRM");
                 Get<DevExpress.Web.ASPxLabel>(page, "lblStockInHand").Text = "5";
                 Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(page, "txtQuantity").Text = quantity;
                 Get<garvaNor.Controls.BrowserControls.ASPxTextBox>(page, "txtProduct").Attributes["ProductCd"] = "TESTIT";
-                Get<System.Web.UI.WebControls.TextBox>(page, "txtEntity").Text = quantity == "2" ? "Other Staff [TESTIT2]" : "";
+                Get<System.Web.UI.WebControls.TextBox>(page, "txtEntity").Text = quantity != "9" ? "Other Staff [TESTIT2]" : "";
                 Get<System.Web.UI.WebControls.HiddenField>(page, "hdnEntity").Value = "TESTIT2";
                 Run(page, "Page_Load");
                 Assert.Equal(quantity == "9" ? "{\"success\":false,\"message\":\"Please select a receiver . . . !<br/>Requested quantity cannot be greater than stock in hand . . . !<br/>\"}" :
-                    "{\"success\":true,\"message\":\"\"}", Output());
+                    quantity == "-2" ? "{\"success\":false,\"message\":\"Please enter quantity . . . !<br/>\"}" : "{\"success\":true,\"message\":\"\"}", Output());
             }
             Assert.Equal(new[] { "TESTIT1|TESTIT2|CRM|2" }, Rows(Table("SELECT \"from\", \"to\", totype, qty FROM sh2526..invtrfile WHERE productcd = 'TESTIT' AND \"from\" = 'TESTIT1'"), "from,to,totype,qty").Select(r => r.Replace(".00", "")));
         }

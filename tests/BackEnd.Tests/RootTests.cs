@@ -212,6 +212,7 @@ namespace BackEnd.Tests
             HandOff("<clogintype>CLIENT</clogintype><mfsubcd>TESTMF1</mfsubcd>");
 
             Assert.Equal("10000000|2000000|1 MFs Gaining", Call(page, "CalculateNetWorth", "") + "|" + Call(page, "CalculateNetWorth", "NWC") + "|" + Call(page, "CompareMfRates", "G"));
+            Assert.Equal("2,000,000.00", ((DataTable)Call(page, "CalculateNetPosition")).Rows[0]["DayGainValue"]); // today's NAV change, not one of 2017
         }
 
         [Fact]

@@ -105,6 +105,20 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void AQueuedMailKeepsTheBytesOfItsPdfFile()
+        {
+            string id = Guid.NewGuid().ToString("N"), pdf = Path.Combine(TempDir(), "kit.pdf");
+            File.WriteAllBytes(pdf, new byte[] { 0x25, 0x50, 0x44, 0x46, 0x0A, 0x25, 0xE2, 0xE3, 0xCF, 0xD3 });
+            var mail = new ssGenerateMail { cTo = "client@example.com", cSubject = "Kit " + id, cBodyText = "<p>kit</p>", cStatusCode = "00" };
+            mail.AddAttachment("kit.pdf", pdf, "", false);
+
+            Assert.True(mail.GenerateMail(), mail.cErrorMsg);
+
+            Assert.Equal("%PDF\n%\u00E2\u00E3\u00CF\u00D3", Convert.ToString(ssApp.oApp.oDbEngine.GetSingleField("SELECT a.contents FROM " + ssFunctions.GetDbTableName("ssMail2")
+                + " m JOIN " + ssFunctions.GetDbTableName("ssMail2_Attachment") + " a ON a.slno = m.slno WHERE m.subject = 'Kit " + id + "'")));
+        }
+
+        [Fact]
         public void SmsGoesToTheGatewayOfTheUrlTemplate()
         {
             var sms = new ssSMS
@@ -120,6 +134,19 @@ namespace BackEnd.Tests
             Assert.StartsWith("SUCCESS|", sms.cSuccessMsg);
             string sent = File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp));
             Assert.EndsWith("|919876543210|1107160000000000001|Your OTP is " + otp + ".  Do not share it.", sent);
+        }
+
+        [Fact]
+        public void ASecondSmsOfTheSameSenderGoesToItsOwnNumber()
+        {
+            var sms = new ssSMS { cSmsUrl = ssFunctions.GetKeyData("SCH_SMS_SmsUrl"), cUserID = ssFunctions.GetKeyData("SCH_SMS_UserID"),
+                cPassword = ssFunctions.GetKeyData("SCH_SMS_Password"), cSuccessMsg = "SUCCESS" };
+            string otp = new Random().Next(100000, 999999).ToString();
+
+            Assert.True(sms.SendSMS("First " + otp, "09876543210", "1107160000000000001"), sms.cErrorMsg);
+            Assert.True(sms.SendSMS("Second " + otp, "09876543211", "1107160000000000001"), sms.cErrorMsg);
+
+            Assert.EndsWith("|919876543211|1107160000000000001|Second " + otp, File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp)));
         }
 
         // the desktop window the batch senders report to (they call its public ReceiveNotify)
@@ -352,6 +379,28 @@ namespace BackEnd.Tests
             Assert.Equal(folio, reply["folio"]);
             Assert.Equal("Accepted", reply["trxn_status"]);
             Assert.Matches("^[0-9]+$", (string)reply["trxn_no"]);
+        }
+
+        [Fact]
+        public void NmfIISwitchIsKeptAsASwitch()
+        {
+            var switchTrxn = new garvaNor.dalteLio.TransactionServices.SwitchTrxn();
+            DataSet data = switchTrxn.SwitchData;
+            data.Tables["service_request"].Rows.Add(data.Tables["service_request"].NewRow());
+            switchTrxn.SwitchData = data;
+
+            Assert.Equal("SWITCHTRXN", switchTrxn.GetDataSet().Tables["service_response"].Rows[0]["trxn_type"]);
+        }
+
+        [Fact]
+        public void NmfIIPurchaseExceptionIsKept()
+        {
+            var purchase = new garvaNor.dalteLio.ExceptionTrxnServices.PurchaseTrxnException();
+            DataSet data = purchase.PurchaseData;
+            data.Tables["service_request"].Rows.Add(data.Tables["service_request"].NewRow());
+            purchase.PurchaseData = data;
+
+            Assert.Equal("Accepted", purchase.GetDataSet().Tables["service_response"].Rows[0]["trxn_status"]);
         }
     }
 }

@@ -123,6 +123,15 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void ChatbotAnswersATypedDateWithoutACustomDateMenu()
+        {
+            ChatAsTestClient("wamid.TEST" + Guid.NewGuid().ToString("N"));
+            string[] sent = ChatAsTestClient("wamid.TEST" + Guid.NewGuid().ToString("N"), "\"type\":\"text\",\"text\":{\"body\":\"01/04/2026\"}");
+
+            Assert.Contains(sent, line => line.Contains("unable to identify your request"));
+        }
+
+        [Fact]
         public void ChatbotStatusOfAnUnknownMessageIsOnlySaved()
         {
             var meta = Controller(new MetaAPIController(), "http://127.0.0.1/shrdbms/dotnet/api/MetaAPI/whatsappWebhook");

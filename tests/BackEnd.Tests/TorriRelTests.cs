@@ -523,6 +523,7 @@ namespace BackEnd.Tests
         public void OdinFundsTransferKeepsTheReceiptAndPostsItToTheBackOffice()
         {
             Accounts("ZTBNK1");
+            Accounts("ZTBNK2");
             string rootUrl = ssConnApp.oApp.cRootUrl;
             ssConnApp.oApp.cRootUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("BACKOFFICE_PORT") ?? "8098");  // GenerateEntry.ssnp: the back office's stand-in
             try
@@ -530,6 +531,8 @@ namespace BackEnd.Tests
                 var answer = Behind("odinFT", "updateOdinFT", "{\"TransactionRefNo\":\"ZTODIN1\",\"FromAccNo\":\"ZT5550001\",\"ToAccNo\":\"ZTBRK0001\",\"BankRefNo\":\"ZTBNK1\",\"DateTime\":\"02/04/2026 10:00:00\",\"Amount\":\"1200\",\"TransactionType\":\"NEFT\"}");
 
                 Assert.Equal("Accept Success", answer["resStatus"] + " " + answer["resMsg"]);
+                answer = Behind("odinFT", "updateOdinFT", "{\"TransactionRefNo\":\"ZTODIN1\",\"FromAccNo\":\"ZT5550001\",\"ToAccNo\":\"ZTBRK0001\",\"BankRefNo\":\"ZTBNK2\",\"DateTime\":\"02/04/2026 10:00:00\",\"Amount\":\"1200\",\"TransactionType\":\"NEFT\"}");
+                Assert.Equal("Reject Duplicate entry", answer["resStatus"] + " " + answer["resMsg"]); // the same transfer again under another bank reference
             }
             finally { ssConnApp.oApp.cRootUrl = rootUrl; }
             Assert.Equal("ZH|ZTHSEG|ZTHD1|ZTHDUCC1|ZT5550001|1200.00|1", Receipt("ZTBNK1", "odinFT")[0]);
