@@ -33,6 +33,10 @@ namespace Connect_DotNet
 						return Request.CreateResponse(HttpStatusCode.BadRequest, new { stat = 0, msg = "UCC does not exist!" });
 					}
 				}
+				else if (string.IsNullOrEmpty(ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("DLMAST"), "subcd", "subcd = @SUBCD ", new Dictionary<string, object>() { { "@SUBCD", subcd } })))
+				{
+					return Request.CreateResponse(HttpStatusCode.BadRequest, new { stat = 0, msg = "SUBCD does not exist!" });
+				}
 				bool bIsNomOptOut = JsonToString(jContent["IsNomOptOut"]).Trim() == "1";
 				if (bIsNomOptOut || JsonToString(jContent["IsNomOptOut"]).Trim() == "True")
 				{
@@ -122,8 +126,8 @@ namespace Connect_DotNet
 				}
 				if (Country != "IN")
 				{
-					State = "XX";
 					Country = getKRAMASTERCode("KRA_CKYC", "COUNTRY", Country);
+					if (Country != "IN") State = "XX";
 					if (string.IsNullOrEmpty(Country))
 					{
 						return Request.CreateResponse(HttpStatusCode.BadRequest, new { stat = 0, msg = "Country is mandatory! Invalid Country Name or Code, Please refer to call getKRACountryCodeList API with \"cSystem\":\"KRA_CKYC\" parameter" });
@@ -166,8 +170,8 @@ namespace Connect_DotNet
 				}
 				if (bIsMinor && GdCountry != "IN")
 				{
-					GdState = "XX";
 					GdCountry = getKRAMASTERCode("KRA_CKYC", "COUNTRY", GdCountry);
+					if (GdCountry != "IN") GdState = "XX";
 					if (string.IsNullOrEmpty(GdCountry))
 					{
 						return Request.CreateResponse(HttpStatusCode.BadRequest, new { stat = 0, msg = "Minor Nominee Guardian Country is mandatory! Invalid Country Name or Code, Please refer to call getKRACountryCodeList API with \"cSystem\":\"KRA_CKYC\" parameter" });
