@@ -30,7 +30,7 @@ namespace Connect_DotNet
         {
             try
             {
-                String sUCC = jContent["UCC"].ToString().Trim(), SUBCD = jContent["SUBCD"].ToString().Trim(), sNomineeNo = jContent["NomineeNo"].ToString().Trim(), sNomineeName = jContent["NomineeName"].ToString().Trim();
+                String sUCC = (jContent["UCC"]?.ToString() ?? "").Trim(), SUBCD = (jContent["SUBCD"]?.ToString() ?? "").Trim(), sNomineeNo = (jContent["NomineeNo"]?.ToString() ?? "").Trim(), sNomineeName = (jContent["NomineeName"]?.ToString() ?? "").Trim();
 
                 if (string.IsNullOrEmpty(SUBCD))
                 {
