@@ -52,6 +52,8 @@ namespace Connect_DotNet
                 string whereClause = "SETTSUMMARY.subcd LIKE 'C%'";
                 if (!string.IsNullOrEmpty(subcd))
                     whereClause = "SETTSUMMARY.subcd=@SUBCD";
+                if (_subcds.Count == 0 && string.IsNullOrEmpty(subcd) && uccList != null && uccList.HasValues)
+                    whereClause = "1=0";
                 if (_subcds.Count > 0)
                     whereClause = $"SETTSUMMARY.subcd in ({subcds})";
 
