@@ -49,7 +49,7 @@ namespace Connect_DotNet
                         new { Status = 0, Message = "Does not provide UCC or SUBCD or BenAcNum with DPID! Please pass any one!" });
                 }
 
-                if (!string.IsNullOrEmpty(benAcNum))
+                if (!string.IsNullOrEmpty(benAcNum) && !string.IsNullOrEmpty(brokerNoteRef))
                 {
                     benAcNum = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("CLLIST"), "BENACNUM", "BENACNUM= @BenAcNum ", new Dictionary<string, object>() { { "@BenAcNum", benAcNum } });
 
@@ -113,7 +113,7 @@ namespace Connect_DotNet
                     {
                         //update client Modification Dtl
 
-                        if (System.Text.RegularExpressions.Regex.Match(benAcNum, "^0").Success)
+                        if (System.Text.RegularExpressions.Regex.Match(dr["CLIENTID"].ToString(), "^0").Success)
                         {
                             ssDataTable modiCatDT = new ssDataFilter()
                             {
@@ -187,7 +187,7 @@ namespace Connect_DotNet
                     else if (incomeRange == "8")
                         incomeRange = "04";
                     else if (incomeRange == "9")
-                        incomeRange = "04";
+                        incomeRange = "05";
                     else if (incomeRange == "10")
                         incomeRange = "05";
                     else if (incomeRange == "11")
