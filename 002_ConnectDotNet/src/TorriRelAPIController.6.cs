@@ -77,6 +77,10 @@ namespace Connect_DotNet
                         {
                             {"@subcd" , userSubCd }
                         });
+                        strBankAc = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select ACNO from " + ssFunctions.GetDbTableName("BKMAST") + " where SUBCD=@subcd and [TYPE] = 'Primary'", new Dictionary<String, Object>()
+                        {
+                            {"@subcd" , userSubCd }
+                        });
                     }
                     else
                     {
