@@ -46,10 +46,12 @@ namespace Connect_DotNet
                 string fullURL = sURL + chkURL;
 
                 WebRequest tRequest = WebRequest.Create(fullURL);
-                WebResponse tResponse = tRequest.GetResponse();
-                StreamReader reader = new StreamReader(tResponse.GetResponseStream());
-                string response = reader.ReadToEnd();
-                tResponse.Close();
+                string response;
+                using (WebResponse tResponse = tRequest.GetResponse())
+                using (StreamReader reader = new StreamReader(tResponse.GetResponseStream()))
+                {
+                    response = reader.ReadToEnd();
+                }
 
 
                 var resp = new { statusCd = 0, statusMsg = response };
