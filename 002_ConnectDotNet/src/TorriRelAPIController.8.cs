@@ -59,10 +59,12 @@ namespace Connect_DotNet
 				string url = API + args;
 				StreamReader sr;
 				WebRequest wr = WebRequest.Create(url);
-				WebResponse ws = wr.GetResponse();
-				sr = new StreamReader(ws.GetResponseStream());
-				var result = sr.ReadToEnd();
-				ws.Close();
+				string result;
+				using (WebResponse ws = wr.GetResponse())
+				using (sr = new StreamReader(ws.GetResponseStream()))
+				{
+					result = sr.ReadToEnd();
+				}
 				try
 				{
 					JObject jObject = JObject.Parse(result);
