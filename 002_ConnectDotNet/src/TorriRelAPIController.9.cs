@@ -68,7 +68,12 @@ namespace Connect_DotNet
                 NameValueCollection al = new NameValueCollection();
                 string ConnUrl = ssConnApp.oApp.cRootUrl;
 
-                decimal amountValue = decimal.Parse(amount, NumberStyles.Float, CultureInfo.InvariantCulture);
+                decimal amountValue;
+                if (!decimal.TryParse(amount, NumberStyles.Float, CultureInfo.InvariantCulture, out amountValue))
+                {
+                    oJson = new ab<int, string>(0, "Error invalid Amount: " + amount);
+                    return this.Request.CreateResponse(HttpStatusCode.OK, oJson, System.Net.Http.Formatting.JsonMediaTypeFormatter.DefaultMediaType);
+                }
                 string jsonData = JsonConvert.SerializeObject(new
                 {
                     Segment = segment,
