@@ -89,14 +89,18 @@ namespace Connect_DotNet
             //Build Query String
             string cQuery = "SELECT * FROM " + cErrMsg + ".api.GetLedgerData(@Co, @SubCd)";
 
-            SqlCommand cmd = new SqlCommand(cQuery, ssConnApp.oApp.oDbEngine.oConnection);
-            cmd.Parameters.AddWithValue("@Co", cCoCd);
-            cmd.Parameters.AddWithValue("@SubCd", cSubCd);
-            cmd.CommandTimeout = 0;
-
-            SqlDataAdapter sda = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable("GetLedgerData");
-            sda.Fill(dt);
+            using (SqlCommand cmd = new SqlCommand(cQuery, ssConnApp.oApp.oDbEngine.oConnection))
+            {
+                cmd.Parameters.AddWithValue("@Co", cCoCd);
+                cmd.Parameters.AddWithValue("@SubCd", cSubCd);
+                cmd.CommandTimeout = 0;
+
+                using (SqlDataAdapter sda = new SqlDataAdapter(cmd))
+                {
+                    sda.Fill(dt);
+                }
+            }
 
             return Request.CreateResponse(HttpStatusCode.OK, dt);
         }
@@ -131,13 +135,15 @@ namespace Connect_DotNet
             //Build Query String
             cQuery = "SELECT " + ssConnApp.oApp.cDbName + ".api.ClientPANCheck(@cPanNo)";
 
-            cmd = new SqlCommand(cQuery, ssConnApp.oApp.oDbEngine.oConnection);
-            cmd.Parameters.AddWithValue("@cPanNo", cPanNo);
-
             var responseData = new { code = 0, status = "PAN does not exist" };
-            if (cmd.ExecuteScalar().ToString() == "1")
+            using (cmd = new SqlCommand(cQuery, ssConnApp.oApp.oDbEngine.oConnection))
             {
-                responseData = new { code = 1, status = "PAN exists" };
+                cmd.Parameters.AddWithValue("@cPanNo", cPanNo);
+
+                if (cmd.ExecuteScalar().ToString() == "1")
+                {
+                    responseData = new { code = 1, status = "PAN exists" };
+                }
             }
 
 
