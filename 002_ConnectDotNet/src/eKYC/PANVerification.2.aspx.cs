@@ -145,7 +145,7 @@ namespace Connect_DotNet.eKYC
                 else
                 {
                     // Without NSDL, the typed birth date and PAN are saved as given, and
-                    // panVerified is stored as false, just as in the Next branch.
+                    // panVerified is stored as false, just as in the Next branch without NSDL.
                     dtEKYC_REQUESTS.ssReplace("Birthdate", dtBirthdate.Value);
                     dtEKYC_REQUESTS.ssReplace("pan", txtPAN.Value.ToUpper());
                     dtEKYC_REQUESTS.ssReplace("panVerified", false);
@@ -186,7 +186,7 @@ namespace Connect_DotNet.eKYC
                 // already saved to the request; otherwise the page reloads.
                 var dtEKYC_REQUESTS = ssFunctions.getDataTable("EKYC_REQUESTS", "ekycId=@ekycId AND pan=@pan", new Dictionary<string, object> { { "@ekycId", this.ekycId }, { "@pan", txtPAN.Value } }, "");
                 if (dtEKYC_REQUESTS.Rows.Count < 1) Response.Redirect(Request.RawUrl);
-                dtEKYC_REQUESTS.ssReplace("panVerified", false);
+                dtEKYC_REQUESTS.ssReplace("panVerified", isPANVerificationEnabled);
                 if (Convert.ToString(dtEKYC_REQUESTS.Rows[0]["step"]) == eKYCconst.stepEmailOTPValidated)
                 {
                     dtEKYC_REQUESTS.ssReplace("step", eKYCconst.stepPANVerified);
