@@ -135,7 +135,7 @@ namespace Connect_DotNet.eKYC
                     new Dictionary<string, object>() { { "@ekycId", ekycId }, { "@pan", txtPAN.Value } }, "");
                 if (dtEKYC_REQUESTS.Rows.Count < 1) Response.Redirect(Request.RawUrl);
                 
-                dtEKYC_REQUESTS.ssReplace("panVerified", false);
+                dtEKYC_REQUESTS.ssReplace("panVerified", true);
                 
                 if (Convert.ToString(dtEKYC_REQUESTS.Rows[0]["step"]) == stepEmailOTPValidated)
                 {
@@ -196,7 +196,15 @@ namespace Connect_DotNet.eKYC
 
             string custName = (firstName + " " + middleName + " " + lastName).Replace("  ", " ").Trim();
 
-            PANVerificationNSDLv4Response res = nsdl.validatePAN(txtPAN.Value, custName, Convert.ToDateTime(dtBirthdate.Value).ToString("dd/MM/yyyy").Replace("-", "/"));
+            DateTime birthDate;
+            if (!DateTime.TryParse(dtBirthdate.Value, out birthDate))
+            {
+                divAlertMsg.InnerHtml = getAlertBoxMsg("Pan verification not successful", "Please enter a valid date of birth.", "danger");
+                System.Web.UI.ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "$('#modalLoading').modal('hide');", true);
+                return;
+            }
+
+            PANVerificationNSDLv4Response res = nsdl.validatePAN(txtPAN.Value, custName, birthDate.ToString("dd/MM/yyyy").Replace("-", "/"));
             SaveApiCallsLog("NSDLPAN", "OUT", System.Web.HttpContext.Current.Request.Url.AbsoluteUri, nsdl.URL, "", nsdl.requestData, "", "", res.responseData, "", txtPAN.Value, "EKYC", ekycId);
 
             if (!res.isError && res.panStatus == "E")//OK
