@@ -65,8 +65,10 @@ namespace Connect_DotNet.eKYC
                     txtBankAccountNumber.Value = Convert.ToString(oTableBanks.Rows[0]["acNo"]).Trim();
                     selectBankVerificationType.Value = Convert.ToString(oTableBanks.Rows[0]["verification"]).Trim();
                     bindBanks(Convert.ToString(oTableBanks.Rows[0]["RTGS"]).Trim());
-                    cmbBanks.SelectedValue = Convert.ToString(oTableBanks.Rows[0]["bankcd"]).Trim() + "#"
+                    string savedBankValue = Convert.ToString(oTableBanks.Rows[0]["bankcd"]).Trim() + "#"
                         + Convert.ToString(oTableBanks.Rows[0]["RTGS"]).Trim() + "#" + Convert.ToString(oTableBanks.Rows[0]["MICR"]).Trim();
+                    if (cmbBanks.Items.FindByValue(savedBankValue) != null)
+                        cmbBanks.SelectedValue = savedBankValue;
                     txtBank.Value = Convert.ToString(oTableBanks.Rows[0]["bank"]).Trim();
                     txtBankMICR.Value = Convert.ToString(oTableBanks.Rows[0]["MICR"]).Trim();
                 }
