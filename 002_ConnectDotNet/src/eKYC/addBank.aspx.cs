@@ -54,9 +54,11 @@ namespace Connect_DotNet.eKYC
                     selectBankVerificationType.Value = Convert.ToString(dtBank.Rows[0]["verification"]).Trim();
 
                     bindBanks(Convert.ToString(dtBank.Rows[0]["RTGS"]).Trim());
-                    cmbBanks.SelectedValue = Convert.ToString(dtBank.Rows[0]["bankcd"]).Trim() + "#"
+                    string selectedBankValue = Convert.ToString(dtBank.Rows[0]["bankcd"]).Trim() + "#"
                         + Convert.ToString(dtBank.Rows[0]["RTGS"]).Trim() + "#"
                         + Convert.ToString(dtBank.Rows[0]["MICR"]).Trim();
+                    if (cmbBanks.Items.FindByValue(selectedBankValue) != null)
+                        cmbBanks.SelectedValue = selectedBankValue;
                     txtBank.Value = Convert.ToString(dtBank.Rows[0]["bank"]).Trim();
                     txtBankMICR.Value = Convert.ToString(dtBank.Rows[0]["MICR"]).Trim();
                 }
