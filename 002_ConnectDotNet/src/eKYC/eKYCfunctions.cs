@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web.UI.WebControls;
 
@@ -349,7 +350,7 @@ namespace Connect_DotNet.eKYC
 
                 if (File.Exists(filePath))
                 {
-                    if (file.Length == File.ReadAllBytes(filePath).Length) return true;
+                    if (file.SequenceEqual(File.ReadAllBytes(filePath))) return true;
                 }
                 File.WriteAllBytes(filePath, file);
                 return true;
@@ -396,7 +397,7 @@ namespace Connect_DotNet.eKYC
 
         public static garvaNor.ssDataTable getExternalFilesDT(string id, string fileName = "")
         {
-            string EID = "id=@id ";
+            string EID = string.IsNullOrEmpty(fileName) ? "id=@id " : "FILENAME=@id ";
             var dt = garvaNor.ssFunctions.getDataTable("EXTERNALFILES", EID, new Dictionary<string, object>() { { "@id", (string.IsNullOrEmpty(fileName) ? id : fileName) ?? "" } });
             return dt;
         }
