@@ -200,7 +200,7 @@ namespace Connect_DotNet.eKYC
             string openDPPreference = dtEKYC_DP_OPEN.Rows.Count > 0 ? Convert.ToString(dtEKYC_DP_OPEN.Rows[0]["depository"]).Trim() : "";
             bool anyOpenDPAdded = !string.IsNullOrEmpty(openDPPreference);
             string openTradingDP = anyOpenDPAdded ? "Trading & Depository (Both)" : "Trading";
-            if (anyOpenDPAdded) CommonFunctions.ReplaceTextInWordDocumentBody(body, "##openTradingDP##", openTradingDP);
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##openTradingDP##", openTradingDP);
 
             #endregion
 
