@@ -201,8 +201,8 @@ namespace Connect_DotNet.eKYC
 
             ssDataTable dtEKYCDP = ssFunctions.getDataTable("EKYC_DP", "ekycId=@ekycId AND type='Existing'", new Dictionary<string, object>() { { "@ekycId", ekycId } }, "");
 
-            string clientMasterFileContent = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtEKYCDP.Rows[0]["clientMasterFileContent"]), string.Empty);
-            string clientMasterFileName = CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtEKYCDP.Rows[0]["clientMasterFileName"]), string.Empty);
+            string clientMasterFileContent = dtEKYCDP.Rows.Count > 0 ? CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtEKYCDP.Rows[0]["clientMasterFileContent"]), string.Empty) : string.Empty;
+            string clientMasterFileName = dtEKYCDP.Rows.Count > 0 ? CommonFunctions.setEmptyDefaultValue(Convert.ToString(dtEKYCDP.Rows[0]["clientMasterFileName"]), string.Empty) : string.Empty;
             if (!string.IsNullOrEmpty(clientMasterFileContent))
                 insertFileintoPDF(baseEKYCTempFolderPath, pdfPath, clientMasterFileName, Encoding.Default.GetBytes(clientMasterFileContent), "Existing Demat Account's client master");
 
