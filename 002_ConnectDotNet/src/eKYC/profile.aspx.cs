@@ -186,7 +186,7 @@ namespace Connect_DotNet.eKYC
 
             dt.ssReplace("InvestFundsFrom", selectInvestFundsFrom.Value);
             dt.ssReplace("BorrowedFundsSources", txtInvestFromBorrowedFundsSources.Value);
-            if(!string.IsNullOrEmpty(txtInvestFromBorrowedFundsAmount.Value)) dt.ssReplace("BorrowedFundsAmount", txtInvestFromBorrowedFundsAmount.Value);
+            dt.ssReplace("BorrowedFundsAmount", (selectInvestFundsFrom.Value == "Borrowed Funds" && !string.IsNullOrEmpty(txtInvestFromBorrowedFundsAmount.Value)) ? (object)txtInvestFromBorrowedFundsAmount.Value : 0);
 
             if (Convert.ToString(dt.Rows[0]["step"]) == "Photo Captured")
             {
