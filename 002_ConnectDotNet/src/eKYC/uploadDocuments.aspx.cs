@@ -70,9 +70,9 @@ namespace Connect_DotNet.eKYC
                     }
 
                     //pan- digilocker
-                    if (!isDigilokerEKYC || "".Equals(Convert.ToString(dtEkycDocs.Rows[0]["panFileContent"]).Trim())) divPANfile.Style.Add("display", "block"); else divPANfile.Style.Add("display", "none");
+                    if (!isDigilokerEKYC || !recordExists || "".Equals(Convert.ToString(dtEkycDocs.Rows[0]["panFileContent"]).Trim())) divPANfile.Style.Add("display", "block"); else divPANfile.Style.Add("display", "none");
                     //aadhaar - digilocker
-                    if (!isDigilokerEKYC || "".Equals(Convert.ToString(dtEkycDocs.Rows[0]["AadhaarFileContent"]).Trim()))
+                    if (!isDigilokerEKYC || !recordExists || "".Equals(Convert.ToString(dtEkycDocs.Rows[0]["AadhaarFileContent"]).Trim()))
                     {
                         divAadhaarFile.Style.Add("display", "block");
                     }
