@@ -158,7 +158,7 @@ namespace Connect_DotNet
             XFont font5 = new XFont("Times New Roman", 22, PdfSharp.Drawing.XFontStyleEx.BoldItalic);
 
             XGraphics gfx = XGraphics.FromPdfPage(page);
-            gfx.DrawString("Alex Sample", font1, XBrushes.DarkSlateGray, 0, 30);
+            gfx.DrawString("Alex Sample", font1, XBrushes.DarkSlateGray, 0, 170);
             gfx.DrawString("Times (regular)", font2, XBrushes.DarkSlateGray, 0, 30);
             gfx.DrawString("Times (bold)", font3, XBrushes.DarkSlateGray, 0, 65);
             gfx.DrawString("Times (italic)", font4, XBrushes.DarkSlateGray, 0, 100);
@@ -210,8 +210,8 @@ namespace Connect_DotNet
                 if (String.IsNullOrEmpty(outputPdfPath))
                     outputPdfPath = inputPdfPath.Replace(Path.GetExtension(inputPdfPath), "") + "_protected.pdf";
 
-                PdfDocument document = PdfReader.Open(inputPdfPath, PdfDocumentOpenMode.Modify);
-
+                using (PdfDocument document = PdfReader.Open(inputPdfPath, PdfDocumentOpenMode.Modify))
+                {
                 // Get the security settings of the document.
                 PdfSecuritySettings securityHandler = document.SecuritySettings;
 
@@ -226,6 +226,7 @@ namespace Connect_DotNet
 
                 // Save the document
                 document.Save(outputPdfPath);
+                }
                 return outputPdfPath;
             }
             catch (Exception)
@@ -245,8 +246,10 @@ namespace Connect_DotNet
 
         public static void insertImageToPDFPage(PdfPage page, string filePath, double width, double height, double x = 50, double y = 50, string title = "")
         {
-            XImage img = XImage.FromFile(filePath);
-            insertImageToPDFPage(page, img, width, height, x, y, title);
+            using (XImage img = XImage.FromFile(filePath))
+            {
+                insertImageToPDFPage(page, img, width, height, x, y, title);
+            }
         }
 
         public static void insertImageToPDFPage(PdfPage page, Stream fileStream, double width, double height, double x = 50, double y = 50, string title = "")
