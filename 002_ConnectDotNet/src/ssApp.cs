@@ -32,14 +32,17 @@ namespace Connect_DotNet
         {
             get
             {
-                 return _SessionVars[System.Web.HttpContext.Current.Session.SessionID];
+                 lock (padLock) { return _SessionVars[System.Web.HttpContext.Current.Session.SessionID]; }
                 
             }
             set
             {
-                if (!_SessionVars.ContainsKey(System.Web.HttpContext.Current.Session.SessionID))
+                lock (padLock)
                 {
-                    _SessionVars.Add(System.Web.HttpContext.Current.Session.SessionID, value);
+                    if (!_SessionVars.ContainsKey(System.Web.HttpContext.Current.Session.SessionID))
+                    {
+                        _SessionVars.Add(System.Web.HttpContext.Current.Session.SessionID, value);
+                    }
                 }
             }
         }
@@ -48,7 +51,7 @@ namespace Connect_DotNet
 
         public void DeleteSessionVars(string sessionId)
         {
-            _SessionVars.Remove(sessionId);
+            lock (padLock) { _SessionVars.Remove(sessionId); }
         }
     }
 
