@@ -33,7 +33,14 @@ namespace Connect_DotNet
                     // Build the XML Document of Variables
                     //=====================================
 
-                    string strXML = "<xxx>" + objComm.ExecuteScalar().ToString() + "</xxx>";
+                    object objVars = objComm.ExecuteScalar();
+                    if(objVars == null || objVars == DBNull.Value)
+                    {
+                        cErrorMsg = "Session not found.";
+                        ClearValues();
+                        return;
+                    }
+                    string strXML = "<xxx>" + objVars.ToString() + "</xxx>";
 
                     strXML = strXML.Replace("&", "&amp;");
 
@@ -118,9 +125,11 @@ namespace Connect_DotNet
             _cDpClientCo = xmlDoc.DocumentElement["cdpclientco"]?.InnerText.Trim();
             _MfSubCd = xmlDoc.DocumentElement["mfsubcd"]?.InnerText.Trim();
             string hql = "SELECT manager FROM " + garvaNor.ssFunctions.GetDbTableName("SHUSER") + " WHERE user_id = @User_id";
-            SqlCommand cm = new SqlCommand(hql, ssApp.oApp.SessionVars.oDbEngine.oConnection);
-            cm.Parameters.AddWithValue("@User_id", _User_id ?? "");
-            _IsManager = Convert.ToBoolean(cm.ExecuteScalar());
+            using(SqlCommand cm = new SqlCommand(hql, ssApp.oApp.SessionVars.oDbEngine.oConnection))
+            {
+                cm.Parameters.AddWithValue("@User_id", _User_id ?? "");
+                _IsManager = Convert.ToBoolean(cm.ExecuteScalar());
+            }
         }
         
         private void ClearValues()
@@ -184,6 +193,8 @@ namespace Connect_DotNet
             _ZonalHoBranchId = "";
             _OrgCode = "";
             _OrgList = "";
+            _OrgParentCd = "";
+            _IsManager = false;
             _TreeType = "";
             _cUserNSDLco = "";
             _cUserCDSLco = "";
@@ -673,9 +684,12 @@ namespace Connect_DotNet
             string hql = @"SELECT '[' + RTRIM(" + stcAliasField + ") + '] ' + RTRIM(" + stcDescrField + @") AS Entity
 											FROM " + CommonFunctions.getCurrentDbTableName(stcTable) + " WHERE " + stcCdField + "=@cEntityCd";
 
-            SqlCommand cmdEntityName = new SqlCommand(hql, ssApp.oApp.SessionVars.oDbEngine.oConnection);
-            cmdEntityName.Parameters.AddWithValue("@cEntityCd", cEntityCd);
-            return cmdEntityName.ExecuteScalar().ToString();
+            using(SqlCommand cmdEntityName = new SqlCommand(hql, ssApp.oApp.SessionVars.oDbEngine.oConnection))
+            {
+                cmdEntityName.Parameters.AddWithValue("@cEntityCd", cEntityCd);
+                object objEntity = cmdEntityName.ExecuteScalar();
+                return (objEntity == null || objEntity == DBNull.Value) ? "" : objEntity.ToString();
+            }
         }
 
         public bool CanIssueRecieveInv(string issueEntity, string receiveEntity)
@@ -697,12 +711,13 @@ namespace Connect_DotNet
                 hql = "SELECT branchID FROM " + CommonFunctions.getCurrentDbTableName("CLLIST") + @"
 							WHERE benAcNum=@subCd AND co=@segmentCo";
             }
-            SqlCommand cmdBranch = new SqlCommand(hql, ssApp.oApp.SessionVars.oDbEngine.oConnection);
-
-            cmdBranch.Parameters.AddWithValue("@subCd", subCd);
-            cmdBranch.Parameters.AddWithValue("@segmentCo", segmentCo);
-            object objRetVal = cmdBranch.ExecuteScalar();
-            return (objRetVal == null || objRetVal == DBNull.Value) ? "" : objRetVal.ToString();
+            using(SqlCommand cmdBranch = new SqlCommand(hql, ssApp.oApp.SessionVars.oDbEngine.oConnection))
+            {
+                cmdBranch.Parameters.AddWithValue("@subCd", subCd);
+                cmdBranch.Parameters.AddWithValue("@segmentCo", segmentCo);
+                object objRetVal = cmdBranch.ExecuteScalar();
+                return (objRetVal == null || objRetVal == DBNull.Value) ? "" : objRetVal.ToString();
+            }
         }
         #endregion
         #endregion
