@@ -148,7 +148,7 @@ namespace Connect_DotNet
                         "&service_name=" + this._serviceName +
                         "&dl_flow=signin";
             }
-            catch (Exception parameter) { }
+            catch (Exception) { throw; }
 
             return authUrl;
         }
@@ -172,7 +172,7 @@ namespace Connect_DotNet
             try
             {
                 if (String.IsNullOrEmpty(callbackUrl))
-                    callbackUrl = HttpUtility.UrlEncode(HttpContext.Current.Request.Url.AbsoluteUri);
+                    callbackUrl = getURLWithoutQuerystring();
                 var dic = new Dictionary<string, string>{
                     { "grant_type" ,"authorization_code"},
                     { "code" , code},
@@ -382,7 +382,7 @@ namespace Connect_DotNet
                 fileName = path + "\\" + response.Content.Headers.ContentDisposition.FileName + ext;
                 System.IO.File.WriteAllBytes(fileName, tempFile);
             }
-            catch (Exception parameter){}
+            catch (Exception parameter){ fileName = ""; }
 
             return fileName;
         }
