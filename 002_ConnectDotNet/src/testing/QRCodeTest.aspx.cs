@@ -22,7 +22,7 @@ namespace Connect_DotNet.testing
                 System.Web.UI.WebControls.Image objimage = new System.Web.UI.WebControls.Image();
                 objimage.Height = 300;
                 objimage.Width = 300;
-                Bitmap qrCodeImage = qrCode.GetGraphic(20);
+                using (Bitmap qrCodeImage = qrCode.GetGraphic(20))
                 using (MemoryStream ms = new MemoryStream())
                 {
                     qrCodeImage.Save(ms, ImageFormat.Png);
