@@ -59,7 +59,7 @@ namespace TalmeDex
 			{
 				if (cTableAlias == "")
 				{
-					cAliasStr = " AS " + cAliasStr.Split('.')[2];
+					cAliasStr = " AS " + cAliasStr.Split('.').Last();
 				}
 				return cTable + cAliasStr;
 			}
