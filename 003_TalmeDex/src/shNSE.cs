@@ -86,7 +86,11 @@ namespace TalmeDex
 							{
 								foreach (string cColName in cLine.Split(','))
 								{
-									tblSchemes.Columns.Add(cColName.Replace(' ', '_').Trim());
+									string cName = cColName.Replace(' ', '_').Trim();
+									if (!tblSchemes.Columns.Contains(cName))
+									{
+										tblSchemes.Columns.Add(cName);
+									}
 								}
 								lFirstCSV = false;
 								lFirstLine = false;
