@@ -33,7 +33,7 @@ namespace TalmeDex
 			shSegments.shSegment oSegment = oSegments.GetSegment(Co);
 			if (Exchange == "")
 			{
-				Exchange = oSegment.System;
+				Exchange = oSegment.System ?? "";
 			}
 
 			if (Exchange.Contains("["))
