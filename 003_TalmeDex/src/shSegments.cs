@@ -118,7 +118,15 @@ namespace TalmeDex
 			shSegments Segs = new shSegments();
 
 			// Load bank details based on the segment's system
-			if (Segs.GetSegment(Co).System.StartsWith("NSDL") || Segs.GetSegment(Co).System.StartsWith("CDSL"))
+			shSegments.shSegment Seg = Segs.GetSegment(Co);
+			if (Seg.System == null)
+			{
+				_cErrorMsg = Segs.cErrorMsg;
+				tblBanks = new DataTable();
+				return;
+			}
+
+			if (Seg.System.StartsWith("NSDL") || Seg.System.StartsWith("CDSL"))
 			{
 				SQL = "SELECT DpBankMast.bankcd AS BankCd, DpBankMast.name AS Descr, 'Primary' AS Type, ClList.benbnkac AS AcNo" +
 					" FROM " + ssFunctions.GetDbTableName("CLLIST") + " AS ClList " +
