@@ -358,6 +358,9 @@ namespace Connect_DotNet.eKYC
         private void DocToPDFUsingMicrosoftOfficeInterop(INIFile inif, ssDataTable dtEKYC_REQUESTS, string docFile, string Pdfpath)
         {
             Microsoft.Office.Interop.Word.Application application = (Microsoft.Office.Interop.Word.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("000209FF-0000-0000-C000-000000000046")));
+            Microsoft.Office.Interop.Word.Document document = null;
+            try
+            {
             application.Visible = inif.Read("KYC", "WordAppVisible").ToLower() == ("Yes").ToLower();
             Microsoft.Office.Interop.Word.Documents documents = application.Documents;
             object fileName = docFile;
@@ -377,15 +380,21 @@ namespace Connect_DotNet.eKYC
             object missing13 = Type.Missing;
             object missing14 = Type.Missing;
             object missing15 = Type.Missing;
-            Microsoft.Office.Interop.Word.Document document = documents.Open(ref fileName, ref missing, ref missing2, ref missing3, ref missing4, ref missing5, ref missing6, ref missing7, ref missing8, ref missing9, ref missing10, ref missing11, ref missing12, ref missing13, ref missing14, ref missing15);
+            document = documents.Open(ref fileName, ref missing, ref missing2, ref missing3, ref missing4, ref missing5, ref missing6, ref missing7, ref missing8, ref missing9, ref missing10, ref missing11, ref missing12, ref missing13, ref missing14, ref missing15);
             replaceWordVariables(application, dtEKYC_REQUESTS);
             object wdExportFormatPDF = 17;
             document.ExportAsFixedFormat(Pdfpath, (Microsoft.Office.Interop.Word.WdExportFormat)wdExportFormatPDF, false, Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForPrint, Microsoft.Office.Interop.Word.WdExportRange.wdExportAllDocument, 1, 1, Microsoft.Office.Interop.Word.WdExportItem.wdExportDocumentContent, false, true, Microsoft.Office.Interop.Word.WdExportCreateBookmarks.wdExportCreateNoBookmarks, true, true, false, ref missing15);
-            Microsoft.Office.Interop.Word.Document doc = document;
-            object wdDoNotSaveChanges = false;
-            object wdOriginalDocumentFormatNative = Type.Missing;
-            object missing16 = Type.Missing;
-            ((Microsoft.Office.Interop.Word._Document)doc).Close(ref wdDoNotSaveChanges, ref wdOriginalDocumentFormatNative, ref missing16);
+            }
+            finally
+            {
+            if (document != null)
+            {
+                Microsoft.Office.Interop.Word.Document doc = document;
+                object wdDoNotSaveChanges = false;
+                object wdOriginalDocumentFormatNative = Type.Missing;
+                object missing16 = Type.Missing;
+                ((Microsoft.Office.Interop.Word._Document)doc).Close(ref wdDoNotSaveChanges, ref wdOriginalDocumentFormatNative, ref missing16);
+            }
             Microsoft.Office.Interop.Word.Application application2 = application;
             object saveChanges2 = Type.Missing;
             object wdOriginalDocumentFormatNative2 = Type.Missing;
@@ -402,6 +411,7 @@ namespace Connect_DotNet.eKYC
             }
 
             GC.Collect();
+            }
         }
 
         private static string HexToString(string hex)
