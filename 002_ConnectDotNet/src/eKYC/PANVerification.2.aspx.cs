@@ -246,9 +246,15 @@ namespace Connect_DotNet.eKYC
             string name = (firstName + " " + middleName + " " + lastName).Replace("  ", " ").Trim();
             // In a .NET custom format, "/" stands for the culture's date separator. Under a
             // culture that uses "-", the Replace turns 17-05-1990 into 17/05/1990.
-            // Convert.ToDateTime throws if the box is empty.
+            DateTime birthDate;
+            if (!DateTime.TryParse(dtBirthdate.Value, out birthDate))
+            {
+                divAlertMsg.InnerHtml = getAlertBoxMsg("Pan verification not successful", "Please enter a valid date of birth.", "danger");
+                ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "$('#modalLoading').modal('hide');", true);
+                return;
+            }
             PANVerificationNSDLv4Response response = objPANNSDL.validatePAN(txtPAN.Value, name,
-                Convert.ToDateTime(dtBirthdate.Value).ToString("dd/MM/yyyy").Replace("-", "/"), "");
+                birthDate.ToString("dd/MM/yyyy").Replace("-", "/"), "");
             // The call is logged against the PAN and ekycId before the outcome is judged, so
             // rejected and failed calls are logged too.
             CommonFunctions.SaveApiCallsLog("NSDLPAN", "OUT", HttpContext.Current.Request.Url.AbsoluteUri, objPANNSDL.URL, "", objPANNSDL.requestData, "", "", response.responseData, "", txtPAN.Value, "EKYC", ekycId);
