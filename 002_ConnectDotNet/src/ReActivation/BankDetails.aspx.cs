@@ -90,7 +90,9 @@ namespace Connect_DotNet.ReActivation
                     txtConfirmBankAccountNumber.Value = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["acNo"]).Trim();
                     selectBankVerificationType.Value = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["verification"]).Trim();
                     bindBanks(System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["RTGS"]).Trim());
-                    cmbBanks.SelectedValue = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["bankcd"]).Trim() + "#" + System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["RTGS"]).Trim() + "#" + System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["MICR"]).Trim();
+                    string savedBankValue = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["bankcd"]).Trim() + "#" + System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["RTGS"]).Trim() + "#" + System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["MICR"]).Trim();
+                    if (cmbBanks.Items.FindByValue(savedBankValue) != null)
+                        cmbBanks.SelectedValue = savedBankValue;
                 }
                 else
                 {
