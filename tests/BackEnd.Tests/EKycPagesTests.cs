@@ -204,12 +204,19 @@ namespace BackEnd.Tests
             Set(page, ("txtPAN", "bcdps2345l"));
             string home = garvaNor.ssApp.oApp.cHomeDir;
             garvaNor.ssApp.oApp.cHomeDir = Path.Combine(AppContext.BaseDirectory, "../../../../002_ConnectDotNet");  // the INI's [KYC] BASE_FOLDER, where services.sh made the NSDL certificate
-            try { Assert.Equal("", Run(page, "btnPANVerification_Click")); }
+            try
+            {
+                Set(page, ("dtBirthdate", ""));
+                Assert.Equal("", Run(page, "btnPANVerification_Click"));
+                Assert.Contains("Please enter a valid date of birth.", Get<HtmlGenericControl>(page, "divAlertMsg").InnerHtml);
+                Set(page, ("dtBirthdate", "1990-01-02"));
+                Assert.Equal("", Run(page, "btnPANVerification_Click"));
+            }
             finally { garvaNor.ssApp.oApp.cHomeDir = home; }
             Assert.Contains("this PAN [BCDPS2345L] successfully verified by NSDL", Get<HtmlGenericControl>(page, "divAlertMsg").InnerHtml);
             Set(page, ("hdnBtnPANVerificationClicked", "panVerificationNext"));
             Assert.Equal("selectSegments.aspx", Run(page, "btnPANVerification_Click"));
-            Assert.Equal("BCDPS2345L|PAN verified", Column("EKYC_REQUESTS", 990218, "CONCAT(pan, '|', step)"));
+            Assert.Equal("BCDPS2345L|PAN verified|1", Column("EKYC_REQUESTS", 990218, "CONCAT(pan, '|', step, '|', panVerified)"));
         }
 
         [Fact]
@@ -277,11 +284,13 @@ namespace BackEnd.Tests
         public void ProfileKeepsTheApplicantsDetails()
         {
             var page = Open<profile>(NewRequest(990207, "Photo Captured"));
+            Sql("UPDATE db..EKYC_REQUESTS SET BorrowedFundsAmount=5000 WHERE ekycId=990207");
             Set(page, ("ekycId", "990207"), ("rdblMaritalStatus", "M"), ("txtFatherFirstName", " ramesh "), ("cmbIntroducerType", ""), ("txtIntroducerCode", "AP01"),
-                ("txtAnnualIncome", "500000"), ("selectFATCAStatus", "No"), ("selectTaxResidentOtherThanIndia", "Yes"), ("txtTaxResidentCountry", "US"));
+                ("txtAnnualIncome", "500000"), ("selectFATCAStatus", "No"), ("selectTaxResidentOtherThanIndia", "Yes"), ("txtTaxResidentCountry", "US"),
+                ("selectInvestFundsFrom", "Own Funds"), ("txtInvestFromBorrowedFundsAmount", "5000"));
             Assert.Equal("addBank.aspx", Run(page, "btnContinueClick_Click"));
-            // no introducer type: the code typed is dropped; no FATCA: no other tax residence
-            Assert.Equal("M|RAMESH||500000|", Column("EKYC_REQUESTS", 990207, "CONCAT(maritalStatus, '|', fatherFirstName, '|', introducerCode, '|', annualIncome, '|', TaxResCountry)"));
+            // no introducer type: the code typed is dropped; no FATCA: no other tax residence; own funds: no borrowed amount
+            Assert.Equal("M|RAMESH||500000||0.00", Column("EKYC_REQUESTS", 990207, "CONCAT(maritalStatus, '|', fatherFirstName, '|', introducerCode, '|', annualIncome, '|', TaxResCountry, '|', BorrowedFundsAmount)"));
             Assert.Equal("Profile", Column("EKYC_REQUESTS", 990207, "step"));
         }
 
@@ -417,7 +426,7 @@ namespace BackEnd.Tests
         // Generate with the location posted fills the opening kit (LibreOffice), puts the photo, signature and documents in it and shows the
         // preview; Continue hands the PDF and its eSign boxes on to ReKYC/pdfEsign. Try request 900005 has the earlier steps' rows but the
         // documents, which capturePhoto (a camera picture captured and saved) and uploadDocuments (the files posted) keep first; they and
-        // the request are put back.
+        // the request are put back. The applicant has no existing demat account (its row is taken out and put back).
         [Fact]
         public void ESignGeneratesTheKitWithTheDocumentsAndHandsItOnToESign()
         {
@@ -440,6 +449,7 @@ namespace BackEnd.Tests
                 Set(upload, ("ekycId", "900005"), ("hdnIncomeProofFile", "Yes"), ("cmbIncomeProof", "ITR"));
                 Run(upload, "btnContinueClick_Click");
 
+                Sql("DELETE FROM db..EKYC_DP WHERE ekycId=900005 AND type='Existing'");
                 var page = Open<eSign>("900005");
                 Assert.Equal("", Run(page, "Page_Load"));
                 Set(page, ("hdnBtnContinueClicked", "0"), ("hdnLatitude", "13.00"), ("hdnLongitude", "80.25"), ("hdnTimestamp", "1766059200"));
@@ -461,7 +471,8 @@ namespace BackEnd.Tests
             finally
             {
                 garvaNor.ssApp.oApp.cHomeDir = home;
-                Sql("DELETE FROM db..EKYC_documents WHERE ekycId=900005; UPDATE db..EKYC_REQUESTS SET Latitude='', Longitude='', Timestamp='' WHERE ekycId=900005");
+                Sql("DELETE FROM db..EKYC_documents WHERE ekycId=900005; UPDATE db..EKYC_REQUESTS SET Latitude='', Longitude='', Timestamp='' WHERE ekycId=900005; " +
+                    "DELETE FROM db..EKYC_DP WHERE ekycId=900005 AND type='Existing'; INSERT INTO db..EKYC_DP (ekycId, type, depository, dptariffscheme) VALUES (900005, 'Existing', '', '')");
             }
         }
 

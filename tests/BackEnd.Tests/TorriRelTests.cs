@@ -152,6 +152,9 @@ namespace BackEnd.Tests
 
             Assert.Equal("04", ssConnApp.oApp.oDbEngine.GetSingleField("select GROSSINCOME from " + ssFunctions.GetDbTableName("DLAGREE") + " where SUBCD = 'ZTINC1'"));
             Assert.Equal("Rs. 1000000 - 2500000", ssConnApp.oApp.oDbEngine.GetSingleField("select ANNINCOME from " + ssFunctions.GetDbTableName("DLMAST") + " where SUBCD = 'ZTINC1'"));
+            // above 25 lakhs: the 25 lakhs - 1 crore code
+            Assert.Equal(1, (int)JObject.Parse(Text(Post("updateIncomeRange", Body("\"UCC\":\"ZTINC1\",\"incomeRange\":\"9\""))))["Status"]);
+            Assert.Equal("05", ssConnApp.oApp.oDbEngine.GetSingleField("select GROSSINCOME from " + ssFunctions.GetDbTableName("DLAGREE") + " where SUBCD = 'ZTINC1'"));
         }
 
         [Fact]
@@ -252,15 +255,16 @@ namespace BackEnd.Tests
         [InlineData("GetNsdlDpTxn", "'ucc':'ZTDAT1','datefrom':'2025-05-01','dateto':'2025-05-31'", "'isin':'INE000Z01028','descr':'','txntype':'CREDIT','qty':7.000}]")]
         [InlineData("GetCdslDpTxn", "'benacnum':'ZT00000000000021','datefrom':'2025-05-01','dateto':'2025-05-31'", "'txntype':'CREDIT','qty':7.000}]")]
         [InlineData("GetFirstLastTradedDateSegmentWise", "'UCC':'ZTDAT1'", "'FirstTradeDate':'2024-06-10T00:00:00','LastTradeDate':'2025-04-03T00:00:00','Segment':'ZS'}]")]
+        [InlineData("GetFirstLastTradedDateSegmentWise", "'UCCList':['ZTNONE9']", "[]")]
         [InlineData("ap_getClientsList", "'shortcode':'ZTAPS2'", "[{'apcode':'ZTAP2','ucc':'ZTDAT1','clientname':'Data Client','mobile':'9100000071',")]
         [InlineData("ap_getStatus", "'shortcode':'ZTAPS2'", "{'apcode':'ZTAP2','status':'ACTIVE'}")]
         public void OperationAnswersFromItsRows(string prog, string fields, string expected)
         {
             Sql("delete from {KRAMASTER} where SYSTEM = 'ZTSYS' or CODE = 'ZQ01'", "delete from {BRANCHES} where BRANCHID like 'ZTB%'",
-                "delete from {DLMAST} where SUBCD = 'ZTDAT1'", "delete from {MAILMAST} where ID = 'CZTDAT1'", "delete from {DLMAST_REG2} where SUBCD = 'ZTDAT1'",
+                "delete from {DLMAST} where SUBCD in ('ZTDAT1', 'CZTDT9')", "delete from {MAILMAST} where ID = 'CZTDAT1'", "delete from {DLMAST_REG2} where SUBCD = 'ZTDAT1'",
                 "delete from {BKMAST} where SUBCD = 'ZTDAT1'", "delete from {CDMAST} where SUBCD = 'ZTDAT1'", "delete from {CLLIST} where BENACNUM = 'ZT00000000000021'",
                 "delete from {LEDGER} where SUBCD = 'ZTDAT1'", "delete from {LIVEDRCR} where SUBCD = 'ZTDAT1'", "delete from {CHQREQUEST} where SUBCD = 'ZTDAT1'",
-                "delete from {DPTXN} where BENACNUM = 'ZT00000000000021'", "delete from {SETTSUMMARY} where SUBCD = 'ZTDAT1'", "delete from {LY_TRADES} where SUBCD = 'ZTDAT1'",
+                "delete from {DPTXN} where BENACNUM = 'ZT00000000000021'", "delete from {SETTSUMMARY} where SUBCD in ('ZTDAT1', 'CZTDT9')", "delete from {LY_TRADES} where SUBCD = 'ZTDAT1'",
                 "delete from {SBMAST} where SBCODE = 'ZTAP2'", "delete from {BANKMAST} where BANKCD = 'ZTBKD'",
                 "insert into {KRAMASTER} (SYSTEM, TYPE, CODE, DESCR, SS_STACITY) values ('ZTSYS', 'IDPROOF', 'Z1', 'Passport', ''), ('ZTSYS', 'IDPROOF', 'Z5', 'Voter Card', ''), " +
                 "('ZTSYS', 'ADDPROOF', 'Z2', 'Utility Bill', ''), ('ZTSYS', 'STATE', 'Z3', 'Zedland', ''), ('ZTSYS', 'STATE', 'Z4', 'Otherland', ''), ('UCC_MCXSX', 'STATECITY', 'ZQ01', 'Zedcity', 'ZQ01')",
@@ -269,7 +273,7 @@ namespace BackEnd.Tests
                 "insert into {COLIST} (CO, SYSTEM) select 'ZN', 'NSDL' where not exists (select 1 from {COLIST} where SYSTEM = 'NSDL')",
                 "insert into {COLIST} (CO, SYSTEM) select 'ZD', 'CDSL' where not exists (select 1 from {COLIST} where SYSTEM = 'CDSL')",
                 "insert into {SBMAST} (SBCODE, SHORTCODE, DT_ACTIVE) values ('ZTAP2', 'ZTAPS2', '2025-01-01')",
-                "insert into {DLMAST} (SUBCD, NSE_ALIAS, DESCR, PAN_NO, WEB_PWD, SBCODE) values ('ZTDAT1', 'ZTDAT1', 'Data Client', 'ZTDAT1234Z', 'pw-1', 'ZTAP2')",
+                "insert into {DLMAST} (SUBCD, NSE_ALIAS, DESCR, PAN_NO, WEB_PWD, SBCODE) values ('ZTDAT1', 'ZTDAT1', 'Data Client', 'ZTDAT1234Z', 'pw-1', 'ZTAP2'), ('CZTDT9', 'CZTDT9', 'Other Client', '', '', '')",
                 "insert into {MAILMAST} (ID, MOBILENO, EMAIL) values ('CZTDAT1', '9100000071', 'zt.dat1@example.com')",
                 "insert into {DLMAST_REG2} (SUBCD, STATUS, EFFECTDATE) values ('ZTDAT1', 'ACTIVE', '2025-01-01')",
                 "insert into {BANKMAST} (BANKCD, DESCR) values ('ZTBKD', 'Zed Data Bank')", "insert into {BKMAST} (SUBCD, ACNO, BANKCD, TYPE) values ('ZTDAT1', 'ZTAC-D1', 'ZTBKD', 'Primary')",
@@ -279,7 +283,7 @@ namespace BackEnd.Tests
                 "insert into {LIVEDRCR} (SUBCD, DATE, GATEWAY, ACNO, AMOUNT) values ('ZTDAT1', '2025-05-03', 'ZTGW', 'ZTAC-D1', 500)",
                 "insert into {CHQREQUEST} (SUBCD, DATE, ACNO, AMOUNT) values ('ZTDAT1', '2025-05-04', 'ZTAC-D1', 700)",
                 "insert into {DPTXN} (CO, BENACNUM, DATE, ISIN, TXNTYPE, QTY) select CO, 'ZT00000000000021', '2025-05-02', 'INE000Z01028', 'CREDIT', 7 from {COLIST} where SYSTEM in ('NSDL', 'CDSL')",
-                "insert into {SETTSUMMARY} (SEGMENT, SUBCD, TRDT) values ('ZS', 'ZTDAT1', '2025-04-03')", "insert into {LY_TRADES} (SEGMENT, SUBCD, TRDT) values ('ZS', 'ZTDAT1', '2024-06-10')");
+                "insert into {SETTSUMMARY} (SEGMENT, SUBCD, TRDT) values ('ZS', 'ZTDAT1', '2025-04-03'), ('ZS', 'CZTDT9', '2025-04-04')", "insert into {LY_TRADES} (SEGMENT, SUBCD, TRDT) values ('ZS', 'ZTDAT1', '2024-06-10')");
 
             Assert.Contains(expected.Replace('\'', '"'), OkText(prog, fields.Replace('\'', '"')));
         }
@@ -304,6 +308,7 @@ namespace BackEnd.Tests
             Assert.Equal("Secondary", Field("CDMAST", "TYPE", "CLIENTID = 'ZT00000000000031'"));
             Assert.Equal(1, (int)Ok("AddPaymentRequest", "\"ucc\":\"ZTBNK1\",\"segment\":\"SEC\",\"amount\":\"1200\"")["code"]);
             Assert.Equal("ZTBK2", Field("CHQREQUEST", "BANKCD", "SUBCD = 'ZTBNK1' and AMOUNT = 1200"));
+            Assert.Equal("ZTAC-OLD", Field("CHQREQUEST", "ACNO", "SUBCD = 'ZTBNK1' and AMOUNT = 1200"));
             Assert.Equal(1, (int)Ok("AddOnlineReceipt", "\"gateway\":\"ZTGW\",\"ucc\":\"ZTBNK1\",\"system\":\"ZTSEG\",\"amount\":\"321.5\"")["status"]);
             Assert.Equal("ZB", Field("LIVEDRCR", "CO", "SUBCD = 'ZTBNK1' and AMOUNT = 321.5"));
             Assert.Equal(1, (int)Ok("InsertClientImage", "\"cUcc\":\"ZTBNK1\",\"cCategory\":\"PAN\",\"cImgFileName\":\"p.jpg\",\"cImg\":\"aW1hZ2U=\"")["cStatus"]);
@@ -330,9 +335,12 @@ namespace BackEnd.Tests
             Assert.Equal("India", Field("DLAGREE", "RES_COUNT", "SUBCD = 'ZTUPD1'"));
             Assert.Equal(1, (int)Ok("updateClientNomineeCM_old", ucc + "\"NomineeNm\":\"Old Nominee\",\"NomineeCity\":\"Zedtown\"")["ecode"]);
             Assert.Equal("Zedtown", (string)Assert.Single(Ok("getClientNomineeCM_old", ucc + "\"SUBCD\":\"\""))["NomineeCity"]);
-            Assert.Equal(1, (int)Ok("updateClientNomineeCM", ucc + "\"EffectDate\":\"2025-06-01\",\"NomineeNo\":1,\"Percent\":\"100\",\"Descr\":\"New Nominee\",\"Add1\":\"2 Zed Road\",\"Pincode\":\"400001\",\"State\":\"ZW\",\"IdType\":\"ZTC\"")["stat"]);
+            string nomineeFields = "\"EffectDate\":\"2025-06-01\",\"NomineeNo\":1,\"Percent\":\"100\",\"Descr\":\"New Nominee\",\"Add1\":\"2 Zed Road\",\"Pincode\":\"400001\",\"State\":\"ZW\",\"IdType\":\"ZTC\"";
+            Assert.Equal(HttpStatusCode.BadRequest, Post("updateClientNomineeCM", Body("\"SUBCD\":\"ZTNONE1\"," + nomineeFields)).StatusCode);
+            Assert.Equal(1, (int)Ok("updateClientNomineeCM", ucc + nomineeFields)["stat"]);
             var nominee = Assert.Single(Ok("getClientNomineeCM", ucc + "\"SUBCD\":\"\",\"NomineeNo\":\"1\",\"NomineeName\":\"new nominee\""));
             Assert.Equal("ZW1", (string)nominee["State"]);
+            Assert.Equal("New Nominee", (string)Assert.Single(Ok("getClientNomineeCM", ucc + "\"NomineeNo\":\"1\""))["Descr"]);
         }
 
         [Fact]
