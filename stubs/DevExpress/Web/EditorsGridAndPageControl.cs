@@ -1,5 +1,5 @@
 // Stand-in for DevExpress ASP.NET (DevExpress.Web v14.2): the editors and grid members that the
-// top-folder pages of 002_ConnectDotNet (area Root) call. Each editor is the matching ASP.NET control.
+// top-folder pages of 002_ConnectDotNet call. Each editor is the matching ASP.NET control.
 using System;
 using System.ComponentModel;
 using System.Globalization;
@@ -195,7 +195,7 @@ namespace DevExpress.Web
 
     public delegate void ASPxGridViewDetailRowEventHandler(object sender, ASPxGridViewDetailRowEventArgs e);
 
-    /// <summary>Detail rows: see Root2.cs.</summary>
+    /// <summary>Detail rows: see GridExporterAndDetailRows.cs.</summary>
     public partial class ASPxGridView
     {
         readonly ASPxGridViewDetailSettings settingsDetail = new ASPxGridViewDetailSettings();

@@ -1,5 +1,5 @@
 // Stand-in for the AjaxControlToolkit AutoCompleteExtender (called by the top-folder pages of
-// 002_ConnectDotNet, area Root): it renders nothing; the page method named in ServiceMethod answers
+// 002_ConnectDotNet): it renders nothing; the page method named in ServiceMethod answers
 // the suggestions, and CreateAutoCompleteItem gives an item as the toolkit's client script reads it.
 using System.Web.UI;
 
