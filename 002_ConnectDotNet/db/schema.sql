@@ -242,10 +242,10 @@ BEGIN
     ON CONFLICT (cdataid, co, user_id) DO UPDATE SET cdata = EXCLUDED.cdata, mod_dttime = localtimestamp;
 END $$;
 
--- area: TorriRelApiFolder
+-- TorriRelAPI/ (MetaAPI, IntegratedAPI, GenericRestAPI and PaymentGatewayAPI, WhatsApp)
 -- API call log (CommonFunctions.SaveApiCallsRequestLog / SaveApiCallsResponseLog / SaveApiCallsLog): one row
--- per call, its response found again by the log id (same layout as area Root's).
--- area: Root
+-- per call, its response found again by the log id (same layout as the top folder's below).
+-- The classes and pages of the top folder
 -- ApiCallsLog: outgoing/incoming API calls (CommonFunctions.SaveApiCallsRequestLog / SaveApiCallsResponseLog / getApiCallsLog)
 CREATE TABLE IF NOT EXISTS admin.apicallslog (
     id                serial       PRIMARY KEY,
@@ -475,7 +475,7 @@ CREATE TABLE IF NOT EXISTS angel_demat.demconmast (
     pa_name  varchar(100) NOT NULL DEFAULT '',
     distrid  varchar(20)  NOT NULL DEFAULT ''
 );
--- area: ReKYC
+-- ReKYC/
 -- dbo.getClientRegStatus(subcd, company list, date) and dbo.GetLastTradeDate(subcd, date, company list) (ConfirmDetails):
 -- the client's status in force on the date and its last trade up to it (1900-01-01 when none)
 CREATE OR REPLACE FUNCTION sh2526.getclientregstatus(csubcd text, ccompanylist text, ddate timestamp) RETURNS varchar LANGUAGE plpgsql STABLE AS $$
@@ -586,7 +586,7 @@ CREATE TABLE IF NOT EXISTS sh2526.rekyc_ipv (
 );
 
 -- Client master, web logins, contacts and companies as the re-KYC login reads them (columns
--- added where another area made the table first).
+-- added where an earlier block made the table first).
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '';
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '';
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS pan_no varchar(10) NOT NULL DEFAULT '';
@@ -865,7 +865,7 @@ ALTER TABLE sh2526.rekycmod_address ADD COLUMN IF NOT EXISTS add1 text NOT NULL 
     ADD COLUMN IF NOT EXISTS cor_pin text NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS cor_state text NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS cor_country text NOT NULL DEFAULT '';
 
--- area: EKyc
+-- eKYC/ and ReActivation/
 -- colist: the broker (co '01') whose name the eKYC pages show.
 CREATE TABLE IF NOT EXISTS admin.colist (
     co     varchar(10)  NOT NULL PRIMARY KEY,
@@ -909,8 +909,8 @@ CREATE TABLE IF NOT EXISTS sh2526.sebi_debarred (
     period     varchar(60)  NOT NULL DEFAULT '',
     remarks    text         NOT NULL DEFAULT ''
 );
--- APICALLSLOG (CommonFunctions.SaveApiCallsLog; same layout as area Other's)
--- area: Other (Admin/RequestLogs, Mobile/LiveTradesService, CommonFunctions.SaveApiCallsLog)
+-- APICALLSLOG (CommonFunctions.SaveApiCallsLog; same layout as the one above)
+-- (Admin/RequestLogs, Mobile/LiveTradesService, CommonFunctions.SaveApiCallsLog)
 -- the web request log (Admin/RequestLogs lists it, NSDL_MPI/Success writes to it)
 CREATE TABLE IF NOT EXISTS admin.wwrequestlog (
     id serial PRIMARY KEY,
@@ -1064,7 +1064,6 @@ CREATE TABLE IF NOT EXISTS sh2526.mastmsfile (
     bankcd varchar(10) NOT NULL DEFAULT '', accttype varchar(30) NOT NULL DEFAULT '', exchange varchar(30) NOT NULL DEFAULT '',
     lwebdallow tbit NOT NULL DEFAULT 0, closeddt varchar(10) NOT NULL DEFAULT ''
 );
--- area: Services
 -- Key data pointing the outside services at their stand-ins on 127.0.0.1 (stubs/Services, started by
 -- run.sh): the SMTP server of ssMail/ssGenerateMail, the SMS gateway URL template of ssSMS, NSDL PAN
 -- verification v4, the AMFI and NSE sites; the accounts are the ones the stand-ins know (stubs/Services/data).
@@ -1409,7 +1408,7 @@ CREATE OR REPLACE FUNCTION sh2526.getrealexchangecursor(pco text)
 RETURNS TABLE (system varchar, co varchar, segment varchar, realexchange varchar) LANGUAGE sql STABLE AS $$
     SELECT r.system, r.co, r.segment, r.realexchange FROM sh2526.realexchanges r WHERE coalesce(pco, '') = '' OR r.co = pco
 $$;
--- other areas make admin.apicallslog in another layout: the columns used here are added to it (and to sh2526.apicallslog, which
+-- earlier blocks make admin.apicallslog in another layout: the columns used here are added to it (and to sh2526.apicallslog, which
 -- GetDbTableName may find first); a database made before the log was keyed by its hit time loses its LogId / RequestTime
 ALTER TABLE admin.apicallslog ADD COLUMN IF NOT EXISTS hittime timestamp, ADD COLUMN IF NOT EXISTS reference varchar(200),
     ADD COLUMN IF NOT EXISTS apiname varchar(60), ADD COLUMN IF NOT EXISTS direction varchar(10), ADD COLUMN IF NOT EXISTS sourceurl text,
@@ -1508,10 +1507,9 @@ INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES
     ('CAZAAYAN_EKYC_STSTUS_URL', 'http://127.0.0.1:8109/ekyc/UpdateStatus', 'Cazaayan eKYC import status')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
 
--- area: TorriRel
 -- TorriRelAPIController (api/torrirel/{prog}). The program's API objects <db>.api.X stand here as
 -- <db>.api_x (the stand-in maps db.api.X to db.api_x). Columns are added one by one so that the
--- tables other areas create first get what these queries read.
+-- tables earlier blocks create first get what these queries read.
 CREATE TABLE IF NOT EXISTS sh2526.dlmast (subcd varchar(20) NOT NULL DEFAULT '');
 ALTER TABLE sh2526.dlmast ADD COLUMN IF NOT EXISTS subcd varchar(20) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS nse_alias varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS descr varchar(100) NOT NULL DEFAULT '',
@@ -2074,7 +2072,6 @@ ALTER TABLE sh2526.dlgroup ADD COLUMN IF NOT EXISTS effectdate timestamp, ADD CO
 ALTER TABLE mail.ssmail2 ADD COLUMN IF NOT EXISTS appname varchar(20) NOT NULL DEFAULT '';
 ALTER TABLE mail.ssmail2_attachment ADD COLUMN IF NOT EXISTS signed text NOT NULL DEFAULT '';
 
--- area: Root2
 -- DailyExposure: each client's fund position per segment and day (FUNDPOSHIST), the clients' org codes
 -- over time (ORGCLIENT; tree type MFA for the MF agents of MfAgentDashboard) and their dealer / RM codes
 CREATE TABLE IF NOT EXISTS sh2526.fundposhist (
@@ -2253,7 +2250,6 @@ CREATE TABLE IF NOT EXISTS sh2526.bcfile (id serial PRIMARY KEY, vrno varchar(20
     subcd varchar(20) NOT NULL DEFAULT '', p_r varchar(1) NOT NULL DEFAULT '', amount numeric(15,2) NOT NULL DEFAULT 0, acno varchar(30) NOT NULL DEFAULT '',
     cheqno varchar(20) NOT NULL DEFAULT '', cheqdt varchar(10) NOT NULL DEFAULT '', bankref varchar(50) NOT NULL DEFAULT '', narr varchar(250) NOT NULL DEFAULT '',
     gateway varchar(20) NOT NULL DEFAULT '');
--- area: AccountModification
 -- The REKYCMOD_* columns that accountModification's save (saveRequestsAndGeneratePDF, saveBank/DP/DDPI/Segment)
 -- writes and its form PDF reads, the REKYC_CLOSURE(DET) ones of accountClosure's save, and the DLMAST / DLAGREE /
 -- MAILMAST ones of its client master data (getMastData): text, or tbit (:b), numeric (:n), timestamp (:d).
@@ -2330,9 +2326,8 @@ ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS closed tbit NOT NULL DEFAULT 
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('REKYC_MOD_COORDINATES_KYC_SETUP',
     '{"CommonPages":"1-20,30,60,103;","Nomination":"","OptOutNomination":"","DDPIAddition":""}', 'modification form: e-sign places')
 ON CONFLICT (cdataid, co, user_id) DO NOTHING;
--- RTRIM of a date (getMastData trims DLMAST.BIRTH_DATE): public.rtrim(date), in the TorriRelApiFolder block
+-- RTRIM of a date (getMastData trims DLMAST.BIRTH_DATE): public.rtrim(date), in the TorriRelAPI/ block
 
--- area: Root4
 -- Client_MtfRequest: the MTF company's compliance mail (COLIST), the day's settlement trades (SETTSH), the exchanges'
 -- group-1 security lists by date (GROUP1SEC) and the client's MTF funding requests (MTFREQUEST: Qty < 0 funds a purchase)
 ALTER TABLE admin.colist ADD COLUMN IF NOT EXISTS complemail varchar(100) NOT NULL DEFAULT '';
@@ -2363,7 +2358,7 @@ CREATE OR REPLACE FUNCTION sh2526.getsingleledgerbalance(cco text, caccd text, c
 RETURNS numeric LANGUAGE sql STABLE AS $$
     SELECT coalesce(sum(l.debit - l.credit), 0) FROM sh2526.ledger l WHERE l.co = cco AND l.subcd = csubcd AND l.date <= dt
 $$;
--- area: ReKYC (eSign): the client's DP accounts as ReKYC/eSign reads them for the kit (getDPDetailsDataTable)
+-- ReKYC/eSign: the client's DP accounts as ReKYC/eSign reads them for the kit (getDPDetailsDataTable)
 ALTER TABLE sh2526.cdmast ADD COLUMN IF NOT EXISTS dpcode varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS poa_recvd tbit NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS nbfc_poa tbit NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS regpending tbit NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS closed tbit NOT NULL DEFAULT 0;
 ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS bentype varchar(10) NOT NULL DEFAULT '',
@@ -2372,7 +2367,7 @@ ALTER TABLE sh2526.cllist ADD COLUMN IF NOT EXISTS branchid varchar(10) NOT NULL
     ADD COLUMN IF NOT EXISTS benclosedt varchar(20) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS activedt varchar(20) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS benstat varchar(20) NOT NULL DEFAULT '';
 
--- area: library jobs of 001 / 003
+-- Jobs of the libraries 001 and 003
 -- ssGenerateSMS.GenerateSms queues and ssDigitSMS.SendSMS sends: the SMS queue of the year's database (<db>.dbo.SMS), one row per message
 CREATE TABLE IF NOT EXISTS sh2526.sms (
     slno        serial        PRIMARY KEY,

@@ -18,7 +18,7 @@ ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimest
 INSERT INTO sh2526.sysprop (idtype, optionkey, cvalue) VALUES ('SYSTEM', 'SYS_ACNOWEB', 'Simple')
 ON CONFLICT DO NOTHING;
 
--- area: TorriRel. The API key the TorriRel API checks (body "key"), a client, and the code lists.
+-- The API key the TorriRel API checks (body "key"), a client, and the code lists.
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('API_TORRIRELRESTAPI_APIKEY', 'TRYAPIKEY0001', 'TorriRel REST API key (try data)')
 ON CONFLICT (cdataid, co, user_id) DO UPDATE SET cdata = EXCLUDED.cdata;
 INSERT INTO sh2526.dlmast (subcd, nse_alias, descr, pan_no, web_pwd)
@@ -34,7 +34,7 @@ ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.branches (branchid, branchname, status, address1, city, pin) VALUES
     ('HO', 'Head Office', 'A', '1 Main Road', 'Mumbai', '400001')
 ON CONFLICT DO NOTHING;
--- area: TorriRelApiFolder
+-- TorriRelAPI/
 -- IntegratedAPI odinFW / PaymentGatewayAPI odinFT accept calls from this machine (they then stop at
 -- the licence check); the verify token that Meta's webhook subscription must send (hub.verify_token);
 -- the AES key of NSDL's e-PI responses for company SH (IntegratedAPI NSDLEPI/SH)
@@ -47,7 +47,7 @@ INSERT INTO sh2526.clbrkg (subcd, co, effectdate, delcmbrkg, sqcmbrkg, futbrkg, 
 ON CONFLICT DO NOTHING;
 -- the chatbot greets client TRY0001 (mobile 5550100101 in MAILMAST) by its birth date
 UPDATE sh2526.dlmast SET birth_date = '1980-05-15' WHERE subcd = 'TRY0001' AND birth_date IS NULL;
--- area: AccountModification — a logged-in client web session (Subcd TRYAM01) for the ReKYC pages
+-- A logged-in client web session (Subcd TRYAM01) for the ReKYC pages
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYAMCLIENT00001', 'TRYAM01',
         '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try Client</userfullname>'
@@ -83,7 +83,7 @@ WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRYAM01');
 INSERT INTO sh2526.cdmast (subcd, clientid, dpcode, dpid, type) VALUES ('TRYAM01', '10000101', 'TRYDP1', 'IN300999', 'Primary') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.dlmast_nominee (subcd, nomineeno, date, "percent", descr, relation, city, minordob) SELECT 'TRYAM01', '1', '2025-04-01', 100, 'Try AM Nominee', 'Spouse', 'Pune', '1900-01-01'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.dlmast_nominee WHERE subcd = 'TRYAM01');
--- area: ReKYC: a client's web session and an open re-KYC request (step IncomeProfile) for it
+-- ReKYC: a client's web session and an open re-KYC request (step IncomeProfile) for it
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYREKYCSESS0001', 'TRYRK01',
         '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try ReKYC Client</userfullname>'
@@ -105,7 +105,7 @@ INSERT INTO admin.logininfo (userid, type, web_pwd) VALUES ('TRYRK01', 'CLIENT',
 INSERT INTO sh2526.dpmast (dpcode, dpid, descr) VALUES ('TRYDP1', 'IN300999', 'TRY DEPOSITORY PARTICIPANT') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.bankmast (bankcd, descr, rtgs, micrno) VALUES ('TRYBK1', 'TRY BANK LTD', 'TRYB0000123', '400999001') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.rekycmod_requests (requestid, subcd, status, iskra) VALUES (9001, 'TRYRK01', 0, 1) ON CONFLICT DO NOTHING;
--- area: EKyc — the broker, the OTP, terms, DDPI, DP tariff and submit templates and an account-opening request whose mobile OTP is
+-- eKYC: the broker, the OTP, terms, DDPI, DP tariff and submit templates and an account-opening request whose mobile OTP is
 -- validated (reach it through OpenAccount.aspx?qsdata=…, see the README)
 INSERT INTO admin.colist (co, descr) VALUES ('01', 'Try Broking Ltd') ON CONFLICT (co) DO NOTHING;
 INSERT INTO sh2526.msgtemplates (tempid, html, sms)
@@ -122,17 +122,17 @@ INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status)
 VALUES (900001, '9876500001', 'Self', 'Validated Mobile OTP', '0')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '', email = '';
 INSERT INTO sh2526.dlmast (subcd, pan_no) VALUES ('TRY001', 'ABCDE1234F') ON CONFLICT DO NOTHING;
--- area: EKyc — a request at step Profile: its next page is addBank.aspx
+-- eKYC: a request at step Profile: its next page is addBank.aspx
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate)
 VALUES (900002, '9876500002', 'Self', 'Profile', '0', 'Asha', 'Rao', 'asha.rao@example.com', '1990-05-01')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
 DELETE FROM sh2526.ekyc_banks WHERE ekycid = 900002;
--- area: EKyc — a request whose e-mail OTP is validated (next page PANVerification.aspx; NSDL's stand-in knows
+-- eKYC: a request whose e-mail OTP is validated (next page PANVerification.aspx; NSDL's stand-in knows
 -- AKLPT4321Q as RAVI KUMAR TIWARI, born 10/02/1991; ABCPT1234K, the PAN of TRYAM01 / TRYRK01, is refused as registered)
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, middlename, lastname, email)
 VALUES (900004, '9876500004', 'Self', 'Validated Email OTP', '0', 'Ravi', 'Kumar', 'Tiwari', 'ravi.k.tiwari@example.com')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step, pan = '';
--- area: EKyc — a request at step Upload documents (next page eSign.aspx): scheme chosen, IPV video and a bank account
+-- eKYC: a request at step Upload documents (next page eSign.aspx): scheme chosen, IPV video and a bank account
 -- kept, no documents yet (eSign's generate goes back to uploadDocuments.aspx)
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, brokeragescheme)
 VALUES (900005, '9876500005', 'Self', 'Upload documents', '0', 'Meena', 'Iyer', 'meena.iyer@example.com', '1992-03-04', 'BASIC')
@@ -185,7 +185,7 @@ DELETE FROM sh2526.ekyc_documents WHERE ekycid = 900005;
 INSERT INTO admin.sysdata (cdataid, cdata, descr) VALUES ('COORDINATES_KYC_SETUP',
   '{"PDFphoto":"1,90,110,460,60","PDFWetSignature":"1,150,50,60,700","Logo":"","LogoPortrait":"","AuthorizedRepresentativeNA":"1,60,20,300,560","NominationNA":"1,60,20,300,600","OptOutNominationNA":"1,60,20,300,600","CommonPages":"","ApplicantEsign":"1-400,60,50,150;","DDPIAddition":"","Nomination":"","OptOutNomination":"","AuthorizedRepresentative":"","LastPage":"400,60,50,150;"}',
   'eKYC opening kit: where photo, signature, NA marks and eSign boxes go (try data)') ON CONFLICT DO NOTHING;
--- area: EKyc — a request at step Aadhaar KYC (next page capturePhoto.aspx, whose Send mails / texts the link
+-- eKYC: a request at step Aadhaar KYC (next page capturePhoto.aspx, whose Send mails / texts the link
 -- that resumes it on another device) and the template of that message
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, email, birthdate, pan)
 VALUES (900003, '9876500003', 'Self', 'Aadhaar KYC', '0', 'Ravi', 'Tiwari', 'ravi.tiwari@example.com', '1985-08-15', '')
@@ -205,7 +205,7 @@ INSERT INTO sh2526.msgtemplates (tempid, html, sms) VALUES
     ('REKYC_IPV_LINK', '<p>Dear <%= Name %>, make your in-person verification for <%= BrokerName %>: <a href="<%= Link %>"><%= Link %></a></p>',
      'Dear <%= Name %>, make your in-person verification for <%= BrokerName %>: <%= Link %>')
 ON CONFLICT (tempid) DO NOTHING;
--- area: Other — a logged-in client (Subcd TRYCL01) and today's trades of it (Mobile/*, LiveTradesService)
+-- A logged-in client (Subcd TRYCL01) and today's trades of it (Mobile/*, LiveTradesService)
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYCLIENTSESS0001', 'TRYCL01',
         '<co>SH</co><accyear>2526</accyear><branchid>HO</branchid><userfullname>Try Client</userfullname>'
@@ -239,7 +239,7 @@ INSERT INTO sh2526.bankmast (bankcd, descr) SELECT 'UTIB', 'Axis Bank' WHERE NOT
 INSERT INTO sh2526.bkmast (subcd, acno, bankcd, type) SELECT 'TRY0001', '123456789', 'UTIB', 'Primary'
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.bkmast WHERE subcd = 'TRY0001' AND acno = '123456789');
 UPDATE sh2526.bankmast SET rtgs = 'UTIB0000034', micrno = '700211009' WHERE bankcd = 'UTIB' AND rtgs = '';
-UPDATE sh2526.bankmast SET branch = 'Kolkata Main' WHERE bankcd = 'UTIB' AND branch = ''; -- area: EKyc (addBank finds it by IFSC)
+UPDATE sh2526.bankmast SET branch = 'Kolkata Main' WHERE bankcd = 'UTIB' AND branch = ''; -- addBank finds it by IFSC
 -- the branches of request 900005's bank account and of the Cashfree stand-in's accounts (data/bank-accounts.txt)
 INSERT INTO sh2526.bankmast (bankcd, descr, rtgs, micrno, branch) VALUES ('UTIB1', 'Axis Bank', 'UTIB0000001', '400211002', 'Mumbai Main'),
     ('HDFC', 'HDFC BANK', 'HDFC0000123', '400240002', 'FORT'), ('SBIN', 'STATE BANK OF INDIA', 'SBIN0001234', '411002003', 'SHIVAJI NAGAR') ON CONFLICT DO NOTHING;
@@ -272,7 +272,7 @@ INSERT INTO sh2526.kramaster (system, type, code, descr, code2)
 SELECT 'KRA_CKYC', 'COUNTRY', 'IN', 'India', '' WHERE NOT EXISTS (SELECT 1 FROM sh2526.kramaster WHERE system = 'KRA_CKYC' AND type = 'COUNTRY' AND code = 'IN');
 -- a brokerage scheme for brokerageScheme.aspx
 INSERT INTO admin.ekycbrkg (basketcd, html) VALUES ('BASIC', '<p>Basic plan: 0.03% per trade</p>') ON CONFLICT DO NOTHING;
--- area: Root — statuses and a staff member for updatestatus.aspx?EntityCD=TRYCL01
+-- Statuses and a staff member for updatestatus.aspx?EntityCD=TRYCL01
 INSERT INTO sh2526.stfstatus (statuscd, status, type) VALUES ('CA', 'Call again', 'INACTIVE'), ('NI', 'Not interested', 'INACTIVE'),
     ('FS', 'Form sent', 'INACTIVE'), ('FA', 'Form approved', 'INACTIVE') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.orgtree (orgcode, descr) VALUES ('TRY01', 'Try User') ON CONFLICT DO NOTHING;
@@ -319,7 +319,6 @@ DELETE FROM admin.dropdownmaster WHERE name = 'KYC_FORM_TY';
 INSERT INTO admin.dropdownmaster (name, text, value) VALUES ('KYC_FORM_TY', 'Individual', 'I'), ('KYC_FORM_TY', 'Non-Individual', 'N');
 -- an authorised person, active (TorriRel ap_* operations)
 INSERT INTO sh2526.sbmast (sbcode, shortcode, descr, dt_active) VALUES ('AP01', 'APONE', 'Try AP', '20250401') ON CONFLICT (sbcode) DO NOTHING;
--- area: Root2
 -- a branch login (DailyExposure.aspx) that is also an MF client (MfClientDashboard.aspx): session TRYSESSIONROOT02
 INSERT INTO admin.wwsession (sessionid, userid, vars)
 VALUES ('TRYSESSIONROOT02', 'TRYUSER',
@@ -364,7 +363,7 @@ SELECT 'TRYPEN', 3, 'HO', 'HO', 'BRANCH', 'TRYBR1' WHERE NOT EXISTS (SELECT 1 FR
 INSERT INTO sh2526.ekyc_requests (ekycid, mobile, mobilestat, step, status, firstname, lastname, pan, email, birthdate)
 VALUES (900006, '9876500006', 'Self', 'Segments updated', '0', 'Try', 'Client', 'ABCDE1234F', 'try.client@example.com', '1990-08-15')
 ON CONFLICT (ekycid) DO UPDATE SET step = EXCLUDED.step;
--- area: TorriRel — an NSDL company and account (GetNsdlDpTxn), the DP master for updateIncomeRange, a KYC image
+-- TorriRelAPIController: an NSDL company and account (GetNsdlDpTxn), the DP master for updateIncomeRange, a KYC image
 -- (getDocument KYC), the AP's brokerage / commission (ap_getCommission) and ledger (ap_getLedger)
 INSERT INTO admin.colist (co, system) SELECT 'NS', 'NSDL' WHERE NOT EXISTS (SELECT 1 FROM admin.colist WHERE co = 'NS');
 INSERT INTO sh2526.cllist (benacnum, co, nse_alias) VALUES ('IN30000010000001', 'NS', 'TRYUCC01N') ON CONFLICT DO NOTHING;
@@ -412,7 +411,7 @@ INSERT INTO angel_demat.demconmast (pa_code, pa_name, distrid) VALUES ('IN300126
 INSERT INTO mimer.onlinefororderconf (orgcode, subcd, pan) VALUES ('TRYORG01', 'TRYC01', 'ABCDE1234F') ON CONFLICT (orgcode) DO NOTHING;
 DELETE FROM sh2526.dpaccount WHERE subcd = 'TRYC01';
 INSERT INTO sh2526.dpaccount (subcd, refcd, accstatus) VALUES ('TRYC01', 'abcde1234f', '');
--- area: Root4 (Client_MtfRequest.aspx): TRY0001 registered for MTF, today's delivery trades on NSE (SH) and BSE (BS), both
+-- Client_MtfRequest.aspx: TRY0001 registered for MTF, today's delivery trades on NSE (SH) and BSE (BS), both
 -- securities on group 1, an earlier MTF funding of TRYITEM2 and the client's balance in the MTF company (MT)
 UPDATE sh2526.dlagree SET reg_mtf = 1 WHERE subcd = 'TRY0001';
 INSERT INTO admin.colist (co, descr, system) VALUES ('BS', 'Try Broking BSE', 'BSE'), ('MT', 'Try Broking MTF', 'MTF') ON CONFLICT (co) DO NOTHING;
@@ -429,7 +428,7 @@ SELECT 'BS', '2025-04-15', 'TRY0001', 'TRYITEM2', -20, 48, 48.1, -962, 'CLIENT',
 WHERE NOT EXISTS (SELECT 1 FROM sh2526.mtfrequest WHERE subcd = 'TRY0001' AND trdt = '2025-04-15');
 INSERT INTO sh2526.ledger (co, subcd, date, vtype, vno, narration, debit, credit)
 SELECT 'MT', 'TRY0001', '2025-04-15', 'JV', 'MTF1', 'MTF funding', 962, 0 WHERE NOT EXISTS (SELECT 1 FROM sh2526.ledger WHERE co = 'MT' AND subcd = 'TRY0001');
--- area: EKyc (ReKYC eSign) — a client (TRYRK02, session TRYREKYCSESS0002) whose re-KYC request changes the income and
+-- ReKYC eSign: a client (TRYRK02, session TRYREKYCSESS0002) whose re-KYC request changes the income and
 -- stands at uploadDocuments (income profile kept, nomination opted out before); where the kit's photo, signature and
 -- eSign boxes go (page,w,h,x,y; page-x,y,h,w;)
 INSERT INTO admin.wwsession (sessionid, userid, vars)
