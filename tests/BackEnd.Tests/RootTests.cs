@@ -15,7 +15,7 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    /// <summary>The classes and the Web API of the top folder of 002_ConnectDotNet (area Root).</summary>
+    /// <summary>The classes and the Web API of the top folder of 002_ConnectDotNet.</summary>
     public class RootTests
     {
         const string Key = "MDEyMzQ1Njc4OWFiY2RlZjAxMjM0NTY3ODlhYmNkZWY="; // Base64 of 32 bytes
@@ -124,10 +124,10 @@ namespace BackEnd.Tests
         }
     }
 
-    /// <summary>The top-folder pages of area Root2 (DailyExposure, the MF dashboards, NewClientStatus) on a staff
+    /// <summary>The top-folder pages DailyExposure, the MF dashboards and NewClientStatus on a staff
     /// session handed off from the back office, and ssDigiLocker against the DigiLocker stand-in.</summary>
     [Collection("database")]
-    public class Root2Tests : IDisposable
+    public class StaffPagesTests : IDisposable
     {
         public void Dispose() { HttpContext.Current = null; }
 
