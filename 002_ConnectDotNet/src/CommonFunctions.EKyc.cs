@@ -65,6 +65,6 @@ namespace Connect_DotNet
             }
         }
 
-        // copied as they stand in area AccountModification (CommonFunctions.AccountModification.cs) and ReKYC (saveTempFile): eSign calls them
+        // the other members eSign calls stand in CommonFunctions.AccountModification.cs and CommonFunctions.ReKYC.cs (saveTempFile)
     }
 }

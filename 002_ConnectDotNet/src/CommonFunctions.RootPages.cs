@@ -1,5 +1,5 @@
 /*
- * CommonFunctions members called by the classes and pages of the top folder (area Root): error
+ * CommonFunctions members called by the classes and pages of the top folder: error
  * text, JSON values as text, the JSON answer of AJAX saves, the status log STFINACTIVELOG, the log of outgoing/incoming API calls (table ApiCallsLog), Base64
  * test, the CVL KRA AES helpers, SHA256Encode, the TorriRel cloud URL, statements run by the
  * DP / trading-member / KYC cross-verification pages (ExecQuery) and the first-load test of a page.

@@ -1,6 +1,6 @@
 /*
- * CommonFunctions members called by the pages of the "Other" area (Mobile, Odin, Odin63Moons,
- * Symphony, RazorPay, NSDL_MPI, CDSLMPI, LeadManagement).
+ * CommonFunctions members called by the pages of Mobile, Odin, Odin63Moons,
+ * Symphony, RazorPay, NSDL_MPI, CDSLMPI and LeadManagement.
  */
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 /*
- * CommonFunctions members called by TorriRelAPIController and HDFCBankAPIController (TorriRel area).
- * The same members are written by the TorriRelAPI-folder area (CommonFunctions.TorriRelApiFolder.cs,
- * same bodies): at the merge keep one copy.
+ * CommonFunctions members called by TorriRelAPIController and HDFCBankAPIController.
  */
 using System;
 using System.Collections.Generic;

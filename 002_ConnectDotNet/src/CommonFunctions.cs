@@ -1,6 +1,6 @@
 /*
  * Functions shared by the pages and controllers of the web application. A partial class: each
- * area adds the members its pages call (for now: the per-session context made at the hand-off
+ * folder's file adds the members its pages call (here: the per-session context made at the hand-off
  * from the back office, current-company table names and folders).
  */
 using System;

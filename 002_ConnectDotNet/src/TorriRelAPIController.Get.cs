@@ -1,6 +1,5 @@
 /*
- * TorriRel area: the members of TorriRelAPIController that its parts call but that stood nowhere,
- * written from their callers: the dispatcher Get(prog) that Post(prog) hands to, CheckAccess,
+ * The members of TorriRelAPIController that its parts call, written from their callers: the dispatcher Get(prog) that Post(prog) hands to, CheckAccess,
  * the value-type names of JsonToString, sqlDefault, the 3-argument getClientNomineeDT, and the
  * small reply types of the decompiled parts (ab, ac, JsonResult, ssApiReturnData).
  */

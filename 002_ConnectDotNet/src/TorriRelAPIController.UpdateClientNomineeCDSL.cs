@@ -1,5 +1,5 @@
 /*
- * TorriRel area: updateClientNomineeCDSL, listed in RESTAPI_Additional_APIs but written nowhere; written from
+ * updateClientNomineeCDSL, listed in RESTAPI_Additional_APIs but written nowhere; written from
  * its siblings getClientNomineeCDSL (the BoOthAc nominee rows it reads, PpCode 6/62/63, SlNo 0, under the
  * same field names) and updateEmailCDSL (BoCode found from BoCode, BenAcNum or UCC + CompanyId; ssDataFilter).
  */

@@ -1,6 +1,6 @@
 /*
- * The RSA/AES helpers of the ICICI eCollection exchange (HDFCBankAPIController .4, .6, .8), written
- * from their callers (TorriRel area): a random 16-character key is RSA-encrypted with the bank's
+ * The RSA/AES helpers of the ICICI eCollection exchange (HDFCBankAPIController.ICICIEncryptedFormat, .ICICIDecryption,
+ * .Responses), written from their callers: a random 16-character key is RSA-encrypted with the bank's
  * public key, the data AES-CBC-encrypted with that key (also used as IV when none is given).
  */
 using System;
