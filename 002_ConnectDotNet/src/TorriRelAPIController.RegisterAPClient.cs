@@ -32,7 +32,7 @@ namespace Connect_DotNet
                 if (string.IsNullOrEmpty(ucc))
                     return Request.CreateResponse(HttpStatusCode.BadRequest, new JsonResult<int, string>(0, "Please pass ucc of client!"));
 
-                string sub = (string)ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("SELECT SUBCD FROM " + ssFunctions.GetDbTableName("DLMAST") + " where NSE_ALIAS=@UCC", new Dictionary<string, object>() { { "@UCC", ucc } });
+                string sub = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("SELECT SUBCD FROM " + ssFunctions.GetDbTableName("DLMAST") + " where NSE_ALIAS=@UCC", new Dictionary<string, object>() { { "@UCC", ucc } });
                 if (string.IsNullOrEmpty(sub))
                     return Request.CreateResponse(HttpStatusCode.BadRequest, new JsonResult<int, string>(0, "ucc does not exist!"));
 

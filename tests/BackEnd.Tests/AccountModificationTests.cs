@@ -171,7 +171,7 @@ namespace BackEnd.Tests
         public void OnlyTheRightClosureOtpLeadsToTheESign()
         {
             var page = ClosurePage("TESTAMCLOSE3");
-            HttpContext.Current.Session["pdjdjdjldsdkjdsjdshjdshjdhjss"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("482913"));
+            HttpContext.Current.Session["closureOTP"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("482913"));
             HttpContext.Current.Session["Pdfpath"] = "/tmp/closure.pdf";
             Set(page, "hdnBtnOTPClicked", new HtmlInputHidden { Value = "2" });
             Set(page, "txtOTP", new HtmlInputText { Value = "482914" });
@@ -408,12 +408,12 @@ namespace BackEnd.Tests
             Modify("TESTAMMOBILE1", () =>
             {
                 Browse(true, p => { Type(p, "hdnBtnUpdateMobileClicked", Connect_DotNet.ReKYC.accountModification.sentOTP); Type(p, "txtMobile", "9876512345"); }, "btnUpdateMobile_Click");
-                string otp = (string)clientSession["Jjddshdshjjjdsndffkkxs"];
+                string otp = (string)clientSession["mobileOTP"];
                 Assert.EndsWith("|919876512345||OTP " + otp + " for TRYAM01 - Try Broking Ltd", File.ReadAllLines(Path.Combine(Kept, "sms", "sent.txt")).Last(l => l.Contains(otp)));
                 Browse(true, p => { Type(p, "hdnBtnUpdateMobileClicked", Connect_DotNet.ReKYC.accountModification.validateOTP); Type(p, "txtMobileOTP", otp == "000000" ? "111111" : "000000"); }, "btnUpdateMobile_Click");
-                Assert.Equal(otp, clientSession["Jjddshdshjjjdsndffkkxs"]);
+                Assert.Equal(otp, clientSession["mobileOTP"]);
                 Browse(true, p => { Type(p, "hdnBtnUpdateMobileClicked", Connect_DotNet.ReKYC.accountModification.validateOTP); Type(p, "txtMobileOTP", otp); }, "btnUpdateMobile_Click");
-                Assert.Null(clientSession["Jjddshdshjjjdsndffkkxs"]);
+                Assert.Null(clientSession["mobileOTP"]);
                 Change(Connect_DotNet.ReKYC.accountModification.typeUpdateMobile);   // addUpdateMobileRequest(), which the right OTP sends back
 
                 var saved = Submit(p => Type(p, "txtMobileOld", "9876500000"));
@@ -599,9 +599,9 @@ namespace BackEnd.Tests
             {
                 Browse(true, p => { Type(p, "hdnBtnUpdateEmailClicked", Connect_DotNet.ReKYC.accountModification.sentOTP); Type(p, "txtEmail", "new.try@example.com"); }, "btnUpdateEmail_Click");
                 Browse(true, p => { Type(p, "hdnBtnUpdateMobileClicked", Connect_DotNet.ReKYC.accountModification.sentOTP); Type(p, "txtMobile", "9876512345"); }, "btnUpdateMobile_Click");
-                string otp = (string)clientSession["Jjddshdshjjjdsndffkkxs"];
+                string otp = (string)clientSession["mobileOTP"];
                 Browse(true, p => { Type(p, "hdnBtnUpdateEmailClicked", Connect_DotNet.ReKYC.accountModification.validateOTP); Type(p, "txtEmailOTP", otp); }, "btnUpdateEmail_Click");
-                Assert.Equal(otp, clientSession["Jjddshdshjjjdsndffkkxs"]);   // not taken as the e-mail's
+                Assert.Equal(otp, clientSession["mobileOTP"]);   // not taken as the e-mail's
             });
         }
 

@@ -462,7 +462,7 @@ namespace BackEnd.Tests
         }
 
         /// <summary>The LIVEDRCR row of the bank's transaction: co|segment|subcd|clientcode|acno|amount|lsuccess, and its apiRequest.</summary>
-        static string[] Receipt(string bankTxnId, string gateway) => ((string)ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select CO + '|' + SEGMENT + '|' + SUBCD + '|' + CLIENTCODE + '|' + ACNO + '|' + CAST(AMOUNT AS varchar) + '|' + CAST(LSUCCESS AS varchar) + '####' + APIREQUEST from " +
+        static string[] Receipt(string bankTxnId, string gateway) => (ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select CO + '|' + SEGMENT + '|' + SUBCD + '|' + CLIENTCODE + '|' + ACNO + '|' + CAST(AMOUNT AS varchar) + '|' + CAST(LSUCCESS AS varchar) + '####' + APIREQUEST from " +
             ssFunctions.GetDbTableName("LIVEDRCR") + " where BANK_TXNID = @id and GATEWAY = @gateway", new Dictionary<string, object> { { "@id", bankTxnId }, { "@gateway", gateway } })).Split(new[] { "####" }, StringSplitOptions.None);
 
         [Fact]

@@ -901,13 +901,13 @@ namespace Connect_DotNet.ReKYC
 
                 spanMsg.InnerHtml = "OTP successfully sent to your mobile number [" + Regex.Replace(userMobile, @"(^.).+(.$)", "$1********$2") +
                     "] and email id [" + Regex.Replace(userEmail, @"(^..).+(....$)", "$1**********$2") + "].";
-                Session["pdjdjdjldsdkjdsjdshjdshjdhjss"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(cOTP));
+                Session["closureOTP"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(cOTP));
                 ScriptManager.RegisterStartupScript(Page, this.GetType(), "Message", "document.getElementById('divLoading').style.display = 'none';", true);
             }
             else if (hdnBtnOTPClicked.Value == "2")
             {
-                string cOTPSession = string.IsNullOrEmpty(Convert.ToString(Session["pdjdjdjldsdkjdsjdshjdshjdhjss"])) ? "" :
-                Encoding.UTF8.GetString(Convert.FromBase64String(Convert.ToString(Session["pdjdjdjldsdkjdsjdshjdshjdhjss"])));
+                string cOTPSession = string.IsNullOrEmpty(Convert.ToString(Session["closureOTP"])) ? "" :
+                Encoding.UTF8.GetString(Convert.FromBase64String(Convert.ToString(Session["closureOTP"])));
 
                 if (txtOTP.Value != cOTPSession || string.IsNullOrEmpty(cOTPSession))
                 {

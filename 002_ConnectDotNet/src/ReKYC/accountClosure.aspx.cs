@@ -901,13 +901,13 @@ namespace Connect_DotNet.ReKYC
                 // To show the sent messge message to user
                 spanMsg.InnerHtml = "OTP successfully sent to your mobile number [" + Regex.Replace(cMobileNo, @"(^.).+(.$)", @"$1********$2") + "] and email id [" + Regex.Replace(cEmailId, @"(^..).+(....$)", @"$1**********$2") + "].";
 
-                Session["pdjdjdjldsdkjdsjdshjdshjdhjss"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(cOTP));
+                Session["closureOTP"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(cOTP));
                 ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "document.getElementById('divLoading').style.display = 'none';", true);
 
             }
             else if (hdnBtnOTPClicked.Value == "2")
             {
-                string cOTPInSession = String.IsNullOrEmpty(Convert.ToString(Session["pdjdjdjldsdkjdsjdshjdshjdhjss"])) ? "" : Encoding.UTF8.GetString(Convert.FromBase64String(Convert.ToString(Session["pdjdjdjldsdkjdsjdshjdshjdhjss"])));
+                string cOTPInSession = String.IsNullOrEmpty(Convert.ToString(Session["closureOTP"])) ? "" : Encoding.UTF8.GetString(Convert.FromBase64String(Convert.ToString(Session["closureOTP"])));
                 if (!(txtOTP.Value == cOTPInSession) || String.IsNullOrEmpty(cOTPInSession))
                 {
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "setErrorMsg('Invalid OTP entered!');", true);

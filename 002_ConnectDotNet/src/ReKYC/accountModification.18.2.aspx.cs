@@ -185,7 +185,7 @@ namespace Connect_DotNet.ReKYC
                 btnSendMobileOTP.Style.Add("display", displayNone);
                 txtMobileOTP.Style.Add("display", displayBlock);
                 string otp = GenerateOTP();
-                Session["Jjddshdshjjjdsndffkkxs"] = otp;
+                Session["mobileOTP"] = otp;
                 Session["mobileOTPTries"] = 0;
 
                 Session["newMobile"] = txtMobile.Value;
@@ -206,15 +206,15 @@ namespace Connect_DotNet.ReKYC
             }
             else if (hdnBtnUpdateMobileClicked.Value == validateOTP)
             {
-                if (txtMobileOTP.Value != Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"]) || String.IsNullOrEmpty(Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"])))
+                if (txtMobileOTP.Value != Convert.ToString(Session["mobileOTP"]) || String.IsNullOrEmpty(Convert.ToString(Session["mobileOTP"])))
                 {
                     Session["mobileOTPTries"] = Convert.ToInt32(Session["mobileOTPTries"]) + 1;
-                    if (Convert.ToInt32(Session["mobileOTPTries"]) >= 3) Session["Jjddshdshjjjdsndffkkxs"] = null;
+                    if (Convert.ToInt32(Session["mobileOTPTries"]) >= 3) Session["mobileOTP"] = null;
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "alertModal('Error: Update Mobile', 'Invalid OTP entered!');", true);
                 }
                 else
                 {
-                    Session["Jjddshdshjjjdsndffkkxs"] = null;
+                    Session["mobileOTP"] = null;
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "Message", "addUpdateMobileRequest();", true);
                 }
             }

@@ -241,7 +241,7 @@ namespace Connect_DotNet.ReKYC
 
                 // The mobile and e-mail handlers store their codes under session keys of their own.
                 string OTP = CommonFunctions.GenerateOTP(6);
-                Session["Jjddshdshjjjdsndffkkxs"] = OTP;
+                Session["mobileOTP"] = OTP;
                 Session["mobileOTPTries"] = 0;
                 Session["newMobile"] = txtMobile.Value;
 
@@ -267,17 +267,17 @@ namespace Connect_DotNet.ReKYC
             {
                 // Also rejects when no code is stored, so an empty entry cannot match an empty or
                 // expired session value.
-                if (txtMobileOTP.Value != Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"]) || string.IsNullOrEmpty(Convert.ToString(Session["Jjddshdshjjjdsndffkkxs"])))
+                if (txtMobileOTP.Value != Convert.ToString(Session["mobileOTP"]) || string.IsNullOrEmpty(Convert.ToString(Session["mobileOTP"])))
                 {
                     Session["mobileOTPTries"] = Convert.ToInt32(Session["mobileOTPTries"]) + 1;
-                    if (Convert.ToInt32(Session["mobileOTPTries"]) >= 3) Session["Jjddshdshjjjdsndffkkxs"] = null;
+                    if (Convert.ToInt32(Session["mobileOTPTries"]) >= 3) Session["mobileOTP"] = null;
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModal('Error: Update Mobile', 'Invalid OTP entered!');", true);
                 }
                 else
                 {
                     // Clears the code after one successful match, so the same code cannot confirm
                     // a second request.
-                    Session["Jjddshdshjjjdsndffkkxs"] = null;
+                    Session["mobileOTP"] = null;
 
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "addUpdateMobileRequest();", true);
                 }
