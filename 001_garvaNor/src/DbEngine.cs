@@ -200,7 +200,7 @@ namespace garvaNor
                 }
                 _Datadict = new DataTable();
                 string key = ssFunctions.GetKeyData("SSDATADICT", "", 0);
-                _Datadict = ssFunctions.Xml2DataTable(key, 2);
+                _Datadict = ssFunctions.Xml2DataTable(key, ssConstants.XmlString);
                 return _Datadict;
             }
         }
@@ -219,7 +219,7 @@ namespace garvaNor
                     return _Datatbl;
                 }
                 string key = ssFunctions.GetKeyData("SSDATATBL", "", 0);
-                _Datatbl = ssFunctions.Xml2DataTable(key, 2);
+                _Datatbl = ssFunctions.Xml2DataTable(key, ssConstants.XmlString);
                 return _Datatbl;
             }
         }

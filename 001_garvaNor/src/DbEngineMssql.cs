@@ -314,9 +314,9 @@ namespace garvaNor
         public override bool ObjectExists(string cObjectName, string cObjectType, string cDatabaseName = "")
         {
 
-            string x = "DATABASE,TABLE,VIEW,STORED PROC,TRIGGER,DEFAULT,UNIQUE,PRIMARY KEY,FOREIGN KEY,CHECK,INDEX";
+            string cObjectTypes = "DATABASE,TABLE,VIEW,STORED PROC,TRIGGER,DEFAULT,UNIQUE,PRIMARY KEY,FOREIGN KEY,CHECK,INDEX";
             cObjectType = cObjectType.ToUpper();
-            if (x.IndexOf(cObjectType) == -1) return false;
+            if (cObjectTypes.IndexOf(cObjectType) == -1) return false;
 
             if (!String.IsNullOrEmpty(cDatabaseName))
             {

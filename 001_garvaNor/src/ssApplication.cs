@@ -78,8 +78,7 @@ namespace garvaNor
                         // MapPath("~") gives the web application's physical root, ending in a slash as IIS
                         // gives it (Mono leaves it off for an application below /): the two GetParent calls
                         // give the folder above it.
-                        string cTmp = Directory.GetParent(Directory.GetParent(System.Web.Hosting.HostingEnvironment.MapPath("~").TrimEnd('/', '\\') + Path.DirectorySeparatorChar).ToString()).ToString();
-                        _cHomeDir = cTmp;
+                        _cHomeDir = Directory.GetParent(Directory.GetParent(System.Web.Hosting.HostingEnvironment.MapPath("~").TrimEnd('/', '\\') + Path.DirectorySeparatorChar).ToString()).ToString();
                     }
                 }
 

@@ -562,9 +562,7 @@ namespace garvaNor
                 cSql = Sql();
             }
 
-            ssDataTable dt = new ssDataTable(TableName, cSql, updatable, this.sqlParameters);
-
-            return dt;
+            return new ssDataTable(TableName, cSql, updatable, this.sqlParameters);
         }
 
         public ssDataTable getDataTable(Boolean updatable = true)
@@ -584,9 +582,7 @@ namespace garvaNor
                 cSql = Sql();
             }
 
-            ssDataTable dt = new ssDataTable(TableName, cSql, updatable, parameters);
-
-            return dt;
+            return new ssDataTable(TableName, cSql, updatable, parameters);
         }
     }
 

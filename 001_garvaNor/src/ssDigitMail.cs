@@ -290,7 +290,7 @@ namespace garvaNor
 
             if (tblSsMail.Rows.Count < cores) { records = tblSsMail.Rows.Count; cores = 1; }
 
-            if (nMailSendingMethod == 1)
+            if (nMailSendingMethod == ssConstants.MSOUTLOOK)
             {
                 oOutlook = ssFunctions.GetOutlook();
                 if (oOutlook == null) { _AfterTaskCompleted(null); return; }
@@ -586,7 +586,7 @@ namespace garvaNor
 
                         if (lResult)
                         {
-                            if(_nMailSendingMethod == 1)
+                            if(_nMailSendingMethod == ssConstants.MSOUTLOOK)
                             {
                                 oMail.oOutlook = Outlook;
                             }
@@ -612,7 +612,7 @@ namespace garvaNor
                             {
                                 drwSsMail["sentdate"] = cSentTime;
                                 drwSsMail["senttime"] = cSentTime;
-                                drwSsMail["statuscode"] = "05";
+                                drwSsMail["statuscode"] = ssConstants.EmailStatusSent;
 
                                 Interlocked.Increment(ref successCount);
                                 intSentDone = 1;
@@ -631,7 +631,7 @@ namespace garvaNor
                             {
                                 drwSsMail["sentdate"] = ssConstants.SqlNullDateTime.ToString();
                                 drwSsMail["senttime"] = ssConstants.SqlNullDateTime.ToString();
-                                drwSsMail["statuscode"] = "06";
+                                drwSsMail["statuscode"] = ssConstants.EmailStatusError;
 
                                 _cErrorMsg = oMail.cErrorMsg;
 
@@ -697,7 +697,7 @@ namespace garvaNor
 									SSMAIL.[statuscode] NOT IN ('{0}','{1}') AND 
 									(SSMAIL.[to] <> '' OR SSMAIL.[signed] = 1) AND
 									(SSMAIL.[userrole] = 1 OR SSMAIL.[userrole] = 0 OR SSMAIL.[userrole] = 3 OR SSMAIL.[verifyby] <> '') AND
-									[date] >= DATEADD(dd, 0, DATEDIFF(dd, 0, {2})) - {3} ", "05", "06", cMailFetchDate, _nPickupDay);
+									[date] >= DATEADD(dd, 0, DATEDIFF(dd, 0, {2})) - {3} ", ssConstants.EmailStatusSent, ssConstants.EmailStatusError, cMailFetchDate, _nPickupDay);
 
                 string cSortExpression = "SSMAIL.[priority] Desc, SSMAIL.[slno]";
 

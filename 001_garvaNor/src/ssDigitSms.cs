@@ -259,18 +259,18 @@ namespace garvaNor
                 String sentTime = ssFunctions.GetServerDateTime(false);
                 Boolean sent = oDigitSMS.SendSMS(content, mobileNo, cMsgID);
 
-                int cSentFail = 0;
-                int cFailFail = 0;
+                int intSentDone = 0;
+                int intSentFail = 0;
                 ssScheduleStatusEventArgs cssScheduleStatusEventArgs = new ssScheduleStatusEventArgs();
 
                 if (sent)
                 {
                     row["sentdate"] = sentTime;
                     row["senttime"] = sentTime;
-                    row["statuscode"] = "05";
+                    row["statuscode"] = ssConstants.SmsStatusSent;
                     row["message"] = oDigitSMS.cSuccessMsg;
                     lock (_oCountLock) { SuccessCount++; }
-                    cSentFail = 1;
+                    intSentDone = 1;
                     cssScheduleStatusEventArgs.cStatus = "SMS sent to &nbsp;:&nbsp; <b>" + row["mobileno"].ToString().Trim() + "</b> &nbsp;[ " + ssExtensions.ToSchTime(sentTime) + " ]";
 
                 }
@@ -278,10 +278,10 @@ namespace garvaNor
                 {
                     row["sentdate"] = "1900-01-01";
                     row["senttime"] = "1900-01-01";
-                    row["statuscode"] = "06";
+                    row["statuscode"] = ssConstants.SmsStatusError;
                     row["message"] = oDigitSMS.cFailMsg;
                     lock (_oCountLock) { _cErrorMsg = oDigitSMS.cErrorMsg; FailCount++; }
-                    cFailFail = 1;
+                    intSentFail = 1;
                     cssScheduleStatusEventArgs.cStatus = "SMS not sent to &nbsp;:&nbsp; <b>" + row["mobileno"].ToString().Trim() + @"</b> &nbsp;<i>[ Error &nbsp;:&nbsp; " + oDigitSMS.cErrorMsg + @" ]</i>";
 
                 }
@@ -307,8 +307,8 @@ namespace garvaNor
                 }
 
                 cssScheduleStatusEventArgs.nThreadIndex = bgwSenderList.IndexOf(worker) + 1;
-                cssScheduleStatusEventArgs.AddTaskStatus("Sent", cSentFail.ToString(), false);
-                cssScheduleStatusEventArgs.AddTaskStatus("Fail", cFailFail.ToString(), false);
+                cssScheduleStatusEventArgs.AddTaskStatus("Sent", intSentDone.ToString(), false);
+                cssScheduleStatusEventArgs.AddTaskStatus("Fail", intSentFail.ToString(), false);
                 cssScheduleStatusEventArgs.AddTaskStatus("Sending", SuccessCount.ToString() + " / " + TotalCount, true);
                 cssScheduleStatusEventArgs.AddTaskStatus("Failed", FailCount.ToString() + " / " + TotalCount, true);
                 Notify(cssScheduleStatusEventArgs);

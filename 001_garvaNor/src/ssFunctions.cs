@@ -319,7 +319,7 @@ namespace garvaNor
 			try
 			{
 				DataSet ds = new DataSet();
-				if (XmlType == 1)//If source is file
+				if (XmlType == ssConstants.XmlFile)//If source is file
 					ds.ReadXml(cXml);
 				else//if source is string
 					ds.ReadXml(new StringReader(cXml));
@@ -338,7 +338,7 @@ namespace garvaNor
 			{
 				// Same two input modes as Xml2DataTable, but returns every inferred table.
 				DataSet ds = new DataSet();
-				if (XmlType == 1)//If source is file
+				if (XmlType == ssConstants.XmlFile)//If source is file
 					ds.ReadXml(cXml);
 				else//if source is string
 					ds.ReadXml(new StringReader(cXml));
@@ -1264,12 +1264,12 @@ namespace garvaNor
 			cmd.Parameters.AddWithValue("@cSerialKey", cSerialKey);
 			// The bool is sent to the procedure as 1 or 0.
 			cmd.Parameters.AddWithValue("@nAutoIncrement", lIncreament == true ? 1 : 0);
-			SqlParameter retString = cmd.Parameters.Add("@nReturnSerial", SqlDbType.Int);
-			retString.Direction = ParameterDirection.Output;
+			SqlParameter returnSerialParam = cmd.Parameters.Add("@nReturnSerial", SqlDbType.Int);
+			returnSerialParam.Direction = ParameterDirection.Output;
 			cmd.ExecuteNonQuery();
 			// The new serial comes back through the output parameter, and the cast throws if the
 			// procedure leaves it NULL.
-			nSerial = (int)retString.Value;
+			nSerial = (int)returnSerialParam.Value;
 			return nSerial;
 		}
 
@@ -1374,7 +1374,7 @@ namespace garvaNor
 		{
 			// The KRA masters are stored as XML text under the key SSKRAMASTER, so XmlType 2
 			// parses them as a string.
-			DataTable tblKraInput = ssFunctions.Xml2DataTable(ssFunctions.GetKeyData("SSKRAMASTER"), 2);
+			DataTable tblKraInput = ssFunctions.Xml2DataTable(ssFunctions.GetKeyData("SSKRAMASTER"), ssConstants.XmlString);
 
 			// Copying the rows into a clone returns a table with the same columns that does not
 			// belong to the DataSet ReadXml created.
@@ -1422,11 +1422,11 @@ namespace garvaNor
 
 			// Validate file extension
 			var fileExtension = System.IO.Path.GetExtension(postedFile.FileName).ToLower();
-			bool isImageTypeBasic = false;
+			bool isExtensionNotAllowed = false;
 			// The extension must appear in the caller's list, compared without regard to case.
 			if (!typeRestrictions.Contains(fileExtension, StringComparer.InvariantCultureIgnoreCase))
 			{
-				isImageTypeBasic = true;
+				isExtensionNotAllowed = true;
 			}
 
 			// Validate file content (file signature)
@@ -1467,7 +1467,7 @@ namespace garvaNor
 				isMagicBytesNotMatch = true;
 			}
 
-			isTypeMismatch = isImageTypeBasic || isMagicBytesNotMatch;
+			isTypeMismatch = isExtensionNotAllowed || isMagicBytesNotMatch;
 
 			// Returns true only when neither the size flag nor the type flag is set.
 			return !(isSizeExceeded || isTypeMismatch);
@@ -1486,10 +1486,10 @@ namespace garvaNor
 
 			// Validate file extension
 			var fileExtension = System.IO.Path.GetExtension(postedFile.FileName).ToLower();
-			bool isImageTypeBasic = false;
+			bool isExtensionNotAllowed = false;
 			if (!typeRestrictions.Contains(fileExtension, StringComparer.InvariantCultureIgnoreCase))
 			{
-				isImageTypeBasic = true;
+				isExtensionNotAllowed = true;
 			}
 
 			// Validate file content (file signature)
@@ -1530,7 +1530,7 @@ namespace garvaNor
 				isMagicBytesNotMatch = true;
 			}
 
-			isTypeMismatch = isImageTypeBasic || isMagicBytesNotMatch;
+			isTypeMismatch = isExtensionNotAllowed || isMagicBytesNotMatch;
 
 
 			return !(isSizeExceeded || isTypeMismatch);

@@ -10,8 +10,8 @@ namespace garvaNor
 {
     public class ssGenerateMail : ssObject
     {
-        private string mailTableName = (string) ssFunctions.GetDbTableName("ssMail2");
-        private string mailAttachmentName = (string) ssFunctions.GetDbTableName("ssMail2_Attachment");
+        private string mailTableName = ssFunctions.GetDbTableName("ssMail2");
+        private string mailAttachmentName = ssFunctions.GetDbTableName("ssMail2_Attachment");
         private string _cTo = "";
         private DateTime _dDate = DateTime.Now;
         private string _cCc = "";
@@ -157,7 +157,7 @@ namespace garvaNor
         public bool GenerateInstantMail()
         {
             ssMail sMail = new ssMail();
-            sMail.nMailSendingMethod = 0;
+            sMail.nMailSendingMethod = ssConstants.SMTP;
             sMail.cSenderName = ssFunctions.GetKeyData("SCH_MAIL_SenderName", "", 0).Trim();
             sMail.cSenderEmail = ssFunctions.GetKeyData("SCH_MAIL_SenderEmail", "", 0).Trim();
             sMail.cUserName = ssFunctions.GetKeyData("SCH_MAIL_UserName", "", 0).Trim();
@@ -210,7 +210,7 @@ namespace garvaNor
                     dr["senttime"] = _dDate;
                     dr["signed"] = _lSigned;
                     dr["metadata"] = _cMetaData;
-                    dr["statuscode"] = "05";
+                    dr["statuscode"] = ssConstants.EmailStatusSent;
                     dr["sender"] = _cSenderName;
                     dr["sendermail"] = _cUserName;
                     dr["priority"] = _nPriority;

@@ -47,7 +47,7 @@ namespace garvaNor
         {
             // Only the value 1 selects the in-process converter; 0 or any other number runs the
             // external executable.
-            if (_nHtml2PdfConvMethod == 1)
+            if (_nHtml2PdfConvMethod == ssConstants.Html2PdfDll)
             {
                 return Html2PdfDllBased(cSourceHTMLFile, cTargetPDFFile);
             }

@@ -83,7 +83,7 @@ namespace garvaNor
             System.Data.DataSet dSet = null;
             try
             {
-                dSet = ssFunctions.Xml2DataSet(cResult, 2);
+                dSet = ssFunctions.Xml2DataSet(cResult, ssConstants.XmlString);
             }
             catch (Exception ex)
             {

@@ -163,11 +163,11 @@ namespace garvaNor
 
             // Values other than 0 and 1 match neither branch, so the method returns false and
             // leaves cErrorMsg unchanged.
-            if (_nMailSendingMethod == 1)
+            if (_nMailSendingMethod == ssConstants.MSOUTLOOK)
             {
                 result = SendMailViaOutlook();
             }
-            else if (_nMailSendingMethod == 0)
+            else if (_nMailSendingMethod == ssConstants.SMTP)
             {
                 result = SendMailViaSMTP();
             }
@@ -281,9 +281,7 @@ namespace garvaNor
             // then replaced by a MailAddress built from the separate address and display name.
             var oMailMessage = new MailMessage(_cSenderName + "<" + _cSenderEmail + ">", to[0]);
 
-            var oSender = new MailAddress(_cSenderEmail, _cSenderName);
-
-            oMailMessage.From = oSender;
+            oMailMessage.From = new MailAddress(_cSenderEmail, _cSenderName);
 
             // Blank entries left by trailing separators are skipped, and so are addresses already
             // present, so the first recipient added by the constructor is not added twice. Entries
@@ -424,14 +422,14 @@ namespace garvaNor
                 // The list an attachment goes into depends on the method set at this moment. If
                 // nMailSendingMethod is switched afterwards, the attachment stays in the list the
                 // other route never reads.
-                if (_nMailSendingMethod == 0)//SMTP attachment
+                if (_nMailSendingMethod == ssConstants.SMTP)//SMTP attachment
                 {
                     // Building the Attachment opens the file, so a missing or locked file fails
                     // here and is reported through the return value and cErrorMsg.
                     oAttachment = cMediaType == null ? new Attachment(cAttachmentPath) : new Attachment(cAttachmentPath, cMediaType); // Mono refuses a null media type
                     lstAttachments.Add(oAttachment);
                 }
-                else if (_nMailSendingMethod == 1)//OutLook attachment
+                else if (_nMailSendingMethod == ssConstants.MSOUTLOOK)//OutLook attachment
                 {
                     // For Outlook only the path is stored; the file is first read when
                     // SendMailViaOutlook attaches it.

@@ -63,7 +63,7 @@ namespace garvaNor
                 return DncScrubStatus(API_MULTI_SCRUB, data, useSecureConnection);
             }
 
-            private Dictionary<string, object> DncScrubStatus(string api, Dictionary<string, object> data, bool userSecureConnection)
+            private Dictionary<string, object> DncScrubStatus(string api, Dictionary<string, object> data, bool useSecureConnection)
             {
                 var deserialized = new Dictionary<string, object>();
                 if (ApiKey == "" || DNCScrubURL == "")
@@ -72,7 +72,7 @@ namespace garvaNor
                 }
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 string serviceUrl;
-                if (userSecureConnection)
+                if (useSecureConnection)
                 {
                     serviceUrl = DNCSecureScrubURL;
                 }
@@ -126,7 +126,7 @@ namespace garvaNor
                 {
                     return circleData;
                 }
-                DataSet ds = ssFunctions.Xml2DataSet(ssFunctions.GetUrlResponse(URL + phoneNumber, SID, Token, -1, ssEnums.WebResponseType.ResponseStream), 2);
+                DataSet ds = ssFunctions.Xml2DataSet(ssFunctions.GetUrlResponse(URL + phoneNumber, SID, Token, -1, ssEnums.WebResponseType.ResponseStream), ssConstants.XmlString);
                 if (ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
                 {
                     return circleData;

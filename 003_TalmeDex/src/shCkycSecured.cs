@@ -191,9 +191,7 @@ namespace TalmeDex
 						<SESSION_KEY>{SessionKey}</SESSION_KEY>
 					</CKYC_INQ>
 				</{cRootElementName}>";
-			string cRequestXml = ssFunctions.SignXml(cRequestRoot, _cSignCertFilePath, _cSignCertPassword, _cSignCertSerialNo);
-
-			return cRequestXml;
+			return ssFunctions.SignXml(cRequestRoot, _cSignCertFilePath, _cSignCertPassword, _cSignCertSerialNo);
 		}
 		protected string GetPidXml(RequestType requestType)
 		{
@@ -416,7 +414,7 @@ namespace TalmeDex
 			if (xn == null) { return; }
 			string cPidXml = xn.InnerText.ssDecryptString(bSessionKeyByte);
 
-			_dstCkycDetails = ssFunctions.Xml2DataSet(cPidXml, 2);
+			_dstCkycDetails = ssFunctions.Xml2DataSet(cPidXml, ssConstants.XmlString);
 		}
 	}
 }

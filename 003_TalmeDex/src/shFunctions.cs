@@ -118,8 +118,7 @@ namespace TalmeDex
 		{
 			SqlCommand oCmd = new SqlCommand($"SELECT {ssApp.oApp.cDbName}.[dbo].[GetMFSubcdLinkedWithSubcd] (@Subcd)", ssApp.oApp.oDbEngine.oConnection);
 			oCmd.Parameters.AddWithValue("@Subcd", Subcd ?? "");
-			string cRet = oCmd.ExecuteScalar().ToString().Trim();
-			return cRet;
+			return oCmd.ExecuteScalar().ToString().Trim();
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace garvaNor.Controls
     {
         internal DataRow[] GetControlsRows(string xmlResourceName, string assemblyFileName, string filter = "")
         {
-            DataTable dtResource = ssFunctions.Xml2DataTable(ssResource.GetString(xmlResourceName, assemblyFileName), 2);
+            DataTable dtResource = ssFunctions.Xml2DataTable(ssResource.GetString(xmlResourceName, assemblyFileName), ssConstants.XmlString);
             return dtResource.Select(filter);
         }
 

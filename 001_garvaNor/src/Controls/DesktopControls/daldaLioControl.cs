@@ -118,7 +118,7 @@ namespace garvaNor.Controls.DesktopControls
 
             ssGridViewProperties gvProperties= TorriRel;
             
-            DataTable dtControls = ssFunctions.Xml2DataTable(ssResource.GetString(gvProperties.GridPrepare.XmlName, gvProperties.GridPrepare.AssemblyFileName), 2);
+            DataTable dtControls = ssFunctions.Xml2DataTable(ssResource.GetString(gvProperties.GridPrepare.XmlName, gvProperties.GridPrepare.AssemblyFileName), ssConstants.XmlString);
             foreach (DataRow drControl in dtControls.Rows)
             {
                 DevExpress.XtraGrid.Columns.GridColumn MyGridColumn;
