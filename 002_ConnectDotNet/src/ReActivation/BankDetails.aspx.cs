@@ -26,18 +26,18 @@ namespace Connect_DotNet.ReActivation
         private void bindData()
         {
             garvaNor.ssDataTable dtRequests = garvaNor.ssFunctions.getDataTable("REACT_REQUESTS", "subcd='" + ssApp.oApp.SessionVars.Subcd + "' AND status<>2", "");
-            if (((System.Data.DataTable)dtRequests).Rows.Count < 1)
+            if (dtRequests.Rows.Count < 1)
             {
                 Response.Redirect("ConfirmDetails.aspx");
             }
-            string requestId = System.Convert.ToString(((System.Data.DataTable)dtRequests).Rows[0]["requestId"]);
-            string step = System.Convert.ToString(((System.Data.DataTable)dtRequests).Rows[0]["step"]).Trim();
-            string inactiveDuration = System.Convert.ToString(((System.Data.DataTable)dtRequests).Rows[0]["inactiveDuration"]);
-            bool isInfoCorrect = System.Convert.ToBoolean(((System.Data.DataTable)dtRequests).Rows[0]["isInfoCorrect"]);
-            string fetchDataFrom = System.Convert.ToString(((System.Data.DataTable)dtRequests).Rows[0]["fetchDataFrom"]).Trim();
-            string changes = System.Convert.ToString(((System.Data.DataTable)dtRequests).Rows[0]["changes"]);
-            string r_mobile = System.Convert.ToString(((System.Data.DataTable)dtRequests).Rows[0]["mobile"]).Trim();
-            string r_email = System.Convert.ToString(((System.Data.DataTable)dtRequests).Rows[0]["email"]).Trim();
+            string requestId = System.Convert.ToString(dtRequests.Rows[0]["requestId"]);
+            string step = System.Convert.ToString(dtRequests.Rows[0]["step"]).Trim();
+            string inactiveDuration = System.Convert.ToString(dtRequests.Rows[0]["inactiveDuration"]);
+            bool isInfoCorrect = System.Convert.ToBoolean(dtRequests.Rows[0]["isInfoCorrect"]);
+            string fetchDataFrom = System.Convert.ToString(dtRequests.Rows[0]["fetchDataFrom"]).Trim();
+            string changes = System.Convert.ToString(dtRequests.Rows[0]["changes"]);
+            string r_mobile = System.Convert.ToString(dtRequests.Rows[0]["mobile"]).Trim();
+            string r_email = System.Convert.ToString(dtRequests.Rows[0]["email"]).Trim();
             if ((string.IsNullOrEmpty(ssApp.oApp.SessionVars.Subcd) || inactiveDuration != "More than 2 years") || Session["dtMast"] == null)
             {
                 Response.Redirect("ConfirmDetails.aspx");
@@ -69,7 +69,7 @@ namespace Connect_DotNet.ReActivation
             if (!Page.IsPostBack)
             {
                 divChangeNewBank.Style.Add("display", "none");
-                redirectToLastPage(Response, step, Request.RawUrl, inactiveDuration == "More than 2 years" && ((System.Data.DataTable)dtBanks).Rows.Count > 0);
+                redirectToLastPage(Response, step, Request.RawUrl, inactiveDuration == "More than 2 years" && dtBanks.Rows.Count > 0);
                 bool isVerifyUsingAPI = CashFreeBankVerificationAPI.isBankVerificationUsingAPI();
                 if (isVerifyUsingAPI)
                 {
@@ -83,14 +83,14 @@ namespace Connect_DotNet.ReActivation
                     divBankValidation.Style.Add("display", "block");
                 }
 
-                if (((System.Data.DataTable)dtBanks).Rows.Count > 0)
+                if (dtBanks.Rows.Count > 0)
                 {
-                    txtBankIFSC.Value = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["RTGS"]).Trim();
-                    txtBankAccountNumber.Value = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["acNo"]).Trim();
-                    txtConfirmBankAccountNumber.Value = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["acNo"]).Trim();
-                    selectBankVerificationType.Value = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["verification"]).Trim();
-                    bindBanks(System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["RTGS"]).Trim());
-                    string savedBankValue = System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["bankcd"]).Trim() + "#" + System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["RTGS"]).Trim() + "#" + System.Convert.ToString(((System.Data.DataTable)dtBanks).Rows[0]["MICR"]).Trim();
+                    txtBankIFSC.Value = System.Convert.ToString(dtBanks.Rows[0]["RTGS"]).Trim();
+                    txtBankAccountNumber.Value = System.Convert.ToString(dtBanks.Rows[0]["acNo"]).Trim();
+                    txtConfirmBankAccountNumber.Value = System.Convert.ToString(dtBanks.Rows[0]["acNo"]).Trim();
+                    selectBankVerificationType.Value = System.Convert.ToString(dtBanks.Rows[0]["verification"]).Trim();
+                    bindBanks(System.Convert.ToString(dtBanks.Rows[0]["RTGS"]).Trim());
+                    string savedBankValue = System.Convert.ToString(dtBanks.Rows[0]["bankcd"]).Trim() + "#" + System.Convert.ToString(dtBanks.Rows[0]["RTGS"]).Trim() + "#" + System.Convert.ToString(dtBanks.Rows[0]["MICR"]).Trim();
                     if (cmbBanks.Items.FindByValue(savedBankValue) != null)
                         cmbBanks.SelectedValue = savedBankValue;
                 }

@@ -550,14 +550,14 @@ namespace Connect_DotNet.ReActivation
 
 
             //Trading Preferences
-            string blodDescr = "";
+            string tradingPreferenceDescr = "";
             ssDataTable dtSegment = ssFunctions.getDataTable("REACT_SEGMENTS", "requestId='" + requestId + "'", "");
             foreach (DataColumn cl in dtSegment.Columns)
             {
-                blodDescr += (dtSegment.Rows.Count > 0 && cl.ColumnName.ToLower() != "requestId".ToLower() && cl.ColumnName.ToLower() != "npk".ToLower() && cl.ColumnName.ToLower() != "date".ToLower() && (Convert.ToBoolean(dtSegment.Rows[0][cl]))) ? cl.ColumnName + ", " : "";
+                tradingPreferenceDescr += (dtSegment.Rows.Count > 0 && cl.ColumnName.ToLower() != "requestId".ToLower() && cl.ColumnName.ToLower() != "npk".ToLower() && cl.ColumnName.ToLower() != "date".ToLower() && (Convert.ToBoolean(dtSegment.Rows[0][cl]))) ? cl.ColumnName + ", " : "";
             }
-            blodDescr = Regex.Replace(blodDescr, ", $", "");
-            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##TradingPreference##", CommonFunctions.setEmptyDefaultValue(blodDescr, "NA"));
+            tradingPreferenceDescr = Regex.Replace(tradingPreferenceDescr, ", $", "");
+            CommonFunctions.ReplaceTextInWordDocumentBody(body, "##TradingPreference##", CommonFunctions.setEmptyDefaultValue(tradingPreferenceDescr, "NA"));
 
 
             //Nominee replace in document
@@ -729,12 +729,12 @@ namespace Connect_DotNet.ReActivation
                 GDIdProof = string.IsNullOrEmpty(GDIdProof) ? "" : eKYCfunctions.getIdType().FindByValue(GDIdProof).Text;
                 string GDIdNumber = Convert.ToString(dr["GDIdNumber"]).Trim();
 
-                string blodName = (nomineeNo == "1" && String.IsNullOrEmpty(descr) && optOut) == true ? (descr = "Optout") : descr;
-                if (nomineeNo == "1" && String.IsNullOrEmpty(blodName)) blodName = "NA";
+                string nomineeName = (nomineeNo == "1" && String.IsNullOrEmpty(descr) && optOut) == true ? (descr = "Optout") : descr;
+                if (nomineeNo == "1" && String.IsNullOrEmpty(nomineeName)) nomineeName = "NA";
                 //newly added part
                 CommonFunctions.ReplaceTextInWordDocumentBody(body, "##optOutYesNoNominee" + nomineeNo + "##", optOutYesNo);
                 CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewNominee" + nomineeNo + "Prefix##", prefix);
-                CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewNominee" + nomineeNo + "Name##", blodName);
+                CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewNominee" + nomineeNo + "Name##", nomineeName);
                 CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewNominee" + nomineeNo + "Address##", address);
                 CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewNominee" + nomineeNo + "Percentage##", percentage);
                 CommonFunctions.ReplaceTextInWordDocumentBody(body, "##NewNominee" + nomineeNo + "Relationship##", relation);

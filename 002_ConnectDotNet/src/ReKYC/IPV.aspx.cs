@@ -205,10 +205,10 @@ namespace Connect_DotNet.ReKYC
 
             if (!string.IsNullOrEmpty(IPVLocation))
             {
-                string[] Latitudearry = IPVLocation.Split(new string[] { "####" }, StringSplitOptions.None);
-                hdnLatitude = Latitudearry[0];
-                hdnLongitude = Latitudearry[1];
-                hdnTimestamp = Latitudearry[2];
+                string[] locationParts = IPVLocation.Split(new string[] { "####" }, StringSplitOptions.None);
+                hdnLatitude = locationParts[0];
+                hdnLongitude = locationParts[1];
+                hdnTimestamp = locationParts[2];
             }
             loReqIPV.ssReplace("Timestamp", hdnTimestamp);
             loReqIPV.ssReplace("Latitude", hdnLatitude);

@@ -806,9 +806,9 @@ namespace Connect_DotNet.ReKYC
                 }
 
                 string esignrequestxml_text1 = null;
-                using (StreamReader sros = new StreamReader(folderpath_path + "\\" + esignrequestxml_paths))
+                using (StreamReader reader = new StreamReader(folderpath_path + "\\" + esignrequestxml_paths))
                 {
-                    esignrequestxml_text1 = sros.ReadToEnd();
+                    esignrequestxml_text1 = reader.ReadToEnd();
                 }
 
                 NameValueCollection paramCollection = new NameValueCollection
@@ -823,9 +823,9 @@ namespace Connect_DotNet.ReKYC
                 string esignRequest_0 = "<html><head>";
                 esignRequest_0 += "</head><body onload='document.forms[0].submit()'>";
                 esignRequest_0 += string.Format("<form name='PostForm' method='POST' action='{0}' enctype='multipart/form-data'>", action);
-                foreach (string skeys12 in paramCollection.Keys)
+                foreach (string paramKey in paramCollection.Keys)
                 {
-                    esignRequest_0 += string.Format("<input name='{0}' type='text' value='{1}'>", skeys12, paramCollection[skeys12]);
+                    esignRequest_0 += string.Format("<input name='{0}' type='text' value='{1}'>", paramKey, paramCollection[paramKey]);
                 }
                 esignRequest_0 += "</form></body></html>";
 

@@ -116,11 +116,11 @@ namespace Connect_DotNet.ReKYC
             {
                 DataTable dt = (DataTable)Session["dtNominees"];
                 DataRow[] dr = dt.Select("modStatus <> 'Remove'");
-                int iii = 0;
+                int nomineeIndex = 0;
                 foreach (DataRow row in dr)
                 {
-                    iii += 1;
-                    if (iii == 1)
+                    nomineeIndex += 1;
+                    if (nomineeIndex == 1)
                     {
                         NewName1 = Convert.ToString(row["Descr"]);
                         NewAdd1 = removingExtraCharacters((Convert.ToString(row["Add1"]) + ", " + Convert.ToString(row["Add2"]) + ", " + Convert.ToString(row["Add3"]) + ", " + Convert.ToString(row["City"]) + ", " + Convert.ToString(row["Pincode"]) + ", " + Convert.ToString(row["State"]) + ", " + Convert.ToString(row["Country"])).Replace("  ", ""), 255);
@@ -147,7 +147,7 @@ namespace Connect_DotNet.ReKYC
                         }
 
                     }
-                    else if (iii == 2)
+                    else if (nomineeIndex == 2)
                     {
                         NewName2 = Convert.ToString(row["Descr"]);
                         NewAdd2 = removingExtraCharacters((Convert.ToString(row["Add1"]) + ", " + Convert.ToString(row["Add2"]) + ", " + Convert.ToString(row["Add3"]) + ", " + Convert.ToString(row["City"]) + ", " + Convert.ToString(row["Pincode"]) + ", " + Convert.ToString(row["State"]) + ", " + Convert.ToString(row["Country"])).Replace("  ", ""), 255);
@@ -173,7 +173,7 @@ namespace Connect_DotNet.ReKYC
                             NewGrdIdProof2 = cmbNomMinorGuardianIdType.SelectedItem.Text;
                         }
                     }
-                    else if (iii == 3)
+                    else if (nomineeIndex == 3)
                     {
                         NewName3 = Convert.ToString(row["Descr"]);
                         NewAdd3 = removingExtraCharacters((Convert.ToString(row["Add1"]) + ", " + Convert.ToString(row["Add2"]) + ", " + Convert.ToString(row["Add3"]) + ", " + Convert.ToString(row["City"]) + ", " + Convert.ToString(row["Pincode"]) + ", " + Convert.ToString(row["State"]) + ", " + Convert.ToString(row["Country"])).Replace("  ", ""), 255);

@@ -172,11 +172,11 @@ namespace Connect_DotNet.ReKYC
         private void alertVerificationAddBankSuccessModal(string bank, string apiMessage)
         {
             string bankText = "Add Bank: " + bank + "- " + txtBankIFSC.Value + " | AcNo -" + txtBankAcNo.Value; 
-            string onApning = "setTimeout(function() {verificationThenAddBank('" + HttpUtility.JavaScriptStringEncode(bankText) + "'); }, 2000);";
+            string verifyThenAddBankScript = "setTimeout(function() {verificationThenAddBank('" + HttpUtility.JavaScriptStringEncode(bankText) + "'); }, 2000);";
             // Every handler registers under the same type and key, "Message". ScriptManager
             // registers a given type and key only once per response, so the first script
             // registered wins.
-            ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModal('Success', '" + HttpUtility.JavaScriptStringEncode(apiMessage) + "');" + onApning, true);
+            ScriptManager.RegisterStartupScript(Page, Page.GetType(), "Message", "alertModal('Success', '" + HttpUtility.JavaScriptStringEncode(apiMessage) + "');" + verifyThenAddBankScript, true);
         }
 
         /// <summary>

@@ -374,8 +374,7 @@ namespace Connect_DotNet.ReKYC
         private string getKycSetup(string key)
         {
             INIFile ini = new INIFile("shrdbms_web.ini");
-            String TimeBuffer = ini.Read("KYC", key);
-            return TimeBuffer;
+            return ini.Read("KYC", key);
         }
         /// <summary>
         /// Builds the instruction panel from the REKYC_INSTRUCTIONS template and fills BrokerName

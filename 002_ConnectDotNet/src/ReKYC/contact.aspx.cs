@@ -29,8 +29,8 @@ namespace Connect_DotNet.ReKYC
                 string stStatus = Convert.ToString(dtReKYCRequests.Rows[0]["status"]);
                 string stMobile = Convert.ToString(dtReKYCRequests.Rows[0]["mobile"]).Trim();
                 string stEmail = Convert.ToString(dtReKYCRequests.Rows[0]["email"]).Trim();
-                string stMMMb = Convert.ToString(dtReKYCRequests.Rows[0]["mobileStat"]).Trim();
-                string stMMMbEmail = Convert.ToString(dtReKYCRequests.Rows[0]["emailStat"]).Trim();
+                string stMobileStat = Convert.ToString(dtReKYCRequests.Rows[0]["mobileStat"]).Trim();
+                string stEmailStat = Convert.ToString(dtReKYCRequests.Rows[0]["emailStat"]).Trim();
 
                 if (!(!string.IsNullOrEmpty(oApp.SessionVars.Subcd) && !string.IsNullOrEmpty(stChanges) && Session["dtMast"] != null))
                     Response.Redirect("ConfirmDetails.aspx");
@@ -46,7 +46,7 @@ namespace Connect_DotNet.ReKYC
 
                     divMobile.Style.Add("display", "none");
                     Connect_DotNet.eKYC.eKYCfunctions.bindDependancyDDL(cmbMobileDependancy, true);
-                    cmbMobileDependancy.SelectedValue = Connect_DotNet.eKYC.eKYCfunctions.getDependancyActualValue(stMMMb);
+                    cmbMobileDependancy.SelectedValue = Connect_DotNet.eKYC.eKYCfunctions.getDependancyActualValue(stMobileStat);
                 }
                 else
                 {
@@ -62,7 +62,7 @@ namespace Connect_DotNet.ReKYC
 
                     divEmail.Style.Add("display", "none");
                     Connect_DotNet.eKYC.eKYCfunctions.bindDependancyDDL(cmbEmailDependancy, true);
-                    cmbEmailDependancy.SelectedValue = Connect_DotNet.eKYC.eKYCfunctions.getDependancyActualValue(stMMMbEmail);
+                    cmbEmailDependancy.SelectedValue = Connect_DotNet.eKYC.eKYCfunctions.getDependancyActualValue(stEmailStat);
                 }
                 else
                 {

@@ -803,10 +803,10 @@ namespace Connect_DotNet.ReKYC
             // were read, and these bytes are what get stamped, appended and measured.
             byte[] bytes = Encoding.Default.GetBytes(PhotoFileContent);
             byte[] bytes2 = Encoding.Default.GetBytes(fileSignatureContent);
-            // s2 is the signature size in KB and kb2 the same size in MB; e.g. 40,960 bytes gives
-            // s2 = 40 and kb2 ≈ 0.039.
+            // s2 is the signature size in KB and mb2 the same size in MB; e.g. 40,960 bytes gives
+            // s2 = 40 and mb2 ≈ 0.039.
             float s2 = bytes2.Length / 1024f;
-            float kb2 = s2 / 1024;
+            float mb2 = s2 / 1024;
             byte[] bytes3 = Encoding.Default.GetBytes(PANFileContent);
             // PAN and Aadhaar sizes in MB; 1,048,576 bytes is exactly 1.
             float mb3 = bytes3.Length / 1024f / 1024f;
@@ -823,7 +823,7 @@ namespace Connect_DotNet.ReKYC
 
             // Each of signature, PAN and Aadhaar must be at most 1 MB; the signature part can't
             // trigger here once the 30 KB check has passed.
-            if (kb2 > 1 || mb3 > 1 || mb4 > 1)
+            if (mb2 > 1 || mb3 > 1 || mb4 > 1)
             {
                 hdnMsgModalOpen.Value = "Error in upload file####You probably tried to upload a file that is too large! Please do not upload file that larger than 500 KB.";
                 return false;

@@ -139,8 +139,7 @@ namespace Connect_DotNet.ReKYC
 
             string serverDestinationDir = dirName;
             string outputPdfFileName = fileName + outputPDFEndString + ".pdf";
-            string outputPdfPath = serverDestinationDir + "\\" + outputPdfFileName;
-            return outputPdfPath;
+            return serverDestinationDir + "\\" + outputPdfFileName;
         }
         private void eSign_Final(string resp_xml, string eSignType, string pdfPath, string reqType, string reqId, bool IsTorriRelCloud)
         {

@@ -48,13 +48,13 @@ namespace Connect_DotNet.ReKYC
             string y = iniSubClient.Read("KYC", "CLOSURESIGNATURE_YCOORDINATE");
             int w = Convert.ToInt32(iniSubClient.Read("KYC", "CLOSURESIGNATURE_WIDTH"));
             int h = Convert.ToInt32(iniSubClient.Read("KYC", "CLOSURESIGNATURE_HEIGHT"));
-            int m = 15;
-            int n = CommonFunctions.getNumberOfPdfPages(NotEsignPdf);
+            int serverTime = 15;
+            int pageNo = CommonFunctions.getNumberOfPdfPages(NotEsignPdf);
             string pgnum = iniSubClient.Read("KYC", "CLOSURESIGNATURE_PAGELOC");
             if (!String.IsNullOrEmpty(pgnum))
             {
                 if (Convert.ToInt32(pgnum) > 0)
-                    n = Convert.ToInt32(pgnum);
+                    pageNo = Convert.ToInt32(pgnum);
             }
             string pdfHeader = cName;
             string pdfHeader1 = ssApp.oApp.SessionVars.oDbEngine.GetSingleField(ssFunctions.GetDbTableName("DLMAST"), "CITY", "SUBCD = '" + sqlSafe(ssApp.oApp.SessionVars.Subcd) + "' ");
@@ -82,7 +82,7 @@ namespace Connect_DotNet.ReKYC
                 }
                 string xmlpath = signedpath + @"\" + unsignpdfname + "_responseXML.txt";
                 File.WriteAllText(xmlpath, xmlResp);
-                string stampsignpath = eSign.stampSignOnDocument(filePath, jarfile, tickImage, x, y, signedpath + @"\" + unsignpdfname + "_responseXML.txt", m, n, pdfHeader, pdfHeader1, pdfHeader2, w, h, pdfHeader3, copyfilenamepath, jrebinfolderpath, logoflagbyte);
+                string stampsignpath = eSign.stampSignOnDocument(filePath, jarfile, tickImage, x, y, signedpath + @"\" + unsignpdfname + "_responseXML.txt", serverTime, pageNo, pdfHeader, pdfHeader1, pdfHeader2, w, h, pdfHeader3, copyfilenamepath, jrebinfolderpath, logoflagbyte);
                 int waitedSeconds = 0;
                 while (!File.Exists(copyfilenamepath + @"\" + unsignpdfname + "_signedFinal.pdf") && waitedSeconds++ < Server.ScriptTimeout)
                 {

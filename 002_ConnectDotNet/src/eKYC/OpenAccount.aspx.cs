@@ -146,7 +146,7 @@ namespace Connect_DotNet.eKYC
                 
 
                 var RejectStep = Convert.ToString(dtEKYC_REQUESTS.Rows[0]["RejectStep"]).Trim();
-                if (!String.IsNullOrEmpty(RejectStep.Trim()) && Convert.ToString(dtEKYC_REQUESTS.Rows[0]["status"]) == "3")
+                if (!String.IsNullOrEmpty(RejectStep.Trim()) && Convert.ToString(dtEKYC_REQUESTS.Rows[0]["status"]) == eKYCconst.statusRejected)
                 {
                     var rejectStepPage = RejectStep + ".aspx";
 

@@ -71,8 +71,7 @@ namespace Connect_DotNet.eKYC
             // its whole text. File.ReadAllText throws if the file is missing.
             string pdfPath = CommonFunctions.getFolder(CommonFunctions.getKYCbaseFolderPath()
                              + "\\eKYC\\" + "Templates");
-            string html = File.ReadAllText(pdfPath + "\\" + templateFileName);
-            return html;
+            return File.ReadAllText(pdfPath + "\\" + templateFileName);
         }
 
         protected void btnPANVerification_Click(object sender, EventArgs e)

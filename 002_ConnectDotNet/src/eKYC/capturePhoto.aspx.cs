@@ -127,7 +127,7 @@ namespace Connect_DotNet.eKYC
 
                     var XStartPoint = (int)x;
                     var YStartPoint = (int)y;
-                    var MyRectangle = new System.Drawing.Rectangle(XStartPoint, YStartPoint, (int)width, (int)height);
+                    var MyRectangle = new System.Drawing.Rectangle(XStartPoint, YStartPoint, width, height);
                     var croppedImage = image.Clone(MyRectangle, image.PixelFormat);
 
                     divCapturedPhoto.Style.Add("display", "block");

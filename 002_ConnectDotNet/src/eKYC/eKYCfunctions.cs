@@ -398,8 +398,7 @@ namespace Connect_DotNet.eKYC
         public static garvaNor.ssDataTable getExternalFilesDT(string id, string fileName = "")
         {
             string EID = string.IsNullOrEmpty(fileName) ? "id=@id " : "FILENAME=@id ";
-            var dt = garvaNor.ssFunctions.getDataTable("EXTERNALFILES", EID, new Dictionary<string, object>() { { "@id", (string.IsNullOrEmpty(fileName) ? id : fileName) ?? "" } });
-            return dt;
+            return garvaNor.ssFunctions.getDataTable("EXTERNALFILES", EID, new Dictionary<string, object>() { { "@id", (string.IsNullOrEmpty(fileName) ? id : fileName) ?? "" } });
         }
 
         /// <summary>
@@ -576,8 +575,7 @@ namespace Connect_DotNet.eKYC
 
         public static string getSMSTemplateDLTCID(string TempId)
         {
-            var dt = garvaNor.ssFunctions.GetKeyData("DLTCID_TEMPLATE_" + TempId);
-            return dt.Trim();
+            return garvaNor.ssFunctions.GetKeyData("DLTCID_TEMPLATE_" + TempId).Trim();
         }
 
     }

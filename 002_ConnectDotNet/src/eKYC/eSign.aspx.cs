@@ -382,7 +382,7 @@ namespace Connect_DotNet.eKYC
             object missing15 = Type.Missing;
             document = documents.Open(ref fileName, ref missing, ref missing2, ref missing3, ref missing4, ref missing5, ref missing6, ref missing7, ref missing8, ref missing9, ref missing10, ref missing11, ref missing12, ref missing13, ref missing14, ref missing15);
             replaceWordVariables(application, dtEKYC_REQUESTS);
-            object wdExportFormatPDF = 17;
+            object wdExportFormatPDF = Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF;
             document.ExportAsFixedFormat(Pdfpath, (Microsoft.Office.Interop.Word.WdExportFormat)wdExportFormatPDF, false, Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForPrint, Microsoft.Office.Interop.Word.WdExportRange.wdExportAllDocument, 1, 1, Microsoft.Office.Interop.Word.WdExportItem.wdExportDocumentContent, false, true, Microsoft.Office.Interop.Word.WdExportCreateBookmarks.wdExportCreateNoBookmarks, true, true, false, ref missing15);
             }
             finally
