@@ -50,8 +50,7 @@ namespace Connect_DotNet.CDSLMPI
 
             if (this.IsPostBack && this.ViewState["Securities"] != null)
             {
-                DataTable tblSecurities = (DataTable)this.ViewState["Securities"];
-                CreateDynamicControls(tblSecurities);
+                CreateDynamicControls((DataTable)this.ViewState["Securities"]);
             }
         }
 
@@ -189,13 +188,13 @@ namespace Connect_DotNet.CDSLMPI
                 da.Fill(dt);
             }
 
-            List<DataRow> filteredRows = new List<DataRow>();
+            List<DataRow> rowsToRemove = new List<DataRow>();
             foreach (DataRow secRow in dt.Rows)
             {
-                if (!string.IsNullOrEmpty(Convert.ToString(secRow["quantity"])) && Convert.ToInt64(secRow["quantity"]) <= 0) filteredRows.Add(secRow);
+                if (!string.IsNullOrEmpty(Convert.ToString(secRow["quantity"])) && Convert.ToInt64(secRow["quantity"]) <= 0) rowsToRemove.Add(secRow);
             }
 
-            filteredRows.ForEach(x => dt.Rows.Remove(x));
+            rowsToRemove.ForEach(x => dt.Rows.Remove(x));
             DataTable filteredTbl = dt;
 
             return filteredTbl;
@@ -482,7 +481,7 @@ VALUES
 
         private string GetNewMPISerial(string KeyType)
         {
-            string mpKey = Regex.Replace(ssApp.oApp.SessionVars.cDbName, @"^.+(\d{4})$", "$1");
+            string fiscalYear = Regex.Replace(ssApp.oApp.SessionVars.cDbName, @"^.+(\d{4})$", "$1");
             string SerialKey = "";
             if (KeyType == keyTypeRequestReference)
             {
@@ -494,11 +493,11 @@ VALUES
                 SerialKey = "PLEDGORREF";
             }
 
-            if (KeyType == keyTypeIntReff) SerialKey = "PLDGINIT_" + mpKey;
+            if (KeyType == keyTypeIntReff) SerialKey = "PLDGINIT_" + fiscalYear;
 
             if (KeyType == keyTypeOrderId)
             {
-                SerialKey = "MPIOrderId_" + mpKey;
+                SerialKey = "MPIOrderId_" + fiscalYear;
             }
 
             string SerialNew = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(@"USE [" + ssApp.oApp.SessionVars.cDbName + @"]
@@ -517,7 +516,7 @@ VALUES
 
             if (KeyType == keyTypeIntReff || KeyType == keyTypeOrderId)
             {
-                return mpKey + "_" + SerialNew;
+                return fiscalYear + "_" + SerialNew;
             }
             else
             {

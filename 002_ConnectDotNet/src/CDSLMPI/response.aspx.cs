@@ -41,8 +41,8 @@ namespace Connect_DotNet.CDSLMPI
             var sessionid = Convert.ToString(dt.Rows[0]["sessionid"]).Trim();
             CommonFunctions.NewSessionVars(sessionid);
             var pledgorDpId = Convert.ToString(dt.Rows[0]["pledgorDpId"]).Trim();
-            var pledgorcmid = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select CO from "+ ssConnApp.oApp.cAdminDbName + "..COLIST where Inactive=0 AND [SYSTEM] ='CDSL' AND DPID =@PledgorDpId", new Dictionary<string, object>() { { "@PledgorDpId", pledgorDpId } });
-            var apiKey = garvaNor.ssFunctions.GetKeyData("CDSL_EP_API_KEY_"+ pledgorcmid, "", 0);
+            var pledgorCo = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized("select CO from "+ ssConnApp.oApp.cAdminDbName + "..COLIST where Inactive=0 AND [SYSTEM] ='CDSL' AND DPID =@PledgorDpId", new Dictionary<string, object>() { { "@PledgorDpId", pledgorDpId } });
+            var apiKey = garvaNor.ssFunctions.GetKeyData("CDSL_EP_API_KEY_"+ pledgorCo, "", 0);
             if (uat_env == true) apiKey = iniFile.Read("CDSLMPI", "apiKey");
 
             if (string.IsNullOrEmpty(apiKey))
@@ -85,7 +85,7 @@ namespace Connect_DotNet.CDSLMPI
 
 
                 var serializer = new JavaScriptSerializer();
-                dynamic m34 = serializer.Deserialize<dynamic>(secDtls);
+                dynamic requestDtls = serializer.Deserialize<dynamic>(secDtls);
 
                 string resid = pledgeResponse["resid"];
                 string resstatus = pledgeResponse["resstatus"];
@@ -98,15 +98,15 @@ namespace Connect_DotNet.CDSLMPI
                     }
 
                     string prfNumber = "";
-                    foreach (dynamic dd34 in m34["isindtls"])
+                    foreach (dynamic requestIsin in requestDtls["isindtls"])
                     {
-                        if (dd34["isinreqid"] == isinrd["isinreqid"] && isinrd["isin"] == dd34["isin"])
+                        if (requestIsin["isinreqid"] == isinrd["isinreqid"] && isinrd["isin"] == requestIsin["isin"])
                         {
-                            prfNumber = dd34["prfnumber"];
+                            prfNumber = requestIsin["prfnumber"];
                         }
                     }
 
-                    var sn = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized("select ITEMCD from " + ssApp.oApp.SessionVars.cDbName + "..ISINMAST where ISINCD=@ISINCD", new Dictionary<string, object>() { { "@ISINCD", isinrd["isin"] } });
+                    var itemCd = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized("select ITEMCD from " + ssApp.oApp.SessionVars.cDbName + "..ISINMAST where ISINCD=@ISINCD", new Dictionary<string, object>() { { "@ISINCD", isinrd["isin"] } });
                     var ins = "INSERT INTO " + ssApp.oApp.SessionVars.cDbName + "..PLEDGEBATCH  (BO_Batch,TypeOfPldg,PldgStatus,TYPE,SLIPDT,CODE,SUBCD,DPCODE,CLIENTID,ITEMCD,ISINCD,QTY,REF,REMARKS,PledgSegId,CMID,TMID,IntRefNo,ADD_USER,ADD_APPLICATION) VALUES (@BO_Batch,@TypeOfPldg,@PldgStatus,@TYPE,@SLIPDT,@CODE,@SUBCD,@DPCODE,@CLIENTID,@ITEMCD,@ISINCD,@QTY,@REF,@REMARKS,@PledgSegId,@CMID,@TMID,@IntRefNo,@ADD_USER,@ADD_APPLICATION)";
                     var cmd = new SqlCommand(ins, ssConnApp.oApp.oDbEngine.oConnection);
                     cmd.Parameters.AddWithValue("@BO_Batch", responseReqId);
@@ -118,7 +118,7 @@ namespace Connect_DotNet.CDSLMPI
                     cmd.Parameters.AddWithValue("@SUBCD", subcd);
                     cmd.Parameters.AddWithValue("@DPCODE", pledgorDpCode);
                     cmd.Parameters.AddWithValue("@CLIENTID", pledgorClientId);
-                    cmd.Parameters.AddWithValue("@ITEMCD", sn);
+                    cmd.Parameters.AddWithValue("@ITEMCD", itemCd);
                     cmd.Parameters.AddWithValue("@ISINCD", isinrd["isin"]);
                     cmd.Parameters.AddWithValue("@QTY", isinrd["quantity"]);
                     cmd.Parameters.AddWithValue("@REF", resid); // Transaction reference no.

@@ -11,13 +11,11 @@ namespace Connect_DotNet.NSDL_MPI
     {
         public static string Base64Encode(string plainText)
         {
-            var plainTextBytes = System.Text.Encoding.UTF8.GetBytes(plainText);
-            return Convert.ToBase64String(plainTextBytes);
+            return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(plainText));
         }
         public static string Base64Decode(string base64EncodedData)
         {
-            var base64EncodedBytes = System.Convert.FromBase64String(base64EncodedData);
-            return System.Text.Encoding.UTF8.GetString(base64EncodedBytes);
+            return System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(base64EncodedData));
         }
 
 
@@ -173,9 +171,7 @@ namespace Connect_DotNet.NSDL_MPI
 
                 signedCMS.Decode(signedData);
                 signedCMS.CheckSignature(false);
-                byte[] decryptData = signedCMS.ContentInfo.Content;
-                var decryptedData = Encoding.UTF8.GetString(decryptData);
-                return decryptedData;
+                return Encoding.UTF8.GetString(signedCMS.ContentInfo.Content);
             }
             catch (Exception)
             {
@@ -212,8 +208,7 @@ namespace Connect_DotNet.NSDL_MPI
                         var signedCms = new System.Security.Cryptography.Pkcs.SignedCms(contentInfo, true); ;
                         var signer = new System.Security.Cryptography.Pkcs.CmsSigner(cert);
                         signedCms.ComputeSignature(signer);
-                        byte[] encryptedSignature = signedCms.Encode();
-                        result = Convert.ToBase64String(encryptedSignature);
+                        result = Convert.ToBase64String(signedCms.Encode());
 
                         File.WriteAllLines(logFilePath + "\\MPIlog.txt", new string[]{"Certificate found with serial no: " + serialNo + " in certificate store, and successfully signed data: " + result});
                         break;

@@ -116,24 +116,24 @@ namespace Connect_DotNet.NSDL_MPI
                 return;
             }
 
-            DataTable matTbl = getSecDtlsDataTable("NSDL");
+            DataTable tblSecurities = getSecDtlsDataTable("NSDL");
 
-            if (matTbl.Rows.Count == 0)
+            if (tblSecurities.Rows.Count == 0)
             {
                 imgpleasewait.Visible = false;
                 tblInput.Visible = false;
                 lblmsg.Visible = true;
                 lblmsg.Text = "You are trying to make pledge request without having Securities quantity!!!";
             }
-            else if (matTbl.Rows.Count > 99)
+            else if (tblSecurities.Rows.Count > 99)
             {
                 // Bind and open Modal for Securities selection for Pledge Transaction
-                BindCheckBoxListSecurities(matTbl);
+                BindCheckBoxListSecurities(tblSecurities);
                 hdnSecuritiesModalOpen.Value = "1";
             }
             else
             {
-                string secDtls = getSecDtlsJSON_DataTable(matTbl);
+                string secDtls = getSecDtlsJSON_DataTable(tblSecurities);
 
                 submitMPIRqst(secDtls);
             }
@@ -249,10 +249,10 @@ namespace Connect_DotNet.NSDL_MPI
 
             List<DataRow> rowsToRemove = new List<DataRow>();
 
-            foreach (DataRow rProduct in tbl.Rows)
+            foreach (DataRow row in tbl.Rows)
             {
-                if (Convert.ToString(rProduct["quantity"]) == "0" || Convert.ToString(rProduct["quantity"]).StartsWith("-"))
-                    rowsToRemove.Add(rProduct);
+                if (Convert.ToString(row["quantity"]) == "0" || Convert.ToString(row["quantity"]).StartsWith("-"))
+                    rowsToRemove.Add(row);
             }
 
             rowsToRemove.ForEach(x => tbl.Rows.Remove(x));
@@ -320,8 +320,7 @@ namespace Connect_DotNet.NSDL_MPI
             foreach (ListItem li in ListSecurities)
             {
                 this.nSeqNo++;
-                string vals = li.Value;
-                string[] valSpl = vals.Split(new string[] { "##" }, StringSplitOptions.None);
+                string[] valSpl = li.Value.Split(new string[] { "##" }, StringSplitOptions.None);
                 string isinName = valSpl[1];
                 if (isinName.Length > 100)
                 {
@@ -383,9 +382,9 @@ namespace Connect_DotNet.NSDL_MPI
                 SqlDataAdapter adp = new SqlDataAdapter(cmd);
                 adp.Fill(tbl);
             }
-            foreach (DataRow rProduct in tbl.Rows)
+            foreach (DataRow row in tbl.Rows)
             {
-                if (Convert.ToString(rProduct["quantity"]) == "0" || Convert.ToString(rProduct["quantity"]).StartsWith("-"))
+                if (Convert.ToString(row["quantity"]) == "0" || Convert.ToString(row["quantity"]).StartsWith("-"))
                 {
                     continue;
                 }
@@ -393,21 +392,21 @@ namespace Connect_DotNet.NSDL_MPI
                 this.nSeqNo++;
                 string isinName = Connect_DotNet.ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(
                                         "select (COMPNAME + ' ' + ISINSHORT) isinName from " + ssApp.oApp.SessionVars.cDbName + ".dbo.ISINLIST where ISINCD=@isin",
-                                        new Dictionary<string, object>() { { "@isin", rProduct["isin"] } }
+                                        new Dictionary<string, object>() { { "@isin", row["isin"] } }
                                     );
                 if (isinName.Length > 100)
                 {
                     isinName = isinName.Substring(0, 96) + "...";
                 }
 
-                if (rProduct != tbl.Rows[0])
+                if (row != tbl.Rows[0])
                 {
                     secDtls += ",";
                 }
                 secDtls += "{\"seqNo\":" + "\"" + this.nSeqNo + "\","
-                                + "\"isin\":" + "\"" + rProduct["isin"] + "\","
+                                + "\"isin\":" + "\"" + row["isin"] + "\","
                                 + "\"isinNm\":" + "\"" + System.Web.HttpUtility.JavaScriptStringEncode(isinName) + "\","
-                                + "\"quantity\":" + "\"" + rProduct["quantity"] + "\","
+                                + "\"quantity\":" + "\"" + row["quantity"] + "\","
                                 + "\"lockInReasonCode\":" + "\"" + "" + "\","
                                 + "\"lockInReleaseDate\":" + "\"" + "" + "\"}";
             }

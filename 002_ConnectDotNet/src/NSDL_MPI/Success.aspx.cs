@@ -63,18 +63,18 @@ namespace Connect_DotNet.NSDL_MPI
 
             try
             {
-                dynamic await_creditrequest = JsonConvert.DeserializeObject<dynamic>(cReqData);
+                dynamic jResponse = JsonConvert.DeserializeObject<dynamic>(cReqData);
                 
 
                 SaveRequestToWWREQUESTLOG(requestReference,headers, cReqData);
 
-                string transactionRefNo = JsonToString(await_creditrequest["transactionRefNo"]);
-                string transactionstatus = JsonToString(await_creditrequest["status"]);
-                string transactiondesc = JsonToString(await_creditrequest["description"]);
-                string brokerOrdrNo = JsonToString(await_creditrequest["orderDtls"]["brokerOrdrNo"]);
+                string transactionRefNo = JsonToString(jResponse["transactionRefNo"]);
+                string transactionstatus = JsonToString(jResponse["status"]);
+                string transactiondesc = JsonToString(jResponse["description"]);
+                string brokerOrdrNo = JsonToString(jResponse["orderDtls"]["brokerOrdrNo"]);
                 if (string.IsNullOrEmpty(brokerOrdrNo))
                 {
-                    brokerOrdrNo = JsonToString(await_creditrequest["orderDtls"]["brokerOrderNo"]);
+                    brokerOrdrNo = JsonToString(jResponse["orderDtls"]["brokerOrderNo"]);
                 }
 
                 File.AppendAllText(cFolderPath + @"\resdata.txt", "transactionRefNo: " + transactionRefNo + Environment.NewLine);
@@ -257,10 +257,10 @@ namespace Connect_DotNet.NSDL_MPI
                         );
 
 
-                dynamic await_creditrequest = JsonConvert.DeserializeObject<dynamic>(jTransResp);
+                dynamic jResponse = JsonConvert.DeserializeObject<dynamic>(jTransResp);
 
                 //Savepledgebatch
-                foreach (dynamic json in await_creditrequest.orderDtls.secDtls)
+                foreach (dynamic json in jResponse.orderDtls.secDtls)
                 {
                     var pledgeStatus = Convert.ToString(json["pledgeStatus"]);
 
@@ -288,28 +288,28 @@ namespace Connect_DotNet.NSDL_MPI
                         ")";
 
 
-                    SqlCommand cmd5 = new SqlCommand(strSql, ssConnApp.oApp.oDbEngine.oConnection);
-                    cmd5.Parameters.AddWithValue("@BO_Batch", requestReference);
-                    cmd5.Parameters.AddWithValue("@TypeOfPldg", "PLEDGE");
-                    cmd5.Parameters.AddWithValue("@PldgStatus", "PENDING");
-                    cmd5.Parameters.AddWithValue("@TYPE", "OT");
-                    cmd5.Parameters.AddWithValue("@SLIPDT", requestTime);
-                    cmd5.Parameters.AddWithValue("@CODE", pledgeeCode);
-                    cmd5.Parameters.AddWithValue("@SUBCD", pledgorSubCd);
-                    cmd5.Parameters.AddWithValue("@DPCODE", pledgorDpCode);
-                    cmd5.Parameters.AddWithValue("@CLIENTID", pledgorClientId);
-                    cmd5.Parameters.AddWithValue("@ITEMCD", fitemcd);
-                    cmd5.Parameters.AddWithValue("@ISINCD", fisincd);
-                    cmd5.Parameters.AddWithValue("@QTY", fqty);
-                    cmd5.Parameters.AddWithValue("@REF", transactionRefNo);
-                    cmd5.Parameters.AddWithValue("@REMARKS", "NSDL-MPIAPI");
-                    cmd5.Parameters.AddWithValue("@PledgSegId", "AL");
-                    cmd5.Parameters.AddWithValue("@CMID", pledgorCmId);
-                    cmd5.Parameters.AddWithValue("@TMID", pledgorTmId);
-                    cmd5.Parameters.AddWithValue("@IntRefNo", fIntRefNo);
-                    cmd5.Parameters.AddWithValue("@ADD_USER", "MPI");
-                    cmd5.Parameters.AddWithValue("@ADD_APPLICATION", "SharePro@NSDL-MPIAPI");
-                    cmd5.ExecuteNonQuery();
+                    SqlCommand cmdInsert = new SqlCommand(strSql, ssConnApp.oApp.oDbEngine.oConnection);
+                    cmdInsert.Parameters.AddWithValue("@BO_Batch", requestReference);
+                    cmdInsert.Parameters.AddWithValue("@TypeOfPldg", "PLEDGE");
+                    cmdInsert.Parameters.AddWithValue("@PldgStatus", "PENDING");
+                    cmdInsert.Parameters.AddWithValue("@TYPE", "OT");
+                    cmdInsert.Parameters.AddWithValue("@SLIPDT", requestTime);
+                    cmdInsert.Parameters.AddWithValue("@CODE", pledgeeCode);
+                    cmdInsert.Parameters.AddWithValue("@SUBCD", pledgorSubCd);
+                    cmdInsert.Parameters.AddWithValue("@DPCODE", pledgorDpCode);
+                    cmdInsert.Parameters.AddWithValue("@CLIENTID", pledgorClientId);
+                    cmdInsert.Parameters.AddWithValue("@ITEMCD", fitemcd);
+                    cmdInsert.Parameters.AddWithValue("@ISINCD", fisincd);
+                    cmdInsert.Parameters.AddWithValue("@QTY", fqty);
+                    cmdInsert.Parameters.AddWithValue("@REF", transactionRefNo);
+                    cmdInsert.Parameters.AddWithValue("@REMARKS", "NSDL-MPIAPI");
+                    cmdInsert.Parameters.AddWithValue("@PledgSegId", "AL");
+                    cmdInsert.Parameters.AddWithValue("@CMID", pledgorCmId);
+                    cmdInsert.Parameters.AddWithValue("@TMID", pledgorTmId);
+                    cmdInsert.Parameters.AddWithValue("@IntRefNo", fIntRefNo);
+                    cmdInsert.Parameters.AddWithValue("@ADD_USER", "MPI");
+                    cmdInsert.Parameters.AddWithValue("@ADD_APPLICATION", "SharePro@NSDL-MPIAPI");
+                    cmdInsert.ExecuteNonQuery();
                 }
 
 
@@ -318,12 +318,12 @@ namespace Connect_DotNet.NSDL_MPI
                     " set status=1, transactionRefNo=@transactionRefNo, jTransResp=@jTransResp " +
                     " where requestReference=@requestReference";
 
-                SqlCommand cmd2 = new SqlCommand(strUpdate, ssConnApp.oApp.oDbEngine.oConnection);
-                cmd2.Parameters.AddWithValue("@transactionRefNo", transactionRefNo);
-                cmd2.Parameters.AddWithValue("@jTransResp", jTransResp);
-                cmd2.Parameters.AddWithValue("@requestReference", requestReference);
+                SqlCommand cmdUpdate = new SqlCommand(strUpdate, ssConnApp.oApp.oDbEngine.oConnection);
+                cmdUpdate.Parameters.AddWithValue("@transactionRefNo", transactionRefNo);
+                cmdUpdate.Parameters.AddWithValue("@jTransResp", jTransResp);
+                cmdUpdate.Parameters.AddWithValue("@requestReference", requestReference);
                 
-                cmd2.ExecuteNonQuery();
+                cmdUpdate.ExecuteNonQuery();
 
                 return true;
             }
@@ -371,10 +371,10 @@ namespace Connect_DotNet.NSDL_MPI
         }
         private string GetNewIntRefNo()
         {
-            var serL2 = System.Text.RegularExpressions.Regex.Replace(ssApp.oApp.SessionVars.cDbName, @"^.+(\d{4})$", "$1");
-            var newSerialKey = "PLDGINIT_" + serL2;
+            var docYear = System.Text.RegularExpressions.Regex.Replace(ssApp.oApp.SessionVars.cDbName, @"^.+(\d{4})$", "$1");
+            var newSerialKey = "PLDGINIT_" + docYear;
 
-            var newserialvalue = serL2 + "_" + ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(
+            var newserialvalue = docYear + "_" + ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(
                 @"USE [" + ssApp.oApp.SessionVars.cDbName + @"]
 
                                                                         DECLARE @RC int

@@ -41,8 +41,7 @@ namespace Connect_DotNet.NSDL_MPI
 
             if (this.IsPostBack && this.ViewState["Securities"] != null)
             {
-                DataTable dt = (DataTable)this.ViewState["Securities"];
-                CreateDynamicControls(dt);
+                CreateDynamicControls((DataTable)this.ViewState["Securities"]);
             }
         }
 

@@ -69,8 +69,7 @@ namespace Connect_DotNet.Odin
             string odinbox1StringLogoff = "63=FT1.0|64=108|67=" + cftodinId + "|4=" + cSessionID;
             strRequestOdinString += "\nLogOff Request: " + odinbox1StringLogoff;
 
-            string logOffString = userCreationClient.LogOff(odinbox1StringLogoff);
-            return logOffString;
+            return userCreationClient.LogOff(odinbox1StringLogoff);
         }
         #endregion OdinLogin Method
 
@@ -230,8 +229,7 @@ namespace Connect_DotNet.Odin
             strRequestOdinString += "\nPG Limits Request: " + odinbox1StringPGLimits;
 
 
-            string pgLimitsString = userCreationClient.UpdatePGLimits(odinbox1StringPGLimits);
-            return pgLimitsString;
+            return userCreationClient.UpdatePGLimits(odinbox1StringPGLimits);
         }
         #endregion Login Webservice Method
 

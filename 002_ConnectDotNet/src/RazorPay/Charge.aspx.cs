@@ -105,9 +105,9 @@ namespace Connect_DotNet.RazorPay
          * */
         private void Update_Data(string cOrderId, string paymentId, bool isSuccess = true)
         {
-            string cSubcd = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("livedrcr"), "co", "mer_txnid = @cOrderId ", new Dictionary<string, object> { { "@cOrderId", cOrderId } });
+            string cCo = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("livedrcr"), "co", "mer_txnid = @cOrderId ", new Dictionary<string, object> { { "@cOrderId", cOrderId } });
 
-            string cCo = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("M_ATOMSETUP"), "productid", "co = @cCo ", new Dictionary<string, object> { { "@cCo", cSubcd } });
+            string cProductId = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("M_ATOMSETUP"), "productid", "co = @cCo ", new Dictionary<string, object> { { "@cCo", cCo } });
 
             oLivedrcrFilter = new ssDataFilter();
             oLivedrcrFilter.TableName = "livedrcr";
@@ -189,8 +189,7 @@ namespace Connect_DotNet.RazorPay
             oJVFILETable.ssReplace("AmtCr", cAmount);
             oJVFILETable.ssReplace("AutoJv", true);
             oJVFILETable.ssReplace("AutoType", "Razor_PG");
-            string cNarr = "Online Payment from A/c : " + cAcno.Trim() + " in " + cBankName + " with RazorPay. Payment Id : " + paymentId.Trim();
-            oJVFILETable.ssReplace("Narr", cNarr);
+            oJVFILETable.ssReplace("Narr", "Online Payment from A/c : " + cAcno.Trim() + " in " + cBankName + " with RazorPay. Payment Id : " + paymentId.Trim());
 
             try
             {

@@ -251,7 +251,7 @@ namespace Connect_DotNet.RazorPay
                 String Name = "";
                 String AccountNumber = "";
 
-                String cSqlDelete;
+                String cSqlUpdate;
                 SqlCommand oCommand;
 
                 foreach (var receiver in virtualAccount["receivers"])
@@ -266,10 +266,10 @@ namespace Connect_DotNet.RazorPay
                     {
                         try
                         {
-                            cSqlDelete = "Update " + ssConnApp.oApp.cDbName + "..dlagree2 set RPAY_VIRTUALACID=@RPAY_VIRTUALACID, RPAY_VIRTUALACNO=@RPAY_VIRTUALACNO, " +
+                            cSqlUpdate = "Update " + ssConnApp.oApp.cDbName + "..dlagree2 set RPAY_VIRTUALACID=@RPAY_VIRTUALACID, RPAY_VIRTUALACNO=@RPAY_VIRTUALACNO, " +
                                     "RPAY_CUSTOMERID=@RPAY_CUSTOMERID where  Subcd=@Subcd";
 
-                            oCommand = new SqlCommand(cSqlDelete, ssConnApp.oApp.oDbEngine.oConnection);
+                            oCommand = new SqlCommand(cSqlUpdate, ssConnApp.oApp.oDbEngine.oConnection);
                             oCommand.Parameters.AddWithValue("@Subcd", this.hdnSubcd.Value);
                             oCommand.Parameters.AddWithValue("@RPAY_VIRTUALACID", accountId);
                             oCommand.Parameters.AddWithValue("@RPAY_VIRTUALACNO", AccountNumber);
@@ -280,10 +280,10 @@ namespace Connect_DotNet.RazorPay
 
                             if (String.IsNullOrEmpty(virtual_account_ifsc.Trim()))
                             {
-                                cSqlDelete = "Update " + ssConnApp.oApp.cAdminDbName + "..sysdata set cdata=@cdata where " +
+                                cSqlUpdate = "Update " + ssConnApp.oApp.cAdminDbName + "..sysdata set cdata=@cdata where " +
                                         " cdatatype='Text' AND cdataid='API_RAZOR_IFSC'";
 
-                                oCommand = new SqlCommand(cSqlDelete, ssConnApp.oApp.oDbEngine.oConnection);
+                                oCommand = new SqlCommand(cSqlUpdate, ssConnApp.oApp.oDbEngine.oConnection);
                                 oCommand.Parameters.AddWithValue("@cdata", IFSC);
 
                                 oCommand.ExecuteNonQuery();
@@ -443,7 +443,7 @@ namespace Connect_DotNet.RazorPay
 
             cReceiptid = ssFunctions.GetSerial("RazorPay_TXNID", true, null).ToString();
             //Amount and other TXN data
-            String[] activecri =  this.cboBank.Value.ToString().Split((char)'#');
+            String[] activecri =  this.cboBank.Value.ToString().Split('#');
             cAccountNumber = activecri[1];
             cifsc = activecri[2];           
 
@@ -507,7 +507,7 @@ namespace Connect_DotNet.RazorPay
         private Boolean Save_Transaction(String cOrderId)
         {
             //Amount and other TXN data
-            String[] activecri = this.cboBank.Value.ToString().Split((char)'#');
+            String[] activecri = this.cboBank.Value.ToString().Split('#');
             String cBankCD = activecri[0];
             cAccountNumber = activecri[1];
             cifsc = activecri[2];
@@ -548,7 +548,7 @@ namespace Connect_DotNet.RazorPay
             //Amount and other TXN data
             String cOrderId = (Request.QueryString["OrderId"]);
             String cPaymentId = (Request.QueryString["PaymentId"]);
-            String[] activecri = this.cboBank.Value.ToString().Split((char)'#');
+            String[] activecri = this.cboBank.Value.ToString().Split('#');
             String cBankCD = activecri[0];
             cAccountNumber = activecri[1];
             cifsc = activecri[2];

@@ -204,7 +204,7 @@ namespace Connect_DotNet.RazorPay
                 Razorpay.Api.Customer customer = client.Customer.Create(options);
 
                 customerId = customer["id"].ToString();
-                string cnotestatus = customer["name"].ToString();
+                string customerName = customer["name"].ToString();
                 string cemail = customer["email"].ToString();
                 string cphone = customer["contact"].ToString();
                 string ccreateDate = customer["created_at"].ToString();
@@ -225,8 +225,8 @@ namespace Connect_DotNet.RazorPay
             Dictionary<string, object> options = new Dictionary<string, object>();
 
             Dictionary<string, object> receivers = new Dictionary<string, object>();
-            var value = new[] { "bank_account" };
-            receivers.Add("types", value);
+            var types = new[] { "bank_account" };
+            receivers.Add("types", types);
             options.Add("receivers", receivers);
 
             garvaNor.ssDataFilter oBankFilter = new garvaNor.ssDataFilter("BKMAST");
@@ -241,13 +241,13 @@ namespace Connect_DotNet.RazorPay
             Dictionary<string, object>[] allowed_payers = new Dictionary<string, object>[dtBankData.Rows.Count];
             for (int i = 0; i < dtBankData.Rows.Count; i++)
             {
-                Dictionary<string, object> appName = new Dictionary<string, object>();
-                appName.Add("type", "bank_account");
-                Dictionary<string, object> payer = new Dictionary<string, object>();
-                payer.Add("ifsc", dtBankData.Rows[i]["Rtgs"].ToString().Trim());
-                payer.Add("account_number", dtBankData.Rows[i]["AcNo"].ToString().Trim());
-                appName.Add("bank_account", payer);
-                allowed_payers[i] = appName;
+                Dictionary<string, object> acInfo = new Dictionary<string, object>();
+                acInfo.Add("type", "bank_account");
+                Dictionary<string, object> bankAccount = new Dictionary<string, object>();
+                bankAccount.Add("ifsc", dtBankData.Rows[i]["Rtgs"].ToString().Trim());
+                bankAccount.Add("account_number", dtBankData.Rows[i]["AcNo"].ToString().Trim());
+                acInfo.Add("bank_account", bankAccount);
+                allowed_payers[i] = acInfo;
             }
             options.Add("allowed_payers", allowed_payers);
 
@@ -267,23 +267,23 @@ namespace Connect_DotNet.RazorPay
                 string virtual_account_id = virtualaccount["id"].ToString();
                 string name = virtualaccount["name"].ToString();
                 string cstid = virtualaccount["customer_id"].ToString();
-                string cnotestatus = virtualaccount["status"].ToString();
+                string accountStatus = virtualaccount["status"].ToString();
                 string account_number = "";
-                string cbankaccnum = "";
+                string cbankname = "";
                 string ifsc = "";
                 string cbankaccname = "";
                 string cbankaccifsc = "";
                 string cbankacc_acno = "";
 
 
-                foreach (dynamic myObject in virtualaccount["receivers"])
+                foreach (dynamic receiver in virtualaccount["receivers"])
                 {
-                    string entity = myObject["id"].ToString();
-                    string type = myObject["entity"].ToString();
-                    ifsc = myObject["ifsc"].ToString();
-                    cbankaccnum = myObject["bank_name"].ToString();
-                    cbankaccname = myObject["name"].ToString();
-                    cbankacc_acno = myObject["account_number"].ToString();
+                    string receiverId = receiver["id"].ToString();
+                    string entity = receiver["entity"].ToString();
+                    ifsc = receiver["ifsc"].ToString();
+                    cbankname = receiver["bank_name"].ToString();
+                    cbankaccname = receiver["name"].ToString();
+                    cbankacc_acno = receiver["account_number"].ToString();
                     if (!string.IsNullOrEmpty(cbankacc_acno))
                     {
                         try

@@ -43,8 +43,7 @@ namespace Connect_DotNet.RazorPay
                 }
                 else
                 {
-                    bool boolIsUpdated = Convert.ToBoolean(isUpdated);
-                    if (boolIsUpdated)
+                    if (Convert.ToBoolean(isUpdated))
                     {
                         Response.Write("Error: Data was already updated !!!");
                     }

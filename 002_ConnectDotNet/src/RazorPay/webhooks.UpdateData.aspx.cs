@@ -12,7 +12,7 @@ namespace Connect_DotNet.RazorPay
             string cGrpCode = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("livedrcr"), "co", "mer_txnid = @cOrderId ", new System.Collections.Generic.Dictionary<string, object> {
                 { "@cOrderId", cOrderId}
             });
-            string cEWBNumber = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("M_ATOMSETUP"), "productid", "co = @cCo ", new System.Collections.Generic.Dictionary<string, object> {
+            string cProductId = ssApp.oApp.SessionVars.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("M_ATOMSETUP"), "productid", "co = @cCo ", new System.Collections.Generic.Dictionary<string, object> {
                                     { "@cCo", cGrpCode}
             });
             oLivedrcrFilter = new ssDataFilter();
@@ -33,7 +33,7 @@ namespace Connect_DotNet.RazorPay
             oLivedrcrTable.ssUpdate();
         }
 
-        string JsonToString(JValue jValue, string cType = "String")
+        string JsonToString(JValue jValue, string cType = TypeString)
         {
             string cField = Convert.ToString(jValue);
 

@@ -74,11 +74,9 @@ namespace Connect_DotNet.TorriRelAPI
         private dynamic getJSONContentFromIncomingRequest()
         {
             string content = "";
-            dynamic jsonValues;
             using (System.IO.StreamReader reader = new System.IO.StreamReader(this.Request.InputStream))
                 content = reader.ReadToEnd();
-            jsonValues = JsonConvert.DeserializeObject<dynamic>(content);
-            return jsonValues;
+            return JsonConvert.DeserializeObject<dynamic>(content);
         }
     }
 }

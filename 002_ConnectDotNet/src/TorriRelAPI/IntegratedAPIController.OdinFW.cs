@@ -33,7 +33,7 @@ namespace Connect_DotNet.TorriRelAPI
 
                 hitTime = CommonFunctions.SaveApiCallsRequestLog(reference, "ODINFW", "IN", "", Request.RequestUri.AbsoluteUri, userHostAddress, Convert.ToString(jContent)); ;
 
-                string[] dividendTypeToCheck = { "SEC", "COM" };
+                string[] segmentsToCheck = { "SEC", "COM" };
                 string segment = CommonFunctions.JsonToString(jContent["segment"]);
                 segment = "SEC"; // As Always be SEC - sent 12/02/2020 
 
@@ -67,7 +67,7 @@ namespace Connect_DotNet.TorriRelAPI
                     return createOdinResponse(jContent, "Reject", "Please provide valid amount!");
                 }
 
-                if (!dividendTypeToCheck.Contains(segment, StringComparer.CurrentCultureIgnoreCase))
+                if (!segmentsToCheck.Contains(segment, StringComparer.CurrentCultureIgnoreCase))
                 {
                     return createOdinResponse(jContent, "Reject", "Please provide valid segment! ( Security - SEC | Commodity - COM) !");
                 }

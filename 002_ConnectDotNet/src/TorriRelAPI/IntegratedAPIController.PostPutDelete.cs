@@ -31,8 +31,7 @@ namespace Connect_DotNet.TorriRelAPI
         HttpResponseMessage createNsdlEpiResponse(string responseData, int resStatus = 0, HttpStatusCode httpStatusCode = HttpStatusCode.OK)
         {
             var responseDataWithStatus = new { ResponseData = responseData, ResStatus = resStatus };
-            var toJson = Convert.ToString(responseDataWithStatus);
-            CommonFunctions.SaveApiCallsResponseLog(reference, "NSDLEPIRES", "IN", toJson, hitTime, "");
+            CommonFunctions.SaveApiCallsResponseLog(reference, "NSDLEPIRES", "IN", Convert.ToString(responseDataWithStatus), hitTime, "");
 
             return Request.CreateResponse(httpStatusCode, responseDataWithStatus, JsonMediaTypeFormatter.DefaultMediaType);
         }

@@ -106,8 +106,7 @@ namespace Connect_DotNet.TorriRelAPI
                 responseData = CommonFunctions.IsValidJson(responseData) ? JsonConvert.DeserializeObject(responseData) : responseData,
                 status = resStatus
             };
-            string responseStr = Convert.ToString(eResponseJson);
-            CommonFunctions.SaveApiCallsResponseLog(reference, "RupeeseedBrk", "IN", responseStr, hitTime);
+            CommonFunctions.SaveApiCallsResponseLog(reference, "RupeeseedBrk", "IN", Convert.ToString(eResponseJson), hitTime);
             return Request.CreateResponse(httpStatusCode, eResponseJson, Configuration.Formatters.JsonFormatter);
         }
     }

@@ -72,8 +72,8 @@ namespace Connect_DotNet.TorriRelAPI
 
                         foreach (var item in ret.data)
                         {
-                            string d = CommonFunctions.JsonToString(item.trdt);
-                            mess.addListItem("CNote" + Convert.ToDateTime(d).ToString("ddMMyyyy"), Convert.ToDateTime(d).ToString("dd/MM/yyyy").Replace("-", "/"), "");
+                            string tradeDate = CommonFunctions.JsonToString(item.trdt);
+                            mess.addListItem("CNote" + Convert.ToDateTime(tradeDate).ToString("ddMMyyyy"), Convert.ToDateTime(tradeDate).ToString("dd/MM/yyyy").Replace("-", "/"), "");
                         }
                         mess.addListItem("CNote2", "Custom Date", "");
                         mess.addListItem("Menu", "Go to Main Menu", "");

@@ -63,10 +63,10 @@ namespace Connect_DotNet.TorriRelAPI
                         }
                         listSegment.Add(segment);
                         i++;
-                        var uu = new string[] { segment, segmentco };
-                        if (i < 10) listSegment1.Add(uu);
-                        else if(i>9 && i < 19) listSegment2.Add(uu);
-                        else if (i > 18 && i < 28) listSegment3.Add(uu);
+                        var segmentPair = new string[] { segment, segmentco };
+                        if (i < 10) listSegment1.Add(segmentPair);
+                        else if(i>9 && i < 19) listSegment2.Add(segmentPair);
+                        else if (i > 18 && i < 28) listSegment3.Add(segmentPair);
                     }                
 
                     responseResult = sendMultipleSegmentsMsg(from, listSegment1);
@@ -120,8 +120,7 @@ namespace Connect_DotNet.TorriRelAPI
         private string getMenuIdFromTitle(string input)
         {
             input = input.Replace(" ", "");
-            string output = input.Length > 20 ? input.Substring(0, 20) : input;
-            return output;
+            return input.Length > 20 ? input.Substring(0, 20) : input;
         }
         private string sendMainMenuListMsg(string from, string name, DataTable dtUserData)
         {

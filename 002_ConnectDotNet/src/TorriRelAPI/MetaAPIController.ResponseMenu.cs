@@ -684,28 +684,28 @@ namespace Connect_DotNet.TorriRelAPI
                         string waPSummaryMsgBody = "";
                         foreach (var dir in spData.data)
                         {
-                            string script = Convert.ToString(CommonFunctions.JsonToString(dir.p_r));
+                            string paymentOrReceipt = Convert.ToString(CommonFunctions.JsonToString(dir.p_r));
                             string date = Convert.ToString(CommonFunctions.JsonToString(dir.vrdt));
-                            string mode = Convert.ToString(CommonFunctions.JsonToString(dir.payment));
-                            string province = Convert.ToString(CommonFunctions.JsonToString(dir.receipt));
-                            string main_acc = Convert.ToString(CommonFunctions.JsonToString(dir.bankcd));
-                            string sub_acc = Convert.ToString(CommonFunctions.JsonToString(dir.cheqno));
-                            string sub_account_no = Convert.ToString(CommonFunctions.JsonToString(dir.acno));
-                            string mode1 = Convert.ToString(CommonFunctions.JsonToString(dir.bankref));
-                            string mode2 = Convert.ToString(CommonFunctions.JsonToString(dir.clientbank));
-                            string mode3 = Convert.ToString(CommonFunctions.JsonToString(dir.brokerbank));
-                            string chequeno = mode1;
-                            if (string.IsNullOrEmpty(mode1) && !string.IsNullOrEmpty(sub_acc))
+                            string paymentAmount = Convert.ToString(CommonFunctions.JsonToString(dir.payment));
+                            string receiptAmount = Convert.ToString(CommonFunctions.JsonToString(dir.receipt));
+                            string bankCode = Convert.ToString(CommonFunctions.JsonToString(dir.bankcd));
+                            string cheqNo = Convert.ToString(CommonFunctions.JsonToString(dir.cheqno));
+                            string accountNo = Convert.ToString(CommonFunctions.JsonToString(dir.acno));
+                            string bankRef = Convert.ToString(CommonFunctions.JsonToString(dir.bankref));
+                            string clientBank = Convert.ToString(CommonFunctions.JsonToString(dir.clientbank));
+                            string brokerBank = Convert.ToString(CommonFunctions.JsonToString(dir.brokerbank));
+                            string chequeno = bankRef;
+                            if (string.IsNullOrEmpty(bankRef) && !string.IsNullOrEmpty(cheqNo))
                             {
-                                chequeno = "Cheqno " + sub_acc;
+                                chequeno = "Cheqno " + cheqNo;
                             }
 
                             string paymentStr = "Receipt";
-                            string amount = province;
-                            if (script == "P")
+                            string amount = receiptAmount;
+                            if (paymentOrReceipt == "P")
                             {
                                 paymentStr = "Payment";
-                                amount = mode;
+                                amount = paymentAmount;
                             }
                             amount = CommonFunctions.formattedAmount(Convert.ToDecimal(amount));
 
@@ -713,8 +713,8 @@ namespace Connect_DotNet.TorriRelAPI
                             waPSummaryMsgBody = waPSummaryMsgBody + "_*Date:* " + dateB.ToString("dd-MM-yyyy") +
                                                              "_\\n*Type:* " + paymentStr +
                                                              "\\n* Amount: Rs " + amount +
-                                                             "\\n* Bank: " + mode2 +
-                                                             " \\n* Account: " + sub_account_no +
+                                                             "\\n* Bank: " + clientBank +
+                                                             " \\n* Account: " + accountNo +
                                                              "\\n* Ref: " + chequeno + "\\n\\n";
                         }
                         WhatsappMessage waMsg = new WhatsappMessage();

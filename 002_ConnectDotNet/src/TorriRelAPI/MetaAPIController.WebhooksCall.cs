@@ -53,14 +53,13 @@ namespace Connect_DotNet.TorriRelAPI
             {
                 string fromNo = messageValues.from;
                 string Id = messageValues.id;//wh_msgId of inbound msg is always unique as  its given by the Facebook
-                string Int = CommonFunctions.JsonToString(messageValues.timestamp, "Int");
+                string timestamp = CommonFunctions.JsonToString(messageValues.timestamp, "Int");
 
-                if (CommonFunctions.UNIXtimestampToIndianStandardTime(Convert.ToInt64(Int)).AddMinutes(30) < DateTime.Now) { return Request.CreateResponse(System.Net.HttpStatusCode.OK, "The timestamp indicates the webhook has expired after 30 minutes"); }
+                if (CommonFunctions.UNIXtimestampToIndianStandardTime(Convert.ToInt64(timestamp)).AddMinutes(30) < DateTime.Now) { return Request.CreateResponse(System.Net.HttpStatusCode.OK, "The timestamp indicates the webhook has expired after 30 minutes"); }
                 if (ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("WhatsappResMessages"), "fromno", "wa_msgId = @id ", new Dictionary<string, object> { { "@id", Id } }).Trim() == fromNo.Trim()) { return Request.CreateResponse(System.Net.HttpStatusCode.OK, "Statuses already updated"); }
                 List<string> dataList = getReceivedMessageValue(messageValues);
                 DataTable dtUCC = getUCCSUBCDByMobile(fromNo);
-                bool Is_Saved = SaveWhatsappResMessages(Int, waId, fromname, fromNo, Id, dataList, dtUCC);
-                if (Is_Saved == false) { return Request.CreateResponse(System.Net.HttpStatusCode.OK, "Statuses already updated. Or Server Unavailable"); }
+                if (SaveWhatsappResMessages(timestamp, waId, fromname, fromNo, Id, dataList, dtUCC) == false) { return Request.CreateResponse(System.Net.HttpStatusCode.OK, "Statuses already updated. Or Server Unavailable"); }
 
                 DataTable dtTodaysUCC = getTodaysWhatsappResMessages(fromNo);
                 if (dtTodaysUCC.Rows.Count == 1)

@@ -155,8 +155,7 @@ namespace Connect_DotNet.TorriRelAPI
             }
             INIFile otIni = new INIFile("shrdbms_web.ini");
             string usePublicUrl = otIni.Read("WhatsappReport", "usePublicUrl");
-            bool usePublicUrl2 = usePublicUrl == "Y";
-            if (usePublicUrl2)
+            if (usePublicUrl == "Y")
                 return (publicBaseUrl, publicBaseUrl);
             else
                 return (publicBaseUrl, privateBaseUrl);
@@ -165,8 +164,7 @@ namespace Connect_DotNet.TorriRelAPI
 
         public static string getDateAsReportFormat(DateTime date)
         {
-            string dateStr = date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).Replace("-", "/");
-            return dateStr;
+            return date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).Replace("-", "/");
         }
 
         public string GetReport()

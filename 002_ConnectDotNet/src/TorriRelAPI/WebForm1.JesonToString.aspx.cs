@@ -16,7 +16,7 @@ namespace Connect_DotNet.TorriRelAPI
     public partial class WebForm1 : System.Web.UI.Page
     {
 
-        private string JesonToString(JValue jValue, string cType = "String")
+        private string JesonToString(JValue jValue, string cType = TypeString)
         {
             string text = Convert.ToString(jValue);
             if (string.IsNullOrEmpty(text))

@@ -138,8 +138,7 @@ namespace Connect_DotNet.TorriRelAPI
             input = input.Replace(" ", "");
             input = input.Replace("/", "");
             input = input.Replace("&", "");
-            var value = input.Length > nChars ? input.Substring(0, nChars) : input;
-            return value;
+            return input.Length > nChars ? input.Substring(0, nChars) : input;
         }
         /// <summary>
         /// please make sure that the id starts with alpha is only alphaNumeric [A-Za-z0-9]{22} & starts with alphabets (this condition applies to buttons too)

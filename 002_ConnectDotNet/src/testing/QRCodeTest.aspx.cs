@@ -26,8 +26,7 @@ namespace Connect_DotNet.testing
                 using (MemoryStream ms = new MemoryStream())
                 {
                     qrCodeImage.Save(ms, ImageFormat.Png);
-                    byte[] byteImage = ms.ToArray();
-                    objimage.ImageUrl = "data:image/png;base64," + Convert.ToBase64String(byteImage);
+                    objimage.ImageUrl = "data:image/png;base64," + Convert.ToBase64String(ms.ToArray());
                 }
 
 
