@@ -122,7 +122,7 @@ namespace Connect_DotNet
 					odaSch.Update(dtMfSch);
 
 					string strIsin = dr["ISIN_Div_Payout/_ISIN_GrowthISIN_Div_Reinvestment"].ToString();
-					int xx = 0;
+					int nIsin = 0;
 
 					do
 					{
@@ -141,9 +141,9 @@ namespace Connect_DotNet
 							dtMfPlan.Rows.Add(drFindPlan);
 						}
 
-						drFindPlan["mfsplancd"] = "P00" + drFindPlan["amfschcode"]?.ToString() + (xx <= 9 ? xx : 65 + xx).ToString();
+						drFindPlan["mfsplancd"] = "P00" + drFindPlan["amfschcode"]?.ToString() + (nIsin <= 9 ? nIsin : 65 + nIsin).ToString();
 
-						if (xx == 0 && strIsin.Length > 12)
+						if (nIsin == 0 && strIsin.Length > 12)
 						{
 							if (strSchName.Contains("DIV") &&
 									(
@@ -158,12 +158,12 @@ namespace Connect_DotNet
 								drFindPlan["plantype"] = "P";
 							}
 						}
-						else if (xx > 0)
+						else if (nIsin > 0)
 						{
 							drFindPlan["plantype"] = "R";
 						}
 
-						xx++;
+						nIsin++;
 						if (strIsin.Length >= 12)
 						{
 							strIsin = strIsin.Replace(strIsinCode, "");

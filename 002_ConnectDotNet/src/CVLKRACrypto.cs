@@ -121,8 +121,7 @@ public class CVLKRACrypto
                         {
                             using (StreamReader srDecrypt = new StreamReader(csDecrypt))
                             {
-                                string decryptedText = srDecrypt.ReadToEnd();
-                                return (true, decryptedText);
+                                return (true, srDecrypt.ReadToEnd());
                             }
                         }
                     }
@@ -130,8 +129,7 @@ public class CVLKRACrypto
             }
             catch (Exception Ex)
             {
-                string result = "Exception occurred in DecryptString: " + Ex.Message;
-                return (false, result);
+                return (false, "Exception occurred in DecryptString: " + Ex.Message);
             }
         }
 

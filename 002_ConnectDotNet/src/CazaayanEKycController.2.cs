@@ -877,8 +877,7 @@ namespace Connect_DotNet
                                     string cNomEmail = grandChild.SelectSingleNode("NOM_GUAR_EMAIL_ID").InnerText;
                                     if (String.IsNullOrEmpty(cNomEmail.Trim()))
                                     {
-                                        string cNomEmail1 = grandChild.SelectSingleNode("NOMINEE_GUARDIAN_EMAIL_ID").InnerText;
-                                        cNomEmail = cNomEmail1;
+                                        cNomEmail = grandChild.SelectSingleNode("NOMINEE_GUARDIAN_EMAIL_ID").InnerText;
                                     }
                                     string cNomMob = grandChild.SelectSingleNode("NOM_GUAR_MOBILE_NO").InnerText;
                                     if (String.IsNullOrEmpty(cNomMob.Trim()))
@@ -1256,8 +1255,7 @@ namespace Connect_DotNet
             Task<HttpResponseMessage> t;
             using (var client = new HttpClient())
             {
-                string Url1 = Url;
-                t = client.PostAsJsonAsync(Url1, request);
+                t = client.PostAsJsonAsync(Url, request);
                 t.Wait();
             }
             HttpResponseMessage result2 = t.Result;

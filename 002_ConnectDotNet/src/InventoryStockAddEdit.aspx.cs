@@ -119,20 +119,20 @@ namespace Connect_DotNet
                 return;
             }
 
-            string rharg = "";
+            string cWhere = "";
 
             if (npk == 0)
             {
-                rharg = "1=2";
+                cWhere = "1=2";
             }
             else
             {
-                rharg = "Npk=@npk";
+                cWhere = "Npk=@npk";
             }
 
             string cmdText = "";
 
-            cmdText = @"SELECT * FROM " + CommonFunctions.getCurrentDbTableName("InvProductStock") + @" WHERE " + rharg;
+            cmdText = @"SELECT * FROM " + CommonFunctions.getCurrentDbTableName("InvProductStock") + @" WHERE " + cWhere;
 
             SqlCommand cmd = new SqlCommand(cmdText, ssApp.oApp.SessionVars.oDbEngine.oConnection);
 

@@ -160,7 +160,7 @@ namespace Connect_DotNet
                 string carrierPath;
                 string strContent = "";
                 System.IO.StreamReader mailBody;
-                System.IO.FileInfo prifile = new System.IO.FileInfo(carrierPath = GetHtmlMapPath("../KYCEntryVerificationEmail.html"));
+                System.IO.FileInfo templateFile = new System.IO.FileInfo(carrierPath = GetHtmlMapPath("../KYCEntryVerificationEmail.html"));
                 string line;
                 bool blhtmlcode;
                 carrierPath = (cCocd == "SB") ? carrierPath : GetHtmlMapPath("../AVB_KYCEntryVerificationEmail.html");

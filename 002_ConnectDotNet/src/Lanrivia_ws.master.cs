@@ -47,8 +47,8 @@ namespace Connect_DotNet
 
         private void processWithTorriRelCloud()
         {
-            var eI = garvaNor.ssFunctions.GetKeyData("DIGILOCKER_UAT", "", 0).Trim();
-            var IsUAT = (eI.ToUpper() == "yes".ToUpper() || eI.ToUpper() == "y".ToUpper()) ? true : false;
+            var uatSetting = garvaNor.ssFunctions.GetKeyData("DIGILOCKER_UAT", "", 0).Trim();
+            var IsUAT = (uatSetting.ToUpper() == "yes".ToUpper() || uatSetting.ToUpper() == "y".ToUpper()) ? true : false;
             var licName = garvaNor.ssFunctions.GetKeyData("LICENSEE_LICNAME", "", 0).Trim();
             var licGUID = garvaNor.ssFunctions.GetKeyData("LICENSEE_GUID", "", 0).Trim();
             var licKey = "YOUR_LICENSE_KEY";

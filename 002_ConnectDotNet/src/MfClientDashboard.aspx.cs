@@ -183,8 +183,8 @@ namespace Connect_DotNet
 
             SqlCommand oCmd = new SqlCommand(cSql1, ssApp.oApp.SessionVars.oDbEngine.oConnection);
             oCmd.Parameters.AddWithValue("@MfSubCd", (object)ssApp.oApp.SessionVars.MfSubCd ?? "");
-            object nwObj = oCmd.ExecuteScalar();
-            return ((nwObj == DBNull.Value) ? 0 : Double.Parse(nwObj.ToString()));
+            object netWorth = oCmd.ExecuteScalar();
+            return ((netWorth == DBNull.Value) ? 0 : Double.Parse(netWorth.ToString()));
         }
 
         private DataRow CalculateGainerLoser(string RateType, string CalcType)

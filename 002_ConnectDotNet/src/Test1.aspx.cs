@@ -303,12 +303,12 @@ namespace Connect_DotNet
             path = @"D:\samples\esignResponse\SAMPLE USER__2026-08-07 174150_ResponseXml.txt";
             System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
             xmlDoc.Load(path);
-            var lan = CommonFunctions.getProteanEsignSubject(xmlDoc);
+            var subject = CommonFunctions.getProteanEsignSubject(xmlDoc);
             
-            var CN = CommonFunctions.getProteanEsignCertificateAttribute(lan, "CN");
-            var S = CommonFunctions.getProteanEsignCertificateAttribute(lan, "S");
-            var PostalCode = CommonFunctions.getProteanEsignCertificateAttribute(lan, "PostalCode");
-            var T = CommonFunctions.getProteanEsignCertificateAttribute(lan, "T");
+            var CN = CommonFunctions.getProteanEsignCertificateAttribute(subject, "CN");
+            var S = CommonFunctions.getProteanEsignCertificateAttribute(subject, "S");
+            var PostalCode = CommonFunctions.getProteanEsignCertificateAttribute(subject, "PostalCode");
+            var T = CommonFunctions.getProteanEsignCertificateAttribute(subject, "T");
 
             string k = "<CVLKRA_KEY>";
             string t = "<CVLKRA_SECRET>";

@@ -44,8 +44,7 @@ namespace Connect_DotNet
             ps.Add("@datefrom", garvaNor.ssFunctions.getVarcharParam(datefrom, -1));
             ps.Add("@dateto", garvaNor.ssFunctions.getVarcharParam(dateto, -1));
 
-            var DT = garvaNor.ssFunctions.getDataTable(sql, ps);
-            return Request.CreateResponse(HttpStatusCode.OK, DT);
+            return Request.CreateResponse(HttpStatusCode.OK, garvaNor.ssFunctions.getDataTable(sql, ps));
         }
 
     }

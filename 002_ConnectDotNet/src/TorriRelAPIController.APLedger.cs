@@ -44,8 +44,7 @@ namespace Connect_DotNet
             param.Add("@datefrom", garvaNor.ssFunctions.getVarcharParam(datefrom, datefrom.Length));
             param.Add("@dateto", garvaNor.ssFunctions.getVarcharParam(dateto,dateto.Length));
 
-            DataTable dt = garvaNor.ssFunctions.getDataTable(sql, param);
-            return Request.CreateResponse(HttpStatusCode.OK, dt);
+            return Request.CreateResponse(HttpStatusCode.OK, garvaNor.ssFunctions.getDataTable(sql, param));
         }
     }
 }

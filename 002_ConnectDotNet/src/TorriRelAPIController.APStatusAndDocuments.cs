@@ -43,7 +43,7 @@ namespace Connect_DotNet
                 });
             }
 
-            string spl = $@"DECLARE @cStatus Char(20)
+            string statusSql = $@"DECLARE @cStatus Char(20)
 	                        SELECT @cStatus = (CASE WHEN Dt_Close <> '' THEN 'INACTIVE'
 							                        WHEN Dt_Active <> '' AND Dt_Close = '' THEN 'ACTIVE'
 							                        WHEN Dt_Active = '' AND Dt_Close = '' THEN 'IN PROGRESS'
@@ -61,7 +61,7 @@ namespace Connect_DotNet
             Dictionary<string, object> d = new Dictionary<string, object>();
             d["@apcode"] = apcode;
 
-            string cStatus = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(spl,d);
+            string cStatus = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(statusSql,d);
 
             return Request.CreateResponse(HttpStatusCode.OK, new
             {

@@ -94,11 +94,11 @@ namespace Connect_DotNet
                 }
                 if (sDelete == "1")
                 {
-                    string s12 = "delete " + ssConnApp.oApp.cDbName + "..BKMAST where  subcd = @SUBCD AND " + (!String.IsNullOrEmpty(OldAC) ? "ACNO=@OldAcno" : "[TYPE]='Primary'");
-                    SqlCommand FP_commmand_13 = new SqlCommand(s12, ssConnApp.oApp.oDbEngine.oConnection);
-                    FP_commmand_13.Parameters.AddWithValue("@SUBCD", sBankcd);
-                    FP_commmand_13.Parameters.AddWithValue("@OldAcno", OldAC);
-                    FP_commmand_13.ExecuteNonQuery();
+                    string cDeleteSql = "delete " + ssConnApp.oApp.cDbName + "..BKMAST where  subcd = @SUBCD AND " + (!String.IsNullOrEmpty(OldAC) ? "ACNO=@OldAcno" : "[TYPE]='Primary'");
+                    SqlCommand deleteCommand = new SqlCommand(cDeleteSql, ssConnApp.oApp.oDbEngine.oConnection);
+                    deleteCommand.Parameters.AddWithValue("@SUBCD", sBankcd);
+                    deleteCommand.Parameters.AddWithValue("@OldAcno", OldAC);
+                    deleteCommand.ExecuteNonQuery();
                 }
                 
                 bool bAcNoAvailable = !String.IsNullOrEmpty(ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("BKMAST"), "BANKCD", "subcd = @SUBCD and ACNO=@Acno and BANKCD=@BANKCD", new Dictionary<string, object> { { "@SUBCD", sBankcd }, { "@Acno", sAcno },{ "@BANKCD", Bankcd } }).Trim());

@@ -10,8 +10,7 @@ namespace Connect_DotNet
         private HttpResponseMessage createJsonResponse(string resMsg = "Data save Successfully in SharePro", int successStatus = 1,
           HttpStatusCode httpStatusCode = HttpStatusCode.OK)
         {
-            var response = Request.CreateResponse(httpStatusCode, new { success = successStatus, message = resMsg }, JsonMediaTypeFormatter.DefaultMediaType);
-            return response;
+            return Request.CreateResponse(httpStatusCode, new { success = successStatus, message = resMsg }, JsonMediaTypeFormatter.DefaultMediaType);
         }
     }
 }

@@ -75,13 +75,13 @@ namespace Connect_DotNet
                                     WHERE {whereClause}   
                                     GROUP BY SETTSUMMARY.subcd,DLMAST.Nse_alias,DLMAST.BranchID,DLMAST.descr,SETTSUMMARY.Segment
                                     ORDER BY SETTSUMMARY.subcd,DLMAST.Nse_alias";
-                using (var thiscom = new SqlCommand(query, ssConnApp.oApp.oDbEngine.oConnection))
+                using (var command = new SqlCommand(query, ssConnApp.oApp.oDbEngine.oConnection))
                 {
-                    thiscom.Parameters.AddWithValue("@SUBCD", subcd);
-                    thiscom.Parameters.AddWithValue("@UCC", ucc);
+                    command.Parameters.AddWithValue("@SUBCD", subcd);
+                    command.Parameters.AddWithValue("@UCC", ucc);
                     for (int i = 0; i < _subcds.Count; i++)
-                        thiscom.Parameters.AddWithValue("@SUBCD_" + i, _subcds[i]);
-                    var da = new SqlDataAdapter(thiscom);
+                        command.Parameters.AddWithValue("@SUBCD_" + i, _subcds[i]);
+                    var da = new SqlDataAdapter(command);
                     var data = new DataTable();
                     da.Fill(data);
                     return Request.CreateResponse(HttpStatusCode.OK, data);

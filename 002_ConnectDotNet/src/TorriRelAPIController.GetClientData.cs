@@ -36,12 +36,12 @@ namespace Connect_DotNet
 
                         garvaNor.DbEngineMssql dbe = ssConnApp.oApp.oDbEngine;
                         string tblMAST = garvaNor.ssFunctions.GetDbTableName("DLMAST");
-                        string colNPROG = "RegPending";
+                        string colRegPending = "RegPending";
                         string stSQLWhere = "nse_alias = @ucc";
 
                         Dictionary<string, object> dctPrms = new Dictionary<string, object>();
                         dctPrms.Add("@ucc", JsonToString(jContent["ucc"]));
-                        string RegPending = dbe.getSingleFieldParameterized(tblMAST, colNPROG, stSQLWhere, dctPrms);
+                        string RegPending = dbe.getSingleFieldParameterized(tblMAST, colRegPending, stSQLWhere, dctPrms);
                         if (string.IsNullOrEmpty(RegPending) || RegPending == "True")
                         {
                             return Request.CreateResponse(HttpStatusCode.OK, new { Status = 0, Error = "Registration pending - Client showing offline! Or UCC does not exist!" });

@@ -40,8 +40,7 @@ namespace Connect_DotNet
                     if (string.IsNullOrEmpty(SUBCD)) return Request.CreateResponse(HttpStatusCode.BadRequest, new ab<int, string>(0, "UCC does not exist!"));
                 }
 
-                DataTable oDt= getClientNomineeDT(SUBCD, sNomineeNo, sNomineeName);
-                return Request.CreateResponse(HttpStatusCode.OK, oDt);
+                return Request.CreateResponse(HttpStatusCode.OK, getClientNomineeDT(SUBCD, sNomineeNo, sNomineeName));
             }
             catch (Exception ex)
             {

@@ -39,10 +39,10 @@ namespace Connect_DotNet
                     if (string.IsNullOrEmpty(sSUBCD)) return (this.Request.CreateResponse(System.Net.HttpStatusCode.BadRequest, new { Status = 0, Message = "UCC does not exist!" }));
                 }
 
-                string smstDT = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("DLAGREE2"), "FORMAT(NomOptOutDt, 'yyyy-MM-dd')", "subcd = @SUBCD AND NomOptOutDt<>''", new Dictionary<string, object>() { { "@SUBCD", sSUBCD }, }).Trim();
+                string nomineeOptOutDt = ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("DLAGREE2"), "FORMAT(NomOptOutDt, 'yyyy-MM-dd')", "subcd = @SUBCD AND NomOptOutDt<>''", new Dictionary<string, object>() { { "@SUBCD", sSUBCD }, }).Trim();
 
                 return (this.Request.CreateResponse(System.Net.HttpStatusCode.OK,
-                    new { NomineeOptOutDT = smstDT, ClientNomineeInfo = getClientNomineeDT(sSUBCD) }
+                    new { NomineeOptOutDT = nomineeOptOutDt, ClientNomineeInfo = getClientNomineeDT(sSUBCD) }
                     ));
 
             }

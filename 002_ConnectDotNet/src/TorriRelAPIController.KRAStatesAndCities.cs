@@ -51,10 +51,10 @@ namespace Connect_DotNet
 
                     SqlDataAdapter da = new SqlDataAdapter(cmd);
 
-                    DataTable dTable11 = new DataTable();
-                    da.Fill(dTable11);
+                    DataTable dTable = new DataTable();
+                    da.Fill(dTable);
 
-                    return (Request.CreateResponse(HttpStatusCode.OK, dTable11));
+                    return (Request.CreateResponse(HttpStatusCode.OK, dTable));
                 }
             }
             catch (Exception ex)
@@ -95,10 +95,10 @@ namespace Connect_DotNet
 
                     SqlDataAdapter da = new SqlDataAdapter(cmd);
 
-                    DataTable dTable11 = new DataTable();
-                    da.Fill(dTable11);
+                    DataTable dTable = new DataTable();
+                    da.Fill(dTable);
 
-                    return (Request.CreateResponse(HttpStatusCode.OK, dTable11));
+                    return (Request.CreateResponse(HttpStatusCode.OK, dTable));
                 }
             }
             catch (Exception ex)

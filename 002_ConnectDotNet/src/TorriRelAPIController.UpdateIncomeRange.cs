@@ -74,10 +74,10 @@ namespace Connect_DotNet
                             new { Status = 0, Message = "UCC does not exist!" });
                 }
 
-                DateTime td = Convert.ToDateTime(ssFunctions.GetServerDateTime(true));
+                DateTime today = Convert.ToDateTime(ssFunctions.GetServerDateTime(true));
                 string incomeDt = ""; //gross income date as 31st March of current FY
 
-                incomeDt = (td.Month < 4) ? Convert.ToString(td.Year - 1) : Convert.ToString(td.Year);
+                incomeDt = (today.Month < 4) ? Convert.ToString(today.Year - 1) : Convert.ToString(today.Year);
                 incomeDt += "-03-31";
 
                 string SqlQuery = @"

@@ -407,8 +407,7 @@ namespace Connect_DotNet
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                     httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
-                    var response = httpClient.GetAsync(url).Result;
-                    return response;
+                    return httpClient.GetAsync(url).Result;
                 }
             }
             catch (Exception parameter){}
@@ -451,8 +450,7 @@ namespace Connect_DotNet
             {
                 var challengeBytes = Encoding.ASCII.GetBytes(codeVerifier);
                 var hashedChallengeBytes = sha256.ComputeHash(challengeBytes);
-                var codeChallenge = Base64UrlEncode(hashedChallengeBytes);
-                return codeChallenge;
+                return Base64UrlEncode(hashedChallengeBytes);
             }
         }
 

@@ -39,12 +39,10 @@ namespace Connect_DotNet
             oDF.addJoin(ssFunctions.GetDbTableName("ORGTREE"), "STFINACTIVELOG.ORGCODE=ORGTREE.ORGCODE", "", "LEFT JOIN", "ORGTREE");
             oDF.addJoin(ssFunctions.GetDbTableName("STFSTATUS"), "STFSTATUS.STATUSCD=STFINACTIVELOG.STATUSCD", "", "LEFT JOIN", "STFSTATUS");
             oDF.addFilter("STFINACTIVELOG.ENTITYCD=@strEntityCD");
-            string nObjID = "@strEntityCD";
-            Dictionary<string, object> obj1 = new Dictionary<string, object>();
-            string key1 = nObjID;
-            string obj4 = strEntityCD;
-            obj1.Add(key1, (object)obj4);
-            DataTable dt = oDF.GetDataTable(obj1);
+            string paramName = "@strEntityCD";
+            Dictionary<string, object> dictParams = new Dictionary<string, object>();
+            dictParams.Add(paramName, (object)strEntityCD);
+            DataTable dt = oDF.GetDataTable(dictParams);
             grdHistoryOfStatus.DataSource = dt;
             grdHistoryOfStatus.DataBind();
             if (!IsPostBack)

@@ -17,8 +17,7 @@ namespace Connect_DotNet.HDFC
 
         private string decryptedICICIdata(dynamic jContent)
         {
-            string data = CommonFunctions.JsonToString(jContent["encryptedKey"]);
-            string sEncryptedKey = data; //Taken from API Request Body
+            string sEncryptedKey = CommonFunctions.JsonToString(jContent["encryptedKey"]); //Taken from API Request Body
             string sEncryptedData = CommonFunctions.JsonToString(jContent["encryptedData"]);
             string sJson = "";
 

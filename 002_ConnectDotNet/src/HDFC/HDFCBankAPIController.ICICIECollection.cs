@@ -123,11 +123,11 @@ namespace Connect_DotNet.HDFC {
 
                 string[] bank = brokerBank.Split(new[] { "####" }, StringSplitOptions.None);
                 string tt = bank[0].Trim();
-                string exchnage = bank[1].Trim().Split('+')[0].Trim();
-                string co = !string.IsNullOrEmpty(exchnage) ? ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("COLIST"), "CO", "system = @Segment ", new Dictionary<string, object>() { { "@Segment", exchnage } }) : "01";
-                exchnage = string.IsNullOrEmpty(exchnage) ? ssConnApp.oApp.oDbEngine.GetSingleField(garvaNor.ssFunctions.GetDbTableName("COLIST"), "system", "CO = '01' ") : exchnage;
+                string exchange = bank[1].Trim().Split('+')[0].Trim();
+                string co = !string.IsNullOrEmpty(exchange) ? ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(garvaNor.ssFunctions.GetDbTableName("COLIST"), "CO", "system = @Segment ", new Dictionary<string, object>() { { "@Segment", exchange } }) : "01";
+                exchange = string.IsNullOrEmpty(exchange) ? ssConnApp.oApp.oDbEngine.GetSingleField(garvaNor.ssFunctions.GetDbTableName("COLIST"), "system", "CO = '01' ") : exchange;
 
-                if (string.IsNullOrEmpty(exchnage)) {
+                if (string.IsNullOrEmpty(exchange)) {
                     return createICICIeCollectionResponse(jContent, "Reject", "Segment not found in SharePro", isEncrypted, requestString, apiLogId);
                 }
 
@@ -156,7 +156,7 @@ namespace Connect_DotNet.HDFC {
                 System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand(dmlQuery, ssConnApp.oApp.oDbEngine.oConnection);
                 try {
                     cmd.Parameters.AddWithValue("@Co", co);
-                    cmd.Parameters.AddWithValue("@Segment", exchnage);
+                    cmd.Parameters.AddWithValue("@Segment", exchange);
                     cmd.Parameters.AddWithValue("@TransactionDate", isoTransDate);
                     cmd.Parameters.AddWithValue("@subCd", subcd);
                     cmd.Parameters.AddWithValue("@UCC", ucc);
@@ -196,7 +196,7 @@ namespace Connect_DotNet.HDFC {
                 string amountJson = decimal.TryParse(txnAmount, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal amountValue)
                     ? amountValue.ToString(System.Globalization.CultureInfo.InvariantCulture)
                     : q(txnAmount);
-                string apiRequest = "{\"Segment\":" + q(exchnage) + ",\"TT\":" + q(tt) + ",\"PR\":\"R\",\"Vrdt\":" + q(transDate) + ",\"Narr\":" + q(naration) + ",\"LineNarr\":" + q(lineNarration) + ",\"UCC\":" + q(ucc) + ",\"Amount\":" + amountJson + ",\"AcNo\":" + q(acno) + ",\"CheqNo\":\"\",\"CheqDt\":" + q(chequeDate) + ",\"gateway\":" + q(gateway) + ",\"IFSC\":" + q(remitterIFSC) + ",\"bankRef\":" + q(utrn) + "}";
+                string apiRequest = "{\"Segment\":" + q(exchange) + ",\"TT\":" + q(tt) + ",\"PR\":\"R\",\"Vrdt\":" + q(transDate) + ",\"Narr\":" + q(naration) + ",\"LineNarr\":" + q(lineNarration) + ",\"UCC\":" + q(ucc) + ",\"Amount\":" + amountJson + ",\"AcNo\":" + q(acno) + ",\"CheqNo\":\"\",\"CheqDt\":" + q(chequeDate) + ",\"gateway\":" + q(gateway) + ",\"IFSC\":" + q(remitterIFSC) + ",\"bankRef\":" + q(utrn) + "}";
 
                 garvaNor.ssDataFilter dtFilter = new garvaNor.ssDataFilter();
                 dtFilter.TableName = "livedrcr";

@@ -66,8 +66,7 @@ namespace Connect_DotNet.HDFC
 
                 if (string.IsNullOrEmpty(TransactionRefNo))
                 {
-                    HttpResponseMessage odinResponse = createOdinResponse(jContent, "Reject", "TransactionRefNo missing", returnResponse);
-                    return odinResponse;
+                    return createOdinResponse(jContent, "Reject", "TransactionRefNo missing", returnResponse);
                 }
 
                 #region  VALIDATION
