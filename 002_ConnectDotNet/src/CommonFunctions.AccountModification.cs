@@ -1,7 +1,7 @@
 /*
  * CommonFunctions members called by the account modification, account closure and KRA document
  * pages of ReKYC/ (and by eKYC/eKYCfunctions.cs, which they use). GenerateOTP, sendInstantEmail
- * and sendInstantSMS are the private copies of ReKYC/accountModification.18, made shared.
+ * and sendInstantSMS are the private copies of ReKYC/accountModification.ChangeHandlers, made shared.
  */
 using System;
 using System.Diagnostics;

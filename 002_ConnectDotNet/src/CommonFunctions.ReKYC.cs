@@ -1,7 +1,7 @@
 /*
  * CommonFunctions members called by the re-KYC flow (ReKYC/, eKYC/ReKYCFunctions.cs,
  * eKYC/eKYCfunctions.cs). sendInstantEmail, sendInstantSMS, GenerateOTP and getSessionToString
- * are the private copies of ReKYC/accountModification.18 and .4, made shared.
+ * are the private copies of ReKYC/accountModification.ChangeHandlers and .Submit, made shared.
  */
 using System;
 using System.Collections.Specialized;

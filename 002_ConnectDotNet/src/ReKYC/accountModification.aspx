@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="accountModification.2.aspx.cs" Inherits="Connect_DotNet.ReKYC.accountModification" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="accountModification.Populate.aspx.cs" Inherits="Connect_DotNet.ReKYC.accountModification" %>
 <%@ Register Assembly="AjaxControlToolkit" Namespace="AjaxControlToolkit" TagPrefix="ajaxToolkit" %>
 <%@ Register Assembly="DevExpress" Namespace="DevExpress.Web" TagPrefix="dx" %>
 <!DOCTYPE html>
