@@ -1,8 +1,8 @@
 /*
  * Produces captcha images of random characters, either saved to a file or returned as a base64
  * string. Both paths draw through CreateCaptchaBitmap. It generates text with GenerateCaptcha,
- * draws its two halves in different fonts and colours, and adds a border. The text itself is never
- * returned by these methods.
+ * draws its two halves in different fonts and colours, and adds a border. The text of the last image
+ * stays in cCaptchaText, to check the user's answer against.
  */
 using System;
 using System.Linq;
@@ -26,6 +26,11 @@ namespace garvaNor
         {
             get { return _nTotalHeight; }
             set { _nTotalHeight = value; }
+        }
+        private string _cCaptchaText = "";
+        public string cCaptchaText
+        {
+            get { return _cCaptchaText; }
         }
         private int _nTotalWidth = 100;
         public int nTotalWidth
@@ -89,7 +94,7 @@ namespace garvaNor
                 g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
 
-                string cCaption = GenerateCaptcha(_nCaptchaLength);
+                string cCaption = _cCaptchaText = GenerateCaptcha(_nCaptchaLength);
                 // Each half gets half the inner width: a 100-pixel image gives (100 - 4) / 2 = 48.
                 // The first half starts at x = 2 and the second at x = 48.
                 int nWidth = (_nTotalWidth - 4) / 2;

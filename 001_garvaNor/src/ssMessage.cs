@@ -174,7 +174,7 @@ namespace garvaNor
 						<td {0} style=""{1}"">
 							{2}
 						</td>
-					</tr>", cColSpan, cHeadingStyle, this._cHeading);
+					</tr>", cColSpan, cHeadingStyle, System.Net.WebUtility.HtmlEncode(this._cHeading));
          }
          //-----------------------------------------
 			string cMessageStyle = string.Format(System.Globalization.CultureInfo.InvariantCulture, @"
@@ -201,7 +201,7 @@ namespace garvaNor
 				</table>
 				</body>", 
             this.BackColor.R, this.BackColor.G, this.BackColor.B,
-            cHeadingTd, cIconTd, cMessageStyle, cMessage);
+            cHeadingTd, cIconTd, cMessageStyle, System.Net.WebUtility.HtmlEncode(cMessage));
 
 			// Each call replaces the previous page in the browser with the newly built one.
 			this.ssMessage1.DocumentText = cHtmlMessage;

@@ -284,6 +284,7 @@ VALUES ('TRYSESSIONROOT01', 'TRYCL01',
 ON CONFLICT (sessionid) DO UPDATE SET vars = EXCLUDED.vars, laston = localtimestamp;
 INSERT INTO sh2526.msgtemplates (tempid, html) VALUES ('CL_MTF_AGREEMENT', '<p>MTF agreement text</p>') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.dlmast (subcd, nse_alias, descr) VALUES ('TRYCL01', 'TRYCL01', 'Try Web Client') ON CONFLICT DO NOTHING;
+INSERT INTO sh2526.dlagree (subcd) VALUES ('TRYCL01') ON CONFLICT DO NOTHING;
 -- a product and suppliers for InventoryStockAddEdit.aspx?ProductCd=TRYPR01
 INSERT INTO sh2526.invproduct (productcd, descr) VALUES ('TRYPR01', 'Try Product') ON CONFLICT DO NOTHING;
 INSERT INTO sh2526.invsupplier (suppliercd, descr) VALUES ('OP', 'Opening'), ('SUP01', 'Try Supplier') ON CONFLICT DO NOTHING;

@@ -200,6 +200,9 @@ namespace Connect_DotNet
             string cTableName = segState[0], cDescrField = segState[1], cSubCdField = segState[2], cCo = segState[3], cFilterIds = segState[4];
             string cLoginType = ssApp.oApp.SessionVars.cLoginType.ToLower();
             string cUserName = ssApp.oApp.SessionVars.UserName.ToLower();
+            // Clients are suggested only to the logins that the page itself lets in
+            if (!"branch,crm,sub-broker,dealer".Split(',').Contains(cLoginType))
+                return new List<string>();
             String sqlString = "";
             String sWhere1 = "";
             String sWhere2 = "";

@@ -10,7 +10,7 @@ namespace Connect_DotNet
 
 		protected void Page_Load(object sender, EventArgs e)
 		{
-			ssDataFilter oFlt = new ssDataFilter("DLMAST");
+			ssDataFilter oFlt = new ssDataFilter("DLAGREE");
 			oFlt.Columns = "Reg_Mtf";
 			oFlt.AddWhere("SubCd='" + SessionVars.Subcd + "'");
 			ssDataTable dt_DlAgree = oFlt.getDataTable(false);

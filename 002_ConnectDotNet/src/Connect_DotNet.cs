@@ -538,7 +538,8 @@ namespace Connect_DotNet
                 matchingUser1 = ChatHub.lstUsers.Where(u => u.UserId == toId).ToList();
             }
 
-            if (matchingUser1.Any())
+            // The sender is the user this connection was opened for
+            if (matchingUser1.Any() && fromId == Context.QueryString["userId"])
             {
                 DateTime sendTime = DateTime.Now;
                 Clients.Client(matchingUser1.First().ConnectionId).recieveMessage(fromId, toId, sendTime.ToString("dd/MM/yyyy HH:mm:ss"), msg);

@@ -287,8 +287,8 @@ namespace Connect_DotNet
 
             try
             {
-                // Check the signature
-                signedCms.CheckSignature(verifySignatureOnly: true);
+                // Check the signature and that the signer's certificate is trusted
+                signedCms.CheckSignature(verifySignatureOnly: false);
                 return true;
             }
             catch

@@ -22,8 +22,11 @@ namespace Connect_DotNet
                 string ucc = JsonToString(jContent["ucc"]).Trim();
                 string oldAPcode = JsonToString(jContent["oldAPcode"]).Trim();
                 string oldShortcode = JsonToString(jContent["oldShortcode"]).Trim();
-                newAPcode = string.IsNullOrEmpty(newAPcode) ? newShortcode : newAPcode;
-                oldAPcode = string.IsNullOrEmpty(oldAPcode) ? oldShortcode : oldAPcode;
+                // A shortcode stands for the AP code that SBMAST gives it
+                newAPcode = string.IsNullOrEmpty(newAPcode) && !string.IsNullOrEmpty(newShortcode) ? getApCodeFromShortCode(newShortcode) : newAPcode;
+                oldAPcode = string.IsNullOrEmpty(oldAPcode) && !string.IsNullOrEmpty(oldShortcode) ? getApCodeFromShortCode(oldShortcode) : oldAPcode;
+                if (string.IsNullOrEmpty(newAPcode) && !string.IsNullOrEmpty(newShortcode))
+                    return Request.CreateResponse(HttpStatusCode.BadRequest, new JsonResult<int, string>(0, "newShortcode does not exist!"));
                 if (string.IsNullOrEmpty(newAPcode) && string.IsNullOrEmpty(oldAPcode))
                 {
                     return Request.CreateResponse(HttpStatusCode.BadRequest, new JsonResult<int, string>(0, "Please pass newAPcode/newShortcode for Register or oldAPcode/oldShortcode for Unregister!"));

@@ -334,6 +334,8 @@ namespace Connect_DotNet
             }
             catch (Exception ex)
             {
+                // No path for a PDF that was not made: the callers keep only a path they are given
+                pdfPath = "";
             }
             return pdfPath;
         }

@@ -201,11 +201,12 @@ namespace Connect_DotNet
         {
             try
             {
-                if (String.IsNullOrEmpty(ownerPassword))
-                    ownerPassword = "123456";
-
                 if (String.IsNullOrEmpty(userPassword))
                     userPassword = ownerPassword;
+
+                // Without an owner password of the caller's, one that nobody knows keeps the permissions
+                if (String.IsNullOrEmpty(ownerPassword))
+                    ownerPassword = Guid.NewGuid().ToString("N");
 
                 if (String.IsNullOrEmpty(outputPdfPath))
                     outputPdfPath = inputPdfPath.Replace(Path.GetExtension(inputPdfPath), "") + "_protected.pdf";

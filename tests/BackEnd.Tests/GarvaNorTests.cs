@@ -112,6 +112,7 @@ namespace BackEnd.Tests
         {
             var captcha = new ssCaptcha { nTotalWidth = 120, nTotalHeight = 40 };
             string first = captcha.GetCaptcha();
+            Assert.Matches("^[A-Za-z0-9]{6}$", captcha.cCaptchaText); // the text drawn, to check the answer against
             byte[] png = Convert.FromBase64String(first);
 
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { png[0], png[1], png[2], png[3] });

@@ -222,6 +222,10 @@ namespace BackEnd.Tests
             var query = page.Request.QueryString;
             Assert.Contains("<Code>10001</Code>", (string)Call(page, "ValidateBackOffice63URL", query["UserId"], "S63OTHER", query["Link"]));
             Assert.Equal("", Call(page, "ValidateBackOffice63URL", query["UserId"], query["SessionId63"], query["Link"]));
+            string validationUrl = garvaNor.ssFunctions.GetKeyData("API_FT_SILENT_VALIDATION_URL");   // a check that answers 401 confirms nothing
+            garvaNor.ssFunctions.SetKeyData("API_FT_SILENT_VALIDATION_URL", url.Replace("dotnet/Odin63Moons/SilentLogin.aspx", "SilentSessionRegister.ssnp"));
+            try { Assert.StartsWith("401 ", (string)Call(page, "ValidateBackOffice63URL", query["UserId"], query["SessionId63"], query["Link"])); }
+            finally { garvaNor.ssFunctions.SetKeyData("API_FT_SILENT_VALIDATION_URL", validationUrl); }
             AsHosted(() => Assert.Equal("", CommonFunctions.SilentLoginToBackOffice(page.Response, page.Request.Url.AbsoluteUri, query["UserId"])));
             Assert.Matches("^" + url.Replace("dotnet/Odin63Moons/SilentLogin.aspx", "") + "userlogin.ss\\?login=silent&token=[0-9A-F]{32}$", page.Response.RedirectLocation);
             HttpContext.Current = null;

@@ -168,11 +168,12 @@ namespace BackEnd.Tests
         public void ClientMtfRegShowsTheAgreementUntilTheClientIsRegistered()
         {
             Exec("DELETE FROM sh2526..dlmast WHERE subcd = 'TESTMR1'; INSERT INTO sh2526..dlmast (subcd, nse_alias, descr) VALUES ('TESTMR1', 'TESTMR1', 'MTF Client')");
+            Exec("DELETE FROM sh2526..dlagree WHERE subcd = 'TESTMR1'; INSERT INTO sh2526..dlagree (subcd, reg_mtf) VALUES ('TESTMR1', 0)");
             var page = Open<Client_MtfReg>("<clogintype>CLIENT</clogintype><subcd>TESTMR1</subcd>");
             Run(page, "Page_Load");
             Assert.Equal("<p>MTF agreement text</p>|T", Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divAgreement").InnerHtml + "|" + Get<System.Web.UI.WebControls.HiddenField>(page, "hdnIsAgreementPresent").Value);
 
-            Exec("UPDATE sh2526..dlmast SET reg_mtf = 1 WHERE subcd = 'TESTMR1'");
+            Exec("UPDATE sh2526..dlagree SET reg_mtf = 1 WHERE subcd = 'TESTMR1'"); // the flag that Client_MtfRequest reads
             page = Open<Client_MtfReg>("<clogintype>CLIENT</clogintype><subcd>TESTMR1</subcd>");
             Run(page, "Page_Load");
             Assert.True(Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divSuccessful").Visible && !Get<System.Web.UI.HtmlControls.HtmlGenericControl>(page, "divAgreement").Visible);
@@ -327,6 +328,10 @@ namespace BackEnd.Tests
             pdfModification.MergeMultiplePDFIntoSinglePDF(merged, parts);
             Assert.Equal(2, pdfModification.getPdfDocumentLastPageNo(merged));
             Assert.True(pdfModification.IsPdfValid(merged) && !pdfModification.IsPdfValid(Path.Combine(dir, "note.pdf")));
+
+            string protectedPdf = pdfModification.pdfEncryption(merged); // no owner password given: none that a reader could guess
+            Assert.True(File.Exists(protectedPdf));
+            Assert.ThrowsAny<Exception>(() => PdfSharp.Pdf.IO.PdfReader.Open(protectedPdf, "123456", PdfSharp.Pdf.IO.PdfDocumentOpenMode.Modify));
         }
 
         /// <summary>What the hubs send to the browsers' connections.</summary>
@@ -358,6 +363,7 @@ namespace BackEnd.Tests
             Hub<ChatHub>(connection, "conn-ch2", "userId=TESTCH2&userName=Chat+Two&userType=CRM").OnConnected().Wait();
             var hub = Hub<ChatHub>(connection, "conn-ch1", "userId=TESTCH1");
             hub.SendMsgToParticular("TESTCH1", "TESTNOBODY", "CRM", "lost"); // not connected: nothing is sent
+            hub.SendMsgToParticular("TESTCH3", "TESTCH2", "CRM", "forged"); // another user than the connection's: nothing is sent
             hub.SendMsgToParticular("TESTCH1", "TESTCH2", "CRM", "hello");
             Hub<NotifyHub>(connection, "conn-n1", "userId=TESTCH1").BroadcastMsgToAll("Manager", "BRANCH", "market closes early");
 
@@ -439,6 +445,8 @@ namespace BackEnd.Tests
             List<string> items = null;
             InHost(() => { Run(Open<ChequeEntryAddEdit>(Manager), "Page_Load"); items = ChequeEntryAddEdit.GetCompletionList("Cheque Cl", 10); });
             Assert.Equal(new[] { "{\"First\":\"Cheque Client [TESTCQ1] [UCCCQ1]\",\"Second\":\"TESTCQ1\"}" }, items);
+            InHost(() => { Open<ChequeEntryAddEdit>("<clogintype>CLIENT</clogintype><username>TESTCL</username>"); items = ChequeEntryAddEdit.GetCompletionList("Cheque Cl", 10); });
+            Assert.Empty(items); // a login the page does not let in
         }
     }
 }

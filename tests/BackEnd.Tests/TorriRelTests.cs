@@ -374,6 +374,10 @@ namespace BackEnd.Tests
             Assert.Equal(1, (int)Ok("ap_registerClients", "\"ucc\":\"ZTAPC1\",\"newAPcode\":\"ZTAP9\",\"date\":\"2025-06-01\"")["code"]);
             Assert.Equal("ZTAP9", Field("DLMAST", "SBCODE", "SUBCD = 'ZTAPC1'"));
             Assert.Equal("ZTAP9", Field("DLGROUP", "CODE", "SUBCD = 'ZTAPC1' and TYPE = 'SB'"));
+
+            Sql("delete from {SBMAST} where SBCODE = 'ZTAP8'", "insert into {SBMAST} (SBCODE, SHORTCODE) values ('ZTAP8', 'ZTAPS8')");
+            Assert.Equal(1, (int)Ok("ap_registerClients", "\"ucc\":\"ZTAPC1\",\"newShortcode\":\"ZTAPS8\",\"oldAPcode\":\"ZTAP9\"")["code"]);
+            Assert.Equal("ZTAP8", Field("DLMAST", "SBCODE", "SUBCD = 'ZTAPC1'"));
         }
 
         [Fact]

@@ -51,6 +51,11 @@ namespace Connect_DotNet.Odin63Moons
                         cMessage = cReturn;
                     }
                 }
+                else
+                {
+                    // Any other status (an error or a refusal) is no confirmed session either
+                    cMessage = (int)statusCode + " " + result.ReasonPhrase + "<br/>";
+                }
                 }
             }
             catch (Exception ex)

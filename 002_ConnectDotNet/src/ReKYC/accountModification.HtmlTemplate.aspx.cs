@@ -342,6 +342,11 @@ namespace Connect_DotNet.ReKYC
             {
                 modificationString_AddBank = getTemplatesBanks(baseReKYCTemplatesFolderPath, requestId, reqType: typeAddBank);
             }
+            // Updated banks have no section of their own in Main.Htm: they follow the added ones
+            if (is_modificationString_UpdateBank)
+            {
+                modificationString_AddBank += getTemplatesBanks(baseReKYCTemplatesFolderPath, requestId, reqType: typeUpdateBank);
+            }
             if (is_modificationString_SetPrimaryBank)
             {
                 modificationString_SetPrimaryBank = getTemplatesBanks(baseReKYCTemplatesFolderPath, requestId, reqType: typeSetPrimaryBank);
