@@ -419,11 +419,11 @@ namespace garvaNor
                     }
                     if (LocalField_type != ServerField_type)
                     {
-                        // A ts column whose type differs adds a separate row marked Remove that
-                        // carries the server's name and type, and its other checks are skipped.
+                        // A ts column whose type differs has its row marked Remove, carrying the
+                        // server's name and type, and its other checks are skipped.
                         if (LocalField_name == "TS")
                         {
-                            var recUpdate = recLocalData.Rows.Add();
+                            var recUpdate = recLocalRow;
                             recUpdate["field_name"] = ServerField_name;
                             recUpdate["field_type"] = ServerField_type;
                             recUpdate["Comparison"] = "Remove";

@@ -1106,6 +1106,13 @@ namespace Connect_DotNet
                         }
                     }
 
+                    // The NSDL account alone is not registered here, so nothing was saved.
+                    if (isNSDL && !isTrading && !isCDSL)
+                    {
+                        cOutErrorMsg = "NSDL client registration is not done";
+                        SqlTran.Rollback();
+                        return false;
+                    }
                     SqlTran.Commit();
                     return true;
                 }

@@ -92,6 +92,13 @@ namespace Connect_DotNet
                     }
 
                 }
+                // Checked before the delete, so that a refused request keeps the old account; the account
+                // that the delete removes is no duplicate.
+                bool bAcNoAvailable = !String.IsNullOrEmpty(ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("BKMAST"), "BANKCD", "subcd = @SUBCD and ACNO=@Acno and BANKCD=@BANKCD" + (sDelete != "1" ? "" : !String.IsNullOrEmpty(OldAC) ? " and ACNO<>@OldAcno" : " and isnull([TYPE],'')<>'Primary'"), new Dictionary<string, object> { { "@SUBCD", sBankcd }, { "@Acno", sAcno },{ "@BANKCD", Bankcd }, { "@OldAcno", OldAC } }).Trim());
+                if (bAcNoAvailable)
+                {
+                    return Request.CreateResponse(HttpStatusCode.BadRequest, new { StatusID = 0, Status = "Bank Account already exist!" });
+                }
                 if (sDelete == "1")
                 {
                     string cDeleteSql = "delete " + ssConnApp.oApp.cDbName + "..BKMAST where  subcd = @SUBCD AND " + (!String.IsNullOrEmpty(OldAC) ? "ACNO=@OldAcno" : "[TYPE]='Primary'");
@@ -101,11 +108,6 @@ namespace Connect_DotNet
                     deleteCommand.ExecuteNonQuery();
                 }
                 
-                bool bAcNoAvailable = !String.IsNullOrEmpty(ssConnApp.oApp.oDbEngine.getSingleFieldParameterized(ssFunctions.GetDbTableName("BKMAST"), "BANKCD", "subcd = @SUBCD and ACNO=@Acno and BANKCD=@BANKCD", new Dictionary<string, object> { { "@SUBCD", sBankcd }, { "@Acno", sAcno },{ "@BANKCD", Bankcd } }).Trim());
-                if (bAcNoAvailable)
-                {
-                    return Request.CreateResponse(HttpStatusCode.BadRequest, new { StatusID = 0, Status = "Bank Account already exist!" });
-                }
                 if (String.IsNullOrEmpty(sClientName))
                 {
                     sClientName = bankName;

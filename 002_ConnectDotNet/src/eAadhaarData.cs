@@ -233,44 +233,44 @@ namespace Connect_DotNet
             xmlDoc.LoadXml(cXML);
 
 
-            _KycRes_code = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes").Attributes["code"]?.InnerText,"");
-            _KycRes_ret = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes").Attributes["ret"]?.InnerText, "");
-            _KycRes_ts = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes").Attributes["ts"]?.InnerText, "");
-            _KycRes_ttl = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes").Attributes["ttl"]?.InnerText, "");
-            _KycRes_txn = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes").Attributes["txn"]?.InnerText, "");
+            _KycRes_code = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes")?.Attributes["code"]?.InnerText,"");
+            _KycRes_ret = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes")?.Attributes["ret"]?.InnerText, "");
+            _KycRes_ts = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes")?.Attributes["ts"]?.InnerText, "");
+            _KycRes_ttl = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes")?.Attributes["ttl"]?.InnerText, "");
+            _KycRes_txn = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes")?.Attributes["txn"]?.InnerText, "");
 
 
-            _tkn = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData").Attributes["tkn"]?.InnerText, "");
-            _uid = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData").Attributes["uid"]?.InnerText, "");
-            _dob = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poi").Attributes["dob"]?.InnerText, "");
-            _gender = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poi").Attributes["gender"]?.InnerText, "");
-            _name = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poi").Attributes["name"]?.InnerText, "");
+            _tkn = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData")?.Attributes["tkn"]?.InnerText, "");
+            _uid = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData")?.Attributes["uid"]?.InnerText, "");
+            _dob = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poi")?.Attributes["dob"]?.InnerText, "");
+            _gender = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poi")?.Attributes["gender"]?.InnerText, "");
+            _name = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poi")?.Attributes["name"]?.InnerText, "");
 
-            _co = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["co"]?.InnerText, "");
-            _loc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["loc"]?.InnerText, "");
-            _po = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["po"]?.InnerText, "");
-            _subdist = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["subdist"]?.InnerText, "");
-            _house = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["house"]?.InnerText, "");
-            _street = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["street"]?.InnerText, "");
-            _lm = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["lm"]?.InnerText, "");
-            _dist = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["dist"]?.InnerText, "");
-            _vtc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["vtc"]?.InnerText, "");
-            _pc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["pc"]?.InnerText, "");
-            _state = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["state"]?.InnerText, "");
-            _country = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa").Attributes["country"]?.InnerText, "");
+            _co = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["co"]?.InnerText, "");
+            _loc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["loc"]?.InnerText, "");
+            _po = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["po"]?.InnerText, "");
+            _subdist = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["subdist"]?.InnerText, "");
+            _house = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["house"]?.InnerText, "");
+            _street = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["street"]?.InnerText, "");
+            _lm = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["lm"]?.InnerText, "");
+            _dist = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["dist"]?.InnerText, "");
+            _vtc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["vtc"]?.InnerText, "");
+            _pc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["pc"]?.InnerText, "");
+            _state = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["state"]?.InnerText, "");
+            _country = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Poa")?.Attributes["country"]?.InnerText, "");
 
-            _LData_co = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["co"]?.InnerText, "");
-            _LData_lang = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["lang"]?.InnerText, "");
-            _LData_loc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["loc"]?.InnerText, "");
-            _LData_name = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["name"]?.InnerText, "");
-            _LData_house = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["house"]?.InnerText, "");
-            _LData_street = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["street"]?.InnerText, "");
-            _LData_lm = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["lm"]?.InnerText, "");
-            _LData_dist = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["dist"]?.InnerText, "");
-            _LData_vtc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["vtc"]?.InnerText, "");
-            _LData_pc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["pc"]?.InnerText, "");
-            _LData_state = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["state"]?.InnerText, "");
-            _LData_country = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData").Attributes["country"]?.InnerText, "");
+            _LData_co = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["co"]?.InnerText, "");
+            _LData_lang = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["lang"]?.InnerText, "");
+            _LData_loc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["loc"]?.InnerText, "");
+            _LData_name = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["name"]?.InnerText, "");
+            _LData_house = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["house"]?.InnerText, "");
+            _LData_street = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["street"]?.InnerText, "");
+            _LData_lm = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["lm"]?.InnerText, "");
+            _LData_dist = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["dist"]?.InnerText, "");
+            _LData_vtc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["vtc"]?.InnerText, "");
+            _LData_pc = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["pc"]?.InnerText, "");
+            _LData_state = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["state"]?.InnerText, "");
+            _LData_country = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/LData")?.Attributes["country"]?.InnerText, "");
 
             _Pht = setDefaultValue(xmlDoc.DocumentElement.SelectSingleNode("CertificateData/KycRes/UidData/Pht")?.InnerText, "");
 
@@ -311,7 +311,7 @@ namespace Connect_DotNet
                 gfx.DrawString(_uid, new XFont("Times New Roman", 20, XFontStyleEx.Bold), XBrushes.Black, 360, 210);
                 gfx.DrawString(_name, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 245);
                 gfx.DrawString(_dob, new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 270);
-                gfx.DrawString((_gender == "M"?"Male":"Female"), new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 297);
+                gfx.DrawString((_gender == "M"?"Male":_gender == "F"?"Female":_gender == "T"?"Transgender":""), new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 297);
 
                 gfx.DrawString((!string.IsNullOrEmpty(_co)?_co+", ":"")+_house+", ", new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 350);
                 gfx.DrawString((!string.IsNullOrEmpty(_street) ? _street + ", " : "") + (!string.IsNullOrEmpty(_lm) ? _lm + ", " : ""), new XFont("Times New Roman", 14, XFontStyleEx.Regular), XBrushes.Black, 248, 368);

@@ -275,6 +275,7 @@ namespace SqlServerStandIn
         {
             var t = new List<Tok>(src);
             if (t.Count > 1 && t[0].Is("INSERT") && !t[1].Is("INTO")) t.Insert(1, Tok.Kw("INTO"));   // INSERT T (…) → INSERT INTO T
+            if (t.Count > 1 && t[0].Is("DELETE") && !t.Any(x => x.Is("FROM"))) t.Insert(1, Tok.Kw("FROM"));   // DELETE T WHERE … → DELETE FROM T
             Names(t);
             DropHints(t);
             TempTables(t);

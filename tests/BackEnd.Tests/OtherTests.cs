@@ -248,6 +248,9 @@ namespace BackEnd.Tests
                 "INSERT INTO sh2526..mpiapiorders (requestreference, subcd, requesttime, pledgorclientid) VALUES ('TESTMPI1', 'TESTCL1', '2026-04-01T11:03:12', 'TESTBO01')");
             var page = new Connect_DotNet.NSDL_MPI.Success();
             InSession("http://127.0.0.1/NSDL_MPI/Success.aspx", "");
+            page.GetType().GetField("cFolderPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, Path.GetTempPath()); // the log folder that Page_Load makes
+            Assert.False((bool)Call(page, "UpdateData", "TESTMPI1", "TX1", "{\"orderDtls\":{\"secDtls\":[{\"isin\":\"INTEST000001\",\"quantity\":\"061400\",\"pledgeStatus\":\"00\"},{\"isin\":\"INTEST0000022\",\"quantity\":\"5000\",\"pledgeStatus\":\"00\"}]}}"));
+            Assert.Equal(0L, Convert.ToInt64(new SqlCommand("SELECT COUNT(*) FROM sh2526..pledgebatch WHERE bo_batch = 'TESTMPI1'", garvaNor.ssApp.oApp.oDbEngine.oConnection).ExecuteScalar())); // a security that is not saved leaves the order unsaved
 
             Assert.True((bool)Call(page, "UpdateData", "TESTMPI1", "TX1", "{\"orderDtls\":{\"secDtls\":[{\"isin\":\"INTEST000001\",\"quantity\":\"061400\",\"pledgeStatus\":\"00\"},{\"isin\":\"INTEST000002\",\"quantity\":\"5000\",\"pledgeStatus\":\"13\"}]}}"));
 

@@ -253,6 +253,7 @@ namespace BackEnd.Tests
             var aadhaar = new eAadhaarData { eAadhaarXML = dl.get_eAadhaar() };
 
             Assert.Equal("TRY CLIENT|xxxxxxxx7777|400069", aadhaar.name + "|" + aadhaar.uid + "|" + aadhaar.pc);
+            Assert.Equal("TRY CLIENT", new eAadhaarData { eAadhaarXML = System.Text.RegularExpressions.Regex.Replace(aadhaar.eAadhaarXML, "<LData[^>]*/>", "") }.name); // the local-language part is optional
             Assert.Equal("", aadhaar.convertToPDF("TRYURI", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName)); // no template there: no PDF
             Assert.Equal("in.gov.pan-PANCR-ABCDE1234F", ssDigiLocker.getDocument_uri(dl.getIssuedDocuments(), "PANCR"));
         }

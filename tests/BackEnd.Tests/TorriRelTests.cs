@@ -215,6 +215,11 @@ namespace BackEnd.Tests
 
             Assert.Equal(HttpStatusCode.OK, new CazaayanEKycController { Request = request }.Post(data).StatusCode);
             Assert.Equal("Asha Rao", ssConnApp.oApp.oDbEngine.GetSingleField("select DESCR from " + ssFunctions.GetDbTableName("DLMAST") + " where ADD_USER = 'CazREG1001'"));
+
+            var nsdlOnly = new System.Xml.XmlDocument(); // an account of the NSDL depository alone is not registered, so it is no success
+            nsdlOnly.LoadXml(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/Services/data/cazaayan/REG1001.xml")).Replace("<AC_TYPE>1</AC_TYPE>", "<AC_TYPE>4</AC_TYPE>"));
+            Assert.False((bool)typeof(CazaayanEKycController).GetMethod("InsertData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new CazaayanEKycController(), new object[] { nsdlOnly.SelectSingleNode("/CLIENTDATA/FORM/ROW"), "CazREG1002" }));
         }
 
         /// <summary>The reply of an operation, which must answer 200.</summary>
@@ -302,6 +307,8 @@ namespace BackEnd.Tests
 
             Assert.Equal(1, (int)Ok("AddBankAccount", "\"UCC\":\"ZTBNK1\",\"IFSC\":\"ZTBK0000002\",\"AcType\":\"Savings\",\"Acno\":\"ZTAC-NEW\",\"bIsPrimary\":1")["StatusID"]);
             Assert.Equal("Primary", Field("BKMAST", "TYPE", "ACNO = 'ZTAC-NEW'"));
+            Assert.Equal(HttpStatusCode.BadRequest, Post("AddBankAccount", Body("\"UCC\":\"ZTBNK1\",\"IFSC\":\"ZTBK0000002\",\"AcType\":\"Savings\",\"Acno\":\"ZTAC-NEW\",\"bIsDeleteOldAc\":1,\"OldAcno\":\"ZTAC-OLD\"")).StatusCode);
+            Assert.Equal("ZTBK2", Field("BKMAST", "BANKCD", "ACNO = 'ZTAC-OLD'")); // a refused replacement keeps the old account
             Assert.Equal(1, (int)Ok("SetPrimaryBank", "\"UCC\":\"ZTBNK1\",\"Acno\":\"ZTAC-OLD\"")["code"]);
             Assert.Equal("Primary", Field("BKMAST", "TYPE", "ACNO = 'ZTAC-OLD'"));
             Assert.Equal(1, (int)Ok("SetPrimaryDP", "\"UCC\":\"ZTBNK1\",\"ClientID\":\"ZT00000000000032\"")["STATUS"]);

@@ -329,6 +329,11 @@ namespace Connect_DotNet.NSDL_MPI
             }
             catch (Exception e)
             {
+                // The order stays unsaved, so the securities saved before the failure go too, and a
+                // repeated response saves each once.
+                SqlCommand cmdUndo = new SqlCommand("delete from " + ssApp.oApp.SessionVars.cDbName + "..PLEDGEBATCH where BO_Batch=@BO_Batch and REMARKS='NSDL-MPIAPI'", ssConnApp.oApp.oDbEngine.oConnection);
+                cmdUndo.Parameters.AddWithValue("@BO_Batch", requestReference);
+                cmdUndo.ExecuteNonQuery();
                 File.AppendAllText(cFolderPath + @"\resdata.txt", "UpdateData error: " + e.ToString() + Environment.NewLine);
                 return false;
             }

@@ -800,7 +800,8 @@ namespace Connect_DotNet.ReKYC
                 string folderpath_path = System.IO.Path.GetDirectoryName(inputPdf);
                 string filename_path = System.IO.Path.GetFileNameWithoutExtension(inputPdf);
                 string esignrequestxml_paths = filename_path + "_eSignRequestXml.txt";
-                while (!System.IO.File.Exists(folderpath_path + "\\" + esignrequestxml_paths))
+                int waitedSeconds = 0; // the request file missing after 30 seconds fails the reading below
+                while (!System.IO.File.Exists(folderpath_path + "\\" + esignrequestxml_paths) && waitedSeconds++ < 30)
                 {
                     System.Threading.Thread.Sleep(1000);
                 }

@@ -786,7 +786,8 @@ namespace Connect_DotNet.ReKYC
                 string cFilename = Path.GetFileNameWithoutExtension(inputPdfPath);
                 String cFileExt = cFilename + "_eSignRequestXml.txt";
 
-                while (!File.Exists(cTargetPdfSourceFilePath + @"\" + cFileExt))
+                int waitedSeconds = 0; // the request file missing after 30 seconds fails the reading below
+                while (!File.Exists(cTargetPdfSourceFilePath + @"\" + cFileExt) && waitedSeconds++ < 30)
                 {
                     System.Threading.Thread.Sleep(1000);
                 }
